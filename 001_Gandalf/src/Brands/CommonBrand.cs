@@ -1,0 +1,16 @@
+namespace Gandalf.Brands
+{
+    /// <summary>
+    /// Brand flags read from brand configuration; all default to false and the name to null.
+    /// </summary>
+    public class CommonBrand
+    {
+        public bool AIAssistantEnabled { get; set; }
+        public bool TeleAudiologyEnabled { get; set; }
+        public bool IsNPSEnabled  { get; set; }
+        public bool RestartGuideIncludesInTheEarHearingAids { get; set; }
+        public bool FitPicEnabled { get; set; }
+        public bool IsAppDeprecated { get; set; }
+        public string OptionalAppIsDeprecatedSpecializationName { get; set; }
+    }
+}

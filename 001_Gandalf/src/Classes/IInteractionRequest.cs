@@ -1,0 +1,8 @@
+using System;
+
+namespace Gandalf.Classes;
+
+public interface IInteractionRequest
+{
+    event EventHandler Raised;
+}

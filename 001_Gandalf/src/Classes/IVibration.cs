@@ -1,0 +1,6 @@
+namespace Gandalf.Classes;
+
+public interface IVibration
+{
+    void Vibrate(VibrationStyle style);
+}

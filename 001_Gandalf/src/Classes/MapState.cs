@@ -1,0 +1,7 @@
+namespace Gandalf.Classes;
+
+public enum MapState
+{
+    Map,
+    Satellite
+}

@@ -1,0 +1,9 @@
+namespace Gandalf.Classes;
+
+public enum VibrationStyle
+{
+    Light,
+    Medium,
+    Heavy,
+    Error
+}

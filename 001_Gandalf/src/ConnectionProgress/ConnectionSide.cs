@@ -1,0 +1,7 @@
+namespace Gandalf.ConnectionProgress;
+
+public enum ConnectionSide
+{
+    Left,
+    Right
+}

@@ -1,0 +1,8 @@
+using System;
+
+namespace Gandalf.Favorites;
+
+public interface IFavoritesDataAccessEvents
+{
+    event EventHandler<FavoriteUpdatedEventArgs> FavoriteUpdated;
+}

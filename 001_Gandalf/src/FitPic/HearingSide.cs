@@ -1,0 +1,7 @@
+namespace Gandalf.FitPic;
+
+public enum HearingSide
+{
+    Left,
+    Right
+}

@@ -1,0 +1,20 @@
+using System.Drawing;
+
+namespace Gandalf.FitPic.Models
+{
+    /// <summary>
+    /// Bounding box and confidence are null when no ear was found.
+    /// </summary>
+    public class EarDetectionResult
+    {
+        public RectangleF? NormalizedBoundingBox { get; }
+
+        public double? ConfidenceScore { get; }
+
+        public EarDetectionResult(RectangleF? normalizedBoundingBox, double? confidencePercentage)
+        {
+            NormalizedBoundingBox = normalizedBoundingBox;
+            ConfidenceScore = confidencePercentage;
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System.Windows.Input;
+
+namespace Gandalf
+{
+    /// <summary>
+    /// Menu item that runs its command when chosen.
+    /// </summary>
+    public interface ICommandMenuItem
+    {
+        ICommand Command { get; }
+    }
+}

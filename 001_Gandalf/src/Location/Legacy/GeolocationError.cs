@@ -1,0 +1,7 @@
+namespace Gandalf.Location.Legacy;
+
+public enum GeolocationError
+{
+    PositionUnavailable,
+    Unauthorized
+}

@@ -1,0 +1,10 @@
+namespace Gandalf.Managers
+{
+    /// <summary>
+    /// Read-only view of whether touch sounds are on.
+    /// </summary>
+    public interface ITouchSound
+    {
+        bool IsTouchSoundsEnabled { get; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Gandalf.Migration
+{
+    /// <summary>
+    /// Register tasks with AddTask before Execute.
+    /// </summary>
+    public interface IMigrationManager
+    {
+        void AddTask(IMigrationTask task);
+
+        void Execute();
+    }
+}

@@ -1,0 +1,7 @@
+namespace Gandalf.ROS.Common
+{
+    public interface IDeviceBondedHandler
+    {
+        void ShowDeviceBondedInfo();
+    }
+}

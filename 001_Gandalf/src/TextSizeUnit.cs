@@ -1,0 +1,11 @@
+namespace Gandalf
+{
+    /// <summary>
+    /// Unit for text sizes.
+    /// </summary>
+    public enum TextSizeUnit
+    {
+        Pixel,
+        DeviceIndependentPoints
+    }
+}

@@ -1,0 +1,19 @@
+namespace Gandalf.ViewModels.Common.Factories
+{
+    public class FooterViewModelFactory : BaseBarViewModelFactory
+    {
+        private FooterViewModelFactory()
+        {
+        }
+
+        /// <summary>
+        /// Only the colour style and test ID are set. SetupColors is not applied here.
+        /// </summary>
+        public static FooterViewModel CreateFooter(ColorStyles footerColorStyle)
+        {
+            FooterViewModel footerViewModel = new FooterViewModel { ColorStyle = footerColorStyle, UITestID = UITestIDs.Footer };
+
+            return footerViewModel;
+        }
+    }
+}

@@ -1,0 +1,19 @@
+using MvvmCross.Platforms.Android.Presenters.Attributes;
+using Gandalf.Accessory.Pairing.Base;
+using Gandalf.Droid.Areas.Base;
+using Gandalf.Accessory.Pairing.ViewModels.Errors;
+using MvvmCross.Platforms.Android;
+using Gandalf.Accessory.Settings.Page.Base;
+using Gandalf.Accessory.Settings.Bluetooth;
+
+namespace Gandalf.Droid.Areas.Accessory.Settings.Error
+{
+    /// <summary>
+    /// Settings-flow permission page, placed in the settings root's container.
+    /// </summary>
+    [MvxFragmentPresentation(typeof(AccessorySettingsRootViewModel), AppStrings.Android.Shared.Resource.Id.VS_Container, false, int.MinValue, int.MinValue, int.MinValue, int.MinValue, int.MinValue, null, false, null, "", MvxPopBackStack.Inclusive, false)]
+    public class AccessorySettingsBluetoothPermissionAndroidFragment : BaseStandardFragment<AccessorySettingsBluetoothPermissionAndroidFragment, AccesorrySettingsBluetoothPermissionAndroidViewModel>
+    {
+
+    }
+}

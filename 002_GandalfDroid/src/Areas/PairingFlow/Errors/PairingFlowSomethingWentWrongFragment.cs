@@ -1,0 +1,29 @@
+using Android.Util;
+using AndroidX.ConstraintLayout.Widget;
+using Gandalf.PairingFlow.ViewModels.Errors;
+
+namespace Gandalf.Droid.Areas.PairingFlow.Errors
+{
+    /// <summary>
+    /// Step-style error screen that moves the image to sit between the navigation bar and the top
+    /// guideline.
+    /// </summary>
+    public class PairingFlowSomethingWentWrongFragment :
+        BasePairingFlowErrorStepsFragment<PairingFlowSomethingWentWrongFragment,
+            PairingFlowSomethingWentWrongViewModel>
+    {
+        protected override void SetupImageConstraints(ConstraintSet constraintSet)
+        {
+            // 25 dp in pixels, e.g. about 66 px at a density of 2.625.
+            int marginTop = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, 25, Resources.DisplayMetrics);
+            constraintSet.Connect(_imageView.Id, (int)ConstraintSet.Top, _navigationBar.Id, (int)ConstraintSet.Bottom, marginTop);
+            constraintSet.Connect(_imageView.Id, (int)ConstraintSet.Start, 0, (int)ConstraintSet.Start);
+            constraintSet.Connect(_imageView.Id, (int)ConstraintSet.End, 0, (int)ConstraintSet.End);
+            // With top and bottom both constrained, the image is centred between the navigation
+            // bar and the guideline unless the height below fills the gap.
+            constraintSet.Connect(_imageView.Id, (int)ConstraintSet.Bottom, _topGuideline.Id, (int)ConstraintSet.Bottom);
+            // The image height is 15% of the parent height, not of the gap above.
+            constraintSet.ConstrainPercentHeight(_imageView.Id, 0.15f);
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using Android.Runtime;
+using Gandalf.Droid.Shared.Base;
+using Gandalf.ViewModels.Nudging;
+using MvvmCross.Platforms.Android.Presenters.Attributes;
+
+namespace Gandalf.Droid.Areas.Personal.Nudging
+{
+    [MvxFragmentPresentation(typeof(NudgingIntroViewModel), Resource.Id.nav_host_fragment, true)]
+    [MvxFragmentPresentation(typeof(NudgingRestartViewModel), Resource.Id.nav_host_fragment, true)]
+    [Register("gandalf.droid.areas.personal.nudging.NudgingIntroTipsFragment")]
+    public class NudgingIntroTipsFragment : RosFragment<NudgingIntroTipsViewModel>
+    {
+    }
+}

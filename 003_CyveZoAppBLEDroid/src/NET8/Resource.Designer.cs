@@ -1,0 +1,5 @@
+namespace CyveZo.App.BLE.Droid.NET8;
+
+public class Resource : _Microsoft.Android.Resource.Designer.Resource
+{
+}

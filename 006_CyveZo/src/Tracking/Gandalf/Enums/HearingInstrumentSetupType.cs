@@ -1,0 +1,14 @@
+namespace Tracking.Gandalf.Enums;
+
+/// <summary>
+/// Hearing instrument arrangement reported at cloud registration.
+/// </summary>
+public enum HearingInstrumentSetupType
+{
+	MonauralLeft,
+	MonauralRight,
+	Binaural,
+	LeftBimodal,
+	RightBimodal,
+	CROS
+}
