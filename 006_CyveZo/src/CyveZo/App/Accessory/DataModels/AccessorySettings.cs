@@ -1,0 +1,6 @@
+namespace CyveZo.App.Accessory.DataModels
+{
+    public class AccessorySettings
+    {
+    }
+}

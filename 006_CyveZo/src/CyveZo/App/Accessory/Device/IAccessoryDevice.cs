@@ -1,0 +1,6 @@
+namespace CyveZo.App.Accessory.Device
+{
+    public interface IAccessoryDevice
+    {
+    }
+}

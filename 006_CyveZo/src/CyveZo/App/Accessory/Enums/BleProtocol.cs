@@ -1,0 +1,7 @@
+namespace CyveZo.App.Accessory.Enums
+{
+    public enum BleProtocol
+    {
+        RFU,
+    }
+}

@@ -1,0 +1,6 @@
+namespace CyveZo.App.Accessory.Managers
+{
+    public interface IAccessoryManager
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace CyveZo.App.Accessory.Scanning
+{
+    public interface IAccessoryScanManager
+    {
+    }
+}

@@ -1,0 +1,10 @@
+namespace CyveZo.App.Cloud
+{
+    public enum CloudManagerRegistrationState
+    {
+        NotRegistered,
+        Registering,
+        Ready,
+        Failed,
+    }
+}

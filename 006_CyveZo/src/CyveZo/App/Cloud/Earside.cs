@@ -1,0 +1,9 @@
+namespace CyveZo.App.Cloud
+{
+    public enum Earside
+    {
+        Left,
+        Right,
+        Mono,
+    }
+}

@@ -1,0 +1,9 @@
+namespace CyveZo.App.Cloud
+{
+    /// <summary>
+    /// Device history records (DHR) of the hearing instruments.
+    /// </summary>
+    public interface ICloudDhr
+    {
+    }
+}

@@ -1,0 +1,36 @@
+namespace CyveZo.App.Cloud
+{
+    public enum RFTStatus
+    {
+        Undefined,
+        Unknown,
+        Invalid,
+        New,
+        NewRootConfiguration,
+        NewUserConfiguration,
+        SavedInCloud,
+        SentToApp,
+        DowloadedByApp,
+        RFTReady,
+        AcceptedAndAppliedByApp,
+        AppliedSuccessfullyEntAck,
+        AppliedSuccessfullyWithAnrReset,
+        AppliedSuccessfullyWithUnappliedReason,
+        InstalledOnBoth,
+        InstalledOnlyLeft,
+        InstalledOnlyRight,
+        NotInstalledOnBoth,
+        RejectedByApp,
+        DeleteByDispenser,
+        Delivered_303,
+        Failed,
+        Failed_305,
+        Rollback_306,
+        FailureAncRestore,
+        FailureDspCS,
+        FailureDspFwAncCheckSum,
+        FailureFittingFailed,
+        FailureUserRestore,
+        ErrorOrunknown,
+    }
+}

@@ -1,0 +1,18 @@
+using System;
+
+namespace CyveZo.App.Cloud
+{
+    /// <summary>
+    /// A fitting package of a remote fine tuning (or its rollback), for one hearing instrument.
+    /// </summary>
+    public class RFXPackageInfo
+    {
+        public RfxPackageInfoType DataType { get; set; }
+
+        public DateTimeOffset CreationTime { get; set; }
+
+        public byte[] AuthenticationData { get; set; }
+
+        public byte[] PayloadData { get; set; }
+    }
+}

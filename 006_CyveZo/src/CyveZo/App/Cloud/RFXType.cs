@@ -1,0 +1,8 @@
+namespace CyveZo.App.Cloud
+{
+    public enum RFXType
+    {
+        RFT,
+        RFU,
+    }
+}

@@ -1,0 +1,14 @@
+namespace CyveZo.App.Cloud
+{
+    public enum RfuInstallationStatus
+    {
+        NotStarted,
+        InProgress,
+        Succeeded,
+        Failing,
+        Failed,
+        Aborted,
+        Recovered,
+        ConcludedFailed,
+    }
+}

@@ -1,0 +1,10 @@
+namespace CyveZo.App.Cloud
+{
+    public enum RfxPackageInfoType
+    {
+        Unknown,
+        Aggregated,
+        RFTDispenser,
+        RFTRestore,
+    }
+}

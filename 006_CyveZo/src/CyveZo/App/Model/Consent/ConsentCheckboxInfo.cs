@@ -1,0 +1,31 @@
+namespace CyveZo.App.Model.Consent
+{
+    /// <summary>
+    /// One checkbox (step) of a consent document: a service the user agrees to or declines.
+    /// </summary>
+    public class ConsentCheckboxInfo
+    {
+        public string Id { get; set; }
+
+        public int StepIndex { get; set; }
+
+        public string Title { get; set; }
+
+        public string ContentHtml { get; set; }
+
+        /// <summary>
+        /// A required checkbox must be accepted for the consent to be given.
+        /// </summary>
+        public bool IsRequired { get; set; }
+
+        public bool IsChecked { get; set; }
+
+        public ConsentStepState StepState { get; set; } = ConsentStepState.NotYetSelected;
+
+        public bool Value
+        {
+            get => IsChecked;
+            set => IsChecked = value;
+        }
+    }
+}

@@ -1,0 +1,33 @@
+namespace CyveZo.App.Model.Consent
+{
+    public enum ConsentResult
+    {
+        None,
+        Unknown,
+        Accepted,
+        Deferred,
+        NotApplicable,
+        Renewed,
+        Updated,
+        Withdrawn,
+        Failed,
+        Missing_Result_WasProvidedByUser,
+        Missing_Rejected,
+        Missing_Updated,
+        AlreadyUpdated,
+        MigratedWithoutConsent,
+        AgreementRequestIsInProgress,
+        AgreementFlowFailedAgreementPostToCloudException,
+        AgreementFlowFailedAgreementPostToCloudWebException,
+        CloudNoAgreementOtherError,
+        CloudNoAgreementTimeOut,
+        NetworkError,
+        UnknownGeneralError,
+        PrivacyConsentDialogFlowUserAgreesWithExistingServices,
+        PrivacyExistingConsentFlowUserAgreesWithNewlyAddedServices,
+        PrivacyExistingConsentFlowUserDeclinesNewlyAddedServices,
+        PrivacyFlowCanceledByUser,
+        PrivacyFlowEverythingUserAgreesTo,
+        PrivacyFlowOnlyMandatoryAccepted,
+    }
+}

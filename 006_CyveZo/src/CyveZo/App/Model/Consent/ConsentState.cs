@@ -1,0 +1,30 @@
+namespace CyveZo.App.Model.Consent
+{
+    public enum ConsentState
+    {
+        Unknown,
+        AgreementIsNotApplicable,
+        CloudIsNotAvailable,
+        DoesNotExistInCloud,
+        WillNeverExpire,
+        Expired,
+        HasActiveAgreement,
+        HasBeenWithdrawn,
+        LatestConsentNotAccepted,
+        Updated,
+        Stale,
+        MustAcceptNewUpdate,
+        NotGiven,
+        Consented,
+        ConsentRequired,
+        Connectivity,
+        ProvisionNeeded,
+        RfuPinValidationGranted,
+        MycyvezoAssist,
+        BackendMigration,
+        CloudStatusAccepted,
+        CloudStatusRefused,
+        CloudStatusDefault,
+        CloudNotAvailablePhase2ConsentRequired,
+    }
+}

@@ -1,0 +1,12 @@
+namespace CyveZo.App.Model.Consent
+{
+    public enum ConsentStatus
+    {
+        Unknown,
+        ConsentRequired,
+        Accepted,
+        Declined,
+        Expired,
+        MigratedConsent,
+    }
+}

@@ -1,0 +1,12 @@
+namespace CyveZo.App.Model.Consent
+{
+    public enum ConsentStepState
+    {
+        None,
+        NotYetSelected,
+        Accepted,
+        Declined,
+        Denied,
+        HideStep,
+    }
+}

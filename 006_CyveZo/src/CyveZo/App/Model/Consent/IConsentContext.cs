@@ -1,0 +1,30 @@
+using System;
+
+namespace CyveZo.App.Model.Consent
+{
+    /// <summary>
+    /// The running consent flow: the document shown, the step the user is on and the result.
+    /// </summary>
+    public interface IConsentContext
+    {
+        ConsentInfo ConsentInfo { get; }
+
+        ConsentCheckboxInfo CurrentStep { get; set; }
+
+        IStateIterator Iterator { get; }
+
+        IConsentState ConsentState { get; }
+
+        ConsentResult ConsentResult { get; set; }
+
+        event EventHandler<IConsentState> Change;
+
+        event EventHandler WillExit;
+
+        void SubmitStatusForCurrentStep(ConsentStepState state);
+
+        void SetCurrentStep(ConsentCheckboxInfo newStep);
+
+        void Exit();
+    }
+}

@@ -1,0 +1,12 @@
+namespace CyveZo.XPlatform.CloudCommonData
+{
+    public enum FittingComparisonValue
+    {
+        Unspecified,
+        New,
+        Preferred,
+        NewFittingInferior,
+        NewFittingEqual,
+        NewFittingSuperior,
+    }
+}

@@ -1,0 +1,9 @@
+namespace CyveZo.XPlatform.CloudCommonData
+{
+    public enum FittingRatingCompareEnums
+    {
+        Worse,
+        Same,
+        Better,
+    }
+}

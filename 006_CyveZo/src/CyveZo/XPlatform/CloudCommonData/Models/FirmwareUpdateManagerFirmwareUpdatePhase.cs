@@ -1,0 +1,11 @@
+namespace CyveZo.XPlatform.CloudCommonData.Models
+{
+    public enum FirmwareUpdateManagerFirmwareUpdatePhase
+    {
+        Unkown,
+        TransferringData,
+        DistributingData,
+        WritingData,
+        RebootingAttached,
+    }
+}

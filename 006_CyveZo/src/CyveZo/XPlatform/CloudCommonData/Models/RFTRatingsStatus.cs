@@ -1,0 +1,11 @@
+namespace CyveZo.XPlatform.CloudCommonData.Models
+{
+    public enum RFTRatingsStatus
+    {
+        Open,
+        Submitted,
+        Delayed,
+        Expired,
+        Closed,
+    }
+}

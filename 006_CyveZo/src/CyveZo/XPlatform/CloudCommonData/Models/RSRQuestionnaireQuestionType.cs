@@ -1,0 +1,10 @@
+namespace CyveZo.XPlatform.CloudCommonData.Models
+{
+    public enum RSRQuestionnaireQuestionType
+    {
+        Text,
+        SingleChoice,
+        MultipleChoice,
+        MultipleChoiceAnswerWithSubAnswers,
+    }
+}

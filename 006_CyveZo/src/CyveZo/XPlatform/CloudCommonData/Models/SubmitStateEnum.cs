@@ -1,0 +1,9 @@
+namespace CyveZo.XPlatform.CloudCommonData.Models
+{
+    public enum SubmitStateEnum
+    {
+        NotSubmitted,
+        Submitted,
+        SubmitError,
+    }
+}
