@@ -1,0 +1,11 @@
+namespace CyveZo.App.Model
+{
+	public enum ConnectionManagerDiscoverState
+	{
+		Initializing = 0,
+		IdleState,
+		Discovering,
+		DevicesFound,
+		Paired,
+	}
+}

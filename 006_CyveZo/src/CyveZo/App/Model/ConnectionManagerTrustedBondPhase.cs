@@ -1,0 +1,9 @@
+namespace CyveZo.App.Model
+{
+	public enum ConnectionManagerTrustedBondPhase
+	{
+		Idle = 0,
+		DataflowOngoing,
+		TrustedBondingFailed,
+	}
+}

@@ -1,0 +1,37 @@
+namespace CyveZo.App.Model
+{
+	public enum HearingInstrumentState
+	{
+		Unknown = 0,
+		NotPaired,
+		Paired,
+		Disconnected,
+		Connecting,
+		Connected,
+		Disconnecting,
+		Disposed,
+		Initializing,
+		Processing,
+		SteadyConnection,
+		NotUsed,
+		Faulty,
+		FittingConnected,
+		Connected_HaveUserAccess,
+		Streaming,
+		StreamingWithoutError,
+		NotConfigured,
+		Carried,
+		Worn,
+		Idle,
+		Ready,
+		UnKnown = Unknown,
+		Undefined = Unknown,
+		UNPAIRED = NotPaired,
+		Unpaired = NotPaired,
+		NotConnected = Disconnected,
+		NotInUse = NotUsed,
+		ON = Connected,
+		Online = Connected,
+		Ok = Connected,
+	}
+}

@@ -1,0 +1,77 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+
+namespace CyveZo.App.Model
+{
+	/// <summary>
+	/// One hearing instrument (left or right) of a hearing system: its connection state, battery,
+	/// programs, volumes, streaming sources and sound settings. Every change raises
+	/// <see cref="INotifyPropertyChanged.PropertyChanged"/> with the property's name.
+	/// </summary>
+	public interface IHearingInstrument : INotifyPropertyChanged
+	{
+		HearingInstrumentSide Side { get; }
+		HearingInstrumentState State { get; }
+		string UUID { get; }
+		byte[] HIID { get; }
+		string HIIDAsString { get; }
+		HearingInstrumentInfo Info { get; }
+		string LastFittedId { get; }
+		byte[] FittingData { get; }
+		bool InUse { get; }
+		bool HasDevice { get; }
+		bool IsDeviceConnected { get; }
+
+		int BatteryLevel { get; }
+		bool BatteryChargingSupported { get; }
+		HIBatteryChargingState BatteryChargingState { get; }
+		bool IsBatteryFull { get; }
+		event Action BatteryLowMelodyPlayed;
+
+		IList<IProgram> AllPrograms { get; }
+		IEnumerable<IProgram> AvailablePrograms { get; }
+		IEnumerable<IProgram> StreamingPrograms { get; }
+		IProgram SelectedProgram { get; }
+		ProgramIndex SelectedProgramIndex { get; set; }
+		bool OngoingProgramChange { get; }
+		ProgramCategory[] ProgramCategoryArray { get; }
+		event Action ProgramCategoriesUpdated;
+		IProgram GetProgramForIndex(ProgramIndex programIndex);
+		void ResetSelectedProgramToFittedValues(bool writeToHearingInstrument);
+
+		Volume DeviceVolume { get; set; }
+		Volume MicrophoneVolume { get; set; }
+		Volume DefaultDeviceVolume { get; }
+		Volume DefaultMicrophoneVolume { get; }
+
+		GainInfo GainInfo { get; }
+		void SetGainInfo(GainInfo gainInfo);
+
+		HIMixInState MixInState { get; }
+		bool MixInSupported { get; }
+		bool HasStreamerMixedIn { get; }
+		bool IsStreamingAudio { get; }
+		ObservableCollection<StreamSource> StreamSources { get; }
+		int CurrentStreamSourceSlotIndex { get; }
+		event EventHandler<AllStreamSourcesUpdatedEventArgs> AllStreamSourcesUpdated;
+
+		bool IsRemoteControlPaired { get; }
+		bool IsBTBPaired { get; }
+		bool SatisfyActivated { get; }
+		bool ApplyingRemoteFineTuningPackage { get; }
+		bool IsReceiverInEarSupported { get; }
+		bool IsRFUEnabled { get; }
+		bool ChangeProgramTapFeatureEnabled { get; set; }
+		bool AnswerCallsTapFeatureEnabled { get; set; }
+		HearingInstrumentMelody Melody { get; set; }
+		ICollection<SupportedFeatures> SupportedHIFeatures { get; }
+		HearingInstrumentLocation LastKnownLocation { get; }
+		event EventHandler<RssiUpdatedEventArgs> RSSIUpdated;
+
+		void SetBatteryLevel(int batteryLevel);
+		void SetBatteryChargerState(HIBatteryChargingState state);
+		void SetMixInState(HIMixInState mixInState);
+	}
+}

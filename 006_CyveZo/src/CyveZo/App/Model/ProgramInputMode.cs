@@ -1,0 +1,10 @@
+namespace CyveZo.App.Model
+{
+	public enum ProgramInputMode
+	{
+		Microphone = 0,
+		StreamingInternal,
+		StreamingExternal,
+		StreamingSolo,
+	}
+}

@@ -1,0 +1,7 @@
+namespace CyveZo.App.Model
+{
+	public class RSSIInfo
+	{
+		public int RSSI { get; set; }
+	}
+}

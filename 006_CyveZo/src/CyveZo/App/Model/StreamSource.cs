@@ -1,0 +1,20 @@
+using System;
+
+namespace CyveZo.App.Model
+{
+	/// <summary>
+	/// A streaming source (accessory or phone) bonded to a hearing instrument, in a program slot.
+	/// </summary>
+	public class StreamSource
+	{
+		public string Name { get; set; }
+		public int ProgramSlot { get; set; }
+		public byte[] BluetoothAddress { get; set; } = Array.Empty<byte>();
+		public byte[] BondedSerialNumber { get; set; } = Array.Empty<byte>();
+		public bool IsAutoStreamEnabled { get; set; }
+		public bool IsAvailable { get; set; }
+		public ProgramCategory Category { get; set; }
+		public ProgramAccessoryType ProximityAccessoryCategory { get; set; }
+		public StreamStatusType StreamStatusType { get; set; }
+	}
+}

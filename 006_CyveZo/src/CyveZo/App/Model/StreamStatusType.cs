@@ -1,0 +1,9 @@
+namespace CyveZo.App.Model
+{
+	public enum StreamStatusType
+	{
+		None = 0,
+		Stream,
+		MixIn,
+	}
+}
