@@ -1,0 +1,143 @@
+using System;
+using System.Linq;
+using CloudStandIn;
+using CyveZo.App.Cloud.Extensions;
+using Persistence;
+
+namespace CyveZo.App.Cloud.Implementation
+{
+    /// <summary>
+    /// The link to the cloud backend shared by the parts of the cloud manager: the backend and
+    /// the app's registration with it.
+    /// </summary>
+    internal class CloudConnection
+    {
+        /// <summary>
+        /// Environment variable that overrides the cloud endpoint.
+        /// </summary>
+        internal const string EndpointVariable = "CYVEZO_CLOUD_ENDPOINT";
+
+        /// <summary>
+        /// User setting that holds the cloud endpoint.
+        /// </summary>
+        internal const string EndpointSetting = "settings.cloud.endpoint";
+
+        internal const string MobileDeviceIdSetting = "settings.cloud.mobileDeviceId";
+
+        /// <summary>
+        /// The endpoint used when no setting names one: the backend on this machine.
+        /// </summary>
+        internal const string DefaultEndpoint = "https://localhost/";
+
+        private readonly IPersistenceManager _persistenceManager;
+        private CloudBackend _backend;
+
+        internal CloudConnection(IPersistenceManager persistenceManager)
+        {
+            _persistenceManager = persistenceManager;
+            var endpoint = Environment.GetEnvironmentVariable(EndpointVariable);
+            if (string.IsNullOrEmpty(endpoint))
+            {
+                endpoint = _persistenceManager?.GetUserSettingAsString(EndpointSetting, DefaultEndpoint) ?? DefaultEndpoint;
+            }
+
+            Endpoint = new Uri(endpoint);
+            MobileDeviceId = _persistenceManager?.GetUserSettingAsString(MobileDeviceIdSetting);
+        }
+
+        internal Uri Endpoint { get; }
+
+        internal string MobileDeviceId { get; private set; }
+
+        internal AppRegistrationInfo RegistrationInfo { get; private set; }
+
+        /// <summary>
+        /// True when the backend at the endpoint can be reached.
+        /// </summary>
+        internal bool IsAvailable
+        {
+            get
+            {
+                try
+                {
+                    return Backend != null;
+                }
+                catch (Exception)
+                {
+                    return false;
+                }
+            }
+        }
+
+        /// <summary>
+        /// The backend; throws when the endpoint cannot be reached.
+        /// </summary>
+        internal CloudBackend Backend => _backend ??= CloudBackend.Connect(Endpoint);
+
+        internal bool IsRegistered => !string.IsNullOrEmpty(MobileDeviceId) && Backend.FindDevice(MobileDeviceId) != null;
+
+        /// <summary>
+        /// The registered phone's id; throws when the app is not registered.
+        /// </summary>
+        internal string RequireDevice()
+        {
+            if (string.IsNullOrEmpty(MobileDeviceId))
+            {
+                throw new InvalidOperationException("The app is not registered with the cloud.");
+            }
+
+            return MobileDeviceId;
+        }
+
+        internal void Register(AppRegistrationInfo info)
+        {
+            var device = info.DeviceInfo;
+            var record = new DeviceRecord
+            {
+                UniqueDeviceId = device?.UniqueDeviceId ?? MobileDeviceId ?? Guid.NewGuid().ToString(),
+                Model = device?.Model,
+                Manufacturer = device?.Manufacturer,
+                OSVersion = device?.OSVersion,
+                AppPackageName = device?.AppPackageName,
+                AppVersion = device?.AppVersion,
+                UILanguage = device?.UILanguage,
+                PNSHandle = device?.PNSHandle,
+                VOIPPNSHandle = device?.VOIPPNSHandle,
+                IsVOIPNotificationEnabled = device?.IsVOIPNotificationEnabled ?? false,
+                Instruments = info.HearingInstrumentInfos.Select(i => i.ToHIDataModel()).Select(m => new InstrumentRecord
+                {
+                    HIID = m.HIID,
+                    BTAddress = m.BTAddress,
+                    EarSide = m.EarSide,
+                    DeviceName = m.DeviceName,
+                    FirmwareVersion = m.FirmwareVersion,
+                    LastFittedID = m.LastFittedID,
+                }).ToList(),
+            };
+
+            var registered = Backend.RegisterDevice(record);
+            MobileDeviceId = registered.MobileDeviceId;
+            RegistrationInfo = info;
+            _persistenceManager?.SetUserSetting(MobileDeviceIdSetting, MobileDeviceId);
+            _persistenceManager?.FlushUserSettings();
+        }
+
+        /// <summary>
+        /// The ids of the instruments the app registered.
+        /// </summary>
+        internal string[] RegisteredInstrumentIds()
+        {
+            if (string.IsNullOrEmpty(MobileDeviceId))
+            {
+                return Array.Empty<string>();
+            }
+
+            return Backend.FindDevice(MobileDeviceId)?.Instruments.Select(i => i.HIID).ToArray() ?? Array.Empty<string>();
+        }
+
+        internal static T Parse<T>(string value, T fallback) where T : struct, Enum
+        {
+            return Enum.TryParse(value, true, out T result) ? result : fallback;
+        }
+    }
+}

@@ -1,0 +1,89 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using CloudStandIn;
+using CyveZo.App.Cloud.Extensions;
+using CyveZo.XPlatform.CloudCommonData.Models;
+using Newtonsoft.Json;
+
+namespace CyveZo.App.Cloud.Implementation
+{
+    /// <summary>
+    /// The remote service request part of the cloud manager: sends the user's requests to the
+    /// hearing care professional and reads back their state and replies.
+    /// </summary>
+    internal class CloudRsr : ICloudRsr
+    {
+        private readonly CloudConnection _connection;
+
+        internal CloudRsr(CloudConnection connection)
+        {
+            _connection = connection;
+        }
+
+        public Task<RSRResponseInfo> SendRSRAsync(RSRQuestionnaireInfo questionnaire, Earside earSide, string title, string message)
+        {
+            var info = _connection.RegistrationInfo;
+            var instrument = earSide == Earside.Left ? info?.HILeftInfo
+                : earSide == Earside.Right ? info?.HIRightInfo
+                : info?.HearingInstrumentInfos.FirstOrDefault();
+            var model = instrument?.ToHIDataModel();
+
+            var stored = _connection.Backend.AddServiceRequest(new ServiceRequestRecord
+            {
+                MobileDeviceId = _connection.RequireDevice(),
+                HIID = model?.HIID,
+                BTAddress = model?.BTAddress,
+                EarSide = earSide.ToString(),
+                Title = title,
+                Message = message,
+                QuestionnaireJson = questionnaire == null ? null : JsonConvert.SerializeObject(questionnaire),
+            });
+
+            return Task.FromResult(ToResponse(stored));
+        }
+
+        public Task<List<RSRResponseInfo>> GetRSRStatusListAsync()
+        {
+            var requests = _connection.Backend.GetServiceRequests(_connection.RequireDevice());
+            return Task.FromResult(requests.Select(ToResponse).ToList());
+        }
+
+        public Task<RSRDetailsInfo> GetRSRDetailsAsync(string rsrId, string hiId, string btAddress, bool includeQuestionnaire = false)
+        {
+            var request = _connection.Backend.GetServiceRequest(rsrId);
+            if (request == null || request.MobileDeviceId != _connection.MobileDeviceId)
+            {
+                throw new KeyNotFoundException($"The cloud holds no service request {rsrId}.");
+            }
+
+            _connection.Backend.MarkServiceRequestRead(rsrId);
+
+            return Task.FromResult(new RSRDetailsInfo
+            {
+                Date = request.ReceivedAt,
+                DispenserMsg = request.ReplyMessage,
+                Status = CloudConnection.Parse(request.Status, RSRStatus.Unknown),
+                Questionnaire = includeQuestionnaire && request.QuestionnaireJson != null
+                    ? JsonConvert.DeserializeObject<RSRQuestionnaireInfo>(request.QuestionnaireJson)
+                    : null,
+            });
+        }
+
+        private static RSRResponseInfo ToResponse(ServiceRequestRecord request)
+        {
+            return new RSRResponseInfo
+            {
+                Id = request.Id,
+                HiId = request.HIID,
+                BTAddress = request.BTAddress,
+                Description = request.Title,
+                AutoReplyMessage = request.ReplyMessage,
+                ReceivedDate = request.ReceivedAt,
+                Status = CloudConnection.Parse(request.Status, RSRStatus.Unknown),
+                IsNew = request.ReplyMessage != null && !request.IsRead,
+            };
+        }
+    }
+}
