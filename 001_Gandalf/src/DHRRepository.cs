@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using CyveZo.App.Cloud;
 using CyveZo.XPlatform.Logging;
+using ILogger = CyveZo.App.Common.Logging.ILogger;
 using Newtonsoft.Json;
 using Persistence;
 using CyveZo.App.Model;

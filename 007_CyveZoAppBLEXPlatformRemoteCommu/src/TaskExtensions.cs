@@ -1,7 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using CyveZo.App.Common.Logging;
-using CyveZo.App.Common.Logging.LogProvider;
+using static CyveZo.App.Common.Logging.LogProvider;
 
 namespace CyveZo.App.BLE.XPlatform.RemoteCommunication
 {

@@ -243,7 +243,7 @@ namespace CyveZo.App.BLE.XPlatform.RemoteCommunication
             _tracer.CreateAndStart("LiveAssistance.Connect", true);
             _tracer.Log("LiveAssistance.Connect", "XBLEDevice.Connect start");
 
-            return _bleManager.Invoker.Invoke(() =>
+            return _bleManager.Invoker.Invoke<Task>(() =>
             {
                 try
                 {

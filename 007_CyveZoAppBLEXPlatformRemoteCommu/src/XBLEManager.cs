@@ -5,7 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 
 using CyveZo.App.Common.Logging;
-using CyveZo.XPlatform.RemoteCommunication.JALVIVIK.HearingInstrumentIdentityProvider;
+using CyveZo.XPlatform.RemoteCommunication.GNR.HearingInstrumentIdentityProvider;
 using CyveZo.XPlatform.Ble.Contracts;
 using CyveZo.XPlatform.Ble.Contracts.Events;
 

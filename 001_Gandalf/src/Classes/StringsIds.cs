@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.Reflection;
 using CyveZo.App.Common.Logging;
 using CyveZo.XPlatform.Logging;
+using ILogger = CyveZo.App.Common.Logging.ILogger;
 using Resources;
 using Newtonsoft.Json;
 

@@ -4,6 +4,7 @@ namespace Gandalf.Classes
     using OpenTok.SignalProtocol;
     using CyveZo.App.Common.Logging;
     using CyveZo.XPlatform.Logging;
+    using ILogger = CyveZo.App.Common.Logging.ILogger;
 
     public delegate void NewMessage(DataChannel channel, string message);
 

@@ -5,6 +5,7 @@ using MvvmCross;
 using CyveZo.App.Cloud;
 using CyveZo.XPlatform.Helpers;
 using CyveZo.XPlatform.Logging;
+using ILogger = CyveZo.App.Common.Logging.ILogger;
 using Persistence;
 using CyveZo.App.Model;
 using CyveZo.XPlatform.HardwareExtensions;

@@ -3,7 +3,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Gandalf.OpenTok.SignalProtocol;
 using MvvmCross;
-using CyveZo.App.Common.Logging.LogProvider;
+using static CyveZo.App.Common.Logging.LogProvider;
 using CyveZo.App.Model;
 using CyveZo.App.Tracking;
 using CyveZo.App.Tracking.Gandalf.Events;

@@ -3,7 +3,7 @@ using System.Collections.ObjectModel;
 
 using CyveZo.App.Common;
 using CyveZo.App.Common.Logging;
-using CyveZo.App.Common.Logging.LogProvider;
+using static CyveZo.App.Common.Logging.LogProvider;
 
 using Gandalf.NavigationFlow;
 

@@ -1,5 +1,5 @@
 using CyveZo.App.Common.Logging;
-using CyveZo.App.Common.Logging.LogProvider;
+using static CyveZo.App.Common.Logging.LogProvider;
 using Gandalf.Classes;
 
 namespace Gandalf.ViewModels.Common.Pages

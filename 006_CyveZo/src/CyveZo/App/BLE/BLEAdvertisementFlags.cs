@@ -1,0 +1,21 @@
+namespace CyveZo.App.BLE
+{
+    /// <summary>
+    /// The advertisement's flags byte, and whether the device accepts connections.
+    /// </summary>
+    public class BLEAdvertisementFlags
+    {
+        public BLEAdvertisementFlags(int flags)
+        {
+            Flags = flags;
+        }
+
+        public int Flags { get; }
+
+        public bool LimitedDiscoverable => (Flags & 0x01) != 0;
+
+        public bool GeneralDiscoverable => (Flags & 0x02) != 0;
+
+        public bool IsConnectable { get; set; }
+    }
+}
