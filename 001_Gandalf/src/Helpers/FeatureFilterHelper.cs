@@ -1,5 +1,5 @@
 using CyveZo.App.Model;
-using CyveZo.App.Model.HearingInstrumentCheckerJSON;
+using static CyveZo.App.Model.HearingInstrumentCheckerJSON;
 
 namespace Gandalf.Helpers
 {

@@ -7,7 +7,7 @@ using Gandalf.PairingFlow.ErrorDetection;
 using Gandalf.PairingFlow.Interfaces;
 using MvvmCross.Navigation;
 using CyveZo.App.Common.Logging;
-using CyveZo.App.Model.HearingInstrumentCheckerJSON;
+using static CyveZo.App.Model.HearingInstrumentCheckerJSON;
 
 namespace Gandalf.PairingFlow.ViewModels
 {

@@ -10,7 +10,7 @@ using MvvmCross.Plugin.Messenger;
 using MvvmCross.ViewModels;
 
 using CyveZo.App.Model;
-using CyveZo.App.Model.HearingInstrumentCheckerJSON;
+using static CyveZo.App.Model.HearingInstrumentCheckerJSON;
 using CyveZo.App.Tracking;
 using CyveZo.App.Tracking.Gandalf;
 

@@ -13,7 +13,7 @@ using Persistence;
 using CyveZo.App.Common;
 using CyveZo.App.Model;
 using CyveZo.App.Model.Configuration;
-using CyveZo.App.Model.HearingInstrumentCheckerJSON;
+using static CyveZo.App.Model.HearingInstrumentCheckerJSON;
 
 namespace Gandalf.ViewModels.More
 {

@@ -26,7 +26,7 @@ using MvvmCross.Platforms.Android;
 using MvvmCross.Platforms.Android.Views;
 using CyveZo.App.Common.Logging;
 using CyveZo.App.Model;
-using CyveZo.App.Model.HearingInstrumentCheckerJSON;
+using static CyveZo.App.Model.HearingInstrumentCheckerJSON;
 using CyveZo.App.Model.Managers;
 using CyveZo.XPlatform.CloudCommonData;
 using DateTime = System.DateTime;

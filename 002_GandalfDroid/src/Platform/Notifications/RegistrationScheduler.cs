@@ -5,7 +5,7 @@ using AndroidX.Core.App;
 using Gandalf.Droid.Platform.Cloud;
 using MvvmCross;
 using CyveZo.App.Common.Logging;
-using CyveZo.App.Model.HearingInstrumentCheckerJSON;
+using static CyveZo.App.Model.HearingInstrumentCheckerJSON;
 using Class = Java.Lang.Class;
 
 namespace Gandalf.Droid.Platform.Notifications

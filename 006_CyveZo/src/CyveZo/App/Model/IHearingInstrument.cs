@@ -23,16 +23,20 @@ namespace CyveZo.App.Model
 		bool InUse { get; }
 		bool HasDevice { get; }
 		bool IsDeviceConnected { get; }
+		double ConnectingProgress { get; }
 
 		int BatteryLevel { get; }
 		bool BatteryChargingSupported { get; }
 		HIBatteryChargingState BatteryChargingState { get; }
 		bool IsBatteryFull { get; }
+		bool IsBatteryLevelLow { get; }
 		event Action BatteryLowMelodyPlayed;
 
 		IList<IProgram> AllPrograms { get; }
 		IEnumerable<IProgram> AvailablePrograms { get; }
 		IEnumerable<IProgram> StreamingPrograms { get; }
+		IEnumerable<IProgram> FittedPrograms { get; }
+		int AvailableProgramsVersion { get; }
 		IProgram SelectedProgram { get; }
 		ProgramIndex SelectedProgramIndex { get; set; }
 		bool OngoingProgramChange { get; }
@@ -40,6 +44,7 @@ namespace CyveZo.App.Model
 		event Action ProgramCategoriesUpdated;
 		IProgram GetProgramForIndex(ProgramIndex programIndex);
 		void ResetSelectedProgramToFittedValues(bool writeToHearingInstrument);
+		bool IsSelectedProgramAtFittedValues();
 
 		Volume DeviceVolume { get; set; }
 		Volume MicrophoneVolume { get; set; }
@@ -47,12 +52,13 @@ namespace CyveZo.App.Model
 		Volume DefaultMicrophoneVolume { get; }
 
 		GainInfo GainInfo { get; }
-		void SetGainInfo(GainInfo gainInfo);
+		void SetGainInfo(GainInfo gainInfo, bool writeToHearingInstrument = true);
 
 		HIMixInState MixInState { get; }
 		bool MixInSupported { get; }
 		bool HasStreamerMixedIn { get; }
 		bool IsStreamingAudio { get; }
+		StreamStatusType StreamStatusType { get; }
 		ObservableCollection<StreamSource> StreamSources { get; }
 		int CurrentStreamSourceSlotIndex { get; }
 		event EventHandler<AllStreamSourcesUpdatedEventArgs> AllStreamSourcesUpdated;
@@ -60,6 +66,9 @@ namespace CyveZo.App.Model
 		bool IsRemoteControlPaired { get; }
 		bool IsBTBPaired { get; }
 		bool SatisfyActivated { get; }
+		bool OngoingSatisfy { get; }
+		bool IsRFTEnabled { get; }
+		bool AnswerCallsTapFeatureAvailable { get; }
 		bool ApplyingRemoteFineTuningPackage { get; }
 		bool IsReceiverInEarSupported { get; }
 		bool IsRFUEnabled { get; }

@@ -14,6 +14,8 @@ namespace CyveZo.App.Model
 		bool DemoMode { get; set; }
 		bool RunningInDevice { get; }
 		bool RunningOnDroid { get; }
+		HearingInstrumentProfile HearingInstrumentProfile { get; }
+		void CreateHearingInstrumentProfile();
 
 		/// <summary>Raised with the old and the new current hearing system.</summary>
 		event Action<IHearingSystem, IHearingSystem> CurrentHearingSystemChanged;

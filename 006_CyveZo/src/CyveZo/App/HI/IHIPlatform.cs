@@ -1,0 +1,12 @@
+using System.Threading.Tasks;
+
+namespace CyveZo.App.HI
+{
+	/// <summary>
+	/// The platform side of one connected hearing instrument.
+	/// </summary>
+	public interface IHIPlatform
+	{
+		Task<bool> IsAshaStreamingSupported();
+	}
+}

@@ -1,0 +1,515 @@
+using System;
+using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
+using System.Linq;
+
+namespace CyveZo.App.Model
+{
+	/// <summary>
+	/// A hearing instrument of the model. It holds the instrument's state and changes it on the
+	/// calls made on it, raising PropertyChanged for every property that changes.
+	/// </summary>
+	public class HearingInstrument : ObservableObject, IHearingInstrument
+	{
+		/// <summary>Program slots of an instrument: fitted, phone and accessory slots.</summary>
+		public const int ProgramSlotCount = 16;
+
+		public const int BatteryLevelFull = 10;
+		public const int BatteryLevelLow = 2;
+
+		private readonly List<IProgram> _programs;
+		private HearingInstrumentState _state;
+		private double _connectingProgress;
+		private bool _isDeviceConnected;
+		private int _batteryLevel;
+		private bool _batteryChargingSupported;
+		private HIBatteryChargingState _batteryChargingState;
+		private ProgramIndex _selectedProgramIndex;
+		private bool _ongoingProgramChange;
+		private int _availableProgramsVersion;
+		private Volume _deviceVolume;
+		private Volume _microphoneVolume;
+		private GainInfo _gainInfo;
+		private readonly GainInfo _fittedGainInfo;
+		private HIMixInState _mixInState;
+		private StreamStatusType _streamStatusType;
+		private int _currentStreamSourceSlotIndex = -1;
+		private bool _isRemoteControlPaired;
+		private bool _isBTBPaired;
+		private bool _satisfyActivated;
+		private bool _ongoingSatisfy;
+		private bool _applyingRemoteFineTuningPackage;
+		private bool _changeProgramTapFeatureEnabled;
+		private bool _answerCallsTapFeatureEnabled;
+		private HearingInstrumentMelody _melody;
+		private bool _receiverInEarOk = true;
+		private string _lastFittedId = string.Empty;
+
+		public HearingInstrument(HearingInstrumentSide side, HearingInstrumentInfo info, IEnumerable<IProgram> programs,
+			Volume defaultDeviceVolume, Volume defaultMicrophoneVolume, GainInfo fittedGainInfo)
+		{
+			Side = side;
+			Info = info ?? new HearingInstrumentInfo { Side = side };
+			UUID = DeriveUuid(Info).ToString();
+			DefaultDeviceVolume = defaultDeviceVolume;
+			DefaultMicrophoneVolume = defaultMicrophoneVolume;
+			_deviceVolume = defaultDeviceVolume;
+			_microphoneVolume = defaultMicrophoneVolume;
+			_fittedGainInfo = fittedGainInfo ?? GainInfo.Default(Info);
+			_gainInfo = _fittedGainInfo.Clone();
+
+			_programs = Enumerable.Range(0, ProgramSlotCount).Select(i => (IProgram)HearingInstrumentProgram.Empty((ProgramIndex)i)).ToList();
+			foreach (var program in programs ?? Enumerable.Empty<IProgram>())
+			{
+				var slot = (int)program.Index;
+				if (slot >= 0 && slot < ProgramSlotCount)
+				{
+					_programs[slot] = program;
+				}
+			}
+
+			ProgramCategoryArray = _programs.Select(p => p.Category).ToArray();
+			_selectedProgramIndex = FittedPrograms.Select(p => p.Index).DefaultIfEmpty(ProgramIndex.P1).First();
+
+			StreamSources = new ObservableCollection<StreamSource>();
+			StreamSources.CollectionChanged += OnStreamSourcesChanged;
+		}
+
+		#region Events
+
+		public event Action BatteryLowMelodyPlayed;
+		public event Action ProgramCategoriesUpdated;
+		public event EventHandler<AllStreamSourcesUpdatedEventArgs> AllStreamSourcesUpdated;
+		public event EventHandler<RssiUpdatedEventArgs> RSSIUpdated;
+
+		#endregion
+
+		#region Identity and connection
+
+		public HearingInstrumentSide Side { get; }
+
+		public HearingInstrumentInfo Info { get; }
+
+		public string UUID { get; }
+
+		public byte[] HIID => Info.HIID;
+
+		public string HIIDAsString => Info.HIIDAsString;
+
+		public string LastFittedId
+		{
+			get => _lastFittedId;
+			set => SetProperty(ref _lastFittedId, value);
+		}
+
+		public byte[] FittingData { get; set; }
+
+		public HearingInstrumentState State => _state;
+
+		public bool InUse => _state != HearingInstrumentState.NotUsed && _state != HearingInstrumentState.Disposed && _state != HearingInstrumentState.NotPaired;
+
+		public bool HasDevice => InUse;
+
+		public bool IsDeviceConnected => _isDeviceConnected;
+
+		public double ConnectingProgress => _connectingProgress;
+
+		public ICollection<SupportedFeatures> SupportedHIFeatures { get; } = new HashSet<SupportedFeatures>();
+
+		public HearingInstrumentLocation LastKnownLocation { get; } = new HearingInstrumentLocation();
+
+		public bool IsReceiverInEarSupported { get; set; }
+
+		public bool ReceiverInEarOk => _receiverInEarOk;
+
+		public bool IsRFUEnabled { get; set; }
+
+		public bool IsRFTEnabled { get; set; }
+
+		public bool MixInSupported { get; set; }
+
+		public void SetState(HearingInstrumentState state)
+		{
+			if (SetProperty(ref _state, state, nameof(State)))
+			{
+				RaisePropertyChanged(nameof(InUse));
+				RaisePropertyChanged(nameof(HasDevice));
+				SetIsDeviceConnected(state == HearingInstrumentState.Connected);
+				if (state == HearingInstrumentState.Connected)
+				{
+					SetConnectingProgress(1.0);
+				}
+			}
+		}
+
+		public void SetIsDeviceConnected(bool isDeviceConnected)
+		{
+			SetProperty(ref _isDeviceConnected, isDeviceConnected, nameof(IsDeviceConnected));
+		}
+
+		public void SetConnectingProgress(double progress)
+		{
+			SetProperty(ref _connectingProgress, Math.Max(0, Math.Min(1, progress)), nameof(ConnectingProgress));
+		}
+
+		public void SetReceiverInEarState(bool ok)
+		{
+			SetProperty(ref _receiverInEarOk, ok, nameof(ReceiverInEarOk));
+		}
+
+		/// <summary>Reports a new signal strength.</summary>
+		public void SetRssi(int rssi)
+		{
+			RSSIUpdated?.Invoke(this, new RssiUpdatedEventArgs(new RSSIInfo { RSSI = rssi }));
+		}
+
+		#endregion
+
+		#region Battery
+
+		public int BatteryLevel => _batteryLevel;
+
+		public bool BatteryChargingSupported => _batteryChargingSupported;
+
+		public HIBatteryChargingState BatteryChargingState => _batteryChargingState;
+
+		public bool IsBatteryFull => _batteryLevel >= BatteryLevelFull;
+
+		public bool IsBatteryLevelLow => _batteryLevel <= BatteryLevelLow;
+
+		public void SetBatteryLevel(int batteryLevel)
+		{
+			var wasLow = IsBatteryLevelLow;
+			var wasFull = IsBatteryFull;
+			if (SetProperty(ref _batteryLevel, Math.Max(0, Math.Min(BatteryLevelFull, batteryLevel)), nameof(BatteryLevel)))
+			{
+				if (wasFull != IsBatteryFull)
+				{
+					RaisePropertyChanged(nameof(IsBatteryFull));
+				}
+
+				if (wasLow != IsBatteryLevelLow)
+				{
+					RaisePropertyChanged(nameof(IsBatteryLevelLow));
+					if (IsBatteryLevelLow && _batteryChargingState != HIBatteryChargingState.Charging)
+					{
+						// The instrument plays its low-battery melody when the level drops to low.
+						BatteryLowMelodyPlayed?.Invoke();
+					}
+				}
+			}
+		}
+
+		public void SetBatteryChargerState(HIBatteryChargingState state)
+		{
+			SetProperty(ref _batteryChargingState, state, nameof(BatteryChargingState));
+		}
+
+		public void SetRechargeableStatus(bool rechargeable)
+		{
+			SetProperty(ref _batteryChargingSupported, rechargeable, nameof(BatteryChargingSupported));
+		}
+
+		#endregion
+
+		#region Programs
+
+		public IList<IProgram> AllPrograms => _programs;
+
+		public IEnumerable<IProgram> AvailablePrograms => _programs.Where(p => p.IsAvailable);
+
+		public IEnumerable<IProgram> FittedPrograms => _programs.Where(p => p.IsAvailable && !p.IsStreamingProgram);
+
+		public IEnumerable<IProgram> StreamingPrograms => _programs.Where(p => p.IsAvailable && p.IsStreamingProgram);
+
+		public int AvailableProgramsVersion => _availableProgramsVersion;
+
+		public ProgramCategory[] ProgramCategoryArray { get; }
+
+		public IProgram SelectedProgram => GetProgramForIndex(_selectedProgramIndex);
+
+		public bool OngoingProgramChange => _ongoingProgramChange;
+
+		public IProgram GetProgramForIndex(ProgramIndex programIndex)
+		{
+			var slot = (int)programIndex;
+			return slot >= 0 && slot < _programs.Count ? _programs[slot] : null;
+		}
+
+		/// <summary>
+		/// Switches to an available program. The volumes of the program left are kept in it, and
+		/// the new program starts at the volumes last used in it (or the defaults).
+		/// </summary>
+		public ProgramIndex SelectedProgramIndex
+		{
+			get => _selectedProgramIndex;
+			set
+			{
+				var program = GetProgramForIndex(value);
+				if (value == _selectedProgramIndex || program == null || !program.IsAvailable)
+				{
+					return;
+				}
+
+				SetProperty(ref _ongoingProgramChange, true, nameof(OngoingProgramChange));
+
+				var previous = SelectedProgram;
+				if (previous != null)
+				{
+					if (!_deviceVolume.Muted)
+					{
+						previous.LastKnownDeviceVolume = _deviceVolume;
+					}
+
+					if (!_microphoneVolume.Muted)
+					{
+						previous.LastKnownMicrophoneVolume = _microphoneVolume;
+					}
+				}
+
+				_selectedProgramIndex = value;
+				RaisePropertyChanged(nameof(SelectedProgramIndex));
+				RaisePropertyChanged(nameof(SelectedProgram));
+
+				SetVolumeFields(program.LastKnownDeviceVolume.IsUndefined() ? DefaultDeviceVolume : program.LastKnownDeviceVolume,
+					program.LastKnownMicrophoneVolume.IsUndefined() ? DefaultMicrophoneVolume : program.LastKnownMicrophoneVolume);
+				UpdateStreamingState();
+
+				SetProperty(ref _ongoingProgramChange, false, nameof(OngoingProgramChange));
+			}
+		}
+
+		public void ResetSelectedProgramToFittedValues(bool writeToHearingInstrument)
+		{
+			if (SelectedProgram is HearingInstrumentProgram program)
+			{
+				program.ResetFeaturesToFittedValues();
+				program.LastKnownDeviceVolume = Volume.Undefined;
+				program.LastKnownMicrophoneVolume = Volume.Undefined;
+			}
+
+			SetGainInfo(_fittedGainInfo.Clone(), writeToHearingInstrument);
+			SetVolumeFields(DefaultDeviceVolume, DefaultMicrophoneVolume);
+		}
+
+		public bool IsSelectedProgramAtFittedValues() =>
+			(SelectedProgram as HearingInstrumentProgram)?.IsAtFittedValues != false
+			&& Equals(_gainInfo, _fittedGainInfo)
+			&& _deviceVolume == DefaultDeviceVolume
+			&& _microphoneVolume == DefaultMicrophoneVolume;
+
+		public void RaiseAvailableProgramsPropertyChanged()
+		{
+			_availableProgramsVersion++;
+			RaisePropertyChanged(nameof(AvailableProgramsVersion));
+			RaisePropertyChanged(nameof(AvailablePrograms));
+		}
+
+		/// <summary>Makes a program slot available or not, as a hearing care professional can.</summary>
+		public void SetProgramAvailable(ProgramIndex programIndex, bool available)
+		{
+			if (GetProgramForIndex(programIndex) is HearingInstrumentProgram program && program.IsAvailable != available)
+			{
+				program.IsAvailable = available;
+				RaiseAvailableProgramsPropertyChanged();
+			}
+		}
+
+		#endregion
+
+		#region Volume and sound
+
+		public Volume DefaultDeviceVolume { get; }
+
+		public Volume DefaultMicrophoneVolume { get; }
+
+		public Volume DeviceVolume
+		{
+			get => _deviceVolume;
+			set
+			{
+				if (SetProperty(ref _deviceVolume, value) && !value.Muted && SelectedProgram != null)
+				{
+					SelectedProgram.LastKnownDeviceVolume = value;
+				}
+			}
+		}
+
+		public Volume MicrophoneVolume
+		{
+			get => _microphoneVolume;
+			set
+			{
+				if (SetProperty(ref _microphoneVolume, value) && !value.Muted && SelectedProgram != null)
+				{
+					SelectedProgram.LastKnownMicrophoneVolume = value;
+				}
+			}
+		}
+
+		public GainInfo GainInfo => _gainInfo;
+
+		public void SetGainInfo(GainInfo gainInfo, bool writeToHearingInstrument = true)
+		{
+			if (gainInfo == null || Equals(gainInfo, _gainInfo))
+			{
+				return;
+			}
+
+			_gainInfo = gainInfo.Clone();
+			RaisePropertyChanged(nameof(GainInfo));
+		}
+
+		public HearingInstrumentMelody Melody
+		{
+			get => _melody;
+			set => SetProperty(ref _melody, value);
+		}
+
+		public bool SatisfyActivated
+		{
+			get => _satisfyActivated;
+			set => SetProperty(ref _satisfyActivated, value);
+		}
+
+		public bool OngoingSatisfy
+		{
+			get => _ongoingSatisfy;
+			set => SetProperty(ref _ongoingSatisfy, value);
+		}
+
+		public bool ApplyingRemoteFineTuningPackage
+		{
+			get => _applyingRemoteFineTuningPackage;
+			set => SetProperty(ref _applyingRemoteFineTuningPackage, value);
+		}
+
+		public bool ChangeProgramTapFeatureEnabled
+		{
+			get => _changeProgramTapFeatureEnabled;
+			set => SetProperty(ref _changeProgramTapFeatureEnabled, value);
+		}
+
+		public bool AnswerCallsTapFeatureEnabled
+		{
+			get => _answerCallsTapFeatureEnabled;
+			set => SetProperty(ref _answerCallsTapFeatureEnabled, value);
+		}
+
+		public bool AnswerCallsTapFeatureAvailable => SupportedHIFeatures.Contains(SupportedFeatures.MFi2) || IsBTBPaired;
+
+		private void SetVolumeFields(Volume deviceVolume, Volume microphoneVolume)
+		{
+			SetProperty(ref _deviceVolume, deviceVolume, nameof(DeviceVolume));
+			SetProperty(ref _microphoneVolume, microphoneVolume, nameof(MicrophoneVolume));
+		}
+
+		#endregion
+
+		#region Streaming
+
+		public ObservableCollection<StreamSource> StreamSources { get; }
+
+		public HIMixInState MixInState => _mixInState;
+
+		public bool HasStreamerMixedIn => _mixInState is HIMixInState.StreamerMixIn or HIMixInState.StreamMixIn or HIMixInState.StreamCrosslinkMixIn
+			or HIMixInState.MixedWith_StreamingAccessory or HIMixInState.MixedWith_TVStreamer;
+
+		public bool IsStreamingAudio => _streamStatusType != StreamStatusType.None;
+
+		public StreamStatusType StreamStatusType => _streamStatusType;
+
+		public int CurrentStreamSourceSlotIndex => _currentStreamSourceSlotIndex;
+
+		public bool IsRemoteControlPaired => _isRemoteControlPaired;
+
+		public bool IsBTBPaired => _isBTBPaired;
+
+		public void SetMixInState(HIMixInState mixInState)
+		{
+			if (SetProperty(ref _mixInState, mixInState, nameof(MixInState)))
+			{
+				RaisePropertyChanged(nameof(HasStreamerMixedIn));
+				UpdateStreamingState();
+			}
+		}
+
+		public void SetIsRemoteControlPaired(bool paired)
+		{
+			SetProperty(ref _isRemoteControlPaired, paired, nameof(IsRemoteControlPaired));
+		}
+
+		public void SetIsBTBPaired(bool paired)
+		{
+			SetProperty(ref _isBTBPaired, paired, nameof(IsBTBPaired));
+		}
+
+		private void UpdateStreamingState()
+		{
+			var program = SelectedProgram;
+			var streaming = program != null && program.IsStreamingProgram;
+			var status = streaming ? StreamStatusType.Stream : _mixInState != HIMixInState.None && _mixInState != HIMixInState.NotSupported && _mixInState != HIMixInState.Supported ? StreamStatusType.MixIn : StreamStatusType.None;
+			var slot = streaming ? (int)program.Index : -1;
+
+			var wasStreaming = IsStreamingAudio;
+			SetProperty(ref _currentStreamSourceSlotIndex, slot, nameof(CurrentStreamSourceSlotIndex));
+			if (SetProperty(ref _streamStatusType, status, nameof(StreamStatusType)) && wasStreaming != IsStreamingAudio)
+			{
+				RaisePropertyChanged(nameof(IsStreamingAudio));
+			}
+		}
+
+		/// <summary>
+		/// A stream source added to a slot makes that slot an available streaming program; a
+		/// removed one takes it away again.
+		/// </summary>
+		private void OnStreamSourcesChanged(object sender, NotifyCollectionChangedEventArgs e)
+		{
+			for (var slot = (int)ProgramIndex.StreamerA; slot < ProgramSlotCount; slot++)
+			{
+				var source = StreamSources.FirstOrDefault(s => s.ProgramSlot == slot);
+				var current = _programs[slot];
+				if (source != null && (!current.IsAvailable || current.Name != source.Name))
+				{
+					var program = new HearingInstrumentProgram((ProgramIndex)slot, source.Name, 0, 0, source.Category, ProgramInputMode.StreamingExternal,
+						source.ProximityAccessoryCategory, false, false, true, null)
+					{
+						IsAvailable = source.IsAvailable,
+					};
+					_programs[slot] = program;
+					ProgramCategoryArray[slot] = source.Category;
+				}
+				else if (source == null && current.IsAvailable && current.IsStreamingProgram)
+				{
+					_programs[slot] = HearingInstrumentProgram.Empty((ProgramIndex)slot);
+					ProgramCategoryArray[slot] = ProgramCategory.Unknown;
+					if (_selectedProgramIndex == (ProgramIndex)slot)
+					{
+						SelectedProgramIndex = FittedPrograms.Select(p => p.Index).DefaultIfEmpty(ProgramIndex.P1).First();
+					}
+				}
+			}
+
+			RaiseAvailableProgramsPropertyChanged();
+			ProgramCategoriesUpdated?.Invoke();
+			AllStreamSourcesUpdated?.Invoke(this, new AllStreamSourcesUpdatedEventArgs(Side, StreamSources.ToList()));
+		}
+
+		#endregion
+
+		private static Guid DeriveUuid(HearingInstrumentInfo info)
+		{
+			var bytes = new byte[16];
+			var source = System.Text.Encoding.UTF8.GetBytes($"{info.Side}:{info.SerialNumber}:{info.HIIDAsString}");
+			for (var i = 0; i < source.Length; i++)
+			{
+				bytes[i % 16] ^= source[i];
+			}
+
+			return new Guid(bytes);
+		}
+
+		public override string ToString() => $"{Side} {Info.DeviceName} {State}";
+	}
+}

@@ -1,0 +1,152 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+
+namespace CyveZo.App.Model
+{
+	/// <summary>
+	/// A hearing system: a left and a right instrument and its configuration (both, left only or
+	/// right only in use).
+	/// </summary>
+	public class HearingSystem : IHearingSystem
+	{
+		private static readonly HearingInstrumentState[] StateRanking =
+		{
+			HearingInstrumentState.Connected,
+			HearingInstrumentState.Connecting,
+			HearingInstrumentState.Disconnected,
+			HearingInstrumentState.Paired,
+		};
+
+		private HearingSystemConfiguration _configuration;
+
+		public HearingSystem(HearingInstrument left, HearingInstrument right, HearingSystemConfiguration configuration)
+		{
+			Left = left ?? throw new ArgumentNullException(nameof(left));
+			Right = right ?? throw new ArgumentNullException(nameof(right));
+			_configuration = configuration;
+			Instruments = new IHearingInstrument[] { Left, Right };
+
+			foreach (var instrument in Instruments)
+			{
+				instrument.PropertyChanged += OnInstrumentPropertyChanged;
+			}
+		}
+
+		public event Action<HearingSystemConfiguration> HearingSystemConfigurationChanged;
+		public event Action HearingSystemFittingChanged;
+
+		public IHearingInstrument Left { get; }
+
+		public IHearingInstrument Right { get; }
+
+		public IReadOnlyList<IHearingInstrument> Instruments { get; }
+
+		public HearingSystemConfiguration Configuration => _configuration;
+
+		public bool HearingSystemFullyConnected => GetPairedHearingInstruments().Count > 0
+			&& GetPairedHearingInstruments().All(hi => hi.State == HearingInstrumentState.Connected);
+
+		public bool AnyConnectedHearingInstruments => Instruments.Any(hi => hi.State == HearingInstrumentState.Connected);
+
+		public bool AnyConnectingHearingInstruments => Instruments.Any(hi => hi.State == HearingInstrumentState.Connecting);
+
+		public bool AnyLowBatteries => GetConnectedHearingInstruments().Any(hi => hi.IsBatteryLevelLow);
+
+		public bool IsAnyHIsCharging => Instruments.Any(hi => hi.BatteryChargingState == HIBatteryChargingState.Charging);
+
+		public bool IsHIsCharging => GetPairedHearingInstruments().Count > 0
+			&& GetPairedHearingInstruments().All(hi => hi.BatteryChargingState == HIBatteryChargingState.Charging);
+
+		public IHearingInstrument InstrumentForSide(HearingInstrumentSide side) => side == HearingInstrumentSide.Right ? Right : Left;
+
+		public IHearingInstrument InstrumentWithHIID(string hiid) => Instruments.FirstOrDefault(hi => hi.HIIDAsString == hiid);
+
+		/// <summary>The instruments in use, left first.</summary>
+		public IList<IHearingInstrument> GetPairedHearingInstruments() => Instruments.Where(IsPartOfConfiguration).ToList();
+
+		public IList<IHearingInstrument> GetConnectedHearingInstruments() =>
+			GetPairedHearingInstruments().Where(hi => hi.State == HearingInstrumentState.Connected).ToList();
+
+		public IHearingInstrument GetPairedHearingInstrument() => GetPairedHearingInstruments().FirstOrDefault();
+
+		public IHearingInstrument GetConnectedHearingInstrument() => GetConnectedHearingInstruments().FirstOrDefault();
+
+		/// <summary>
+		/// The instrument in the best state (connected before connecting before disconnected),
+		/// left before right; the left one when none is in use.
+		/// </summary>
+		public IHearingInstrument GetHearingInstrumentWithBestAvailableState()
+		{
+			var paired = GetPairedHearingInstruments();
+			foreach (var state in StateRanking)
+			{
+				var instrument = paired.FirstOrDefault(hi => hi.State == state);
+				if (instrument != null)
+				{
+					return instrument;
+				}
+			}
+
+			return paired.FirstOrDefault() ?? Left;
+		}
+
+		/// <summary>Switches the program on every instrument in use.</summary>
+		public void SelectedProgramIndex(ProgramIndex programIndex, bool onlyIfAvailable)
+		{
+			foreach (var instrument in GetPairedHearingInstruments())
+			{
+				var program = instrument.GetProgramForIndex(programIndex);
+				if (program != null && (program.IsAvailable || !onlyIfAvailable))
+				{
+					instrument.SelectedProgramIndex = programIndex;
+				}
+			}
+		}
+
+		public void SetProgramName(ProgramIndex programIndex, string name)
+		{
+			foreach (var instrument in Instruments)
+			{
+				var program = instrument.GetProgramForIndex(programIndex);
+				if (program != null)
+				{
+					program.Name = name;
+				}
+			}
+		}
+
+		public void SetConfiguration(HearingSystemConfiguration configuration)
+		{
+			if (_configuration != configuration)
+			{
+				_configuration = configuration;
+				HearingSystemConfigurationChanged?.Invoke(configuration);
+			}
+		}
+
+		/// <summary>Reports that the instruments were fitted anew.</summary>
+		public void RaiseFittingChanged()
+		{
+			HearingSystemFittingChanged?.Invoke();
+		}
+
+		private bool IsPartOfConfiguration(IHearingInstrument instrument) =>
+			_configuration switch
+			{
+				HearingSystemConfiguration.Left => instrument.Side == HearingInstrumentSide.Left,
+				HearingSystemConfiguration.Right => instrument.Side == HearingInstrumentSide.Right,
+				HearingSystemConfiguration.None => false,
+				_ => instrument.InUse,
+			};
+
+		private void OnInstrumentPropertyChanged(object sender, PropertyChangedEventArgs e)
+		{
+			if (e.PropertyName == nameof(IHearingInstrument.LastFittedId))
+			{
+				HearingSystemFittingChanged?.Invoke();
+			}
+		}
+	}
+}

@@ -1,0 +1,9 @@
+namespace CyveZo.App.Model
+{
+	public enum HearingSystemSupportedStatus
+	{
+		Supported = 0,
+		SuggestedApp,
+		OnlySupportedByOtherApp,
+	}
+}
