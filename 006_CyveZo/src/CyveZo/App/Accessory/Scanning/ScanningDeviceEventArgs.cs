@@ -1,6 +1,14 @@
+using System;
+
 namespace CyveZo.App.Accessory.Scanning
 {
-    public class ScanningDeviceEventArgs
+    public class ScanningDeviceEventArgs : EventArgs
     {
+        public ScanningDeviceEventArgs(AccessoryScanItem accessoryScanItem)
+        {
+            AccessoryScanItem = accessoryScanItem;
+        }
+
+        public AccessoryScanItem AccessoryScanItem { get; }
     }
 }
