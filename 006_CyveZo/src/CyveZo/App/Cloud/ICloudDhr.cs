@@ -1,3 +1,6 @@
+using System.Threading.Tasks;
+using CyveZo.App.Model;
+
 namespace CyveZo.App.Cloud
 {
     /// <summary>
@@ -5,5 +8,6 @@ namespace CyveZo.App.Cloud
     /// </summary>
     public interface ICloudDhr
     {
+        Task SendDeviceHistoryRecordsAsync(IHearingInstrument hearingInstrument);
     }
 }
