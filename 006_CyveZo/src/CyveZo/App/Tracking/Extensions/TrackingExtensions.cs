@@ -17,5 +17,10 @@ namespace CyveZo.App.Tracking.Extensions
         public static string TrackOnOff(this bool value) => value ? "On" : "Off";
 
         public static string TrackYesNo(this bool value) => value ? "Yes" : "No";
+
+        /// <summary>
+        /// A missing value is sent as "Unknown".
+        /// </summary>
+        public static string TrackYesNo(this bool? value) => value.HasValue ? value.Value.TrackYesNo() : "Unknown";
     }
 }
