@@ -32,7 +32,7 @@ namespace Microsoft.Maui.ApplicationModel
             lock (gate) states[androidPermission] = status;
         }
 
-        /// <summary>Host/test: sets the status of every Android permission that <typeparamref name="TPermission"/> needs.</summary>
+        /// <summary>Host/test: sets the status of every Android permission that <typeparamref name="TPermission"/> needs (for LocationAlways that includes the in-use location permissions; set "android.permission.ACCESS_BACKGROUND_LOCATION" alone to deny only the background grant).</summary>
         public static void SetStatus<TPermission>(PermissionStatus status) where TPermission : BasePlatformPermission, new()
         {
             foreach (var (androidPermission, _) in new TPermission().RequiredPermissions)
