@@ -1,0 +1,158 @@
+// Stand-in for Android: the system side that starts activities, runs their lifecycle and answers permission requests.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Android.Content;
+using Android.Content.PM;
+using Android.OS;
+using Android.Runtime;
+
+namespace Android.App
+{
+    /// <summary>Host: the activity stack. Starts and finishes are posted on the main loop, as Android does.</summary>
+    public static class ActivityThread
+    {
+        static readonly List<Activity> stack = new List<Activity>();
+        static readonly Handler handler = new Handler(Looper.MainLooper);
+
+        /// <summary>The activities alive, bottom first.</summary>
+        public static IReadOnlyList<Activity> Activities { get { lock (stack) return stack.ToArray(); } }
+        /// <summary>The top activity.</summary>
+        public static Activity CurrentActivity { get { lock (stack) return stack.LastOrDefault(); } }
+        /// <summary>Intents that name no activity of the app (browser, share, dial ...): kept, not started.</summary>
+        public static List<Intent> ExternalIntents { get; } = new List<Intent>();
+        /// <summary>Permissions the user refuses; every other one is granted.</summary>
+        public static ISet<string> DeniedPermissions { get; } = new HashSet<string>();
+
+        /// <summary>The class marked <c>[Activity(MainLauncher = true)]</c> in the assembly.</summary>
+        public static Type FindLauncherActivity(Assembly assembly) =>
+            assembly.GetTypes().FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
+
+        /// <summary>Host: starts the launcher activity of the assembly (on the main loop: pump it to run).</summary>
+        public static void StartLauncherActivity(Assembly assembly)
+        {
+            var type = FindLauncherActivity(assembly) ?? throw new InvalidOperationException("No [Activity(MainLauncher = true)] class in " + assembly.GetName().Name);
+            var intent = new Intent(Application.Current, type).SetAction(Intent.ActionMain).AddCategory(Intent.CategoryLauncher).AddFlags(ActivityFlags.NewTask);
+            Application.Current.StartActivity(intent);
+        }
+
+        internal static object Create(Type type)
+        {
+            var ctor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+            if (ctor != null) return ctor.Invoke(null);
+            return Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { IntPtr.Zero, JniHandleOwnership.DoNotTransfer }, null);
+        }
+
+        internal static Type Resolve(Intent intent)
+        {
+            var component = intent.Component;
+            if (component == null) return null;
+            if (component.Type != null) return component.Type;
+            var name = component.ClassName;
+            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                Type[] types;
+                try { types = assembly.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
+                var match = types.FirstOrDefault(t => typeof(Activity).IsAssignableFrom(t) &&
+                    (string.Equals(t.FullName, name, StringComparison.OrdinalIgnoreCase) || string.Equals(t.GetCustomAttribute<ActivityAttribute>()?.Name, name, StringComparison.OrdinalIgnoreCase)));
+                if (match != null) return match;
+            }
+            return null;
+        }
+
+        internal static void StartActivity(Context source, Intent intent, int requestCode, Bundle options)
+        {
+            var type = Resolve(intent);
+            if (type == null) { lock (ExternalIntents) ExternalIntents.Add(intent); return; }
+            handler.Post(() => Launch(source as Activity, type, intent, requestCode));
+        }
+
+        static void Launch(Activity caller, Type type, Intent intent, int requestCode)
+        {
+            var attr = type.GetCustomAttribute<ActivityAttribute>();
+            var mode = attr?.LaunchMode ?? LaunchMode.Multiple;
+            var top = CurrentActivity;
+            if ((intent.Flags & ActivityFlags.ClearTask) != 0)
+            {
+                foreach (var a in Activities) Close(a);
+                top = null;
+            }
+            bool singleTop = mode != LaunchMode.Multiple || (intent.Flags & ActivityFlags.SingleTop) != 0;
+            if ((intent.Flags & ActivityFlags.ClearTop) != 0 || mode == LaunchMode.SingleTask || mode == LaunchMode.SingleInstance)
+            {
+                var existing = Activities.LastOrDefault(a => a.GetType() == type);
+                if (existing != null)
+                {
+                    foreach (var a in Activities.SkipWhile(a => a != existing).Skip(1).Reverse()) Close(a);
+                    if (singleTop) { Deliver(existing, intent); return; }
+                    Close(existing);
+                    top = CurrentActivity;
+                }
+            }
+            else if (singleTop && top != null && top.GetType() == type && !top.IsFinishing)
+            {
+                Deliver(top, intent);
+                return;
+            }
+
+            if (top != null && top.state == Activity.State.Resumed) top.PerformPause();
+            var activity = (Activity)Create(type);
+            activity.Application = Application.Current;
+            activity.Attach(Application.Current);
+            activity.Intent = intent;
+            activity.caller = requestCode >= 0 ? caller : null;
+            activity.requestCode = requestCode;
+            lock (stack) stack.Add(activity);
+            activity.PerformCreate(null);
+            if (activity.IsFinishing) return;
+            activity.PerformStart();
+            activity.PerformResume();
+            if (top != null && top != activity)
+            {
+                var noHistory = top.GetType().GetCustomAttribute<ActivityAttribute>()?.NoHistory == true || (top.Intent?.Flags & ActivityFlags.NoHistory) != 0;
+                if (noHistory) Close(top);
+                else if (top.state == Activity.State.Paused) top.PerformStop();
+            }
+        }
+
+        static void Deliver(Activity activity, Intent intent)
+        {
+            bool resumed = activity.state == Activity.State.Resumed;
+            if (resumed) activity.PerformPause();
+            activity.Intent = intent;
+            activity.PerformNewIntent(intent);
+            if (activity.state == Activity.State.Stopped) activity.PerformRestart();
+            activity.PerformResume();
+        }
+
+        static void Close(Activity activity)
+        {
+            if (activity.state == Activity.State.Resumed) activity.PerformPause();
+            if (activity.state == Activity.State.Paused || activity.state == Activity.State.Started || activity.state == Activity.State.Created) activity.PerformStop();
+            if (activity.state != Activity.State.Destroyed) activity.PerformDestroy();
+            lock (stack) stack.Remove(activity);
+        }
+
+        internal static void Finish(Activity activity) => handler.Post(() =>
+        {
+            bool wasTop = CurrentActivity == activity;
+            if (activity.state == Activity.State.Resumed) activity.PerformPause();
+            lock (stack) stack.Remove(activity);
+            if (activity.caller != null && activity.requestCode >= 0)
+                activity.caller.PerformActivityResult(activity.requestCode, activity.resultCode, activity.resultData);
+            var next = CurrentActivity;
+            if (wasTop && next != null && next.state != Activity.State.Resumed)
+            {
+                if (next.state == Activity.State.Stopped) next.PerformRestart();
+                next.PerformResume();
+            }
+            Close(activity);
+        });
+
+        internal static Permission Check(string permission) => DeniedPermissions.Contains(permission) ? Permission.Denied : Permission.Granted;
+
+        internal static void RequestPermissions(Activity activity, string[] permissions, int requestCode) =>
+            handler.Post(() => activity.OnRequestPermissionsResult(requestCode, permissions, permissions.Select(Check).ToArray()));
+    }
+}

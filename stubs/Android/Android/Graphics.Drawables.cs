@@ -1,0 +1,63 @@
+// Stand-in for Android: Android.Graphics.Drawables (drawables keep their bounds, colors and state).
+using System;
+using Android.Content.Res;
+using Android.Runtime;
+
+namespace Android.Graphics.Drawables
+{
+    public class Drawable : Java.Lang.Object
+    {
+        public Drawable() { }
+        protected Drawable(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        /// <summary>The resource this drawable was loaded from (0 when built in code).</summary>
+        public int ResourceId { get; internal set; }
+        internal static Drawable FromResource(int id)
+        {
+            if (id == 0) return null;
+            var value = ResourceTable.Value(id);
+            if (value != null && value.StartsWith("#")) return new ColorDrawable(new Color(ResourceTable.ParseColor(value))) { ResourceId = id };
+            return new Drawable { ResourceId = id };
+        }
+
+        public Rect Bounds { get; set; } = new Rect();
+        public void SetBounds(int left, int top, int right, int bottom) => Bounds = new Rect(left, top, right, bottom);
+        public virtual int IntrinsicWidth => -1;
+        public virtual int IntrinsicHeight => -1;
+        public virtual int Alpha { get; set; } = 255;
+        public virtual void SetAlpha(int alpha) => Alpha = alpha;
+        public ColorFilter ColorFilter { get; private set; }
+        public virtual void SetColorFilter(ColorFilter colorFilter) => ColorFilter = colorFilter;
+        public void SetColorFilter(Color color, PorterDuff.Mode mode) => ColorFilter = new PorterDuffColorFilter(color, mode);
+        public void ClearColorFilter() => ColorFilter = null;
+        public ColorStateList TintList { get; private set; }
+        public virtual void SetTint(int tintColor) => TintList = ColorStateList.ValueOf(new Color(tintColor));
+        public virtual void SetTintList(ColorStateList tint) => TintList = tint;
+        public int[] GetState() => state;
+        int[] state = new int[0];
+        public virtual bool SetState(int[] stateSet) { state = stateSet ?? new int[0]; return true; }
+        public bool SetVisible(bool visible, bool restart) { IsVisible = visible; return true; }
+        public bool IsVisible { get; private set; } = true;
+        public virtual Drawable Mutate() => this;
+        public virtual void Draw(Canvas canvas) { }
+        public void InvalidateSelf() { }
+        public Drawable Current => this;
+        public int Level { get; private set; }
+        public bool SetLevel(int level) { Level = level; return true; }
+        public ConstantState GetConstantState() => new ConstantState(this);
+        public class ConstantState : Java.Lang.Object
+        {
+            readonly Drawable d;
+            internal ConstantState(Drawable d) { this.d = d; }
+            public Drawable NewDrawable() => d;
+        }
+    }
+
+    public class ColorDrawable : Drawable
+    {
+        public ColorDrawable() { }
+        public ColorDrawable(Color color) { Color = color; }
+        public Color Color { get; set; }
+        public override void Draw(Canvas canvas) => canvas.DrawColor(Color);
+    }
+}

@@ -1,0 +1,201 @@
+// Stand-in for Android: Android.Views.ViewGroup (children, layout params).
+using System;
+using System.Collections.Generic;
+using Android.Content;
+using Android.Content.Res;
+using Android.Graphics;
+using Android.Runtime;
+using Android.Util;
+
+namespace Android.Views
+{
+    public interface IViewManager : IJavaObject
+    {
+        void AddView(View view, ViewGroup.LayoutParams @params);
+        void RemoveView(View view);
+        void UpdateViewLayout(View view, ViewGroup.LayoutParams @params);
+    }
+
+    public abstract class ViewGroup : View, IViewParent, IViewManager
+    {
+        readonly List<View> children = new List<View>();
+
+        protected ViewGroup(Context context) : base(context) { }
+        protected ViewGroup(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        protected ViewGroup(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        protected ViewGroup(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { }
+        protected ViewGroup(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        IViewParent IViewParent.Parent => Parent;
+        public virtual void RequestDisallowInterceptTouchEvent(bool disallowIntercept) { }
+
+        public int ChildCount => children.Count;
+        public View GetChildAt(int index) => index >= 0 && index < children.Count ? children[index] : null;
+        public int IndexOfChild(View child) => children.IndexOf(child);
+        public FocusSearchDirection DescendantFocusability { get; set; }
+        public bool ClipChildren { get; set; } = true;
+        public bool ClipToPadding { get; set; } = true;
+        public void SetClipChildren(bool clipChildren) => ClipChildren = clipChildren;
+        public void SetClipToPadding(bool clipToPadding) => ClipToPadding = clipToPadding;
+        public Android.Animation.LayoutTransition LayoutTransition { get; set; }
+
+        public virtual void AddView(View child) => AddView(child, -1);
+        public virtual void AddView(View child, int index) => AddView(child, index, child.LayoutParameters ?? GenerateDefaultLayoutParams());
+        public virtual void AddView(View child, int width, int height) => AddView(child, -1, new LayoutParams(width, height));
+        public virtual void AddView(View child, LayoutParams @params) => AddView(child, -1, @params);
+        public virtual void AddView(View child, int index, LayoutParams @params)
+        {
+            if (child.Parent != null) throw new Java.Lang.IllegalStateException("The specified child already has a parent. You must call removeView() on the child's parent first.");
+            child.LayoutParameters = @params;
+            child.Parent = this;
+            if (index < 0 || index > children.Count) children.Add(child); else children.Insert(index, child);
+            OnViewAdded(child);
+            ChildViewAdded?.Invoke(this, new ChildViewAddedEventArgs(this, child));
+            if (IsAttachedToWindow) child.DispatchAttached(true);
+        }
+        protected bool AddViewInLayout(View child, int index, LayoutParams @params) { AddView(child, index, @params); return true; }
+        public virtual void RemoveView(View view)
+        {
+            if (!children.Remove(view)) return;
+            Detach(view);
+        }
+        public virtual void RemoveViewAt(int index) { var v = children[index]; children.RemoveAt(index); Detach(v); }
+        public void RemoveViewInLayout(View view) => RemoveView(view);
+        public virtual void RemoveAllViews() { foreach (var v in children.ToArray()) RemoveView(v); }
+        public void RemoveAllViewsInLayout() => RemoveAllViews();
+        public void RemoveViews(int start, int count) { for (int i = 0; i < count; i++) RemoveViewAt(start); }
+        void Detach(View view)
+        {
+            view.Parent = null;
+            if (view.IsAttachedToWindow) view.DispatchAttached(false);
+            OnViewRemoved(view);
+            ChildViewRemoved?.Invoke(this, new ChildViewRemovedEventArgs(this, view));
+        }
+        public void UpdateViewLayout(View view, LayoutParams @params) => view.LayoutParameters = @params;
+        public virtual void OnViewAdded(View child) { }
+        public virtual void OnViewRemoved(View child) { }
+        public event EventHandler<ChildViewAddedEventArgs> ChildViewAdded;
+        public event EventHandler<ChildViewRemovedEventArgs> ChildViewRemoved;
+
+        internal override void DispatchAttached(bool attached)
+        {
+            base.DispatchAttached(attached);
+            foreach (var c in children.ToArray()) c.DispatchAttached(attached);
+        }
+
+        internal override View FindViewTraversal(int id)
+        {
+            if (id == Id && id != NoId) return this;
+            foreach (var c in children)
+            {
+                var v = c.FindViewTraversal(id);
+                if (v != null) return v;
+            }
+            return null;
+        }
+        internal override View FindViewWithTagTraversal(Java.Lang.Object tag)
+        {
+            var self = base.FindViewWithTagTraversal(tag);
+            if (self != null) return self;
+            foreach (var c in children)
+            {
+                var v = c.FindViewWithTagTraversal(tag);
+                if (v != null) return v;
+            }
+            return null;
+        }
+
+        protected override void OnLayout(bool changed, int l, int t, int r, int b)
+        {
+            foreach (var c in children) c.Layout(PaddingLeft, PaddingTop, r - l - PaddingRight, b - t - PaddingBottom);
+        }
+        protected override void DispatchDraw(Canvas canvas) { foreach (var c in children) if (c.Visibility == ViewStates.Visible) c.Draw(canvas); }
+        public override bool DispatchTouchEvent(MotionEvent e)
+        {
+            if (!OnInterceptTouchEvent(e))
+                for (int i = children.Count - 1; i >= 0; i--)
+                {
+                    var c = children[i];
+                    if (c.Visibility == ViewStates.Visible && e.GetX() >= c.Left && e.GetX() < c.Right && e.GetY() >= c.Top && e.GetY() < c.Bottom && c.DispatchTouchEvent(e)) return true;
+                }
+            return base.DispatchTouchEvent(e);
+        }
+        public virtual bool OnInterceptTouchEvent(MotionEvent ev) => false;
+        protected void MeasureChildren(int widthMeasureSpec, int heightMeasureSpec) { foreach (var c in children) c.Measure(widthMeasureSpec, heightMeasureSpec); }
+        protected void MeasureChild(View child, int parentWidthMeasureSpec, int parentHeightMeasureSpec) => child.Measure(parentWidthMeasureSpec, parentHeightMeasureSpec);
+        public static int GetChildMeasureSpec(int spec, int padding, int childDimension) =>
+            childDimension >= 0 ? MeasureSpec.MakeMeasureSpec(childDimension, MeasureSpecMode.Exactly) : MeasureSpec.MakeMeasureSpec(Math.Max(0, MeasureSpec.GetSize(spec) - padding), MeasureSpec.GetMode(spec));
+
+        protected virtual LayoutParams GenerateDefaultLayoutParams() => new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);
+        public virtual LayoutParams GenerateLayoutParams(IAttributeSet attrs) => new MarginLayoutParams(Context, attrs);
+        protected virtual LayoutParams GenerateLayoutParams(LayoutParams p) => p;
+        protected virtual bool CheckLayoutParams(LayoutParams p) => p != null;
+
+        public class ChildViewAddedEventArgs : EventArgs
+        {
+            public ChildViewAddedEventArgs(View parent, View child) { Parent = parent; Child = child; }
+            public View Parent { get; }
+            public View Child { get; }
+        }
+        public class ChildViewRemovedEventArgs : EventArgs
+        {
+            public ChildViewRemovedEventArgs(View parent, View child) { Parent = parent; Child = child; }
+            public View Parent { get; }
+            public View Child { get; }
+        }
+
+        public class LayoutParams : Java.Lang.Object
+        {
+            public const int MatchParent = -1;
+            public const int FillParent = -1;
+            public const int WrapContent = -2;
+            public int Width;
+            public int Height;
+            public LayoutParams(int width, int height) { Width = width; Height = height; }
+            public LayoutParams(LayoutParams source) { Width = source.Width; Height = source.Height; }
+            public LayoutParams(Context c, IAttributeSet attrs)
+            {
+                var m = (c?.Resources ?? Resources.Instance).DisplayMetrics;
+                Width = Size(attrs?.GetAttributeValue(null, "layout_width"), m);
+                Height = Size(attrs?.GetAttributeValue(null, "layout_height"), m);
+            }
+            internal static int Size(string v, DisplayMetrics m) => v switch
+            {
+                null => WrapContent,
+                "match_parent" or "fill_parent" => MatchParent,
+                "wrap_content" => WrapContent,
+                _ => (int)ResourceTable.ParseDimension(v, m),
+            };
+        }
+
+        public class MarginLayoutParams : LayoutParams
+        {
+            public int LeftMargin;
+            public int TopMargin;
+            public int RightMargin;
+            public int BottomMargin;
+            public MarginLayoutParams(int width, int height) : base(width, height) { }
+            public MarginLayoutParams(LayoutParams source) : base(source)
+            {
+                if (source is MarginLayoutParams m) { LeftMargin = m.LeftMargin; TopMargin = m.TopMargin; RightMargin = m.RightMargin; BottomMargin = m.BottomMargin; }
+            }
+            public MarginLayoutParams(Context c, IAttributeSet attrs) : base(c, attrs)
+            {
+                if (attrs == null) return;
+                var m = (c?.Resources ?? Resources.Instance).DisplayMetrics;
+                int D(string name) => (int)ResourceTable.ParseDimension(attrs.GetAttributeValue(null, name), m);
+                var all = attrs.GetAttributeValue(null, "layout_margin");
+                if (all != null) LeftMargin = TopMargin = RightMargin = BottomMargin = D("layout_margin");
+                if (attrs.GetAttributeValue(null, "layout_marginLeft") != null) LeftMargin = D("layout_marginLeft");
+                if (attrs.GetAttributeValue(null, "layout_marginStart") != null) LeftMargin = D("layout_marginStart");
+                if (attrs.GetAttributeValue(null, "layout_marginRight") != null) RightMargin = D("layout_marginRight");
+                if (attrs.GetAttributeValue(null, "layout_marginEnd") != null) RightMargin = D("layout_marginEnd");
+                if (attrs.GetAttributeValue(null, "layout_marginTop") != null) TopMargin = D("layout_marginTop");
+                if (attrs.GetAttributeValue(null, "layout_marginBottom") != null) BottomMargin = D("layout_marginBottom");
+            }
+            public int MarginStart { get => LeftMargin; set => LeftMargin = value; }
+            public int MarginEnd { get => RightMargin; set => RightMargin = value; }
+            public void SetMargins(int left, int top, int right, int bottom) { LeftMargin = left; TopMargin = top; RightMargin = right; BottomMargin = bottom; }
+        }
+    }
+}

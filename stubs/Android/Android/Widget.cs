@@ -1,0 +1,233 @@
+// Stand-in for Android: Android.Widget basic views (layouts, text, buttons, images).
+using System;
+using Android.Content;
+using Android.Content.Res;
+using Android.Graphics;
+using Android.Graphics.Drawables;
+using Android.Runtime;
+using Android.Text;
+using Android.Util;
+using Android.Views;
+
+namespace Android.Widget
+{
+    public enum Orientation { Horizontal = 0, Vertical = 1 }
+
+    public class FrameLayout : ViewGroup
+    {
+        public FrameLayout(Context context) : base(context) { }
+        public FrameLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public FrameLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        public FrameLayout(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { }
+        protected FrameLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        public override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs) => new LayoutParams(Context, attrs);
+
+        public new class LayoutParams : MarginLayoutParams
+        {
+            public GravityFlags Gravity;
+            public LayoutParams(int width, int height) : base(width, height) { }
+            public LayoutParams(int width, int height, GravityFlags gravity) : base(width, height) { Gravity = gravity; }
+            public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
+            public LayoutParams(Context c, IAttributeSet attrs) : base(c, attrs) { }
+        }
+    }
+
+    public class LinearLayout : ViewGroup
+    {
+        public LinearLayout(Context context) : base(context) { }
+        public LinearLayout(Context context, IAttributeSet attrs) : base(context, attrs) { Orientation = attrs?.GetAttributeValue(null, "orientation") == "vertical" ? Orientation.Vertical : Orientation.Horizontal; }
+        public LinearLayout(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs) { }
+        public LinearLayout(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : this(context, attrs) { }
+        protected LinearLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        public Orientation Orientation { get; set; }
+        public GravityFlags Gravity { get; set; }
+        public float WeightSum { get; set; }
+        public void SetGravity(GravityFlags gravity) => Gravity = gravity;
+        public override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs) => new LayoutParams(Context, attrs);
+
+        public new class LayoutParams : MarginLayoutParams
+        {
+            public float Weight;
+            public GravityFlags Gravity;
+            public LayoutParams(int width, int height) : base(width, height) { }
+            public LayoutParams(int width, int height, float weight) : base(width, height) { Weight = weight; }
+            public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
+            public LayoutParams(Context c, IAttributeSet attrs) : base(c, attrs) { Weight = attrs?.GetAttributeFloatValue(null, "layout_weight", 0) ?? 0; }
+        }
+    }
+
+    public class TextView : View
+    {
+        string text = "";
+
+        public TextView(Context context) : base(context) { }
+        public TextView(Context context, IAttributeSet attrs) : this(context, attrs, 0) { }
+        public TextView(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs, defStyleAttr, 0) { }
+        public TextView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
+        {
+            if (attrs == null) return;
+            var t = attrs.GetAttributeValue(null, "text");
+            if (t != null) text = ResourceTable.Resolve(t);
+            var h = attrs.GetAttributeValue(null, "hint");
+            if (h != null) Hint = ResourceTable.Resolve(h);
+            var c = attrs.GetAttributeValue(null, "textColor");
+            if (c != null && ResourceTable.Resolve(c).StartsWith("#")) TextColors = ColorStateList.ValueOf(new Color(ResourceTable.ParseColor(c)));
+            var s = attrs.GetAttributeValue(null, "textSize");
+            if (s != null) TextSize = ResourceTable.ParseDimension(s, Resources.DisplayMetrics);
+        }
+        protected TextView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public virtual string Text
+        {
+            get => text;
+            set
+            {
+                var old = text;
+                value ??= "";
+                if (old == value) return;
+                BeforeTextChanged?.Invoke(this, new TextChangedEventArgs(new Java.Lang.String(old), 0, old.Length, value.Length));
+                text = value;
+                OnTextChanged(new Java.Lang.String(value), 0, old.Length, value.Length);
+                TextChanged?.Invoke(this, new TextChangedEventArgs(new Java.Lang.String(value), 0, old.Length, value.Length));
+                AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs(new SpannableStringBuilder(value)));
+            }
+        }
+        public Java.Lang.ICharSequence TextFormatted { get => new Java.Lang.String(text); set => Text = value?.ToString(); }
+        public void SetText(string value, BufferType type) => Text = value;
+        public void SetText(int resid) => Text = Context.GetString(resid);
+        public void SetText(Java.Lang.ICharSequence value, BufferType type) => Text = value?.ToString();
+        public void Append(string value) => Text = text + value;
+        public int Length() => text.Length;
+        protected virtual void OnTextChanged(Java.Lang.ICharSequence text, int start, int lengthBefore, int lengthAfter) { }
+        public event EventHandler<TextChangedEventArgs> TextChanged;
+        public event EventHandler<TextChangedEventArgs> BeforeTextChanged;
+        public event EventHandler<AfterTextChangedEventArgs> AfterTextChanged;
+
+        public string Hint { get; set; }
+        public ColorStateList TextColors { get; private set; } = ColorStateList.ValueOf(Color.Black);
+        public int CurrentTextColor => TextColors.DefaultColor;
+        public void SetTextColor(Color color) => TextColors = ColorStateList.ValueOf(color);
+        public void SetTextColor(ColorStateList colors) => TextColors = colors;
+        public void SetHintTextColor(Color color) => HintTextColor = color;
+        public Color HintTextColor { get; private set; }
+        public float TextSize { get; set; } = 14f * 3f;
+        public void SetTextSize(ComplexUnitType unit, float size) => TextSize = TypedValue.ApplyDimension(unit, size, Resources.DisplayMetrics);
+        public Typeface Typeface { get; set; }
+        public void SetTypeface(Typeface tf, TypefaceStyle style) => Typeface = Typeface.Create(tf, style);
+        public void SetTypeface(Typeface tf) => Typeface = tf;
+        public GravityFlags Gravity { get; set; }
+        public int MaxLines { get; set; } = int.MaxValue;
+        public void SetMaxLines(int maxLines) => MaxLines = maxLines;
+        public void SetLines(int lines) => MaxLines = lines;
+        public void SetSingleLine(bool singleLine) => MaxLines = singleLine ? 1 : int.MaxValue;
+        public void SetSingleLine() => SetSingleLine(true);
+        public TextUtils.TruncateAt Ellipsize { get; set; }
+        public InputTypes InputType { get; set; }
+        public Android.Views.InputMethods.ImeAction ImeOptions { get; set; }
+        public Android.Text.Method.IMovementMethod MovementMethod { get; set; }
+        public Android.Text.Method.ITransformationMethod TransformationMethod { get; set; }
+        public bool AllCaps { get; set; }
+        public void SetAllCaps(bool allCaps) => AllCaps = allCaps;
+        public void SetLineSpacing(float add, float mult) { }
+        public void SetCompoundDrawablesWithIntrinsicBounds(int left, int top, int right, int bottom) { }
+        public void SetCompoundDrawablesWithIntrinsicBounds(Drawable left, Drawable top, Drawable right, Drawable bottom) { }
+        public void SetCompoundDrawables(Drawable left, Drawable top, Drawable right, Drawable bottom) { }
+        public int CompoundDrawablePadding { get; set; }
+        public TextAlignment TextAlignment { get; set; }
+        public IEditorActionHandler EditorAction { get; set; }
+        public event EventHandler<EditorActionEventArgs> EditorActionEvent;
+        public bool OnEditorAction(Android.Views.InputMethods.ImeAction action) { var a = new EditorActionEventArgs(false, action, null); EditorActionEvent?.Invoke(this, a); return a.Handled; }
+        public Paint Paint { get; } = new Paint();
+
+        public class EditorActionEventArgs : EventArgs
+        {
+            public EditorActionEventArgs(bool handled, Android.Views.InputMethods.ImeAction actionId, KeyEvent e) { Handled = handled; ActionId = actionId; Event = e; }
+            public bool Handled { get; set; }
+            public Android.Views.InputMethods.ImeAction ActionId { get; }
+            public KeyEvent Event { get; }
+        }
+        public enum BufferType { Normal = 0, Spannable = 1, Editable = 2 }
+        public interface IEditorActionHandler { }
+    }
+
+    public enum TextAlignment { Inherit = 0, Gravity = 1, TextStart = 2, TextEnd = 3, Center = 4, ViewStart = 5, ViewEnd = 6 }
+
+    public class Button : TextView
+    {
+        public Button(Context context) : base(context) { Clickable = true; }
+        public Button(Context context, IAttributeSet attrs) : base(context, attrs) { Clickable = true; }
+        public Button(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { Clickable = true; }
+        public Button(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { Clickable = true; }
+        protected Button(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+    }
+
+    public class EditText : TextView
+    {
+        public EditText(Context context) : base(context) { Focusable = true; }
+        public EditText(Context context, IAttributeSet attrs) : base(context, attrs) { Focusable = true; }
+        public EditText(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { Focusable = true; }
+        public EditText(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { Focusable = true; }
+        protected EditText(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        public int SelectionStart { get; private set; }
+        public int SelectionEnd { get; private set; }
+        public void SetSelection(int index) { SelectionStart = SelectionEnd = index; }
+        public void SetSelection(int start, int stop) { SelectionStart = start; SelectionEnd = stop; }
+        public void SelectAll() => SetSelection(0, Text.Length);
+    }
+
+    public class ImageView : View
+    {
+        public enum ScaleType { Matrix = 0, FitXy = 1, FitStart = 2, FitCenter = 3, FitEnd = 4, Center = 5, CenterCrop = 6, CenterInside = 7 }
+
+        public ImageView(Context context) : base(context) { }
+        public ImageView(Context context, IAttributeSet attrs) : this(context, attrs, 0) { }
+        public ImageView(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs, defStyleAttr, 0) { }
+        public ImageView(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
+        {
+            var src = attrs?.GetAttributeResourceValue(null, "src", 0) ?? 0;
+            if (src == 0) src = attrs?.GetAttributeResourceValue(null, "srcCompat", 0) ?? 0;
+            if (src != 0) SetImageResource(src);
+        }
+        protected ImageView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public Drawable Drawable { get; private set; }
+        public Bitmap Bitmap { get; private set; }
+        public int ImageResource { get; private set; }
+        public ScaleType GetScaleType() => scaleType;
+        public void SetScaleType(ScaleType value) => scaleType = value;
+        ScaleType scaleType = ScaleType.FitCenter;
+        public bool AdjustViewBounds { get; set; }
+        public virtual void SetImageDrawable(Drawable drawable) { Drawable = drawable; Bitmap = null; ImageResource = drawable?.ResourceId ?? 0; }
+        public virtual void SetImageResource(int resId) { ImageResource = resId; Drawable = Drawable.FromResource(resId); Bitmap = null; }
+        public virtual void SetImageBitmap(Bitmap bm) { Bitmap = bm; Drawable = bm == null ? null : new BitmapDrawable(Resources, bm); }
+        public void SetImageURI(Android.Net.Uri uri) => ImageUri = uri;
+        public Android.Net.Uri ImageUri { get; private set; }
+        public ColorStateList ImageTintList { get; set; }
+        public void SetColorFilter(Color color) => ColorFilter = new PorterDuffColorFilter(color, PorterDuff.Mode.SrcAtop);
+        public void SetColorFilter(Color color, PorterDuff.Mode mode) => ColorFilter = new PorterDuffColorFilter(color, mode);
+        public void SetColorFilter(ColorFilter cf) => ColorFilter = cf;
+        public void ClearColorFilter() => ColorFilter = null;
+        public ColorFilter ColorFilter { get; private set; }
+        public int ImageAlpha { get; set; } = 255;
+    }
+
+    public class ImageButton : ImageView
+    {
+        public ImageButton(Context context) : base(context) { Clickable = true; }
+        public ImageButton(Context context, IAttributeSet attrs) : base(context, attrs) { Clickable = true; }
+        public ImageButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { Clickable = true; }
+        protected ImageButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+    }
+}
+
+namespace Android.Graphics.Drawables
+{
+    public class BitmapDrawable : Drawable
+    {
+        public BitmapDrawable(Android.Content.Res.Resources res, Bitmap bitmap) { Bitmap = bitmap; }
+        public BitmapDrawable(Bitmap bitmap) { Bitmap = bitmap; }
+        public Bitmap Bitmap { get; }
+        public override int IntrinsicWidth => Bitmap?.Width ?? -1;
+        public override int IntrinsicHeight => Bitmap?.Height ?? -1;
+    }
+}

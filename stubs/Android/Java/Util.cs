@@ -1,0 +1,27 @@
+// Stand-in for Java: java.util (Locale).
+using System.Globalization;
+
+namespace Java.Util
+{
+    public class Locale : Java.Lang.Object
+    {
+        public Locale(string language) : this(language, "") { }
+        public Locale(string language, string country) { Language = language ?? ""; Country = country ?? ""; }
+        public static Locale Default { get; set; } = FromCulture(CultureInfo.CurrentCulture);
+        public static Locale English => new Locale("en");
+        public static Locale Us => new Locale("en", "US");
+        public static Locale German => new Locale("de");
+        public static Locale Germany => new Locale("de", "DE");
+        static Locale FromCulture(CultureInfo c) { var parts = c.Name.Split('-'); return new Locale(parts[0], parts.Length > 1 ? parts[^1] : ""); }
+        public static Locale GetDefault(Locale.Category category) => Default;
+        public static void SetDefault(Locale locale) => Default = locale;
+        public static Locale ForLanguageTag(string tag) { var parts = (tag ?? "").Split('-', '_'); return new Locale(parts[0], parts.Length > 1 ? parts[^1] : ""); }
+        public string Language { get; }
+        public string Country { get; }
+        public string DisplayName => DisplayLanguage;
+        public string DisplayLanguage { get { try { return CultureInfo.GetCultureInfo(Language).EnglishName; } catch { return Language; } } }
+        public string ToLanguageTag() => Country.Length > 0 ? Language + "-" + Country : Language;
+        public override string ToString() => Country.Length > 0 ? Language + "_" + Country : Language;
+        public enum Category { Display, Format }
+    }
+}
