@@ -154,6 +154,8 @@ namespace CyveZo.App.Model
 			return changed;
 		}
 
+		public IEnumerable<string> FeatureNames => _features.Keys;
+
 		public bool IsAtFittedValues => _features.Values.All(d => _currentFeatureValues[d.Name] == d.DefaultValueIndex);
 
 		private string ValueName(string featureName, int index)

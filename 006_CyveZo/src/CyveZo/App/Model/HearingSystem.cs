@@ -45,19 +45,77 @@ namespace CyveZo.App.Model
 
 		public HearingSystemConfiguration Configuration => _configuration;
 
-		public bool HearingSystemFullyConnected => GetPairedHearingInstruments().Count > 0
+		public bool HearingSystemFullyConnected() => GetPairedHearingInstruments().Count > 0
 			&& GetPairedHearingInstruments().All(hi => hi.State == HearingInstrumentState.Connected);
 
-		public bool AnyConnectedHearingInstruments => Instruments.Any(hi => hi.State == HearingInstrumentState.Connected);
+		public bool AnyConnectedHearingInstruments() => GetConnectedHearingInstruments().Count > 0;
 
-		public bool AnyConnectingHearingInstruments => Instruments.Any(hi => hi.State == HearingInstrumentState.Connecting);
+		public bool AnyConnectingHearingInstruments() => GetPairedHearingInstruments().Any(hi => hi.State == HearingInstrumentState.Connecting);
 
-		public bool AnyLowBatteries => GetConnectedHearingInstruments().Any(hi => hi.IsBatteryLevelLow);
+		public bool AnyPairedHearingInstruments() => GetPairedHearingInstruments().Count > 0;
 
-		public bool IsAnyHIsCharging => Instruments.Any(hi => hi.BatteryChargingState == HIBatteryChargingState.Charging);
+		public bool AnyConnectedDevices() => AnyConnectedHearingInstruments();
 
-		public bool IsHIsCharging => GetPairedHearingInstruments().Count > 0
+		/// <summary>True when an instrument in use is not connected.</summary>
+		public bool AnyConnectivityIssues() => GetPairedHearingInstruments().Any(hi => hi.State != HearingInstrumentState.Connected);
+
+		public bool AnyLowBatteries() => GetConnectedHearingInstruments().Any(hi => hi.IsBatteryLevelLow);
+
+		public bool IsHIsCharging() => GetPairedHearingInstruments().Count > 0
 			&& GetPairedHearingInstruments().All(hi => hi.BatteryChargingState == HIBatteryChargingState.Charging);
+
+		public bool IsAnyHIsCharging() => GetPairedHearingInstruments().Any(hi => hi.BatteryChargingState == HIBatteryChargingState.Charging);
+
+		/// <summary>
+		/// In a BiCros system one instrument only picks up sound and sends it to the receiving
+		/// instrument on the other ear; the receiver is the one that is not the transmitter.
+		/// </summary>
+		public IHearingInstrument GetBiCrosReceiver()
+		{
+			if (!IsFeatureSupportedByAnyInstrument(SupportedFeatures.BiCros))
+			{
+				return null;
+			}
+
+			return Instruments.FirstOrDefault(hi => !hi.SupportedHIFeatures.Contains(SupportedFeatures.BicrosTxSupported)) ?? Left;
+		}
+
+		public bool IsBiCrosReceiverConnected() => GetBiCrosReceiver()?.State == HearingInstrumentState.Connected;
+
+		public bool IsBiCrosReceiverCharging() => GetBiCrosReceiver()?.BatteryChargingState == HIBatteryChargingState.Charging;
+
+		public bool IsFeatureSupportedByBothInstruments(SupportedFeatures feature)
+		{
+			var paired = GetPairedHearingInstruments();
+			return paired.Count > 0 && paired.All(hi => hi.SupportedHIFeatures.Contains(feature));
+		}
+
+		public bool IsFeatureSupportedByAnyInstrument(SupportedFeatures feature) =>
+			GetPairedHearingInstruments().Any(hi => hi.SupportedHIFeatures.Contains(feature));
+
+		/// <summary>
+		/// True when a fitted (non-streaming) program of an instrument in use has the feature set to
+		/// a value other than its first one ("Off").
+		/// </summary>
+		public bool IsFeatureEnabledForAnyStdFeaturesPrograms(string featureName) =>
+			GetPairedHearingInstruments()
+				.SelectMany(hi => hi.FittedPrograms)
+				.Any(p => p.GetIndexOfCurrentFeatureValueForFeatureWithName(featureName) > 0);
+
+		public bool AnyEnabledTinnitusManagerFeaturesForStdFeaturesPrograms() =>
+			TinnitusFeatureNames().Any(IsFeatureEnabledForAnyStdFeaturesPrograms);
+
+		public bool AnyEnabledHighLevelTinnitusManagerFeaturesForStdFeaturesPrograms() =>
+			GetPairedHearingInstruments().SelectMany(hi => hi.FittedPrograms).Any(p => p.TSGEnabled)
+			&& AnyEnabledTinnitusManagerFeaturesForStdFeaturesPrograms();
+
+		private IEnumerable<string> TinnitusFeatureNames() =>
+			GetPairedHearingInstruments()
+				.SelectMany(hi => hi.FittedPrograms)
+				.OfType<HearingInstrumentProgram>()
+				.SelectMany(p => p.FeatureNames)
+				.Where(n => n.StartsWith("Tsg.", StringComparison.Ordinal))
+				.Distinct();
 
 		public IHearingInstrument InstrumentForSide(HearingInstrumentSide side) => side == HearingInstrumentSide.Right ? Right : Left;
 
@@ -105,7 +163,7 @@ namespace CyveZo.App.Model
 			}
 		}
 
-		public void SetProgramName(ProgramIndex programIndex, string name)
+		public void SetProgramName(string name, ProgramIndex programIndex)
 		{
 			foreach (var instrument in Instruments)
 			{

@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace CyveZo.App.Model
 {
 	/// <summary>
-	/// A pair of hearing instruments (one of them may be absent) and what the app asks of both.
+	/// A pair of hearing instruments (one of them may be out of use) and what the app asks of both.
 	/// </summary>
 	public interface IHearingSystem
 	{
@@ -12,19 +12,39 @@ namespace CyveZo.App.Model
 		IHearingInstrument Right { get; }
 		IReadOnlyList<IHearingInstrument> Instruments { get; }
 		HearingSystemConfiguration Configuration { get; }
-		bool HearingSystemFullyConnected { get; }
-		bool AnyConnectedHearingInstruments { get; }
-		bool AnyConnectingHearingInstruments { get; }
 
 		event Action<HearingSystemConfiguration> HearingSystemConfigurationChanged;
 		event Action HearingSystemFittingChanged;
 
 		IHearingInstrument InstrumentForSide(HearingInstrumentSide side);
+		IHearingInstrument InstrumentWithHIID(string hiid);
 		IList<IHearingInstrument> GetConnectedHearingInstruments();
 		IList<IHearingInstrument> GetPairedHearingInstruments();
 		IHearingInstrument GetConnectedHearingInstrument();
 		IHearingInstrument GetPairedHearingInstrument();
 		IHearingInstrument GetHearingInstrumentWithBestAvailableState();
+
+		bool HearingSystemFullyConnected();
+		bool AnyConnectedHearingInstruments();
+		bool AnyConnectingHearingInstruments();
+		bool AnyPairedHearingInstruments();
+		bool AnyConnectedDevices();
+		bool AnyConnectivityIssues();
+		bool AnyLowBatteries();
+		bool IsHIsCharging();
+		bool IsAnyHIsCharging();
+
+		IHearingInstrument GetBiCrosReceiver();
+		bool IsBiCrosReceiverConnected();
+		bool IsBiCrosReceiverCharging();
+
+		bool IsFeatureSupportedByBothInstruments(SupportedFeatures feature);
+		bool IsFeatureSupportedByAnyInstrument(SupportedFeatures feature);
+		bool IsFeatureEnabledForAnyStdFeaturesPrograms(string featureName);
+		bool AnyEnabledTinnitusManagerFeaturesForStdFeaturesPrograms();
+		bool AnyEnabledHighLevelTinnitusManagerFeaturesForStdFeaturesPrograms();
+
 		void SelectedProgramIndex(ProgramIndex programIndex, bool onlyIfAvailable);
+		void SetProgramName(string name, ProgramIndex programIndex);
 	}
 }

@@ -1,0 +1,10 @@
+namespace CyveZo.App.Model.FirmwareUpdate
+{
+	public enum FirmwareUpdateManagerState
+	{
+		Idle = 0,
+		RfuOngoing,
+		RfuCompleted,
+		RfuFailed,
+	}
+}
