@@ -12,6 +12,7 @@ using CyveZo.App.Common;
 using CyveZo.App.Common.Logging;
 using CyveZo.App.Model;
 using CyveZo.App.Model.Consent;
+using ConsentState = CyveZo.App.Model.Consent.ConsentState;
 
 namespace Gandalf.Consent
 {

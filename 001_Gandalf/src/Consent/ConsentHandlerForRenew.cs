@@ -14,6 +14,7 @@ namespace Gandalf.Consent
     using CyveZo.App.Common.Logging;
     using CyveZo.App.Model;
     using CyveZo.App.Model.Consent;
+    using ConsentState = CyveZo.App.Model.Consent.ConsentState;
 
     using Gandalf;
     using Gandalf.Classes;

@@ -1,3 +1,4 @@
+using HearingInstrumentInfo = CyveZo.App.Cloud.HearingInstrumentInfo;
 using CyveZo.App.Cloud;
 using CyveZo.App.Cloud.Extensions;
 using CyveZo.App.Common.Logging;

@@ -1,3 +1,5 @@
+using CyveZo.App.Model;
+using CyveZo.XPlatform.CloudCommonData;
 using System;
 using System.Linq;
 using System.Threading.Tasks;

@@ -1,3 +1,4 @@
+using CyveZo.XPlatform.CloudCommonData;
 using System;
 using System.Collections.Generic;
 

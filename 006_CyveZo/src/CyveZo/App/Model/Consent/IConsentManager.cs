@@ -1,3 +1,5 @@
+using CyveZo.XPlatform.CloudCommonData;
+using CyveZo.App.Model;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;

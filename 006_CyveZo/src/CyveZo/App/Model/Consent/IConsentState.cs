@@ -1,3 +1,4 @@
+using CyveZo.App.Model;
 namespace CyveZo.App.Model.Consent
 {
     /// <summary>

@@ -1,3 +1,4 @@
+using CyveZo.App.Model;
 using System.Collections.Generic;
 
 namespace CyveZo.App.Model.Consent

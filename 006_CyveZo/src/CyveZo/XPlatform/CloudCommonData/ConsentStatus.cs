@@ -1,4 +1,4 @@
-namespace CyveZo.App.Model.Consent
+namespace CyveZo.XPlatform.CloudCommonData
 {
     public enum ConsentStatus
     {

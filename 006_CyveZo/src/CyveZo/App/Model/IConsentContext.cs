@@ -1,6 +1,7 @@
 using System;
+using CyveZo.App.Model.Consent;
 
-namespace CyveZo.App.Model.Consent
+namespace CyveZo.App.Model
 {
     /// <summary>
     /// The running consent flow: the document shown, the step the user is on and the result.

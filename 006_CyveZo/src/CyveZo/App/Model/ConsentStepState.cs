@@ -1,4 +1,4 @@
-namespace CyveZo.App.Model.Consent
+namespace CyveZo.App.Model
 {
     public enum ConsentStepState
     {
