@@ -5,6 +5,7 @@ using System.IO;
 using System.Linq;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using Persistence.Migration;
 
 namespace Persistence
 {
@@ -12,7 +13,7 @@ namespace Persistence
     /// User settings kept in a JSON file in the app's data folder. Every change is written to the
     /// file at once, so the settings survive a restart.
     /// </summary>
-    public class PersistenceManager : IPersistenceManager
+    public class PersistenceManager : IPersistenceManager, IPersistenceMigration
     {
         public const string SettingsFileName = "usersettings.json";
         public const string PlainPreferencesFileName = "preferences.json";
@@ -127,10 +128,19 @@ namespace Persistence
         }
 
         /// <summary>
-        /// Settings found in the plain preferences file of the same folder are taken over where
-        /// this store has no value for the key yet, and the plain file is removed.
+        /// Takes over every setting of the plain preferences file (see MigratePersistenceManager).
         /// </summary>
         public void MigrateToEncryptedPreferences()
+        {
+            MigratePersistenceManager(key => true);
+        }
+
+        /// <summary>
+        /// Settings found in the plain preferences file of the same folder, whose keys the filter
+        /// accepts, are taken over where this store has no value for the key yet; the plain file
+        /// is removed afterwards.
+        /// </summary>
+        public void MigratePersistenceManager(Func<string, bool> keyFilter)
         {
             var plainPath = Path.Combine(_folder, PlainPreferencesFileName);
             if (plainPath == _filePath || !File.Exists(plainPath))
@@ -141,7 +151,7 @@ namespace Persistence
             {
                 foreach (var setting in plain)
                 {
-                    if (!_settings.ContainsKey(setting.Key))
+                    if ((keyFilter == null || keyFilter(setting.Key)) && !_settings.ContainsKey(setting.Key))
                         _settings[setting.Key] = setting.Value;
                 }
                 Write();
