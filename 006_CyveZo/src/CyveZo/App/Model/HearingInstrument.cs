@@ -445,6 +445,25 @@ namespace CyveZo.App.Model
 			SetProperty(ref _isBTBPaired, paired, nameof(IsBTBPaired));
 		}
 
+		/// <summary>
+		/// Streams or mixes in from a source that has no program of its own (such as an Auracast
+		/// broadcast in slot 6); a negative slot ends it.
+		/// </summary>
+		public void SetExternalStream(int slotIndex, HIMixInState mixInState)
+		{
+			var wasStreaming = IsStreamingAudio;
+			SetProperty(ref _currentStreamSourceSlotIndex, slotIndex < 0 ? -1 : slotIndex, nameof(CurrentStreamSourceSlotIndex));
+			if (SetProperty(ref _mixInState, slotIndex < 0 ? HIMixInState.None : mixInState, nameof(MixInState)))
+			{
+				RaisePropertyChanged(nameof(HasStreamerMixedIn));
+			}
+
+			if (SetProperty(ref _streamStatusType, slotIndex < 0 ? StreamStatusType.None : StreamStatusType.MixIn, nameof(StreamStatusType)) && wasStreaming != IsStreamingAudio)
+			{
+				RaisePropertyChanged(nameof(IsStreamingAudio));
+			}
+		}
+
 		private void UpdateStreamingState()
 		{
 			var program = SelectedProgram;

@@ -1,0 +1,6 @@
+namespace CyveZo.App.HI.GATT
+{
+	public class BLENameManager : IGATTDescriptionManager
+	{
+	}
+}

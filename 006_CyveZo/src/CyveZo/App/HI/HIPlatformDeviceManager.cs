@@ -1,0 +1,6 @@
+namespace CyveZo.App.HI
+{
+	public class HIPlatformDeviceManager : IHIPlatformDeviceManager
+	{
+	}
+}

@@ -1,0 +1,12 @@
+namespace CyveZo.App.Model.Auracast.Enums
+{
+	public enum StreamStatusCodes
+	{
+		Started = 0,
+		Stopped,
+		SuspendedByHigherPriority,
+		CommandFailed,
+		InvalidBroadcastCode,
+		StreamingSourceNotFound,
+	}
+}

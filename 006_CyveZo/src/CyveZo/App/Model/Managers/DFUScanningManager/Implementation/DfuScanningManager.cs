@@ -1,0 +1,6 @@
+namespace CyveZo.App.Model.Managers.DFUScanningManager.Implementation
+{
+	public class DfuScanningManager : IDfuScanningManager
+	{
+	}
+}
