@@ -54,21 +54,21 @@ namespace Android.App
         public Type BackupAgent { get; set; }
     }
 
-    public interface IActivityLifecycleCallbacks : IJavaObject
-    {
-        void OnActivityCreated(Activity activity, Bundle savedInstanceState);
-        void OnActivityStarted(Activity activity);
-        void OnActivityResumed(Activity activity);
-        void OnActivityPaused(Activity activity);
-        void OnActivityStopped(Activity activity);
-        void OnActivitySaveInstanceState(Activity activity, Bundle outState);
-        void OnActivityDestroyed(Activity activity);
-    }
-
     public class Application : ContextWrapper
     {
         static Application current;
         readonly List<IActivityLifecycleCallbacks> callbacks = new List<IActivityLifecycleCallbacks>();
+
+        public interface IActivityLifecycleCallbacks : IJavaObject
+        {
+            void OnActivityCreated(Activity activity, Bundle savedInstanceState);
+            void OnActivityStarted(Activity activity);
+            void OnActivityResumed(Activity activity);
+            void OnActivityPaused(Activity activity);
+            void OnActivityStopped(Activity activity);
+            void OnActivitySaveInstanceState(Activity activity, Bundle outState);
+            void OnActivityDestroyed(Activity activity);
+        }
 
         public Application() { current ??= this; }
         public Application(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { current ??= this; }

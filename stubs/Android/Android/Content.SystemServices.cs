@@ -8,6 +8,8 @@ namespace Android.Content
         internal static Java.Lang.Object Create(string name, Context context) => name switch
         {
             Context.WindowService => Android.Views.WindowManager.Instance,
+            Context.BluetoothService => new Android.Bluetooth.BluetoothManager(),
+            Context.TelephonyService => new Android.Telephony.TelephonyManager(),
             _ => null,
         };
     }

@@ -79,6 +79,13 @@ namespace Android.Content
         public virtual void StartActivity(Intent intent, Bundle options) => ActivityThread.StartActivity(this, intent, -1, options);
         public void StartActivity(Type type) => StartActivity(new Intent(this, type));
 
+        public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) => Broadcasts.Register(this, receiver, filter);
+        public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter, ReceiverFlags flags) => Broadcasts.Register(this, receiver, filter);
+        public virtual void UnregisterReceiver(BroadcastReceiver receiver) => Broadcasts.Unregister(receiver);
+        public virtual void SendBroadcast(Intent intent) => Broadcasts.Send(intent);
+        public virtual Android.Content.PM.Permission CheckSelfPermission(string permission) => ActivityThread.Check(permission);
+        public Android.Content.PM.Permission CheckCallingOrSelfPermission(string permission) => ActivityThread.Check(permission);
+
         public string GetString(int resId) => Resources.GetString(resId);
         public string GetString(int resId, params Java.Lang.Object[] formatArgs) => Resources.GetString(resId, formatArgs);
         public Java.Lang.ICharSequence GetText(int resId) => new Java.Lang.String(Resources.GetString(resId));

@@ -65,3 +65,15 @@ namespace Android.Text.Method
     public interface IMovementMethod : IJavaObject { }
     public interface ITransformationMethod : IJavaObject { }
 }
+
+namespace Android.Telephony
+{
+    public class TelephonyManager : Java.Lang.Object
+    {
+        internal TelephonyManager() { }
+        /// <summary>The SIM's country (empty: the device has no SIM). The host may set it.</summary>
+        public static string SimCountry { get; set; } = "";
+        public string SimCountryIso => SimCountry;
+        public string NetworkCountryIso => SimCountry;
+    }
+}

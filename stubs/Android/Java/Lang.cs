@@ -43,6 +43,8 @@ namespace Java.Lang
         public string CanonicalName => Type.FullName;
         public static Class FromType(System.Type type) => new Class(type);
         public static Class ForName(string name) => new Class(System.Type.GetType(name));
+        public Reflect.Method GetMethod(string name, params Class[] parameterTypes) => Reflect.Method.Find(Type, name, parameterTypes);
+        public Reflect.Method GetDeclaredMethod(string name, params Class[] parameterTypes) => Reflect.Method.Find(Type, name, parameterTypes);
         public override bool Equals(object obj) => obj is Class c && c.Type == Type;
         public override int GetHashCode() => Type.GetHashCode();
     }
@@ -70,6 +72,7 @@ namespace Java.Lang
         public static Integer ValueOf(int i) => new Integer(i);
         public static int ParseInt(string s) => int.Parse(s, System.Globalization.CultureInfo.InvariantCulture);
         public static explicit operator int(Integer i) => i.Value;
+        public static Class Type => Class.FromType(typeof(int));
     }
 
     public sealed class Long : Number, IBoxed
@@ -108,6 +111,7 @@ namespace Java.Lang
         public override bool Equals(object obj) => obj is Boolean b && b.Value == Value;
         public override int GetHashCode() => Value.GetHashCode();
         public static explicit operator bool(Boolean b) => b.Value;
+        public static Class Type => Class.FromType(typeof(bool));
     }
 
     public interface IRunnable : IJavaObject
@@ -177,5 +181,55 @@ namespace Java.Lang
     {
         public IllegalArgumentException() { }
         public IllegalArgumentException(string message) : base(message) { }
+    }
+}
+
+namespace Java.Lang.Reflect
+{
+    using System.Linq;
+
+    /// <summary>A method found by its Java name on the stand-in's .NET class.</summary>
+    public sealed class Method : Java.Lang.Object
+    {
+        readonly System.Reflection.MethodInfo method;
+        Method(System.Reflection.MethodInfo method) { this.method = method; }
+
+        internal static Method Find(System.Type type, string name, Class[] parameterTypes)
+        {
+            var count = parameterTypes?.Length ?? 0;
+            var m = type.GetMethods(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public)
+                .FirstOrDefault(x => string.Equals(x.Name, name, System.StringComparison.OrdinalIgnoreCase) && x.GetParameters().Length == count);
+            if (m == null) throw new NoSuchMethodException(name);
+            return new Method(m);
+        }
+
+        public string Name => method.Name;
+
+        public Java.Lang.Object Invoke(Java.Lang.Object obj, params Java.Lang.Object[] args)
+        {
+            var parameters = method.GetParameters();
+            var values = new object[parameters.Length];
+            for (int i = 0; i < values.Length; i++)
+            {
+                var v = Java.Lang.Object.Unwrap(args[i]);
+                values[i] = parameters[i].ParameterType.IsEnum && v is int n ? System.Enum.ToObject(parameters[i].ParameterType, n) : v;
+            }
+            var result = method.Invoke(obj, values);
+            return result switch
+            {
+                null => null,
+                Java.Lang.Object o => o,
+                string s => s,
+                bool b => b,
+                int n => n,
+                long l => l,
+                _ => null,
+            };
+        }
+    }
+
+    public class NoSuchMethodException : Java.Lang.Exception
+    {
+        public NoSuchMethodException(string message) : base(message) { }
     }
 }

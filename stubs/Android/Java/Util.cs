@@ -25,3 +25,17 @@ namespace Java.Util
         public enum Category { Display, Format }
     }
 }
+
+namespace Java.Util
+{
+    public sealed class UUID : Java.Lang.Object
+    {
+        readonly System.Guid guid;
+        UUID(System.Guid guid) { this.guid = guid; }
+        public static UUID FromString(string name) => new UUID(System.Guid.Parse(name));
+        public static UUID RandomUUID() => new UUID(System.Guid.NewGuid());
+        public override string ToString() => guid.ToString("D");
+        public override bool Equals(object obj) => obj is UUID u && u.guid == guid;
+        public override int GetHashCode() => guid.GetHashCode();
+    }
+}

@@ -1,0 +1,347 @@
+// Stand-in for Android: Android.Bluetooth (the adapter reports on; no remote device ever answers, a scan finds nothing).
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Threading.Tasks;
+using Android.Content;
+using Android.OS;
+using Android.Runtime;
+using Java.Util;
+
+namespace Android.Bluetooth
+{
+    public enum State { Off = 10, TurningOn = 11, On = 12, TurningOff = 13, Locked = 14, Searching = 15, Connecting = 1, Connected = 2, Disconnecting = 3, Disconnected = 0 }
+    public enum ProfileState { Disconnected = 0, Connecting = 1, Connected = 2, Disconnecting = 3 }
+    public enum ProfileType { Headset = 1, A2dp = 2, Health = 3, Gatt = 7, GattServer = 8, HearingAid = 21, LeAudio = 22 }
+    public enum GattStatus { Success = 0, ReadNotPermitted = 2, WriteNotPermitted = 3, InsufficientAuthentication = 5, RequestNotSupported = 6, InvalidOffset = 7, InvalidAttributeLength = 13, InsufficientEncryption = 15, ConnectionCongested = 143, Failure = 257 }
+    [Flags]
+    public enum GattProperty { Broadcast = 1, Read = 2, WriteNoResponse = 4, Write = 8, Notify = 16, Indicate = 32, SignedWrite = 64, ExtendedProps = 128 }
+    public enum GattWriteType { NoResponse = 1, Default = 2, Signed = 4 }
+    public enum BluetoothTransports { Auto = 0, Bredr = 1, Le = 2 }
+    public enum Bond { None = 10, Bonding = 11, Bonded = 12 }
+    public enum BluetoothDeviceType { Unknown = 0, Classic = 1, Le = 2, Dual = 3 }
+    public enum GattConnectionPriority { Balanced = 0, High = 1, LowPower = 2 }
+
+    public interface IBluetoothProfile : IJavaObject
+    {
+        IList<BluetoothDevice> ConnectedDevices { get; }
+        ProfileState GetConnectionState(BluetoothDevice device);
+    }
+
+    public static class BluetoothProfile
+    {
+        public const string ExtraState = "android.bluetooth.profile.extra.STATE";
+        public const string ExtraPreviousState = "android.bluetooth.profile.extra.PREVIOUS_STATE";
+    }
+
+    public interface IBluetoothProfileServiceListener : IJavaObject
+    {
+        void OnServiceConnected(ProfileType profile, IBluetoothProfile proxy);
+        void OnServiceDisconnected(ProfileType profile);
+    }
+
+    sealed class ProfileProxy : Java.Lang.Object, IBluetoothProfile
+    {
+        public IList<BluetoothDevice> ConnectedDevices => new List<BluetoothDevice>();
+        public ProfileState GetConnectionState(BluetoothDevice device) => ProfileState.Disconnected;
+    }
+
+    public class BluetoothManager : Java.Lang.Object
+    {
+        internal BluetoothManager() { }
+        public BluetoothAdapter Adapter => BluetoothAdapter.DefaultAdapter;
+        public IList<BluetoothDevice> GetConnectedDevices(ProfileType profile) => new List<BluetoothDevice>();
+        public IList<BluetoothDevice> GetDevicesMatchingConnectionStates(ProfileType profile, int[] states) => new List<BluetoothDevice>();
+        public ProfileState GetConnectionState(BluetoothDevice device, ProfileType profile) => ProfileState.Disconnected;
+    }
+
+    public sealed class BluetoothAdapter : Java.Lang.Object
+    {
+        public const string ActionStateChanged = "android.bluetooth.adapter.action.STATE_CHANGED";
+        public const string ActionConnectionStateChanged = "android.bluetooth.adapter.action.CONNECTION_STATE_CHANGED";
+        public const string ActionRequestEnable = "android.bluetooth.adapter.action.REQUEST_ENABLE";
+        public const string ExtraState = "android.bluetooth.adapter.extra.STATE";
+        public const string ExtraPreviousState = "android.bluetooth.adapter.extra.PREVIOUS_STATE";
+        public const string ExtraConnectionState = "android.bluetooth.adapter.extra.CONNECTION_STATE";
+
+        readonly Dictionary<string, BluetoothDevice> devices = new Dictionary<string, BluetoothDevice>(StringComparer.OrdinalIgnoreCase);
+        BluetoothAdapter() { }
+        public static BluetoothAdapter DefaultAdapter { get; } = new BluetoothAdapter();
+
+        public State State { get; private set; } = State.On;
+        public bool IsEnabled => State == State.On;
+        public string Name { get; set; } = "Android";
+        public string Address => "02:00:00:00:00:00";
+        public LE.BluetoothLeScanner BluetoothLeScanner => IsEnabled ? LE.BluetoothLeScanner.Instance : null;
+        public ICollection<BluetoothDevice> BondedDevices => devices.Values.Where(d => d.BondState == Bond.Bonded).ToList();
+        public bool IsDiscovering => false;
+
+        void SetState(State next)
+        {
+            var previous = State;
+            if (previous == next) return;
+            State = next;
+            Android.App.Application.Context.SendBroadcast(new Intent(ActionStateChanged).PutExtra(ExtraState, (int)next).PutExtra(ExtraPreviousState, (int)previous));
+        }
+        public bool Enable() { SetState(State.On); return true; }
+        public bool Disable() { SetState(State.Off); return true; }
+
+        public BluetoothDevice GetRemoteDevice(string address)
+        {
+            lock (devices)
+            {
+                if (!devices.TryGetValue(address, out var d)) devices[address] = d = new BluetoothDevice(address.ToUpperInvariant());
+                return d;
+            }
+        }
+
+        /// <summary>Connects the listener to a profile proxy (on the main loop); no device is connected to it.</summary>
+        public bool GetProfileProxy(Context context, IBluetoothProfileServiceListener listener, ProfileType profile)
+        {
+            new Handler(Looper.MainLooper).Post(() => listener.OnServiceConnected(profile, new ProfileProxy()));
+            return true;
+        }
+        public void CloseProfileProxy(ProfileType profile, IBluetoothProfile proxy) { }
+        public int IsLeAudioSupported() => 11;
+        public ProfileState GetProfileConnectionState(ProfileType profile) => ProfileState.Disconnected;
+        public BluetoothServerSocket ListenUsingL2capChannel() => new BluetoothServerSocket();
+        public BluetoothServerSocket ListenUsingInsecureL2capChannel() => new BluetoothServerSocket();
+        public bool StartDiscovery() => false;
+        public bool CancelDiscovery() => true;
+        public static bool CheckBluetoothAddress(string address) => address != null && System.Text.RegularExpressions.Regex.IsMatch(address, "^([0-9A-F]{2}:){5}[0-9A-F]{2}$");
+    }
+
+    public sealed class BluetoothDevice : Java.Lang.Object, IParcelable
+    {
+        public const string ActionBondStateChanged = "android.bluetooth.device.action.BOND_STATE_CHANGED";
+        public const string ActionAclConnected = "android.bluetooth.device.action.ACL_CONNECTED";
+        public const string ActionAclDisconnected = "android.bluetooth.device.action.ACL_DISCONNECTED";
+        public const string ActionFound = "android.bluetooth.device.action.FOUND";
+        public const string ExtraDevice = "android.bluetooth.device.extra.DEVICE";
+        public const string ExtraBondState = "android.bluetooth.device.extra.BOND_STATE";
+        public const string ExtraPreviousBondState = "android.bluetooth.device.extra.PREVIOUS_BOND_STATE";
+
+        internal BluetoothDevice(string address) { Address = address; }
+        public string Address { get; }
+        public string Name => null;
+        public string Alias => null;
+        public Bond BondState { get; private set; } = Bond.None;
+        public BluetoothDeviceType Type => BluetoothDeviceType.Le;
+        public ParcelUuid[] GetUuids() => null;
+        /// <summary>Bonding needs the remote device to answer: it never does here, so the bond falls back to none.</summary>
+        public bool CreateBond()
+        {
+            BondState = Bond.Bonding;
+            Broadcast(Bond.None);
+            new Handler(Looper.MainLooper).PostDelayed(() => { BondState = Bond.None; Broadcast(Bond.Bonding); }, 1000);
+            return true;
+        }
+        void Broadcast(Bond previous) => Android.App.Application.Context.SendBroadcast(new Intent(ActionBondStateChanged).PutExtra(ExtraDevice, this).PutExtra(ExtraBondState, (int)BondState).PutExtra(ExtraPreviousBondState, (int)previous));
+        public bool RemoveBond() { BondState = Bond.None; return true; }
+        public BluetoothGatt ConnectGatt(Context context, bool autoConnect, BluetoothGattCallback callback) => new BluetoothGatt(this, callback);
+        public BluetoothGatt ConnectGatt(Context context, bool autoConnect, BluetoothGattCallback callback, BluetoothTransports transport) => new BluetoothGatt(this, callback);
+        public BluetoothSocket CreateL2capChannel(int psm) => new BluetoothSocket();
+        public override string ToString() => Address;
+        public override bool Equals(object obj) => obj is BluetoothDevice d && d.Address == Address;
+        public override int GetHashCode() => Address.GetHashCode();
+    }
+
+    public abstract class BluetoothGattCallback : Java.Lang.Object
+    {
+        protected BluetoothGattCallback() { }
+        protected BluetoothGattCallback(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        public virtual void OnCharacteristicChanged(BluetoothGatt gatt, BluetoothGattCharacteristic characteristic) { }
+        public virtual void OnCharacteristicRead(BluetoothGatt gatt, BluetoothGattCharacteristic characteristic, [GeneratedEnum] GattStatus status) { }
+        public virtual void OnCharacteristicWrite(BluetoothGatt gatt, BluetoothGattCharacteristic characteristic, [GeneratedEnum] GattStatus status) { }
+        public virtual void OnConnectionStateChange(BluetoothGatt gatt, [GeneratedEnum] GattStatus status, [GeneratedEnum] ProfileState newState) { }
+        public virtual void OnDescriptorRead(BluetoothGatt gatt, BluetoothGattDescriptor descriptor, [GeneratedEnum] GattStatus status) { }
+        public virtual void OnDescriptorWrite(BluetoothGatt gatt, BluetoothGattDescriptor descriptor, [GeneratedEnum] GattStatus status) { }
+        public virtual void OnMtuChanged(BluetoothGatt gatt, int mtu, [GeneratedEnum] GattStatus status) { }
+        public virtual void OnReadRemoteRssi(BluetoothGatt gatt, int rssi, [GeneratedEnum] GattStatus status) { }
+        public virtual void OnReliableWriteCompleted(BluetoothGatt gatt, [GeneratedEnum] GattStatus status) { }
+        public virtual void OnServicesDiscovered(BluetoothGatt gatt, [GeneratedEnum] GattStatus status) { }
+    }
+
+    /// <summary>A GATT client to a device that never answers: requests are accepted and no callback follows.</summary>
+    public sealed class BluetoothGatt : Java.Lang.Object
+    {
+        internal BluetoothGatt(BluetoothDevice device, BluetoothGattCallback callback) { Device = device; Callback = callback; }
+        internal BluetoothGattCallback Callback { get; }
+        public BluetoothDevice Device { get; }
+        public IList<BluetoothGattService> Services { get; } = new List<BluetoothGattService>();
+        public BluetoothGattService GetService(UUID uuid) => Services.FirstOrDefault(s => s.Uuid.Equals(uuid));
+        public bool Connect() => true;
+        public void Disconnect() { }
+        public void Close() { }
+        public bool DiscoverServices() => true;
+        public bool ReadCharacteristic(BluetoothGattCharacteristic characteristic) => true;
+        public bool WriteCharacteristic(BluetoothGattCharacteristic characteristic) => true;
+        public bool ReadDescriptor(BluetoothGattDescriptor descriptor) => true;
+        public bool WriteDescriptor(BluetoothGattDescriptor descriptor) => true;
+        public bool SetCharacteristicNotification(BluetoothGattCharacteristic characteristic, bool enable) => true;
+        public bool RequestMtu(int mtu) => true;
+        public bool ReadRemoteRssi() => true;
+        public bool RequestConnectionPriority(GattConnectionPriority connectionPriority) => true;
+        public bool Refresh() => true;
+    }
+
+    public class BluetoothGattService : Java.Lang.Object
+    {
+        public BluetoothGattService(UUID uuid, GattServiceType serviceType) { Uuid = uuid; }
+        public UUID Uuid { get; }
+        public IList<BluetoothGattCharacteristic> Characteristics { get; } = new List<BluetoothGattCharacteristic>();
+        public bool AddCharacteristic(BluetoothGattCharacteristic characteristic) { characteristic.Service = this; Characteristics.Add(characteristic); return true; }
+        public BluetoothGattCharacteristic GetCharacteristic(UUID uuid) => Characteristics.FirstOrDefault(c => c.Uuid.Equals(uuid));
+    }
+
+    public enum GattServiceType { Primary = 0, Secondary = 1 }
+    [Flags]
+    public enum GattPermission { Read = 1, ReadEncrypted = 2, Write = 16, WriteEncrypted = 32 }
+
+    public class BluetoothGattCharacteristic : Java.Lang.Object
+    {
+        byte[] value;
+        public BluetoothGattCharacteristic(UUID uuid, GattProperty properties, GattPermission permissions) { Uuid = uuid; Properties = properties; }
+        public UUID Uuid { get; }
+        public BluetoothGattService Service { get; internal set; }
+        public GattProperty Properties { get; }
+        public GattWriteType WriteType { get; set; } = GattWriteType.Default;
+        public IList<BluetoothGattDescriptor> Descriptors { get; } = new List<BluetoothGattDescriptor>();
+        public bool AddDescriptor(BluetoothGattDescriptor descriptor) { descriptor.Characteristic = this; Descriptors.Add(descriptor); return true; }
+        public BluetoothGattDescriptor GetDescriptor(UUID uuid) => Descriptors.FirstOrDefault(d => d.Uuid.Equals(uuid));
+        public byte[] GetValue() => value;
+        public bool SetValue(byte[] value) { this.value = value; return true; }
+    }
+
+    public class BluetoothGattDescriptor : Java.Lang.Object
+    {
+        public static IList<byte> EnableNotificationValue => new byte[] { 1, 0 };
+        public static IList<byte> EnableIndicationValue => new byte[] { 2, 0 };
+        public static IList<byte> DisableNotificationValue => new byte[] { 0, 0 };
+        byte[] value;
+        public BluetoothGattDescriptor(UUID uuid, GattDescriptorPermission permissions) { Uuid = uuid; }
+        public UUID Uuid { get; }
+        public BluetoothGattCharacteristic Characteristic { get; internal set; }
+        public byte[] GetValue() => value;
+        public bool SetValue(byte[] value) { this.value = value; return true; }
+    }
+
+    [Flags]
+    public enum GattDescriptorPermission { Read = 1, Write = 16 }
+
+    /// <summary>An L2CAP socket: what is written to its output can be read back from its input.</summary>
+    public sealed class BluetoothSocket : Java.Lang.Object
+    {
+        readonly MemoryStream buffer = new MemoryStream();
+        public Stream InputStream => buffer;
+        public Stream OutputStream => buffer;
+        public bool IsConnected { get; private set; }
+        public void Connect() => IsConnected = true;
+        public void Close() { IsConnected = false; }
+    }
+
+    /// <summary>An L2CAP server socket: no remote device connects, so an accept waits until the socket is closed.</summary>
+    public sealed class BluetoothServerSocket : Java.Lang.Object
+    {
+        static int nextPsm = 0x80;
+        readonly TaskCompletionSource<BluetoothSocket> accepted = new TaskCompletionSource<BluetoothSocket>();
+        public int Psm { get; } = nextPsm++;
+        public Task<BluetoothSocket> AcceptAsync() => accepted.Task;
+        public BluetoothSocket Accept() => accepted.Task.GetAwaiter().GetResult();
+        public void Close() => accepted.TrySetException(new Java.IO.IOException("socket closed"));
+    }
+}
+
+namespace Android.Bluetooth.LE
+{
+    public enum ScanFailure { AlreadyStarted = 1, ApplicationRegistrationFailed = 2, InternalError = 3, FeatureUnsupported = 4 }
+    public enum ScanCallbackType { AllMatches = 1, FirstMatch = 2, MatchLost = 4 }
+    public enum ScanMode { Opportunistic = -1, LowPower = 0, Balanced = 1, LowLatency = 2 }
+
+    public sealed class BluetoothLeScanner : Java.Lang.Object
+    {
+        internal static readonly BluetoothLeScanner Instance = new BluetoothLeScanner();
+        readonly HashSet<ScanCallback> running = new HashSet<ScanCallback>();
+        /// <summary>The scans running now (no advertisement ever reaches them).</summary>
+        public int ActiveScans { get { lock (running) return running.Count; } }
+        public void StartScan(ScanCallback callback) { lock (running) running.Add(callback); }
+        public void StartScan(IList<ScanFilter> filters, ScanSettings settings, ScanCallback callback) { lock (running) running.Add(callback); }
+        public void StopScan(ScanCallback callback) { lock (running) running.Remove(callback); }
+        public void FlushPendingScanResults(ScanCallback callback) { }
+    }
+
+    public abstract class ScanCallback : Java.Lang.Object
+    {
+        protected ScanCallback() { }
+        protected ScanCallback(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        public virtual void OnBatchScanResults(IList<ScanResult> results) { }
+        public virtual void OnScanFailed(ScanFailure errorCode) { }
+        public virtual void OnScanResult(ScanCallbackType callbackType, ScanResult result) { }
+    }
+
+    public sealed class ScanRecord : Java.Lang.Object
+    {
+        readonly byte[] bytes;
+        internal ScanRecord(byte[] bytes, int flags) { this.bytes = bytes; AdvertiseFlags = flags; }
+        public int AdvertiseFlags { get; }
+        public string DeviceName => null;
+        public byte[] GetBytes() => bytes;
+    }
+
+    public sealed class ScanResult : Java.Lang.Object
+    {
+        public ScanResult(BluetoothDevice device, ScanRecord scanRecord, int rssi) { Device = device; ScanRecord = scanRecord; Rssi = rssi; }
+        public BluetoothDevice Device { get; }
+        public ScanRecord ScanRecord { get; }
+        public int Rssi { get; }
+        public bool IsLegacy => true;
+        public bool IsConnectable => true;
+        public override string ToString() => $"ScanResult{{device={Device}, scanRecord={ScanRecord}, rssi={Rssi}, eventType=27, primaryPhy=1}}";
+    }
+
+    public sealed class ScanFilter : Java.Lang.Object
+    {
+        public ParcelUuid ServiceDataUuid { get; private set; }
+        public ParcelUuid ServiceUuid { get; private set; }
+        public string DeviceAddress { get; private set; }
+
+        public sealed class Builder : Java.Lang.Object
+        {
+            readonly ScanFilter filter = new ScanFilter();
+            public Builder SetServiceData(ParcelUuid serviceDataUuid, byte[] serviceData) { filter.ServiceDataUuid = serviceDataUuid; return this; }
+            public Builder SetServiceUuid(ParcelUuid serviceUuid) { filter.ServiceUuid = serviceUuid; return this; }
+            public Builder SetDeviceAddress(string deviceAddress) { filter.DeviceAddress = deviceAddress; return this; }
+            public ScanFilter Build() => filter;
+        }
+    }
+
+    public sealed class ScanSettings : Java.Lang.Object
+    {
+        public bool Legacy { get; private set; } = true;
+        public ScanMode ScanMode { get; private set; } = ScanMode.LowPower;
+        public long ReportDelayMillis { get; private set; }
+
+        public sealed class Builder : Java.Lang.Object
+        {
+            readonly ScanSettings settings = new ScanSettings();
+            public Builder SetLegacy(bool legacy) { settings.Legacy = legacy; return this; }
+            public Builder SetScanMode(ScanMode scanMode) { settings.ScanMode = scanMode; return this; }
+            public Builder SetReportDelay(long reportDelayMillis) { settings.ReportDelayMillis = reportDelayMillis; return this; }
+            public ScanSettings Build() => settings;
+        }
+    }
+}
+
+namespace Android.OS
+{
+    public sealed class ParcelUuid : Java.Lang.Object, IParcelable
+    {
+        public ParcelUuid(UUID uuid) { Uuid = uuid; }
+        public UUID Uuid { get; }
+        public static ParcelUuid FromString(string uuid) => new ParcelUuid(UUID.FromString(uuid));
+        public override string ToString() => Uuid.ToString();
+        public override bool Equals(object obj) => obj is ParcelUuid p && p.Uuid.Equals(Uuid);
+        public override int GetHashCode() => Uuid.GetHashCode();
+    }
+}
