@@ -1,0 +1,134 @@
+// Stand-in for AndroidX: androidx.appcompat (AppCompatActivity, SearchView).
+using System;
+using System.Linq;
+using Android.Content;
+using Android.Runtime;
+using Android.Util;
+using Android.Views;
+using Android.Widget;
+
+namespace AndroidX.AppCompat.App
+{
+    [Register("androidx/appcompat/app/AppCompatActivity")]
+    public class AppCompatActivity : AndroidX.Fragment.App.FragmentActivity
+    {
+        public AppCompatActivity() { }
+        public AppCompatActivity(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public virtual bool OnSupportNavigateUp()
+        {
+            OnBackPressed();
+            return true;
+        }
+    }
+}
+
+namespace AndroidX.AppCompat.Widget
+{
+    /// <summary>A search field: a text box with a search icon and a clear button, found under their library ids.</summary>
+    [Register("androidx/appcompat/widget/SearchView")]
+    public class SearchView : LinearLayoutCompat
+    {
+        readonly EditText searchText;
+        readonly ImageView searchIcon;
+        readonly ImageView closeButton;
+        bool iconifiedByDefault = true;
+
+        public SearchView(Context context) : this(context, null) { }
+
+        public SearchView(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+            searchIcon = new ImageView(context) { Id = LibraryIds.Find("search_mag_icon") };
+            searchText = new EditText(context) { Id = LibraryIds.Find("search_src_text") };
+            closeButton = new ImageView(context) { Id = LibraryIds.Find("search_close_btn") };
+            AddView(searchIcon);
+            AddView(searchText);
+            AddView(closeButton);
+            searchText.TextChanged += (s, e) =>
+            {
+                var text = searchText.Text ?? "";
+                QueryTextChange?.Invoke(this, new QueryTextChangeEventArgs(true, text));
+            };
+            closeButton.Click += (s, e) => SetQuery("", false);
+        }
+
+        public SearchView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public string QueryHint
+        {
+            get => searchText?.Hint;
+            set { if (searchText != null) searchText.Hint = value; }
+        }
+
+        public string Query
+        {
+            get => searchText?.Text ?? "";
+            set => SetQuery(value, false);
+        }
+
+        public bool Iconified { get; set; } = true;
+
+        public void SetIconifiedByDefault(bool iconified)
+        {
+            iconifiedByDefault = iconified;
+            Iconified = iconified;
+        }
+
+        public bool IsIconfiedByDefault => iconifiedByDefault;
+
+        public void SetQuery(string query, bool submit)
+        {
+            if (searchText != null && searchText.Text != query)
+            {
+                searchText.Text = query;
+            }
+            if (submit)
+            {
+                QueryTextSubmit?.Invoke(this, new QueryTextSubmitEventArgs(true, query));
+            }
+        }
+
+        public event EventHandler<QueryTextChangeEventArgs> QueryTextChange;
+        public event EventHandler<QueryTextSubmitEventArgs> QueryTextSubmit;
+
+        public class QueryTextChangeEventArgs : EventArgs
+        {
+            public QueryTextChangeEventArgs(bool handled, string newText) { Handled = handled; NewText = newText; }
+            public bool Handled { get; set; }
+            public string NewText { get; }
+        }
+
+        public class QueryTextSubmitEventArgs : EventArgs
+        {
+            public QueryTextSubmitEventArgs(bool handled, string query) { Handled = handled; Query = query; }
+            public bool Handled { get; set; }
+            public string Query { get; }
+        }
+    }
+
+    [Register("androidx/appcompat/widget/LinearLayoutCompat")]
+    public class LinearLayoutCompat : LinearLayout
+    {
+        public LinearLayoutCompat(Context context) : base(context) { }
+        public LinearLayoutCompat(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public LinearLayoutCompat(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+    }
+
+    /// <summary>Finds the ids of the library's own views among the app's generated resource ids.</summary>
+    internal static class LibraryIds
+    {
+        public static int Find(string name)
+        {
+            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                var idType = assembly.GetType("_Microsoft.Android.Resource.Designer.ResourceConstant+Id", false);
+                var field = idType?.GetField(name);
+                if (field != null)
+                {
+                    return (int)field.GetValue(null);
+                }
+            }
+            return View.NoId;
+        }
+    }
+}

@@ -1,0 +1,569 @@
+// Stand-in for AndroidX: androidx.constraintlayout (ConstraintLayout and its LayoutParams, ConstraintSet, Guideline, helpers); constraints are kept on the children's LayoutParams.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.Content;
+using Android.Runtime;
+using Android.Util;
+using Android.Views;
+
+namespace AndroidX.ConstraintLayout.Widget
+{
+    [Register("androidx/constraintlayout/widget/ConstraintLayout")]
+    public class ConstraintLayout : ViewGroup
+    {
+        public ConstraintLayout(Context context) : base(context) { }
+        public ConstraintLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public ConstraintLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        protected ConstraintLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public int OptimizationLevel { get; set; }
+        public int MaxWidth { get; set; }
+        public int MaxHeight { get; set; }
+        public int MinWidth { get; set; }
+        public int MinHeight { get; set; }
+
+        public void SetConstraintSet(ConstraintSet set) => set?.ApplyTo(this);
+
+        protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() => new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);
+        public override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs) => new LayoutParams(Context, attrs);
+        protected override ViewGroup.LayoutParams GenerateLayoutParams(ViewGroup.LayoutParams p) => new LayoutParams(p);
+        protected override bool CheckLayoutParams(ViewGroup.LayoutParams p) => p is LayoutParams;
+
+        protected override void OnLayout(bool changed, int left, int top, int right, int bottom)
+        {
+        }
+
+        /// <summary>The constraints of one child.</summary>
+        [Register("androidx/constraintlayout/widget/ConstraintLayout$LayoutParams")]
+        public new class LayoutParams : ViewGroup.MarginLayoutParams
+        {
+            public const int ParentId = 0;
+            public const int Unset = -1;
+            public const int Horizontal = 0;
+            public const int Vertical = 1;
+            public const int Left = 1, Right = 2, Top = 3, Bottom = 4, Baseline = 5, Start = 6, End = 7;
+            public const int MatchConstraint = 0;
+            public const int MatchConstraintWrap = 1;
+            public const int MatchConstraintSpread = 0;
+            public const int MatchConstraintPercent = 2;
+            public const int ChainSpread = 0, ChainSpreadInside = 1, ChainPacked = 2;
+
+            public LayoutParams(int width, int height) : base(width, height) { }
+            public LayoutParams(Context c, IAttributeSet attrs) : base(c, attrs) { }
+            public LayoutParams(ViewGroup.LayoutParams source) : base(source)
+            {
+                if (source is LayoutParams other)
+                {
+                    other.CopyConstraintsTo(this);
+                }
+            }
+
+            public int LeftToLeft { get; set; } = Unset;
+            public int LeftToRight { get; set; } = Unset;
+            public int RightToLeft { get; set; } = Unset;
+            public int RightToRight { get; set; } = Unset;
+            public int TopToTop { get; set; } = Unset;
+            public int TopToBottom { get; set; } = Unset;
+            public int BottomToTop { get; set; } = Unset;
+            public int BottomToBottom { get; set; } = Unset;
+            public int BaselineToBaseline { get; set; } = Unset;
+            public int StartToStart { get; set; } = Unset;
+            public int StartToEnd { get; set; } = Unset;
+            public int EndToStart { get; set; } = Unset;
+            public int EndToEnd { get; set; } = Unset;
+            public int CircleConstraint { get; set; } = Unset;
+            public int CircleRadius { get; set; }
+            public float CircleAngle { get; set; }
+            public float HorizontalBias { get; set; } = 0.5f;
+            public float VerticalBias { get; set; } = 0.5f;
+            public string DimensionRatio { get; set; }
+            public float HorizontalWeight { get; set; } = Unset;
+            public float VerticalWeight { get; set; } = Unset;
+            public int HorizontalChainStyle { get; set; } = ChainSpread;
+            public int VerticalChainStyle { get; set; } = ChainSpread;
+            public int MatchConstraintDefaultWidth { get; set; } = MatchConstraintSpread;
+            public int MatchConstraintDefaultHeight { get; set; } = MatchConstraintSpread;
+            public float MatchConstraintPercentWidth { get; set; } = 1f;
+            public float MatchConstraintPercentHeight { get; set; } = 1f;
+            public int MatchConstraintMinWidth { get; set; }
+            public int MatchConstraintMinHeight { get; set; }
+            public int MatchConstraintMaxWidth { get; set; }
+            public int MatchConstraintMaxHeight { get; set; }
+            public bool ConstrainedWidth { get; set; }
+            public bool ConstrainedHeight { get; set; }
+            public int GuideBegin { get; set; } = Unset;
+            public int GuideEnd { get; set; } = Unset;
+            public float GuidePercent { get; set; } = Unset;
+            public int Orientation { get; set; } = Unset;
+            public int GoneLeftMargin { get; set; } = int.MinValue;
+            public int GoneTopMargin { get; set; } = int.MinValue;
+            public int GoneRightMargin { get; set; } = int.MinValue;
+            public int GoneBottomMargin { get; set; } = int.MinValue;
+            public int GoneStartMargin { get; set; } = int.MinValue;
+            public int GoneEndMargin { get; set; } = int.MinValue;
+
+            public void Validate() { }
+
+            internal void CopyConstraintsTo(LayoutParams to)
+            {
+                foreach (var property in typeof(LayoutParams).GetProperties())
+                {
+                    if (property.DeclaringType == typeof(LayoutParams) && property.CanWrite)
+                    {
+                        property.SetValue(to, property.GetValue(this));
+                    }
+                }
+            }
+        }
+    }
+
+    /// <summary>A set of constraints, read from a layout's children and written back to them.</summary>
+    [Register("androidx/constraintlayout/widget/ConstraintSet")]
+    public class ConstraintSet : Java.Lang.Object
+    {
+        public const int ParentId = 0;
+        public const int Unset = -1;
+        public const int Left = 1, Right = 2, Top = 3, Bottom = 4, Baseline = 5, Start = 6, End = 7;
+        public const int Horizontal = 0;
+        public const int Vertical = 1;
+        public const int MatchConstraint = 0;
+        public const int WrapContent = -2;
+        public const int MatchConstraintWrap = 1;
+        public const int MatchConstraintSpread = 0;
+        public const int MatchConstraintPercent = 2;
+        public const int ChainSpread = 0, ChainSpreadInside = 1, ChainPacked = 2;
+        public const int Visible = 0, Invisible = 4, Gone = 8;
+
+        sealed class Constraint
+        {
+            public ConstraintLayout.LayoutParams Layout = new ConstraintLayout.LayoutParams(WrapContent, WrapContent);
+            public float? TranslationZ;
+            public float? Elevation;
+            public float? Alpha;
+            public int? Visibility;
+        }
+
+        readonly Dictionary<int, Constraint> constraints = new Dictionary<int, Constraint>();
+
+        public int[] KnownIds => constraints.Keys.ToArray();
+
+        Constraint Get(int viewId)
+        {
+            if (!constraints.TryGetValue(viewId, out var constraint))
+            {
+                constraints[viewId] = constraint = new Constraint();
+            }
+            return constraint;
+        }
+
+        public void Clone(Context context, int constraintLayoutId)
+        {
+            var layout = (ConstraintLayout)LayoutInflater.From(context).Inflate(constraintLayoutId, null);
+            Clone(layout);
+        }
+
+        /// <summary>Copies the constraints of every child of the layout.</summary>
+        public void Clone(ConstraintLayout constraintLayout)
+        {
+            constraints.Clear();
+            for (var i = 0; i < constraintLayout.ChildCount; i++)
+            {
+                var view = constraintLayout.GetChildAt(i);
+                var id = view.Id;
+                if (id == View.NoId)
+                {
+                    throw new Java.Lang.RuntimeException("All children of ConstraintLayout must have ids to use ConstraintSet");
+                }
+                var constraint = Get(id);
+                var source = view.LayoutParameters;
+                var copy = source is ConstraintLayout.LayoutParams lp ? new ConstraintLayout.LayoutParams(lp) :
+                    source != null ? new ConstraintLayout.LayoutParams(source) : new ConstraintLayout.LayoutParams(WrapContent, WrapContent);
+                constraint.Layout = copy;
+                constraint.Visibility = (int)view.Visibility;
+                constraint.Alpha = view.Alpha;
+                constraint.Elevation = view.Elevation;
+                constraint.TranslationZ = view.TranslationZ;
+            }
+        }
+
+        public void Clone(ConstraintSet set)
+        {
+            constraints.Clear();
+            foreach (var pair in set.constraints)
+            {
+                constraints[pair.Key] = new Constraint
+                {
+                    Layout = new ConstraintLayout.LayoutParams(pair.Value.Layout),
+                    TranslationZ = pair.Value.TranslationZ,
+                    Elevation = pair.Value.Elevation,
+                    Alpha = pair.Value.Alpha,
+                    Visibility = pair.Value.Visibility,
+                };
+            }
+        }
+
+        /// <summary>Writes the constraints onto the layout's children that have them.</summary>
+        public void ApplyTo(ConstraintLayout constraintLayout)
+        {
+            for (var i = 0; i < constraintLayout.ChildCount; i++)
+            {
+                var view = constraintLayout.GetChildAt(i);
+                if (!constraints.TryGetValue(view.Id, out var constraint))
+                {
+                    continue;
+                }
+                view.LayoutParameters = new ConstraintLayout.LayoutParams(constraint.Layout);
+                if (constraint.Visibility.HasValue)
+                {
+                    view.Visibility = (ViewStates)constraint.Visibility.Value;
+                }
+                if (constraint.Alpha.HasValue)
+                {
+                    view.Alpha = constraint.Alpha.Value;
+                }
+                if (constraint.Elevation.HasValue)
+                {
+                    view.Elevation = constraint.Elevation.Value;
+                }
+                if (constraint.TranslationZ.HasValue)
+                {
+                    view.TranslationZ = constraint.TranslationZ.Value;
+                }
+            }
+            constraintLayout.RequestLayout();
+        }
+
+        public void Connect(int startId, int startSide, int endId, int endSide) => Connect(startId, startSide, endId, endSide, 0);
+
+        /// <summary>Ties one side of a view to a side of another view (or of the parent), with a margin.</summary>
+        public void Connect(int startId, int startSide, int endId, int endSide, int margin)
+        {
+            var lp = Get(startId).Layout;
+            switch (startSide)
+            {
+                case Left:
+                    if (endSide == Left) { lp.LeftToLeft = endId; lp.LeftToRight = Unset; }
+                    else if (endSide == Right) { lp.LeftToRight = endId; lp.LeftToLeft = Unset; }
+                    else throw BadSides(startSide, endSide);
+                    lp.LeftMargin = margin;
+                    break;
+                case Right:
+                    if (endSide == Left) { lp.RightToLeft = endId; lp.RightToRight = Unset; }
+                    else if (endSide == Right) { lp.RightToRight = endId; lp.RightToLeft = Unset; }
+                    else throw BadSides(startSide, endSide);
+                    lp.RightMargin = margin;
+                    break;
+                case Top:
+                    if (endSide == Top) { lp.TopToTop = endId; lp.TopToBottom = Unset; lp.BaselineToBaseline = Unset; }
+                    else if (endSide == Bottom) { lp.TopToBottom = endId; lp.TopToTop = Unset; lp.BaselineToBaseline = Unset; }
+                    else throw BadSides(startSide, endSide);
+                    lp.TopMargin = margin;
+                    break;
+                case Bottom:
+                    if (endSide == Bottom) { lp.BottomToBottom = endId; lp.BottomToTop = Unset; lp.BaselineToBaseline = Unset; }
+                    else if (endSide == Top) { lp.BottomToTop = endId; lp.BottomToBottom = Unset; lp.BaselineToBaseline = Unset; }
+                    else throw BadSides(startSide, endSide);
+                    lp.BottomMargin = margin;
+                    break;
+                case Baseline:
+                    if (endSide != Baseline) throw BadSides(startSide, endSide);
+                    lp.BaselineToBaseline = endId;
+                    lp.BottomToBottom = lp.BottomToTop = lp.TopToTop = lp.TopToBottom = Unset;
+                    break;
+                case Start:
+                    if (endSide == Start) { lp.StartToStart = endId; lp.StartToEnd = Unset; }
+                    else if (endSide == End) { lp.StartToEnd = endId; lp.StartToStart = Unset; }
+                    else throw BadSides(startSide, endSide);
+                    lp.MarginStart = margin;
+                    break;
+                case End:
+                    if (endSide == End) { lp.EndToEnd = endId; lp.EndToStart = Unset; }
+                    else if (endSide == Start) { lp.EndToStart = endId; lp.EndToEnd = Unset; }
+                    else throw BadSides(startSide, endSide);
+                    lp.MarginEnd = margin;
+                    break;
+                default:
+                    throw BadSides(startSide, endSide);
+            }
+        }
+
+        static Java.Lang.IllegalArgumentException BadSides(int startSide, int endSide) =>
+            new Java.Lang.IllegalArgumentException("Cannot connect side " + startSide + " to side " + endSide);
+
+        public void Clear(int viewId) => constraints.Remove(viewId);
+
+        public void Clear(int viewId, int anchor)
+        {
+            if (!constraints.TryGetValue(viewId, out var constraint))
+            {
+                return;
+            }
+            var lp = constraint.Layout;
+            switch (anchor)
+            {
+                case Left: lp.LeftToLeft = lp.LeftToRight = Unset; lp.LeftMargin = 0; break;
+                case Right: lp.RightToLeft = lp.RightToRight = Unset; lp.RightMargin = 0; break;
+                case Top: lp.TopToTop = lp.TopToBottom = Unset; lp.TopMargin = 0; break;
+                case Bottom: lp.BottomToTop = lp.BottomToBottom = Unset; lp.BottomMargin = 0; break;
+                case Baseline: lp.BaselineToBaseline = Unset; break;
+                case Start: lp.StartToStart = lp.StartToEnd = Unset; lp.MarginStart = 0; break;
+                case End: lp.EndToStart = lp.EndToEnd = Unset; lp.MarginEnd = 0; break;
+                default: throw new Java.Lang.IllegalArgumentException("unknown constraint");
+            }
+        }
+
+        public void ConstrainWidth(int viewId, int width) => Get(viewId).Layout.Width = width;
+        public void ConstrainHeight(int viewId, int height) => Get(viewId).Layout.Height = height;
+        public void ConstrainMinWidth(int viewId, int width) => Get(viewId).Layout.MatchConstraintMinWidth = width;
+        public void ConstrainMinHeight(int viewId, int height) => Get(viewId).Layout.MatchConstraintMinHeight = height;
+        public void ConstrainMaxWidth(int viewId, int width) => Get(viewId).Layout.MatchConstraintMaxWidth = width;
+        public void ConstrainMaxHeight(int viewId, int height) => Get(viewId).Layout.MatchConstraintMaxHeight = height;
+        public void ConstrainDefaultWidth(int viewId, int width) => Get(viewId).Layout.MatchConstraintDefaultWidth = width;
+        public void ConstrainDefaultHeight(int viewId, int height) => Get(viewId).Layout.MatchConstraintDefaultHeight = height;
+        public void ConstrainedWidth(int viewId, bool constrained) => Get(viewId).Layout.ConstrainedWidth = constrained;
+        public void ConstrainedHeight(int viewId, bool constrained) => Get(viewId).Layout.ConstrainedHeight = constrained;
+
+        public void ConstrainPercentWidth(int viewId, float percent)
+        {
+            var lp = Get(viewId).Layout;
+            lp.MatchConstraintPercentWidth = percent;
+            lp.MatchConstraintDefaultWidth = MatchConstraintPercent;
+        }
+
+        public void ConstrainPercentHeight(int viewId, float percent)
+        {
+            var lp = Get(viewId).Layout;
+            lp.MatchConstraintPercentHeight = percent;
+            lp.MatchConstraintDefaultHeight = MatchConstraintPercent;
+        }
+
+        public void SetHorizontalBias(int viewId, float bias) => Get(viewId).Layout.HorizontalBias = bias;
+        public void SetVerticalBias(int viewId, float bias) => Get(viewId).Layout.VerticalBias = bias;
+        public void SetDimensionRatio(int viewId, string ratio) => Get(viewId).Layout.DimensionRatio = ratio;
+        public void SetHorizontalWeight(int viewId, float weight) => Get(viewId).Layout.HorizontalWeight = weight;
+        public void SetVerticalWeight(int viewId, float weight) => Get(viewId).Layout.VerticalWeight = weight;
+        public void SetHorizontalChainStyle(int viewId, int chainStyle) => Get(viewId).Layout.HorizontalChainStyle = chainStyle;
+        public void SetVerticalChainStyle(int viewId, int chainStyle) => Get(viewId).Layout.VerticalChainStyle = chainStyle;
+        public void SetTranslationZ(int viewId, float translationZ) => Get(viewId).TranslationZ = translationZ;
+        public void SetElevation(int viewId, float elevation) => Get(viewId).Elevation = elevation;
+        public void SetAlpha(int viewId, float alpha) => Get(viewId).Alpha = alpha;
+        public void SetVisibility(int viewId, int visibility) => Get(viewId).Visibility = visibility;
+
+        public void SetMargin(int viewId, int anchor, int value)
+        {
+            var lp = Get(viewId).Layout;
+            switch (anchor)
+            {
+                case Left: lp.LeftMargin = value; break;
+                case Right: lp.RightMargin = value; break;
+                case Top: lp.TopMargin = value; break;
+                case Bottom: lp.BottomMargin = value; break;
+                case Start: lp.MarginStart = value; break;
+                case End: lp.MarginEnd = value; break;
+            }
+        }
+
+        public void Create(int guidelineId, int orientation)
+        {
+            var lp = Get(guidelineId).Layout;
+            lp.Orientation = orientation;
+        }
+
+        public void SetGuidelinePercent(int guidelineId, float ratio)
+        {
+            var lp = Get(guidelineId).Layout;
+            lp.GuidePercent = ratio;
+            lp.GuideBegin = Unset;
+            lp.GuideEnd = Unset;
+        }
+
+        public void SetGuidelineBegin(int guidelineId, int margin)
+        {
+            var lp = Get(guidelineId).Layout;
+            lp.GuideBegin = margin;
+            lp.GuideEnd = Unset;
+            lp.GuidePercent = Unset;
+        }
+
+        public void SetGuidelineEnd(int guidelineId, int margin)
+        {
+            var lp = Get(guidelineId).Layout;
+            lp.GuideEnd = margin;
+            lp.GuideBegin = Unset;
+            lp.GuidePercent = Unset;
+        }
+
+        public ConstraintLayout.LayoutParams GetParameters(int viewId) => Get(viewId).Layout;
+    }
+
+    /// <summary>An invisible line that other views are constrained to.</summary>
+    [Register("androidx/constraintlayout/widget/Guideline")]
+    public class Guideline : View
+    {
+        public Guideline(Context context) : base(context) { Visibility = ViewStates.Gone; }
+        public Guideline(Context context, IAttributeSet attrs) : base(context, attrs) { Visibility = ViewStates.Gone; }
+        protected Guideline(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        ConstraintLayout.LayoutParams Params
+        {
+            get
+            {
+                if (LayoutParameters is ConstraintLayout.LayoutParams lp)
+                {
+                    return lp;
+                }
+                var created = LayoutParameters != null ? new ConstraintLayout.LayoutParams(LayoutParameters) : new ConstraintLayout.LayoutParams(0, 0);
+                LayoutParameters = created;
+                return created;
+            }
+        }
+
+        public void SetGuidelinePercent(float ratio)
+        {
+            var lp = Params;
+            lp.GuidePercent = ratio;
+            lp.GuideBegin = ConstraintLayout.LayoutParams.Unset;
+            lp.GuideEnd = ConstraintLayout.LayoutParams.Unset;
+            LayoutParameters = lp;
+        }
+
+        public void SetGuidelineBegin(int margin)
+        {
+            var lp = Params;
+            lp.GuideBegin = margin;
+            lp.GuidePercent = ConstraintLayout.LayoutParams.Unset;
+            LayoutParameters = lp;
+        }
+
+        public void SetGuidelineEnd(int margin)
+        {
+            var lp = Params;
+            lp.GuideEnd = margin;
+            lp.GuidePercent = ConstraintLayout.LayoutParams.Unset;
+            LayoutParameters = lp;
+        }
+    }
+
+    /// <summary>Base of the helpers that refer to other views by id.</summary>
+    [Register("androidx/constraintlayout/widget/ConstraintHelper")]
+    public abstract class ConstraintHelper : View
+    {
+        int[] referencedIds = Array.Empty<int>();
+
+        protected ConstraintHelper(Context context) : base(context) { }
+        protected ConstraintHelper(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        protected ConstraintHelper(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public int[] GetReferencedIds() => referencedIds.ToArray();
+        public void SetReferencedIds(int[] ids) { referencedIds = ids?.ToArray() ?? Array.Empty<int>(); }
+        public void AddView(View view)
+        {
+            if (view != null && !referencedIds.Contains(view.Id))
+            {
+                referencedIds = referencedIds.Append(view.Id).ToArray();
+            }
+        }
+
+        public int RemoveView(View view)
+        {
+            var index = Array.IndexOf(referencedIds, view?.Id ?? View.NoId);
+            if (index >= 0)
+            {
+                referencedIds = referencedIds.Where((_, i) => i != index).ToArray();
+            }
+            return index;
+        }
+
+        protected IEnumerable<View> ReferencedViews()
+        {
+            var parent = Parent as ViewGroup;
+            return parent == null ? Enumerable.Empty<View>() : referencedIds.Select(id => parent.FindViewById(id)).Where(v => v != null);
+        }
+    }
+
+    /// <summary>Shows or hides the views it refers to together.</summary>
+    [Register("androidx/constraintlayout/widget/Group")]
+    public class Group : ConstraintHelper
+    {
+        public Group(Context context) : base(context) { }
+        public Group(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        protected Group(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public void UpdatePreLayout(ConstraintLayout container)
+        {
+            foreach (var view in ReferencedViews())
+            {
+                view.Visibility = Visibility;
+            }
+        }
+    }
+
+    [Register("androidx/constraintlayout/widget/Barrier")]
+    public class Barrier : ConstraintHelper
+    {
+        public const int Left = 0, Top = 2, Right = 1, Bottom = 3, Start = 5, End = 6;
+
+        public Barrier(Context context) : base(context) { }
+        public Barrier(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        protected Barrier(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public int Type { get; set; }
+        public int Margin { get; set; }
+        public bool AllowsGoneWidget { get; set; } = true;
+    }
+
+    /// <summary>Takes the place of the view whose id it holds.</summary>
+    [Register("androidx/constraintlayout/widget/Placeholder")]
+    public class Placeholder : View
+    {
+        public Placeholder(Context context) : base(context) { }
+        public Placeholder(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        protected Placeholder(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public View Content { get; private set; }
+        public int EmptyVisibility { get; set; } = (int)ViewStates.Invisible;
+
+        public void SetContentId(int id)
+        {
+            Content = id == View.NoId ? null : (Parent as ViewGroup)?.FindViewById(id);
+        }
+    }
+}
+
+namespace AndroidX.ConstraintLayout.Helper.Widget
+{
+    /// <summary>Lays the views it refers to out in a row or column that wraps.</summary>
+    [Register("androidx/constraintlayout/helper/widget/Flow")]
+    public class Flow : AndroidX.ConstraintLayout.Widget.ConstraintHelper
+    {
+        public const int Horizontal = 0, Vertical = 1;
+        public const int WrapNone = 0, WrapChain = 1, WrapAligned = 2;
+        public const int ChainSpread = 0, ChainSpreadInside = 1, ChainPacked = 2;
+
+        public Flow(Context context) : base(context) { }
+        public Flow(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        protected Flow(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public int Orientation { get; private set; }
+        public int WrapMode { get; private set; }
+        public int HorizontalGap { get; private set; }
+        public int VerticalGap { get; private set; }
+        public int HorizontalStyle { get; private set; }
+        public int VerticalStyle { get; private set; }
+        public int MaxElementsWrap { get; private set; }
+
+        public void SetOrientation(int orientation) { Orientation = orientation; }
+        public void SetWrapMode(int mode) { WrapMode = mode; }
+        public void SetHorizontalGap(int gap) { HorizontalGap = gap; }
+        public void SetVerticalGap(int gap) { VerticalGap = gap; }
+        public void SetHorizontalStyle(int style) { HorizontalStyle = style; }
+        public void SetVerticalStyle(int style) { VerticalStyle = style; }
+        public void SetMaxElementsWrap(int max) { MaxElementsWrap = max; }
+        public void SetHorizontalBias(float bias) { }
+        public void SetVerticalBias(float bias) { }
+        public void SetHorizontalAlign(int align) { }
+        public void SetVerticalAlign(int align) { }
+        public void SetPadding(int padding) { }
+    }
+}

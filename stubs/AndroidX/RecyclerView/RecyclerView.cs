@@ -1,0 +1,483 @@
+// Stand-in for AndroidX: androidx.recyclerview.widget.RecyclerView (adapter items created and bound into view holders, shown as children).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Android.Content;
+using Android.Graphics;
+using Android.OS;
+using Android.Runtime;
+using Android.Util;
+using Android.Views;
+
+namespace AndroidX.RecyclerView.Widget
+{
+    [Register("androidx/recyclerview/widget/RecyclerView")]
+    public partial class RecyclerView : ViewGroup
+    {
+        public const int NoPosition = -1;
+        public const long NoId = -1;
+        public const int InvalidType = -1;
+        public const int Horizontal = 0;
+        public const int Vertical = 1;
+        public const int ScrollStateIdle = 0;
+        public const int ScrollStateDragging = 1;
+        public const int ScrollStateSettling = 2;
+        public const int TouchSlopDefault = 0;
+        public const int TouchSlopPaging = 1;
+
+        Adapter adapter;
+        LayoutManager layoutManager;
+        ItemAnimator itemAnimator;
+        readonly List<ViewHolder> holders = new List<ViewHolder>();
+        readonly Dictionary<int, Stack<ViewHolder>> pool = new Dictionary<int, Stack<ViewHolder>>();
+        readonly List<ItemDecoration> decorations = new List<ItemDecoration>();
+        readonly List<OnScrollListener> scrollListeners = new List<OnScrollListener>();
+        readonly RecyclerObserver observer;
+        readonly State state = new State();
+        readonly Recycler recycler;
+
+        public RecyclerView(Context context) : this(context, null) { }
+        public RecyclerView(Context context, IAttributeSet attrs) : this(context, attrs, 0) { }
+
+        public RecyclerView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr)
+        {
+            observer = new RecyclerObserver(this);
+            recycler = new Recycler(this);
+            itemAnimator = new DefaultItemAnimator();
+        }
+
+        public RecyclerView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
+        {
+            observer = new RecyclerObserver(this);
+            recycler = new Recycler(this);
+        }
+
+        public int ScrollState { get; private set; }
+        public bool HasFixedSize { get; private set; }
+        public int ItemDecorationCount => decorations.Count;
+        public bool IsComputingLayout => false;
+        public bool IsAnimating => false;
+        public bool IsLayoutFrozen { get; private set; }
+        public virtual bool NestedScrollingEnabled { get; set; } = true;
+        public bool PreserveFocusAfterLayout { get; set; } = true;
+
+        /// <summary>The first shown position, moved by the scroll calls.</summary>
+        internal int FirstPosition { get; private set; }
+
+        public virtual Adapter GetAdapter() => adapter;
+
+        public virtual void SetAdapter(Adapter newAdapter)
+        {
+            if (adapter == newAdapter)
+            {
+                return;
+            }
+            var old = adapter;
+            if (old != null)
+            {
+                old.UnregisterAdapterDataObserver(observer);
+                RemoveAllHolders();
+                pool.Clear();
+                old.OnDetachedFromRecyclerView(this);
+            }
+            adapter = newAdapter;
+            FirstPosition = 0;
+            if (adapter != null)
+            {
+                adapter.RegisterAdapterDataObserver(observer);
+                adapter.OnAttachedToRecyclerView(this);
+            }
+            Populate();
+        }
+
+        public virtual void SwapAdapter(Adapter newAdapter, bool removeAndRecycleExistingViews) => SetAdapter(newAdapter);
+
+        public virtual LayoutManager GetLayoutManager() => layoutManager;
+
+        public virtual void SetLayoutManager(LayoutManager layout)
+        {
+            if (layoutManager == layout)
+            {
+                return;
+            }
+            if (layoutManager != null)
+            {
+                RemoveAllHolders();
+                layoutManager.RecyclerView = null;
+            }
+            layoutManager = layout;
+            if (layoutManager != null)
+            {
+                if (layoutManager.RecyclerView != null)
+                {
+                    throw new Java.Lang.IllegalArgumentException("LayoutManager " + layoutManager + " is already attached to a RecyclerView");
+                }
+                layoutManager.RecyclerView = this;
+            }
+            Populate();
+        }
+
+        public virtual ItemAnimator GetItemAnimator() => itemAnimator;
+        public virtual void SetItemAnimator(ItemAnimator animator) { itemAnimator = animator; }
+        public virtual void SetHasFixedSize(bool hasFixedSize) { HasFixedSize = hasFixedSize; }
+        public virtual void SetItemViewCacheSize(int size) { }
+        public virtual void SetRecycledViewPool(RecycledViewPool pool) { }
+        public virtual void SuppressLayout(bool suppress) { IsLayoutFrozen = suppress; }
+
+        public virtual void AddItemDecoration(ItemDecoration decor) => decorations.Add(decor);
+        public virtual void AddItemDecoration(ItemDecoration decor, int index) => decorations.Insert(index < 0 ? decorations.Count : index, decor);
+        public virtual void RemoveItemDecoration(ItemDecoration decor) => decorations.Remove(decor);
+        public virtual void RemoveItemDecorationAt(int index) => decorations.RemoveAt(index);
+        public virtual ItemDecoration GetItemDecorationAt(int index) => decorations[index];
+        public virtual void InvalidateItemDecorations() => Invalidate();
+
+        public virtual void AddOnScrollListener(OnScrollListener listener) => scrollListeners.Add(listener);
+        public virtual void RemoveOnScrollListener(OnScrollListener listener) => scrollListeners.Remove(listener);
+        public virtual void ClearOnScrollListeners() => scrollListeners.Clear();
+
+        public event EventHandler<ScrollStateChangedEventArgs> ScrollStateChanged;
+        public event EventHandler<ScrollEventArgs> Scroll;
+
+        public class ScrollStateChangedEventArgs : EventArgs
+        {
+            public ScrollStateChangedEventArgs(int newState) { NewState = newState; }
+            public int NewState { get; }
+        }
+
+        public class ScrollEventArgs : EventArgs
+        {
+            public ScrollEventArgs(int dx, int dy) { Dx = dx; Dy = dy; }
+            public int Dx { get; }
+            public int Dy { get; }
+        }
+
+        public virtual void OnScrollStateChanged(int state) { }
+        public virtual void OnScrolled(int dx, int dy) { }
+
+        internal void SetScrollState(int newState)
+        {
+            if (ScrollState == newState)
+            {
+                return;
+            }
+            ScrollState = newState;
+            layoutManager?.OnScrollStateChanged(newState);
+            OnScrollStateChanged(newState);
+            foreach (var listener in scrollListeners.ToList())
+            {
+                listener.OnScrollStateChanged(this, newState);
+            }
+            ScrollStateChanged?.Invoke(this, new ScrollStateChangedEventArgs(newState));
+        }
+
+        void DispatchScrolled(int dx, int dy)
+        {
+            OnScrolled(dx, dy);
+            foreach (var listener in scrollListeners.ToList())
+            {
+                listener.OnScrolled(this, dx, dy);
+            }
+            Scroll?.Invoke(this, new ScrollEventArgs(dx, dy));
+        }
+
+        public virtual void ScrollToPosition(int position)
+        {
+            if (layoutManager == null)
+            {
+                return;
+            }
+            layoutManager.ScrollToPosition(position);
+        }
+
+        internal void JumpTo(int position)
+        {
+            var count = adapter?.ItemCount ?? 0;
+            var target = Math.Max(0, Math.Min(position, count - 1));
+            if (target == FirstPosition)
+            {
+                return;
+            }
+            var delta = target - FirstPosition;
+            FirstPosition = target;
+            var vertical = layoutManager?.CanScrollVertically() ?? true;
+            DispatchScrolled(vertical ? 0 : delta, vertical ? delta : 0);
+        }
+
+        public virtual void SmoothScrollToPosition(int position)
+        {
+            if (layoutManager == null || IsLayoutFrozen)
+            {
+                return;
+            }
+            layoutManager.SmoothScrollToPosition(this, state, position);
+        }
+
+        public virtual void SmoothScrollBy(int dx, int dy)
+        {
+            if (dx == 0 && dy == 0)
+            {
+                return;
+            }
+            SetScrollState(ScrollStateSettling);
+            new Handler(Looper.MainLooper).Post(() =>
+            {
+                DispatchScrolled(dx, dy);
+                SetScrollState(ScrollStateIdle);
+            });
+        }
+
+        public new void ScrollBy(int x, int y)
+        {
+            if (x != 0 || y != 0)
+            {
+                DispatchScrolled(x, y);
+            }
+        }
+
+        public virtual bool Fling(int velocityX, int velocityY)
+        {
+            if (layoutManager == null || IsLayoutFrozen)
+            {
+                return false;
+            }
+            var canH = layoutManager.CanScrollHorizontally();
+            var canV = layoutManager.CanScrollVertically();
+            if ((!canH || velocityX == 0) && (!canV || velocityY == 0))
+            {
+                return false;
+            }
+            SetScrollState(ScrollStateSettling);
+            new Handler(Looper.MainLooper).Post(() => SetScrollState(ScrollStateIdle));
+            return true;
+        }
+
+        public virtual void StopScroll()
+        {
+            layoutManager?.StopSmoothScroller();
+            SetScrollState(ScrollStateIdle);
+        }
+
+        public ViewHolder GetChildViewHolder(View child) => child == null ? null : holders.FirstOrDefault(h => h.ItemView == child);
+        public ViewHolder FindContainingViewHolder(View view)
+        {
+            while (view != null)
+            {
+                var holder = GetChildViewHolder(view);
+                if (holder != null)
+                {
+                    return holder;
+                }
+                view = view.Parent as View;
+            }
+            return null;
+        }
+
+        public int GetChildAdapterPosition(View child) => GetChildViewHolder(child)?.AdapterPosition ?? NoPosition;
+        public int GetChildLayoutPosition(View child) => GetChildViewHolder(child)?.LayoutPosition ?? NoPosition;
+        public long GetChildItemId(View child) => GetChildViewHolder(child)?.ItemId ?? NoId;
+        public ViewHolder FindViewHolderForAdapterPosition(int position) => holders.FirstOrDefault(h => h.Position == position);
+        public ViewHolder FindViewHolderForLayoutPosition(int position) => FindViewHolderForAdapterPosition(position);
+        public ViewHolder FindViewHolderForItemId(long id) => holders.FirstOrDefault(h => h.ItemId == id);
+        public View FindChildViewUnder(float x, float y) => null;
+
+        internal IReadOnlyList<ViewHolder> Holders => holders;
+        internal State CurrentState => state;
+
+        // The items: one holder per adapter position, each bound and added as a child.
+        internal void Populate()
+        {
+            if (adapter == null || layoutManager == null)
+            {
+                return;
+            }
+            var count = adapter.ItemCount;
+            state.ItemCount = count;
+            for (var position = 0; position < count; position++)
+            {
+                var type = adapter.GetItemViewType(position);
+                if (position < holders.Count)
+                {
+                    var holder = holders[position];
+                    if (holder.ItemViewType != type)
+                    {
+                        RemoveHolderAt(position);
+                        InsertHolder(position, type);
+                    }
+                    else
+                    {
+                        Bind(holder, position);
+                    }
+                }
+                else
+                {
+                    InsertHolder(position, type);
+                }
+            }
+            while (holders.Count > count)
+            {
+                RemoveHolderAt(holders.Count - 1);
+            }
+            if (FirstPosition >= count)
+            {
+                FirstPosition = Math.Max(0, count - 1);
+            }
+            layoutManager.OnLayoutCompleted(state);
+        }
+
+        void InsertHolder(int position, int type)
+        {
+            ViewHolder holder = null;
+            if (pool.TryGetValue(type, out var stack) && stack.Count > 0)
+            {
+                holder = stack.Pop();
+            }
+            holder ??= adapter.CreateViewHolder(this, type);
+            holder.Owner = this;
+            holders.Insert(position, holder);
+            Renumber(position);
+            Bind(holder, position);
+            if (holder.ItemView.LayoutParameters == null || !(holder.ItemView.LayoutParameters is LayoutParams))
+            {
+                holder.ItemView.LayoutParameters = layoutManager.GenerateDefaultLayoutParams() ?? new LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
+            }
+            AddView(holder.ItemView, position);
+            adapter.OnViewAttachedToWindow(holder);
+        }
+
+        void Bind(ViewHolder holder, int position, IList<Java.Lang.Object> payloads = null)
+        {
+            holder.Position = position;
+            holder.ItemViewType = adapter.GetItemViewType(position);
+            holder.ItemId = adapter.HasStableIds ? adapter.GetItemId(position) : NoId;
+            if (holder.ItemView.LayoutParameters is LayoutParams lp)
+            {
+                lp.Holder = holder;
+            }
+            adapter.BindViewHolder(holder, position, payloads);
+        }
+
+        void RemoveHolderAt(int index)
+        {
+            var holder = holders[index];
+            holders.RemoveAt(index);
+            RemoveView(holder.ItemView);
+            adapter?.OnViewDetachedFromWindow(holder);
+            holder.Position = NoPosition;
+            if (holder.IsRecyclable)
+            {
+                adapter?.OnViewRecycled(holder);
+                if (!pool.TryGetValue(holder.ItemViewType, out var stack))
+                {
+                    pool[holder.ItemViewType] = stack = new Stack<ViewHolder>();
+                }
+                stack.Push(holder);
+            }
+            Renumber(index);
+        }
+
+        void RemoveAllHolders()
+        {
+            while (holders.Count > 0)
+            {
+                RemoveHolderAt(holders.Count - 1);
+            }
+        }
+
+        void Renumber(int from)
+        {
+            for (var i = from; i < holders.Count; i++)
+            {
+                holders[i].Position = i;
+            }
+        }
+
+        void ItemsChanged(int start, int count, Java.Lang.Object payload)
+        {
+            if (adapter == null || layoutManager == null)
+            {
+                return;
+            }
+            var payloads = payload == null ? new List<Java.Lang.Object>() : new List<Java.Lang.Object> { payload };
+            for (var i = start; i < start + count && i < holders.Count; i++)
+            {
+                if (holders[i].ItemViewType != adapter.GetItemViewType(i))
+                {
+                    RemoveHolderAt(i);
+                    InsertHolder(i, adapter.GetItemViewType(i));
+                }
+                else
+                {
+                    Bind(holders[i], i, payloads);
+                }
+            }
+        }
+
+        void ItemsInserted(int start, int count)
+        {
+            if (adapter == null || layoutManager == null)
+            {
+                return;
+            }
+            if (start > holders.Count)
+            {
+                Populate();
+                return;
+            }
+            for (var i = 0; i < count; i++)
+            {
+                InsertHolder(start + i, adapter.GetItemViewType(start + i));
+            }
+            state.ItemCount = adapter.ItemCount;
+        }
+
+        void ItemsRemoved(int start, int count)
+        {
+            if (adapter == null || layoutManager == null)
+            {
+                return;
+            }
+            for (var i = 0; i < count && start < holders.Count; i++)
+            {
+                RemoveHolderAt(start);
+            }
+            state.ItemCount = adapter.ItemCount;
+        }
+
+        void ItemMoved(int from, int to)
+        {
+            if (adapter == null || layoutManager == null || from >= holders.Count || to >= holders.Count)
+            {
+                Populate();
+                return;
+            }
+            var holder = holders[from];
+            holders.RemoveAt(from);
+            holders.Insert(to, holder);
+            RemoveView(holder.ItemView);
+            AddView(holder.ItemView, to);
+            Renumber(Math.Min(from, to));
+        }
+
+        protected override void OnLayout(bool changed, int l, int t, int r, int b)
+        {
+        }
+
+        sealed class RecyclerObserver : AdapterDataObserver
+        {
+            readonly RecyclerView owner;
+            public RecyclerObserver(RecyclerView owner) { this.owner = owner; }
+            public override void OnChanged() => owner.Populate();
+            public override void OnItemRangeChanged(int positionStart, int itemCount) => owner.ItemsChanged(positionStart, itemCount, null);
+            public override void OnItemRangeChanged(int positionStart, int itemCount, Java.Lang.Object payload) => owner.ItemsChanged(positionStart, itemCount, payload);
+            public override void OnItemRangeInserted(int positionStart, int itemCount) => owner.ItemsInserted(positionStart, itemCount);
+            public override void OnItemRangeRemoved(int positionStart, int itemCount) => owner.ItemsRemoved(positionStart, itemCount);
+            public override void OnItemRangeMoved(int fromPosition, int toPosition, int itemCount)
+            {
+                for (var i = 0; i < itemCount; i++)
+                {
+                    owner.ItemMoved(fromPosition + i, toPosition + i);
+                }
+            }
+        }
+    }
+}
