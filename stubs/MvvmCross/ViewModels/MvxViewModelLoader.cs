@@ -1,0 +1,123 @@
+// Stand-in for MvvmCross: builds view models through IoC and runs their start of life.
+using System;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using MvvmCross.IoC;
+using MvvmCross.Navigation.EventArguments;
+
+namespace MvvmCross.ViewModels
+{
+    public interface IMvxViewModelLoader
+    {
+        IMvxViewModel LoadViewModel(MvxViewModelRequest request, IMvxBundle savedState, IMvxNavigateEventArgs navigationArgs = null);
+
+        IMvxViewModel LoadViewModel<TParameter>(MvxViewModelRequest request, TParameter param, IMvxBundle savedState, IMvxNavigateEventArgs navigationArgs = null);
+
+        IMvxViewModel ReloadViewModel(IMvxViewModel viewModel, MvxViewModelRequest request, IMvxBundle savedState, IMvxNavigateEventArgs navigationArgs = null);
+    }
+
+    /// <summary>
+    /// The lifecycle run on a new view model, in this order: Init(parameter bundle),
+    /// ReloadState(saved state, when there is one), Start(), Prepare() or Prepare(parameter),
+    /// then Initialize() is started and kept in InitializeTask.
+    /// </summary>
+    public class MvxViewModelLoader : IMvxViewModelLoader
+    {
+        private readonly IMvxIoCProvider _iocProvider;
+
+        public MvxViewModelLoader(IMvxIoCProvider iocProvider = null)
+        {
+            _iocProvider = iocProvider;
+        }
+
+        private IMvxIoCProvider IoC => _iocProvider ?? Mvx.IoCProvider;
+
+        public IMvxViewModel LoadViewModel(MvxViewModelRequest request, IMvxBundle savedState, IMvxNavigateEventArgs navigationArgs = null)
+        {
+            var viewModel = Build(request);
+            RunViewModelLifecycle(viewModel, request, savedState, vm => vm.Prepare());
+            return viewModel;
+        }
+
+        public IMvxViewModel LoadViewModel<TParameter>(MvxViewModelRequest request, TParameter param, IMvxBundle savedState, IMvxNavigateEventArgs navigationArgs = null)
+        {
+            var viewModel = Build(request);
+            RunViewModelLifecycle(viewModel, request, savedState, vm => Prepare(vm, param));
+            return viewModel;
+        }
+
+        public IMvxViewModel ReloadViewModel(IMvxViewModel viewModel, MvxViewModelRequest request, IMvxBundle savedState, IMvxNavigateEventArgs navigationArgs = null)
+        {
+            RunViewModelLifecycle(viewModel, request, savedState, vm => vm.Prepare());
+            return viewModel;
+        }
+
+        private IMvxViewModel Build(MvxViewModelRequest request)
+        {
+            if (request is MvxViewModelInstanceRequest instanceRequest && instanceRequest.ViewModelInstance != null)
+                return instanceRequest.ViewModelInstance;
+            if (request?.ViewModelType == null)
+                throw new ArgumentException("The request names no view model type");
+            if (request.ViewModelType == typeof(MvxNullViewModel))
+                return new MvxNullViewModel();
+            var viewModel = IoC.IoCConstruct(request.ViewModelType) as IMvxViewModel;
+            if (viewModel == null)
+                throw new InvalidOperationException($"{request.ViewModelType.FullName} is not a view model");
+            return viewModel;
+        }
+
+        private static void RunViewModelLifecycle(IMvxViewModel viewModel, MvxViewModelRequest request, IMvxBundle savedState, Action<IMvxViewModel> prepare)
+        {
+            viewModel.Init(new MvxBundle(request?.ParameterValues));
+            if (savedState != null)
+                viewModel.ReloadState(savedState);
+            viewModel.Start();
+            prepare(viewModel);
+            viewModel.InitializeTask = StartInitialize(viewModel);
+        }
+
+        private static Task StartInitialize(IMvxViewModel viewModel)
+        {
+            try
+            {
+                return viewModel.Initialize() ?? Task.CompletedTask;
+            }
+            catch (Exception exception)
+            {
+                return Task.FromException(exception);
+            }
+        }
+
+        /// <summary>
+        /// Hands the parameter to Prepare(TParameter) of the IMvxViewModel&lt;T&gt; the view model
+        /// implements whose T accepts it; without such an interface Prepare() runs.
+        /// </summary>
+        internal static void Prepare<TParameter>(IMvxViewModel viewModel, TParameter param)
+        {
+            if (viewModel is IMvxViewModel<TParameter> typed)
+            {
+                typed.Prepare(param);
+                return;
+            }
+            var parameterType = param?.GetType() ?? typeof(TParameter);
+            var target = viewModel.GetType().GetInterfaces()
+                .Where(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IMvxViewModel<>))
+                .FirstOrDefault(i => i.GetGenericArguments()[0].IsAssignableFrom(parameterType)
+                                     || (param == null && !i.GetGenericArguments()[0].IsValueType));
+            if (target == null)
+            {
+                viewModel.Prepare();
+                return;
+            }
+            try
+            {
+                target.GetMethod(nameof(IMvxViewModel<object>.Prepare)).Invoke(viewModel, new object[] { param });
+            }
+            catch (TargetInvocationException ex) when (ex.InnerException != null)
+            {
+                System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
+            }
+        }
+    }
+}
