@@ -31,7 +31,7 @@ namespace Microsoft.Maui.ApplicationModel
                 Permissions.SetStatus(permissions[i], grantResults[i] == Android.Content.PM.Permission.Granted ? PermissionStatus.Granted : PermissionStatus.Denied);
         }
 
-        sealed class ActivityTracker : Java.Lang.Object, IActivityLifecycleCallbacks
+        sealed class ActivityTracker : Java.Lang.Object, Application.IActivityLifecycleCallbacks
         {
             public Activity Current { get; set; }
 
