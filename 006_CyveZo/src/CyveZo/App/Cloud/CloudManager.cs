@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using CyveZo.App.Cloud.Implementation;
 using CyveZo.App.Common.Logging;
 using Persistence;
+using CyveZo.App.Cloud.Connection;
 
 namespace CyveZo.App.Cloud
 {

@@ -25,9 +25,9 @@ namespace CyveZo.App.Cloud
 
         public string DeviceName { get; set; }
 
-        public string BrandId { get; set; }
+        public int BrandId { get; set; }
 
-        public string CustomerCode { get; set; }
+        public int CustomerCode { get; set; }
 
         public bool IsRFTEnabled { get; set; }
 

@@ -2,6 +2,7 @@ using System;
 using System.Globalization;
 using CyveZo.App.Model;
 using CyveZo.XPlatform.CloudCommonData.Models;
+using CyveZo.XPlatform.Common;
 
 namespace CyveZo.App.Cloud.Extensions
 {
@@ -37,7 +38,7 @@ namespace CyveZo.App.Cloud.Extensions
                 LastFittedId = lastFittedId,
                 FirmwareVersion = info?.FirmwareRevision,
                 DeviceName = info?.DeviceName,
-                BrandId = info?.PrivateLabelId.ToString(CultureInfo.InvariantCulture),
+                BrandId = info?.PrivateLabelId ?? 0,
                 IsRFTEnabled = true,
                 IsRFUEnabled = hearingInstrument.IsRFUEnabled,
             };
@@ -59,12 +60,12 @@ namespace CyveZo.App.Cloud.Extensions
             {
                 HIID = info.HIIDAsString,
                 BTAddress = Convert.ToBase64String(BitConverter.GetBytes(info.BluetoothAddress), 0, 6),
-                EarSide = info.EarSide.ToString(),
+                EarSide = info.EarSide == Earside.Left ? EarSide.Left : info.EarSide == Earside.Right ? EarSide.Right : EarSide.Both,
                 DeviceName = info.DeviceName,
                 BrandId = info.BrandId,
                 CustomerCode = info.CustomerCode,
                 FirmwareVersion = info.FirmwareVersion,
-                LastFittedID = info.LastFittedId.ToString(CultureInfo.InvariantCulture),
+                LastFittedID = info.LastFittedId,
                 IsRFTEnabled = info.IsRFTEnabled,
                 IsRFUEnabled = info.IsRFUEnabled,
             };
@@ -77,18 +78,15 @@ namespace CyveZo.App.Cloud.Extensions
                 return null;
             }
 
-            ulong.TryParse(model.LastFittedID, NumberStyles.Integer, CultureInfo.InvariantCulture, out var lastFittedId);
-            Enum.TryParse(model.EarSide, out Earside earSide);
-
             var info = new HearingInstrumentInfo
             {
                 HIID = string.IsNullOrEmpty(model.HIID) ? null : Convert.FromBase64String(model.HIID),
-                EarSide = earSide,
+                EarSide = model.EarSide == EarSide.Left ? Earside.Left : model.EarSide == EarSide.Right ? Earside.Right : Earside.Mono,
                 DeviceName = model.DeviceName,
                 BrandId = model.BrandId,
                 CustomerCode = model.CustomerCode,
                 FirmwareVersion = model.FirmwareVersion,
-                LastFittedId = lastFittedId,
+                LastFittedId = model.LastFittedID,
                 IsRFTEnabled = model.IsRFTEnabled,
                 IsRFUEnabled = model.IsRFUEnabled,
             };

@@ -4,6 +4,8 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using CloudStandIn;
+using CyveZo.App.Cloud.Base;
+using CyveZo.App.Cloud.Connection;
 using CyveZo.App.Model.Consent;
 
 namespace CyveZo.App.Cloud.Implementation
@@ -12,7 +14,7 @@ namespace CyveZo.App.Cloud.Implementation
     /// The consent part of the cloud manager: the documents the cloud holds and the answers the
     /// user gave, from which the available cloud services follow.
     /// </summary>
-    internal class CloudConsent : ICloudConsent
+    internal class CloudConsent : CloudServiceBase, ICloudConsent
     {
         private static readonly ConsentResult[] GivingResults =
         {
@@ -23,12 +25,12 @@ namespace CyveZo.App.Cloud.Implementation
             ConsentResult.PrivacyExistingConsentFlowUserDeclinesNewlyAddedServices,
         };
 
-        private readonly CloudConnection _connection;
+        private readonly CloudConnection Connection;
         private CloudAvailabilityInfo _cloudAvailability = CloudAvailabilityInfo.Unknown;
 
         internal CloudConsent(CloudConnection connection)
+            : base(connection)
         {
-            _connection = connection;
         }
 
         public event EventHandler CloudAvailabilityChanged;
@@ -39,22 +41,22 @@ namespace CyveZo.App.Cloud.Implementation
 
         public Task<ConsentInfo> GetLatestConsentAsync(string storeId, string hcpId)
         {
-            var document = _connection.Backend.GetLatestConsentDocument(storeId, hcpId);
+            var document = Connection.Backend.GetLatestConsentDocument(storeId, hcpId);
             return Task.FromResult(ToInfo(document, LatestAnswer()));
         }
 
         public Task<ConsentInfo> GetPatientConsentedInfoAsync()
         {
             var answer = LatestAnswer();
-            var document = answer == null ? null : _connection.Backend.GetConsentDocument(answer.DocumentId, answer.Version);
+            var document = answer == null ? null : Connection.Backend.GetConsentDocument(answer.DocumentId, answer.Version);
             return Task.FromResult(ToInfo(document, answer));
         }
 
         public Task<ConsentInfo> GetPatientConsentStatusAsync()
         {
             var answer = LatestAnswer();
-            var latest = _connection.Backend.GetLatestConsentDocument(null, null);
-            var answered = answer == null ? null : _connection.Backend.GetConsentDocument(answer.DocumentId, answer.Version);
+            var latest = Connection.Backend.GetLatestConsentDocument(null, null);
+            var answered = answer == null ? null : Connection.Backend.GetConsentDocument(answer.DocumentId, answer.Version);
             var info = ToInfo(answered ?? latest, answer);
             info.IsNewVersionAvailable = answer != null && latest != null && (latest.DocumentId != answer.DocumentId || latest.Version > answer.Version);
             return Task.FromResult(info);
@@ -78,9 +80,9 @@ namespace CyveZo.App.Cloud.Implementation
             }
 
             var document = response.ConsentInfo;
-            _connection.Backend.SaveConsentAnswer(new ConsentAnswerRecord
+            Connection.Backend.SaveConsentAnswer(new ConsentAnswerRecord
             {
-                MobileDeviceId = _connection.RequireDevice(),
+                MobileDeviceId = Connection.RequireDevice(),
                 DocumentId = document?.Id,
                 Version = document?.Version ?? 0,
                 Result = response.ConsentResult.ToString(),
@@ -100,7 +102,7 @@ namespace CyveZo.App.Cloud.Implementation
         internal void Refresh()
         {
             CloudAvailabilityInfo availability;
-            if (!_connection.IsAvailable || string.IsNullOrEmpty(_connection.MobileDeviceId))
+            if (!Connection.IsAvailable || string.IsNullOrEmpty(Connection.MobileDeviceId))
             {
                 availability = CloudAvailabilityInfo.Unknown;
             }
@@ -123,7 +125,7 @@ namespace CyveZo.App.Cloud.Implementation
 
         private ConsentAnswerRecord LatestAnswer()
         {
-            return string.IsNullOrEmpty(_connection.MobileDeviceId) ? null : _connection.Backend.GetLatestConsentAnswer(_connection.MobileDeviceId);
+            return string.IsNullOrEmpty(Connection.MobileDeviceId) ? null : Connection.Backend.GetLatestConsentAnswer(Connection.MobileDeviceId);
         }
 
         private static bool IsGiven(ConsentAnswerRecord answer)

@@ -1,6 +1,8 @@
 using System;
 using System.Threading.Tasks;
 using CloudStandIn;
+using CyveZo.App.Cloud.Base;
+using CyveZo.App.Cloud.Connection;
 using CyveZo.XPlatform.CloudCommonData;
 using CyveZo.XPlatform.CloudCommonData.Models;
 
@@ -10,13 +12,11 @@ namespace CyveZo.App.Cloud.Implementation
     /// The fitting rating part of the cloud manager: the user's rating of the current fitting as
     /// the cloud keeps it.
     /// </summary>
-    internal class CloudFittingRating : ICloudFittingRating
+    internal class CloudFittingRating : CloudServiceBase, ICloudFittingRating
     {
-        private readonly CloudConnection _connection;
-
         internal CloudFittingRating(CloudConnection connection)
+            : base(connection)
         {
-            _connection = connection;
         }
 
         public RemoteFineTuningRatingsModel RemoteFineTuningRatingsModel { get; private set; }
@@ -25,7 +25,7 @@ namespace CyveZo.App.Cloud.Implementation
 
         public Task<RemoteFineTuningRatingsModel> GetFittingRatingAsync()
         {
-            var record = _connection.Backend.GetFittingRating(_connection.RequireDevice());
+            var record = Connection.Backend.GetFittingRating(Connection.RequireDevice());
             SetModel(record == null ? null : ToModel(record));
             return Task.FromResult(RemoteFineTuningRatingsModel);
         }
@@ -37,10 +37,10 @@ namespace CyveZo.App.Cloud.Implementation
                 throw new ArgumentNullException(nameof(model));
             }
 
-            var stored = _connection.Backend.SaveFittingRating(new FittingRatingRecord
+            var stored = Connection.Backend.SaveFittingRating(new FittingRatingRecord
             {
                 Id = model.Id,
-                MobileDeviceId = _connection.RequireDevice(),
+                MobileDeviceId = Connection.RequireDevice(),
                 Status = model.Status.ToString(),
                 Value = model.Value.ToString(),
                 FittingComparison = model.FittingComparison.ToString(),

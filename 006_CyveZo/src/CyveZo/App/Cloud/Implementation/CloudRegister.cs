@@ -3,6 +3,8 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using CloudStandIn;
+using CyveZo.App.Cloud.Base;
+using CyveZo.App.Cloud.Connection;
 
 namespace CyveZo.App.Cloud.Implementation
 {
@@ -10,14 +12,14 @@ namespace CyveZo.App.Cloud.Implementation
     /// The registration part of the cloud manager: the state of the app's registration and the
     /// services the cloud enables for it.
     /// </summary>
-    internal class CloudRegister : ICloudRegister
+    internal class CloudRegister : CloudServiceBase, ICloudRegister
     {
-        private readonly CloudConnection _connection;
+        private readonly CloudConnection Connection;
         private readonly CloudConsent _consent;
 
         internal CloudRegister(CloudConnection connection, CloudConsent consent)
+            : base(connection)
         {
-            _connection = connection;
             _consent = consent;
         }
 
@@ -29,15 +31,15 @@ namespace CyveZo.App.Cloud.Implementation
 
         internal CloudManagerRegistrationState State { get; private set; } = CloudManagerRegistrationState.NotRegistered;
 
-        public bool IsTeleAudiologyEnabled => _connection.IsAvailable && _connection.IsRegistered && _connection.Backend.Settings.TeleAudiologyEnabled;
+        public bool IsTeleAudiologyEnabled => Connection.IsAvailable && Connection.IsRegistered && Connection.Backend.Settings.TeleAudiologyEnabled;
 
-        public bool? IsRfuEnabledGlobally => _connection.IsAvailable ? _connection.Backend.Settings.RfuEnabled : (bool?)null;
+        public bool? IsRfuEnabledGlobally => Connection.IsAvailable ? Connection.Backend.Settings.RfuEnabled : (bool?)null;
 
         public bool? IsRfuEnabledForInstruments
         {
             get
             {
-                var info = _connection.RegistrationInfo;
+                var info = Connection.RegistrationInfo;
                 if (info == null || IsRfuEnabledGlobally == null)
                 {
                     return null;
@@ -49,19 +51,19 @@ namespace CyveZo.App.Cloud.Implementation
 
         public Task<bool> IsRemoteOptimizationServiceAvailableAsync()
         {
-            var available = _connection.IsAvailable
-                && _connection.IsRegistered
-                && _connection.Backend.Settings.RemoteOptimizationAvailable
+            var available = Connection.IsAvailable
+                && Connection.IsRegistered
+                && Connection.Backend.Settings.RemoteOptimizationAvailable
                 && _consent.CloudAvailability.IsRosAvailable == true;
             return Task.FromResult(available);
         }
 
         public void LiveAssistCallReceived()
         {
-            _connection.Backend.AddUpload(new UploadRecord
+            Connection.Backend.AddUpload(new UploadRecord
             {
                 Kind = "LiveAssistCallReceived",
-                MobileDeviceId = _connection.RequireDevice(),
+                MobileDeviceId = Connection.RequireDevice(),
             });
         }
 

@@ -2,6 +2,8 @@ using System.Linq;
 using System.Threading.Tasks;
 using CyveZo.XPlatform.CloudCommonData;
 using CyveZo.XPlatform.CloudCommonData.ModelData;
+using CyveZo.App.Cloud.Base;
+using CyveZo.App.Cloud.Connection;
 
 namespace CyveZo.App.Cloud.Implementation
 {
@@ -9,20 +11,20 @@ namespace CyveZo.App.Cloud.Implementation
     /// The live assistance part of the cloud manager: the sessions a hearing care professional
     /// opened with the phone, and the app's answers to them.
     /// </summary>
-    internal class CloudRendezvous : ICloudRendezvous
+    internal class CloudRendezvous : CloudServiceBase, ICloudRendezvous
     {
-        private readonly CloudConnection _connection;
+        private readonly CloudConnection Connection;
         private readonly CloudRegister _register;
 
         internal CloudRendezvous(CloudConnection connection, CloudRegister register)
+            : base(connection)
         {
-            _connection = connection;
             _register = register;
         }
 
         public Task<TeleAudiologySessionStatus> GetLiveAssistanceSessionStatusAsync(string sessionId)
         {
-            var session = _connection.Backend.GetLiveSession(sessionId);
+            var session = Connection.Backend.GetLiveSession(sessionId);
             var status = new TeleAudiologySessionStatus
             {
                 SessionId = sessionId,
@@ -38,7 +40,7 @@ namespace CyveZo.App.Cloud.Implementation
 
         public Task<string> GetLiveAssistanceStatusAsString(string rightHiId, string rightBtAddress, string leftHiId, string leftBtAddress)
         {
-            var registered = _connection.RegisteredInstrumentIds();
+            var registered = Connection.RegisteredInstrumentIds();
             var instruments = new[] { rightHiId, leftHiId }.Where(i => !string.IsNullOrEmpty(i)).ToList();
             var enabled = _register.IsTeleAudiologyEnabled && instruments.Count > 0 && instruments.All(registered.Contains);
             return Task.FromResult(enabled.ToString());
@@ -46,7 +48,7 @@ namespace CyveZo.App.Cloud.Implementation
 
         public Task<LiveAssistanceConnectionEventResponse> NotifyLiveAssistanceConnectionEventAsync(string sessionId, TAAppConnectionStatus status, TAAppRejectedReasonCode? reasonCode = null)
         {
-            var allowed = _connection.Backend.ReportLiveSessionEvent(sessionId, status.ToString(), reasonCode?.ToString());
+            var allowed = Connection.Backend.ReportLiveSessionEvent(sessionId, status.ToString(), reasonCode?.ToString());
             return Task.FromResult(new LiveAssistanceConnectionEventResponse { IsEventAllowed = allowed });
         }
     }

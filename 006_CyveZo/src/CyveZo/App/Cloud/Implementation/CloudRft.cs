@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using CloudStandIn;
+using CyveZo.App.Cloud.Base;
+using CyveZo.App.Cloud.Connection;
 using CyveZo.XPlatform.CloudCommonData.Models;
 
 namespace CyveZo.App.Cloud.Implementation
@@ -11,28 +13,26 @@ namespace CyveZo.App.Cloud.Implementation
     /// The remote fine tuning part of the cloud manager: the fittings the hearing care
     /// professional sent for the registered instruments, and the status the app reports back.
     /// </summary>
-    internal class CloudRft : ICloudRft
+    internal class CloudRft : CloudServiceBase, ICloudRft
     {
         internal const string Kind = "RFT";
 
-        private readonly CloudConnection _connection;
-
         internal CloudRft(CloudConnection connection)
+            : base(connection)
         {
-            _connection = connection;
         }
 
         public Task<List<RFXInfo>> GetRFTDataItemsAsync()
         {
-            var updates = _connection.Backend.GetRemoteUpdates(Kind, _connection.RegisteredInstrumentIds());
+            var updates = Connection.Backend.GetRemoteUpdates(Kind, Connection.RegisteredInstrumentIds());
             var items = updates.GroupBy(u => u.Id).Select(ToInfo).OrderBy(i => i.ReceivedDate).ToList();
             return Task.FromResult(items);
         }
 
         public Task<RFXDataInfo> GetRFTDataAsync(string rftId)
         {
-            var update = _connection.Backend.GetRemoteUpdate(rftId) ?? throw new KeyNotFoundException($"The cloud holds no remote fine tuning {rftId}.");
-            var request = update.ServiceRequestId == null ? null : _connection.Backend.GetServiceRequest(update.ServiceRequestId);
+            var update = Connection.Backend.GetRemoteUpdate(rftId) ?? throw new KeyNotFoundException($"The cloud holds no remote fine tuning {rftId}.");
+            var request = update.ServiceRequestId == null ? null : Connection.Backend.GetServiceRequest(update.ServiceRequestId);
 
             return Task.FromResult(new RFXDataInfo
             {
@@ -44,7 +44,7 @@ namespace CyveZo.App.Cloud.Implementation
 
         public Task SetRFTStatusAsync(string rftId, RFTStatus status)
         {
-            if (!_connection.Backend.SetRemoteUpdateStatus(rftId, null, status.ToString()))
+            if (!Connection.Backend.SetRemoteUpdateStatus(rftId, null, status.ToString()))
             {
                 throw new KeyNotFoundException($"The cloud holds no remote fine tuning {rftId}.");
             }
@@ -54,8 +54,8 @@ namespace CyveZo.App.Cloud.Implementation
 
         public Task<bool> CanPerfromROSOnGivenHi(HearingInstrumentDataModel hearingInstrument)
         {
-            var registered = hearingInstrument != null && _connection.RegisteredInstrumentIds().Contains(hearingInstrument.HIID);
-            return Task.FromResult(registered && hearingInstrument.IsRFTEnabled && _connection.Backend.Settings.RemoteOptimizationAvailable);
+            var registered = hearingInstrument != null && Connection.RegisteredInstrumentIds().Contains(hearingInstrument.HIID);
+            return Task.FromResult(registered && hearingInstrument.IsRFTEnabled && Connection.Backend.Settings.RemoteOptimizationAvailable);
         }
 
         private RFXInfo ToInfo(IGrouping<string, RemoteUpdateRecord> updates)
@@ -80,7 +80,7 @@ namespace CyveZo.App.Cloud.Implementation
 
             foreach (var update in updates)
             {
-                var instrument = _connection.RegistrationInfo?.HearingInstrumentInfos.FirstOrDefault(i => i.HIIDAsString == update.HIID);
+                var instrument = Connection.RegistrationInfo?.HearingInstrumentInfos.FirstOrDefault(i => i.HIIDAsString == update.HIID);
                 if (CloudConnection.Parse(update.EarSide, Earside.Mono) == Earside.Left)
                 {
                     info.HiLeft = instrument;

@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using CloudStandIn;
+using CyveZo.App.Cloud.Base;
+using CyveZo.App.Cloud.Connection;
 using CyveZo.App.Cloud.Extensions;
 using CyveZo.XPlatform.CloudCommonData.Models;
 
@@ -13,27 +15,25 @@ namespace CyveZo.App.Cloud.Implementation
     /// the registered instruments, their packages and release notes, and the status the app
     /// reports back.
     /// </summary>
-    internal class CloudRfu : ICloudRfu
+    internal class CloudRfu : CloudServiceBase, ICloudRfu
     {
         internal const string Kind = "RFU";
 
-        private readonly CloudConnection _connection;
-
         internal CloudRfu(CloudConnection connection)
+            : base(connection)
         {
-            _connection = connection;
         }
 
         public Task<List<RemoteFirmwareUpdateDataModel>> GetRfuStatusAsync()
         {
-            var updates = _connection.Backend.GetRemoteUpdates(Kind, _connection.RegisteredInstrumentIds());
+            var updates = Connection.Backend.GetRemoteUpdates(Kind, Connection.RegisteredInstrumentIds());
             return Task.FromResult(updates.Select(ToDataModel).ToList());
         }
 
         public Task<RemoteFirmwareUpdateInfo> GetRfuDataAsync(string rfuId, HearingInstrumentInfo right, HearingInstrumentInfo left)
         {
             var instrument = right ?? left;
-            var update = _connection.Backend.GetRemoteUpdatesById(rfuId).FirstOrDefault(u => instrument == null || u.HIID == instrument.HIIDAsString)
+            var update = Connection.Backend.GetRemoteUpdatesById(rfuId).FirstOrDefault(u => instrument == null || u.HIID == instrument.HIIDAsString)
                 ?? throw new KeyNotFoundException($"The cloud holds no firmware update {rfuId} for this instrument.");
 
             return Task.FromResult(new RemoteFirmwareUpdateInfo
@@ -53,7 +53,7 @@ namespace CyveZo.App.Cloud.Implementation
                 throw new ArgumentNullException(nameof(model));
             }
 
-            if (!_connection.Backend.SetRemoteUpdateStatus(model.RFUID, model.HearingInstrument?.HIID, model.Status.ToString()))
+            if (!Connection.Backend.SetRemoteUpdateStatus(model.RFUID, model.HearingInstrument?.HIID, model.Status.ToString()))
             {
                 throw new KeyNotFoundException($"The cloud holds no firmware update {model.RFUID}.");
             }
@@ -63,7 +63,7 @@ namespace CyveZo.App.Cloud.Implementation
 
         public Task<List<RFUReleaseNotesDataModel>> GetRFUReleaseNotesAsync(string firmwareVersion)
         {
-            var updates = _connection.Backend.GetRemoteUpdates(Kind, _connection.RegisteredInstrumentIds())
+            var updates = Connection.Backend.GetRemoteUpdates(Kind, Connection.RegisteredInstrumentIds())
                 .Where(u => u.FirmwareVersion == firmwareVersion && u.ReleaseNotes != null);
 
             var notes = updates.Select((u, i) => new RFUReleaseNotesDataModel
@@ -94,7 +94,7 @@ namespace CyveZo.App.Cloud.Implementation
 
         private HearingInstrumentDataModel Instrument(string hiid)
         {
-            return _connection.RegistrationInfo?.HearingInstrumentInfos.FirstOrDefault(i => i.HIIDAsString == hiid)?.ToHIDataModel()
+            return Connection.RegistrationInfo?.HearingInstrumentInfos.FirstOrDefault(i => i.HIIDAsString == hiid)?.ToHIDataModel()
                 ?? new HearingInstrumentDataModel { HIID = hiid };
         }
     }

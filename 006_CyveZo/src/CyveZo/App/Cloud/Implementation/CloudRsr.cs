@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using CloudStandIn;
+using CyveZo.App.Cloud.Base;
+using CyveZo.App.Cloud.Connection;
 using CyveZo.App.Cloud.Extensions;
 using CyveZo.XPlatform.CloudCommonData.Models;
 using Newtonsoft.Json;
@@ -13,26 +15,24 @@ namespace CyveZo.App.Cloud.Implementation
     /// The remote service request part of the cloud manager: sends the user's requests to the
     /// hearing care professional and reads back their state and replies.
     /// </summary>
-    internal class CloudRsr : ICloudRsr
+    internal class CloudRsr : CloudServiceBase, ICloudRsr
     {
-        private readonly CloudConnection _connection;
-
         internal CloudRsr(CloudConnection connection)
+            : base(connection)
         {
-            _connection = connection;
         }
 
         public Task<RSRResponseInfo> SendRSRAsync(RSRQuestionnaireInfo questionnaire, Earside earSide, string title, string message)
         {
-            var info = _connection.RegistrationInfo;
+            var info = Connection.RegistrationInfo;
             var instrument = earSide == Earside.Left ? info?.HILeftInfo
                 : earSide == Earside.Right ? info?.HIRightInfo
                 : info?.HearingInstrumentInfos.FirstOrDefault();
             var model = instrument?.ToHIDataModel();
 
-            var stored = _connection.Backend.AddServiceRequest(new ServiceRequestRecord
+            var stored = Connection.Backend.AddServiceRequest(new ServiceRequestRecord
             {
-                MobileDeviceId = _connection.RequireDevice(),
+                MobileDeviceId = Connection.RequireDevice(),
                 HIID = model?.HIID,
                 BTAddress = model?.BTAddress,
                 EarSide = earSide.ToString(),
@@ -46,19 +46,19 @@ namespace CyveZo.App.Cloud.Implementation
 
         public Task<List<RSRResponseInfo>> GetRSRStatusListAsync()
         {
-            var requests = _connection.Backend.GetServiceRequests(_connection.RequireDevice());
+            var requests = Connection.Backend.GetServiceRequests(Connection.RequireDevice());
             return Task.FromResult(requests.Select(ToResponse).ToList());
         }
 
         public Task<RSRDetailsInfo> GetRSRDetailsAsync(string rsrId, string hiId, string btAddress, bool includeQuestionnaire = false)
         {
-            var request = _connection.Backend.GetServiceRequest(rsrId);
-            if (request == null || request.MobileDeviceId != _connection.MobileDeviceId)
+            var request = Connection.Backend.GetServiceRequest(rsrId);
+            if (request == null || request.MobileDeviceId != Connection.MobileDeviceId)
             {
                 throw new KeyNotFoundException($"The cloud holds no service request {rsrId}.");
             }
 
-            _connection.Backend.MarkServiceRequestRead(rsrId);
+            Connection.Backend.MarkServiceRequestRead(rsrId);
 
             return Task.FromResult(new RSRDetailsInfo
             {

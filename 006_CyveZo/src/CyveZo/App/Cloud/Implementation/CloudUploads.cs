@@ -1,6 +1,8 @@
 using System;
 using System.Threading.Tasks;
 using CloudStandIn;
+using CyveZo.App.Cloud.Base;
+using CyveZo.App.Cloud.Connection;
 using CyveZo.App.Cloud.Extensions;
 using CyveZo.App.Model;
 using Newtonsoft.Json;
@@ -11,13 +13,11 @@ namespace CyveZo.App.Cloud.Implementation
     /// The parts of the cloud manager that upload what the instruments report: device history,
     /// usage data and transducer details.
     /// </summary>
-    internal partial class CloudUploads : ICloudDhr, ICloudAdl, ICloudTransducer
+    internal partial class CloudUploads : CloudServiceBase, ICloudDhr, ICloudAdl, ICloudTransducer
     {
-        private readonly CloudConnection _connection;
-
         internal CloudUploads(CloudConnection connection)
+            : base(connection)
         {
-            _connection = connection;
         }
 
         public Task SendDeviceHistoryRecordsAsync(IHearingInstrument hearingInstrument)
@@ -44,10 +44,10 @@ namespace CyveZo.App.Cloud.Implementation
 
         private void Upload(string kind, string hiid, object content)
         {
-            _connection.Backend.AddUpload(new UploadRecord
+            Connection.Backend.AddUpload(new UploadRecord
             {
                 Kind = kind,
-                MobileDeviceId = _connection.RequireDevice(),
+                MobileDeviceId = Connection.RequireDevice(),
                 HIID = hiid,
                 Json = JsonConvert.SerializeObject(content),
             });

@@ -1,7 +1,9 @@
+using CyveZo.XPlatform.Common;
+
 namespace CyveZo.XPlatform.CloudCommonData.Models
 {
     /// <summary>
-    /// A hearing instrument as the cloud knows it.
+    /// A hearing instrument as the cloud knows it. Ids and addresses are base64 texts.
     /// </summary>
     public class HearingInstrumentDataModel
     {
@@ -11,22 +13,20 @@ namespace CyveZo.XPlatform.CloudCommonData.Models
 
         public string BTAddress { get; set; }
 
-        public string EarSide { get; set; }
+        public EarSide EarSide { get; set; }
 
         public string DeviceName { get; set; }
 
-        public string BrandId { get; set; }
+        public int BrandId { get; set; }
 
-        public string CustomerCode { get; set; }
+        public int CustomerCode { get; set; }
 
         public string FirmwareVersion { get; set; }
 
-        public string LastFittedID { get; set; }
+        public ulong LastFittedID { get; set; }
 
         public bool IsRFTEnabled { get; set; }
 
         public bool IsRFUEnabled { get; set; }
-
-        public string State { get; set; }
     }
 }

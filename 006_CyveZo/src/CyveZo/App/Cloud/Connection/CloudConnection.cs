@@ -2,9 +2,10 @@ using System;
 using System.Linq;
 using CloudStandIn;
 using CyveZo.App.Cloud.Extensions;
+using CyveZo.App.Cloud.Web;
 using Persistence;
 
-namespace CyveZo.App.Cloud.Implementation
+namespace CyveZo.App.Cloud.Connection
 {
     /// <summary>
     /// The link to the cloud backend shared by the parts of the cloud manager: the backend and
@@ -12,22 +13,7 @@ namespace CyveZo.App.Cloud.Implementation
     /// </summary>
     internal class CloudConnection
     {
-        /// <summary>
-        /// Environment variable that overrides the cloud endpoint.
-        /// </summary>
-        internal const string EndpointVariable = "CYVEZO_CLOUD_ENDPOINT";
-
-        /// <summary>
-        /// User setting that holds the cloud endpoint.
-        /// </summary>
-        internal const string EndpointSetting = "settings.cloud.endpoint";
-
         internal const string MobileDeviceIdSetting = "settings.cloud.mobileDeviceId";
-
-        /// <summary>
-        /// The endpoint used when no setting names one: the backend on this machine.
-        /// </summary>
-        internal const string DefaultEndpoint = "https://localhost/";
 
         private readonly IPersistenceManager _persistenceManager;
         private CloudBackend _backend;
@@ -35,13 +21,7 @@ namespace CyveZo.App.Cloud.Implementation
         internal CloudConnection(IPersistenceManager persistenceManager)
         {
             _persistenceManager = persistenceManager;
-            var endpoint = Environment.GetEnvironmentVariable(EndpointVariable);
-            if (string.IsNullOrEmpty(endpoint))
-            {
-                endpoint = _persistenceManager?.GetUserSettingAsString(EndpointSetting, DefaultEndpoint) ?? DefaultEndpoint;
-            }
-
-            Endpoint = new Uri(endpoint);
+            Endpoint = CloudEndpoint.Resolve(persistenceManager);
             MobileDeviceId = _persistenceManager?.GetUserSettingAsString(MobileDeviceIdSetting);
         }
 
@@ -108,10 +88,10 @@ namespace CyveZo.App.Cloud.Implementation
                 {
                     HIID = m.HIID,
                     BTAddress = m.BTAddress,
-                    EarSide = m.EarSide,
+                    EarSide = m.EarSide.ToString(),
                     DeviceName = m.DeviceName,
                     FirmwareVersion = m.FirmwareVersion,
-                    LastFittedID = m.LastFittedID,
+                    LastFittedID = m.LastFittedID.ToString(System.Globalization.CultureInfo.InvariantCulture),
                 }).ToList(),
             };
 
