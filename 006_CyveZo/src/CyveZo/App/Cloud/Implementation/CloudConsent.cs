@@ -25,7 +25,6 @@ namespace CyveZo.App.Cloud.Implementation
             ConsentResult.PrivacyExistingConsentFlowUserDeclinesNewlyAddedServices,
         };
 
-        private readonly CloudConnection Connection;
         private CloudAvailabilityInfo _cloudAvailability = CloudAvailabilityInfo.Unknown;
 
         internal CloudConsent(CloudConnection connection)

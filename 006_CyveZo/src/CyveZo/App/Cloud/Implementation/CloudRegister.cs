@@ -14,7 +14,6 @@ namespace CyveZo.App.Cloud.Implementation
     /// </summary>
     internal class CloudRegister : CloudServiceBase, ICloudRegister
     {
-        private readonly CloudConnection Connection;
         private readonly CloudConsent _consent;
 
         internal CloudRegister(CloudConnection connection, CloudConsent consent)

@@ -13,7 +13,6 @@ namespace CyveZo.App.Cloud.Implementation
     /// </summary>
     internal class CloudRendezvous : CloudServiceBase, ICloudRendezvous
     {
-        private readonly CloudConnection Connection;
         private readonly CloudRegister _register;
 
         internal CloudRendezvous(CloudConnection connection, CloudRegister register)
