@@ -1,6 +1,6 @@
 using System;
-using System.Text;
 using CyveZo.App.Accessory.DataModels;
+using CyveZo.App.Accessory.Settings;
 
 namespace CyveZo.App.Accessory.Device
 {
@@ -24,8 +24,8 @@ namespace CyveZo.App.Accessory.Device
                 EncryptionEnabled = settingsBytes[AccessorySettingsConfiguration.BigEncryptionEnabledReadStart] != 0,
                 Volume = (sbyte)settingsBytes[AccessorySettingsConfiguration.VolumeReadStart],
                 SoundDelay = BitConverter.ToUInt16(settingsBytes, AccessorySettingsConfiguration.DelayReadStart),
-                DeviceName = ReadText(settingsBytes, AccessorySettingsConfiguration.DeviceNameReadStart, AccessorySettingsConfiguration.DeviceNameReadLength),
-                BroadcastCode = ReadText(settingsBytes, AccessorySettingsConfiguration.BroadcastCodeReadStart, AccessorySettingsConfiguration.BroadcastCodeReadLength),
+                DeviceName = AccessorySettingText.Read(settingsBytes, AccessorySettingsConfiguration.DeviceNameReadStart, AccessorySettingsConfiguration.DeviceNameReadLength),
+                BroadcastCode = AccessorySettingText.Read(settingsBytes, AccessorySettingsConfiguration.BroadcastCodeReadStart, AccessorySettingsConfiguration.BroadcastCodeReadLength),
             };
         }
 
@@ -49,20 +49,13 @@ namespace CyveZo.App.Accessory.Device
         /// </summary>
         public static void UpdateByteArray(byte[] bytes, int start, int length, string value)
         {
-            Write(bytes, start, length, Encoding.UTF8.GetBytes(value ?? string.Empty));
+            AccessorySettingText.Write(bytes, start, length, value);
         }
 
         private static void Write(byte[] bytes, int start, int length, byte[] value)
         {
             Array.Clear(bytes, start, length);
             Array.Copy(value, 0, bytes, start, Math.Min(length, value.Length));
-        }
-
-        private static string ReadText(byte[] bytes, int start, int length)
-        {
-            var end = Array.IndexOf(bytes, (byte)0, start, length);
-            var count = (end < 0 ? start + length : end) - start;
-            return Encoding.UTF8.GetString(bytes, start, count);
         }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using CyveZo.App.Accessory.Enums;
+using CyveZo.App.Accessory.Model.Package;
 using CyveZo.App.BLE;
 
 namespace CyveZo.App.Accessory.Scanning
@@ -10,22 +11,6 @@ namespace CyveZo.App.Accessory.Scanning
     /// </summary>
     public class AccessoryAdvertisementPackage
     {
-        /// <summary>
-        /// The company id the accessories advertise their manufacturer data under.
-        /// </summary>
-        public const ushort CompanyId = 0x0089;
-
-        // Manufacturer data layout after the company id: type, flags, serial number (5 bytes),
-        // firmware version (major, minor, build low, build high), battery level.
-        private const int TypeOffset = 2;
-        private const int FlagsOffset = 3;
-        private const int SerialOffset = 4;
-        private const int SerialLength = 5;
-        private const int VersionOffset = SerialOffset + SerialLength;
-        private const int BatteryOffset = VersionOffset + 4;
-        private const int Length = BatteryOffset + 1;
-        private const byte BondableFlag = 0x01;
-
         public AccessoryAdvertisementPackage()
         {
         }
@@ -40,17 +25,17 @@ namespace CyveZo.App.Accessory.Scanning
             LocalName = advertisementPackage.LocalName;
             AdvertisementFlags = advertisementPackage.AdvertisementFlags;
 
-            var data = advertisementPackage.ManufacturerSpecificData;
-            if (data == null || data.Length < Length || BitConverter.ToUInt16(data, 0) != CompanyId)
+            var data = AccessoryManufacturerData.Parse(advertisementPackage.ManufacturerSpecificData);
+            if (data == null)
             {
                 return;
             }
 
-            AccessoryType = Enum.IsDefined(typeof(AccessoryType), (int)data[TypeOffset]) ? (AccessoryType)data[TypeOffset] : AccessoryType.Unknown;
-            IsBondable = (data[FlagsOffset] & BondableFlag) != 0;
-            Serialnumber = data.AsSpan(SerialOffset, SerialLength).ToArray();
-            AccessoryFirmwareVersion = new Version(data[VersionOffset], data[VersionOffset + 1], data[VersionOffset + 2] | (data[VersionOffset + 3] << 8));
-            BatteryLevel = data[BatteryOffset];
+            AccessoryType = Enum.IsDefined(typeof(AccessoryType), (int)data.AccessoryType) ? (AccessoryType)data.AccessoryType : AccessoryType.Unknown;
+            IsBondable = data.IsBondable;
+            Serialnumber = data.Serialnumber;
+            AccessoryFirmwareVersion = data.FirmwareVersion;
+            BatteryLevel = data.BatteryLevel;
         }
 
         /// <summary>

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using CloudStandIn;
 using CyveZo.App.Cloud.Base;
 using CyveZo.App.Cloud.Connection;
+using CyveZo.XPlatform.CloudCommonData.LOLO;
 using CyveZo.XPlatform.CloudCommonData.Models;
 
 namespace CyveZo.App.Cloud.Implementation
@@ -24,6 +25,11 @@ namespace CyveZo.App.Cloud.Implementation
 
         public Task<List<RFXInfo>> GetRFTDataItemsAsync()
         {
+            if (!Connection.Backend.Settings.RemoteOptimizationAvailable)
+            {
+                throw new ROSUnavailableException();
+            }
+
             var updates = Connection.Backend.GetRemoteUpdates(Kind, Connection.RegisteredInstrumentIds());
             var items = updates.GroupBy(u => u.Id).Select(ToInfo).OrderBy(i => i.ReceivedDate).ToList();
             return Task.FromResult(items);

@@ -6,6 +6,7 @@ using CloudStandIn;
 using CyveZo.App.Cloud.Base;
 using CyveZo.App.Cloud.Connection;
 using CyveZo.App.Cloud.Extensions;
+using CyveZo.XPlatform.CloudAgentMobile;
 using CyveZo.XPlatform.CloudCommonData.Models;
 
 namespace CyveZo.App.Cloud.Implementation
@@ -17,7 +18,7 @@ namespace CyveZo.App.Cloud.Implementation
     /// </summary>
     internal class CloudRfu : CloudServiceBase, ICloudRfu
     {
-        internal const string Kind = "RFU";
+        internal const string Kind = CloudAgent.RfuKind;
 
         internal CloudRfu(CloudConnection connection)
             : base(connection)
@@ -80,16 +81,7 @@ namespace CyveZo.App.Cloud.Implementation
 
         private RemoteFirmwareUpdateDataModel ToDataModel(RemoteUpdateRecord update)
         {
-            return new RemoteFirmwareUpdateDataModel
-            {
-                RFUID = update.Id,
-                RFUType = CloudConnection.Parse(update.UpdateType, RemotePackageDataTypeRFU.Update),
-                FirmwareVersion = update.FirmwareVersion,
-                TargetedFirmwareVersion = update.FirmwareVersion,
-                HearingInstrument = Instrument(update.HIID),
-                Status = CloudConnection.Parse(update.Status, RFUStatus.Undefined),
-                PackageData = update.PayloadData == null ? null : Convert.ToBase64String(update.PayloadData),
-            };
+            return CloudAgent.ToDataModel(update, Instrument(update.HIID));
         }
 
         private HearingInstrumentDataModel Instrument(string hiid)

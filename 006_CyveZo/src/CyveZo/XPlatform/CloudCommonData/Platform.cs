@@ -1,0 +1,9 @@
+namespace CyveZo.XPlatform.CloudCommonData
+{
+    public enum Platform
+    {
+        Unknown,
+        Android,
+        iOS,
+    }
+}
