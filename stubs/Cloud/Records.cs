@@ -53,6 +53,8 @@ namespace CloudStandIn
         public string Id { get; set; }
         public string Title { get; set; }
         public string ContentHtml { get; set; }
+        /// <summary>"Mandatory", "Services" or "Analytics".</summary>
+        public string Type { get; set; }
         public bool IsRequired { get; set; }
     }
 

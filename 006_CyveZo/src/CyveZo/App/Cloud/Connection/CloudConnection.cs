@@ -115,6 +115,17 @@ namespace CyveZo.App.Cloud.Connection
             return Backend.FindDevice(MobileDeviceId)?.Instruments.Select(i => i.HIID).ToArray() ?? Array.Empty<string>();
         }
 
+        internal void SetUserSetting(string key, object value)
+        {
+            if (_persistenceManager == null)
+            {
+                return;
+            }
+
+            _persistenceManager.SetUserSetting(key, value);
+            _persistenceManager.FlushUserSettings();
+        }
+
         internal static T Parse<T>(string value, T fallback) where T : struct, Enum
         {
             return Enum.TryParse(value, true, out T result) ? result : fallback;

@@ -25,6 +25,11 @@ namespace CyveZo.App.Cloud.Implementation
             ConsentResult.PrivacyExistingConsentFlowUserDeclinesNewlyAddedServices,
         };
 
+        /// <summary>
+        /// User setting telling whether the user agreed to analytics.
+        /// </summary>
+        internal const string AnalyticsSetting = "settings.cloud.isAnalyticsAvaliable";
+
         private CloudAvailabilityInfo _cloudAvailability = CloudAvailabilityInfo.Unknown;
 
         internal CloudConsent(CloudConnection connection)
@@ -109,8 +114,9 @@ namespace CyveZo.App.Cloud.Implementation
             {
                 var answer = LatestAnswer();
                 var rfu = IsGiven(answer);
-                var ros = rfu && answer.DeclinedCheckboxIds.Count == 0 && answer.AcceptedCheckboxIds.Count > 0;
+                var ros = rfu && IsTypeAccepted(answer, ConsentCheckboxType.Services);
                 availability = CloudAvailabilityInfo.Get(rfu, ros);
+                Connection.SetUserSetting(AnalyticsSetting, rfu && IsTypeAccepted(answer, ConsentCheckboxType.Analytics));
             }
 
             if (availability == _cloudAvailability)
@@ -120,6 +126,16 @@ namespace CyveZo.App.Cloud.Implementation
 
             _cloudAvailability = availability;
             CloudAvailabilityChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// True when the answer accepts every checkbox of the type in the document it answers.
+        /// </summary>
+        private bool IsTypeAccepted(ConsentAnswerRecord answer, ConsentCheckboxType type)
+        {
+            var document = Connection.Backend.GetConsentDocument(answer.DocumentId, answer.Version);
+            var ids = document?.Checkboxes.Where(c => CloudConnection.Parse(c.Type, ConsentCheckboxType.Services) == type).Select(c => c.Id).ToList();
+            return ids != null && ids.Count > 0 && ids.All(answer.AcceptedCheckboxIds.Contains);
         }
 
         private ConsentAnswerRecord LatestAnswer()
@@ -155,6 +171,7 @@ namespace CyveZo.App.Cloud.Implementation
                     StepIndex = i,
                     Title = c.Title,
                     ContentHtml = c.ContentHtml,
+                    Type = CloudConnection.Parse(c.Type, ConsentCheckboxType.Services),
                     IsRequired = c.IsRequired,
                     IsChecked = answersThis && answer.AcceptedCheckboxIds.Contains(c.Id),
                     StepState = !answersThis ? ConsentStepState.NotYetSelected

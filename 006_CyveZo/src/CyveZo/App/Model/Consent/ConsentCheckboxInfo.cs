@@ -15,6 +15,11 @@ namespace CyveZo.App.Model.Consent
         public string ContentHtml { get; set; }
 
         /// <summary>
+        /// What the checkbox agrees to: the mandatory terms, the cloud services or analytics.
+        /// </summary>
+        public ConsentCheckboxType Type { get; set; } = ConsentCheckboxType.Services;
+
+        /// <summary>
         /// A required checkbox must be accepted for the consent to be given.
         /// </summary>
         public bool IsRequired { get; set; }

@@ -53,16 +53,19 @@ namespace CyveZo.App.Model.Consent
         public bool IsMandatoryGivenByUser => StepStates.Where(s => s.Key.IsRequired).All(s => s.Value == ConsentStepState.Accepted);
 
         /// <summary>
-        /// True when the user accepted the optional services too (every checkbox that is not
-        /// required), and there is at least one of them.
+        /// True when the user accepted every checkbox of the cloud services, and there is one.
         /// </summary>
-        public bool IsServicesGivenByUser
+        public bool IsServicesGivenByUser => IsGiven(ConsentCheckboxType.Services);
+
+        /// <summary>
+        /// True when the user accepted every analytics checkbox, and there is one.
+        /// </summary>
+        public bool IsAnalyticGivenByUser => IsGiven(ConsentCheckboxType.Analytics);
+
+        private bool IsGiven(ConsentCheckboxType type)
         {
-            get
-            {
-                var optional = StepStates.Where(s => !s.Key.IsRequired).ToList();
-                return optional.Count > 0 && optional.All(s => s.Value == ConsentStepState.Accepted);
-            }
+            var steps = StepStates.Where(s => s.Key.Type == type).ToList();
+            return steps.Count > 0 && steps.All(s => s.Value == ConsentStepState.Accepted);
         }
     }
 }

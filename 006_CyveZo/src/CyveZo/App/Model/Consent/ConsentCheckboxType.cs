@@ -1,0 +1,9 @@
+namespace CyveZo.App.Model.Consent
+{
+    public enum ConsentCheckboxType
+    {
+        Mandatory,
+        Services,
+        Analytics,
+    }
+}
