@@ -21,6 +21,7 @@ namespace CyveZo.App.Model
 				HardwareRevision = descriptor.HardwareRevision,
 				PrivateLabelId = descriptor.PrivateLabelId,
 			};
+			info.ProductInfo = new ProductInformation(descriptor.DeviceName) { FormFactor = descriptor.FormFactor };
 
 			var programs = (descriptor.Programs ?? Enumerable.Empty<DemoProgramDescriptor>()).Select(p =>
 				new HearingInstrumentProgram(

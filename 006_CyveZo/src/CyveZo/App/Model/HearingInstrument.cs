@@ -45,6 +45,7 @@ namespace CyveZo.App.Model
 		private HearingInstrumentMelody _melody;
 		private bool _receiverInEarOk = true;
 		private string _lastFittedId = string.Empty;
+		private byte[] _receiverInEar = Array.Empty<byte>();
 
 		public HearingInstrument(HearingInstrumentSide side, HearingInstrumentInfo info, IEnumerable<IProgram> programs,
 			Volume defaultDeviceVolume, Volume defaultMicrophoneVolume, GainInfo fittedGainInfo)
@@ -79,7 +80,7 @@ namespace CyveZo.App.Model
 		#region Events
 
 		public event Action BatteryLowMelodyPlayed;
-		public event Action ProgramCategoriesUpdated;
+		public event ProgramCategoriesUpdated ProgramCategoriesUpdated;
 		public event EventHandler<AllStreamSourcesUpdatedEventArgs> AllStreamSourcesUpdated;
 		public event EventHandler<RssiUpdatedEventArgs> RSSIUpdated;
 
@@ -122,6 +123,14 @@ namespace CyveZo.App.Model
 		public bool IsReceiverInEarSupported { get; set; }
 
 		public bool ReceiverInEarOk => _receiverInEarOk;
+
+		public byte[] ReceiverInEar => _receiverInEar;
+
+		public void SetReceiverInEarData(byte[] data)
+		{
+			_receiverInEar = data ?? Array.Empty<byte>();
+			RaisePropertyChanged(nameof(ReceiverInEar));
+		}
 
 		public bool IsRFUEnabled { get; set; }
 

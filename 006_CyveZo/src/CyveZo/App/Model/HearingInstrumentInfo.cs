@@ -17,5 +17,24 @@ namespace CyveZo.App.Model
 		public int PrivateLabelId { get; set; }
 		public int ProductId { get; set; }
 		public string ProductName { get; set; }
+		public ulong BluetoothAddress { get; set; }
+
+		private ProductInformation _productInfo;
+
+		/// <summary>The product information read from the device name, unless one was set.</summary>
+		public ProductInformation ProductInfo
+		{
+			get => _productInfo ?? new ProductInformation(DeviceName);
+			set => _productInfo = value;
+		}
+
+		/// <summary>
+		/// The firmware version as shown to the user: prefixed with the platform generation when
+		/// it is known (for example "D-1.2.0").
+		/// </summary>
+		public static string GetFormattedPlatformReleaseVersion(ProductInformationPlatform platform, string firmwareVersion) =>
+			platform == ProductInformationPlatform.Unknown || string.IsNullOrEmpty(firmwareVersion)
+				? firmwareVersion
+				: $"{platform}-{firmwareVersion}";
 	}
 }

@@ -41,7 +41,7 @@ namespace CyveZo.App.Model
 		ProgramIndex SelectedProgramIndex { get; set; }
 		bool OngoingProgramChange { get; }
 		ProgramCategory[] ProgramCategoryArray { get; }
-		event Action ProgramCategoriesUpdated;
+		event ProgramCategoriesUpdated ProgramCategoriesUpdated;
 		IProgram GetProgramForIndex(ProgramIndex programIndex);
 		void ResetSelectedProgramToFittedValues(bool writeToHearingInstrument);
 		bool IsSelectedProgramAtFittedValues();
@@ -71,6 +71,9 @@ namespace CyveZo.App.Model
 		bool AnswerCallsTapFeatureAvailable { get; }
 		bool ApplyingRemoteFineTuningPackage { get; }
 		bool IsReceiverInEarSupported { get; }
+
+		/// <summary>The receiver data the instrument reports (current and fitted receiver).</summary>
+		byte[] ReceiverInEar { get; }
 		bool IsRFUEnabled { get; }
 		bool ChangeProgramTapFeatureEnabled { get; set; }
 		bool AnswerCallsTapFeatureEnabled { get; set; }

@@ -1,11 +1,12 @@
 using System;
+using CyveZo.App.Model.Auracast.DataModels;
 
 namespace CyveZo.App.Model
 {
 	/// <summary>
 	/// A streaming source (accessory or phone) bonded to a hearing instrument, in a program slot.
 	/// </summary>
-	public class StreamSource
+	public class StreamSource : IStreamSource
 	{
 		public string Name { get; set; }
 		public int ProgramSlot { get; set; }
@@ -16,5 +17,10 @@ namespace CyveZo.App.Model
 		public ProgramCategory Category { get; set; }
 		public ProgramAccessoryType ProximityAccessoryCategory { get; set; }
 		public StreamStatusType StreamStatusType { get; set; }
+		public bool HasBattery { get; set; }
+		public int BatteryLevel { get; set; }
+
+		/// <summary>The Auracast broadcast behind this source; null for a bonded accessory.</summary>
+		public AuracastStream AuracastStream { get; set; }
 	}
 }
