@@ -109,7 +109,7 @@ namespace CyveZo.App.Model
 		public int GetIndexOfCurrentFeatureValueForFeatureWithName(string featureName) =>
 			featureName != null && _currentFeatureValues.TryGetValue(featureName, out var index) ? index : -1;
 
-		public void SetCurrentFeatureValueForFeatureWithName(string featureName, string valueName, bool writeToHearingInstrument)
+		public void SetCurrentFeatureValueForFeatureWithName(string featureName, string valueName, bool writeToHearingInstrument = true)
 		{
 			var descriptor = GetFeatureDescriptorForFeatureWithName(featureName);
 			if (descriptor != null)
@@ -118,7 +118,7 @@ namespace CyveZo.App.Model
 			}
 		}
 
-		public void SetCurrentFeatureValueToFeatureValueWithIndex(string featureName, int valueIndex, bool writeToHearingInstrument)
+		public void SetCurrentFeatureValueToFeatureValueWithIndex(string featureName, int valueIndex, bool writeToHearingInstrument = true)
 		{
 			var descriptor = GetFeatureDescriptorForFeatureWithName(featureName);
 			if (descriptor == null || valueIndex < 0 || valueIndex >= descriptor.FeatureValueDescriptors.Count)
@@ -133,11 +133,38 @@ namespace CyveZo.App.Model
 			}
 		}
 
+		public static readonly string[] SoundEnhancerFeatureNames = { "Speech.Focus", "Pnr.Mode", "WindNoiseReduction" };
+		public const string TinnitusFeaturePrefix = "Tsg.";
+		public const string NaturalSoundFeatureName = "Tsg.NaturalSound";
+		public static readonly string[] NoiseWithSoundVariationFeatureNames = { "Tsg.AmplitudeModulationAttenuation", "Tsg.LowpassCutoffFrequency", "Tsg.HighpassCutoffFrequency" };
+
+		public AudioDeviceType DeviceType =>
+			!IsStreamingProgram ? AudioDeviceType.None
+			: InputMode == ProgramInputMode.StreamingInternal ? AudioDeviceType.Phone
+			: Category is ProgramCategory.Mic or ProgramCategory.MultiMic or ProgramCategory.FM3MZ or ProgramCategory.FM3S ? AudioDeviceType.Microphone
+			: AudioDeviceType.Streamer;
+
+		public bool AnyEnabledHighLevelSoundEnhancerFeatures() => SoundEnhancerFeatureNames.Any(_features.ContainsKey);
+
+		public bool AnyEnabledHighLevelTinnitusManagerFeatures() => TSGEnabled && TinnitusFeatures().Any();
+
+		public bool RequiredNoiseWithSoundVariationTinnitusManagerFeaturesEnabled() => NoiseWithSoundVariationFeatureNames.All(_features.ContainsKey);
+
+		public bool RequiredNatucyveZosTinnitusManagerFeaturesEnabled() => _features.ContainsKey(NaturalSoundFeatureName);
+
+		public void ResetSoundEnhancerFeatures(bool writeToHearingInstrument) => ResetFeatures(SoundEnhancerFeatureNames.Where(_features.ContainsKey));
+
+		public void ResetTinnitusManagerFeatures(bool writeToHearingInstrument) => ResetFeatures(TinnitusFeatures().Select(f => f.Name).ToList());
+
 		/// <summary>Puts every feature back to its fitted value.</summary>
-		public bool ResetFeaturesToFittedValues()
+		public bool ResetFeaturesToFittedValues() => ResetFeatures(_features.Keys.ToList());
+
+		private IEnumerable<FeatureDescriptor> TinnitusFeatures() => _features.Values.Where(f => f.Name.StartsWith(TinnitusFeaturePrefix, StringComparison.Ordinal));
+
+		private bool ResetFeatures(IEnumerable<string> featureNames)
 		{
 			var changed = false;
-			foreach (var descriptor in _features.Values)
+			foreach (var descriptor in featureNames.Select(n => _features[n]))
 			{
 				if (_currentFeatureValues[descriptor.Name] != descriptor.DefaultValueIndex)
 				{

@@ -7,7 +7,7 @@ namespace CyveZo.App.Model
 	/// A program slot of a hearing instrument, with its name, category, environment, adjustable
 	/// features and the volumes last used in it.
 	/// </summary>
-	public interface IProgram : INotifyPropertyChanged
+	public interface IProgram : IAdvancedFeatures, INotifyPropertyChanged
 	{
 		ProgramIndex Index { get; }
 		string Name { get; set; }
@@ -22,7 +22,7 @@ namespace CyveZo.App.Model
 		bool IsManualProgram { get; }
 		bool IsStreamingProgram { get; }
 		bool HasDevice { get; }
-		bool TSGEnabled { get; }
+		AudioDeviceType DeviceType { get; }
 		Volume LastKnownDeviceVolume { get; set; }
 		Volume LastKnownMicrophoneVolume { get; set; }
 
@@ -34,11 +34,5 @@ namespace CyveZo.App.Model
 
 		void SetCategory(ProgramCategory category);
 
-		FeatureDescriptor GetFeatureDescriptorForFeatureWithName(string featureName);
-		string GetCurrentFeatureValueNameForFeatureWithName(string featureName);
-		string GetDefaultFeatureValueNameForFeatureWithName(string featureName);
-		int GetIndexOfCurrentFeatureValueForFeatureWithName(string featureName);
-		void SetCurrentFeatureValueForFeatureWithName(string featureName, string valueName, bool writeToHearingInstrument);
-		void SetCurrentFeatureValueToFeatureValueWithIndex(string featureName, int valueIndex, bool writeToHearingInstrument);
 	}
 }
