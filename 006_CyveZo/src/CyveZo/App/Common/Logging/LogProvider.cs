@@ -1,3 +1,5 @@
+using CyveZo.App.Common.SimpleLogging;
+
 namespace CyveZo.App.Common.Logging
 {
     /// <summary>

@@ -1,6 +1,8 @@
 using System;
 
-namespace CyveZo.App.Common.Logging
+using CyveZo.App.Common.Logging;
+
+namespace CyveZo.App.Common.SimpleLogging
 {
     /// <summary>
     /// The log manager in force before the platform sets its own: writes every line to the

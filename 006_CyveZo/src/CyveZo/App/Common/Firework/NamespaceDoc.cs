@@ -1,0 +1,9 @@
+namespace CyveZo.App.Common.Firework
+{
+    /// <summary>
+    /// The maker's dialog and page framework.
+    /// </summary>
+    internal static class NamespaceDoc
+    {
+    }
+}

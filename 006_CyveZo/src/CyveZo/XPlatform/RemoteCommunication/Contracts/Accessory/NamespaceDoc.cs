@@ -1,0 +1,9 @@
+namespace CyveZo.XPlatform.RemoteCommunication.Contracts.Accessory
+{
+    /// <summary>
+    /// Accessory contracts of the remote communication library.
+    /// </summary>
+    internal static class NamespaceDoc
+    {
+    }
+}

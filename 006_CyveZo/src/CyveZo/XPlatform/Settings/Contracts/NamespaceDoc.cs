@@ -1,0 +1,9 @@
+namespace CyveZo.XPlatform.Settings.Contracts
+{
+    /// <summary>
+    /// Settings contracts of the cross-platform libraries.
+    /// </summary>
+    internal static class NamespaceDoc
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace CyveZo.XPlatform.Tracking
+{
+    /// <summary>
+    /// Tracking of the cross-platform libraries.
+    /// </summary>
+    internal static class NamespaceDoc
+    {
+    }
+}

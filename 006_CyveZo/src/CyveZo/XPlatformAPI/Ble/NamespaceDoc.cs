@@ -1,0 +1,9 @@
+namespace CyveZo.XPlatformAPI.Ble
+{
+    /// <summary>
+    /// Bluetooth of the cross-platform API.
+    /// </summary>
+    internal static class NamespaceDoc
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace CyveZo.XPlatformAPI.Contracts
+{
+    /// <summary>
+    /// Contracts of the cross-platform API.
+    /// </summary>
+    internal static class NamespaceDoc
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace CyveZoLink.ViewModels.SmartAdjust
+{
+    /// <summary>
+    /// View models of the smart adjustment feature.
+    /// </summary>
+    internal static class NamespaceDoc
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Utils.Helpers
+{
+    /// <summary>
+    /// Utility helpers.
+    /// </summary>
+    internal static class NamespaceDoc
+    {
+    }
+}
