@@ -5,10 +5,14 @@ namespace Microsoft.Maui.ApplicationModel
 {
     public static class AppInfo
     {
-        /// <summary>Raised each time the app asks for its settings page to be opened.</summary>
-        public static event EventHandler SettingsUIShown;
-
-        public static void ShowSettingsUI() => SettingsUIShown?.Invoke(null, EventArgs.Empty);
+        /// <summary>Opens the system page of the app's settings (an intent outside the app).</summary>
+        public static void ShowSettingsUI()
+        {
+            var context = Android.App.Application.Context;
+            var intent = new Android.Content.Intent("android.settings.APPLICATION_DETAILS_SETTINGS", Android.Net.Uri.Parse("package:" + context.PackageName))
+                .AddFlags(Android.Content.ActivityFlags.NewTask);
+            context.StartActivity(intent);
+        }
     }
 
     public class FeatureNotSupportedException : NotSupportedException

@@ -1,4 +1,4 @@
-// Stand-in for Microsoft.Maui Essentials: Microsoft.Maui.ApplicationModel.Permissions, answering from a permission state the host or a test sets (granted by default).
+// Stand-in for Microsoft.Maui Essentials: Microsoft.Maui.ApplicationModel.Permissions, answering from a permission state the host or a test sets (granted by default), shared with the Android stand-in's.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -23,13 +23,19 @@ namespace Microsoft.Maui.ApplicationModel
         static readonly Dictionary<string, PermissionStatus> states = new Dictionary<string, PermissionStatus>();
         static readonly HashSet<string> deniedOnRequest = new HashSet<string>();
 
-        /// <summary>Status of every Android permission that the host has not set.</summary>
+        /// <summary>Status of every Android permission that the host has not set here nor denied on Android's side.</summary>
         public static PermissionStatus DefaultStatus { get; set; } = PermissionStatus.Granted;
 
         /// <summary>Host/test: sets the status of one Android permission (e.g. "android.permission.CAMERA"); a request answers with it.</summary>
+        /// <remarks>Android's own permission answers (<see cref="Android.App.ActivityThread.DeniedPermissions"/>) follow it.</remarks>
         public static void SetStatus(string androidPermission, PermissionStatus status)
         {
-            lock (gate) states[androidPermission] = status;
+            lock (gate)
+            {
+                states[androidPermission] = status;
+                if (status == PermissionStatus.Granted) Android.App.ActivityThread.DeniedPermissions.Remove(androidPermission);
+                else Android.App.ActivityThread.DeniedPermissions.Add(androidPermission);
+            }
         }
 
         /// <summary>Host/test: sets the status of every Android permission that <typeparamref name="TPermission"/> needs (for LocationAlways that includes the in-use location permissions; set "android.permission.ACCESS_BACKGROUND_LOCATION" alone to deny only the background grant).</summary>
@@ -42,12 +48,21 @@ namespace Microsoft.Maui.ApplicationModel
         /// <summary>Host/test: forgets every status set, so all answer <see cref="DefaultStatus"/> again.</summary>
         public static void Reset()
         {
-            lock (gate) { states.Clear(); deniedOnRequest.Clear(); }
+            lock (gate)
+            {
+                foreach (var p in states.Keys) Android.App.ActivityThread.DeniedPermissions.Remove(p);
+                states.Clear();
+                deniedOnRequest.Clear();
+            }
         }
 
         public static PermissionStatus GetStatus(string androidPermission)
         {
-            lock (gate) return states.TryGetValue(androidPermission, out var status) ? status : DefaultStatus;
+            lock (gate)
+            {
+                if (states.TryGetValue(androidPermission, out var status)) return status;
+                return Android.App.ActivityThread.DeniedPermissions.Contains(androidPermission) ? PermissionStatus.Denied : DefaultStatus;
+            }
         }
 
         public static Task<PermissionStatus> CheckStatusAsync<TPermission>() where TPermission : BasePermission, new()
