@@ -32,9 +32,10 @@ namespace AndroidX.Fragment.App
             SupportFragmentManager.MoveToState(Fragment.StateStarted);
         }
 
-        protected override void OnResume()
+        // Fragments are resumed once the activity's own OnResume has run, as on Android.
+        protected override void OnPostResume()
         {
-            base.OnResume();
+            base.OnPostResume();
             SupportFragmentManager.MoveToState(Fragment.StateResumed);
         }
 
