@@ -17,6 +17,7 @@ namespace AndroidX.Fragment.App
         readonly FragmentActivity hostActivity;
         readonly List<Fragment> added = new List<Fragment>();
         readonly List<Fragment> detached = new List<Fragment>();
+        readonly List<Fragment> retained = new List<Fragment>();
         readonly List<BackStackRecord> backStack = new List<BackStackRecord>();
         readonly List<FragmentTransaction> pending = new List<FragmentTransaction>();
         readonly List<IOnBackStackChangedListener> backStackListeners = new List<IOnBackStackChangedListener>();
@@ -43,10 +44,10 @@ namespace AndroidX.Fragment.App
         public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
 
         public Fragment FindFragmentById(int id) =>
-            added.LastOrDefault(f => f.Id == id) ?? detached.LastOrDefault(f => f.Id == id) ?? backStack.SelectMany(r => r.Ops).Select(o => o.Fragment).LastOrDefault(f => f.Id == id);
+            added.LastOrDefault(f => f.Id == id) ?? detached.LastOrDefault(f => f.Id == id) ?? retained.LastOrDefault(f => f.Id == id) ?? backStack.SelectMany(r => r.Ops).Select(o => o.Fragment).LastOrDefault(f => f.Id == id);
 
         public Fragment FindFragmentByTag(string tag) =>
-            tag == null ? null : added.LastOrDefault(f => f.Tag == tag) ?? detached.LastOrDefault(f => f.Tag == tag) ?? backStack.SelectMany(r => r.Ops).Select(o => o.Fragment).LastOrDefault(f => f.Tag == tag);
+            tag == null ? null : added.LastOrDefault(f => f.Tag == tag) ?? detached.LastOrDefault(f => f.Tag == tag) ?? retained.LastOrDefault(f => f.Tag == tag) ?? backStack.SelectMany(r => r.Ops).Select(o => o.Fragment).LastOrDefault(f => f.Tag == tag);
 
         public T FindFragmentById<T>(int id) where T : Fragment => FindFragmentById(id) as T;
         public T FindFragmentByTag<T>(string tag) where T : Fragment => FindFragmentByTag(tag) as T;
@@ -185,6 +186,7 @@ namespace AndroidX.Fragment.App
 
         internal void AddFragment(Fragment fragment)
         {
+            retained.Remove(fragment);
             if (added.Contains(fragment))
             {
                 throw new Java.Lang.IllegalStateException("Fragment already added: " + fragment);
@@ -196,18 +198,27 @@ namespace AndroidX.Fragment.App
             fragment.MoveToState(Math.Max(state, Fragment.StateInitializing));
         }
 
-        internal void RemoveFragment(Fragment fragment)
+        /// <summary>Takes the fragment out; one kept for the back stack only loses its view, the others are destroyed.</summary>
+        internal void RemoveFragment(Fragment fragment, bool keepForBackStack = false)
         {
             if (detached.Remove(fragment))
             {
                 fragment.IsDetached = false;
             }
-            else if (!added.Remove(fragment))
+            else if (!added.Remove(fragment) && !retained.Remove(fragment))
             {
                 return;
             }
             fragment.IsRemoving = true;
-            fragment.MoveToState(Fragment.StateInitializing);
+            if (keepForBackStack)
+            {
+                retained.Add(fragment);
+                fragment.MoveToState(Math.Min(fragment.State, Fragment.StateCreated));
+            }
+            else
+            {
+                fragment.MoveToState(Fragment.StateInitializing);
+            }
             if (PrimaryNavigationFragment == fragment)
             {
                 PrimaryNavigationFragment = null;
@@ -296,6 +307,11 @@ namespace AndroidX.Fragment.App
         internal void Destroy()
         {
             MoveToState(Fragment.StateInitializing);
+            foreach (var fragment in retained.Concat(detached).ToList())
+            {
+                fragment.MoveToState(Fragment.StateInitializing);
+            }
+            retained.Clear();
             pending.Clear();
             detached.Clear();
             state = -1;

@@ -181,7 +181,7 @@ namespace AndroidX.Fragment.App
                             {
                                 continue;
                             }
-                            manager.RemoveFragment(old);
+                            manager.RemoveFragment(old, record != null);
                             record?.Ops.Add(new Op { Kind = OpKind.Remove, Fragment = old, ContainerId = op.ContainerId });
                         }
                         if (!manager.IsAdded(op.Fragment))
@@ -192,7 +192,7 @@ namespace AndroidX.Fragment.App
                         break;
                     case OpKind.Remove:
                         record?.Ops.Add(new Op { Kind = OpKind.Remove, Fragment = op.Fragment, ContainerId = op.Fragment.ContainerId });
-                        manager.RemoveFragment(op.Fragment);
+                        manager.RemoveFragment(op.Fragment, record != null);
                         break;
                     case OpKind.Hide:
                         manager.ShowFragment(op.Fragment, false);
