@@ -50,7 +50,57 @@ namespace AndroidX.ConstraintLayout.Widget
             public const int ChainSpread = 0, ChainSpreadInside = 1, ChainPacked = 2;
 
             public LayoutParams(int width, int height) : base(width, height) { }
-            public LayoutParams(Context c, IAttributeSet attrs) : base(c, attrs) { }
+            public LayoutParams(Context c, IAttributeSet attrs) : base(c, attrs)
+            {
+                if (attrs != null)
+                {
+                    ReadConstraints(attrs);
+                }
+            }
+
+            const string AppNamespace = "http://schemas.android.com/apk/res-auto";
+
+            /// <summary>Takes the app:layout_constraint* attributes of the layout XML.</summary>
+            void ReadConstraints(IAttributeSet attrs)
+            {
+                int Anchor(string name, int current)
+                {
+                    var value = attrs.GetAttributeValue(AppNamespace, name);
+                    if (value == null)
+                    {
+                        return current;
+                    }
+                    return value == "parent" ? ParentId : attrs.GetAttributeResourceValue(AppNamespace, name, current);
+                }
+
+                float Number(string name, float current) => attrs.GetAttributeValue(AppNamespace, name) == null ? current : attrs.GetAttributeFloatValue(AppNamespace, name, current);
+
+                LeftToLeft = Anchor("layout_constraintLeft_toLeftOf", LeftToLeft);
+                LeftToRight = Anchor("layout_constraintLeft_toRightOf", LeftToRight);
+                RightToLeft = Anchor("layout_constraintRight_toLeftOf", RightToLeft);
+                RightToRight = Anchor("layout_constraintRight_toRightOf", RightToRight);
+                TopToTop = Anchor("layout_constraintTop_toTopOf", TopToTop);
+                TopToBottom = Anchor("layout_constraintTop_toBottomOf", TopToBottom);
+                BottomToTop = Anchor("layout_constraintBottom_toTopOf", BottomToTop);
+                BottomToBottom = Anchor("layout_constraintBottom_toBottomOf", BottomToBottom);
+                BaselineToBaseline = Anchor("layout_constraintBaseline_toBaselineOf", BaselineToBaseline);
+                StartToStart = Anchor("layout_constraintStart_toStartOf", StartToStart);
+                StartToEnd = Anchor("layout_constraintStart_toEndOf", StartToEnd);
+                EndToStart = Anchor("layout_constraintEnd_toStartOf", EndToStart);
+                EndToEnd = Anchor("layout_constraintEnd_toEndOf", EndToEnd);
+                HorizontalBias = Number("layout_constraintHorizontal_bias", HorizontalBias);
+                VerticalBias = Number("layout_constraintVertical_bias", VerticalBias);
+                MatchConstraintPercentWidth = Number("layout_constraintWidth_percent", MatchConstraintPercentWidth);
+                MatchConstraintPercentHeight = Number("layout_constraintHeight_percent", MatchConstraintPercentHeight);
+                GuidePercent = Number("layout_constraintGuide_percent", GuidePercent);
+                DimensionRatio = attrs.GetAttributeValue(AppNamespace, "layout_constraintDimensionRatio") ?? DimensionRatio;
+                var orientation = attrs.GetAttributeValue("http://schemas.android.com/apk/res/android", "orientation");
+                if (orientation != null)
+                {
+                    Orientation = orientation == "vertical" ? Vertical : Horizontal;
+                }
+            }
+
             public LayoutParams(ViewGroup.LayoutParams source) : base(source)
             {
                 if (source is LayoutParams other)
