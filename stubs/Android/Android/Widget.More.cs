@@ -1,0 +1,476 @@
+// Stand-in for Android: Android.Widget compound buttons, progress, scrolling, lists, relative layout, stubs and toasts.
+using System;
+using System.Collections.Generic;
+using Android.Content;
+using Android.Content.Res;
+using Android.Graphics;
+using Android.Graphics.Drawables;
+using Android.Runtime;
+using Android.Util;
+using Android.Views;
+
+namespace Android.Widget
+{
+    public interface ICheckable : IJavaObject
+    {
+        bool Checked { get; set; }
+        void Toggle();
+    }
+
+    public abstract class CompoundButton : Button, ICheckable
+    {
+        bool isChecked;
+        protected CompoundButton(Context context) : base(context) { }
+        protected CompoundButton(Context context, IAttributeSet attrs) : base(context, attrs) { isChecked = attrs?.GetAttributeBooleanValue(null, "checked", false) ?? false; }
+        protected CompoundButton(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs) { }
+        protected CompoundButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public interface IOnCheckedChangeListener : IJavaObject { void OnCheckedChanged(CompoundButton buttonView, bool isChecked); }
+        IOnCheckedChangeListener listener;
+        public void SetOnCheckedChangeListener(IOnCheckedChangeListener l) => listener = l;
+        public event EventHandler<CheckedChangeEventArgs> CheckedChange;
+
+        public virtual bool Checked
+        {
+            get => isChecked;
+            set
+            {
+                if (isChecked == value) return;
+                isChecked = value;
+                RefreshDrawableState();
+                listener?.OnCheckedChanged(this, value);
+                CheckedChange?.Invoke(this, new CheckedChangeEventArgs(value));
+            }
+        }
+        public virtual void Toggle() => Checked = !Checked;
+        public override bool PerformClick() { if (!Enabled) return false; Toggle(); base.PerformClick(); return true; }
+        public override int[] DrawableState => isChecked ? new[] { Android.Resource.Attribute.StateEnabled, Android.Resource.Attribute.StateChecked } : base.DrawableState;
+        public Drawable ButtonDrawable { get; set; }
+        public void SetButtonDrawable(Drawable d) => ButtonDrawable = d;
+        public void SetButtonDrawable(int resId) => ButtonDrawable = Drawable.FromResource(resId);
+        public ColorStateList ButtonTintList { get; set; }
+
+        public class CheckedChangeEventArgs : EventArgs
+        {
+            public CheckedChangeEventArgs(bool isChecked) { IsChecked = isChecked; }
+            public bool IsChecked { get; }
+        }
+    }
+
+    public class CheckBox : CompoundButton
+    {
+        public CheckBox(Context context) : base(context) { }
+        public CheckBox(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public CheckBox(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        protected CheckBox(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+    }
+
+    public class RadioButton : CompoundButton
+    {
+        public RadioButton(Context context) : base(context) { }
+        public RadioButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public RadioButton(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        protected RadioButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        public override void Toggle() { if (!Checked) Checked = true; }
+    }
+
+    public class Switch : CompoundButton
+    {
+        public Switch(Context context) : base(context) { }
+        public Switch(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public Switch(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        protected Switch(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        public string TextOn { get; set; }
+        public string TextOff { get; set; }
+        public bool ShowText { get; set; }
+        public Drawable ThumbDrawable { get; set; }
+        public Drawable TrackDrawable { get; set; }
+        public ColorStateList ThumbTintList { get; set; }
+        public ColorStateList TrackTintList { get; set; }
+        public void SetThumbResource(int resId) => ThumbDrawable = Drawable.FromResource(resId);
+        public void SetTrackResource(int resId) => TrackDrawable = Drawable.FromResource(resId);
+    }
+
+    public class CheckedTextView : TextView, ICheckable
+    {
+        public CheckedTextView(Context context) : base(context) { }
+        public CheckedTextView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        protected CheckedTextView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        public bool Checked { get; set; }
+        public void Toggle() => Checked = !Checked;
+    }
+
+    public class RadioGroup : LinearLayout
+    {
+        public RadioGroup(Context context) : base(context) { Orientation = Orientation.Vertical; }
+        public RadioGroup(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        protected RadioGroup(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        public int CheckedRadioButtonId { get; private set; } = NoId;
+        public event EventHandler<CheckedChangeEventArgs> CheckedChange;
+        public override void OnViewAdded(View child)
+        {
+            if (child is RadioButton rb)
+                rb.CheckedChange += (s, e) => { if (e.IsChecked) Check(rb.Id); };
+        }
+        public void Check(int id)
+        {
+            if (id == CheckedRadioButtonId) return;
+            CheckedRadioButtonId = id;
+            for (int i = 0; i < ChildCount; i++)
+                if (GetChildAt(i) is RadioButton rb) rb.Checked = rb.Id == id;
+            CheckedChange?.Invoke(this, new CheckedChangeEventArgs(id));
+        }
+        public void ClearCheck() => Check(NoId);
+        public class CheckedChangeEventArgs : EventArgs
+        {
+            public CheckedChangeEventArgs(int checkedId) { CheckedId = checkedId; }
+            public int CheckedId { get; }
+        }
+    }
+
+    public class ProgressBar : View
+    {
+        int progress, secondary, max = 100, min;
+        public ProgressBar(Context context) : base(context) { }
+        public ProgressBar(Context context, IAttributeSet attrs) : this(context, attrs, 0) { }
+        public ProgressBar(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs, defStyleAttr, 0) { }
+        public ProgressBar(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes)
+        {
+            Indeterminate = defStyleAttr != Android.Resource.Attribute.ProgressBarStyleHorizontal && (attrs?.GetAttributeBooleanValue(null, "indeterminate", defStyleRes == 0) ?? defStyleRes == 0);
+            if (attrs != null) { max = attrs.GetAttributeIntValue(null, "max", 100); progress = attrs.GetAttributeIntValue(null, "progress", 0); }
+        }
+        protected ProgressBar(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public virtual int Progress { get => progress; set => SetProgress(value, false); }
+        public virtual void SetProgress(int value, bool animate)
+        {
+            value = Math.Max(min, Math.Min(max, value));
+            if (progress == value) return;
+            progress = value;
+            OnProgressChanged(value, false);
+        }
+        internal virtual void OnProgressChanged(int value, bool fromUser) { }
+        public int SecondaryProgress { get => secondary; set => secondary = Math.Max(min, Math.Min(max, value)); }
+        public int Max { get => max; set { max = value; if (progress > max) Progress = max; } }
+        public int Min { get => min; set => min = value; }
+        public bool Indeterminate { get; set; }
+        public void IncrementProgressBy(int diff) => Progress += diff;
+        public Drawable ProgressDrawable { get; set; }
+        public Drawable IndeterminateDrawable { get; set; }
+        public ColorStateList ProgressTintList { get; set; }
+        public ColorStateList ProgressBackgroundTintList { get; set; }
+        public ColorStateList IndeterminateTintList { get; set; }
+        public ColorStateList SecondaryProgressTintList { get; set; }
+    }
+
+    public abstract class AbsSeekBar : ProgressBar
+    {
+        protected AbsSeekBar(Context context) : base(context, null, 0, 1) { }
+        protected AbsSeekBar(Context context, IAttributeSet attrs) : base(context, attrs, 0, 1) { }
+        protected AbsSeekBar(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr, 1) { }
+        protected AbsSeekBar(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        public Drawable Thumb { get; set; }
+        public void SetThumb(Drawable thumb) => Thumb = thumb;
+        public int ThumbOffset { get; set; }
+        public ColorStateList ThumbTintList { get; set; }
+        public int KeyProgressIncrement { get; set; } = 1;
+    }
+
+    public class SeekBar : AbsSeekBar
+    {
+        public SeekBar(Context context) : base(context) { }
+        public SeekBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public SeekBar(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        protected SeekBar(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public interface IOnSeekBarChangeListener : IJavaObject
+        {
+            void OnProgressChanged(SeekBar seekBar, int progress, bool fromUser);
+            void OnStartTrackingTouch(SeekBar seekBar);
+            void OnStopTrackingTouch(SeekBar seekBar);
+        }
+        IOnSeekBarChangeListener listener;
+        public void SetOnSeekBarChangeListener(IOnSeekBarChangeListener l) => listener = l;
+        public event EventHandler<ProgressChangedEventArgs> ProgressChanged;
+        public event EventHandler<StartTrackingTouchEventArgs> StartTrackingTouch;
+        public event EventHandler<StopTrackingTouchEventArgs> StopTrackingTouch;
+        bool fromUser;
+
+        internal override void OnProgressChanged(int value, bool _)
+        {
+            listener?.OnProgressChanged(this, value, fromUser);
+            ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, value, fromUser));
+        }
+
+        /// <summary>What a user's drag does: start tracking, move to the value, stop tracking.</summary>
+        public void PerformUserSeek(int value)
+        {
+            listener?.OnStartTrackingTouch(this);
+            StartTrackingTouch?.Invoke(this, new StartTrackingTouchEventArgs(this));
+            fromUser = true;
+            try { Progress = value; } finally { fromUser = false; }
+            listener?.OnStopTrackingTouch(this);
+            StopTrackingTouch?.Invoke(this, new StopTrackingTouchEventArgs(this));
+        }
+
+        public class ProgressChangedEventArgs : EventArgs
+        {
+            public ProgressChangedEventArgs(SeekBar seekBar, int progress, bool fromUser) { SeekBar = seekBar; Progress = progress; FromUser = fromUser; }
+            public SeekBar SeekBar { get; }
+            public int Progress { get; }
+            public bool FromUser { get; }
+        }
+        public class StartTrackingTouchEventArgs : EventArgs
+        {
+            public StartTrackingTouchEventArgs(SeekBar seekBar) { SeekBar = seekBar; }
+            public SeekBar SeekBar { get; }
+        }
+        public class StopTrackingTouchEventArgs : EventArgs
+        {
+            public StopTrackingTouchEventArgs(SeekBar seekBar) { SeekBar = seekBar; }
+            public SeekBar SeekBar { get; }
+        }
+    }
+
+    public class RatingBar : AbsSeekBar
+    {
+        float rating;
+        public RatingBar(Context context) : base(context) { }
+        public RatingBar(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        protected RatingBar(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        public int NumStars { get; set; } = 5;
+        public float StepSize { get; set; } = 0.5f;
+        public float Rating
+        {
+            get => rating;
+            set { if (rating == value) return; rating = value; RatingBarChange?.Invoke(this, new RatingBarChangeEventArgs(this, value, false)); }
+        }
+        public event EventHandler<RatingBarChangeEventArgs> RatingBarChange;
+        public class RatingBarChangeEventArgs : EventArgs
+        {
+            public RatingBarChangeEventArgs(RatingBar ratingBar, float rating, bool fromUser) { RatingBar = ratingBar; Rating = rating; FromUser = fromUser; }
+            public RatingBar RatingBar { get; }
+            public float Rating { get; }
+            public bool FromUser { get; }
+        }
+    }
+
+    public class ScrollView : FrameLayout
+    {
+        public ScrollView(Context context) : base(context) { }
+        public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public ScrollView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        protected ScrollView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        public int ScrollX { get; private set; }
+        public int ScrollY { get; private set; }
+        public bool FillViewport { get; set; }
+        public bool SmoothScrollingEnabled { get; set; } = true;
+        public event EventHandler<ScrollChangeEventArgs> ScrollChange;
+        public void ScrollTo(int x, int y)
+        {
+            int ox = ScrollX, oy = ScrollY;
+            ScrollX = x; ScrollY = Math.Max(0, y);
+            if (ox != ScrollX || oy != ScrollY) ScrollChange?.Invoke(this, new ScrollChangeEventArgs(this, ScrollX, ScrollY, ox, oy));
+        }
+        public void ScrollBy(int x, int y) => ScrollTo(ScrollX + x, ScrollY + y);
+        public void SmoothScrollTo(int x, int y) => ScrollTo(x, y);
+        public void SmoothScrollBy(int dx, int dy) => ScrollBy(dx, dy);
+        public bool FullScroll(FocusSearchDirection direction) { ScrollTo(0, direction == FocusSearchDirection.Down ? Math.Max(0, (GetChildAt(0)?.Height ?? 0) - Height) : 0); return true; }
+    }
+
+    public class ScrollChangeEventArgs : EventArgs
+    {
+        public ScrollChangeEventArgs(View v, int scrollX, int scrollY, int oldScrollX, int oldScrollY) { V = v; ScrollX = scrollX; ScrollY = scrollY; OldScrollX = oldScrollX; OldScrollY = oldScrollY; }
+        public View V { get; }
+        public int ScrollX { get; }
+        public int ScrollY { get; }
+        public int OldScrollX { get; }
+        public int OldScrollY { get; }
+    }
+
+    public class Scroller : Java.Lang.Object
+    {
+        public Scroller(Context context) { }
+        public Scroller(Context context, Android.Views.Animations.IInterpolator interpolator) { }
+        public Scroller(Context context, Android.Views.Animations.IInterpolator interpolator, bool flywheel) { }
+        public int CurrX { get; private set; }
+        public int CurrY { get; private set; }
+        public int FinalX { get; private set; }
+        public int FinalY { get; private set; }
+        public bool IsFinished { get; private set; } = true;
+        public virtual void StartScroll(int startX, int startY, int dx, int dy) => StartScroll(startX, startY, dx, dy, 250);
+        public virtual void StartScroll(int startX, int startY, int dx, int dy, int duration) { CurrX = FinalX = startX + dx; CurrY = FinalY = startY + dy; IsFinished = true; }
+        public bool ComputeScrollOffset() => false;
+        public void ForceFinished(bool finished) => IsFinished = finished;
+        public void AbortAnimation() => IsFinished = true;
+    }
+
+    public class Space : View
+    {
+        public Space(Context context) : base(context) { }
+        public Space(Context context, IAttributeSet attrs) : base(context, attrs) { }
+    }
+
+    /// <summary>A placeholder that is replaced in its parent by its layout when inflated.</summary>
+    public sealed class ViewStub : View
+    {
+        public ViewStub(Context context) : base(context) { Visibility = ViewStates.Gone; }
+        public ViewStub(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+            Visibility = ViewStates.Gone;
+            LayoutResource = attrs?.GetAttributeResourceValue(null, "layout", 0) ?? 0;
+            InflatedId = attrs?.GetAttributeResourceValue(null, "inflatedId", NoId) ?? NoId;
+        }
+        public int LayoutResource { get; set; }
+        public int InflatedId { get; set; }
+        public event EventHandler<InflateEventArgs> InflateEvent;
+        public View Inflate()
+        {
+            if (!(Parent is ViewGroup parent)) throw new Java.Lang.IllegalStateException("ViewStub must have a non-null ViewGroup viewParent");
+            var view = LayoutInflater.From(Context).Inflate(LayoutResource, parent, false);
+            if (InflatedId != NoId) view.Id = InflatedId;
+            var index = parent.IndexOfChild(this);
+            parent.RemoveViewAt(index);
+            parent.AddView(view, index, LayoutParameters ?? view.LayoutParameters);
+            InflateEvent?.Invoke(this, new InflateEventArgs(this, view));
+            return view;
+        }
+        public class InflateEventArgs : EventArgs
+        {
+            public InflateEventArgs(ViewStub stub, View inflated) { Stub = stub; Inflated = inflated; }
+            public ViewStub Stub { get; }
+            public View Inflated { get; }
+        }
+    }
+
+    public enum LayoutRules
+    {
+        LeftOf = 0, RightOf = 1, Above = 2, Below = 3, AlignBaseline = 4, AlignLeft = 5, AlignTop = 6, AlignRight = 7, AlignBottom = 8,
+        AlignParentLeft = 9, AlignParentTop = 10, AlignParentRight = 11, AlignParentBottom = 12, CenterInParent = 13, CenterHorizontal = 14, CenterVertical = 15,
+        StartOf = 16, EndOf = 17, AlignStart = 18, AlignEnd = 19, AlignParentStart = 20, AlignParentEnd = 21, True = -1
+    }
+
+    public class RelativeLayout : ViewGroup
+    {
+        public RelativeLayout(Context context) : base(context) { }
+        public RelativeLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public RelativeLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        public RelativeLayout(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { }
+        protected RelativeLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        public GravityFlags Gravity { get; set; }
+        public void SetGravity(GravityFlags gravity) => Gravity = gravity;
+        public override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs) => new LayoutParams(Context, attrs);
+
+        public new class LayoutParams : MarginLayoutParams
+        {
+            readonly int[] rules = new int[22];
+            public LayoutParams(int width, int height) : base(width, height) { }
+            public LayoutParams(ViewGroup.LayoutParams source) : base(source) { if (source is LayoutParams r) Array.Copy(r.rules, rules, rules.Length); }
+            public LayoutParams(Context c, IAttributeSet attrs) : base(c, attrs) { }
+            public void AddRule(LayoutRules verb) => rules[(int)verb] = (int)LayoutRules.True;
+            public void AddRule(LayoutRules verb, int subject) => rules[(int)verb] = subject;
+            public void RemoveRule(LayoutRules verb) => rules[(int)verb] = 0;
+            public int[] GetRules() => rules;
+            public int GetRule(LayoutRules verb) => rules[(int)verb];
+        }
+    }
+
+    public enum ToastLength { Short = 0, Long = 1 }
+
+    public class Toast : Java.Lang.Object
+    {
+        /// <summary>The toasts shown in this run, newest last.</summary>
+        public static List<string> Shown { get; } = new List<string>();
+        Toast(string text, ToastLength duration) { Text = text; Duration = duration; }
+        public string Text { get; private set; }
+        public ToastLength Duration { get; set; }
+        public static Toast MakeText(Context context, string text, ToastLength duration) => new Toast(text, duration);
+        public static Toast MakeText(Context context, int resId, ToastLength duration) => new Toast(context.GetString(resId), duration);
+        public void SetText(string s) => Text = s;
+        public void Show() { lock (Shown) Shown.Add(Text); }
+        public void Cancel() { }
+    }
+
+    public class VideoView : SurfaceView
+    {
+        public VideoView(Context context) : base(context) { }
+        public VideoView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public Android.Net.Uri VideoUri { get; private set; }
+        public bool IsPlaying { get; private set; }
+        public void SetVideoURI(Android.Net.Uri uri) => VideoUri = uri;
+        public void SetVideoPath(string path) => VideoUri = Android.Net.Uri.Parse(path);
+        public void Start() => IsPlaying = true;
+        public void Pause() => IsPlaying = false;
+        public void StopPlayback() => IsPlaying = false;
+    }
+}
+
+namespace Android.Views
+{
+    public class SurfaceView : View
+    {
+        public SurfaceView(Context context) : base(context) { }
+        public SurfaceView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        protected SurfaceView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+    }
+
+    public class Surface : Java.Lang.Object
+    {
+        public Surface(Android.Graphics.SurfaceTexture surfaceTexture) { SurfaceTexture = surfaceTexture; }
+        internal Android.Graphics.SurfaceTexture SurfaceTexture { get; }
+        public bool IsValid => !released;
+        bool released;
+        public void Release() => released = true;
+    }
+
+    public class TextureView : View
+    {
+        public TextureView(Context context) : base(context) { }
+        public TextureView(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        public TextureView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        protected TextureView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+
+        public interface ISurfaceTextureListener : IJavaObject
+        {
+            void OnSurfaceTextureAvailable(Android.Graphics.SurfaceTexture surface, int width, int height);
+            bool OnSurfaceTextureDestroyed(Android.Graphics.SurfaceTexture surface);
+            void OnSurfaceTextureSizeChanged(Android.Graphics.SurfaceTexture surface, int width, int height);
+            void OnSurfaceTextureUpdated(Android.Graphics.SurfaceTexture surface);
+        }
+
+        ISurfaceTextureListener listener;
+        public ISurfaceTextureListener SurfaceTextureListener
+        {
+            get => listener;
+            set { listener = value; if (value != null && IsAttachedToWindow) Available(); }
+        }
+        public Android.Graphics.SurfaceTexture SurfaceTexture { get; private set; }
+        public bool IsAvailable => SurfaceTexture != null;
+        public Android.Graphics.Matrix Transform { get; private set; } = new Android.Graphics.Matrix();
+        public void SetTransform(Android.Graphics.Matrix transform) => Transform = transform;
+        public Android.Graphics.Bitmap Bitmap => Android.Graphics.Bitmap.CreateBitmap(Math.Max(1, Width), Math.Max(1, Height), Android.Graphics.Bitmap.Config.Argb8888);
+
+        void Available()
+        {
+            SurfaceTexture ??= new Android.Graphics.SurfaceTexture(0);
+            listener?.OnSurfaceTextureAvailable(SurfaceTexture, Width, Height);
+        }
+        protected override void OnAttachedToWindow() { base.OnAttachedToWindow(); Available(); }
+        protected override void OnDetachedFromWindow()
+        {
+            base.OnDetachedFromWindow();
+            if (SurfaceTexture != null && (listener?.OnSurfaceTextureDestroyed(SurfaceTexture) ?? true)) SurfaceTexture = null;
+        }
+    }
+}
+
+namespace Android.Graphics
+{
+    public class SurfaceTexture : Java.Lang.Object
+    {
+        public SurfaceTexture(int texName) { }
+        public SurfaceTexture(bool singleBufferMode) { }
+        public void SetDefaultBufferSize(int width, int height) { }
+        public void Release() { }
+    }
+}
