@@ -1,3 +1,7 @@
+using System.Threading.Tasks;
+using CyveZo.XPlatform.CloudCommonData.Models;
+using CyveZo.XPlatform.HardwareExtensions;
+
 namespace CyveZo.App.Cloud
 {
     /// <summary>
@@ -5,5 +9,9 @@ namespace CyveZo.App.Cloud
     /// </summary>
     public interface ICloudTransducer
     {
+        /// <summary>
+        /// Sends the receiver read from the instrument; true when the cloud took it.
+        /// </summary>
+        Task<bool> SaveTransducerDetailsAsync(ReceiverInEarParseResult receiverData, HearingInstrumentDataModel hearingInstrument);
     }
 }

@@ -5,6 +5,8 @@ using CyveZo.App.Cloud.Base;
 using CyveZo.App.Cloud.Connection;
 using CyveZo.App.Cloud.Extensions;
 using CyveZo.App.Model;
+using CyveZo.XPlatform.CloudCommonData.Models;
+using CyveZo.XPlatform.HardwareExtensions;
 using Newtonsoft.Json;
 
 namespace CyveZo.App.Cloud.Implementation
@@ -40,6 +42,24 @@ namespace CyveZo.App.Cloud.Implementation
             });
 
             return Task.CompletedTask;
+        }
+
+        public Task<bool> SaveTransducerDetailsAsync(ReceiverInEarParseResult receiverData, HearingInstrumentDataModel hearingInstrument)
+        {
+            if (receiverData?.CurrentReceiverData == null || hearingInstrument == null)
+            {
+                return Task.FromResult(false);
+            }
+
+            Upload("Transducer", hearingInstrument.HIID, new
+            {
+                Instrument = hearingInstrument,
+                receiverData.Status,
+                receiverData.CurrentReceiverData,
+                receiverData.FittedReceiverData,
+            });
+
+            return Task.FromResult(true);
         }
 
         private void Upload(string kind, string hiid, object content)
