@@ -30,8 +30,6 @@ namespace CyveZo.App.Model.Consent
 
         Task GiveConsentAsync(ConsentResponse result);
 
-        bool IsPromptForConsentAllowedAsync();
-
         void BeginScheduledConsentRequest();
 
         Task<ConsentResult> RequestConsentAsync(ConsentState state, bool requestInitiatedByUser = true);
