@@ -1,4 +1,5 @@
 using System.Threading.Tasks;
+using CyveZo.XPlatform.CloudAgent.BackendModels;
 using CyveZo.XPlatform.CloudCommonData;
 using CyveZo.XPlatform.CloudCommonData.ModelData;
 

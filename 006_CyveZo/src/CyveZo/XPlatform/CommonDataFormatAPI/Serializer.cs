@@ -1,3 +1,4 @@
+using CyveZo.CommonDataFormatAPI.Common;
 using Newtonsoft.Json;
 
 namespace CyveZo.XPlatform.CommonDataFormatAPI
@@ -9,12 +10,12 @@ namespace CyveZo.XPlatform.CommonDataFormatAPI
     {
         public static string Serialize(object value)
         {
-            return JsonConvert.SerializeObject(value);
+            return JsonConvert.SerializeObject(value, DataFormatSettings.Json);
         }
 
         public static T Deserialize<T>(string data)
         {
-            return string.IsNullOrEmpty(data) ? default : JsonConvert.DeserializeObject<T>(data);
+            return string.IsNullOrEmpty(data) ? default : JsonConvert.DeserializeObject<T>(data, DataFormatSettings.Json);
         }
     }
 }

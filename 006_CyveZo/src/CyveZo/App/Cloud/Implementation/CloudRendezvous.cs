@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Threading.Tasks;
+using CyveZo.XPlatform.CloudAgent.BackendModels;
 using CyveZo.XPlatform.CloudCommonData;
 using CyveZo.XPlatform.CloudCommonData.ModelData;
 using CyveZo.App.Cloud.Base;

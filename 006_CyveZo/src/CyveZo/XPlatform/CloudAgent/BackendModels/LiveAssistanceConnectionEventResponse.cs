@@ -1,4 +1,4 @@
-namespace CyveZo.App.Cloud
+namespace CyveZo.XPlatform.CloudAgent.BackendModels
 {
     /// <summary>
     /// The cloud's answer to a live assistance connection event.
