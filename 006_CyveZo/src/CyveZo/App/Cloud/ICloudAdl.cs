@@ -1,3 +1,6 @@
+using System.Threading.Tasks;
+using CyveZo.App.Model;
+
 namespace CyveZo.App.Cloud
 {
     /// <summary>
@@ -5,5 +8,9 @@ namespace CyveZo.App.Cloud
     /// </summary>
     public interface ICloudAdl
     {
+        /// <summary>
+        /// Sends the usage data of each instrument (the two arrays pair by index).
+        /// </summary>
+        Task SendADLInfoAsync(IHearingInstrument[] hearingInstruments, ADLInfo[] adlInfos);
     }
 }

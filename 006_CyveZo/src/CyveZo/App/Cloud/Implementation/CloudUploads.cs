@@ -44,6 +44,26 @@ namespace CyveZo.App.Cloud.Implementation
             return Task.CompletedTask;
         }
 
+        public Task SendADLInfoAsync(IHearingInstrument[] hearingInstruments, ADLInfo[] adlInfos)
+        {
+            if (hearingInstruments == null || adlInfos == null || hearingInstruments.Length != adlInfos.Length)
+            {
+                throw new ArgumentException("Each instrument needs its usage data.");
+            }
+
+            for (var i = 0; i < hearingInstruments.Length; i++)
+            {
+                Upload("ADL", hearingInstruments[i].HIIDAsString, new
+                {
+                    Instrument = hearingInstruments[i].ToHIDataModel(),
+                    adlInfos[i]?.Timestamp,
+                    adlInfos[i]?.ADLData,
+                });
+            }
+
+            return Task.CompletedTask;
+        }
+
         public Task<bool> SaveTransducerDetailsAsync(ReceiverInEarParseResult receiverData, HearingInstrumentDataModel hearingInstrument)
         {
             if (receiverData?.CurrentReceiverData == null || hearingInstrument == null)
