@@ -9,6 +9,7 @@ using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using CyveZo.App.Accessory;
 using CyveZo.App.Cloud;
+using HearingInstrumentInfo = CyveZo.App.Cloud.HearingInstrumentInfo;
 using CyveZo.App.Common;
 using CyveZo.App.Common.ErrorHandling;
 using CyveZo.App.Common.Extensions;
