@@ -6,6 +6,7 @@ using Gandalf.Classes;
 using Gandalf.Managers;
 using Gandalf.Managers.StartupManager.Rules;
 using Gandalf.Persistence;
+using Persistence;
 using Gandalf.Brands;
 using Gandalf.ViewModels;
 using MvvmCross;

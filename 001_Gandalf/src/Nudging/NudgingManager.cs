@@ -19,6 +19,7 @@ using CyveZo.App.Tracking.Events;
 using CyveZo.App.Tracking.Gandalf.Extensions;
 using CyveZo.App.Tracking.Gandalf.Events;
 using CyveZo.App.Persistence;
+using Persistence;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;

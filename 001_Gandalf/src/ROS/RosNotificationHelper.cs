@@ -14,6 +14,7 @@ using CyveZo.App.Common;
 using CyveZo.App.Common.Logging;
 using CyveZo.App.Model;
 using CyveZo.App.Persistence;
+using Persistence;
 using CyveZo.App.Tracking;
 using CyveZo.App.Tracking.Gandalf.Extensions;
 using MvvmCross;

@@ -4,6 +4,7 @@ using System.Text.RegularExpressions;
 
 using Gandalf.Classes;
 using Gandalf.Persistence;
+using Persistence;
 
 using MvvmCross;
 

@@ -13,6 +13,7 @@ using CyveZo.App.HI;
 using CyveZo.App.HI.DevInfo;
 using CyveZo.App.Model;
 using CyveZo.App.Persistence;
+using Persistence;
 using StringsIds = Gandalf.Classes.StringsIds;
 
 namespace Gandalf.ViewModels

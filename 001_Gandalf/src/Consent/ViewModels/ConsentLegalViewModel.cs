@@ -11,6 +11,7 @@ using CyveZo.App.Common.Logging;
 using CyveZo.App.Model;
 using CyveZo.App.Model.Consent;
 using CyveZo.App.Persistence;
+using Persistence;
 using CyveZo.App.Tracking;
 using CyveZo.App.Tracking.Gandalf.Extensions;
 using CyveZo.App.Tracking.Gandalf.Events;

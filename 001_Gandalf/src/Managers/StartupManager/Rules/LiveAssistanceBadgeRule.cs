@@ -4,6 +4,7 @@ using Gandalf.Brands.CommonCheckerJSON;
 using Gandalf.Classes;
 using Gandalf.Managers.VoipManager;
 using Gandalf.Persistence;
+using Persistence;
 using CyveZo.App.Cloud;
 
 namespace Gandalf.Managers.StartupManager.Rules

@@ -3,6 +3,7 @@ using System.Globalization;
 using System.Threading.Tasks;
 using Gandalf.Managers.VoipManager;
 using Gandalf.Persistence;
+using Persistence;
 
 namespace Gandalf.Managers.StartupManager.Rules
 {

@@ -1,4 +1,5 @@
 using Gandalf.Persistence;
+using Persistence;
 
 namespace Gandalf.Features.WhatsNew.Data.Implementations
 {

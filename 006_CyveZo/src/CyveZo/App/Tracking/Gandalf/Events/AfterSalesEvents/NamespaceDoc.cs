@@ -1,0 +1,9 @@
+namespace CyveZo.App.Tracking.Gandalf.Events.AfterSalesEvents
+{
+    /// <summary>
+    /// Tracking events of the after-sales features.
+    /// </summary>
+    internal static class NamespaceDoc
+    {
+    }
+}
