@@ -133,7 +133,7 @@ namespace Gandalf.Droid.Areas.Main
             _startDemoModeButton.SetBackgroundColor(Color.Transparent);
         }
 
-        protected virtual CyveZo.XPlatform.Theme.IAppTheme Theme => SharedThemeManager.LightTheme;
+        protected virtual Gandalf.IAppTheme Theme => SharedThemeManager.LightTheme;
 
         private void InitBrandNameView()
         {

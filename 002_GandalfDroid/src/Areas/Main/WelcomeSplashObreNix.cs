@@ -27,6 +27,6 @@ namespace Gandalf.Droid.Areas.Main
             _logo.Visibility = ViewStates.Visible;
         }
 
-        protected override CyveZo.XPlatform.Theme.IAppTheme Theme => SharedThemeManager.DarkTheme;
+        protected override Gandalf.IAppTheme Theme => SharedThemeManager.DarkTheme;
     }
 }

@@ -41,7 +41,7 @@ namespace Gandalf.Droid.Areas.Main
         {
         }
 
-        protected override CyveZo.XPlatform.Theme.IAppTheme Theme => SharedThemeManager.DarkTheme;
+        protected override Gandalf.IAppTheme Theme => SharedThemeManager.DarkTheme;
         #endregion
 
         #region Public methods

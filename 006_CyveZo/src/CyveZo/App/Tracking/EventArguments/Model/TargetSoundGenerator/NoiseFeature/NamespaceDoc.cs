@@ -1,0 +1,9 @@
+namespace CyveZo.App.Tracking.EventArguments.Model.TargetSoundGenerator.NoiseFeature
+{
+    /// <summary>
+    /// Arguments of tracked events: NoiseFeature.
+    /// </summary>
+    internal static class NamespaceDoc
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace CyveZo.App.Tracking.EventArguments.Model.Warnings.Wearer
+{
+    /// <summary>
+    /// Arguments of tracked events: Wearer.
+    /// </summary>
+    internal static class NamespaceDoc
+    {
+    }
+}

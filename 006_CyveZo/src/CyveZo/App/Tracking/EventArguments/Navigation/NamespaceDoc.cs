@@ -1,0 +1,9 @@
+namespace CyveZo.App.Tracking.EventArguments.Navigation
+{
+    /// <summary>
+    /// Arguments of tracked events: Navigation.
+    /// </summary>
+    internal static class NamespaceDoc
+    {
+    }
+}
