@@ -33,6 +33,8 @@ namespace Android.Graphics.Drawables
         public ColorStateList TintList { get; private set; }
         public virtual void SetTint(int tintColor) => TintList = ColorStateList.ValueOf(new Color(tintColor));
         public virtual void SetTintList(ColorStateList tint) => TintList = tint;
+        public PorterDuff.Mode TintMode { get; private set; } = PorterDuff.Mode.SrcIn;
+        public virtual void SetTintMode(PorterDuff.Mode tintMode) => TintMode = tintMode;
         public int[] GetState() => state;
         int[] state = new int[0];
         public virtual bool SetState(int[] stateSet) { state = stateSet ?? new int[0]; return true; }

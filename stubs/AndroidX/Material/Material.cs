@@ -143,7 +143,7 @@ namespace Google.Android.Material.Snackbar
             return new Snackbar(parent, layout, message, action) { Duration = duration };
         }
 
-        public static Snackbar Make(View view, int resId, int duration) => Make(view, view.Resources.GetText(resId), duration);
+        public static Snackbar Make(View view, int resId, int duration) => Make(view, view.Resources.GetText(resId)?.ToString(), duration);
 
         static ViewGroup FindSuitableParent(View view)
         {
@@ -429,13 +429,6 @@ namespace Google.Android.Material.BottomSheet
             public abstract void OnStateChanged(View bottomSheet, int newState);
             public abstract void OnSlide(View bottomSheet, float slideOffset);
         }
-    }
-
-    [Register("com/google/android/material/bottomsheet/BottomSheetDialog")]
-    public class BottomSheetDialog : global::Android.App.Dialog
-    {
-        public BottomSheetDialog(Context context) : base(context) { }
-        public BottomSheetDialog(Context context, int theme) : base(context, theme) { }
     }
 }
 
