@@ -166,7 +166,24 @@ namespace Android.Content.Res
         /// <summary>Assets are the files under an "Assets" folder beside the app.</summary>
         static string Root => Path.Combine(AppContext.BaseDirectory, "Assets");
         public Stream Open(string fileName) => File.OpenRead(Path.Combine(Root, fileName));
+        public AssetFileDescriptor OpenFd(string fileName)
+        {
+            var path = Path.Combine(Root, fileName);
+            if (!File.Exists(path)) throw new Java.IO.FileNotFoundException(fileName);
+            return new AssetFileDescriptor(path, new FileInfo(path).Length);
+        }
         public string[] List(string path) { var dir = Path.Combine(Root, path); return Directory.Exists(dir) ? Directory.GetFileSystemEntries(dir).Select(Path.GetFileName).ToArray() : new string[0]; }
+    }
+
+    public sealed class AssetFileDescriptor : Java.Lang.Object
+    {
+        internal AssetFileDescriptor(string path, long length) { FileDescriptor = new Java.IO.FileDescriptor(path); Length = length; }
+        public Java.IO.FileDescriptor FileDescriptor { get; }
+        public long StartOffset => 0;
+        public long Length { get; }
+        public long DeclaredLength => Length;
+        public Stream CreateInputStream() => File.OpenRead(FileDescriptor.Path);
+        public void Close() { }
     }
 
     public class ColorStateList : Java.Lang.Object

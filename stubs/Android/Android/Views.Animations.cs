@@ -198,7 +198,7 @@ namespace Android.Animation
 {
     public interface ITimeInterpolator : IJavaObject { float GetInterpolation(float input); }
 
-    public abstract class Animator : Java.Lang.Object
+    public abstract partial class Animator : Java.Lang.Object
     {
         public interface IAnimatorListener : IJavaObject
         {

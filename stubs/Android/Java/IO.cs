@@ -38,4 +38,20 @@ namespace Java.IO
         public IOException() { }
         public IOException(string message) : base(message) { }
     }
+
+    public class FileNotFoundException : IOException
+    {
+        public FileNotFoundException(string message) : base(message) { }
+    }
+}
+
+namespace Java.IO
+{
+    public sealed class FileDescriptor : Java.Lang.Object
+    {
+        internal FileDescriptor(string path) { Path = path; }
+        internal string Path { get; }
+        public bool Valid() => Path != null;
+        public override string ToString() => Path;
+    }
 }
