@@ -150,6 +150,56 @@ namespace Android.App
             Close(activity);
         });
 
+        static readonly Dictionary<Type, Service> services = new Dictionary<Type, Service>();
+        /// <summary>The services running now.</summary>
+        public static IReadOnlyList<Service> Services { get { lock (services) return services.Values.ToArray(); } }
+
+        /// <summary>Creates the service (once), then runs OnStartCommand, on the main loop.</summary>
+        internal static ComponentName StartService(Context context, Intent intent)
+        {
+            var type = intent.Component?.Type ?? (intent.Component != null ? Type.GetType(intent.Component.ClassName) : null);
+            if (type == null || !typeof(Service).IsAssignableFrom(type)) return null;
+            handler.Post(() =>
+            {
+                Service service;
+                bool created;
+                lock (services)
+                {
+                    created = !services.TryGetValue(type, out service);
+                    if (created) { service = (Service)Create(type); service.Attach(Application.Current); services[type] = service; }
+                }
+                if (created) service.OnCreate();
+                service.OnStartCommand(intent, 0, 1);
+            });
+            return intent.Component;
+        }
+
+        internal static bool StopService(Context context, Intent intent)
+        {
+            var type = intent.Component?.Type;
+            Service service;
+            lock (services) if (type == null || !services.TryGetValue(type, out service)) return false;
+            StopService(service);
+            return true;
+        }
+
+        internal static void StopService(Service service) => handler.Post(() =>
+        {
+            bool removed;
+            lock (services) removed = services.Remove(service.GetType());
+            if (removed) service.OnDestroy();
+        });
+
+        /// <summary>An explicit broadcast to a receiver class of the app: the receiver is created and gets it on the main loop.</summary>
+        internal static void SendToReceiverClass(Context context, Intent intent)
+        {
+            var type = intent.Component?.Type;
+            if (type != null && typeof(BroadcastReceiver).IsAssignableFrom(type))
+                handler.Post(() => ((BroadcastReceiver)Create(type)).OnReceive(context, intent));
+            else
+                context.SendBroadcast(intent);
+        }
+
         internal static Permission Check(string permission) => DeniedPermissions.Contains(permission) ? Permission.Denied : Permission.Granted;
 
         internal static void RequestPermissions(Activity activity, string[] permissions, int requestCode) =>

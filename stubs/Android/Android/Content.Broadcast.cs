@@ -24,21 +24,6 @@ namespace Android.Content
         public string Permission { get; set; }
     }
 
-    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
-    public sealed class IntentFilterAttribute : Attribute
-    {
-        public IntentFilterAttribute(string[] actions) { Actions = actions; }
-        public string[] Actions { get; }
-        public string[] Categories { get; set; }
-        public string DataScheme { get; set; }
-        public string DataHost { get; set; }
-        public string DataPath { get; set; }
-        public string DataPathPrefix { get; set; }
-        public string DataMimeType { get; set; }
-        public int Priority { get; set; }
-        public bool AutoVerify { get; set; }
-    }
-
     public class IntentFilter : Java.Lang.Object
     {
         readonly List<string> actions = new List<string>();
@@ -81,6 +66,25 @@ namespace Android.Content
             foreach (var t in targets) handler.Post(() => t.receiver.OnReceive(t.context, intent));
         }
     }
+}
+
+namespace Android.App
+{
+    [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+    public sealed class IntentFilterAttribute : Attribute
+    {
+        public IntentFilterAttribute(string[] actions) { Actions = actions; }
+        public string[] Actions { get; }
+        public string[] Categories { get; set; }
+        public string DataScheme { get; set; }
+        public string DataHost { get; set; }
+        public string DataPath { get; set; }
+        public string DataPathPrefix { get; set; }
+        public string DataMimeType { get; set; }
+        public int Priority { get; set; }
+        public bool AutoVerify { get; set; }
+    }
+
 }
 
 namespace Android

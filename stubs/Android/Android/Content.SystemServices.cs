@@ -9,6 +9,7 @@ namespace Android.Content
         {
             Context.WindowService => Android.Views.WindowManager.Instance,
             Context.BluetoothService => new Android.Bluetooth.BluetoothManager(),
+            Context.NotificationService => Android.App.NotificationManager.Instance,
             Context.AudioService => new Android.Media.AudioManager(),
             Context.TelephonyService => new Android.Telephony.TelephonyManager(),
             _ => null,

@@ -79,6 +79,9 @@ namespace Android.Content
         public virtual void StartActivity(Intent intent, Bundle options) => ActivityThread.StartActivity(this, intent, -1, options);
         public void StartActivity(Type type) => StartActivity(new Intent(this, type));
 
+        public virtual ComponentName StartService(Intent service) => ActivityThread.StartService(this, service);
+        public virtual ComponentName StartForegroundService(Intent service) => ActivityThread.StartService(this, service);
+        public virtual bool StopService(Intent name) => ActivityThread.StopService(this, name);
         public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter) => Broadcasts.Register(this, receiver, filter);
         public virtual Intent RegisterReceiver(BroadcastReceiver receiver, IntentFilter filter, ReceiverFlags flags) => Broadcasts.Register(this, receiver, filter);
         public virtual void UnregisterReceiver(BroadcastReceiver receiver) => Broadcasts.Unregister(receiver);
