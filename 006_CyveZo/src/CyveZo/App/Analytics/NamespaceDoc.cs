@@ -1,0 +1,9 @@
+namespace CyveZo.App.Analytics
+{
+    /// <summary>
+    /// The app's analytics.
+    /// </summary>
+    internal static class NamespaceDoc
+    {
+    }
+}
