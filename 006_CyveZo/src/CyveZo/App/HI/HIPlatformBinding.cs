@@ -1,3 +1,5 @@
+using CyveZo.App.HI.Interfaces;
+
 namespace CyveZo.App.HI
 {
 	/// <summary>

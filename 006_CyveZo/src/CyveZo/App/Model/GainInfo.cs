@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using CyveZo.App.HI.BaseTypes;
 
 namespace CyveZo.App.Model
 {

@@ -1,6 +1,6 @@
 using System.Threading.Tasks;
 
-namespace CyveZo.App.HI
+namespace CyveZo.App.HI.Interfaces
 {
 	/// <summary>
 	/// The platform side of one connected hearing instrument.

@@ -1,4 +1,4 @@
-namespace CyveZo.App.Model
+namespace CyveZo.App.HI.BaseTypes
 {
 	/// <summary>
 	/// One adjustable point of a gain curve: a frequency and its gain.
