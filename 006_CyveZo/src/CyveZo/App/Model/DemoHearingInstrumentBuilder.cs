@@ -40,6 +40,8 @@ namespace CyveZo.App.Model
 			var instrument = new HearingInstrument(descriptor.Side, info, programs, new Volume(descriptor.DefaultDeviceVolume), new Volume(descriptor.DefaultMicrophoneVolume), descriptor.GainInfo)
 			{
 				LastFittedId = descriptor.SerialNumber ?? string.Empty,
+				FittingStoreId = descriptor.FittingStoreId,
+				FittingHcpId = descriptor.FittingHcpId,
 				IsReceiverInEarSupported = descriptor.IsReceiverInEarSupported,
 				IsRFUEnabled = descriptor.IsRFUEnabled,
 				IsRFTEnabled = descriptor.IsRFTEnabled,

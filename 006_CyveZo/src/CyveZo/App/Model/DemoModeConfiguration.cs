@@ -38,6 +38,8 @@ namespace CyveZo.App.Model
 		public string FirmwareRevision { get; set; }
 		public string HardwareRevision { get; set; }
 		public int PrivateLabelId { get; set; }
+		public string FittingStoreId { get; set; }
+		public string FittingHcpId { get; set; }
 		public ProductInformationFormFactor FormFactor { get; set; }
 		public int BatteryLevel { get; set; } = 10;
 		public bool BatteryChargingSupported { get; set; }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
+using GN.Fitting.DeviceStorage.PatientConsentSpace;
 
 namespace CyveZo.App.Model
 {
@@ -105,6 +106,14 @@ namespace CyveZo.App.Model
 		}
 
 		public byte[] FittingData { get; set; }
+
+		/// <summary>The store that fitted the instrument.</summary>
+		public string FittingStoreId { get; set; }
+
+		/// <summary>The hearing care professional who fitted the instrument.</summary>
+		public string FittingHcpId { get; set; }
+
+		public PatientConsentStorageSpace GetPatientConsentData() => new PatientConsentStorageSpace(FittingStoreId, FittingHcpId);
 
 		public HearingInstrumentState State => _state;
 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using GN.Fitting.DeviceStorage.PatientConsentSpace;
 
 namespace CyveZo.App.Model
 {
@@ -81,6 +82,9 @@ namespace CyveZo.App.Model
 		ICollection<SupportedFeatures> SupportedHIFeatures { get; }
 		HearingInstrumentLocation LastKnownLocation { get; }
 		event EventHandler<RssiUpdatedEventArgs> RSSIUpdated;
+
+		/// <summary>The fitting's store and hearing care professional, kept in the instrument for consent.</summary>
+		PatientConsentStorageSpace GetPatientConsentData();
 
 		void SetBatteryLevel(int batteryLevel);
 		void SetBatteryChargerState(HIBatteryChargingState state);
