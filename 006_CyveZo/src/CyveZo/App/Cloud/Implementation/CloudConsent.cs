@@ -1,7 +1,11 @@
+using CyveZo.App.Model;
+using CyveZo.XPlatform.CloudCommonData;
 using System;
 using System.Linq;
 using System.Threading.Tasks;
 using CloudStandIn;
+using CyveZo.App.Cloud.Base;
+using CyveZo.App.Cloud.Connection;
 using CyveZo.App.Model.Consent;
 
 namespace CyveZo.App.Cloud.Implementation
@@ -10,7 +14,7 @@ namespace CyveZo.App.Cloud.Implementation
     /// The consent part of the cloud manager: the documents the cloud holds and the answers the
     /// user gave, from which the available cloud services follow.
     /// </summary>
-    internal class CloudConsent : ICloudConsent
+    internal class CloudConsent : CloudServiceBase, ICloudConsent
     {
         private static readonly ConsentResult[] GivingResults =
         {
@@ -21,12 +25,16 @@ namespace CyveZo.App.Cloud.Implementation
             ConsentResult.PrivacyExistingConsentFlowUserDeclinesNewlyAddedServices,
         };
 
-        private readonly CloudConnection _connection;
+        /// <summary>
+        /// User setting telling whether the user agreed to analytics.
+        /// </summary>
+        internal const string AnalyticsSetting = "settings.cloud.isAnalyticsAvaliable";
+
         private CloudAvailabilityInfo _cloudAvailability = CloudAvailabilityInfo.Unknown;
 
         internal CloudConsent(CloudConnection connection)
+            : base(connection)
         {
-            _connection = connection;
         }
 
         public event EventHandler CloudAvailabilityChanged;
@@ -37,22 +45,22 @@ namespace CyveZo.App.Cloud.Implementation
 
         public Task<ConsentInfo> GetLatestConsentAsync(string storeId, string hcpId)
         {
-            var document = _connection.Backend.GetLatestConsentDocument(storeId, hcpId);
+            var document = Connection.Backend.GetLatestConsentDocument(storeId, hcpId);
             return Task.FromResult(ToInfo(document, LatestAnswer()));
         }
 
         public Task<ConsentInfo> GetPatientConsentedInfoAsync()
         {
             var answer = LatestAnswer();
-            var document = answer == null ? null : _connection.Backend.GetConsentDocument(answer.DocumentId, answer.Version);
+            var document = answer == null ? null : Connection.Backend.GetConsentDocument(answer.DocumentId, answer.Version);
             return Task.FromResult(ToInfo(document, answer));
         }
 
         public Task<ConsentInfo> GetPatientConsentStatusAsync()
         {
             var answer = LatestAnswer();
-            var latest = _connection.Backend.GetLatestConsentDocument(null, null);
-            var answered = answer == null ? null : _connection.Backend.GetConsentDocument(answer.DocumentId, answer.Version);
+            var latest = Connection.Backend.GetLatestConsentDocument(null, null);
+            var answered = answer == null ? null : Connection.Backend.GetConsentDocument(answer.DocumentId, answer.Version);
             var info = ToInfo(answered ?? latest, answer);
             info.IsNewVersionAvailable = answer != null && latest != null && (latest.DocumentId != answer.DocumentId || latest.Version > answer.Version);
             return Task.FromResult(info);
@@ -76,9 +84,9 @@ namespace CyveZo.App.Cloud.Implementation
             }
 
             var document = response.ConsentInfo;
-            _connection.Backend.SaveConsentAnswer(new ConsentAnswerRecord
+            Connection.Backend.SaveConsentAnswer(new ConsentAnswerRecord
             {
-                MobileDeviceId = _connection.RequireDevice(),
+                MobileDeviceId = Connection.RequireDevice(),
                 DocumentId = document?.Id,
                 Version = document?.Version ?? 0,
                 Result = response.ConsentResult.ToString(),
@@ -98,7 +106,7 @@ namespace CyveZo.App.Cloud.Implementation
         internal void Refresh()
         {
             CloudAvailabilityInfo availability;
-            if (!_connection.IsAvailable || string.IsNullOrEmpty(_connection.MobileDeviceId))
+            if (!Connection.IsAvailable || string.IsNullOrEmpty(Connection.MobileDeviceId))
             {
                 availability = CloudAvailabilityInfo.Unknown;
             }
@@ -106,8 +114,9 @@ namespace CyveZo.App.Cloud.Implementation
             {
                 var answer = LatestAnswer();
                 var rfu = IsGiven(answer);
-                var ros = rfu && answer.DeclinedCheckboxIds.Count == 0 && answer.AcceptedCheckboxIds.Count > 0;
+                var ros = rfu && IsTypeAccepted(answer, ConsentCheckboxType.Services);
                 availability = CloudAvailabilityInfo.Get(rfu, ros);
+                Connection.SetUserSetting(AnalyticsSetting, rfu && IsTypeAccepted(answer, ConsentCheckboxType.Analytics));
             }
 
             if (availability == _cloudAvailability)
@@ -119,9 +128,19 @@ namespace CyveZo.App.Cloud.Implementation
             CloudAvailabilityChanged?.Invoke(this, EventArgs.Empty);
         }
 
+        /// <summary>
+        /// True when the answer accepts every checkbox of the type in the document it answers.
+        /// </summary>
+        private bool IsTypeAccepted(ConsentAnswerRecord answer, ConsentCheckboxType type)
+        {
+            var document = Connection.Backend.GetConsentDocument(answer.DocumentId, answer.Version);
+            var ids = document?.Checkboxes.Where(c => CloudConnection.Parse(c.Type, ConsentCheckboxType.Services) == type).Select(c => c.Id).ToList();
+            return ids != null && ids.Count > 0 && ids.All(answer.AcceptedCheckboxIds.Contains);
+        }
+
         private ConsentAnswerRecord LatestAnswer()
         {
-            return string.IsNullOrEmpty(_connection.MobileDeviceId) ? null : _connection.Backend.GetLatestConsentAnswer(_connection.MobileDeviceId);
+            return string.IsNullOrEmpty(Connection.MobileDeviceId) ? null : Connection.Backend.GetLatestConsentAnswer(Connection.MobileDeviceId);
         }
 
         private static bool IsGiven(ConsentAnswerRecord answer)
@@ -152,6 +171,7 @@ namespace CyveZo.App.Cloud.Implementation
                     StepIndex = i,
                     Title = c.Title,
                     ContentHtml = c.ContentHtml,
+                    Type = CloudConnection.Parse(c.Type, ConsentCheckboxType.Services),
                     IsRequired = c.IsRequired,
                     IsChecked = answersThis && answer.AcceptedCheckboxIds.Contains(c.Id),
                     StepState = !answersThis ? ConsentStepState.NotYetSelected

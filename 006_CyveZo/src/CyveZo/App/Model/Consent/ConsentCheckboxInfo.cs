@@ -1,3 +1,4 @@
+using CyveZo.App.Model;
 namespace CyveZo.App.Model.Consent
 {
     /// <summary>
@@ -12,6 +13,11 @@ namespace CyveZo.App.Model.Consent
         public string Title { get; set; }
 
         public string ContentHtml { get; set; }
+
+        /// <summary>
+        /// What the checkbox agrees to: the mandatory terms, the cloud services or analytics.
+        /// </summary>
+        public ConsentCheckboxType Type { get; set; } = ConsentCheckboxType.Services;
 
         /// <summary>
         /// A required checkbox must be accepted for the consent to be given.
