@@ -26,7 +26,7 @@ namespace Android.Text
 
     public interface IEditable : Java.Lang.ICharSequence { }
 
-    public class SpannableStringBuilder : Java.Lang.Object, IEditable
+    public partial class SpannableStringBuilder : Java.Lang.Object, IEditable
     {
         readonly System.Text.StringBuilder text;
         public SpannableStringBuilder() { text = new System.Text.StringBuilder(); }

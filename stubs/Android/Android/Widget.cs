@@ -84,6 +84,11 @@ namespace Android.Widget
             {
                 var old = text;
                 value ??= "";
+                foreach (var filter in filters)
+                {
+                    var filtered = filter.FilterFormatted(new Java.Lang.String(value), 0, value.Length, new SpannableString(old), 0, old.Length);
+                    if (filtered != null) value = filtered.ToString();
+                }
                 if (old == value) return;
                 BeforeTextChanged?.Invoke(this, new TextChangedEventArgs(new Java.Lang.String(old), 0, old.Length, value.Length));
                 text = value;
@@ -92,6 +97,9 @@ namespace Android.Widget
                 AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs(new SpannableStringBuilder(value)));
             }
         }
+        IInputFilter[] filters = new IInputFilter[0];
+        public void SetFilters(IInputFilter[] filters) => this.filters = filters ?? new IInputFilter[0];
+        public IInputFilter[] GetFilters() => filters;
         public Java.Lang.ICharSequence TextFormatted { get => new Java.Lang.String(text); set => Text = value?.ToString(); }
         public void SetText(string value, BufferType type) => Text = value;
         public void SetText(int resid) => Text = Context.GetString(resid);
