@@ -9,6 +9,14 @@ namespace Android.Content
         {
             Context.WindowService => Android.Views.WindowManager.Instance,
             Context.BluetoothService => new Android.Bluetooth.BluetoothManager(),
+            Context.NotificationService => Android.App.NotificationManager.Instance,
+            Context.InputMethodService => Android.Views.InputMethods.InputMethodManager.Instance,
+            Context.ConnectivityService => Android.Net.ConnectivityManager.Instance,
+            Context.VibratorService => Android.OS.Vibrator.Instance,
+            Context.LocationService => new Android.Locations.LocationManager(),
+            Context.PowerService => new Android.OS.PowerManager(),
+            "wifi" => new Android.Net.Wifi.WifiManager(),
+            Context.AudioService => new Android.Media.AudioManager(),
             Context.TelephonyService => new Android.Telephony.TelephonyManager(),
             _ => null,
         };
