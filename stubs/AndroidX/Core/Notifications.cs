@@ -39,76 +39,68 @@ namespace AndroidX.Core.App
 
         public abstract class Style : Java.Lang.Object
         {
-            internal abstract void Apply(Notification.Builder builder);
+            internal abstract void Apply(Notification.Builder builder, Notification notification);
         }
 
         public class BigTextStyle : Style
         {
             string bigText;
             string title;
-            string summary;
-
-            public BigTextStyle() { }
-            public BigTextStyle(Builder builder) { builder.SetStyle(this); }
 
             public BigTextStyle BigText(string text) { bigText = text; return this; }
             public BigTextStyle SetBigContentTitle(string text) { title = text; return this; }
-            public BigTextStyle SetSummaryText(string text) { summary = text; return this; }
 
-            internal override void Apply(Notification.Builder builder)
+            internal override void Apply(Notification.Builder builder, Notification notification)
             {
-                var style = new Notification.BigTextStyle().BigText(bigText);
-                if (title != null) style.SetBigContentTitle(title);
-                if (summary != null) style.SetSummaryText(summary);
-                builder.SetStyle(style);
+                builder.SetStyle(new Notification.BigTextStyle().BigText(bigText));
+                notification.Extras.PutString("android.bigText", bigText);
+                if (title != null)
+                {
+                    notification.Extras.PutString("android.title.big", title);
+                }
             }
         }
 
+        /// <summary>Collects the notification's parts; Build makes the platform notification from them.</summary>
         public class Builder : Java.Lang.Object
         {
             readonly Notification.Builder builder;
             Style style;
+            string subText;
+            Android.Net.Uri sound;
 
             public Builder(Context context, string channelId) { builder = new Notification.Builder(context, channelId); }
-            [Obsolete]
-            public Builder(Context context) { builder = new Notification.Builder(context); }
 
             public Builder SetSmallIcon(int icon) { builder.SetSmallIcon(icon); return this; }
             public Builder SetLargeIcon(Bitmap icon) { builder.SetLargeIcon(icon); return this; }
             public Builder SetContentTitle(string title) { builder.SetContentTitle(title); return this; }
             public Builder SetContentText(string text) { builder.SetContentText(text); return this; }
-            public Builder SetSubText(string text) { builder.SetSubText(text); return this; }
+            public Builder SetSubText(string text) { subText = text; return this; }
             public Builder SetContentIntent(PendingIntent intent) { builder.SetContentIntent(intent); return this; }
-            public Builder SetDeleteIntent(PendingIntent intent) { builder.SetDeleteIntent(intent); return this; }
             public Builder SetFullScreenIntent(PendingIntent intent, bool highPriority) { builder.SetFullScreenIntent(intent, highPriority); return this; }
             public Builder SetAutoCancel(bool autoCancel) { builder.SetAutoCancel(autoCancel); return this; }
             public Builder SetOngoing(bool ongoing) { builder.SetOngoing(ongoing); return this; }
-            public Builder SetOnlyAlertOnce(bool onlyAlertOnce) { builder.SetOnlyAlertOnce(onlyAlertOnce); return this; }
             public Builder SetCategory(string category) { builder.SetCategory(category); return this; }
             public Builder SetChannelId(string channelId) { builder.SetChannelId(channelId); return this; }
             public Builder SetColor(int argb) { builder.SetColor(argb); return this; }
             public Builder SetPriority(int priority) { builder.SetPriority(priority); return this; }
-            public Builder SetVisibility(int visibility) { builder.SetVisibility((NotificationVisibility)visibility); return this; }
             public Builder SetWhen(long when) { builder.SetWhen(when); return this; }
-            public Builder SetShowWhen(bool show) { builder.SetShowWhen(show); return this; }
-            public Builder SetSound(Android.Net.Uri sound) { builder.SetSound(sound); return this; }
-            public Builder SetDefaults(int defaults) { builder.SetDefaults((NotificationDefaults)defaults); return this; }
-            public Builder SetVibrate(long[] pattern) { builder.SetVibrate(pattern); return this; }
-            public Builder SetProgress(int max, int progress, bool indeterminate) { builder.SetProgress(max, progress, indeterminate); return this; }
-            public Builder SetNumber(int number) { builder.SetNumber(number); return this; }
-            public Builder SetTicker(string ticker) { builder.SetTicker(ticker); return this; }
-            public Builder SetGroup(string group) { builder.SetGroup(group); return this; }
-            public Builder SetExtras(Bundle extras) { builder.SetExtras(extras); return this; }
+            public Builder SetSound(Android.Net.Uri uri) { sound = uri; return this; }
             public Builder SetStyle(Style newStyle) { style = newStyle; return this; }
-            public Builder AddAction(int icon, string title, PendingIntent intent) { builder.AddAction(icon, title, intent); return this; }
-            public Builder AddFlags(int flags) { extraFlags |= flags; return this; }
-            int extraFlags;
+            public Builder AddAction(int icon, string title, PendingIntent intent) { builder.AddAction(new Notification.Action(icon, title, intent)); return this; }
 
             public Notification Build()
             {
-                style?.Apply(builder);
                 var notification = builder.Build();
-                notification.Flags |= (NotificationFlags)extraFlags;
+                style?.Apply(builder, notification);
+                if (subText != null)
+                {
+                    notification.Extras.PutString("android.subText", subText);
+                }
+                if (sound != null)
+                {
+                    notification.Extras.PutString("android.sound", sound.ToString());
+                }
                 return notification;
             }
         }

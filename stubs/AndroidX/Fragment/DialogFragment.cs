@@ -9,7 +9,7 @@ using Android.Views;
 namespace AndroidX.Fragment.App
 {
     [Register("androidx/fragment/app/DialogFragment")]
-    public class DialogFragment : Fragment, IDialogInterfaceOnCancelListener, IDialogInterfaceOnDismissListener
+    public class DialogFragment : Fragment
     {
         public const int StyleNormal = 0;
         public const int StyleNoTitle = 1;
@@ -85,7 +85,7 @@ namespace AndroidX.Fragment.App
             shownByMe = false;
             if (Dialog != null)
             {
-                Dialog.SetOnDismissListener(null);
+                Detach(Dialog);
                 Dialog.Dismiss();
             }
             if (HostManager != null && HostManager.IsAdded(this))
@@ -114,14 +114,23 @@ namespace AndroidX.Fragment.App
             }
         }
 
+        void DialogCanceled(object sender, EventArgs e) => OnCancel((IDialogInterface)sender);
+        void DialogDismissed(object sender, EventArgs e) => OnDismiss((IDialogInterface)sender);
+
+        void Detach(Dialog dialog)
+        {
+            dialog.CancelEvent -= DialogCanceled;
+            dialog.DismissEvent -= DialogDismissed;
+        }
+
         public override LayoutInflater OnGetLayoutInflater(Bundle savedInstanceState)
         {
             if (ShowsDialog && Dialog == null)
             {
                 Dialog = OnCreateDialog(savedInstanceState);
                 Dialog.SetCancelable(cancelable);
-                Dialog.SetOnCancelListener(this);
-                Dialog.SetOnDismissListener(this);
+                Dialog.CancelEvent += DialogCanceled;
+                Dialog.DismissEvent += DialogDismissed;
             }
             return base.OnGetLayoutInflater(savedInstanceState);
         }
@@ -156,7 +165,7 @@ namespace AndroidX.Fragment.App
             {
                 var dialog = Dialog;
                 Dialog = null;
-                dialog.SetOnDismissListener(null);
+                Detach(dialog);
                 if (dialog.IsShowing)
                 {
                     dialog.Dismiss();

@@ -59,7 +59,8 @@ namespace Android.Gms.Common
 
         public virtual Dialog GetErrorDialog(Activity activity, int errorCode, int requestCode)
         {
-            var dialog = new AlertDialog.Builder(activity).SetMessage(GetErrorString(errorCode)).Create();
+            var dialog = new Dialog(activity);
+            dialog.SetContentView(new Android.Widget.TextView(activity) { Text = GetErrorString(errorCode) });
             return dialog;
         }
     }
