@@ -1,0 +1,225 @@
+// Stand-in for MvvmCross: Android binding contexts, layout inflation that applies MvxBind attributes, and BindingInflate.
+using System;
+using System.Collections.Generic;
+using Android.Content;
+using Android.Util;
+using Android.Views;
+using MvvmCross.Binding;
+using MvvmCross.Binding.BindingContext;
+using MvvmCross.Binding.Bindings;
+using MvvmCross.Platforms.Android.Binding.Views;
+using MvvmCross.Platforms.Android.Views;
+
+namespace MvvmCross.Platforms.Android.Binding.BindingContext
+{
+    public interface IMvxLayoutInflaterHolder
+    {
+        LayoutInflater LayoutInflater { get; }
+    }
+
+    public interface IMvxAndroidBindingContext : IMvxBindingContext
+    {
+        IMvxLayoutInflaterHolder LayoutInflaterHolder { get; set; }
+
+        View BindingInflate(int resourceId, ViewGroup viewGroup);
+
+        View BindingInflate(int resourceId, ViewGroup viewGroup, bool attachToParent);
+    }
+
+    /// <summary>
+    /// A binding context that inflates layouts: every view whose XML element carries an MvxBind
+    /// attribute gets those bindings, registered here so they follow this context's DataContext.
+    /// </summary>
+    public class MvxAndroidBindingContext : MvxBindingContext, IMvxAndroidBindingContext
+    {
+        private readonly Context _droidContext;
+
+        public MvxAndroidBindingContext(Context droidContext, IMvxLayoutInflaterHolder layoutInflaterHolder, object source = null)
+            : base(source)
+        {
+            _droidContext = droidContext;
+            LayoutInflaterHolder = layoutInflaterHolder;
+        }
+
+        public IMvxLayoutInflaterHolder LayoutInflaterHolder { get; set; }
+
+        protected Context DroidContext => _droidContext;
+
+        public virtual View BindingInflate(int resourceId, ViewGroup viewGroup) =>
+            BindingInflate(resourceId, viewGroup, viewGroup != null);
+
+        public virtual View BindingInflate(int resourceId, ViewGroup viewGroup, bool attachToParent)
+        {
+            var inflater = LayoutInflaterHolder?.LayoutInflater as MvxLayoutInflater
+                           ?? new MvxLayoutInflater(LayoutInflaterHolder?.LayoutInflater?.Context ?? _droidContext);
+            var found = new List<KeyValuePair<View, string>>();
+            View view;
+            using (MvxLayoutInflater.CollectBindings(found))
+            {
+                view = inflater.Inflate(resourceId, viewGroup, attachToParent);
+            }
+            foreach (var pair in found)
+            {
+                foreach (var description in MvxBindingTextParser.Parse(pair.Value))
+                    RegisterBinding(pair.Key, new MvxFullBinding(pair.Key, description));
+            }
+            return view;
+        }
+    }
+
+    /// <summary>Parses MvxBind text: "Target Source.Path, Converter=Name, ConverterParameter=x, FallbackValue=y, Mode=TwoWay; ...".</summary>
+    public static class MvxBindingTextParser
+    {
+        public static IEnumerable<MvxBindingDescription> Parse(string text)
+        {
+            if (string.IsNullOrWhiteSpace(text))
+                yield break;
+            foreach (var part in text.Split(';'))
+            {
+                var trimmed = part.Trim();
+                if (trimmed.Length == 0)
+                    continue;
+                var pieces = trimmed.Split(',');
+                var head = pieces[0].Trim();
+                var space = head.IndexOf(' ');
+                var description = new MvxBindingDescription
+                {
+                    TargetName = space < 0 ? head : head.Substring(0, space),
+                    SourcePath = space < 0 ? string.Empty : head.Substring(space + 1).Trim()
+                };
+                if (description.SourcePath == ".")
+                    description.SourcePath = string.Empty;
+                for (var i = 1; i < pieces.Length; i++)
+                {
+                    var option = pieces[i].Split(new[] { '=' }, 2);
+                    if (option.Length != 2)
+                        continue;
+                    var value = option[1].Trim().Trim('\'', '"');
+                    switch (option[0].Trim())
+                    {
+                        case "Converter":
+                            description.ConverterName = value;
+                            break;
+                        case "ConverterParameter":
+                            description.ConverterParameter = value;
+                            break;
+                        case "FallbackValue":
+                            description.FallbackValue = value;
+                            description.HasFallbackValue = true;
+                            break;
+                        case "CommandParameter":
+                            description.CommandParameter = value;
+                            description.HasCommandParameter = true;
+                            break;
+                        case "Mode":
+                            if (Enum.TryParse(value, true, out MvxBindingMode mode))
+                                description.Mode = mode;
+                            break;
+                    }
+                }
+                yield return description;
+            }
+        }
+    }
+
+    public static class MvxAndroidBindingContextHelpers
+    {
+        public static IMvxAndroidBindingContext AndroidBindingContext(this IMvxBindingContextOwner owner) =>
+            owner.BindingContext as IMvxAndroidBindingContext
+            ?? throw new InvalidOperationException("The owner's BindingContext is not an IMvxAndroidBindingContext");
+
+        /// <summary>Inflates the layout through the owner's Android binding context, binding what the layout names.</summary>
+        public static View BindingInflate(this IMvxBindingContextOwner owner, int resourceId, ViewGroup viewGroup) =>
+            owner.AndroidBindingContext().BindingInflate(resourceId, viewGroup);
+
+        public static View BindingInflate(this IMvxBindingContextOwner owner, int resourceId, ViewGroup viewGroup, bool attachToParent) =>
+            owner.AndroidBindingContext().BindingInflate(resourceId, viewGroup, attachToParent);
+    }
+}
+
+namespace MvvmCross.Platforms.Android.Views
+{
+    public class MvxSimpleLayoutInflaterHolder : Binding.BindingContext.IMvxLayoutInflaterHolder
+    {
+        public MvxSimpleLayoutInflaterHolder(LayoutInflater layoutInflater)
+        {
+            LayoutInflater = layoutInflater;
+        }
+
+        public LayoutInflater LayoutInflater { get; }
+    }
+}
+
+namespace MvvmCross.Platforms.Android.Binding.Views
+{
+    /// <summary>
+    /// A layout inflater that notes, for each view it creates, the MvxBind text of its element,
+    /// so that BindingInflate can bind it.
+    /// </summary>
+    public class MvxLayoutInflater : LayoutInflater
+    {
+        [ThreadStatic]
+        private static List<KeyValuePair<View, string>> _collector;
+
+        public MvxLayoutInflater(Context context) : base(context)
+        {
+            Factory2 = new BindingFactory(this);
+        }
+
+        protected MvxLayoutInflater(LayoutInflater original, Context newContext) : base(original, newContext)
+        {
+            Factory2 = new BindingFactory(this);
+        }
+
+        public override LayoutInflater CloneInContext(Context newContext) => new MvxLayoutInflater(this, newContext);
+
+        internal static IDisposable CollectBindings(List<KeyValuePair<View, string>> collector)
+        {
+            var previous = _collector;
+            _collector = collector;
+            return new Restore(() => _collector = previous);
+        }
+
+        private sealed class Restore : IDisposable
+        {
+            private readonly Action _action;
+            public Restore(Action action) => _action = action;
+            public void Dispose() => _action();
+        }
+
+        private View CreateNamedView(string name, Context context, IAttributeSet attrs) =>
+            name.Contains(".") ? CreateView(context, name, attrs) : OnCreateView(name, attrs);
+
+        internal static string FindBindText(IAttributeSet attrs)
+        {
+            if (attrs == null)
+                return null;
+            for (var i = 0; i < attrs.AttributeCount; i++)
+            {
+                if (attrs.GetAttributeName(i) == "MvxBind")
+                    return attrs.GetAttributeValue(i);
+            }
+            return null;
+        }
+
+        private sealed class BindingFactory : Java.Lang.Object, IFactory2
+        {
+            private readonly MvxLayoutInflater _owner;
+
+            public BindingFactory(MvxLayoutInflater owner) => _owner = owner;
+
+            public View OnCreateView(View parent, string name, Context context, IAttributeSet attrs) => OnCreateView(name, context, attrs);
+
+            public View OnCreateView(string name, Context context, IAttributeSet attrs)
+            {
+                if (name == "fragment" || name == "view" || name == "merge" || name == "include")
+                    return null;
+                var view = _owner.CreateNamedView(name, context, attrs);
+                var bindText = FindBindText(attrs);
+                if (view != null && !string.IsNullOrWhiteSpace(bindText))
+                    _collector?.Add(new KeyValuePair<View, string>(view, bindText));
+                return view;
+            }
+        }
+    }
+}
