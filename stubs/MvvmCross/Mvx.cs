@@ -1,4 +1,4 @@
-// Stand-in for MvvmCross: the static entry point to the IoC container, and the Preserve attribute.
+// Stand-in for MvvmCross: the static entry point to the IoC container, and the plugins' Preserve attribute.
 using System;
 using MvvmCross.IoC;
 
@@ -10,6 +10,11 @@ namespace MvvmCross
         public static IMvxIoCProvider IoCProvider => MvxIoCProvider.Instance ?? MvxIoCProvider.Initialize();
     }
 
+}
+
+namespace MvvmCross.Plugin
+{
+    /// <summary>Marks plugin types whose members are all kept by the linker.</summary>
     [AttributeUsage(AttributeTargets.All)]
     public sealed class PreserveAttribute : Attribute
     {

@@ -78,13 +78,7 @@ namespace MvvmCross.Platforms.Android.Binding
         protected override void FillTargetFactories(IMvxTargetBindingFactoryRegistry registry)
         {
             base.FillTargetFactories(registry);
-            registry.RegisterCustomBindingFactory<View>(MvxAndroidPropertyBinding.Click, view => new MvxViewClickBinding(view, "Click"));
-            registry.RegisterCustomBindingFactory<View>(MvxAndroidPropertyBinding.LongClick, view => new MvxViewClickBinding(view, "LongClick"));
-            registry.RegisterCustomBindingFactory<View>(MvxAndroidPropertyBinding.Visible, view => new MvxViewVisibleBinding(view, false));
-            registry.RegisterCustomBindingFactory<View>(MvxAndroidPropertyBinding.Hidden, view => new MvxViewVisibleBinding(view, true));
-            registry.RegisterCustomBindingFactory<IMvxBindingContextOwner>("DataContext", owner => new MvxDataContextTargetBinding(owner));
-            registry.RegisterCustomBindingFactory<TextView>(MvxAndroidPropertyBinding.Text, view => new MvxReflectionTwoWayTargetBinding(view, "Text", "TextChanged"));
-            registry.RegisterCustomBindingFactory<View>("Checked", view => new MvxReflectionTwoWayTargetBinding(view, "Checked", "CheckedChange"));
+            Builders.MvxAndroidDefaultTargetBindings.Register(registry);
             _fillTargetFactories?.Invoke(registry);
         }
 
@@ -143,6 +137,24 @@ namespace MvvmCross.Platforms.Android.Binding
         public static string BindVisible(this View view) => Visible;
         public static string BindHidden(this View view) => Hidden;
         public static string BindText(this TextView view) => Text;
+    }
+}
+
+namespace MvvmCross.Platforms.Android.Binding.Builders
+{
+    public static class MvxAndroidDefaultTargetBindings
+    {
+        /// <summary>Click and LongClick with commands, Visible, Hidden, DataContext of binding-context owners, two-way Text and Checked.</summary>
+        public static void Register(IMvxTargetBindingFactoryRegistry registry)
+        {
+            registry.RegisterCustomBindingFactory<View>(MvxAndroidPropertyBinding.Click, view => new MvxViewClickBinding(view, "Click"));
+            registry.RegisterCustomBindingFactory<View>(MvxAndroidPropertyBinding.LongClick, view => new MvxViewClickBinding(view, "LongClick"));
+            registry.RegisterCustomBindingFactory<View>(MvxAndroidPropertyBinding.Visible, view => new MvxViewVisibleBinding(view, false));
+            registry.RegisterCustomBindingFactory<View>(MvxAndroidPropertyBinding.Hidden, view => new MvxViewVisibleBinding(view, true));
+            registry.RegisterCustomBindingFactory<IMvxBindingContextOwner>(MvvmCross.Binding.Resources.MvxBindingNames.DataContext, owner => new MvxDataContextTargetBinding(owner));
+            registry.RegisterCustomBindingFactory<TextView>(MvxAndroidPropertyBinding.Text, view => new MvxReflectionTwoWayTargetBinding(view, "Text", "TextChanged"));
+            registry.RegisterCustomBindingFactory<View>("Checked", view => new MvxReflectionTwoWayTargetBinding(view, "Checked", "CheckedChange"));
+        }
     }
 }
 

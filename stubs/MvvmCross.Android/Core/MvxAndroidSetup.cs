@@ -14,6 +14,7 @@ using MvvmCross.Core;
 using MvvmCross.IoC;
 using MvvmCross.Platforms.Android.Binding;
 using MvvmCross.Platforms.Android.Binding.Binders.ViewTypeResolvers;
+using MvvmCross.Platforms.Android.LifeCycle;
 using MvvmCross.Platforms.Android.Presenters;
 using MvvmCross.Platforms.Android.Views;
 using MvvmCross.Presenters;

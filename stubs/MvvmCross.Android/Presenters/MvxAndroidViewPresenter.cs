@@ -9,6 +9,7 @@ using Android.Content;
 using AndroidX.AppCompat.App;
 using AndroidX.Fragment.App;
 using MvvmCross.Platforms.Android.Core;
+using MvvmCross.Platforms.Android.LifeCycle;
 using MvvmCross.Platforms.Android.Presenters.Attributes;
 using MvvmCross.Platforms.Android.Views;
 using MvvmCross.Presenters;

@@ -20,7 +20,7 @@ namespace MvvmCross.Platforms.Android.Views
     {
     }
 
-    public interface IMvxAndroidView<TViewModel> : IMvxAndroidView, IMvxView<TViewModel> where TViewModel : class, IMvxViewModel
+    public interface IMvxAndroidView<TViewModel> : IMvxAndroidView, IMvxView<TViewModel> where TViewModel : IMvxViewModel
     {
     }
 
@@ -29,7 +29,7 @@ namespace MvvmCross.Platforms.Android.Views
         string UniqueImmutableCacheTag { get; }
     }
 
-    public interface IMvxFragmentView<TViewModel> : IMvxFragmentView, IMvxView<TViewModel> where TViewModel : class, IMvxViewModel
+    public interface IMvxFragmentView<TViewModel> : IMvxFragmentView, IMvxView<TViewModel> where TViewModel : IMvxViewModel
     {
     }
 
@@ -164,7 +164,7 @@ namespace MvvmCross.Platforms.Android.Views
         }
     }
 
-    public class MvxActivity<TViewModel> : MvxActivity, IMvxAndroidView<TViewModel> where TViewModel : class, IMvxViewModel
+    public class MvxActivity<TViewModel> : MvxActivity, IMvxAndroidView<TViewModel> where TViewModel : IMvxViewModel
     {
         protected MvxActivity()
         {

@@ -16,7 +16,10 @@ namespace MvvmCross.Platforms.Android
     {
         Activity Activity { get; }
     }
+}
 
+namespace MvvmCross.Platforms.Android.LifeCycle
+{
     public interface IMvxAndroidActivityLifetimeListener
     {
         event EventHandler<MvxActivityEventArgs> ActivityCreated;
@@ -124,6 +127,10 @@ namespace MvvmCross.Platforms.Android
             ActivityDestroyed?.Invoke(this, new MvxActivityEventArgs(activity));
         }
     }
+}
+
+namespace MvvmCross.Platforms.Android
+{
 
     public static class MvxJavaObjectExtensions
     {

@@ -17,7 +17,7 @@ namespace MvvmCross.Views
         IMvxViewModel ViewModel { get; set; }
     }
 
-    public interface IMvxView<TViewModel> : IMvxView where TViewModel : class, IMvxViewModel
+    public interface IMvxView<TViewModel> : IMvxView where TViewModel : IMvxViewModel
     {
         new TViewModel ViewModel { get; set; }
     }

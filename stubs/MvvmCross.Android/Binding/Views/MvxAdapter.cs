@@ -12,6 +12,8 @@ using MvvmCross.Binding.Attributes;
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.Binding.Extensions;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
+using MvvmCross.Platforms.Android.Binding.Generators;
+using MvvmCross.Platforms.Android.Binding.ResourceHelpers;
 using MvvmCross.WeakSubscription;
 
 namespace MvvmCross.Platforms.Android.Binding.Views
@@ -78,35 +80,6 @@ namespace MvvmCross.Platforms.Android.Binding.Views
                     return id;
                 if (value != null && value.StartsWith("@", StringComparison.Ordinal))
                     return MvxResourceIds.Find(value);
-            }
-            return 0;
-        }
-    }
-
-    /// <summary>Looks up "@layout/name" in the generated resource constants of the loaded assemblies.</summary>
-    public static class MvxResourceIds
-    {
-        public static int Find(string reference)
-        {
-            var slash = reference.IndexOf('/');
-            if (slash < 0)
-                return 0;
-            var kind = reference.Substring(1, slash - 1).TrimStart('+');
-            var name = reference.Substring(slash + 1);
-            var className = kind switch
-            {
-                "layout" => "Layout",
-                "id" => "Id",
-                "drawable" => "Drawable",
-                "string" => "String",
-                _ => char.ToUpperInvariant(kind[0]) + kind.Substring(1)
-            };
-            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                var type = assembly.GetType("_Microsoft.Android.Resource.Designer.ResourceConstant+" + className, false);
-                var field = type?.GetField(name);
-                if (field != null)
-                    return (int)field.GetValue(null);
             }
             return 0;
         }
@@ -255,7 +228,7 @@ namespace MvvmCross.Platforms.Android.Binding.Views
         }
 
         protected virtual IMvxListItemView CreateBindableView(object dataContext, ViewGroup parent, int templateId) =>
-            new MvxListItemView(Context, BindingContext.LayoutInflaterHolder, dataContext, parent, templateId);
+            MvxListItemViewGenerator.Create(Context, BindingContext.LayoutInflaterHolder, dataContext, parent, templateId);
 
         protected virtual void BindBindableView(object source, IMvxListItemView viewToUse) => viewToUse.DataContext = source;
     }

@@ -88,7 +88,7 @@ namespace MvvmCross.Platforms.Android.Binding.Views
         protected virtual View GetView(int position, View convertView, ViewGroup parent, int templateId)
         {
             var item = GetRawItem(position);
-            var listItem = new MvxListItemView(Context, BindingContext.LayoutInflaterHolder, item, parent, templateId);
+            var listItem = Generators.MvxListItemViewGenerator.Create(Context, BindingContext.LayoutInflaterHolder, item, parent, templateId);
             BindBindableView(item, listItem);
             var content = listItem.Content;
             if (content != null)

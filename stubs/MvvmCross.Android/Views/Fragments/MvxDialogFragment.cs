@@ -40,7 +40,7 @@ namespace MvvmCross.Platforms.Android.Views.Fragments
             }
         }
 
-        protected virtual void OnViewModelSet()
+        public virtual void OnViewModelSet()
         {
         }
 
@@ -91,7 +91,7 @@ namespace MvvmCross.Platforms.Android.Views.Fragments
         }
     }
 
-    public class MvxDialogFragment<TViewModel> : MvxDialogFragment, IMvxFragmentView<TViewModel> where TViewModel : class, IMvxViewModel
+    public class MvxDialogFragment<TViewModel> : MvxDialogFragment, IMvxFragmentView<TViewModel> where TViewModel : IMvxViewModel
     {
         public MvxDialogFragment()
         {

@@ -46,7 +46,7 @@ namespace MvvmCross.Platforms.Android.Views.Fragments
             }
         }
 
-        protected virtual void OnViewModelSet()
+        public virtual void OnViewModelSet()
         {
         }
 
@@ -97,7 +97,7 @@ namespace MvvmCross.Platforms.Android.Views.Fragments
         }
     }
 
-    public class MvxFragment<TViewModel> : MvxFragment, IMvxFragmentView<TViewModel> where TViewModel : class, IMvxViewModel
+    public class MvxFragment<TViewModel> : MvxFragment, IMvxFragmentView<TViewModel> where TViewModel : IMvxViewModel
     {
         public MvxFragment()
         {

@@ -88,7 +88,7 @@ namespace MvvmCross.Binding.Bindings
             if (string.IsNullOrEmpty(name))
             {
                 var names = Mvx.IoCProvider.TryResolve(out IMvxBindingNameLookup lookup) ? lookup : null;
-                name = names?.DefaultFor(target.GetType()) ?? "DataContext";
+                name = names?.DefaultFor(target.GetType()) ?? Resources.MvxBindingNames.DataContext;
                 description.TargetName = name;
             }
             var registry = Mvx.IoCProvider.TryResolve(out IMvxTargetBindingFactoryRegistry found) ? found : DefaultRegistry;
@@ -159,12 +159,12 @@ namespace MvvmCross.Binding.Bindings
             var targetType = _targetBinding.TargetValueType ?? typeof(object);
             var converter = Converter;
             if (converter != null)
-                return converter.Convert(value, targetType, _description.ConverterParameter, CultureInfo.CurrentUICulture);
+                return converter.Convert(value, targetType, _description.ConverterParameter, Localization.MvxBindingCulture.Current);
             if (value != null && !targetType.IsInstanceOfType(value) && Mvx.IoCProvider.TryResolve(out IMvxAutoValueConverters autoConverters))
             {
                 var auto = autoConverters.Find(value.GetType(), targetType);
                 if (auto != null)
-                    return auto.Convert(value, targetType, null, CultureInfo.CurrentUICulture);
+                    return auto.Convert(value, targetType, null, Localization.MvxBindingCulture.Current);
             }
             return value;
         }
@@ -177,7 +177,7 @@ namespace MvvmCross.Binding.Bindings
             var converter = Converter;
             if (converter != null)
             {
-                value = converter.ConvertBack(value, _source.ValueType, _description.ConverterParameter, CultureInfo.CurrentUICulture);
+                value = converter.ConvertBack(value, _source.ValueType, _description.ConverterParameter, Localization.MvxBindingCulture.Current);
                 if (ReferenceEquals(value, MvxBindingConstant.DoNothing) || ReferenceEquals(value, MvxBindingConstant.UnsetValue))
                     return;
             }

@@ -119,16 +119,19 @@ namespace MvvmCross.Binding.Bindings.Target.Construction
     }
 }
 
+namespace MvvmCross.Binding
+{
+    public interface IMvxBindingNameRegistry
+    {
+        void AddOrOverwrite(Type type, string name);
+    }
+}
+
 namespace MvvmCross.Binding.Binders
 {
     public interface IMvxBindingNameLookup
     {
         string DefaultFor(Type type);
-    }
-
-    public interface IMvxBindingNameRegistry
-    {
-        void AddOrOverwrite(Type type, string name);
     }
 
     /// <summary>The binding name used when a binding names no target property, by target type (nearest base or interface).</summary>
