@@ -1,0 +1,12 @@
+namespace CyveZo.XPlatform.CloudCommonData
+{
+    public enum ConsentStatus
+    {
+        Unknown,
+        ConsentRequired,
+        Accepted,
+        Declined,
+        Expired,
+        MigratedConsent,
+    }
+}
