@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using GN.Fitting.DeviceStorage.PatientConsentSpace;
 
 namespace CyveZo.App.Model
 {
@@ -41,7 +42,7 @@ namespace CyveZo.App.Model
 		ProgramIndex SelectedProgramIndex { get; set; }
 		bool OngoingProgramChange { get; }
 		ProgramCategory[] ProgramCategoryArray { get; }
-		event Action ProgramCategoriesUpdated;
+		event ProgramCategoriesUpdated ProgramCategoriesUpdated;
 		IProgram GetProgramForIndex(ProgramIndex programIndex);
 		void ResetSelectedProgramToFittedValues(bool writeToHearingInstrument);
 		bool IsSelectedProgramAtFittedValues();
@@ -71,6 +72,9 @@ namespace CyveZo.App.Model
 		bool AnswerCallsTapFeatureAvailable { get; }
 		bool ApplyingRemoteFineTuningPackage { get; }
 		bool IsReceiverInEarSupported { get; }
+
+		/// <summary>The receiver data the instrument reports (current and fitted receiver).</summary>
+		byte[] ReceiverInEar { get; }
 		bool IsRFUEnabled { get; }
 		bool ChangeProgramTapFeatureEnabled { get; set; }
 		bool AnswerCallsTapFeatureEnabled { get; set; }
@@ -78,6 +82,9 @@ namespace CyveZo.App.Model
 		ICollection<SupportedFeatures> SupportedHIFeatures { get; }
 		HearingInstrumentLocation LastKnownLocation { get; }
 		event EventHandler<RssiUpdatedEventArgs> RSSIUpdated;
+
+		/// <summary>The fitting's store and hearing care professional, kept in the instrument for consent.</summary>
+		PatientConsentStorageSpace GetPatientConsentData();
 
 		void SetBatteryLevel(int batteryLevel);
 		void SetBatteryChargerState(HIBatteryChargingState state);
