@@ -233,6 +233,7 @@ namespace Gandalf
 			Singleton.Set<ParameterCache>(new LazySingletonFactory(() => new ParameterCache()));
 			Singleton.Set<FinderLocationManager>(new LazySingletonFactory(() => Mvx.IoCProvider.IoCConstruct<FinderLocationManager>()));
 			Singleton.Set<ICloudManager>(new CloudManagerFactory());
+			Singleton.Set<CyveZo.App.Model.Consent.IConsentManager>(new LazySingletonFactory(() => Mvx.IoCProvider.IoCConstruct<ConsentManager>()));
 
 			// Both checker JSON files load synchronously at startup, before the hearing model
 			// factory that receives a checker factory is set.
