@@ -102,13 +102,24 @@ namespace CloudStandIn
         public string DispenserMessage { get; set; }
         public string FirmwareVersion { get; set; }
         public string UpdateType { get; set; }
-        public byte[] AuthenticationData { get; set; }
+        /// <summary>The firmware package's JSON in UTF-8 (RFU).</summary>
         public byte[] PayloadData { get; set; }
-        public byte[] RestoreData { get; set; }
         public string ReleaseNotes { get; set; }
+        /// <summary>The fitting packages of a remote fine tuning: the new fitting, and the dispenser's and restore fittings.</summary>
+        public List<FittingPackageRecord> Packages { get; set; } = new List<FittingPackageRecord>();
         public string Status { get; set; }
         public DateTimeOffset PublishedAt { get; set; }
         public List<string> StatusHistory { get; set; } = new List<string>();
+    }
+
+    /// <summary>One fitting package of a remote fine tuning.</summary>
+    public class FittingPackageRecord
+    {
+        /// <summary>"Aggregated" (the new fitting), "RFTDispenser" or "RFTRestore".</summary>
+        public string Type { get; set; }
+        public byte[] AuthenticationData { get; set; }
+        public byte[] PayloadData { get; set; }
+        public DateTimeOffset CreatedAt { get; set; }
     }
 
     /// <summary>A user's rating of the current fitting.</summary>

@@ -7,6 +7,11 @@ namespace CyveZo.App.Cloud
     /// </summary>
     public class RFXPackageInfo
     {
+        /// <summary>
+        /// The instrument the package is for (its cloud id).
+        /// </summary>
+        public string HIID { get; set; }
+
         public RfxPackageInfoType DataType { get; set; }
 
         public DateTimeOffset CreationTime { get; set; }

@@ -1,3 +1,5 @@
+using CyveZo.XPlatform.CommonDataFormatAPI.Models;
+
 namespace CyveZo.App.Cloud
 {
     /// <summary>
@@ -11,8 +13,11 @@ namespace CyveZo.App.Cloud
 
         public HearingInstrumentInfo HearingInstrument { get; set; }
 
-        public byte[] UpdateData { get; set; }
+        public FirmwareUpdateData UpdateData { get; set; }
 
-        public byte[] RestoreData { get; set; }
+        /// <summary>
+        /// The firmware that restores the instrument when the update fails.
+        /// </summary>
+        public FirmwareUpdateData RestoreData { get; set; }
     }
 }

@@ -37,7 +37,8 @@ namespace CyveZo.App.Cloud.Implementation
 
         public Task<RFXDataInfo> GetRFTDataAsync(string rftId)
         {
-            var update = Connection.Backend.GetRemoteUpdate(rftId) ?? throw new KeyNotFoundException($"The cloud holds no remote fine tuning {rftId}.");
+            var updates = Connection.Backend.GetRemoteUpdatesById(rftId);
+            var update = updates.FirstOrDefault() ?? throw new KeyNotFoundException($"The cloud holds no remote fine tuning {rftId}.");
             var request = update.ServiceRequestId == null ? null : Connection.Backend.GetServiceRequest(update.ServiceRequestId);
 
             return Task.FromResult(new RFXDataInfo
@@ -45,6 +46,7 @@ namespace CyveZo.App.Cloud.Implementation
                 ID = update.Id,
                 DispenserMsg = update.DispenserMessage,
                 Status = request == null ? RSRStatus.NotSpecified : CloudConnection.Parse(request.Status, RSRStatus.Unknown),
+                Packages = updates.SelectMany(u => u.Packages.Select(p => ToPackage(u.HIID, p))).ToList(),
             });
         }
 
@@ -64,6 +66,18 @@ namespace CyveZo.App.Cloud.Implementation
             return Task.FromResult(registered && hearingInstrument.IsRFTEnabled && Connection.Backend.Settings.RemoteOptimizationAvailable);
         }
 
+        private static RFXPackageInfo ToPackage(string hiid, FittingPackageRecord package)
+        {
+            return new RFXPackageInfo
+            {
+                HIID = hiid,
+                DataType = CloudConnection.Parse(package.Type, RfxPackageInfoType.Unknown),
+                CreationTime = package.CreatedAt,
+                AuthenticationData = package.AuthenticationData,
+                PayloadData = package.PayloadData,
+            };
+        }
+
         private RFXInfo ToInfo(IGrouping<string, RemoteUpdateRecord> updates)
         {
             var first = updates.First();
@@ -75,13 +89,11 @@ namespace CyveZo.App.Cloud.Implementation
                 ReceivedDate = first.PublishedAt,
                 RFTStatus = CloudConnection.Parse(first.Status, RFTStatus.Unknown),
                 IsNew = CloudConnection.Parse(first.Status, RFTStatus.Unknown) == RFTStatus.New,
-                RemoteFineTuningData = new RFXPackageInfo
-                {
-                    DataType = RfxPackageInfoType.RFTDispenser,
-                    CreationTime = first.PublishedAt,
-                    AuthenticationData = first.AuthenticationData,
-                    PayloadData = first.PayloadData,
-                },
+                RemoteFineTuningData = first.Packages
+                    .Where(p => CloudConnection.Parse(p.Type, RfxPackageInfoType.Unknown) == RfxPackageInfoType.Aggregated)
+                    .OrderBy(p => p.CreatedAt)
+                    .Select(p => ToPackage(first.HIID, p))
+                    .LastOrDefault(),
             };
 
             foreach (var update in updates)

@@ -8,6 +8,8 @@ using CyveZo.App.Cloud.Connection;
 using CyveZo.App.Cloud.Extensions;
 using CyveZo.XPlatform.CloudAgentMobile;
 using CyveZo.XPlatform.CloudCommonData.Models;
+using CyveZo.XPlatform.CommonDataFormatAPI;
+using CyveZo.XPlatform.CommonDataFormatAPI.Models;
 
 namespace CyveZo.App.Cloud.Implementation
 {
@@ -37,13 +39,16 @@ namespace CyveZo.App.Cloud.Implementation
             var update = Connection.Backend.GetRemoteUpdatesById(rfuId).FirstOrDefault(u => instrument == null || u.HIID == instrument.HIIDAsString)
                 ?? throw new KeyNotFoundException($"The cloud holds no firmware update {rfuId} for this instrument.");
 
+            var package = new RemoteFirmwareUpdatePackage();
+            package.DeSerializeData(CloudAgent.ToDataModel(update, null).PackageData);
+
             return Task.FromResult(new RemoteFirmwareUpdateInfo
             {
                 RfuId = update.Id,
                 FirmwareVersion = update.FirmwareVersion,
                 HearingInstrument = instrument,
-                UpdateData = update.PayloadData,
-                RestoreData = update.RestoreData,
+                UpdateData = Firmware(package, RemotePackageDataTypeRFU.FirmwareUpdate, RemotePackageDataTypeRFU.MainFirmware, RemotePackageDataTypeRFU.Update, RemotePackageDataTypeRFU.PRFU, RemotePackageDataTypeRFU.SingleSideUpdate),
+                RestoreData = Firmware(package, RemotePackageDataTypeRFU.RecoveryFirmware),
             });
         }
 
@@ -72,11 +77,19 @@ namespace CyveZo.App.Cloud.Implementation
                 FirmwareVersion = u.FirmwareVersion,
                 MarketingInfoId = i + 1,
                 MarketingInfo = u.ReleaseNotes,
-                side = u.EarSide,
                 HearingInstrument = Instrument(u.HIID),
             }).ToList();
 
             return Task.FromResult(notes);
+        }
+
+        /// <summary>
+        /// The firmware of the first package entry of one of the kinds, or null.
+        /// </summary>
+        private static FirmwareUpdateData Firmware(RemoteFirmwareUpdatePackage package, params RemotePackageDataTypeRFU[] kinds)
+        {
+            var entry = package.PackageContents.FirstOrDefault(e => kinds.Contains(e.RfuType));
+            return entry == null ? null : Serializer.Deserialize<FirmwareUpdatePackageData>(entry.PayLoadContent)?.FirmwareData;
         }
 
         private RemoteFirmwareUpdateDataModel ToDataModel(RemoteUpdateRecord update)

@@ -11,8 +11,6 @@ namespace CyveZo.XPlatform.CloudCommonData.Models
 
         public string MarketingInfo { get; set; }
 
-        public string side { get; set; }
-
         public HearingInstrumentDataModel HearingInstrument { get; set; }
     }
 }
