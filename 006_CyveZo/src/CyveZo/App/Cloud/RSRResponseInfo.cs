@@ -22,5 +22,20 @@ namespace CyveZo.App.Cloud
         public RSRStatus Status { get; set; }
 
         public bool IsNew { get; set; }
+
+        /// <summary>
+        /// The instrument id in the form <see cref="HearingInstrumentInfo.HIIDAsString"/> gives it
+        /// (canonical base64); empty when the request names no instrument.
+        /// </summary>
+        public string ComparableHiId()
+        {
+            if (string.IsNullOrEmpty(HiId))
+            {
+                return string.Empty;
+            }
+
+            var buffer = new byte[HiId.Length];
+            return Convert.TryFromBase64String(HiId, buffer, out var length) ? Convert.ToBase64String(buffer, 0, length) : HiId;
+        }
     }
 }
