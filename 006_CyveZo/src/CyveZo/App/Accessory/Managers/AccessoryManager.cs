@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using CyveZo.App.Accessory.Device;
 using CyveZo.App.Accessory.Enums;
 using CyveZo.App.Accessory.Scanning;
@@ -124,22 +125,30 @@ namespace CyveZo.App.Accessory.Managers
             }
         }
 
+        /// <summary>
+        /// Forgets the accessory. A real accessory (not a demo one) is disconnected first.
+        /// </summary>
         public void DeleteDevice(Guid uuid, bool isDemoDevice)
         {
-            bool removed;
+            AccessoryDevice removed;
             lock (_lock)
             {
-                removed = _devices.RemoveAll(d => d.UUID == uuid && d.IsDemoDevice == isDemoDevice) > 0;
-                if (removed)
+                removed = _devices.FirstOrDefault(d => d.UUID == uuid);
+                if (removed == null)
                 {
-                    Save();
+                    return;
                 }
+
+                _devices.Remove(removed);
+                Save();
             }
 
-            if (removed)
+            if (!isDemoDevice && removed.IsKnown)
             {
-                DeviceDeleted?.Invoke(this, uuid);
+                removed.Disconnect().ContinueWith(t => Logger.Error(t.Exception, "Failed to disconnect the deleted accessory {0}", uuid), TaskContinuationOptions.OnlyOnFaulted);
             }
+
+            DeviceDeleted?.Invoke(this, uuid);
         }
 
         #region Storage
@@ -194,7 +203,7 @@ namespace CyveZo.App.Accessory.Managers
         /// Gives the stored accessories (not the demo ones) their Bluetooth device again, once the
         /// Bluetooth manager is there.
         /// </summary>
-        private async System.Threading.Tasks.Task AttachBluetoothDevicesAsync()
+        private async Task AttachBluetoothDevicesAsync()
         {
             try
             {
