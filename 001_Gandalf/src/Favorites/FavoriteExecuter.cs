@@ -69,13 +69,13 @@ public class FavoriteExecuter : IFavoriteExecuter
             var programIndexAlreadyActive = leftHI.State == HearingInstrumentState.Connected &&
                                             rightHI.State == HearingInstrumentState.Connected &&
                                             leftHI.SelectedProgramIndex == rightHI.SelectedProgramIndex &&
-                                            rightHI.SelectedProgramIndex == favorite.ProgramIndex ||
+                                            rightHI.SelectedProgramIndex == (ProgramIndex)favorite.ProgramIndex ||
                                             leftHI.State == HearingInstrumentState.Connected &&
                                             rightHI.State < HearingInstrumentState.Connected &&
-                                            leftHI.SelectedProgramIndex == favorite.ProgramIndex ||
+                                            leftHI.SelectedProgramIndex == (ProgramIndex)favorite.ProgramIndex ||
                                             leftHI.State < HearingInstrumentState.Connected &&
                                             rightHI.State == HearingInstrumentState.Connected &&
-                                            rightHI.SelectedProgramIndex == favorite.ProgramIndex;
+                                            rightHI.SelectedProgramIndex == (ProgramIndex)favorite.ProgramIndex;
 
             // Selection is stored before the program switch, and this resets the apply flag, so it
             // must run before the flag is set.

@@ -46,10 +46,30 @@ namespace CyveZo.App.Model
 		/// </summary>
 		public static GainInfo Default(HearingInstrumentInfo info) => new GainInfo();
 
+		public void SetGainHandle(int index, GainHandle gainHandle)
+		{
+			GainHandles[index] = gainHandle;
+		}
+
+		/// <summary>Puts every band and handle back to neutral.</summary>
+		public void Reset()
+		{
+			Bass = 0;
+			Middle = 0;
+			Treble = 0;
+			CutoffFrequencySelector = CutoffFrequencySelectorType.Auto;
+			CrossoverFrequencyLowSelector = CrossoverFrequencySelectorType.Auto;
+			CrossoverFrequencyHighSelector = CrossoverFrequencySelectorType.Auto;
+			for (var i = 0; i < GainHandles.Count; i++)
+			{
+				GainHandles[i] = new GainHandle { Frequency = GainHandles[i].Frequency };
+			}
+		}
+
 		public GainInfo Clone()
 		{
 			var clone = (GainInfo)MemberwiseClone();
-			clone.GainHandles = GainHandles?.Select(h => h.Clone()).ToList();
+			clone.GainHandles = GainHandles?.ToList();
 			return clone;
 		}
 
@@ -57,7 +77,8 @@ namespace CyveZo.App.Model
 			obj is GainInfo other && other.Bass == Bass && other.Middle == Middle && other.Treble == Treble
 			&& other.CutoffFrequencySelector == CutoffFrequencySelector
 			&& other.CrossoverFrequencyLowSelector == CrossoverFrequencyLowSelector
-			&& other.CrossoverFrequencyHighSelector == CrossoverFrequencyHighSelector;
+			&& other.CrossoverFrequencyHighSelector == CrossoverFrequencyHighSelector
+			&& (other.GainHandles ?? new List<GainHandle>()).SequenceEqual(GainHandles ?? new List<GainHandle>());
 
 		public override int GetHashCode() => (Bass, Middle, Treble).GetHashCode();
 	}

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
+using System.Threading.Tasks;
 using GN.Fitting.DeviceStorage.PatientConsentSpace;
 
 namespace CyveZo.App.Model
@@ -47,6 +48,14 @@ namespace CyveZo.App.Model
 		private bool _receiverInEarOk = true;
 		private string _lastFittedId = string.Empty;
 		private byte[] _receiverInEar = Array.Empty<byte>();
+		private bool _inCharger;
+		private bool _isBatchUpdating;
+		private bool _gettingDeviceHistoryRecord;
+		private ushort _satisfyProgress;
+		private ProgramIndex _lastFittedProgramIndex;
+		private readonly List<byte> _adlLog = new List<byte>();
+		private const byte AdlProgramRecord = 1;
+		private const byte AdlVolumeRecord = 2;
 
 		public HearingInstrument(HearingInstrumentSide side, HearingInstrumentInfo info, IEnumerable<IProgram> programs,
 			Volume defaultDeviceVolume, Volume defaultMicrophoneVolume, GainInfo fittedGainInfo)
@@ -112,6 +121,36 @@ namespace CyveZo.App.Model
 
 		/// <summary>The hearing care professional who fitted the instrument.</summary>
 		public string FittingHcpId { get; set; }
+
+		/// <summary>
+		/// The instrument logs each program it switches to and each volume step, with the time
+		/// (one record: Unix seconds as 4 bytes, kind, value). Reading hands over the log and
+		/// starts a new one.
+		/// </summary>
+		public Task<ADLInfo> GetADLInfoAsync()
+		{
+			GettingDeviceHistoryRecord = true;
+			byte[] data;
+			lock (_adlLog)
+			{
+				data = _adlLog.ToArray();
+				_adlLog.Clear();
+			}
+
+			GettingDeviceHistoryRecord = false;
+			return Task.FromResult(new ADLInfo { ADLData = data, Timestamp = DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
+		}
+
+		private void LogUsage(byte kind, byte value)
+		{
+			var seconds = (uint)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			lock (_adlLog)
+			{
+				_adlLog.AddRange(BitConverter.GetBytes(seconds));
+				_adlLog.Add(kind);
+				_adlLog.Add(value);
+			}
+		}
 
 		public PatientConsentStorageSpace GetPatientConsentData() => new PatientConsentStorageSpace(FittingStoreId, FittingHcpId);
 
@@ -196,6 +235,13 @@ namespace CyveZo.App.Model
 
 		public bool IsBatteryLevelLow => _batteryLevel <= BatteryLevelLow;
 
+		public bool InCharger => _inCharger;
+
+		public void SetInCharger(bool inCharger)
+		{
+			SetProperty(ref _inCharger, inCharger, nameof(InCharger));
+		}
+
 		public void SetBatteryLevel(int batteryLevel)
 		{
 			var wasLow = IsBatteryLevelLow;
@@ -238,6 +284,10 @@ namespace CyveZo.App.Model
 		public IEnumerable<IProgram> AvailablePrograms => _programs.Where(p => p.IsAvailable);
 
 		public IEnumerable<IProgram> FittedPrograms => _programs.Where(p => p.IsAvailable && !p.IsStreamingProgram);
+
+		public IEnumerable<IProgram> ManualPrograms => _programs.Where(p => p.IsAvailable && p.IsManualProgram);
+
+		public IEnumerable<IProgram> AutoPrograms => _programs.Where(p => p.IsAvailable && p.IsAutoProgram);
 
 		public IEnumerable<IProgram> StreamingPrograms => _programs.Where(p => p.IsAvailable && p.IsStreamingProgram);
 
@@ -286,7 +336,13 @@ namespace CyveZo.App.Model
 					}
 				}
 
+				if (!previous?.IsStreamingProgram ?? false)
+				{
+					_lastFittedProgramIndex = _selectedProgramIndex;
+				}
+
 				_selectedProgramIndex = value;
+				LogUsage(AdlProgramRecord, (byte)value);
 				RaisePropertyChanged(nameof(SelectedProgramIndex));
 				RaisePropertyChanged(nameof(SelectedProgram));
 
@@ -349,6 +405,7 @@ namespace CyveZo.App.Model
 			{
 				if (SetProperty(ref _deviceVolume, value) && !value.Muted && SelectedProgram != null)
 				{
+					LogUsage(AdlVolumeRecord, value.CurrentVolume);
 					SelectedProgram.LastKnownDeviceVolume = value;
 				}
 			}
@@ -366,7 +423,11 @@ namespace CyveZo.App.Model
 			}
 		}
 
-		public GainInfo GainInfo => _gainInfo;
+		public GainInfo GainInfo
+		{
+			get => _gainInfo;
+			set => SetGainInfo(value);
+		}
 
 		public void SetGainInfo(GainInfo gainInfo, bool writeToHearingInstrument = true)
 		{
@@ -413,6 +474,33 @@ namespace CyveZo.App.Model
 		{
 			get => _answerCallsTapFeatureEnabled;
 			set => SetProperty(ref _answerCallsTapFeatureEnabled, value);
+		}
+
+		public bool ChangeProgramTapFeatureAvailable => FittedPrograms.Count() > 1;
+
+		public bool IsBatchUpdating
+		{
+			get => _isBatchUpdating;
+			set => SetProperty(ref _isBatchUpdating, value);
+		}
+
+		public bool GettingDeviceHistoryRecord
+		{
+			get => _gettingDeviceHistoryRecord;
+			set => SetProperty(ref _gettingDeviceHistoryRecord, value);
+		}
+
+		public ushort SatisfyProgress => _satisfyProgress;
+
+		public void SetSatisfyActivated(bool activated)
+		{
+			SatisfyActivated = activated;
+		}
+
+		public void SetSatisfyProgress(ushort progress)
+		{
+			SetProperty(ref _satisfyProgress, progress, nameof(SatisfyProgress));
+			OngoingSatisfy = progress > 0;
 		}
 
 		public bool AnswerCallsTapFeatureAvailable => SupportedHIFeatures.Contains(SupportedFeatures.MFi2) || IsBTBPaired;
@@ -480,6 +568,35 @@ namespace CyveZo.App.Model
 			{
 				RaisePropertyChanged(nameof(IsStreamingAudio));
 			}
+		}
+
+		public void StopStream()
+		{
+			if (_currentStreamSourceSlotIndex >= 0 && SelectedProgram?.IsStreamingProgram != true)
+			{
+				SetExternalStream(-1, HIMixInState.None);
+				return;
+			}
+
+			if (SelectedProgram?.IsStreamingProgram == true)
+			{
+				SelectedProgramIndex = _lastFittedProgramIndex;
+			}
+		}
+
+		public Task<bool> GetAutoStreamEnabled(int programSlot) =>
+			Task.FromResult(StreamSources.FirstOrDefault(s => s.ProgramSlot == programSlot)?.IsAutoStreamEnabled ?? false);
+
+		public Task SetAutoStreamEnabled(int programSlot, bool enabled)
+		{
+			var source = StreamSources.FirstOrDefault(s => s.ProgramSlot == programSlot);
+			if (source != null && source.IsAutoStreamEnabled != enabled)
+			{
+				source.IsAutoStreamEnabled = enabled;
+				AllStreamSourcesUpdated?.Invoke(this, new AllStreamSourcesUpdatedEventArgs(Side, StreamSources.ToList()));
+			}
+
+			return Task.CompletedTask;
 		}
 
 		private void UpdateStreamingState()

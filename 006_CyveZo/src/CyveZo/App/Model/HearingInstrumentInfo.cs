@@ -28,6 +28,17 @@ namespace CyveZo.App.Model
 			set => _productInfo = value;
 		}
 
+		/// <summary>True from the D ("Dooku") platform on.</summary>
+		public bool IsAtLeastDooku => ProductInfo.Platform >= ProductInformationPlatform.D;
+
+		/// <summary>True from the third generation of the D platform on.</summary>
+		public bool IsAtLeastDooku3 => ProductInfo.Platform > ProductInformationPlatform.D
+			|| (ProductInfo.Platform == ProductInformationPlatform.D && ProductInfo.PlatformGeneration >= 3);
+
+		public bool IsD1 => ProductInfo.Platform == ProductInformationPlatform.D && ProductInfo.PlatformGeneration == 1;
+
+		public bool IsD2 => ProductInfo.Platform == ProductInformationPlatform.D && ProductInfo.PlatformGeneration == 2;
+
 		/// <summary>
 		/// The firmware version as shown to the user: prefixed with the platform generation when
 		/// it is known (for example "D-1.2.0").

@@ -11,5 +11,8 @@ namespace CyveZo.App.Model
 		public double Longitude { get; set; }
 		public double? Accuracy { get; set; }
 		public DateTimeOffset Timestamp { get; set; }
+
+		/// <summary>False until a location has been recorded.</summary>
+		public bool IsSet => Timestamp != default;
 	}
 }

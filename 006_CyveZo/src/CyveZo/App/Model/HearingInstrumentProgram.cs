@@ -144,6 +144,14 @@ namespace CyveZo.App.Model
 			: Category is ProgramCategory.Mic or ProgramCategory.MultiMic or ProgramCategory.FM3MZ or ProgramCategory.FM3S ? AudioDeviceType.Microphone
 			: AudioDeviceType.Streamer;
 
+		public bool IsAutoDAIManualProgram => IsManualProgram && AccessoryType == ProgramAccessoryType.Dai;
+
+		public bool AnyChangedSoundEnhancerFeatures() => SoundEnhancerFeatureNames.Where(_features.ContainsKey).Any(IsChanged);
+
+		public bool AnyChangedTinnitusManagerFeatures() => TinnitusFeatures().Select(f => f.Name).Any(IsChanged);
+
+		private bool IsChanged(string featureName) => _currentFeatureValues[featureName] != _features[featureName].DefaultValueIndex;
+
 		public bool AnyEnabledHighLevelSoundEnhancerFeatures() => SoundEnhancerFeatureNames.Any(_features.ContainsKey);
 
 		public bool AnyEnabledHighLevelTinnitusManagerFeatures() => TSGEnabled && TinnitusFeatures().Any();

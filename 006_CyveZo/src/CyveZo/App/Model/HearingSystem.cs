@@ -121,6 +121,8 @@ namespace CyveZo.App.Model
 
 		public IHearingInstrument InstrumentWithHIID(string hiid) => Instruments.FirstOrDefault(hi => hi.HIIDAsString == hiid);
 
+		public IHearingInstrument InstrumentWithHIID(byte[] hiid) => hiid == null ? null : InstrumentWithHIID(Convert.ToBase64String(hiid));
+
 		/// <summary>The instruments in use, left first.</summary>
 		public IList<IHearingInstrument> GetPairedHearingInstruments() => Instruments.Where(IsPartOfConfiguration).ToList();
 
@@ -185,7 +187,7 @@ namespace CyveZo.App.Model
 		}
 
 		/// <summary>Reports that the instruments were fitted anew.</summary>
-		public void RaiseFittingChanged()
+		public void RaiseFittingChangedEvent()
 		{
 			HearingSystemFittingChanged?.Invoke();
 		}

@@ -6,12 +6,12 @@ namespace CyveZo.App.Model
 	{
 		public HearingSystemChangedEventArgs(IHearingSystem oldHearingSystem, IHearingSystem newHearingSystem)
 		{
-			OldHearingSystem = oldHearingSystem;
-			NewHearingSystem = newHearingSystem;
+			OldSystem = oldHearingSystem;
+			NewSystem = newHearingSystem;
 		}
 
-		public IHearingSystem OldHearingSystem { get; }
+		public IHearingSystem OldSystem { get; }
 
-		public IHearingSystem NewHearingSystem { get; }
+		public IHearingSystem NewSystem { get; }
 	}
 }

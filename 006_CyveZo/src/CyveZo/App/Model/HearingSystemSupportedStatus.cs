@@ -5,5 +5,6 @@ namespace CyveZo.App.Model
 		Supported = 0,
 		SuggestedApp,
 		OnlySupportedByOtherApp,
+		Unsupported,
 	}
 }

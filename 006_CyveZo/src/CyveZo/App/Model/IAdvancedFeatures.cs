@@ -27,6 +27,12 @@ namespace CyveZo.App.Model
 		/// <summary>True when the program has the nature sounds feature.</summary>
 		bool RequiredNatucyveZosTinnitusManagerFeaturesEnabled();
 
+		/// <summary>True when a sound enhancer feature is away from its fitted value.</summary>
+		bool AnyChangedSoundEnhancerFeatures();
+
+		/// <summary>True when a tinnitus manager feature is away from its fitted value.</summary>
+		bool AnyChangedTinnitusManagerFeatures();
+
 		void ResetSoundEnhancerFeatures(bool writeToHearingInstrument);
 		void ResetTinnitusManagerFeatures(bool writeToHearingInstrument);
 	}

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Threading.Tasks;
 using GN.Fitting.DeviceStorage.PatientConsentSpace;
 
 namespace CyveZo.App.Model
@@ -31,12 +32,15 @@ namespace CyveZo.App.Model
 		HIBatteryChargingState BatteryChargingState { get; }
 		bool IsBatteryFull { get; }
 		bool IsBatteryLevelLow { get; }
+		bool InCharger { get; }
 		event Action BatteryLowMelodyPlayed;
 
 		IList<IProgram> AllPrograms { get; }
 		IEnumerable<IProgram> AvailablePrograms { get; }
 		IEnumerable<IProgram> StreamingPrograms { get; }
 		IEnumerable<IProgram> FittedPrograms { get; }
+		IEnumerable<IProgram> ManualPrograms { get; }
+		IEnumerable<IProgram> AutoPrograms { get; }
 		int AvailableProgramsVersion { get; }
 		IProgram SelectedProgram { get; }
 		ProgramIndex SelectedProgramIndex { get; set; }
@@ -52,7 +56,7 @@ namespace CyveZo.App.Model
 		Volume DefaultDeviceVolume { get; }
 		Volume DefaultMicrophoneVolume { get; }
 
-		GainInfo GainInfo { get; }
+		GainInfo GainInfo { get; set; }
 		void SetGainInfo(GainInfo gainInfo, bool writeToHearingInstrument = true);
 
 		HIMixInState MixInState { get; }
@@ -64,12 +68,20 @@ namespace CyveZo.App.Model
 		int CurrentStreamSourceSlotIndex { get; }
 		event EventHandler<AllStreamSourcesUpdatedEventArgs> AllStreamSourcesUpdated;
 
+		/// <summary>Ends streaming: back to the program used before, or the first fitted one.</summary>
+		void StopStream();
+		Task<bool> GetAutoStreamEnabled(int programSlot);
+		Task SetAutoStreamEnabled(int programSlot, bool enabled);
+
 		bool IsRemoteControlPaired { get; }
 		bool IsBTBPaired { get; }
 		bool SatisfyActivated { get; }
 		bool OngoingSatisfy { get; }
 		bool IsRFTEnabled { get; }
 		bool AnswerCallsTapFeatureAvailable { get; }
+		bool ChangeProgramTapFeatureAvailable { get; }
+		bool IsBatchUpdating { get; }
+		bool GettingDeviceHistoryRecord { get; }
 		bool ApplyingRemoteFineTuningPackage { get; }
 		bool IsReceiverInEarSupported { get; }
 
@@ -85,6 +97,9 @@ namespace CyveZo.App.Model
 
 		/// <summary>The fitting's store and hearing care professional, kept in the instrument for consent.</summary>
 		PatientConsentStorageSpace GetPatientConsentData();
+
+		/// <summary>Reads the data logging gathered since the last read.</summary>
+		Task<ADLInfo> GetADLInfoAsync();
 
 		void SetBatteryLevel(int batteryLevel);
 		void SetBatteryChargerState(HIBatteryChargingState state);

@@ -18,6 +18,7 @@ namespace CyveZo.App.Model
 
 		IHearingInstrument InstrumentForSide(HearingInstrumentSide side);
 		IHearingInstrument InstrumentWithHIID(string hiid);
+		IHearingInstrument InstrumentWithHIID(byte[] hiid);
 		IList<IHearingInstrument> GetConnectedHearingInstruments();
 		IList<IHearingInstrument> GetPairedHearingInstruments();
 		IHearingInstrument GetConnectedHearingInstrument();

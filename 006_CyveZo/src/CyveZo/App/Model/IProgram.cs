@@ -23,6 +23,9 @@ namespace CyveZo.App.Model
 		bool IsStreamingProgram { get; }
 		bool HasDevice { get; }
 		AudioDeviceType DeviceType { get; }
+
+		/// <summary>A manual program that listens to a direct audio input.</summary>
+		bool IsAutoDAIManualProgram { get; }
 		Volume LastKnownDeviceVolume { get; set; }
 		Volume LastKnownMicrophoneVolume { get; set; }
 

@@ -43,7 +43,13 @@ namespace CyveZo.App.Model
 				&& platform != ProductInformationPlatform.Unknown)
 			{
 				Platform = platform;
+				PlatformGeneration = lastWord.Length > 1 ? int.Parse(lastWord.Substring(1)) : 0;
 			}
+
+			// The price point is the first digit of the first word made of digits (for example
+			// "9" in "ONE 961").
+			var number = DeviceName.Split(' ').FirstOrDefault(w => w.Length > 0 && w.All(char.IsDigit));
+			PricePointShortForm = number == null ? (int?)null : number[0] - '0';
 		}
 
 		public string DeviceName { get; }
@@ -51,6 +57,12 @@ namespace CyveZo.App.Model
 		public ProductInformationBrand Brand { get; }
 
 		public ProductInformationPlatform Platform { get; }
+
+		/// <summary>The generation within the platform (2 for "D2"); 0 when not given.</summary>
+		public int PlatformGeneration { get; }
+
+		/// <summary>The price point digit of the product; null when the name has none.</summary>
+		public int? PricePointShortForm { get; }
 
 		public ProductInformationFormFactor FormFactor { get; set; }
 	}

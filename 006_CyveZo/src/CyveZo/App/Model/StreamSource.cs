@@ -18,6 +18,9 @@ namespace CyveZo.App.Model
 		public ProgramAccessoryType ProximityAccessoryCategory { get; set; }
 		public StreamStatusType StreamStatusType { get; set; }
 		public bool HasBattery { get; set; }
+
+		/// <summary>True for a streamer the hearing instruments can join without a bond.</summary>
+		public bool IsSasStreamer { get; set; }
 		public int BatteryLevel { get; set; }
 
 		/// <summary>The Auracast broadcast behind this source; null for a bonded accessory.</summary>

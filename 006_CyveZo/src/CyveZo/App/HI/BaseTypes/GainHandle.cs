@@ -1,15 +1,17 @@
 namespace CyveZo.App.HI.BaseTypes
 {
 	/// <summary>
-	/// One adjustable point of a gain curve: a frequency and its gain.
+	/// One adjustable point of a gain curve: its frequency and the offsets for soft and loud
+	/// sounds. A value type, so an edited copy is written back with GainInfo.SetGainHandle.
 	/// </summary>
-	public class GainHandle
+	public struct GainHandle
 	{
 		public int Frequency { get; set; }
-		public int Gain { get; set; }
+
+		public sbyte SoftOffset { get; set; }
+
+		public sbyte LoudOffset { get; set; }
 
 		public static GainHandle Default() => new GainHandle();
-
-		public GainHandle Clone() => (GainHandle)MemberwiseClone();
 	}
 }

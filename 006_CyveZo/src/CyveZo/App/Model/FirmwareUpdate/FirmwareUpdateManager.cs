@@ -34,6 +34,21 @@ namespace CyveZo.App.Model.FirmwareUpdate
 
 		public bool OngoingFirmwareUpdate() => Volatile.Read(ref _ongoing) != 0;
 
+		public FirmwareUpdateException CanApplyFirmwareUpdate(IHearingInstrument hearingInstrument, FirmwareUpdateData firmwareUpdateData)
+		{
+			if (hearingInstrument == null || hearingInstrument.State != HearingInstrumentState.Connected)
+			{
+				return new FirmwareUpdateException(FirmwareUpdateManagerFirmwareUpdateIdleStatus.SystemNotFullyConnected, "The hearing instrument is not connected.");
+			}
+
+			if (hearingInstrument.IsBatteryLevelLow && hearingInstrument.BatteryChargingState != HIBatteryChargingState.Charging)
+			{
+				return new FirmwareUpdateException(FirmwareUpdateManagerFirmwareUpdateIdleStatus.HearingInstrumentBatteryLow, "The hearing instrument battery is too low for an update.");
+			}
+
+			return null;
+		}
+
 		public Task<FirmwareUpdateManagerHIMode> GetFirmwareUpdateHIModeAsync(byte[] hiid, bool refresh = false) =>
 			GetFirmwareUpdateHIModeAsync(ToText(hiid), refresh);
 
@@ -72,14 +87,10 @@ namespace CyveZo.App.Model.FirmwareUpdate
 			}
 
 			var instrument = Find(hiid);
-			if (instrument == null || instrument.State != HearingInstrumentState.Connected)
+			var blocker = CanApplyFirmwareUpdate(instrument, firmwareUpdateData);
+			if (blocker != null)
 			{
-				throw new FirmwareUpdateException(FirmwareUpdateManagerFirmwareUpdateIdleStatus.SystemNotFullyConnected, "The hearing instrument is not connected.");
-			}
-
-			if (instrument.IsBatteryLevelLow && instrument.BatteryChargingState != HIBatteryChargingState.Charging)
-			{
-				throw new FirmwareUpdateException(FirmwareUpdateManagerFirmwareUpdateIdleStatus.HearingInstrumentBatteryLow, "The hearing instrument battery is too low for an update.");
+				throw blocker;
 			}
 
 			if (Interlocked.CompareExchange(ref _ongoing, 1, 0) != 0)

@@ -15,6 +15,9 @@ namespace CyveZo.App.Model.FirmwareUpdate
 
 		bool OngoingFirmwareUpdate();
 
+		/// <summary>Why the update cannot be applied to the instrument now; null when it can.</summary>
+		FirmwareUpdateException CanApplyFirmwareUpdate(IHearingInstrument hearingInstrument, FirmwareUpdateData firmwareUpdateData);
+
 		/// <summary>The firmware mode of the instrument with this HIID.</summary>
 		Task<FirmwareUpdateManagerHIMode> GetFirmwareUpdateHIModeAsync(byte[] hiid, bool refresh = false);
 
