@@ -228,7 +228,7 @@ namespace Gandalf.Favorites
             {
                 // The check covers both instruments, because one side turning Off does not end
                 // streaming on the other.
-                var anyInsMixIn = this._hearingModel.CurrentHearingSystem.Instruments.Any(hi => hi.MixInState != HearingInstrumentMixInState.Off);
+                var anyInsMixIn = this._hearingModel.CurrentHearingSystem.Instruments.Any(hi => hi.MixInState != HIMixInState.Off);
                 if (anyInsMixIn)
                 {
                     return;
@@ -308,7 +308,7 @@ namespace Gandalf.Favorites
 
             // While sound is streamed to any instrument, nothing is applied and the region stays
             // inactive. OnHiPropertyChanged retries when the mix-in state returns to Off.
-            bool anyInsMixIn = _hearingModel.CurrentHearingSystem.Instruments.Any(hi => hi.MixInState != HearingInstrumentMixInState.Off);
+            bool anyInsMixIn = _hearingModel.CurrentHearingSystem.Instruments.Any(hi => hi.MixInState != HIMixInState.Off);
             if (anyInsMixIn)
             {
                 return;

@@ -618,7 +618,7 @@ namespace Gandalf.OpenTok.RemoteDevice
 			logger.Trace("WaitWhileInMixInAsync started");
 			Int32 elapsed = 0, waitInterval = 100;
 			while (_hearingModel.CurrentHearingSystem.GetConnectedHearingInstruments()
-				.Where(hi => hi.MixInState != HearingInstrumentMixInState.NoMixIn).Any()
+				.Where(hi => hi.MixInState != HIMixInState.NoMixIn).Any()
 				&& elapsed < timeout)
 			{
 				await Task.Delay(waitInterval);

@@ -21,6 +21,9 @@ namespace CyveZo.App.Model.Configuration
 		public bool? LogToConsole { get; set; }
 		public string LogLevel { get; set; }
 
+		/// <summary>Asks for the log files to be deleted when this configuration is loaded.</summary>
+		public bool ClearAllLogFiles { get; set; }
+
 		/// <summary>When set, the configuration is kept and used again at the next start.</summary>
 		public bool PersistentConfiguration { get; set; }
 	}

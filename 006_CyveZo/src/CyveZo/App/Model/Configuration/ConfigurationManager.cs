@@ -34,7 +34,7 @@ namespace CyveZo.App.Model.Configuration
 		/// Takes the values given in the JSON over the current ones; a configuration marked
 		/// persistent is kept for the next start, otherwise a kept one is dropped.
 		/// </summary>
-		public void Load(string json)
+		public ConfigurationData Load(string json)
 		{
 			Configuration = Merge(Configuration, json);
 
@@ -53,6 +53,7 @@ namespace CyveZo.App.Model.Configuration
 			}
 
 			ConfigurationChanged?.Invoke(this, EventArgs.Empty);
+			return Configuration;
 		}
 
 		private static ConfigurationData Merge(ConfigurationData current, string json)
