@@ -14,7 +14,7 @@ namespace Gandalf.Consent
     using CyveZo.App.Common.Logging;
     using CyveZo.App.Model;
     using CyveZo.App.Model.Consent;
-    using CyveZo.App.Model.HearingInstrumentCheckerJSON;
+    using static CyveZo.App.Model.HearingInstrumentCheckerJSON;
 
     using Persistence;
     using CyveZo.App.Cloud.Extensions;

@@ -53,6 +53,7 @@ namespace CyveZo.App.Model
 		private bool _gettingDeviceHistoryRecord;
 		private ushort _satisfyProgress;
 		private ProgramIndex _lastFittedProgramIndex;
+		private Place _lastKnownLocation = Place.Default();
 		private readonly List<byte> _adlLog = new List<byte>();
 		private const byte AdlProgramRecord = 1;
 		private const byte AdlVolumeRecord = 2;
@@ -166,7 +167,11 @@ namespace CyveZo.App.Model
 
 		public ICollection<SupportedFeatures> SupportedHIFeatures { get; } = new HashSet<SupportedFeatures>();
 
-		public HearingInstrumentLocation LastKnownLocation { get; } = new HearingInstrumentLocation();
+		public Place LastKnownLocation
+		{
+			get => _lastKnownLocation;
+			set => SetProperty(ref _lastKnownLocation, value ?? Place.Default());
+		}
 
 		public bool IsReceiverInEarSupported { get; set; }
 
@@ -524,9 +529,17 @@ namespace CyveZo.App.Model
 
 		public bool IsStreamingAudio => _streamStatusType != StreamStatusType.None;
 
-		public StreamStatusType StreamStatusType => _streamStatusType;
+		public StreamStatusType StreamStatusType
+		{
+			get => _streamStatusType;
+			set => SetStreamStatus(value);
+		}
 
-		public int CurrentStreamSourceSlotIndex => _currentStreamSourceSlotIndex;
+		public int CurrentStreamSourceSlotIndex
+		{
+			get => _currentStreamSourceSlotIndex;
+			set => SetProperty(ref _currentStreamSourceSlotIndex, value < 0 ? -1 : value);
+		}
 
 		public bool IsRemoteControlPaired => _isRemoteControlPaired;
 
@@ -537,7 +550,6 @@ namespace CyveZo.App.Model
 			if (SetProperty(ref _mixInState, mixInState, nameof(MixInState)))
 			{
 				RaisePropertyChanged(nameof(HasStreamerMixedIn));
-				UpdateStreamingState();
 			}
 		}
 
@@ -557,14 +569,15 @@ namespace CyveZo.App.Model
 		/// </summary>
 		public void SetExternalStream(int slotIndex, HIMixInState mixInState)
 		{
-			var wasStreaming = IsStreamingAudio;
-			SetProperty(ref _currentStreamSourceSlotIndex, slotIndex < 0 ? -1 : slotIndex, nameof(CurrentStreamSourceSlotIndex));
-			if (SetProperty(ref _mixInState, slotIndex < 0 ? HIMixInState.None : mixInState, nameof(MixInState)))
-			{
-				RaisePropertyChanged(nameof(HasStreamerMixedIn));
-			}
+			CurrentStreamSourceSlotIndex = slotIndex;
+			SetMixInState(slotIndex < 0 ? HIMixInState.None : mixInState);
+			SetStreamStatus(slotIndex < 0 ? StreamStatusType.None : StreamStatusType.MixIn);
+		}
 
-			if (SetProperty(ref _streamStatusType, slotIndex < 0 ? StreamStatusType.None : StreamStatusType.MixIn, nameof(StreamStatusType)) && wasStreaming != IsStreamingAudio)
+		private void SetStreamStatus(StreamStatusType status)
+		{
+			var wasStreaming = IsStreamingAudio;
+			if (SetProperty(ref _streamStatusType, status, nameof(StreamStatusType)) && wasStreaming != IsStreamingAudio)
 			{
 				RaisePropertyChanged(nameof(IsStreamingAudio));
 			}
@@ -572,16 +585,12 @@ namespace CyveZo.App.Model
 
 		public void StopStream()
 		{
-			if (_currentStreamSourceSlotIndex >= 0 && SelectedProgram?.IsStreamingProgram != true)
-			{
-				SetExternalStream(-1, HIMixInState.None);
-				return;
-			}
-
 			if (SelectedProgram?.IsStreamingProgram == true)
 			{
 				SelectedProgramIndex = _lastFittedProgramIndex;
 			}
+
+			CurrentStreamSourceSlotIndex = -1;
 		}
 
 		public Task<bool> GetAutoStreamEnabled(int programSlot) =>
@@ -599,18 +608,22 @@ namespace CyveZo.App.Model
 			return Task.CompletedTask;
 		}
 
+		/// <summary>
+		/// A streaming program streams from its own slot; leaving it for a fitted program ends
+		/// that stream. A source mixed in while on a fitted program is left as it is.
+		/// </summary>
 		private void UpdateStreamingState()
 		{
 			var program = SelectedProgram;
-			var streaming = program != null && program.IsStreamingProgram;
-			var status = streaming ? StreamStatusType.Stream : _mixInState != HIMixInState.None && _mixInState != HIMixInState.NotSupported && _mixInState != HIMixInState.Supported ? StreamStatusType.MixIn : StreamStatusType.None;
-			var slot = streaming ? (int)program.Index : -1;
-
-			var wasStreaming = IsStreamingAudio;
-			SetProperty(ref _currentStreamSourceSlotIndex, slot, nameof(CurrentStreamSourceSlotIndex));
-			if (SetProperty(ref _streamStatusType, status, nameof(StreamStatusType)) && wasStreaming != IsStreamingAudio)
+			if (program != null && program.IsStreamingProgram)
 			{
-				RaisePropertyChanged(nameof(IsStreamingAudio));
+				CurrentStreamSourceSlotIndex = (int)program.Index;
+				SetStreamStatus(StreamStatusType.Stream);
+			}
+			else if (_streamStatusType == StreamStatusType.Stream)
+			{
+				CurrentStreamSourceSlotIndex = -1;
+				SetStreamStatus(StreamStatusType.None);
 			}
 		}
 

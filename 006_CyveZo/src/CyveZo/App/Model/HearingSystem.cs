@@ -26,7 +26,7 @@ namespace CyveZo.App.Model
 			Left = left ?? throw new ArgumentNullException(nameof(left));
 			Right = right ?? throw new ArgumentNullException(nameof(right));
 			_configuration = configuration;
-			Instruments = new IHearingInstrument[] { Left, Right };
+			Instruments = new List<IHearingInstrument> { Left, Right };
 
 			foreach (var instrument in Instruments)
 			{
@@ -41,7 +41,7 @@ namespace CyveZo.App.Model
 
 		public IHearingInstrument Right { get; }
 
-		public IReadOnlyList<IHearingInstrument> Instruments { get; }
+		public List<IHearingInstrument> Instruments { get; }
 
 		public HearingSystemConfiguration Configuration => _configuration;
 
@@ -124,9 +124,9 @@ namespace CyveZo.App.Model
 		public IHearingInstrument InstrumentWithHIID(byte[] hiid) => hiid == null ? null : InstrumentWithHIID(Convert.ToBase64String(hiid));
 
 		/// <summary>The instruments in use, left first.</summary>
-		public IList<IHearingInstrument> GetPairedHearingInstruments() => Instruments.Where(IsPartOfConfiguration).ToList();
+		public List<IHearingInstrument> GetPairedHearingInstruments() => Instruments.Where(IsPartOfConfiguration).ToList();
 
-		public IList<IHearingInstrument> GetConnectedHearingInstruments() =>
+		public List<IHearingInstrument> GetConnectedHearingInstruments() =>
 			GetPairedHearingInstruments().Where(hi => hi.State == HearingInstrumentState.Connected).ToList();
 
 		public IHearingInstrument GetPairedHearingInstrument() => GetPairedHearingInstruments().FirstOrDefault();
@@ -153,7 +153,7 @@ namespace CyveZo.App.Model
 		}
 
 		/// <summary>Switches the program on every instrument in use.</summary>
-		public void SelectedProgramIndex(ProgramIndex programIndex, bool onlyIfAvailable)
+		public void SelectedProgramIndex(ProgramIndex programIndex, bool onlyIfAvailable = true)
 		{
 			foreach (var instrument in GetPairedHearingInstruments())
 			{

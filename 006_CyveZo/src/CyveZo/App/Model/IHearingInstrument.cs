@@ -63,9 +63,10 @@ namespace CyveZo.App.Model
 		bool MixInSupported { get; }
 		bool HasStreamerMixedIn { get; }
 		bool IsStreamingAudio { get; }
-		StreamStatusType StreamStatusType { get; }
+		StreamStatusType StreamStatusType { get; set; }
 		ObservableCollection<StreamSource> StreamSources { get; }
-		int CurrentStreamSourceSlotIndex { get; }
+		/// <summary>The slot streamed from; setting it starts streaming from that source, -1 when none.</summary>
+		int CurrentStreamSourceSlotIndex { get; set; }
 		event EventHandler<AllStreamSourcesUpdatedEventArgs> AllStreamSourcesUpdated;
 
 		/// <summary>Ends streaming: back to the program used before, or the first fitted one.</summary>
@@ -92,7 +93,7 @@ namespace CyveZo.App.Model
 		bool AnswerCallsTapFeatureEnabled { get; set; }
 		HearingInstrumentMelody Melody { get; set; }
 		ICollection<SupportedFeatures> SupportedHIFeatures { get; }
-		HearingInstrumentLocation LastKnownLocation { get; }
+		Place LastKnownLocation { get; set; }
 		event EventHandler<RssiUpdatedEventArgs> RSSIUpdated;
 
 		/// <summary>The fitting's store and hearing care professional, kept in the instrument for consent.</summary>

@@ -10,7 +10,7 @@ namespace CyveZo.App.Model
 	{
 		IHearingInstrument Left { get; }
 		IHearingInstrument Right { get; }
-		IReadOnlyList<IHearingInstrument> Instruments { get; }
+		List<IHearingInstrument> Instruments { get; }
 		HearingSystemConfiguration Configuration { get; }
 
 		event Action<HearingSystemConfiguration> HearingSystemConfigurationChanged;
@@ -19,8 +19,8 @@ namespace CyveZo.App.Model
 		IHearingInstrument InstrumentForSide(HearingInstrumentSide side);
 		IHearingInstrument InstrumentWithHIID(string hiid);
 		IHearingInstrument InstrumentWithHIID(byte[] hiid);
-		IList<IHearingInstrument> GetConnectedHearingInstruments();
-		IList<IHearingInstrument> GetPairedHearingInstruments();
+		List<IHearingInstrument> GetConnectedHearingInstruments();
+		List<IHearingInstrument> GetPairedHearingInstruments();
 		IHearingInstrument GetConnectedHearingInstrument();
 		IHearingInstrument GetPairedHearingInstrument();
 		IHearingInstrument GetHearingInstrumentWithBestAvailableState();
@@ -45,7 +45,7 @@ namespace CyveZo.App.Model
 		bool AnyEnabledTinnitusManagerFeaturesForStdFeaturesPrograms();
 		bool AnyEnabledHighLevelTinnitusManagerFeaturesForStdFeaturesPrograms();
 
-		void SelectedProgramIndex(ProgramIndex programIndex, bool onlyIfAvailable);
+		void SelectedProgramIndex(ProgramIndex programIndex, bool onlyIfAvailable = true);
 		void SetProgramName(string name, ProgramIndex programIndex);
 	}
 }
