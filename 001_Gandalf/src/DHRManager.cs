@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using CyveZo.App.Common;
+using Nito.AsyncEx;
 using CyveZo.App.Common.Extensions;
 using CyveZo.App.Common.Logging;
 using CyveZo.App.Model;

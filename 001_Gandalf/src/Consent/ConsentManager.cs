@@ -11,6 +11,7 @@ namespace Gandalf.Consent
 
     using CyveZo.App.Accessory;
     using CyveZo.App.Common;
+    using Nito.AsyncEx;
     using CyveZo.App.Common.Logging;
     using CyveZo.App.Model;
     using CyveZo.App.Model.Consent;

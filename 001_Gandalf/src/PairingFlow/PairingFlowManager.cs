@@ -10,6 +10,7 @@ using MvvmCross.Navigation;
 using Persistence;
 using CyveZo.App.BLE;
 using CyveZo.App.Common;
+using Nito.AsyncEx;
 using CyveZo.App.Common.Logging;
 using CyveZo.App.Model;
 using CyveZo.App.Model.Managers.Scanning;

@@ -21,6 +21,7 @@ namespace CyveZo.App.Common
         private static readonly Dictionary<Type, Task<object>> Instances = new Dictionary<Type, Task<object>>();
         // The types being created on the current call chain, so a dependency cycle is not awaited.
         private static readonly AsyncLocal<ImmutableHashSet<Type>> Creating = new AsyncLocal<ImmutableHashSet<Type>>();
+        private static bool _systemReady;
 
         /// <summary>
         /// Sets the factory for T. Setting it again replaces the factory, and the next Get creates
@@ -93,7 +94,9 @@ namespace CyveZo.App.Common
 
         /// <summary>
         /// Creates the managers whose factories ask to be created at start (EAGER and Sync). A
-        /// failure is logged; that manager is tried again on its first Get.
+        /// failure is logged; that manager is tried again on its first Get. Then the manager
+        /// system is ready: every <see cref="IManager"/> created so far is told, and each one
+        /// created later is told as soon as it exists.
         /// </summary>
         public static async Task StartUp()
         {
@@ -115,6 +118,30 @@ namespace CyveZo.App.Common
                     LogProvider.LogManager.GetLogger(typeof(Singleton)).Error(e, "Creating {0} at start up failed", type.FullName);
                 }
             }
+
+            List<Task<object>> created;
+            lock (Sync)
+            {
+                _systemReady = true;
+                created = Instances.Values.Where(t => t.IsCompletedSuccessfully).ToList();
+            }
+            foreach (var manager in created.Select(t => t.Result).OfType<IManager>())
+                manager.OnManagerSystemReady();
+        }
+
+        /// <summary>
+        /// Tells every created <see cref="IManager"/> that the manager system stops.
+        /// </summary>
+        public static void ShutDown()
+        {
+            List<Task<object>> created;
+            lock (Sync)
+            {
+                _systemReady = false;
+                created = Instances.Values.Where(t => t.IsCompletedSuccessfully).ToList();
+            }
+            foreach (var manager in created.Select(t => t.Result).OfType<IManager>())
+                manager.OnManagerSystemShutdown();
         }
 
         private static async Task CreateAsync(Type type, IManagerFactory factory, TaskCompletionSource<object> creation)
@@ -135,7 +162,15 @@ namespace CyveZo.App.Common
                         await Get(dependency).ConfigureAwait(false);
                 }
 
-                creation.TrySetResult(await factory.CreateInstance().ConfigureAwait(false));
+                var instance = await factory.CreateInstance().ConfigureAwait(false);
+                bool ready;
+                lock (Sync)
+                {
+                    ready = _systemReady;
+                }
+                creation.TrySetResult(instance);
+                if (ready && instance is IManager manager)
+                    manager.OnManagerSystemReady();
             }
             catch (Exception e)
             {
