@@ -16,6 +16,7 @@ using CyveZo.App.Model.HearingDevice;
 using CyveZo.App.Model.Managers;
 using CyveZo.App.Model.Product;
 using CyveZo.App.Persistence;
+using Persistence;
 using CyveZo.Extensions;
 using CyveZo.ViewModels.Base;
 using CyveZo.ViewModels.Settings;

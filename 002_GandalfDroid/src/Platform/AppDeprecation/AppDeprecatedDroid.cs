@@ -27,7 +27,7 @@ public class AppDeprecatedDroid : Gandalf.AppDeprecation.AppDeprecated, IAppDepr
         IConnectionManager connectionManager,
         IStartupManager startupManager,
         IHearingModel hearingModel,
-        Persistence.IPersistenceManager persistenceManager)
+        global::Persistence.IPersistenceManager persistenceManager)
         : base(connectionManager, startupManager, hearingModel, persistenceManager)
     {
         _appLauncher = appLauncher ?? throw new ArgumentNullException(nameof(appLauncher));

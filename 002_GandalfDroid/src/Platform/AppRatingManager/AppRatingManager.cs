@@ -8,7 +8,7 @@ namespace Gandalf.Droid.Platform.AppRatingManager;
 
 public class AppRatingManager : Managers.AppRatingManager.AppRatingManager
 {
-    public AppRatingManager(Persistence.IPersistenceManager persistenceManager) : base(persistenceManager)
+    public AppRatingManager(global::Persistence.IPersistenceManager persistenceManager) : base(persistenceManager)
     {
     }
 
