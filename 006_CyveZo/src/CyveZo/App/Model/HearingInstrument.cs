@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
+using GN.Fitting.DeviceStorage.PatientConsentSpace;
 
 namespace CyveZo.App.Model
 {
@@ -45,6 +46,7 @@ namespace CyveZo.App.Model
 		private HearingInstrumentMelody _melody;
 		private bool _receiverInEarOk = true;
 		private string _lastFittedId = string.Empty;
+		private byte[] _receiverInEar = Array.Empty<byte>();
 
 		public HearingInstrument(HearingInstrumentSide side, HearingInstrumentInfo info, IEnumerable<IProgram> programs,
 			Volume defaultDeviceVolume, Volume defaultMicrophoneVolume, GainInfo fittedGainInfo)
@@ -79,7 +81,7 @@ namespace CyveZo.App.Model
 		#region Events
 
 		public event Action BatteryLowMelodyPlayed;
-		public event Action ProgramCategoriesUpdated;
+		public event ProgramCategoriesUpdated ProgramCategoriesUpdated;
 		public event EventHandler<AllStreamSourcesUpdatedEventArgs> AllStreamSourcesUpdated;
 		public event EventHandler<RssiUpdatedEventArgs> RSSIUpdated;
 
@@ -105,6 +107,14 @@ namespace CyveZo.App.Model
 
 		public byte[] FittingData { get; set; }
 
+		/// <summary>The store that fitted the instrument.</summary>
+		public string FittingStoreId { get; set; }
+
+		/// <summary>The hearing care professional who fitted the instrument.</summary>
+		public string FittingHcpId { get; set; }
+
+		public PatientConsentStorageSpace GetPatientConsentData() => new PatientConsentStorageSpace(FittingStoreId, FittingHcpId);
+
 		public HearingInstrumentState State => _state;
 
 		public bool InUse => _state != HearingInstrumentState.NotUsed && _state != HearingInstrumentState.Disposed && _state != HearingInstrumentState.NotPaired;
@@ -122,6 +132,14 @@ namespace CyveZo.App.Model
 		public bool IsReceiverInEarSupported { get; set; }
 
 		public bool ReceiverInEarOk => _receiverInEarOk;
+
+		public byte[] ReceiverInEar => _receiverInEar;
+
+		public void SetReceiverInEarData(byte[] data)
+		{
+			_receiverInEar = data ?? Array.Empty<byte>();
+			RaisePropertyChanged(nameof(ReceiverInEar));
+		}
 
 		public bool IsRFUEnabled { get; set; }
 
