@@ -334,3 +334,48 @@ namespace MvvmCross.Platforms.Android.Binding.Target
         }
     }
 }
+
+namespace MvvmCross.Platforms.Android.Binding.Target
+{
+    /// <summary>The query text of an AppCompat SearchView, two-way: typing updates the source.</summary>
+    public class MvxAppCompatSearchViewQueryTextTargetBinding : MvxAndroidTargetBinding
+    {
+        private bool _subscribed;
+
+        public MvxAppCompatSearchViewQueryTextTargetBinding(object target) : base(target)
+        {
+        }
+
+        protected AndroidX.AppCompat.Widget.SearchView SearchView => Target as AndroidX.AppCompat.Widget.SearchView;
+
+        public override Type TargetValueType => typeof(string);
+
+        public override MvvmCross.Binding.MvxBindingMode DefaultMode => MvvmCross.Binding.MvxBindingMode.TwoWay;
+
+        public override void SubscribeToEvents()
+        {
+            var searchView = SearchView;
+            if (searchView == null || _subscribed)
+                return;
+            searchView.QueryTextChange += OnQueryTextChange;
+            _subscribed = true;
+        }
+
+        private void OnQueryTextChange(object sender, AndroidX.AppCompat.Widget.SearchView.QueryTextChangeEventArgs e) => FireValueChanged(e.NewText);
+
+        protected override void SetValueImpl(object target, object value)
+        {
+            var searchView = (AndroidX.AppCompat.Widget.SearchView)target;
+            var text = value as string ?? string.Empty;
+            if (searchView.Query != text)
+                searchView.SetQuery(text, false);
+        }
+
+        protected override void Dispose(bool isDisposing)
+        {
+            if (isDisposing && _subscribed && SearchView != null)
+                SearchView.QueryTextChange -= OnQueryTextChange;
+            base.Dispose(isDisposing);
+        }
+    }
+}
