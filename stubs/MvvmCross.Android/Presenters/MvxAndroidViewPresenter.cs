@@ -100,10 +100,8 @@ namespace MvvmCross.Platforms.Android.Presenters
             var attribute = GetPresentationAttribute(viewType, request.ViewModelType);
             switch (attribute)
             {
-#if ANDROIDX_DIALOGS
                 case MvxDialogFragmentPresentationAttribute dialog:
                     return ShowDialogFragment(viewType, dialog, request);
-#endif
                 case MvxFragmentPresentationAttribute fragment:
                     return ShowFragment(viewType, fragment, request);
                 default:
@@ -139,10 +137,8 @@ namespace MvvmCross.Platforms.Android.Presenters
                 if (activity is FragmentActivity fragmentActivity)
                 {
                     var (fragment, _) = FindFragment(fragmentActivity.SupportFragmentManager, viewModel);
-#if ANDROIDX_DIALOGS
                     if (fragment is DialogFragment dialog)
                         return CloseFragmentDialog(dialog);
-#endif
                     if (fragment != null)
                         return await CloseFragment(viewModel, GetPresentationAttribute(fragment.GetType(), viewModel.GetType()) as MvxFragmentPresentationAttribute
                                                               ?? new MvxFragmentPresentationAttribute());
@@ -159,13 +155,11 @@ namespace MvvmCross.Platforms.Android.Presenters
             return true;
         }
 
-#if ANDROIDX_DIALOGS
         protected virtual bool CloseFragmentDialog(DialogFragment dialog)
         {
             dialog.Dismiss();
             return true;
         }
-#endif
 
         /// <summary>Pops the fragment's back stack entry when it is on the back stack, else removes it.</summary>
         protected virtual Task<bool> CloseFragment(IMvxViewModel viewModel, MvxFragmentPresentationAttribute attribute)
@@ -222,7 +216,6 @@ namespace MvvmCross.Platforms.Android.Presenters
             return Task.FromResult(true);
         }
 
-#if ANDROIDX_DIALOGS
         protected virtual Task<bool> ShowDialogFragment(Type viewType, MvxDialogFragmentPresentationAttribute attribute, MvxViewModelRequest request)
         {
             var activity = CurrentActivity;
@@ -235,7 +228,6 @@ namespace MvvmCross.Platforms.Android.Presenters
             dialog.Show(activity.SupportFragmentManager, attribute.Tag ?? viewType.FullName);
             return Task.FromResult(true);
         }
-#endif
 
         private void PerformShowFragment(FragmentActivity activity, Type viewType, MvxFragmentPresentationAttribute attribute, MvxViewModelRequest request)
         {
@@ -407,14 +399,7 @@ namespace MvvmCross.Platforms.Android.Presenters
             return map;
         }
 
-        private static bool IsDialogFragment(Type viewType)
-        {
-#if ANDROIDX_DIALOGS
-            return typeof(DialogFragment).IsAssignableFrom(viewType);
-#else
-            return false;
-#endif
-        }
+        private static bool IsDialogFragment(Type viewType) => typeof(DialogFragment).IsAssignableFrom(viewType);
 
         /// <summary>
         /// The view's presentation attribute for the view model (one naming it in ViewModelType
