@@ -74,6 +74,23 @@ namespace MvvmCross.Platforms.Android.Binding.BindingContext
             owner.BindingContext as IMvxAndroidBindingContext
             ?? throw new InvalidOperationException("The owner's BindingContext is not an IMvxAndroidBindingContext");
 
+        /// <summary>
+        /// Makes the owner's binding context an Android one (able to inflate layouts), keeping its
+        /// data context; a fragment's inflater uses the fragment's context at inflation time.
+        /// </summary>
+        public static void EnsureBindingContextIsSet(this IMvxBindingContextOwner owner)
+        {
+            if (owner.BindingContext is IMvxAndroidBindingContext)
+                return;
+            Func<global::Android.Content.Context> context = () =>
+                (owner as AndroidX.Fragment.App.Fragment)?.Context
+                ?? (owner as View)?.Context
+                ?? owner as global::Android.Content.Context
+                ?? global::Android.App.Application.Context;
+            var dataContext = owner.BindingContext?.DataContext;
+            owner.BindingContext = new MvxAndroidBindingContext(context(), new MvxContextLayoutInflaterHolder(context), dataContext);
+        }
+
         /// <summary>Inflates the layout through the owner's Android binding context, binding what the layout names.</summary>
         public static View BindingInflate(this IMvxBindingContextOwner owner, int resourceId, ViewGroup viewGroup) =>
             owner.AndroidBindingContext().BindingInflate(resourceId, viewGroup);

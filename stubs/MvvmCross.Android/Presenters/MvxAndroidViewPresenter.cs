@@ -208,9 +208,7 @@ namespace MvvmCross.Platforms.Android.Presenters
             {
                 lock (_pendingFragments)
                     _pendingFragments.Add((hostType, viewType, attribute, request));
-                if (hostType != null && !LiveActivities().Any(a => IsHost(a, hostType) && !a.IsFinishing))
-                    return Show(new MvxViewModelRequest(hostType));
-                return Task.FromResult(true);
+                return hostType != null ? Show(new MvxViewModelRequest(hostType)) : Task.FromResult(true);
             }
             PerformShowFragment(activity, viewType, attribute, request);
             return Task.FromResult(true);

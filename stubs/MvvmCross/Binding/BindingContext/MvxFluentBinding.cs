@@ -201,6 +201,20 @@ namespace MvvmCross.Binding.BindingContext
             where TViewElement : class =>
             new MvxFluentBindingDescription<TViewElement>(owner, target);
 
+        /// <summary>Gives the owner a binding context (the type registered for IMvxBindingContext) when it has none.</summary>
+        public static void CreateBindingContext(this IMvxBindingContextOwner owner)
+        {
+            if (owner.BindingContext != null)
+                return;
+            owner.BindingContext = Mvx.IoCProvider.TryResolve(out IMvxBindingContext context) ? context : new MvxBindingContext();
+        }
+
+        public static void CreateBindingContext(this IMvxBindingContextOwner owner, object dataContext)
+        {
+            owner.CreateBindingContext();
+            owner.BindingContext.DataContext = dataContext;
+        }
+
         public static void DelayBind(this IMvxBindingContextOwner owner, Action action) => owner.BindingContext.DelayBind(action);
 
         public static void ClearAllBindings(this IMvxBindingContextOwner owner) => owner.BindingContext?.ClearAllBindings();
