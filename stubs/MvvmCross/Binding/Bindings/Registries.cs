@@ -53,7 +53,7 @@ namespace MvvmCross.Binding.Bindings.Target.Construction
 
     /// <summary>
     /// Finds the factory registered for the binding name and the target's type (or its nearest
-    /// base type or interface); the latest registration for a pair wins. Without one, a public
+    /// base class or the interfaces that class adds); the latest registration for a pair wins. Without one, a public
     /// property of that name is bound by reflection, and an event of that name binds a command.
     /// </summary>
     public class MvxTargetBindingFactoryRegistry : IMvxTargetBindingFactoryRegistry
@@ -87,11 +87,12 @@ namespace MvvmCross.Binding.Bindings.Target.Construction
                 {
                     if (_factories.TryGetValue((current, name), out var factory))
                         return factory;
-                }
-                foreach (var inherited in type.GetInterfaces())
-                {
-                    if (_factories.TryGetValue((inherited, name), out var factory))
-                        return factory;
+                    var inheritedInterfaces = current.BaseType?.GetInterfaces() ?? Type.EmptyTypes;
+                    foreach (var added in current.GetInterfaces().Except(inheritedInterfaces))
+                    {
+                        if (_factories.TryGetValue((added, name), out factory))
+                            return factory;
+                    }
                 }
                 return null;
             }
@@ -134,7 +135,12 @@ namespace MvvmCross.Binding.Binders
         string DefaultFor(Type type);
     }
 
-    /// <summary>The binding name used when a binding names no target property, by target type (nearest base or interface).</summary>
+    /// <summary>
+    /// The binding name used when a binding names no target property, by target type: walking up
+    /// from the target's class, each class is checked, then the interfaces that class adds, so the
+    /// nearest declaration wins (a TextView subclass that adds IMvxBindingContextOwner gets that
+    /// interface's name, not TextView's).
+    /// </summary>
     public class MvxBindingNameRegistry : IMvxBindingNameRegistry, IMvxBindingNameLookup
     {
         private readonly Dictionary<Type, string> _names = new Dictionary<Type, string>();
@@ -155,11 +161,20 @@ namespace MvvmCross.Binding.Binders
                 {
                     if (_names.TryGetValue(current, out var name))
                         return name;
+                    var inheritedInterfaces = current.BaseType?.GetInterfaces() ?? Type.EmptyTypes;
+                    foreach (var added in current.GetInterfaces().Except(inheritedInterfaces))
+                    {
+                        if (_names.TryGetValue(added, out name))
+                            return name;
+                    }
                 }
-                foreach (var inherited in type.GetInterfaces())
+                if (type.IsInterface)
                 {
-                    if (_names.TryGetValue(inherited, out var name))
-                        return name;
+                    foreach (var inherited in type.GetInterfaces())
+                    {
+                        if (_names.TryGetValue(inherited, out var name))
+                            return name;
+                    }
                 }
                 return null;
             }
