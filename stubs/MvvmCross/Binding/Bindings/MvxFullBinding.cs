@@ -159,7 +159,13 @@ namespace MvvmCross.Binding.Bindings
             var targetType = _targetBinding.TargetValueType ?? typeof(object);
             var converter = Converter;
             if (converter != null)
-                return converter.Convert(value, targetType, _description.ConverterParameter, Localization.MvxBindingCulture.Current);
+            {
+                value = converter.Convert(value, targetType, _description.ConverterParameter, Localization.MvxBindingCulture.Current);
+                if (ReferenceEquals(value, MvxBindingConstant.DoNothing) || ReferenceEquals(value, MvxBindingConstant.UnsetValue))
+                    return value;
+            }
+            // A value the target cannot take (e.g. a converter's MvxVisibility for a view's
+            // Visibility) goes through the automatic converter for that pair of types.
             if (value != null && !targetType.IsInstanceOfType(value) && Mvx.IoCProvider.TryResolve(out IMvxAutoValueConverters autoConverters))
             {
                 var auto = autoConverters.Find(value.GetType(), targetType);
