@@ -39,7 +39,7 @@ using Gandalf.ViewModels;
 using Gandalf.Classes;
 using Gandalf.Cross;
 using Gandalf.Cross.Events.Queue;
-using Gandalf.Enum;
+using Gandalf.Enums;
 using Gandalf.Brands;
 using Gandalf.CommonPermissions;
 using Gandalf.ViewModels.FittingRating;

@@ -5,7 +5,7 @@ using Gandalf.AppDeprecation.Specializations;
 using Gandalf.Classes;
 using Gandalf.Managers;
 using Gandalf.Managers.StartupManager.Rules;
-using Gandalf.Persistence;
+using Persistence;
 using Gandalf.Brands;
 using Gandalf.ViewModels;
 using MvvmCross;

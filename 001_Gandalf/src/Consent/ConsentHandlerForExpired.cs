@@ -4,7 +4,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Gandalf.Consent.States;
 using Gandalf.Consent.ViewModels;
-using Gandalf.Resources;
+using Gandalf.Classes;
 using Gandalf.ViewModels;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;

@@ -1,4 +1,4 @@
-using Gandalf.Brands.CommonCheckerJSON;
+using static Gandalf.Brands.CommonCheckerJSON;
 using Gandalf.FitPic.Interfaces;
 using Gandalf.FitPic.Models;
 using MvvmCross;

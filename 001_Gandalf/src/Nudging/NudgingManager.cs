@@ -2,7 +2,6 @@ using CyveZo.App.Model.Configuration;
 using Gandalf.Classes;
 using Gandalf.Home.SmartAdjust;
 using Gandalf.Managers;
-using Gandalf.Resources;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
 using Newtonsoft.Json;

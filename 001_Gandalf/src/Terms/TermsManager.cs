@@ -3,7 +3,7 @@ using System.Text;
 using System.Text.RegularExpressions;
 
 using Gandalf.Classes;
-using Gandalf.Persistence;
+using Persistence;
 
 using MvvmCross;
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Gandalf.Consent;
 using Gandalf.Consent.ViewModels;
-using Gandalf.Resources;
+using Gandalf.Classes;
 using Gandalf.ViewModels.Common;
 using MvvmCross;
 using MvvmCross.Commands;

@@ -4,7 +4,7 @@ using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using Gandalf.Brands;
-using Gandalf.Brands.CommonCheckerJSON;
+using static Gandalf.Brands.CommonCheckerJSON;
 using Gandalf.Classes;
 using Gandalf.Extensions;
 using Gandalf.Managers.StartupManager.Rules;

@@ -1,6 +1,6 @@
 using System;
 using CyveZo.App.Model;
-using Gandalf.Brands.CommonCheckerJSON;
+using static Gandalf.Brands.CommonCheckerJSON;
 using CyveZo.App.Model.Managers;
 using Microsoft.Maui.ApplicationModel;
 using H.Mobile;

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using Gandalf.Brands.CommonCheckerJSON;
+using static Gandalf.Brands.CommonCheckerJSON;
 using Gandalf.Classes;
 using Gandalf.PairingFlow.Interfaces;
 using Gandalf.ViewModels.Common;

@@ -1,4 +1,4 @@
-using Gandalf.Brands.CommonCheckerJSON;
+using static Gandalf.Brands.CommonCheckerJSON;
 using CyveZo.XPlatform.BleIdentifier;
 
 namespace Gandalf.PairingFlow.ViewModels

@@ -5,7 +5,6 @@ using Gandalf.Classes;
 using Gandalf.Common.Extensions.Glide;
 using Gandalf.Common.NavigationBase;
 using Gandalf.NavigationFlow;
-using Gandalf.Resources;
 using Gandalf.ROS.Common;
 using Gandalf.ROS.RSR.Questions;
 using Gandalf.ROS.RSR.Responses;

@@ -6,7 +6,6 @@ using Gandalf.Classes;
 using Gandalf.Common.Extensions.Glide;
 using Gandalf.Common.NavigationBase;
 using Gandalf.NavigationFlow;
-using Gandalf.Resources;
 using Gandalf.ROS.Common;
 using Gandalf.ViewModels.Common;
 using Gandalf.ViewModels.Common.Pages;

@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 
 using Gandalf.Classes;
-using Gandalf.Settings;
 using Gandalf.TapControl.Page.Settings;
 using Gandalf.ViewModels.Base;
 using Gandalf.ViewModels.Common;

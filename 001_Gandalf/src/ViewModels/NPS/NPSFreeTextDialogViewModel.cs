@@ -1,7 +1,7 @@
 using System.Threading.Tasks;
 using Gandalf.Classes;
 using Gandalf.ViewModels.Common;
-using Gandalf.Resources;
+using AppResources = Resources.Strings;
 using Gandalf.Managers.NPSManager;
 using MvvmCross.Navigation;
 

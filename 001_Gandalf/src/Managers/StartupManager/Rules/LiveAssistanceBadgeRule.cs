@@ -1,9 +1,9 @@
 using System;
 using System.Threading.Tasks;
-using Gandalf.Brands.CommonCheckerJSON;
+using static Gandalf.Brands.CommonCheckerJSON;
 using Gandalf.Classes;
 using Gandalf.Managers.VoipManager;
-using Gandalf.Persistence;
+using Persistence;
 using CyveZo.App.Cloud;
 
 namespace Gandalf.Managers.StartupManager.Rules

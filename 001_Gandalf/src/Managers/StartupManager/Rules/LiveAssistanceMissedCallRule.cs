@@ -1,6 +1,6 @@
 using Gandalf.ViewModels.OpenTok;
 using System.Threading.Tasks;
-using Gandalf.Persistence;
+using Persistence;
 
 namespace Gandalf.Managers.StartupManager.Rules
 {

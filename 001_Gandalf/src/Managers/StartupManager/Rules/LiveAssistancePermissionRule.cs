@@ -1,6 +1,6 @@
 using System;
 using System.Threading.Tasks;
-using Gandalf.Brands.CommonCheckerJSON;
+using static Gandalf.Brands.CommonCheckerJSON;
 using Gandalf.Classes;
 using Gandalf.Extensions;
 using Gandalf.ViewModels;

@@ -3,7 +3,7 @@ using Gandalf.Managers.NotificationPermission;
 using Gandalf.Terms;
 using Platform = H.Mobile.Platform;
 using Gandalf.ViewModels.Permissions;
-using Gandalf.Persistence;
+using Persistence;
 using MvvmCross.Navigation;
 using System.Threading.Tasks;
 using Gandalf.EntryFlow;

@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using System.Threading.Tasks;
 using Gandalf.Managers.VoipManager;
-using Gandalf.Persistence;
+using Persistence;
 
 namespace Gandalf.Managers.StartupManager.Rules
 {

@@ -1,6 +1,6 @@
 using System.Threading.Tasks;
 using Gandalf.Managers.VoipManager;
-using Gandalf.Persistence;
+using Persistence;
 using Gandalf.ROS.Common;
 using Gandalf.ViewModels;
 

@@ -1,4 +1,4 @@
-using Gandalf.Persistence;
+using Persistence;
 
 namespace Gandalf.Features.WhatsNew.Data.Implementations
 {

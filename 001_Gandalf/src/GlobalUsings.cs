@@ -1,0 +1,9 @@
+global using System;
+global using System.Collections.Generic;
+global using System.Threading.Tasks;
+global using MvvmCross.Commands;
+global using MvvmCross.ViewModels;
+global using CyveZo.App.Model;
+global using Gandalf.Classes;
+global using Gandalf.Managers;
+global using Gandalf.ViewModels.Common;
