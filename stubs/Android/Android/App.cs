@@ -139,6 +139,7 @@ namespace Android.App
         public string Title { get; set; }
         public ScreenOrientation RequestedOrientation { get; set; }
         public Activity CallingActivity => caller;
+        public bool IsTaskRoot => ActivityThread.Activities.Count > 0 && ActivityThread.Activities[0] == this;
 
         protected virtual void OnCreate(Bundle savedInstanceState) { }
         protected virtual void OnPostCreate(Bundle savedInstanceState) { }
@@ -167,7 +168,7 @@ namespace Android.App
         internal void PerformCreate(Bundle b) { OnCreate(b); state = State.Created; Application?.Dispatch(c => c.OnActivityCreated(this, b)); OnPostCreate(b); }
         internal void PerformStart() { OnStart(); state = State.Started; Application?.Dispatch(c => c.OnActivityStarted(this)); }
         internal void PerformRestart() { OnRestart(); PerformStart(); }
-        internal void PerformResume() { OnResume(); state = State.Resumed; Application?.Dispatch(c => c.OnActivityResumed(this)); OnPostResume(); OnWindowFocusChanged(true); }
+        internal void PerformResume() { Window.ScheduleTraversal(); OnResume(); state = State.Resumed; Application?.Dispatch(c => c.OnActivityResumed(this)); OnPostResume(); OnWindowFocusChanged(true); }
         internal void PerformPause() { OnPause(); state = State.Paused; Application?.Dispatch(c => c.OnActivityPaused(this)); }
         internal void PerformStop() { OnStop(); state = State.Stopped; Application?.Dispatch(c => c.OnActivityStopped(this)); }
         internal void PerformDestroy() { OnDestroy(); state = State.Destroyed; Application?.Dispatch(c => c.OnActivityDestroyed(this)); }

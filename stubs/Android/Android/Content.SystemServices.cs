@@ -16,6 +16,7 @@ namespace Android.Content
             Context.LocationService => new Android.Locations.LocationManager(),
             Context.PowerService => new Android.OS.PowerManager(),
             "wifi" => new Android.Net.Wifi.WifiManager(),
+            Context.TelecomService => Android.Telecom.TelecomManager.Instance,
             Context.AudioService => new Android.Media.AudioManager(),
             Context.TelephonyService => new Android.Telephony.TelephonyManager(),
             _ => null,

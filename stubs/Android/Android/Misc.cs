@@ -68,7 +68,7 @@ namespace Android.Text.Method
 
 namespace Android.Telephony
 {
-    public class TelephonyManager : Java.Lang.Object
+    public partial class TelephonyManager : Java.Lang.Object
     {
         internal TelephonyManager() { }
         /// <summary>The SIM's country (empty: the device has no SIM). The host may set it.</summary>

@@ -105,9 +105,43 @@ namespace Android.Views
             return null;
         }
 
+        /// <summary>Children measured against this view's size and their layout params; this view wraps them unless its size is exact.</summary>
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            int w = 0, h = 0;
+            foreach (var c in children)
+            {
+                if (c.Visibility == ViewStates.Gone) continue;
+                MeasureChildWithMargins(c, widthMeasureSpec, 0, heightMeasureSpec, 0);
+                var m = c.LayoutParameters as MarginLayoutParams;
+                w = Math.Max(w, c.MeasuredWidth + (m?.LeftMargin ?? 0) + (m?.RightMargin ?? 0));
+                h = Math.Max(h, c.MeasuredHeight + (m?.TopMargin ?? 0) + (m?.BottomMargin ?? 0));
+            }
+            SetMeasuredDimension(ResolveSize(Math.Max(w + PaddingLeft + PaddingRight, MinimumWidth), widthMeasureSpec), ResolveSize(Math.Max(h + PaddingTop + PaddingBottom, MinimumHeight), heightMeasureSpec));
+        }
+        protected virtual void MeasureChildWithMargins(View child, int parentWidthMeasureSpec, int widthUsed, int parentHeightMeasureSpec, int heightUsed)
+        {
+            var lp = child.LayoutParameters ?? GenerateDefaultLayoutParams();
+            var m = lp as MarginLayoutParams;
+            child.Measure(
+                GetChildMeasureSpec(parentWidthMeasureSpec, PaddingLeft + PaddingRight + (m?.LeftMargin ?? 0) + (m?.RightMargin ?? 0) + widthUsed, lp.Width),
+                GetChildMeasureSpec(parentHeightMeasureSpec, PaddingTop + PaddingBottom + (m?.TopMargin ?? 0) + (m?.BottomMargin ?? 0) + heightUsed, lp.Height));
+        }
         protected override void OnLayout(bool changed, int l, int t, int r, int b)
         {
-            foreach (var c in children) c.Layout(PaddingLeft, PaddingTop, r - l - PaddingRight, b - t - PaddingBottom);
+            foreach (var c in children)
+            {
+                if (c.Visibility == ViewStates.Gone) continue;
+                var m = c.LayoutParameters as MarginLayoutParams;
+                int x = PaddingLeft + (m?.LeftMargin ?? 0), y = PaddingTop + (m?.TopMargin ?? 0);
+                c.Layout(x, y, x + c.MeasuredWidth, y + c.MeasuredHeight);
+            }
+        }
+        internal void DispatchGlobalLayout()
+        {
+            ObserverIfAny?.DispatchOnGlobalLayout();
+            foreach (var c in children.ToArray())
+                if (c is ViewGroup g) g.DispatchGlobalLayout(); else c.ObserverIfAny?.DispatchOnGlobalLayout();
         }
         protected override void DispatchDraw(Canvas canvas) { foreach (var c in children) if (c.Visibility == ViewStates.Visible) c.Draw(canvas); }
         public override bool DispatchTouchEvent(MotionEvent e)
@@ -123,8 +157,14 @@ namespace Android.Views
         public virtual bool OnInterceptTouchEvent(MotionEvent ev) => false;
         protected void MeasureChildren(int widthMeasureSpec, int heightMeasureSpec) { foreach (var c in children) c.Measure(widthMeasureSpec, heightMeasureSpec); }
         protected void MeasureChild(View child, int parentWidthMeasureSpec, int parentHeightMeasureSpec) => child.Measure(parentWidthMeasureSpec, parentHeightMeasureSpec);
-        public static int GetChildMeasureSpec(int spec, int padding, int childDimension) =>
-            childDimension >= 0 ? MeasureSpec.MakeMeasureSpec(childDimension, MeasureSpecMode.Exactly) : MeasureSpec.MakeMeasureSpec(Math.Max(0, MeasureSpec.GetSize(spec) - padding), MeasureSpec.GetMode(spec));
+        public static int GetChildMeasureSpec(int spec, int padding, int childDimension)
+        {
+            if (childDimension >= 0) return MeasureSpec.MakeMeasureSpec(childDimension, MeasureSpecMode.Exactly);
+            var mode = MeasureSpec.GetMode(spec);
+            var size = Math.Max(0, MeasureSpec.GetSize(spec) - padding);
+            if (mode == MeasureSpecMode.Unspecified) return MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+            return MeasureSpec.MakeMeasureSpec(size, childDimension == LayoutParams.MatchParent ? mode : MeasureSpecMode.AtMost);
+        }
 
         protected virtual LayoutParams GenerateDefaultLayoutParams() => new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);
         public virtual LayoutParams GenerateLayoutParams(IAttributeSet attrs) => new MarginLayoutParams(Context, attrs);

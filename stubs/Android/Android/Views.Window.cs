@@ -63,14 +63,14 @@ namespace Android.Views
         public SoftInput SoftInputMode { get; set; }
     }
 
-    public class Window : Java.Lang.Object
+    public partial class Window : Java.Lang.Object
     {
         readonly FrameLayout content;
 
         internal Window(Context context)
         {
             Context = context;
-            decor = new FrameLayout(context);
+            decor = new Decor(this);
             content = new FrameLayout(context) { Id = Android.Resource.Id.Content };
             decor.AddView(content, new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent));
             decor.DispatchAttached(true);
@@ -78,7 +78,30 @@ namespace Android.Views
 
         public Context Context { get; }
         public View DecorView => decor;
-        readonly FrameLayout decor;
+        readonly Decor decor;
+        bool traversalScheduled;
+
+        /// <summary>The window's root view.</summary>
+        internal class Decor : FrameLayout
+        {
+            public Decor(Window owner) : base(owner.Context) { Owner = owner; }
+            public Window Owner { get; }
+        }
+
+        /// <summary>Measures and lays out the views to the screen on the next main-loop turn, then tells the global-layout listeners.</summary>
+        internal void ScheduleTraversal()
+        {
+            if (traversalScheduled) return;
+            traversalScheduled = true;
+            new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(() =>
+            {
+                traversalScheduled = false;
+                var m = Android.Content.Res.Resources.Instance.DisplayMetrics;
+                decor.Measure(View.MeasureSpec.MakeMeasureSpec(m.WidthPixels, MeasureSpecMode.Exactly), View.MeasureSpec.MakeMeasureSpec(m.HeightPixels, MeasureSpecMode.Exactly));
+                decor.Layout(0, 0, decor.MeasuredWidth, decor.MeasuredHeight);
+                decor.DispatchGlobalLayout();
+            });
+        }
         public IWindowManager WindowManager => Android.Views.WindowManager.Instance;
         public WindowManagerLayoutParams Attributes { get; set; } = new WindowManagerLayoutParams();
         public View CurrentFocus { get; internal set; }
@@ -91,6 +114,7 @@ namespace Android.Views
         {
             content.RemoveAllViews();
             content.AddView(view, view.LayoutParameters ?? new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent));
+            ScheduleTraversal();
         }
         public void SetContentView(int layoutResID) => SetContentView(LayoutInflater.From(Context).Inflate(layoutResID, null, false));
         internal void AddContentView(View view) => content.AddView(view);

@@ -45,6 +45,41 @@ namespace Android.Widget
         public void SetGravity(GravityFlags gravity) => Gravity = gravity;
         public override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs) => new LayoutParams(Context, attrs);
 
+        /// <summary>Children one after another along the orientation.</summary>
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            bool vertical = Orientation == Orientation.Vertical;
+            int along = 0, across = 0;
+            for (int i = 0; i < ChildCount; i++)
+            {
+                var c = GetChildAt(i);
+                if (c.Visibility == ViewStates.Gone) continue;
+                MeasureChildWithMargins(c, widthMeasureSpec, vertical ? 0 : along, heightMeasureSpec, vertical ? along : 0);
+                var m = c.LayoutParameters as MarginLayoutParams;
+                int w = c.MeasuredWidth + (m?.LeftMargin ?? 0) + (m?.RightMargin ?? 0), h = c.MeasuredHeight + (m?.TopMargin ?? 0) + (m?.BottomMargin ?? 0);
+                along += vertical ? h : w;
+                across = Math.Max(across, vertical ? w : h);
+            }
+            int width = (vertical ? across : along) + PaddingLeft + PaddingRight, height = (vertical ? along : across) + PaddingTop + PaddingBottom;
+            SetMeasuredDimension(ResolveSize(Math.Max(width, MinimumWidth), widthMeasureSpec), ResolveSize(Math.Max(height, MinimumHeight), heightMeasureSpec));
+        }
+
+        protected override void OnLayout(bool changed, int l, int t, int r, int b)
+        {
+            bool vertical = Orientation == Orientation.Vertical;
+            int x = PaddingLeft, y = PaddingTop;
+            for (int i = 0; i < ChildCount; i++)
+            {
+                var c = GetChildAt(i);
+                if (c.Visibility == ViewStates.Gone) continue;
+                var m = c.LayoutParameters as MarginLayoutParams;
+                int cl = x + (m?.LeftMargin ?? 0), ct = y + (m?.TopMargin ?? 0);
+                c.Layout(cl, ct, cl + c.MeasuredWidth, ct + c.MeasuredHeight);
+                if (vertical) y = ct + c.MeasuredHeight + (m?.BottomMargin ?? 0);
+                else x = cl + c.MeasuredWidth + (m?.RightMargin ?? 0);
+            }
+        }
+
         public new class LayoutParams : MarginLayoutParams
         {
             public float Weight;

@@ -43,6 +43,8 @@ namespace Java.Lang
         public string CanonicalName => Type.FullName;
         public static Class FromType(System.Type type) => new Class(type);
         public static Class ForName(string name) => new Class(System.Type.GetType(name));
+        public Reflect.Field GetDeclaredField(string name) => Reflect.Field.Find(Type, name);
+        public Reflect.Field GetField(string name) => Reflect.Field.Find(Type, name);
         public Reflect.Method GetMethod(string name, params Class[] parameterTypes) => Reflect.Method.Find(Type, name, parameterTypes);
         public Reflect.Method GetDeclaredMethod(string name, params Class[] parameterTypes) => Reflect.Method.Find(Type, name, parameterTypes);
         public override bool Equals(object obj) => obj is Class c && c.Type == Type;
@@ -113,6 +115,33 @@ namespace Java.Lang
         public static explicit operator bool(Boolean b) => b.Value;
         public static Class Type => Class.FromType(typeof(bool));
     }
+
+    public static class Math
+    {
+        public static int Abs(int a) => System.Math.Abs(a);
+        public static float Abs(float a) => System.Math.Abs(a);
+        public static double Abs(double a) => System.Math.Abs(a);
+        public static int Min(int a, int b) => System.Math.Min(a, b);
+        public static float Min(float a, float b) => System.Math.Min(a, b);
+        public static double Min(double a, double b) => System.Math.Min(a, b);
+        public static int Max(int a, int b) => System.Math.Max(a, b);
+        public static float Max(float a, float b) => System.Math.Max(a, b);
+        public static double Max(double a, double b) => System.Math.Max(a, b);
+        public static double Ceil(double a) => System.Math.Ceiling(a);
+        public static double Floor(double a) => System.Math.Floor(a);
+        public static long Round(double a) => (long)System.Math.Floor(a + 0.5);
+        public static int Round(float a) => (int)System.Math.Floor(a + 0.5f);
+        public static double Sqrt(double a) => System.Math.Sqrt(a);
+        public static double Pow(double a, double b) => System.Math.Pow(a, b);
+        public static double Sin(double a) => System.Math.Sin(a);
+        public static double Cos(double a) => System.Math.Cos(a);
+        public static double Atan2(double y, double x) => System.Math.Atan2(y, x);
+        public static double ToRadians(double angdeg) => angdeg * System.Math.PI / 180;
+        public static double ToDegrees(double angrad) => angrad * 180 / System.Math.PI;
+        public const double Pi = System.Math.PI;
+    }
+
+    public class ClassLoader : Object { }
 
     public interface IRunnable : IJavaObject
     {
@@ -204,6 +233,7 @@ namespace Java.Lang.Reflect
         }
 
         public string Name => method.Name;
+        public bool Accessible { get; set; }
 
         public Java.Lang.Object Invoke(Java.Lang.Object obj, params Java.Lang.Object[] args)
         {
@@ -226,6 +256,40 @@ namespace Java.Lang.Reflect
                 _ => null,
             };
         }
+    }
+
+    /// <summary>A field found by its Java name: a .NET field or property of the stand-in class.</summary>
+    public sealed class Field : Java.Lang.Object
+    {
+        readonly System.Reflection.MemberInfo member;
+        Field(System.Reflection.MemberInfo member) { this.member = member; }
+        const System.Reflection.BindingFlags All = System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic;
+
+        internal static Field Find(System.Type type, string name)
+        {
+            var bare = name.StartsWith("m") && name.Length > 1 && char.IsUpper(name[1]) ? name.Substring(1) : name;
+            for (var t = type; t != null; t = t.BaseType)
+            {
+                var m = t.GetMembers(All).FirstOrDefault(x => (x is System.Reflection.FieldInfo || x is System.Reflection.PropertyInfo) &&
+                    (string.Equals(x.Name, name, System.StringComparison.OrdinalIgnoreCase) || string.Equals(x.Name, bare, System.StringComparison.OrdinalIgnoreCase) || string.Equals(x.Name.TrimStart('_'), bare, System.StringComparison.OrdinalIgnoreCase)));
+                if (m != null) return new Field(m);
+            }
+            throw new NoSuchFieldException(name);
+        }
+
+        public string Name => member.Name;
+        public bool Accessible { get; set; }
+        public Java.Lang.Object Get(Java.Lang.Object obj) => (member is System.Reflection.FieldInfo f ? f.GetValue(obj) : ((System.Reflection.PropertyInfo)member).GetValue(obj)) as Java.Lang.Object;
+        public void Set(Java.Lang.Object obj, Java.Lang.Object value)
+        {
+            if (member is System.Reflection.FieldInfo f) f.SetValue(obj, value);
+            else ((System.Reflection.PropertyInfo)member).SetValue(obj, value);
+        }
+    }
+
+    public class NoSuchFieldException : Java.Lang.Exception
+    {
+        public NoSuchFieldException(string message) : base(message) { }
     }
 
     public class NoSuchMethodException : Java.Lang.Exception

@@ -39,3 +39,18 @@ namespace Java.Util
         public override int GetHashCode() => guid.GetHashCode();
     }
 }
+
+namespace Java.Util
+{
+    public class Random : Java.Lang.Object
+    {
+        readonly System.Random random;
+        public Random() { random = new System.Random(); }
+        public Random(long seed) { random = new System.Random((int)seed); }
+        public int NextInt() => random.Next(int.MinValue, int.MaxValue);
+        public int NextInt(int bound) => random.Next(bound);
+        public double NextDouble() => random.NextDouble();
+        public float NextFloat() => (float)random.NextDouble();
+        public bool NextBoolean() => random.Next(2) == 1;
+    }
+}
