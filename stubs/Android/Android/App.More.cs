@@ -21,6 +21,7 @@ namespace Android.App
         public bool IsShowing { get; private set; }
         public bool Cancelable { get; private set; } = true;
         public void SetCancelable(bool flag) => Cancelable = flag;
+        public bool RequestWindowFeature(int featureId) => true;
         public void SetCanceledOnTouchOutside(bool cancel) { }
         public void SetContentView(View view) => Window.SetContentView(view);
         public void SetContentView(int layoutResID) => Window.SetContentView(layoutResID);

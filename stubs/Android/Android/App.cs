@@ -196,5 +196,6 @@ namespace Android.App
         public bool ShouldShowRequestPermissionRationale(string permission) => false;
         public bool MoveTaskToBack(bool nonRoot) { PerformPause(); PerformStop(); return true; }
         public void InvalidateOptionsMenu() { }
+        public bool RequestWindowFeature(WindowFeatures featureId) => true;
     }
 }

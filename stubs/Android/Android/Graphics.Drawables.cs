@@ -21,7 +21,9 @@ namespace Android.Graphics.Drawables
         }
 
         public Rect Bounds { get; set; } = new Rect();
-        public void SetBounds(int left, int top, int right, int bottom) => Bounds = new Rect(left, top, right, bottom);
+        public virtual void SetBounds(int left, int top, int right, int bottom) { Bounds = new Rect(left, top, right, bottom); OnBoundsChange(Bounds); }
+        public void SetBounds(Rect bounds) => SetBounds(bounds.Left, bounds.Top, bounds.Right, bounds.Bottom);
+        protected virtual void OnBoundsChange(Rect bounds) { }
         public virtual int IntrinsicWidth => -1;
         public virtual int IntrinsicHeight => -1;
         public virtual int Alpha { get; set; } = 255;
@@ -33,9 +35,13 @@ namespace Android.Graphics.Drawables
         public ColorStateList TintList { get; private set; }
         public virtual void SetTint(int tintColor) => TintList = ColorStateList.ValueOf(new Color(tintColor));
         public virtual void SetTintList(ColorStateList tint) => TintList = tint;
+        public PorterDuff.Mode TintMode { get; private set; } = PorterDuff.Mode.SrcIn;
+        public virtual void SetTintMode(PorterDuff.Mode tintMode) => TintMode = tintMode;
         public int[] GetState() => state;
         int[] state = new int[0];
-        public virtual bool SetState(int[] stateSet) { state = stateSet ?? new int[0]; return true; }
+        public virtual bool SetState(int[] stateSet) { state = stateSet ?? new int[0]; return OnStateChange(state); }
+        protected virtual bool OnStateChange(int[] state) => false;
+        public virtual bool IsStateful => false;
         public bool SetVisible(bool visible, bool restart) { IsVisible = visible; return true; }
         public bool IsVisible { get; private set; } = true;
         public virtual Drawable Mutate() => this;

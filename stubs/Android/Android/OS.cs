@@ -7,7 +7,7 @@ namespace Android.OS
 {
     public interface IParcelable : IJavaObject { }
 
-    public class Bundle : Java.Lang.Object
+    public class Bundle : Java.Lang.Object, IParcelable
     {
         readonly Dictionary<string, object> values = new Dictionary<string, object>();
 

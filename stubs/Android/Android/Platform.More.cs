@@ -193,6 +193,24 @@ namespace Android.OS
         public void Cancel() { }
     }
 
+    public static class SystemClock
+    {
+        static readonly System.Diagnostics.Stopwatch boot = System.Diagnostics.Stopwatch.StartNew();
+        public static long ElapsedRealtime() => boot.ElapsedMilliseconds;
+        public static long UptimeMillis() => Looper.UptimeMillis;
+        public static void Sleep(long ms) => System.Threading.Thread.Sleep((int)ms);
+    }
+
+    public enum ThreadPriority { Default = 0, Background = 10, Foreground = -2, Display = -4, UrgentDisplay = -8, Audio = -16, UrgentAudio = -19 }
+
+    public static class Process
+    {
+        public static int MyPid() => Environment.ProcessId;
+        public static int MyTid() => Environment.CurrentManagedThreadId;
+        public static void SetThreadPriority(ThreadPriority priority) { }
+        public static void KillProcess(int pid) { }
+    }
+
     public class PowerManager : Java.Lang.Object
     {
         public bool IsInteractive => true;

@@ -10,7 +10,7 @@ using Android.Widget;
 namespace Android.Views
 {
     [Flags]
-    public enum WindowManagerFlags { None = 0, DimBehind = 2, NotFocusable = 8, NotTouchable = 16, KeepScreenOn = 128, LayoutNoLimits = 512, Fullscreen = 1024, ForceNotFullscreen = 2048, Secure = 8192, ShowWhenLocked = 524288, TurnScreenOn = 2097152, TranslucentStatus = 67108864, TranslucentNavigation = 134217728, DrawsSystemBarBackgrounds = unchecked((int)0x80000000) }
+    public enum WindowManagerFlags { None = 0, DimBehind = 2, NotFocusable = 8, NotTouchable = 16, KeepScreenOn = 128, LayoutNoLimits = 512, Fullscreen = 1024, ForceNotFullscreen = 2048, Secure = 8192, ShowWhenLocked = 524288, DismissKeyguard = 4194304, TurnScreenOn = 2097152, TranslucentStatus = 67108864, TranslucentNavigation = 134217728, DrawsSystemBarBackgrounds = unchecked((int)0x80000000) }
     [Flags]
     public enum SoftInput { StateUnspecified = 0, StateUnchanged = 1, StateHidden = 2, StateAlwaysHidden = 3, StateVisible = 4, StateAlwaysVisible = 5, AdjustUnspecified = 0, AdjustResize = 16, AdjustPan = 32, AdjustNothing = 48 }
     [Flags]
@@ -193,6 +193,9 @@ namespace Android.Views
         float x, y;
         MotionEvent(MotionEventActions action, float x, float y, long time) { Action = action; this.x = x; this.y = y; EventTime = DownTime = time; }
         public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, int metaState) => new MotionEvent(action, x, y, eventTime) { DownTime = downTime };
+        public int ActionIndex => 0;
+        public int GetPointerId(int pointerIndex) => 0;
+        public int FindPointerIndex(int pointerId) => pointerId == 0 ? 0 : -1;
         public MotionEventActions Action { get; }
         public MotionEventActions ActionMasked => Action & MotionEventActions.Mask;
         public long DownTime { get; private set; }

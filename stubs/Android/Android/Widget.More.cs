@@ -44,7 +44,7 @@ namespace Android.Widget
         }
         public virtual void Toggle() => Checked = !Checked;
         public override bool PerformClick() { if (!Enabled) return false; Toggle(); base.PerformClick(); return true; }
-        public override int[] DrawableState => isChecked ? new[] { Android.Resource.Attribute.StateEnabled, Android.Resource.Attribute.StateChecked } : base.DrawableState;
+        public override int[] DrawableState => isChecked ? System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Append(base.DrawableState, Android.Resource.Attribute.StateChecked)) : base.DrawableState;
         public Drawable ButtonDrawable { get; set; }
         public void SetButtonDrawable(Drawable d) => ButtonDrawable = d;
         public void SetButtonDrawable(int resId) => ButtonDrawable = Drawable.FromResource(resId);

@@ -12,6 +12,8 @@ using Android.Views;
 namespace Android.Widget
 {
     public enum Orientation { Horizontal = 0, Vertical = 1 }
+    [Flags]
+    public enum ShowDividers { None = 0, Beginning = 1, Middle = 2, End = 4 }
 
     public class FrameLayout : ViewGroup
     {
@@ -42,6 +44,9 @@ namespace Android.Widget
         public Orientation Orientation { get; set; }
         public GravityFlags Gravity { get; set; }
         public float WeightSum { get; set; }
+        public Drawable DividerDrawable { get; private set; }
+        public void SetDividerDrawable(Drawable divider) => DividerDrawable = divider;
+        public ShowDividers ShowDividers { get; set; }
         public void SetGravity(GravityFlags gravity) => Gravity = gravity;
         public override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs) => new LayoutParams(Context, attrs);
 
