@@ -1,0 +1,93 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+using CloudStandIn;
+using CyveZo.App.Cloud.Base;
+using CyveZo.App.Cloud.Connection;
+using CyveZo.App.Cloud.Extensions;
+using CyveZo.XPlatform.CloudAgentMobile;
+using CyveZo.XPlatform.CloudCommonData.Models;
+
+namespace CyveZo.App.Cloud.Implementation
+{
+    /// <summary>
+    /// The remote firmware update part of the cloud manager: the firmware updates published for
+    /// the registered instruments, their packages and release notes, and the status the app
+    /// reports back.
+    /// </summary>
+    internal class CloudRfu : CloudServiceBase, ICloudRfu
+    {
+        internal const string Kind = CloudAgent.RfuKind;
+
+        internal CloudRfu(CloudConnection connection)
+            : base(connection)
+        {
+        }
+
+        public Task<List<RemoteFirmwareUpdateDataModel>> GetRfuStatusAsync()
+        {
+            var updates = Connection.Backend.GetRemoteUpdates(Kind, Connection.RegisteredInstrumentIds());
+            return Task.FromResult(updates.Select(ToDataModel).ToList());
+        }
+
+        public Task<RemoteFirmwareUpdateInfo> GetRfuDataAsync(string rfuId, HearingInstrumentInfo right, HearingInstrumentInfo left)
+        {
+            var instrument = right ?? left;
+            var update = Connection.Backend.GetRemoteUpdatesById(rfuId).FirstOrDefault(u => instrument == null || u.HIID == instrument.HIIDAsString)
+                ?? throw new KeyNotFoundException($"The cloud holds no firmware update {rfuId} for this instrument.");
+
+            return Task.FromResult(new RemoteFirmwareUpdateInfo
+            {
+                RfuId = update.Id,
+                FirmwareVersion = update.FirmwareVersion,
+                HearingInstrument = instrument,
+                UpdateData = update.PayloadData,
+                RestoreData = update.RestoreData,
+            });
+        }
+
+        public Task UpdateRfuStatusAsync(RemoteFirmwareUpdateDataModel model, bool notify = true)
+        {
+            if (model == null)
+            {
+                throw new ArgumentNullException(nameof(model));
+            }
+
+            if (!Connection.Backend.SetRemoteUpdateStatus(model.RFUID, model.HearingInstrument?.HIID, model.Status.ToString()))
+            {
+                throw new KeyNotFoundException($"The cloud holds no firmware update {model.RFUID}.");
+            }
+
+            return Task.CompletedTask;
+        }
+
+        public Task<List<RFUReleaseNotesDataModel>> GetRFUReleaseNotesAsync(string firmwareVersion)
+        {
+            var updates = Connection.Backend.GetRemoteUpdates(Kind, Connection.RegisteredInstrumentIds())
+                .Where(u => u.FirmwareVersion == firmwareVersion && u.ReleaseNotes != null);
+
+            var notes = updates.Select((u, i) => new RFUReleaseNotesDataModel
+            {
+                FirmwareVersion = u.FirmwareVersion,
+                MarketingInfoId = i + 1,
+                MarketingInfo = u.ReleaseNotes,
+                side = u.EarSide,
+                HearingInstrument = Instrument(u.HIID),
+            }).ToList();
+
+            return Task.FromResult(notes);
+        }
+
+        private RemoteFirmwareUpdateDataModel ToDataModel(RemoteUpdateRecord update)
+        {
+            return CloudAgent.ToDataModel(update, Instrument(update.HIID));
+        }
+
+        private HearingInstrumentDataModel Instrument(string hiid)
+        {
+            return Connection.RegistrationInfo?.HearingInstrumentInfos.FirstOrDefault(i => i.HIIDAsString == hiid)?.ToHIDataModel()
+                ?? new HearingInstrumentDataModel { HIID = hiid };
+        }
+    }
+}

@@ -1,0 +1,76 @@
+using System;
+using System.Threading.Tasks;
+using CloudStandIn;
+using CyveZo.App.Cloud.Base;
+using CyveZo.App.Cloud.Connection;
+using CyveZo.App.Cloud.Extensions;
+using CyveZo.App.Model;
+using CyveZo.XPlatform.CloudCommonData.Models;
+using CyveZo.XPlatform.HardwareExtensions;
+using Newtonsoft.Json;
+
+namespace CyveZo.App.Cloud.Implementation
+{
+    /// <summary>
+    /// The parts of the cloud manager that upload what the instruments report: device history,
+    /// usage data and transducer details.
+    /// </summary>
+    internal partial class CloudUploads : CloudServiceBase, ICloudDhr, ICloudAdl, ICloudTransducer
+    {
+        internal CloudUploads(CloudConnection connection)
+            : base(connection)
+        {
+        }
+
+        public Task SendDeviceHistoryRecordsAsync(IHearingInstrument hearingInstrument)
+        {
+            if (hearingInstrument == null)
+            {
+                throw new ArgumentNullException(nameof(hearingInstrument));
+            }
+
+            var info = hearingInstrument.Info;
+            Upload("DHR", hearingInstrument.HIIDAsString, new
+            {
+                Instrument = hearingInstrument.ToHIDataModel(),
+                info?.SerialNumber,
+                info?.FirmwareRevision,
+                info?.HardwareRevision,
+                info?.ProductId,
+                info?.ProductName,
+                info?.PrivateLabelId,
+            });
+
+            return Task.CompletedTask;
+        }
+
+        public Task<bool> SaveTransducerDetailsAsync(ReceiverInEarParseResult receiverData, HearingInstrumentDataModel hearingInstrument)
+        {
+            if (receiverData?.CurrentReceiverData == null || hearingInstrument == null)
+            {
+                return Task.FromResult(false);
+            }
+
+            Upload("Transducer", hearingInstrument.HIID, new
+            {
+                Instrument = hearingInstrument,
+                receiverData.Status,
+                receiverData.CurrentReceiverData,
+                receiverData.FittedReceiverData,
+            });
+
+            return Task.FromResult(true);
+        }
+
+        private void Upload(string kind, string hiid, object content)
+        {
+            Connection.Backend.AddUpload(new UploadRecord
+            {
+                Kind = kind,
+                MobileDeviceId = Connection.RequireDevice(),
+                HIID = hiid,
+                Json = JsonConvert.SerializeObject(content),
+            });
+        }
+    }
+}
