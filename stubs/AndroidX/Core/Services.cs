@@ -71,12 +71,11 @@ namespace AndroidX.Core.Content
 {
     /// <summary>Hands out content:// uris for files under the app's folders.</summary>
     [Register("androidx/core/content/FileProvider")]
-    public class FileProvider : ContentProvider
+    public class FileProvider : Java.Lang.Object
     {
         public static Android.Net.Uri GetUriForFile(Context context, string authority, Java.IO.File file) =>
-            new Android.Net.Uri.Builder().Scheme("content").Authority(authority).Path(file.AbsolutePath).Build();
+            Android.Net.Uri.Parse("content://" + authority + file.AbsolutePath);
 
-        public override bool OnCreate() => true;
     }
 }
 

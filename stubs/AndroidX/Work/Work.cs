@@ -109,15 +109,26 @@ namespace AndroidX.Work
             }
 
             public static Builder From<T>(long repeatInterval, TimeUnit repeatIntervalTimeUnit) where T : ListenableWorker =>
-                new Builder(typeof(T), TimeSpan.FromMilliseconds(repeatIntervalTimeUnit.ToMillis(repeatInterval)));
+                new Builder(typeof(T), Span(repeatInterval, repeatIntervalTimeUnit));
 
             public Builder SetInitialDelay(long duration, TimeUnit timeUnit)
             {
-                initialDelay = TimeSpan.FromMilliseconds(timeUnit.ToMillis(duration));
+                initialDelay = Span(duration, timeUnit);
                 return this;
             }
 
             public WorkRequest Build() => new PeriodicWorkRequest(workerType, interval, initialDelay);
+
+            static TimeSpan Span(long amount, TimeUnit unit) => unit switch
+            {
+                TimeUnit.Nanoseconds => TimeSpan.FromTicks(amount / 100),
+                TimeUnit.Microseconds => TimeSpan.FromTicks(amount * 10),
+                TimeUnit.Milliseconds => TimeSpan.FromMilliseconds(amount),
+                TimeUnit.Seconds => TimeSpan.FromSeconds(amount),
+                TimeUnit.Minutes => TimeSpan.FromMinutes(amount),
+                TimeUnit.Hours => TimeSpan.FromHours(amount),
+                _ => TimeSpan.FromDays(amount),
+            };
         }
     }
 
