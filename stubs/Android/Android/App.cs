@@ -120,6 +120,8 @@ namespace Android.App
         internal Result resultCode = Result.Canceled;
         internal Intent resultData;
         Window window;
+        FragmentManager fragmentManager;
+        public FragmentManager FragmentManager => fragmentManager ??= new FragmentManager(this);
 
         public Activity() { }
         public Activity(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
@@ -166,12 +168,12 @@ namespace Android.App
         public virtual bool DispatchTouchEvent(MotionEvent ev) => Window.DecorView.DispatchTouchEvent(ev);
 
         internal void PerformCreate(Bundle b) { OnCreate(b); state = State.Created; Application?.Dispatch(c => c.OnActivityCreated(this, b)); OnPostCreate(b); }
-        internal void PerformStart() { OnStart(); state = State.Started; Application?.Dispatch(c => c.OnActivityStarted(this)); }
+        internal void PerformStart() { OnStart(); state = State.Started; fragmentManager?.Dispatch(); Application?.Dispatch(c => c.OnActivityStarted(this)); }
         internal void PerformRestart() { OnRestart(); PerformStart(); }
-        internal void PerformResume() { Window.ScheduleTraversal(); OnResume(); state = State.Resumed; Application?.Dispatch(c => c.OnActivityResumed(this)); OnPostResume(); OnWindowFocusChanged(true); }
-        internal void PerformPause() { OnPause(); state = State.Paused; Application?.Dispatch(c => c.OnActivityPaused(this)); }
-        internal void PerformStop() { OnStop(); state = State.Stopped; Application?.Dispatch(c => c.OnActivityStopped(this)); }
-        internal void PerformDestroy() { OnDestroy(); state = State.Destroyed; Application?.Dispatch(c => c.OnActivityDestroyed(this)); }
+        internal void PerformResume() { Window.ScheduleTraversal(); OnResume(); state = State.Resumed; fragmentManager?.Dispatch(); Application?.Dispatch(c => c.OnActivityResumed(this)); OnPostResume(); OnWindowFocusChanged(true); }
+        internal void PerformPause() { OnPause(); state = State.Paused; fragmentManager?.Dispatch(); Application?.Dispatch(c => c.OnActivityPaused(this)); }
+        internal void PerformStop() { OnStop(); state = State.Stopped; fragmentManager?.Dispatch(); Application?.Dispatch(c => c.OnActivityStopped(this)); }
+        internal void PerformDestroy() { OnDestroy(); state = State.Destroyed; fragmentManager?.Dispatch(); Application?.Dispatch(c => c.OnActivityDestroyed(this)); }
         internal void PerformNewIntent(Intent intent) => OnNewIntent(intent);
         internal void PerformActivityResult(int code, Result result, Intent data) => OnActivityResult(code, result, data);
 
