@@ -547,12 +547,15 @@ namespace AndroidX.RecyclerView.Widget
         }
 
         public int Orientation { get; set; }
-        public Android.Graphics.Drawables.Drawable Drawable { get; private set; }
+        Android.Graphics.Drawables.Drawable drawable;
 
-        public void SetDrawable(Android.Graphics.Drawables.Drawable drawable)
+        public Android.Graphics.Drawables.Drawable Drawable
         {
-            Drawable = drawable ?? throw new Java.Lang.IllegalArgumentException("Drawable cannot be null.");
+            get => drawable;
+            set => drawable = value ?? throw new Java.Lang.IllegalArgumentException("Drawable cannot be null.");
         }
+
+        public void SetDrawable(Android.Graphics.Drawables.Drawable value) => Drawable = value;
 
         public void SetOrientation(int orientation) { Orientation = orientation; }
 

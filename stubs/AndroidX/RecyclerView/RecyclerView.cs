@@ -336,10 +336,14 @@ namespace AndroidX.RecyclerView.Widget
             holders.Insert(position, holder);
             Renumber(position);
             Bind(holder, position);
-            if (holder.ItemView.LayoutParameters == null || !(holder.ItemView.LayoutParameters is LayoutParams))
+            var itemParams = holder.ItemView.LayoutParameters;
+            if (!(itemParams is LayoutParams))
             {
-                holder.ItemView.LayoutParameters = layoutManager.GenerateDefaultLayoutParams() ?? new LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
+                holder.ItemView.LayoutParameters = itemParams is ViewGroup.MarginLayoutParams margins ? new LayoutParams(margins)
+                    : itemParams != null ? new LayoutParams(itemParams)
+                    : layoutManager.GenerateDefaultLayoutParams();
             }
+            ((LayoutParams)holder.ItemView.LayoutParameters).Holder = holder;
             AddView(holder.ItemView, position);
             adapter.OnViewAttachedToWindow(holder);
         }
@@ -461,6 +465,16 @@ namespace AndroidX.RecyclerView.Widget
         protected override void OnLayout(bool changed, int l, int t, int r, int b)
         {
         }
+
+        protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() =>
+            layoutManager?.GenerateDefaultLayoutParams() ?? new LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
+
+        public override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs) => new LayoutParams(Context, attrs);
+
+        protected override ViewGroup.LayoutParams GenerateLayoutParams(ViewGroup.LayoutParams p) =>
+            p is ViewGroup.MarginLayoutParams margins ? new LayoutParams(margins) : new LayoutParams(p);
+
+        protected override bool CheckLayoutParams(ViewGroup.LayoutParams p) => p is LayoutParams;
 
         sealed class RecyclerObserver : AdapterDataObserver
         {

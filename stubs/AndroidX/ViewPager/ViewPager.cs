@@ -157,7 +157,10 @@ namespace AndroidX.ViewPager.Widget
             PageScrollStateChanged?.Invoke(this, new PageScrollStateChangedEventArgs(newState));
         }
 
-        void DispatchScrolled(int position, float offset, int offsetPixels)
+        void DispatchScrolled(int position, float offset, int offsetPixels) => OnPageScrolled(position, offset, offsetPixels);
+
+        /// <summary>Tells the listeners where the pages are and transforms them.</summary>
+        protected virtual void OnPageScrolled(int position, float offset, int offsetPixels)
         {
             foreach (var listener in pageChangeListeners.ToList())
             {
@@ -364,6 +367,8 @@ namespace AndroidX.ViewPager.Widget
         public virtual Java.Lang.ICharSequence GetPageTitleFormatted(int position) => null;
         public string GetPageTitle(int position) => GetPageTitleFormatted(position)?.ToString();
         public virtual float GetPageWidth(int position) => 1f;
+        public virtual Android.OS.IParcelable SaveState() => null;
+        public virtual void RestoreState(Android.OS.IParcelable state, Java.Lang.ClassLoader loader) { }
 
         public virtual void NotifyDataSetChanged()
         {
