@@ -1,0 +1,9 @@
+namespace CyveZo.Gandalf.Droid.Shared
+{
+    /// <summary>
+    /// Resource ids of the shared Android library; its layouts and ids are built with the app's Resources/.
+    /// </summary>
+    public class Resource : global::_Microsoft.Android.Resource.Designer.Resource
+    {
+    }
+}
