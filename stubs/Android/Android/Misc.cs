@@ -26,7 +26,7 @@ namespace Android.Text
 
     public interface IEditable : Java.Lang.ICharSequence { }
 
-    public class SpannableStringBuilder : Java.Lang.Object, IEditable
+    public partial class SpannableStringBuilder : Java.Lang.Object, IEditable
     {
         readonly System.Text.StringBuilder text;
         public SpannableStringBuilder() { text = new System.Text.StringBuilder(); }
@@ -68,7 +68,7 @@ namespace Android.Text.Method
 
 namespace Android.Telephony
 {
-    public class TelephonyManager : Java.Lang.Object
+    public partial class TelephonyManager : Java.Lang.Object
     {
         internal TelephonyManager() { }
         /// <summary>The SIM's country (empty: the device has no SIM). The host may set it.</summary>
