@@ -78,6 +78,7 @@ namespace Android.App
     public class NotificationChannel : Java.Lang.Object, IParcelable
     {
         public NotificationChannel(string id, string name, NotificationImportance importance) { Id = id; Name = name; Importance = importance; }
+        public NotificationChannel(string id, Java.Lang.ICharSequence name, NotificationImportance importance) : this(id, name?.ToString(), importance) { }
         public string Id { get; }
         public string Name { get; set; }
         public string Description { get; set; }
@@ -121,6 +122,7 @@ namespace Android.App
             {
                 readonly Action action;
                 public Builder(int icon, string title, PendingIntent intent) { action = new Action(icon, title, intent); }
+                public Builder(int icon, Java.Lang.ICharSequence title, PendingIntent intent) : this(icon, title?.ToString(), intent) { }
                 public Action Build() => action;
             }
         }

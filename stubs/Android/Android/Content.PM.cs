@@ -36,6 +36,13 @@ namespace Android.Content.PM
         public const string FeatureBluetooth = "android.hardware.bluetooth";
         public const string FeatureTelephony = "android.hardware.telephony";
         public const string FeatureCamera = "android.hardware.camera";
+        public const string FeatureAudioOutput = "android.hardware.audio.output";
+
+        public class NameNotFoundException : Android.Util.AndroidException
+        {
+            public NameNotFoundException() { }
+            public NameNotFoundException(string name) : base(name) { }
+        }
 
         public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags) => new PackageInfo { PackageName = packageName, ApplicationInfo = GetApplicationInfo(packageName, flags) };
         public PackageInfo GetPackageInfo(string packageName, int flags) => GetPackageInfo(packageName, (PackageInfoFlags)flags);

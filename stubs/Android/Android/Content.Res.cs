@@ -21,6 +21,7 @@ namespace Android.Content.Res
         public int ScreenWidthDp { get; set; } = 360;
         public int ScreenHeightDp { get; set; } = 780;
         public int DensityDpi { get; set; } = 480;
+        public Android.Views.LayoutDirection LayoutDirection { get; set; } = Android.Views.LayoutDirection.Ltr;
         public void SetLocale(Java.Util.Locale locale) => Locale = locale;
     }
 

@@ -209,6 +209,7 @@ namespace Android.Content
         public ComponentName(string pkg, string cls) { PackageName = pkg; ClassName = cls; }
         public ComponentName(Context context, Type type) { PackageName = context?.PackageName; ClassName = type.FullName; Type = type; }
         public ComponentName(Context context, Java.Lang.Class cls) : this(context, cls.Type) { }
+        public ComponentName(Context context, string cls) : this(context?.PackageName, cls) { }
         public string PackageName { get; }
         public string ClassName { get; }
         public string ShortClassName => ClassName;
@@ -234,6 +235,7 @@ namespace Android.Content
         public const string ActionDial = "android.intent.action.DIAL";
         public const string ActionCall = "android.intent.action.CALL";
         public const string ActionChooser = "android.intent.action.CHOOSER";
+        public const string ActionOpenDocumentTree = "android.intent.action.OPEN_DOCUMENT_TREE";
         public const string ActionBootCompleted = "android.intent.action.BOOT_COMPLETED";
         public const string CategoryLauncher = "android.intent.category.LAUNCHER";
         public const string CategoryDefault = "android.intent.category.DEFAULT";
@@ -277,12 +279,13 @@ namespace Android.Content
         public Intent SetPackage(string package) { Package = package; return this; }
         public Intent SetComponent(ComponentName component) { Component = component; return this; }
         public Intent SetClass(Context packageContext, Type type) { Component = new ComponentName(packageContext, type); return this; }
+        public Intent SetClass(Context packageContext, Java.Lang.Class cls) => SetClass(packageContext, cls.Type);
         public Intent SetClassName(Context packageContext, string className) { Component = new ComponentName(packageContext?.PackageName, className); return this; }
         public Intent SetFlags(ActivityFlags flags) { Flags = flags; return this; }
         public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
         public Intent AddCategory(string category) { categories.Add(category); return this; }
         public bool HasCategory(string category) => categories.Contains(category);
-        public ComponentName ResolveActivity(Android.Content.PM.PackageManager pm) => Component ?? (Action != null ? new ComponentName(null, Action) : null);
+        public ComponentName ResolveActivity(Android.Content.PM.PackageManager pm) => Component ?? (Action != null ? new ComponentName((string)null, Action) : null);
 
         Bundle Put() => Extras ??= new Bundle();
         public Intent PutExtra(string name, string value) { Put().PutString(name, value); return this; }

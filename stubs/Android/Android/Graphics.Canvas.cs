@@ -34,6 +34,7 @@ namespace Android.Graphics
         public void DrawPath(Path path, Paint paint) => Op("drawPath");
         public void DrawLine(float startX, float startY, float stopX, float stopY, Paint paint) => Op("drawLine");
         public void DrawLines(float[] pts, Paint paint) => Op("drawLines");
+        public void DrawLines(float[] pts, int offset, int count, Paint paint) => Op("drawLines");
         public void DrawCircle(float cx, float cy, float radius, Paint paint) => Op("drawCircle");
         public void DrawRect(Rect r, Paint paint) => Op("drawRect");
         public void DrawRect(RectF r, Paint paint) => Op("drawRect");
@@ -41,6 +42,9 @@ namespace Android.Graphics
         public void DrawRoundRect(RectF rect, float rx, float ry, Paint paint) => Op("drawRoundRect");
         public void DrawRoundRect(float left, float top, float right, float bottom, float rx, float ry, Paint paint) => Op("drawRoundRect");
         public void DrawOval(RectF oval, Paint paint) => Op("drawOval");
+        public void DrawOval(float left, float top, float right, float bottom, Paint paint) => Op("drawOval");
+        public bool ClipOutPath(Path path) { Op("clipOutPath"); return true; }
+        public bool ClipOutRect(RectF rect) { Op("clipOutRect"); return true; }
         public void DrawArc(RectF oval, float startAngle, float sweepAngle, bool useCenter, Paint paint) => Op("drawArc");
         public void DrawText(string text, float x, float y, Paint paint) => Op("drawText");
         public void DrawBitmap(Bitmap bitmap, float left, float top, Paint paint) => Op("drawBitmap");
@@ -52,6 +56,8 @@ namespace Android.Graphics
 
     public class Matrix : Java.Lang.Object
     {
+        public bool Invert(Matrix inverse) => true;
+        public void MapPoints(float[] pts) { }
         public void Reset() { }
         public bool PostScale(float sx, float sy) => true;
         public bool PostTranslate(float dx, float dy) => true;
@@ -95,6 +101,8 @@ namespace Android.Graphics
         public ColorFilter ColorFilter { get; set; }
 
         public Style GetStyle() => style;
+        public void Set(Paint src) { Color = src.Color; StrokeWidth = src.StrokeWidth; TextSize = src.TextSize; AntiAlias = src.AntiAlias; style = src.style; Typeface = src.Typeface; ColorFilter = src.ColorFilter; }
+        public ColorFilter SetColorFilter(ColorFilter filter) => ColorFilter = filter;
         public void SetStyle(Style value) => style = value;
         public void SetARGB(int a, int r, int g, int b) => Color = new Color(r, g, b, a);
         public Shader SetShader(Shader shader) => Shader = shader;
@@ -120,6 +128,9 @@ namespace Android.Graphics
         public TypefaceStyle Style { get; }
         public static Typeface Default { get; } = new Typeface("sans-serif", TypefaceStyle.Normal);
         public static Typeface DefaultBold { get; } = new Typeface("sans-serif", TypefaceStyle.Bold);
+        public static Typeface SansSerif { get; } = new Typeface("sans-serif", TypefaceStyle.Normal);
+        public static Typeface Serif { get; } = new Typeface("serif", TypefaceStyle.Normal);
+        public static Typeface Monospace { get; } = new Typeface("monospace", TypefaceStyle.Normal);
         public static Typeface Create(string familyName, TypefaceStyle style) => new Typeface(familyName, style);
         public static Typeface Create(Typeface family, TypefaceStyle style) => new Typeface(family?.Family, style);
         public static Typeface CreateFromAsset(Android.Content.Res.AssetManager mgr, string path) => new Typeface(path, TypefaceStyle.Normal);
@@ -153,6 +164,7 @@ namespace Android.Graphics
         public void QuadTo(float x1, float y1, float x2, float y2) { Include(x1, y1); Include(x2, y2); }
         public void CubicTo(float x1, float y1, float x2, float y2, float x3, float y3) { Include(x1, y1); Include(x2, y2); Include(x3, y3); }
         public void ArcTo(RectF oval, float startAngle, float sweepAngle) { Include(oval.Left, oval.Top); Include(oval.Right, oval.Bottom); }
+        public void ArcTo(float left, float top, float right, float bottom, float startAngle, float sweepAngle, bool forceMoveTo) { Include(left, top); Include(right, bottom); }
         public void ArcTo(RectF oval, float startAngle, float sweepAngle, bool forceMoveTo) => ArcTo(oval, startAngle, sweepAngle);
         public void AddArc(RectF oval, float startAngle, float sweepAngle) => ArcTo(oval, startAngle, sweepAngle);
         public void Close() { }
@@ -160,6 +172,7 @@ namespace Android.Graphics
         public void AddRect(RectF rect, Direction dir) { Include(rect.Left, rect.Top); Include(rect.Right, rect.Bottom); }
         public void AddRect(float left, float top, float right, float bottom, Direction dir) { Include(left, top); Include(right, bottom); }
         public void AddOval(RectF oval, Direction dir) => AddRect(oval, dir);
+        public void AddOval(float left, float top, float right, float bottom, Direction dir) => AddRect(left, top, right, bottom, dir);
         public void AddRoundRect(RectF rect, float rx, float ry, Direction dir) => AddRect(rect, dir);
         public void AddRoundRect(RectF rect, float[] radii, Direction dir) => AddRect(rect, dir);
         public void AddRoundRect(float left, float top, float right, float bottom, float rx, float ry, Direction dir) => AddRect(left, top, right, bottom, dir);
@@ -252,7 +265,9 @@ namespace Android.Graphics
             stream.Write(bytes, 0, bytes.Length);
             return true;
         }
-        public void EraseColor(Color color) { }
+        public void EraseColor(int color) { }
+        /// <summary>Pixels as ARGB ints (a decoded image's pixels are not kept here: they read as transparent).</summary>
+        public void GetPixels(int[] pixels, int offset, int stride, int x, int y, int width, int height) => System.Array.Clear(pixels, offset, System.Math.Min(pixels.Length - offset, width * height));
     }
 
     public static class BitmapFactory

@@ -24,6 +24,11 @@ namespace Android.Graphics.Drawables
         public virtual void SetBounds(int left, int top, int right, int bottom) { Bounds = new Rect(left, top, right, bottom); OnBoundsChange(Bounds); }
         public void SetBounds(Rect bounds) => SetBounds(bounds.Left, bounds.Top, bounds.Right, bounds.Bottom);
         protected virtual void OnBoundsChange(Rect bounds) { }
+        /// <summary>PixelFormat of the drawable (Translucent unless a subclass knows better).</summary>
+        public virtual int Opacity => -3;
+        public interface ICallback : IJavaObject { void InvalidateDrawable(Drawable who); }
+        public ICallback Callback { get; set; }
+        public virtual void SetHotspot(float x, float y) { }
         public virtual int IntrinsicWidth => -1;
         public virtual int IntrinsicHeight => -1;
         public virtual int Alpha { get; set; } = 255;

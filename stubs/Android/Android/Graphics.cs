@@ -7,17 +7,20 @@ namespace Android.Graphics
 {
     public struct Color : IEquatable<Color>
     {
-        readonly int argb;
+        int argb;
         public Color(int argb) { this.argb = argb; }
         public Color(int r, int g, int b) : this(r, g, b, 255) { }
         public Color(int r, int g, int b, int a) { argb = (a & 0xff) << 24 | (r & 0xff) << 16 | (g & 0xff) << 8 | (b & 0xff); }
         public Color(byte r, byte g, byte b) : this((int)r, g, b, 255) { }
         public Color(byte r, byte g, byte b, byte a) : this((int)r, g, b, a) { }
 
-        public byte A { get => (byte)(argb >> 24); }
-        public byte R { get => (byte)(argb >> 16); }
-        public byte G { get => (byte)(argb >> 8); }
-        public byte B { get => (byte)argb; }
+        public byte A { get => (byte)(argb >> 24); set => argb = (argb & 0x00ffffff) | value << 24; }
+        public byte R { get => (byte)(argb >> 16); set => argb = (int)((argb & 0xff00ffff) | (uint)value << 16); }
+        public byte G { get => (byte)(argb >> 8); set => argb = (int)((argb & 0xffff00ff) | (uint)value << 8); }
+        public byte B { get => (byte)argb; set => argb = (int)((argb & 0xffffff00) | value); }
+        public float GetBrightness() => System.Drawing.Color.FromArgb(argb).GetBrightness();
+        public float GetHue() => System.Drawing.Color.FromArgb(argb).GetHue();
+        public float GetSaturation() => System.Drawing.Color.FromArgb(argb).GetSaturation();
         public int ToArgb() => argb;
 
         public static Color Argb(int a, int r, int g, int b) => new Color(r, g, b, a);
@@ -79,6 +82,8 @@ namespace Android.Graphics
         public int Height() => Bottom - Top;
         public int CenterX() => (Left + Right) / 2;
         public int CenterY() => (Top + Bottom) / 2;
+        public float ExactCenterX() => (Left + Right) * 0.5f;
+        public float ExactCenterY() => (Top + Bottom) * 0.5f;
         public bool Contains(int x, int y) => x >= Left && x < Right && y >= Top && y < Bottom;
         public void Offset(int dx, int dy) { Left += dx; Right += dx; Top += dy; Bottom += dy; }
         public void Inset(int dx, int dy) { Left += dx; Right -= dx; Top += dy; Bottom -= dy; }

@@ -68,6 +68,8 @@ namespace Android.Text.Method
 
 namespace Android.Telephony
 {
+    public enum NetworkType { Unknown = 0, Gprs = 1, Edge = 2, Umts = 3, Hspa = 10, Lte = 13, Nr = 20 }
+
     public partial class TelephonyManager : Java.Lang.Object
     {
         internal TelephonyManager() { }
@@ -75,5 +77,6 @@ namespace Android.Telephony
         public static string SimCountry { get; set; } = "";
         public string SimCountryIso => SimCountry;
         public string NetworkCountryIso => SimCountry;
+        public NetworkType NetworkType => NetworkType.Unknown;
     }
 }

@@ -22,6 +22,9 @@ namespace Android.Net
         bool Abs => uri != null && uri.IsAbsoluteUri;
         public string Scheme => Abs ? uri.Scheme : null;
         public string Host => Abs ? uri.Host : null;
+        public string UserInfo => Abs ? (uri.UserInfo.Length > 0 ? uri.UserInfo : (uri.IsAbsoluteUri && !text.Contains("//") ? uri.AbsolutePath.Split('@')[0] : null)) : null;
+        public string SchemeSpecificPart => Abs ? text.Substring(text.IndexOf(':') + 1) : text;
+        public static Uri FromParts(string scheme, string ssp, string fragment) => new Parsed(scheme + ":" + ssp + (fragment != null ? "#" + fragment : ""));
         public int Port => Abs ? uri.Port : -1;
         public string Path => Abs ? System.Uri.UnescapeDataString(uri.AbsolutePath) : text;
         public string Query => Abs && uri.Query.Length > 0 ? uri.Query.Substring(1) : null;

@@ -352,7 +352,11 @@ namespace Android.Transitions
     public abstract class Visibility : Transition
     {
         protected Visibility() { }
+        protected Visibility(Context context, IAttributeSet attrs) { }
         protected Visibility(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        /// <summary>The animator for a view that appears: none here (the view shows at once).</summary>
+        public virtual Android.Animation.Animator OnAppear(ViewGroup sceneRoot, View view, TransitionValues startValues, TransitionValues endValues) => null;
+        public virtual Android.Animation.Animator OnDisappear(ViewGroup sceneRoot, View view, TransitionValues startValues, TransitionValues endValues) => null;
     }
 
     public class Fade : Visibility
@@ -367,6 +371,8 @@ namespace Android.Transitions
     {
         public Slide() { }
         public Slide(GravityFlags slideEdge) { SlideEdge = slideEdge; }
+        public Slide(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        protected Slide(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public GravityFlags SlideEdge { get; set; } = GravityFlags.Bottom;
     }
 

@@ -56,6 +56,12 @@ namespace Android.Util
             float.TryParse(Android.Content.Res.ResourceTable.Resolve(Find(namespaceUri, attribute)), NumberStyles.Float, CultureInfo.InvariantCulture, out var v) ? v : defaultValue;
     }
 
+    public class AndroidException : Java.Lang.Exception
+    {
+        public AndroidException() { }
+        public AndroidException(string message) : base(message) { }
+    }
+
     public class DisplayMetrics : Java.Lang.Object
     {
         public const int DensityDefault = 160;
@@ -70,7 +76,7 @@ namespace Android.Util
 
     public enum DisplayMetricsDensity { Low = 120, Medium = 160, Tv = 213, High = 240, Xhigh = 320, Xxhigh = 480, Xxxhigh = 640 }
 
-    public enum ComplexUnitType { Px = 0, Dip = 1, Sp = 2, Pt = 3, In = 4, Mm = 5 }
+    public enum ComplexUnitType { Px = 0, Dip = 1, Dp = 1, Sp = 2, Pt = 3, In = 4, Mm = 5 }
 
     public class TypedValue : Java.Lang.Object
     {
@@ -78,6 +84,7 @@ namespace Android.Util
         public int ResourceId;
         public int Type;
         public float FloatValue;
+        public float Float => FloatValue;
         public float GetFloat() => FloatValue;
         public ComplexUnitType ComplexUnit => (ComplexUnitType)(Data & 0xf);
 

@@ -57,6 +57,7 @@ namespace Android.Views
         public ViewPropertyAnimator SetStartDelay(long value) { delay = value; return this; }
         public ViewPropertyAnimator SetInterpolator(Android.Animation.ITimeInterpolator value) => this;
         public ViewPropertyAnimator SetListener(Android.Animation.Animator.IAnimatorListener value) { listener = value; return this; }
+        public ViewPropertyAnimator SetUpdateListener(Android.Animation.ValueAnimator.IAnimatorUpdateListener value) => this;
         public ViewPropertyAnimator WithStartAction(Action action) { startAction = action; Schedule(); return this; }
         public ViewPropertyAnimator WithEndAction(Action action) { endAction = action; Schedule(); return this; }
         public ViewPropertyAnimator WithStartAction(Java.Lang.IRunnable r) => WithStartAction(r.Run);
@@ -161,7 +162,13 @@ namespace Android.Views.Animations
     public enum Dimension { Absolute = 0, RelativeToSelf = 1, RelativeToParent = 2 }
 
     public class LinearInterpolator : Java.Lang.Object, IInterpolator { public float GetInterpolation(float input) => input; }
-    public class AccelerateInterpolator : Java.Lang.Object, IInterpolator { public float GetInterpolation(float input) => input * input; }
+    public class AccelerateInterpolator : Java.Lang.Object, IInterpolator
+    {
+        readonly float factor = 1f;
+        public AccelerateInterpolator() { }
+        public AccelerateInterpolator(float factor) { this.factor = factor; }
+        public float GetInterpolation(float input) => (float)Math.Pow(input, 2 * factor);
+    }
     public class DecelerateInterpolator : Java.Lang.Object, IInterpolator { public DecelerateInterpolator() { } public DecelerateInterpolator(float factor) { } public float GetInterpolation(float input) => 1 - (1 - input) * (1 - input); }
     public class AccelerateDecelerateInterpolator : Java.Lang.Object, IInterpolator { public float GetInterpolation(float input) => (float)(Math.Cos((input + 1) * Math.PI) / 2 + 0.5); }
     public class OvershootInterpolator : Java.Lang.Object, IInterpolator { public OvershootInterpolator() { } public OvershootInterpolator(float tension) { } public float GetInterpolation(float input) => input; }

@@ -41,6 +41,7 @@ namespace Android.Views
         }
 
         public static LayoutInflater From(Context context) => new Default(context);
+        public static LayoutInflater FromContext(Context context) => From(context);
 
         public Context Context { get; }
         public IFactory Factory { get; set; }

@@ -34,6 +34,7 @@ namespace Android.Views
         public int IndexOfChild(View child) => children.IndexOf(child);
         public FocusSearchDirection DescendantFocusability { get; set; }
         public bool ClipChildren { get; set; } = true;
+        public bool TransitionGroup { get; set; }
         public bool ClipToPadding { get; set; } = true;
         public void SetClipChildren(bool clipChildren) => ClipChildren = clipChildren;
         public void SetClipToPadding(bool clipToPadding) => ClipToPadding = clipToPadding;

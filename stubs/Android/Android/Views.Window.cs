@@ -196,7 +196,8 @@ namespace Android.Views
         public int ActionIndex => 0;
         public int GetPointerId(int pointerIndex) => 0;
         public int FindPointerIndex(int pointerId) => pointerId == 0 ? 0 : -1;
-        public MotionEventActions Action { get; }
+        public MotionEventActions Action { get; set; }
+        public void OffsetLocation(float deltaX, float deltaY) { x += deltaX; y += deltaY; }
         public MotionEventActions ActionMasked => Action & MotionEventActions.Mask;
         public long DownTime { get; private set; }
         public long EventTime { get; }

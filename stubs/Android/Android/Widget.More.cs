@@ -79,6 +79,7 @@ namespace Android.Widget
         public Switch(Context context) : base(context) { }
         public Switch(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public Switch(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        public Switch(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr) { }
         protected Switch(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public string TextOn { get; set; }
         public string TextOff { get; set; }

@@ -23,6 +23,8 @@ namespace Android.Widget
         public FrameLayout(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { }
         protected FrameLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs) => new LayoutParams(Context, attrs);
+        public GravityFlags ForegroundGravity { get; private set; }
+        public void SetForegroundGravity(GravityFlags foregroundGravity) => ForegroundGravity = foregroundGravity;
 
         public new class LayoutParams : MarginLayoutParams
         {
@@ -165,6 +167,13 @@ namespace Android.Widget
         public void SetTypeface(Typeface tf) => Typeface = tf;
         public GravityFlags Gravity { get; set; }
         public int MaxLines { get; set; } = int.MaxValue;
+        public bool IncludeFontPadding { get; private set; } = true;
+        public void SetIncludeFontPadding(bool includepad) => IncludeFontPadding = includepad;
+        public void SetMinHeight(int minPixels) => MinimumHeight = minPixels;
+        public void SetHorizontallyScrolling(bool whether) { }
+        public void SetScroller(Scroller s) { }
+        public int TextCursorDrawable { get; private set; }
+        public void SetTextCursorDrawable(int drawable) => TextCursorDrawable = drawable;
         public void SetMaxLines(int maxLines) => MaxLines = maxLines;
         public void SetLines(int lines) => MaxLines = lines;
         public void SetSingleLine(bool singleLine) => MaxLines = singleLine ? 1 : int.MaxValue;

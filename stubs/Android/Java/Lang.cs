@@ -30,6 +30,24 @@ namespace Java.Lang
         public static implicit operator Object(float value) => new Float(value);
         public static implicit operator Object(bool value) => new Boolean(value);
 
+        public static explicit operator float(Object value) => System.Convert.ToSingle(Unwrap(value));
+        public static explicit operator int(Object value) => System.Convert.ToInt32(Unwrap(value));
+        public static explicit operator long(Object value) => System.Convert.ToInt64(Unwrap(value));
+        public static explicit operator double(Object value) => System.Convert.ToDouble(Unwrap(value));
+        public static explicit operator bool(Object value) => System.Convert.ToBoolean(Unwrap(value));
+        public static explicit operator string(Object value) => value?.ToString();
+
+        /// <summary>A Java array holding the .NET array.</summary>
+        public static Object FromArray<T>(T[] value) => value == null ? null : new ArrayHolder(value);
+        /// <summary>The .NET array a Java array holds.</summary>
+        public T[] ToArray<T>() => this is ArrayHolder a ? (T[])a.Value : throw new System.InvalidCastException(GetType().Name + " is no array");
+
+        sealed class ArrayHolder : Object, IBoxed
+        {
+            public ArrayHolder(System.Array value) { Value = value; }
+            public object Value { get; }
+        }
+
         /// <summary>The .NET value a boxed Java value holds (the object itself otherwise).</summary>
         public static object Unwrap(Object value) => value is IBoxed b ? b.Value : value;
     }
