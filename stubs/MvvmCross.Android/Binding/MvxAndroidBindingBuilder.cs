@@ -144,7 +144,7 @@ namespace MvvmCross.Platforms.Android.Binding.Builders
 {
     public static class MvxAndroidDefaultTargetBindings
     {
-        /// <summary>Click and LongClick with commands, Visible, Hidden, DataContext of binding-context owners, two-way Text and Checked.</summary>
+        /// <summary>Click and LongClick with commands, Visible, Hidden, DataContext of binding-context owners, two-way Text, Checked and a spinner's SelectedItem.</summary>
         public static void Register(IMvxTargetBindingFactoryRegistry registry)
         {
             registry.RegisterCustomBindingFactory<View>(MvxAndroidPropertyBinding.Click, view => new MvxViewClickBinding(view, "Click"));
@@ -154,6 +154,7 @@ namespace MvvmCross.Platforms.Android.Binding.Builders
             registry.RegisterCustomBindingFactory<IMvxBindingContextOwner>(MvvmCross.Binding.Resources.MvxBindingNames.DataContext, owner => new MvxDataContextTargetBinding(owner));
             registry.RegisterCustomBindingFactory<TextView>(MvxAndroidPropertyBinding.Text, view => new MvxReflectionTwoWayTargetBinding(view, "Text", "TextChanged"));
             registry.RegisterCustomBindingFactory<View>("Checked", view => new MvxReflectionTwoWayTargetBinding(view, "Checked", "CheckedChange"));
+            registry.RegisterCustomBindingFactory<Views.MvxSpinner>("SelectedItem", view => new MvxReflectionTwoWayTargetBinding(view, "SelectedItem", "SelectedItemChanged"));
         }
     }
 }
@@ -293,7 +294,7 @@ namespace MvvmCross.Platforms.Android.Binding.Target
 
         public MvxReflectionTwoWayTargetBinding(View view, string propertyName, string eventName) : base(view)
         {
-            _property = view.GetType().GetProperty(propertyName, BindingFlags.Public | BindingFlags.Instance);
+            _property = MvvmCross.Binding.Bindings.SourceSteps.MvxSourcePath.FindProperty(view.GetType(), propertyName);
             _event = view.GetType().GetEvent(eventName);
         }
 

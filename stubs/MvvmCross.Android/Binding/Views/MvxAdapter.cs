@@ -133,7 +133,7 @@ namespace MvvmCross.Platforms.Android.Binding.Views
     /// position a view inflated from ItemTemplateId and bound to the item (a view handed back for
     /// reuse is rebound).
     /// </summary>
-    public class MvxAdapter : BaseAdapter, IMvxAdapter
+    public class MvxAdapter : BaseAdapter, IMvxAdapter, ISpinnerAdapter
     {
         private IEnumerable _itemsSource;
         private IDisposable _subscription;

@@ -95,7 +95,7 @@ namespace MvvmCross.Binding.Bindings.SourceSteps
             return true;
         }
 
-        internal static PropertyInfo FindProperty(Type type, string name)
+        public static PropertyInfo FindProperty(Type type, string name)
         {
             try
             {
