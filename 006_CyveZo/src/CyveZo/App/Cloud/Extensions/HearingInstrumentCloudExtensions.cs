@@ -34,12 +34,13 @@ namespace CyveZo.App.Cloud.Extensions
             return new HearingInstrumentInfo
             {
                 HIID = hearingInstrument.HIID,
+                BluetoothAddress = info?.BluetoothAddress ?? 0,
                 EarSide = hearingInstrument.Side.ToCloudEarSide(),
                 LastFittedId = lastFittedId,
                 FirmwareVersion = info?.FirmwareRevision,
                 DeviceName = info?.DeviceName,
                 BrandId = info?.PrivateLabelId ?? 0,
-                IsRFTEnabled = true,
+                IsRFTEnabled = hearingInstrument.IsRFTEnabled,
                 IsRFUEnabled = hearingInstrument.IsRFUEnabled,
             };
         }
