@@ -53,8 +53,8 @@ namespace CloudStandIn
                 throw new HttpRequestException($"The host {endpoint.Host} cannot be reached.", null, HttpStatusCode.ServiceUnavailable);
             }
 
-            var key = $"{endpoint.Scheme}_{endpoint.Port}";
-            return Backends.GetOrAdd(key, k => new CloudBackend(Path.Combine(DataFolder, k + ".json")));
+            var file = Path.Combine(DataFolder, $"{endpoint.Scheme}_{endpoint.Port}.json");
+            return Backends.GetOrAdd(Path.GetFullPath(file), f => new CloudBackend(f));
         }
 
         public static string DataFolder
