@@ -1,0 +1,9 @@
+namespace CyveZo.App.Types
+{
+    /// <summary>
+    /// Types shared by the maker's app libraries.
+    /// </summary>
+    internal static class NamespaceDoc
+    {
+    }
+}

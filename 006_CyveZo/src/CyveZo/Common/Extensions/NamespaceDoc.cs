@@ -1,0 +1,9 @@
+namespace CyveZo.Common.Extensions
+{
+    /// <summary>
+    /// Extensions of the maker's common code.
+    /// </summary>
+    internal static class NamespaceDoc
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace CyveZo.Common.Model
+{
+    /// <summary>
+    /// Models of the maker's common code.
+    /// </summary>
+    internal static class NamespaceDoc
+    {
+    }
+}

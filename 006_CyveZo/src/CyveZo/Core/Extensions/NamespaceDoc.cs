@@ -1,0 +1,9 @@
+namespace CyveZo.Core.Extensions
+{
+    /// <summary>
+    /// Extensions of the maker's core library.
+    /// </summary>
+    internal static class NamespaceDoc
+    {
+    }
+}

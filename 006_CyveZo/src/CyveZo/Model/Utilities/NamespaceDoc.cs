@@ -1,0 +1,9 @@
+namespace CyveZo.Model.Utilities
+{
+    /// <summary>
+    /// Model utilities of the maker's libraries.
+    /// </summary>
+    internal static class NamespaceDoc
+    {
+    }
+}

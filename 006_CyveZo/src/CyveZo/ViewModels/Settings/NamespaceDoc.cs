@@ -1,0 +1,9 @@
+namespace CyveZo.ViewModels.Settings
+{
+    /// <summary>
+    /// Settings view models of the maker's libraries.
+    /// </summary>
+    internal static class NamespaceDoc
+    {
+    }
+}
