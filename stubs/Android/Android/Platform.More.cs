@@ -193,6 +193,24 @@ namespace Android.OS
         public void Cancel() { }
     }
 
+    public static class SystemClock
+    {
+        static readonly System.Diagnostics.Stopwatch boot = System.Diagnostics.Stopwatch.StartNew();
+        public static long ElapsedRealtime() => boot.ElapsedMilliseconds;
+        public static long UptimeMillis() => Looper.UptimeMillis;
+        public static void Sleep(long ms) => System.Threading.Thread.Sleep((int)ms);
+    }
+
+    public enum ThreadPriority { Default = 0, Background = 10, Foreground = -2, Display = -4, UrgentDisplay = -8, Audio = -16, UrgentAudio = -19 }
+
+    public static class Process
+    {
+        public static int MyPid() => Environment.ProcessId;
+        public static int MyTid() => Environment.CurrentManagedThreadId;
+        public static void SetThreadPriority(ThreadPriority priority) { }
+        public static void KillProcess(int pid) { }
+    }
+
     public class PowerManager : Java.Lang.Object
     {
         public bool IsInteractive => true;
@@ -334,7 +352,11 @@ namespace Android.Transitions
     public abstract class Visibility : Transition
     {
         protected Visibility() { }
+        protected Visibility(Context context, IAttributeSet attrs) { }
         protected Visibility(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        /// <summary>The animator for a view that appears: none here (the view shows at once).</summary>
+        public virtual Android.Animation.Animator OnAppear(ViewGroup sceneRoot, View view, TransitionValues startValues, TransitionValues endValues) => null;
+        public virtual Android.Animation.Animator OnDisappear(ViewGroup sceneRoot, View view, TransitionValues startValues, TransitionValues endValues) => null;
     }
 
     public class Fade : Visibility
@@ -349,6 +371,8 @@ namespace Android.Transitions
     {
         public Slide() { }
         public Slide(GravityFlags slideEdge) { SlideEdge = slideEdge; }
+        public Slide(Context context, IAttributeSet attrs) : base(context, attrs) { }
+        protected Slide(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public GravityFlags SlideEdge { get; set; } = GravityFlags.Bottom;
     }
 
