@@ -1,3 +1,4 @@
+using Gandalf.ROS;
 using System;
 using System.Threading.Tasks;
 

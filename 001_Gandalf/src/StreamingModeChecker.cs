@@ -1,3 +1,4 @@
+using Gandalf.ROS;
 namespace Gandalf
 {
     using System;

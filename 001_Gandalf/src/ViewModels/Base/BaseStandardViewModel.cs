@@ -7,6 +7,7 @@ using Gandalf.Classes;
 using Gandalf.ViewModels.Common;
 using Gandalf.ViewModels.Common.Factories;
 using Gandalf.Managers;
+using FlowNavigationManager = Gandalf.Managers.FlowNavigationManager;
 using MvvmCross.Commands;
 
 /// <summary>

@@ -1,0 +1,6 @@
+namespace Gandalf.Managers.AIAssistantManager
+{
+    public interface IAIAssistantController
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+using System.Threading.Tasks;
+using Gandalf.Managers;
+using CyveZo.App.Model.Managers;
+
+namespace Gandalf.Services.StartupService
+{
+    public interface IStartupService
+    {
+        void ResetAndInit();
+    }
+}

@@ -1,0 +1,6 @@
+namespace Gandalf.Services.Tracking
+{
+    public interface IHearingInstrumentTrackingService
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Gandalf.ViewModels.Common.Pages
+{
+    public interface IOptionGridViewModel
+    {
+    }
+}
