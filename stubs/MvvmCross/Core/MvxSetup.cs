@@ -36,7 +36,7 @@ namespace MvvmCross.Core
     /// InitializePrimary: 1. the IoC container (IMvxIoCProvider, IMvxSetup);
     /// 2. logging (CreateLogProvider, CreateLogFactory; MvxLogHost uses the factory);
     /// 3. InitializePlatformServices; 4. the view model loader and navigation service.
-    /// InitializeSecondary: 5. CreateViewDispatcher (registered as IMvxViewDispatcher,
+    /// InitializeSecondary: 5. CreateViewDispatcher (by default inline, to the registered IMvxViewPresenter; registered as IMvxViewDispatcher,
     /// IMvxMainThreadDispatcher and IMvxMainThreadAsyncDispatcher);
     /// 6. CreateBindingBuilder().DoRegistration (target factories, converters, binding names);
     /// 7. CreatePluginManager and LoadPlugins; 8. CreateApp (registered as IMvxApplication) and
@@ -118,7 +118,8 @@ namespace MvvmCross.Core
                     iocProvider.TryResolve(out IMvxViewDispatcher dispatcher) ? dispatcher : null, iocProvider));
         }
 
-        protected abstract IMvxViewDispatcher CreateViewDispatcher();
+        /// <summary>By default the core dispatcher: inline work, requests to the registered IMvxViewPresenter.</summary>
+        protected virtual IMvxViewDispatcher CreateViewDispatcher() => new MvxViewDispatcher();
 
         protected virtual void InitializeViewDispatcher()
         {
