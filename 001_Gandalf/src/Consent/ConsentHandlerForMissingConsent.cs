@@ -3,7 +3,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using Gandalf.Consent.States;
 using Gandalf.Consent.ViewModels;
-using Gandalf.Resources;
+using Gandalf.Classes;
 using Gandalf.ViewModels;
 using MvvmCross.Navigation;
 using Persistence;
@@ -11,6 +11,7 @@ using CyveZo.App.Common;
 using CyveZo.App.Common.Logging;
 using CyveZo.App.Model;
 using CyveZo.App.Model.Consent;
+using ConsentState = CyveZo.App.Model.Consent.ConsentState;
 
 namespace Gandalf.Consent
 {

@@ -68,12 +68,15 @@ namespace Android.Text.Method
 
 namespace Android.Telephony
 {
-    public class TelephonyManager : Java.Lang.Object
+    public enum NetworkType { Unknown = 0, Gprs = 1, Edge = 2, Umts = 3, Hspa = 10, Lte = 13, Nr = 20 }
+
+    public partial class TelephonyManager : Java.Lang.Object
     {
         internal TelephonyManager() { }
         /// <summary>The SIM's country (empty: the device has no SIM). The host may set it.</summary>
         public static string SimCountry { get; set; } = "";
         public string SimCountryIso => SimCountry;
         public string NetworkCountryIso => SimCountry;
+        public NetworkType NetworkType => NetworkType.Unknown;
     }
 }

@@ -10,7 +10,7 @@ using Android.Widget;
 namespace Android.Views
 {
     [Flags]
-    public enum WindowManagerFlags { None = 0, DimBehind = 2, NotFocusable = 8, NotTouchable = 16, KeepScreenOn = 128, LayoutNoLimits = 512, Fullscreen = 1024, ForceNotFullscreen = 2048, Secure = 8192, ShowWhenLocked = 524288, TurnScreenOn = 2097152, TranslucentStatus = 67108864, TranslucentNavigation = 134217728, DrawsSystemBarBackgrounds = unchecked((int)0x80000000) }
+    public enum WindowManagerFlags { None = 0, DimBehind = 2, NotFocusable = 8, NotTouchable = 16, KeepScreenOn = 128, LayoutNoLimits = 512, Fullscreen = 1024, ForceNotFullscreen = 2048, Secure = 8192, ShowWhenLocked = 524288, DismissKeyguard = 4194304, TurnScreenOn = 2097152, TranslucentStatus = 67108864, TranslucentNavigation = 134217728, DrawsSystemBarBackgrounds = unchecked((int)0x80000000) }
     [Flags]
     public enum SoftInput { StateUnspecified = 0, StateUnchanged = 1, StateHidden = 2, StateAlwaysHidden = 3, StateVisible = 4, StateAlwaysVisible = 5, AdjustUnspecified = 0, AdjustResize = 16, AdjustPan = 32, AdjustNothing = 48 }
     [Flags]
@@ -63,14 +63,14 @@ namespace Android.Views
         public SoftInput SoftInputMode { get; set; }
     }
 
-    public class Window : Java.Lang.Object
+    public partial class Window : Java.Lang.Object
     {
         readonly FrameLayout content;
 
         internal Window(Context context)
         {
             Context = context;
-            decor = new FrameLayout(context);
+            decor = new Decor(this);
             content = new FrameLayout(context) { Id = Android.Resource.Id.Content };
             decor.AddView(content, new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent));
             decor.DispatchAttached(true);
@@ -78,7 +78,30 @@ namespace Android.Views
 
         public Context Context { get; }
         public View DecorView => decor;
-        readonly FrameLayout decor;
+        readonly Decor decor;
+        bool traversalScheduled;
+
+        /// <summary>The window's root view.</summary>
+        internal class Decor : FrameLayout
+        {
+            public Decor(Window owner) : base(owner.Context) { Owner = owner; }
+            public Window Owner { get; }
+        }
+
+        /// <summary>Measures and lays out the views to the screen on the next main-loop turn, then tells the global-layout listeners.</summary>
+        internal void ScheduleTraversal()
+        {
+            if (traversalScheduled) return;
+            traversalScheduled = true;
+            new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(() =>
+            {
+                traversalScheduled = false;
+                var m = Android.Content.Res.Resources.Instance.DisplayMetrics;
+                decor.Measure(View.MeasureSpec.MakeMeasureSpec(m.WidthPixels, MeasureSpecMode.Exactly), View.MeasureSpec.MakeMeasureSpec(m.HeightPixels, MeasureSpecMode.Exactly));
+                decor.Layout(0, 0, decor.MeasuredWidth, decor.MeasuredHeight);
+                decor.DispatchGlobalLayout();
+            });
+        }
         public IWindowManager WindowManager => Android.Views.WindowManager.Instance;
         public WindowManagerLayoutParams Attributes { get; set; } = new WindowManagerLayoutParams();
         public View CurrentFocus { get; internal set; }
@@ -91,6 +114,7 @@ namespace Android.Views
         {
             content.RemoveAllViews();
             content.AddView(view, view.LayoutParameters ?? new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent));
+            ScheduleTraversal();
         }
         public void SetContentView(int layoutResID) => SetContentView(LayoutInflater.From(Context).Inflate(layoutResID, null, false));
         internal void AddContentView(View view) => content.AddView(view);
@@ -169,7 +193,11 @@ namespace Android.Views
         float x, y;
         MotionEvent(MotionEventActions action, float x, float y, long time) { Action = action; this.x = x; this.y = y; EventTime = DownTime = time; }
         public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, int metaState) => new MotionEvent(action, x, y, eventTime) { DownTime = downTime };
-        public MotionEventActions Action { get; }
+        public int ActionIndex => 0;
+        public int GetPointerId(int pointerIndex) => 0;
+        public int FindPointerIndex(int pointerId) => pointerId == 0 ? 0 : -1;
+        public MotionEventActions Action { get; set; }
+        public void OffsetLocation(float deltaX, float deltaY) { x += deltaX; y += deltaY; }
         public MotionEventActions ActionMasked => Action & MotionEventActions.Mask;
         public long DownTime { get; private set; }
         public long EventTime { get; }

@@ -44,7 +44,7 @@ namespace Android.Widget
         }
         public virtual void Toggle() => Checked = !Checked;
         public override bool PerformClick() { if (!Enabled) return false; Toggle(); base.PerformClick(); return true; }
-        public override int[] DrawableState => isChecked ? new[] { Android.Resource.Attribute.StateEnabled, Android.Resource.Attribute.StateChecked } : base.DrawableState;
+        public override int[] DrawableState => isChecked ? System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Append(base.DrawableState, Android.Resource.Attribute.StateChecked)) : base.DrawableState;
         public Drawable ButtonDrawable { get; set; }
         public void SetButtonDrawable(Drawable d) => ButtonDrawable = d;
         public void SetButtonDrawable(int resId) => ButtonDrawable = Drawable.FromResource(resId);
@@ -79,6 +79,7 @@ namespace Android.Widget
         public Switch(Context context) : base(context) { }
         public Switch(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public Switch(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
+        public Switch(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr) { }
         protected Switch(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public string TextOn { get; set; }
         public string TextOff { get; set; }

@@ -12,6 +12,8 @@ using Android.Views;
 namespace Android.Widget
 {
     public enum Orientation { Horizontal = 0, Vertical = 1 }
+    [Flags]
+    public enum ShowDividers { None = 0, Beginning = 1, Middle = 2, End = 4 }
 
     public class FrameLayout : ViewGroup
     {
@@ -21,6 +23,8 @@ namespace Android.Widget
         public FrameLayout(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { }
         protected FrameLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs) => new LayoutParams(Context, attrs);
+        public GravityFlags ForegroundGravity { get; private set; }
+        public void SetForegroundGravity(GravityFlags foregroundGravity) => ForegroundGravity = foregroundGravity;
 
         public new class LayoutParams : MarginLayoutParams
         {
@@ -42,8 +46,46 @@ namespace Android.Widget
         public Orientation Orientation { get; set; }
         public GravityFlags Gravity { get; set; }
         public float WeightSum { get; set; }
+        public Drawable DividerDrawable { get; private set; }
+        public void SetDividerDrawable(Drawable divider) => DividerDrawable = divider;
+        public ShowDividers ShowDividers { get; set; }
         public void SetGravity(GravityFlags gravity) => Gravity = gravity;
         public override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs) => new LayoutParams(Context, attrs);
+
+        /// <summary>Children one after another along the orientation.</summary>
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            bool vertical = Orientation == Orientation.Vertical;
+            int along = 0, across = 0;
+            for (int i = 0; i < ChildCount; i++)
+            {
+                var c = GetChildAt(i);
+                if (c.Visibility == ViewStates.Gone) continue;
+                MeasureChildWithMargins(c, widthMeasureSpec, vertical ? 0 : along, heightMeasureSpec, vertical ? along : 0);
+                var m = c.LayoutParameters as MarginLayoutParams;
+                int w = c.MeasuredWidth + (m?.LeftMargin ?? 0) + (m?.RightMargin ?? 0), h = c.MeasuredHeight + (m?.TopMargin ?? 0) + (m?.BottomMargin ?? 0);
+                along += vertical ? h : w;
+                across = Math.Max(across, vertical ? w : h);
+            }
+            int width = (vertical ? across : along) + PaddingLeft + PaddingRight, height = (vertical ? along : across) + PaddingTop + PaddingBottom;
+            SetMeasuredDimension(ResolveSize(Math.Max(width, MinimumWidth), widthMeasureSpec), ResolveSize(Math.Max(height, MinimumHeight), heightMeasureSpec));
+        }
+
+        protected override void OnLayout(bool changed, int l, int t, int r, int b)
+        {
+            bool vertical = Orientation == Orientation.Vertical;
+            int x = PaddingLeft, y = PaddingTop;
+            for (int i = 0; i < ChildCount; i++)
+            {
+                var c = GetChildAt(i);
+                if (c.Visibility == ViewStates.Gone) continue;
+                var m = c.LayoutParameters as MarginLayoutParams;
+                int cl = x + (m?.LeftMargin ?? 0), ct = y + (m?.TopMargin ?? 0);
+                c.Layout(cl, ct, cl + c.MeasuredWidth, ct + c.MeasuredHeight);
+                if (vertical) y = ct + c.MeasuredHeight + (m?.BottomMargin ?? 0);
+                else x = cl + c.MeasuredWidth + (m?.RightMargin ?? 0);
+            }
+        }
 
         public new class LayoutParams : MarginLayoutParams
         {
@@ -125,6 +167,13 @@ namespace Android.Widget
         public void SetTypeface(Typeface tf) => Typeface = tf;
         public GravityFlags Gravity { get; set; }
         public int MaxLines { get; set; } = int.MaxValue;
+        public bool IncludeFontPadding { get; private set; } = true;
+        public void SetIncludeFontPadding(bool includepad) => IncludeFontPadding = includepad;
+        public void SetMinHeight(int minPixels) => MinimumHeight = minPixels;
+        public void SetHorizontallyScrolling(bool whether) { }
+        public void SetScroller(Scroller s) { }
+        public int TextCursorDrawable { get; private set; }
+        public void SetTextCursorDrawable(int drawable) => TextCursorDrawable = drawable;
         public void SetMaxLines(int maxLines) => MaxLines = maxLines;
         public void SetLines(int lines) => MaxLines = lines;
         public void SetSingleLine(bool singleLine) => MaxLines = singleLine ? 1 : int.MaxValue;

@@ -21,6 +21,7 @@ namespace CyveZo.App.Model
 				HardwareRevision = descriptor.HardwareRevision,
 				PrivateLabelId = descriptor.PrivateLabelId,
 			};
+			info.ProductInfo = new ProductInformation(descriptor.DeviceName) { FormFactor = descriptor.FormFactor };
 
 			var programs = (descriptor.Programs ?? Enumerable.Empty<DemoProgramDescriptor>()).Select(p =>
 				new HearingInstrumentProgram(
@@ -39,6 +40,8 @@ namespace CyveZo.App.Model
 			var instrument = new HearingInstrument(descriptor.Side, info, programs, new Volume(descriptor.DefaultDeviceVolume), new Volume(descriptor.DefaultMicrophoneVolume), descriptor.GainInfo)
 			{
 				LastFittedId = descriptor.SerialNumber ?? string.Empty,
+				FittingStoreId = descriptor.FittingStoreId,
+				FittingHcpId = descriptor.FittingHcpId,
 				IsReceiverInEarSupported = descriptor.IsReceiverInEarSupported,
 				IsRFUEnabled = descriptor.IsRFUEnabled,
 				IsRFTEnabled = descriptor.IsRFTEnabled,

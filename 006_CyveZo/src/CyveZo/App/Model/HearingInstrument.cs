@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Linq;
+using System.Threading.Tasks;
+using GN.Fitting.DeviceStorage.PatientConsentSpace;
 
 namespace CyveZo.App.Model
 {
@@ -45,6 +47,16 @@ namespace CyveZo.App.Model
 		private HearingInstrumentMelody _melody;
 		private bool _receiverInEarOk = true;
 		private string _lastFittedId = string.Empty;
+		private byte[] _receiverInEar = Array.Empty<byte>();
+		private bool _inCharger;
+		private bool _isBatchUpdating;
+		private bool _gettingDeviceHistoryRecord;
+		private ushort _satisfyProgress;
+		private ProgramIndex _lastFittedProgramIndex;
+		private Place _lastKnownLocation = Place.Default();
+		private readonly List<byte> _adlLog = new List<byte>();
+		private const byte AdlProgramRecord = 1;
+		private const byte AdlVolumeRecord = 2;
 
 		public HearingInstrument(HearingInstrumentSide side, HearingInstrumentInfo info, IEnumerable<IProgram> programs,
 			Volume defaultDeviceVolume, Volume defaultMicrophoneVolume, GainInfo fittedGainInfo)
@@ -79,7 +91,7 @@ namespace CyveZo.App.Model
 		#region Events
 
 		public event Action BatteryLowMelodyPlayed;
-		public event Action ProgramCategoriesUpdated;
+		public event ProgramCategoriesUpdated ProgramCategoriesUpdated;
 		public event EventHandler<AllStreamSourcesUpdatedEventArgs> AllStreamSourcesUpdated;
 		public event EventHandler<RssiUpdatedEventArgs> RSSIUpdated;
 
@@ -105,6 +117,44 @@ namespace CyveZo.App.Model
 
 		public byte[] FittingData { get; set; }
 
+		/// <summary>The store that fitted the instrument.</summary>
+		public string FittingStoreId { get; set; }
+
+		/// <summary>The hearing care professional who fitted the instrument.</summary>
+		public string FittingHcpId { get; set; }
+
+		/// <summary>
+		/// The instrument logs each program it switches to and each volume step, with the time
+		/// (one record: Unix seconds as 4 bytes, kind, value). Reading hands over the log and
+		/// starts a new one.
+		/// </summary>
+		public Task<ADLInfo> GetADLInfoAsync()
+		{
+			GettingDeviceHistoryRecord = true;
+			byte[] data;
+			lock (_adlLog)
+			{
+				data = _adlLog.ToArray();
+				_adlLog.Clear();
+			}
+
+			GettingDeviceHistoryRecord = false;
+			return Task.FromResult(new ADLInfo { ADLData = data, Timestamp = DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
+		}
+
+		private void LogUsage(byte kind, byte value)
+		{
+			var seconds = (uint)DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+			lock (_adlLog)
+			{
+				_adlLog.AddRange(BitConverter.GetBytes(seconds));
+				_adlLog.Add(kind);
+				_adlLog.Add(value);
+			}
+		}
+
+		public PatientConsentStorageSpace GetPatientConsentData() => new PatientConsentStorageSpace(FittingStoreId, FittingHcpId);
+
 		public HearingInstrumentState State => _state;
 
 		public bool InUse => _state != HearingInstrumentState.NotUsed && _state != HearingInstrumentState.Disposed && _state != HearingInstrumentState.NotPaired;
@@ -117,11 +167,23 @@ namespace CyveZo.App.Model
 
 		public ICollection<SupportedFeatures> SupportedHIFeatures { get; } = new HashSet<SupportedFeatures>();
 
-		public HearingInstrumentLocation LastKnownLocation { get; } = new HearingInstrumentLocation();
+		public Place LastKnownLocation
+		{
+			get => _lastKnownLocation;
+			set => SetProperty(ref _lastKnownLocation, value ?? Place.Default());
+		}
 
 		public bool IsReceiverInEarSupported { get; set; }
 
 		public bool ReceiverInEarOk => _receiverInEarOk;
+
+		public byte[] ReceiverInEar => _receiverInEar;
+
+		public void SetReceiverInEarData(byte[] data)
+		{
+			_receiverInEar = data ?? Array.Empty<byte>();
+			RaisePropertyChanged(nameof(ReceiverInEar));
+		}
 
 		public bool IsRFUEnabled { get; set; }
 
@@ -178,6 +240,13 @@ namespace CyveZo.App.Model
 
 		public bool IsBatteryLevelLow => _batteryLevel <= BatteryLevelLow;
 
+		public bool InCharger => _inCharger;
+
+		public void SetInCharger(bool inCharger)
+		{
+			SetProperty(ref _inCharger, inCharger, nameof(InCharger));
+		}
+
 		public void SetBatteryLevel(int batteryLevel)
 		{
 			var wasLow = IsBatteryLevelLow;
@@ -220,6 +289,10 @@ namespace CyveZo.App.Model
 		public IEnumerable<IProgram> AvailablePrograms => _programs.Where(p => p.IsAvailable);
 
 		public IEnumerable<IProgram> FittedPrograms => _programs.Where(p => p.IsAvailable && !p.IsStreamingProgram);
+
+		public IEnumerable<IProgram> ManualPrograms => _programs.Where(p => p.IsAvailable && p.IsManualProgram);
+
+		public IEnumerable<IProgram> AutoPrograms => _programs.Where(p => p.IsAvailable && p.IsAutoProgram);
 
 		public IEnumerable<IProgram> StreamingPrograms => _programs.Where(p => p.IsAvailable && p.IsStreamingProgram);
 
@@ -268,7 +341,13 @@ namespace CyveZo.App.Model
 					}
 				}
 
+				if (!previous?.IsStreamingProgram ?? false)
+				{
+					_lastFittedProgramIndex = _selectedProgramIndex;
+				}
+
 				_selectedProgramIndex = value;
+				LogUsage(AdlProgramRecord, (byte)value);
 				RaisePropertyChanged(nameof(SelectedProgramIndex));
 				RaisePropertyChanged(nameof(SelectedProgram));
 
@@ -331,6 +410,7 @@ namespace CyveZo.App.Model
 			{
 				if (SetProperty(ref _deviceVolume, value) && !value.Muted && SelectedProgram != null)
 				{
+					LogUsage(AdlVolumeRecord, value.CurrentVolume);
 					SelectedProgram.LastKnownDeviceVolume = value;
 				}
 			}
@@ -348,7 +428,11 @@ namespace CyveZo.App.Model
 			}
 		}
 
-		public GainInfo GainInfo => _gainInfo;
+		public GainInfo GainInfo
+		{
+			get => _gainInfo;
+			set => SetGainInfo(value);
+		}
 
 		public void SetGainInfo(GainInfo gainInfo, bool writeToHearingInstrument = true)
 		{
@@ -397,6 +481,33 @@ namespace CyveZo.App.Model
 			set => SetProperty(ref _answerCallsTapFeatureEnabled, value);
 		}
 
+		public bool ChangeProgramTapFeatureAvailable => FittedPrograms.Count() > 1;
+
+		public bool IsBatchUpdating
+		{
+			get => _isBatchUpdating;
+			set => SetProperty(ref _isBatchUpdating, value);
+		}
+
+		public bool GettingDeviceHistoryRecord
+		{
+			get => _gettingDeviceHistoryRecord;
+			set => SetProperty(ref _gettingDeviceHistoryRecord, value);
+		}
+
+		public ushort SatisfyProgress => _satisfyProgress;
+
+		public void SetSatisfyActivated(bool activated)
+		{
+			SatisfyActivated = activated;
+		}
+
+		public void SetSatisfyProgress(ushort progress)
+		{
+			SetProperty(ref _satisfyProgress, progress, nameof(SatisfyProgress));
+			OngoingSatisfy = progress > 0;
+		}
+
 		public bool AnswerCallsTapFeatureAvailable => SupportedHIFeatures.Contains(SupportedFeatures.MFi2) || IsBTBPaired;
 
 		private void SetVolumeFields(Volume deviceVolume, Volume microphoneVolume)
@@ -418,9 +529,17 @@ namespace CyveZo.App.Model
 
 		public bool IsStreamingAudio => _streamStatusType != StreamStatusType.None;
 
-		public StreamStatusType StreamStatusType => _streamStatusType;
+		public StreamStatusType StreamStatusType
+		{
+			get => _streamStatusType;
+			set => SetStreamStatus(value);
+		}
 
-		public int CurrentStreamSourceSlotIndex => _currentStreamSourceSlotIndex;
+		public int CurrentStreamSourceSlotIndex
+		{
+			get => _currentStreamSourceSlotIndex;
+			set => SetProperty(ref _currentStreamSourceSlotIndex, value < 0 ? -1 : value);
+		}
 
 		public bool IsRemoteControlPaired => _isRemoteControlPaired;
 
@@ -431,7 +550,6 @@ namespace CyveZo.App.Model
 			if (SetProperty(ref _mixInState, mixInState, nameof(MixInState)))
 			{
 				RaisePropertyChanged(nameof(HasStreamerMixedIn));
-				UpdateStreamingState();
 			}
 		}
 
@@ -451,31 +569,61 @@ namespace CyveZo.App.Model
 		/// </summary>
 		public void SetExternalStream(int slotIndex, HIMixInState mixInState)
 		{
-			var wasStreaming = IsStreamingAudio;
-			SetProperty(ref _currentStreamSourceSlotIndex, slotIndex < 0 ? -1 : slotIndex, nameof(CurrentStreamSourceSlotIndex));
-			if (SetProperty(ref _mixInState, slotIndex < 0 ? HIMixInState.None : mixInState, nameof(MixInState)))
-			{
-				RaisePropertyChanged(nameof(HasStreamerMixedIn));
-			}
+			CurrentStreamSourceSlotIndex = slotIndex;
+			SetMixInState(slotIndex < 0 ? HIMixInState.None : mixInState);
+			SetStreamStatus(slotIndex < 0 ? StreamStatusType.None : StreamStatusType.MixIn);
+		}
 
-			if (SetProperty(ref _streamStatusType, slotIndex < 0 ? StreamStatusType.None : StreamStatusType.MixIn, nameof(StreamStatusType)) && wasStreaming != IsStreamingAudio)
+		private void SetStreamStatus(StreamStatusType status)
+		{
+			var wasStreaming = IsStreamingAudio;
+			if (SetProperty(ref _streamStatusType, status, nameof(StreamStatusType)) && wasStreaming != IsStreamingAudio)
 			{
 				RaisePropertyChanged(nameof(IsStreamingAudio));
 			}
 		}
 
+		public void StopStream()
+		{
+			if (SelectedProgram?.IsStreamingProgram == true)
+			{
+				SelectedProgramIndex = _lastFittedProgramIndex;
+			}
+
+			CurrentStreamSourceSlotIndex = -1;
+		}
+
+		public Task<bool> GetAutoStreamEnabled(int programSlot) =>
+			Task.FromResult(StreamSources.FirstOrDefault(s => s.ProgramSlot == programSlot)?.IsAutoStreamEnabled ?? false);
+
+		public Task SetAutoStreamEnabled(int programSlot, bool enabled)
+		{
+			var source = StreamSources.FirstOrDefault(s => s.ProgramSlot == programSlot);
+			if (source != null && source.IsAutoStreamEnabled != enabled)
+			{
+				source.IsAutoStreamEnabled = enabled;
+				AllStreamSourcesUpdated?.Invoke(this, new AllStreamSourcesUpdatedEventArgs(Side, StreamSources.ToList()));
+			}
+
+			return Task.CompletedTask;
+		}
+
+		/// <summary>
+		/// A streaming program streams from its own slot; leaving it for a fitted program ends
+		/// that stream. A source mixed in while on a fitted program is left as it is.
+		/// </summary>
 		private void UpdateStreamingState()
 		{
 			var program = SelectedProgram;
-			var streaming = program != null && program.IsStreamingProgram;
-			var status = streaming ? StreamStatusType.Stream : _mixInState != HIMixInState.None && _mixInState != HIMixInState.NotSupported && _mixInState != HIMixInState.Supported ? StreamStatusType.MixIn : StreamStatusType.None;
-			var slot = streaming ? (int)program.Index : -1;
-
-			var wasStreaming = IsStreamingAudio;
-			SetProperty(ref _currentStreamSourceSlotIndex, slot, nameof(CurrentStreamSourceSlotIndex));
-			if (SetProperty(ref _streamStatusType, status, nameof(StreamStatusType)) && wasStreaming != IsStreamingAudio)
+			if (program != null && program.IsStreamingProgram)
 			{
-				RaisePropertyChanged(nameof(IsStreamingAudio));
+				CurrentStreamSourceSlotIndex = (int)program.Index;
+				SetStreamStatus(StreamStatusType.Stream);
+			}
+			else if (_streamStatusType == StreamStatusType.Stream)
+			{
+				CurrentStreamSourceSlotIndex = -1;
+				SetStreamStatus(StreamStatusType.None);
 			}
 		}
 

@@ -1,3 +1,5 @@
+using CyveZo.XPlatform.CloudCommonData;
+using CyveZo.App.Model;
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
@@ -27,8 +29,6 @@ namespace CyveZo.App.Model.Consent
         Task<ConsentInfo> GetUserConsentStatusAsync();
 
         Task GiveConsentAsync(ConsentResponse result);
-
-        bool IsPromptForConsentAllowedAsync();
 
         void BeginScheduledConsentRequest();
 
