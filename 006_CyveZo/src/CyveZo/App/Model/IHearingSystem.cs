@@ -10,7 +10,7 @@ namespace CyveZo.App.Model
 	{
 		IHearingInstrument Left { get; }
 		IHearingInstrument Right { get; }
-		IReadOnlyList<IHearingInstrument> Instruments { get; }
+		List<IHearingInstrument> Instruments { get; }
 		HearingSystemConfiguration Configuration { get; }
 
 		event Action<HearingSystemConfiguration> HearingSystemConfigurationChanged;
@@ -18,8 +18,9 @@ namespace CyveZo.App.Model
 
 		IHearingInstrument InstrumentForSide(HearingInstrumentSide side);
 		IHearingInstrument InstrumentWithHIID(string hiid);
-		IList<IHearingInstrument> GetConnectedHearingInstruments();
-		IList<IHearingInstrument> GetPairedHearingInstruments();
+		IHearingInstrument InstrumentWithHIID(byte[] hiid);
+		List<IHearingInstrument> GetConnectedHearingInstruments();
+		List<IHearingInstrument> GetPairedHearingInstruments();
 		IHearingInstrument GetConnectedHearingInstrument();
 		IHearingInstrument GetPairedHearingInstrument();
 		IHearingInstrument GetHearingInstrumentWithBestAvailableState();
@@ -44,7 +45,7 @@ namespace CyveZo.App.Model
 		bool AnyEnabledTinnitusManagerFeaturesForStdFeaturesPrograms();
 		bool AnyEnabledHighLevelTinnitusManagerFeaturesForStdFeaturesPrograms();
 
-		void SelectedProgramIndex(ProgramIndex programIndex, bool onlyIfAvailable);
+		void SelectedProgramIndex(ProgramIndex programIndex, bool onlyIfAvailable = true);
 		void SetProgramName(string name, ProgramIndex programIndex);
 	}
 }

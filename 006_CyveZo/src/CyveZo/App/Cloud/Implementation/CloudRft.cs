@@ -3,6 +3,9 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using CloudStandIn;
+using CyveZo.App.Cloud.Base;
+using CyveZo.App.Cloud.Connection;
+using CyveZo.XPlatform.CloudCommonData.LOLO;
 using CyveZo.XPlatform.CloudCommonData.Models;
 
 namespace CyveZo.App.Cloud.Implementation
@@ -11,40 +14,45 @@ namespace CyveZo.App.Cloud.Implementation
     /// The remote fine tuning part of the cloud manager: the fittings the hearing care
     /// professional sent for the registered instruments, and the status the app reports back.
     /// </summary>
-    internal class CloudRft : ICloudRft
+    internal class CloudRft : CloudServiceBase, ICloudRft
     {
         internal const string Kind = "RFT";
 
-        private readonly CloudConnection _connection;
-
         internal CloudRft(CloudConnection connection)
+            : base(connection)
         {
-            _connection = connection;
         }
 
         public Task<List<RFXInfo>> GetRFTDataItemsAsync()
         {
-            var updates = _connection.Backend.GetRemoteUpdates(Kind, _connection.RegisteredInstrumentIds());
+            if (!Connection.Backend.Settings.RemoteOptimizationAvailable)
+            {
+                throw new ROSUnavailableException();
+            }
+
+            var updates = Connection.Backend.GetRemoteUpdates(Kind, Connection.RegisteredInstrumentIds());
             var items = updates.GroupBy(u => u.Id).Select(ToInfo).OrderBy(i => i.ReceivedDate).ToList();
             return Task.FromResult(items);
         }
 
         public Task<RFXDataInfo> GetRFTDataAsync(string rftId)
         {
-            var update = _connection.Backend.GetRemoteUpdate(rftId) ?? throw new KeyNotFoundException($"The cloud holds no remote fine tuning {rftId}.");
-            var request = update.ServiceRequestId == null ? null : _connection.Backend.GetServiceRequest(update.ServiceRequestId);
+            var updates = Connection.Backend.GetRemoteUpdatesById(rftId);
+            var update = updates.FirstOrDefault() ?? throw new KeyNotFoundException($"The cloud holds no remote fine tuning {rftId}.");
+            var request = update.ServiceRequestId == null ? null : Connection.Backend.GetServiceRequest(update.ServiceRequestId);
 
             return Task.FromResult(new RFXDataInfo
             {
                 ID = update.Id,
                 DispenserMsg = update.DispenserMessage,
                 Status = request == null ? RSRStatus.NotSpecified : CloudConnection.Parse(request.Status, RSRStatus.Unknown),
+                Packages = updates.SelectMany(u => u.Packages.Select(p => ToPackage(u.HIID, p))).ToList(),
             });
         }
 
         public Task SetRFTStatusAsync(string rftId, RFTStatus status)
         {
-            if (!_connection.Backend.SetRemoteUpdateStatus(rftId, null, status.ToString()))
+            if (!Connection.Backend.SetRemoteUpdateStatus(rftId, null, status.ToString()))
             {
                 throw new KeyNotFoundException($"The cloud holds no remote fine tuning {rftId}.");
             }
@@ -54,8 +62,20 @@ namespace CyveZo.App.Cloud.Implementation
 
         public Task<bool> CanPerfromROSOnGivenHi(HearingInstrumentDataModel hearingInstrument)
         {
-            var registered = hearingInstrument != null && _connection.RegisteredInstrumentIds().Contains(hearingInstrument.HIID);
-            return Task.FromResult(registered && hearingInstrument.IsRFTEnabled && _connection.Backend.Settings.RemoteOptimizationAvailable);
+            var registered = hearingInstrument != null && Connection.RegisteredInstrumentIds().Contains(hearingInstrument.HIID);
+            return Task.FromResult(registered && hearingInstrument.IsRFTEnabled && Connection.Backend.Settings.RemoteOptimizationAvailable);
+        }
+
+        private static RFXPackageInfo ToPackage(string hiid, FittingPackageRecord package)
+        {
+            return new RFXPackageInfo
+            {
+                HIID = hiid,
+                DataType = CloudConnection.Parse(package.Type, RfxPackageInfoType.Unknown),
+                CreationTime = package.CreatedAt,
+                AuthenticationData = package.AuthenticationData,
+                PayloadData = package.PayloadData,
+            };
         }
 
         private RFXInfo ToInfo(IGrouping<string, RemoteUpdateRecord> updates)
@@ -69,18 +89,16 @@ namespace CyveZo.App.Cloud.Implementation
                 ReceivedDate = first.PublishedAt,
                 RFTStatus = CloudConnection.Parse(first.Status, RFTStatus.Unknown),
                 IsNew = CloudConnection.Parse(first.Status, RFTStatus.Unknown) == RFTStatus.New,
-                RemoteFineTuningData = new RFXPackageInfo
-                {
-                    DataType = RfxPackageInfoType.RFTDispenser,
-                    CreationTime = first.PublishedAt,
-                    AuthenticationData = first.AuthenticationData,
-                    PayloadData = first.PayloadData,
-                },
+                RemoteFineTuningData = first.Packages
+                    .Where(p => CloudConnection.Parse(p.Type, RfxPackageInfoType.Unknown) == RfxPackageInfoType.Aggregated)
+                    .OrderBy(p => p.CreatedAt)
+                    .Select(p => ToPackage(first.HIID, p))
+                    .LastOrDefault(),
             };
 
             foreach (var update in updates)
             {
-                var instrument = _connection.RegistrationInfo?.HearingInstrumentInfos.FirstOrDefault(i => i.HIIDAsString == update.HIID);
+                var instrument = Connection.RegistrationInfo?.HearingInstrumentInfos.FirstOrDefault(i => i.HIIDAsString == update.HIID);
                 if (CloudConnection.Parse(update.EarSide, Earside.Mono) == Earside.Left)
                 {
                     info.HiLeft = instrument;

@@ -3,8 +3,13 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using CloudStandIn;
+using CyveZo.App.Cloud.Base;
+using CyveZo.App.Cloud.Connection;
 using CyveZo.App.Cloud.Extensions;
+using CyveZo.XPlatform.CloudAgentMobile;
 using CyveZo.XPlatform.CloudCommonData.Models;
+using CyveZo.XPlatform.CommonDataFormatAPI;
+using CyveZo.XPlatform.CommonDataFormatAPI.Models;
 
 namespace CyveZo.App.Cloud.Implementation
 {
@@ -13,36 +18,37 @@ namespace CyveZo.App.Cloud.Implementation
     /// the registered instruments, their packages and release notes, and the status the app
     /// reports back.
     /// </summary>
-    internal class CloudRfu : ICloudRfu
+    internal class CloudRfu : CloudServiceBase, ICloudRfu
     {
-        internal const string Kind = "RFU";
-
-        private readonly CloudConnection _connection;
+        internal const string Kind = CloudAgent.RfuKind;
 
         internal CloudRfu(CloudConnection connection)
+            : base(connection)
         {
-            _connection = connection;
         }
 
         public Task<List<RemoteFirmwareUpdateDataModel>> GetRfuStatusAsync()
         {
-            var updates = _connection.Backend.GetRemoteUpdates(Kind, _connection.RegisteredInstrumentIds());
+            var updates = Connection.Backend.GetRemoteUpdates(Kind, Connection.RegisteredInstrumentIds());
             return Task.FromResult(updates.Select(ToDataModel).ToList());
         }
 
         public Task<RemoteFirmwareUpdateInfo> GetRfuDataAsync(string rfuId, HearingInstrumentInfo right, HearingInstrumentInfo left)
         {
             var instrument = right ?? left;
-            var update = _connection.Backend.GetRemoteUpdatesById(rfuId).FirstOrDefault(u => instrument == null || u.HIID == instrument.HIIDAsString)
+            var update = Connection.Backend.GetRemoteUpdatesById(rfuId).FirstOrDefault(u => instrument == null || u.HIID == instrument.HIIDAsString)
                 ?? throw new KeyNotFoundException($"The cloud holds no firmware update {rfuId} for this instrument.");
+
+            var package = new RemoteFirmwareUpdatePackage();
+            package.DeSerializeData(CloudAgent.ToDataModel(update, null).PackageData);
 
             return Task.FromResult(new RemoteFirmwareUpdateInfo
             {
                 RfuId = update.Id,
                 FirmwareVersion = update.FirmwareVersion,
                 HearingInstrument = instrument,
-                UpdateData = update.PayloadData,
-                RestoreData = update.RestoreData,
+                UpdateData = Firmware(package, RemotePackageDataTypeRFU.FirmwareUpdate, RemotePackageDataTypeRFU.MainFirmware, RemotePackageDataTypeRFU.Update, RemotePackageDataTypeRFU.PRFU, RemotePackageDataTypeRFU.SingleSideUpdate),
+                RestoreData = Firmware(package, RemotePackageDataTypeRFU.RecoveryFirmware),
             });
         }
 
@@ -53,7 +59,7 @@ namespace CyveZo.App.Cloud.Implementation
                 throw new ArgumentNullException(nameof(model));
             }
 
-            if (!_connection.Backend.SetRemoteUpdateStatus(model.RFUID, model.HearingInstrument?.HIID, model.Status.ToString()))
+            if (!Connection.Backend.SetRemoteUpdateStatus(model.RFUID, model.HearingInstrument?.HIID, model.Status.ToString()))
             {
                 throw new KeyNotFoundException($"The cloud holds no firmware update {model.RFUID}.");
             }
@@ -63,7 +69,7 @@ namespace CyveZo.App.Cloud.Implementation
 
         public Task<List<RFUReleaseNotesDataModel>> GetRFUReleaseNotesAsync(string firmwareVersion)
         {
-            var updates = _connection.Backend.GetRemoteUpdates(Kind, _connection.RegisteredInstrumentIds())
+            var updates = Connection.Backend.GetRemoteUpdates(Kind, Connection.RegisteredInstrumentIds())
                 .Where(u => u.FirmwareVersion == firmwareVersion && u.ReleaseNotes != null);
 
             var notes = updates.Select((u, i) => new RFUReleaseNotesDataModel
@@ -71,30 +77,29 @@ namespace CyveZo.App.Cloud.Implementation
                 FirmwareVersion = u.FirmwareVersion,
                 MarketingInfoId = i + 1,
                 MarketingInfo = u.ReleaseNotes,
-                side = u.EarSide,
                 HearingInstrument = Instrument(u.HIID),
             }).ToList();
 
             return Task.FromResult(notes);
         }
 
+        /// <summary>
+        /// The firmware of the first package entry of one of the kinds, or null.
+        /// </summary>
+        private static FirmwareUpdateData Firmware(RemoteFirmwareUpdatePackage package, params RemotePackageDataTypeRFU[] kinds)
+        {
+            var entry = package.PackageContents.FirstOrDefault(e => kinds.Contains(e.RfuType));
+            return entry == null ? null : Serializer.Deserialize<FirmwareUpdatePackageData>(entry.PayLoadContent)?.FirmwareData;
+        }
+
         private RemoteFirmwareUpdateDataModel ToDataModel(RemoteUpdateRecord update)
         {
-            return new RemoteFirmwareUpdateDataModel
-            {
-                RFUID = update.Id,
-                RFUType = CloudConnection.Parse(update.UpdateType, RemotePackageDataTypeRFU.Update),
-                FirmwareVersion = update.FirmwareVersion,
-                TargetedFirmwareVersion = update.FirmwareVersion,
-                HearingInstrument = Instrument(update.HIID),
-                Status = CloudConnection.Parse(update.Status, RFUStatus.Undefined),
-                PackageData = update.PayloadData == null ? null : Convert.ToBase64String(update.PayloadData),
-            };
+            return CloudAgent.ToDataModel(update, Instrument(update.HIID));
         }
 
         private HearingInstrumentDataModel Instrument(string hiid)
         {
-            return _connection.RegistrationInfo?.HearingInstrumentInfos.FirstOrDefault(i => i.HIIDAsString == hiid)?.ToHIDataModel()
+            return Connection.RegistrationInfo?.HearingInstrumentInfos.FirstOrDefault(i => i.HIIDAsString == hiid)?.ToHIDataModel()
                 ?? new HearingInstrumentDataModel { HIID = hiid };
         }
     }

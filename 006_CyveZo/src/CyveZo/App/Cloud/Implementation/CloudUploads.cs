@@ -1,8 +1,12 @@
 using System;
 using System.Threading.Tasks;
 using CloudStandIn;
+using CyveZo.App.Cloud.Base;
+using CyveZo.App.Cloud.Connection;
 using CyveZo.App.Cloud.Extensions;
 using CyveZo.App.Model;
+using CyveZo.XPlatform.CloudCommonData.Models;
+using CyveZo.XPlatform.HardwareExtensions;
 using Newtonsoft.Json;
 
 namespace CyveZo.App.Cloud.Implementation
@@ -11,13 +15,11 @@ namespace CyveZo.App.Cloud.Implementation
     /// The parts of the cloud manager that upload what the instruments report: device history,
     /// usage data and transducer details.
     /// </summary>
-    internal partial class CloudUploads : ICloudDhr, ICloudAdl, ICloudTransducer
+    internal partial class CloudUploads : CloudServiceBase, ICloudDhr, ICloudAdl, ICloudTransducer
     {
-        private readonly CloudConnection _connection;
-
         internal CloudUploads(CloudConnection connection)
+            : base(connection)
         {
-            _connection = connection;
         }
 
         public Task SendDeviceHistoryRecordsAsync(IHearingInstrument hearingInstrument)
@@ -42,12 +44,50 @@ namespace CyveZo.App.Cloud.Implementation
             return Task.CompletedTask;
         }
 
+        public Task SendADLInfoAsync(IHearingInstrument[] hearingInstruments, ADLInfo[] adlInfos)
+        {
+            if (hearingInstruments == null || adlInfos == null || hearingInstruments.Length != adlInfos.Length)
+            {
+                throw new ArgumentException("Each instrument needs its usage data.");
+            }
+
+            for (var i = 0; i < hearingInstruments.Length; i++)
+            {
+                Upload("ADL", hearingInstruments[i].HIIDAsString, new
+                {
+                    Instrument = hearingInstruments[i].ToHIDataModel(),
+                    adlInfos[i]?.Timestamp,
+                    adlInfos[i]?.ADLData,
+                });
+            }
+
+            return Task.CompletedTask;
+        }
+
+        public Task<bool> SaveTransducerDetailsAsync(ReceiverInEarParseResult receiverData, HearingInstrumentDataModel hearingInstrument)
+        {
+            if (receiverData?.CurrentReceiverData == null || hearingInstrument == null)
+            {
+                return Task.FromResult(false);
+            }
+
+            Upload("Transducer", hearingInstrument.HIID, new
+            {
+                Instrument = hearingInstrument,
+                receiverData.Status,
+                receiverData.CurrentReceiverData,
+                receiverData.FittedReceiverData,
+            });
+
+            return Task.FromResult(true);
+        }
+
         private void Upload(string kind, string hiid, object content)
         {
-            _connection.Backend.AddUpload(new UploadRecord
+            Connection.Backend.AddUpload(new UploadRecord
             {
                 Kind = kind,
-                MobileDeviceId = _connection.RequireDevice(),
+                MobileDeviceId = Connection.RequireDevice(),
                 HIID = hiid,
                 Json = JsonConvert.SerializeObject(content),
             });
