@@ -142,6 +142,7 @@ namespace Android.Bluetooth
         public BluetoothGatt ConnectGatt(Context context, bool autoConnect, BluetoothGattCallback callback) => new BluetoothGatt(this, callback);
         public BluetoothGatt ConnectGatt(Context context, bool autoConnect, BluetoothGattCallback callback, BluetoothTransports transport) => new BluetoothGatt(this, callback);
         public BluetoothSocket CreateL2capChannel(int psm) => new BluetoothSocket();
+        public BluetoothSocket CreateInsecureL2capChannel(int psm) => new BluetoothSocket();
         public override string ToString() => Address;
         public override bool Equals(object obj) => obj is BluetoothDevice d && d.Address == Address;
         public override int GetHashCode() => Address.GetHashCode();

@@ -67,11 +67,14 @@ namespace Android.OS
         public static string Product { get; set; } = "sdk_gphone64_x86_64";
         public static string Fingerprint { get; set; } = "generic";
         public static string Hardware { get; set; } = "ranchu";
+        public static string RadioVersion => "";
 
         public static class VERSION
         {
             public static BuildVersionCodes SdkInt { get; set; } = BuildVersionCodes.VanillaIceCream;
             public static string Release { get; set; } = "15";
+            public static string Sdk => ((int)SdkInt).ToString();
+            public static string Codename { get; set; } = "REL";
         }
     }
 }

@@ -283,7 +283,7 @@ namespace Android.Graphics.Drawables
     {
         public BitmapDrawable(Android.Content.Res.Resources res, Bitmap bitmap) { Bitmap = bitmap; }
         public BitmapDrawable(Bitmap bitmap) { Bitmap = bitmap; }
-        public Bitmap Bitmap { get; }
+        public Bitmap Bitmap { get; set; }
         public override int IntrinsicWidth => Bitmap?.Width ?? -1;
         public override int IntrinsicHeight => Bitmap?.Height ?? -1;
     }

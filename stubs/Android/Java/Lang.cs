@@ -297,6 +297,7 @@ namespace Java.Lang.Reflect
 
         public string Name => member.Name;
         public bool Accessible { get; set; }
+        public int GetInt(Java.Lang.Object obj) => System.Convert.ToInt32(member is System.Reflection.FieldInfo f ? f.GetValue(obj) : ((System.Reflection.PropertyInfo)member).GetValue(obj));
         public Java.Lang.Object Get(Java.Lang.Object obj) => (member is System.Reflection.FieldInfo f ? f.GetValue(obj) : ((System.Reflection.PropertyInfo)member).GetValue(obj)) as Java.Lang.Object;
         public void Set(Java.Lang.Object obj, Java.Lang.Object value)
         {
