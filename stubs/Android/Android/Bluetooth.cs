@@ -121,6 +121,7 @@ namespace Android.Bluetooth
         public const string ExtraDevice = "android.bluetooth.device.extra.DEVICE";
         public const string ExtraBondState = "android.bluetooth.device.extra.BOND_STATE";
         public const string ExtraPreviousBondState = "android.bluetooth.device.extra.PREVIOUS_BOND_STATE";
+        public const int TransportLe = (int)BluetoothTransports.Le;
 
         internal BluetoothDevice(string address) { Address = address; }
         public string Address { get; }

@@ -27,6 +27,8 @@ namespace Android.Content.PM
         public string DataDir { get; set; }
         public Android.OS.Bundle MetaData { get; set; } = new Android.OS.Bundle();
         public int TargetSdkVersion { get; set; } = 35;
+        public string Label { get; set; } = "Gandalf";
+        public Java.Lang.ICharSequence LoadLabel(PackageManager pm) => new Java.Lang.String(Label);
     }
 
     public class PackageManager : Java.Lang.Object

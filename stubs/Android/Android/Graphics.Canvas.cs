@@ -244,19 +244,20 @@ namespace Android.Graphics
 
         public enum CompressFormat { Jpeg = 0, Png = 1, Webp = 2 }
 
-        Bitmap(int width, int height, Config config) { Width = width; Height = height; GetConfig = config; }
+        Bitmap(int width, int height, Config config) { Width = width; Height = height; config_ = config; }
         public int Width { get; }
         public int Height { get; }
-        public Config GetConfig { get; }
+        readonly Config config_;
+        public Config GetConfig() => config_;
         public bool IsRecycled { get; private set; }
         public int ByteCount => Width * Height * 4;
         /// <summary>The encoded image this bitmap was decoded from, if any.</summary>
         internal byte[] Encoded { get; set; }
         public static Bitmap CreateBitmap(int width, int height, Config config) => new Bitmap(width, height, config);
-        public static Bitmap CreateBitmap(Bitmap source) => new Bitmap(source.Width, source.Height, source.GetConfig) { Encoded = source.Encoded };
-        public static Bitmap CreateBitmap(Bitmap source, int x, int y, int width, int height) => new Bitmap(width, height, source.GetConfig);
-        public static Bitmap CreateBitmap(Bitmap source, int x, int y, int width, int height, Matrix m, bool filter) => new Bitmap(width, height, source.GetConfig);
-        public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter) => new Bitmap(dstWidth, dstHeight, src.GetConfig);
+        public static Bitmap CreateBitmap(Bitmap source) => new Bitmap(source.Width, source.Height, source.GetConfig()) { Encoded = source.Encoded };
+        public static Bitmap CreateBitmap(Bitmap source, int x, int y, int width, int height) => new Bitmap(width, height, source.GetConfig());
+        public static Bitmap CreateBitmap(Bitmap source, int x, int y, int width, int height, Matrix m, bool filter) => new Bitmap(width, height, source.GetConfig());
+        public static Bitmap CreateScaledBitmap(Bitmap src, int dstWidth, int dstHeight, bool filter) => new Bitmap(dstWidth, dstHeight, src.GetConfig());
         public Bitmap Copy(Config config, bool isMutable) => new Bitmap(Width, Height, config) { Encoded = Encoded };
         public void Recycle() => IsRecycled = true;
         public bool Compress(CompressFormat format, int quality, System.IO.Stream stream)

@@ -11,8 +11,6 @@ namespace Android.Graphics
         public Color(int argb) { this.argb = argb; }
         public Color(int r, int g, int b) : this(r, g, b, 255) { }
         public Color(int r, int g, int b, int a) { argb = (a & 0xff) << 24 | (r & 0xff) << 16 | (g & 0xff) << 8 | (b & 0xff); }
-        public Color(byte r, byte g, byte b) : this((int)r, g, b, 255) { }
-        public Color(byte r, byte g, byte b, byte a) : this((int)r, g, b, a) { }
 
         public byte A { get => (byte)(argb >> 24); set => argb = (argb & 0x00ffffff) | value << 24; }
         public byte R { get => (byte)(argb >> 16); set => argb = (int)((argb & 0xff00ffff) | (uint)value << 16); }

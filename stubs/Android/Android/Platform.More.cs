@@ -40,6 +40,8 @@ namespace Android.Net
         internal NetworkCapabilities(IEnumerable<TransportType> transports) { this.transports = new HashSet<TransportType>(transports); }
         public bool HasTransport(TransportType transportType) => transports.Contains(transportType);
         public bool HasCapability(NetCapability capability) => true;
+        public int LinkDownstreamBandwidthKbps => HasTransport(TransportType.Cellular) && transports.Count == 1 ? 30000 : 100000;
+        public int LinkUpstreamBandwidthKbps => HasTransport(TransportType.Cellular) && transports.Count == 1 ? 10000 : 50000;
     }
 
     public enum NetCapability { Internet = 12, Validated = 16 }
@@ -289,6 +291,8 @@ namespace Android.Webkit
         /// <summary>What following a link in the page does: the client decides, else the view loads it.</summary>
         public void FollowLink(string url) { if (client == null || !client.ShouldOverrideUrlLoading(this, url)) LoadUrl(url); }
         public void Reload() => Loaded();
+        public bool PageDown(bool bottom) => false;
+        public bool PageUp(bool top) => false;
         public bool CanGoBack() => false;
         public void StopLoading() { }
         public void Destroy() { }

@@ -35,6 +35,7 @@ namespace Android.Views
         public FocusSearchDirection DescendantFocusability { get; set; }
         public bool ClipChildren { get; set; } = true;
         public bool TransitionGroup { get; set; }
+        public void SetChildrenDrawingCacheEnabled(bool enabled) { }
         public bool ClipToPadding { get; set; } = true;
         public void SetClipChildren(bool clipChildren) => ClipChildren = clipChildren;
         public void SetClipToPadding(bool clipToPadding) => ClipToPadding = clipToPadding;

@@ -175,6 +175,10 @@ namespace Android.Widget
         public int TextCursorDrawable { get; private set; }
         public void SetTextCursorDrawable(int drawable) => TextCursorDrawable = drawable;
         public void SetMaxLines(int maxLines) => MaxLines = maxLines;
+        public int MinLines { get; private set; }
+        public void SetMinLines(int minLines) => MinLines = minLines;
+        public void SetCompoundDrawablesRelativeWithIntrinsicBounds(int start, int top, int end, int bottom) { }
+        public void SetCompoundDrawablesRelativeWithIntrinsicBounds(Drawable start, Drawable top, Drawable end, Drawable bottom) { }
         public void SetLines(int lines) => MaxLines = lines;
         public void SetSingleLine(bool singleLine) => MaxLines = singleLine ? 1 : int.MaxValue;
         public void SetSingleLine() => SetSingleLine(true);

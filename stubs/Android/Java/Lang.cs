@@ -289,7 +289,7 @@ namespace Java.Lang.Reflect
             for (var t = type; t != null; t = t.BaseType)
             {
                 var m = t.GetMembers(All).FirstOrDefault(x => (x is System.Reflection.FieldInfo || x is System.Reflection.PropertyInfo) &&
-                    (string.Equals(x.Name, name, System.StringComparison.OrdinalIgnoreCase) || string.Equals(x.Name, bare, System.StringComparison.OrdinalIgnoreCase) || string.Equals(x.Name.TrimStart('_'), bare, System.StringComparison.OrdinalIgnoreCase)));
+                    (string.Equals(x.Name, name, System.StringComparison.OrdinalIgnoreCase) || string.Equals(x.Name, bare, System.StringComparison.OrdinalIgnoreCase) || string.Equals(x.Name.TrimStart('_'), bare, System.StringComparison.OrdinalIgnoreCase) || string.Equals(x.Name, name.Replace("_", ""), System.StringComparison.OrdinalIgnoreCase)));
                 if (m != null) return new Field(m);
             }
             throw new NoSuchFieldException(name);
