@@ -188,6 +188,52 @@ namespace Android.App
         public IReadOnlyList<Notification> ActiveNotifications { get { lock (active) return active.Values.ToList(); } }
     }
 
+    public enum Importance { Foreground = 100, ForegroundService = 125, Visible = 200, Perceptible = 230, Service = 300, Cached = 400, Gone = 1000 }
+
+    /// <summary>The app's process and tasks as the system sees them.</summary>
+    public class ActivityManager : Java.Lang.Object
+    {
+        internal ActivityManager() { }
+
+        public class RunningAppProcessInfo : Java.Lang.Object
+        {
+            public Importance Importance { get; set; }
+            public string ProcessName { get; set; }
+            public IList<string> PkgList { get; set; } = new List<string>();
+        }
+
+        public class AppTask : Java.Lang.Object
+        {
+            public bool ExcludedFromRecents { get; private set; }
+            public void SetExcludeFromRecents(bool exclude) => ExcludedFromRecents = exclude;
+            public void FinishAndRemoveTask() { foreach (var a in ActivityThread.Activities) a.Finish(); }
+        }
+
+        readonly AppTask task = new AppTask();
+        /// <summary>The app's process: in the foreground while one of its activities is resumed.</summary>
+        public IList<RunningAppProcessInfo> RunningAppProcesses => new List<RunningAppProcessInfo>
+        {
+            new RunningAppProcessInfo
+            {
+                ProcessName = Application.Context.PackageName,
+                Importance = ActivityThread.Activities.Any(a => a.state == Activity.State.Resumed) ? Importance.Foreground : Importance.Cached,
+                PkgList = new List<string> { Application.Context.PackageName },
+            },
+        };
+        public IList<AppTask> AppTasks => ActivityThread.Activities.Count > 0 ? new List<AppTask> { task } : new List<AppTask>();
+        public bool IsLowRamDevice => false;
+    }
+
+    public class KeyguardManager : Java.Lang.Object
+    {
+        /// <summary>Whether the screen is locked. The host may set it.</summary>
+        public static bool Locked { get; set; }
+        public bool IsKeyguardLocked => Locked;
+        public bool IsDeviceLocked => Locked;
+        public bool InKeyguardRestrictedInputMode() => Locked;
+        public void RequestDismissKeyguard(Activity activity, Java.Lang.Object callback) => Locked = false;
+    }
+
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = false, Inherited = false)]
     public sealed class ServiceAttribute : Attribute
     {
@@ -196,6 +242,7 @@ namespace Android.App
         public string Permission { get; set; }
         public bool Exported { get; set; }
         public bool Enabled { get; set; } = true;
+        public bool DirectBootAware { get; set; }
         public string Process { get; set; }
         public Android.Content.PM.ForegroundService ForegroundServiceType { get; set; }
     }

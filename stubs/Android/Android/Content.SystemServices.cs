@@ -17,6 +17,8 @@ namespace Android.Content
             Context.PowerService => new Android.OS.PowerManager(),
             "wifi" => new Android.Net.Wifi.WifiManager(),
             Context.TelecomService => Android.Telecom.TelecomManager.Instance,
+            Context.ActivityService => new Android.App.ActivityManager(),
+            Context.KeyguardService => new Android.App.KeyguardManager(),
             Context.AudioService => new Android.Media.AudioManager(),
             Context.TelephonyService => new Android.Telephony.TelephonyManager(),
             _ => null,

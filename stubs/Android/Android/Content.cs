@@ -30,6 +30,7 @@ namespace Android.Content
         public const string PowerService = "power";
         public const string AlarmService = "alarm";
         public const string ClipboardService = "clipboard";
+        public const string KeyguardService = "keyguard";
 
         /// <summary>The folder of this run that holds the app's files, cache and preferences. The host may set it before the app starts.</summary>
         public static string DataDirectory { get; set; } = Path.Combine(Path.GetTempPath(), "android-run-" + Environment.ProcessId);
@@ -320,6 +321,12 @@ namespace Android.Content
         public string Label { get; }
         public string Text { get; }
         public static ClipData NewPlainText(string label, string text) => new ClipData(label, text);
+    }
+
+    public class ActivityNotFoundException : Java.Lang.RuntimeException
+    {
+        public ActivityNotFoundException() { }
+        public ActivityNotFoundException(string message) : base(message) { }
     }
 
     public class ContentResolver : Java.Lang.Object

@@ -195,6 +195,13 @@ namespace Android.Graphics
         public int[] Colors { get; }
     }
 
+    public class RadialGradient : Shader
+    {
+        public RadialGradient(float centerX, float centerY, float radius, int[] colors, float[] stops, TileMode tileMode) { Colors = colors; }
+        public RadialGradient(float centerX, float centerY, float radius, int centerColor, int edgeColor, TileMode tileMode) { Colors = new[] { centerColor, edgeColor }; }
+        public int[] Colors { get; }
+    }
+
     public class BitmapShader : Shader
     {
         public BitmapShader(Bitmap bitmap, TileMode tileX, TileMode tileY) { Bitmap = bitmap; }
@@ -224,6 +231,12 @@ namespace Android.Graphics
     }
 
     public class PathEffect : Java.Lang.Object { }
+
+    public class CornerPathEffect : PathEffect
+    {
+        public CornerPathEffect(float radius) { Radius = radius; }
+        public float Radius { get; }
+    }
 
     public class DashPathEffect : PathEffect
     {

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Threading;
 using Android.Runtime;
-using Java.Lang;
 
 namespace Android.OS
 {
@@ -157,14 +156,14 @@ namespace Android.OS
         public Looper Looper { get; }
 
         public bool Post(Action action) => PostDelayed(action, 0);
-        public bool Post(IRunnable r) => PostDelayed(r, 0);
+        public bool Post(Java.Lang.IRunnable r) => PostDelayed(r, 0);
         public bool PostDelayed(Action action, long delayMillis) { Looper.Enqueue(this, action, action, null, delayMillis); return true; }
-        public bool PostDelayed(IRunnable r, long delayMillis) { Looper.Enqueue(this, r.Run, r, null, delayMillis); return true; }
+        public bool PostDelayed(Java.Lang.IRunnable r, long delayMillis) { Looper.Enqueue(this, r.Run, r, null, delayMillis); return true; }
         public bool PostAtTime(Action action, long uptimeMillis) => PostDelayed(action, uptimeMillis - Looper.UptimeMillis);
         public void RemoveCallbacks(Action action) => Looper.Remove(this, e => Equals(e.Key, action));
-        public void RemoveCallbacks(IRunnable r) => Looper.Remove(this, e => Equals(e.Key, r));
+        public void RemoveCallbacks(Java.Lang.IRunnable r) => Looper.Remove(this, e => Equals(e.Key, r));
         public void RemoveCallbacksAndMessages(Java.Lang.Object token) => Looper.Remove(this, e => token == null || Equals(e.Token, token));
-        public bool HasCallbacks(IRunnable r) => Looper.Has(this, r);
+        public bool HasCallbacks(Java.Lang.IRunnable r) => Looper.Has(this, r);
 
         public virtual void HandleMessage(Message msg) => callback?.Invoke(msg);
         public virtual void DispatchMessage(Message msg) => HandleMessage(msg);

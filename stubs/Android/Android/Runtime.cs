@@ -66,3 +66,32 @@ namespace Android.Runtime
         public static IntPtr GetObjectField(IntPtr jobject, IntPtr jfieldID) { lock (values) return values.TryGetValue((jobject, jfieldID), out var v) && v is IntPtr p ? p : IntPtr.Zero; }
     }
 }
+
+namespace Android.Runtime
+{
+    using System.Collections;
+    using System.Collections.Generic;
+
+    /// <summary>A java.util.List seen from .NET.</summary>
+    public class JavaList : Java.Lang.Object, IList
+    {
+        readonly ArrayList items;
+        public JavaList() { items = new ArrayList(); }
+        public JavaList(IEnumerable items) { this.items = new ArrayList(); foreach (var i in items) this.items.Add(i); }
+        public object this[int index] { get => items[index]; set => items[index] = value; }
+        public bool IsFixedSize => false;
+        public bool IsReadOnly => false;
+        public int Count => items.Count;
+        public bool IsSynchronized => false;
+        public object SyncRoot => this;
+        public int Add(object value) => items.Add(value);
+        public void Clear() => items.Clear();
+        public bool Contains(object value) => items.Contains(value);
+        public void CopyTo(Array array, int index) => items.CopyTo(array, index);
+        public IEnumerator GetEnumerator() => items.GetEnumerator();
+        public int IndexOf(object value) => items.IndexOf(value);
+        public void Insert(int index, object value) => items.Insert(index, value);
+        public void Remove(object value) => items.Remove(value);
+        public void RemoveAt(int index) => items.RemoveAt(index);
+    }
+}

@@ -172,6 +172,12 @@ namespace Android.Views.Animations
     public class DecelerateInterpolator : Java.Lang.Object, IInterpolator { public DecelerateInterpolator() { } public DecelerateInterpolator(float factor) { } public float GetInterpolation(float input) => 1 - (1 - input) * (1 - input); }
     public class AccelerateDecelerateInterpolator : Java.Lang.Object, IInterpolator { public float GetInterpolation(float input) => (float)(Math.Cos((input + 1) * Math.PI) / 2 + 0.5); }
     public class OvershootInterpolator : Java.Lang.Object, IInterpolator { public OvershootInterpolator() { } public OvershootInterpolator(float tension) { } public float GetInterpolation(float input) => input; }
+    public class CycleInterpolator : Java.Lang.Object, IInterpolator
+    {
+        readonly float cycles;
+        public CycleInterpolator(float cycles) { this.cycles = cycles; }
+        public float GetInterpolation(float input) => (float)Math.Sin(2 * cycles * Math.PI * input);
+    }
     public class BounceInterpolator : Java.Lang.Object, IInterpolator { public float GetInterpolation(float input) => input; }
 
     public static class AnimationUtils

@@ -194,7 +194,6 @@ namespace Android.Widget
         public void SetCompoundDrawablesWithIntrinsicBounds(Drawable left, Drawable top, Drawable right, Drawable bottom) { }
         public void SetCompoundDrawables(Drawable left, Drawable top, Drawable right, Drawable bottom) { }
         public int CompoundDrawablePadding { get; set; }
-        public TextAlignment TextAlignment { get; set; }
         public IEditorActionHandler EditorAction { get; set; }
         public event EventHandler<EditorActionEventArgs> EditorActionEvent;
         public bool OnEditorAction(Android.Views.InputMethods.ImeAction action) { var a = new EditorActionEventArgs(false, action, null); EditorActionEvent?.Invoke(this, a); return a.Handled; }
@@ -211,7 +210,6 @@ namespace Android.Widget
         public interface IEditorActionHandler { }
     }
 
-    public enum TextAlignment { Inherit = 0, Gravity = 1, TextStart = 2, TextEnd = 3, Center = 4, ViewStart = 5, ViewEnd = 6 }
 
     public class Button : TextView
     {

@@ -218,6 +218,40 @@ namespace Java.Lang
         public RuntimeException(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
     }
 
+    public class NumberFormatException : IllegalArgumentException
+    {
+        public NumberFormatException() { }
+        public NumberFormatException(string message) : base(message) { }
+    }
+
+    public class SecurityException : RuntimeException
+    {
+        public SecurityException() { }
+        public SecurityException(string message) : base(message) { }
+    }
+
+    /// <summary>A thread that runs the runnable (or action) when started.</summary>
+    public class Thread : Object, IRunnable
+    {
+        readonly System.Action action;
+        System.Threading.Thread thread;
+        public Thread() { }
+        public Thread(IRunnable runnable) { action = runnable.Run; }
+        public Thread(System.Action runnable) { action = runnable; }
+        public string Name { get; set; }
+        public bool IsAlive => thread?.IsAlive == true;
+        public virtual void Run() => action?.Invoke();
+        public void Start()
+        {
+            thread = new System.Threading.Thread(Run) { IsBackground = true, Name = Name };
+            thread.Start();
+        }
+        public void Join() => thread?.Join();
+        public void Interrupt() => thread?.Interrupt();
+        public static Thread CurrentThread() => new Thread();
+        public static void Sleep(long millis) => System.Threading.Thread.Sleep((int)millis);
+    }
+
     public class IllegalStateException : RuntimeException
     {
         public IllegalStateException() { }
