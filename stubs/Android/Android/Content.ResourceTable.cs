@@ -158,6 +158,19 @@ namespace Android.Content.Res
             return text;
         }
 
+        /// <summary>The package named by the app's embedded AndroidManifest.xml (null if none is embedded).</summary>
+        internal static string ManifestPackage
+        {
+            get
+            {
+                Refresh();
+                Assembly assembly;
+                lock (gate) if (!files.TryGetValue("Resources/AndroidManifest.xml", out assembly)) return null;
+                try { using var stream = assembly.GetManifestResourceStream("Resources/AndroidManifest.xml"); return (string)XDocument.Load(stream).Root?.Attribute("package"); }
+                catch { return null; }
+            }
+        }
+
         internal static Stream Open(int id, out string name)
         {
             var e = Find(id);

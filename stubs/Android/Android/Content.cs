@@ -41,7 +41,9 @@ namespace Android.Content
         protected Context(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public virtual Context ApplicationContext => Application.Current;
-        public virtual string PackageName => "com.gandalf.droid";
+        static string packageName;
+        /// <summary>The package of the app's AndroidManifest.xml (the entry assembly's name if no manifest is embedded).</summary>
+        public virtual string PackageName => (packageName ??= Res.ResourceTable.ManifestPackage) ?? System.Reflection.Assembly.GetEntryAssembly()?.GetName().Name?.ToLowerInvariant() ?? "app";
         public virtual Resources Resources => Resources.Instance;
         public virtual Resources.Theme Theme => Resources.NewTheme();
         public virtual ContentResolver ContentResolver => ContentResolver.Instance;
