@@ -96,6 +96,10 @@ namespace Android.App
             foreach (var c in list) call(c);
         }
 
+        /// <summary>Host: starts the assembly's <c>[Application]</c> class (a plain Application if it has none), as <see cref="Start(Type)"/>.</summary>
+        public static Application Start(System.Reflection.Assembly assembly) =>
+            Start(System.Linq.Enumerable.FirstOrDefault(assembly.GetTypes(), t => typeof(Application).IsAssignableFrom(t) && !t.IsAbstract && System.Reflection.CustomAttributeExtensions.GetCustomAttribute<ApplicationAttribute>(t) != null) ?? typeof(Application));
+
         /// <summary>Host: creates the application class (through its (IntPtr, JniHandleOwnership) or parameterless constructor), makes it the application context and calls OnCreate.</summary>
         public static Application Start(Type applicationType)
         {
