@@ -28,7 +28,8 @@ namespace Android.Content.PM
         public Android.OS.Bundle MetaData { get; set; } = new Android.OS.Bundle();
         public int TargetSdkVersion { get; set; } = 35;
         public string Label { get; set; } = "Gandalf";
-        public Java.Lang.ICharSequence LoadLabel(PackageManager pm) => new Java.Lang.String(Label);
+        public string LoadLabel(PackageManager pm) => Label;
+        public Java.Lang.ICharSequence LoadLabelFormatted(PackageManager pm) => new Java.Lang.String(Label);
     }
 
     public class PackageManager : Java.Lang.Object
