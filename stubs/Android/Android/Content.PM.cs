@@ -27,7 +27,7 @@ namespace Android.Content.PM
         public string DataDir { get; set; }
         public Android.OS.Bundle MetaData { get; set; } = new Android.OS.Bundle();
         public int TargetSdkVersion { get; set; } = 35;
-        public string Label { get; set; } = "Gandalf";
+        public string Label { get; set; } = Android.Content.Res.ResourceTable.ManifestLabel ?? "";
         public string LoadLabel(PackageManager pm) => Label;
         public Java.Lang.ICharSequence LoadLabelFormatted(PackageManager pm) => new Java.Lang.String(Label);
     }

@@ -158,18 +158,20 @@ namespace Android.Content.Res
             return text;
         }
 
-        /// <summary>The package named by the app's embedded AndroidManifest.xml (null if none is embedded).</summary>
-        internal static string ManifestPackage
+        /// <summary>The app's embedded AndroidManifest.xml (null if none is embedded).</summary>
+        internal static XDocument Manifest
         {
             get
             {
                 Refresh();
                 Assembly assembly;
                 lock (gate) if (!files.TryGetValue("Resources/AndroidManifest.xml", out assembly)) return null;
-                try { using var stream = assembly.GetManifestResourceStream("Resources/AndroidManifest.xml"); return (string)XDocument.Load(stream).Root?.Attribute("package"); }
+                try { using var stream = assembly.GetManifestResourceStream("Resources/AndroidManifest.xml"); return XDocument.Load(stream); }
                 catch { return null; }
             }
         }
+        internal static string ManifestPackage => (string)Manifest?.Root?.Attribute("package");
+        internal static string ManifestLabel => Resolve((string)Manifest?.Root?.Element("application")?.Attribute(XName.Get("label", "http://schemas.android.com/apk/res/android")));
 
         internal static Stream Open(int id, out string name)
         {
