@@ -42,7 +42,9 @@ namespace AndroidX.Fragment.App
         public static Fragment Instantiate(Context context, string fname, Bundle args)
         {
             var type = FindType(fname) ?? throw new InstantiationException("Unable to instantiate fragment " + fname + ": class not found");
-            var fragment = (Fragment)Activator.CreateInstance(type);
+            var fragment = type.GetConstructor(Type.EmptyTypes) != null
+                ? (Fragment)Activator.CreateInstance(type)
+                : (Fragment)Activator.CreateInstance(type, IntPtr.Zero, JniHandleOwnership.DoNotTransfer);
             if (args != null)
             {
                 fragment.Arguments = args;
