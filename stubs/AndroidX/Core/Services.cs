@@ -13,12 +13,13 @@ using Android.Views;
 
 namespace AndroidX.Core.App
 {
-    /// <summary>A service whose work items are handed to OnHandleWork one at a time, off the main thread.</summary>
+    /// <summary>A service started for each work item; OnHandleWork runs the items one at a time off the main thread, and the service stops when none is left.</summary>
     [Register("androidx/core/app/JobIntentService")]
     public abstract class JobIntentService : Service
     {
-        static readonly Dictionary<Type, JobIntentService> services = new Dictionary<Type, JobIntentService>();
-        static readonly object gate = new object();
+        readonly object gate = new object();
+        System.Threading.Tasks.Task last = System.Threading.Tasks.Task.CompletedTask;
+        int pending;
 
         protected JobIntentService() { }
         protected JobIntentService(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
@@ -28,41 +29,53 @@ namespace AndroidX.Core.App
         protected abstract void OnHandleWork(Intent intent);
 
         public virtual bool OnStopCurrentWork() => true;
-        public bool IsStopped { get; private set; }
 
-        public static void EnqueueWork(Context context, Java.Lang.Class cls, int jobId, Intent work) => EnqueueWork(context, cls.Type, work);
+        public static void EnqueueWork(Context context, Java.Lang.Class cls, int jobId, Intent work) => EnqueueWork(context, cls.Type, jobId, work);
 
-        public static void EnqueueWork(Context context, Type serviceType, int jobId, Intent work) => EnqueueWork(context, serviceType, work);
-
-        static void EnqueueWork(Context context, Type serviceType, Intent work)
+        public static void EnqueueWork(Context context, Type cls, int jobId, Intent work)
         {
             if (work == null)
             {
                 throw new Java.Lang.IllegalArgumentException("work must not be null");
             }
-            JobIntentService service;
-            lock (gate)
-            {
-                if (!services.TryGetValue(serviceType, out service))
-                {
-                    service = (JobIntentService)Activator.CreateInstance(serviceType);
-                    service.AttachBaseContext(context.ApplicationContext ?? context);
-                    service.OnCreate();
-                    services[serviceType] = service;
-                }
-            }
-            service.Run(work);
+            context.StartService(new Intent(work).SetClass(context, cls));
         }
 
-        readonly object workGate = new object();
-        System.Threading.Tasks.Task last = System.Threading.Tasks.Task.CompletedTask;
-
-        void Run(Intent work)
+        public override StartCommandResult OnStartCommand(Intent intent, StartCommandFlags flags, int startId)
         {
-            lock (workGate)
+            lock (gate)
             {
-                last = last.ContinueWith(_ => OnHandleWork(work), System.Threading.Tasks.TaskScheduler.Default);
+                pending++;
+                last = last.ContinueWith(_ =>
+                {
+                    try
+                    {
+                        OnHandleWork(intent);
+                    }
+                    finally
+                    {
+                        bool done;
+                        lock (gate)
+                        {
+                            done = --pending == 0;
+                        }
+                        if (done)
+                        {
+                            new Handler(Looper.MainLooper).Post(() =>
+                            {
+                                lock (gate)
+                                {
+                                    if (pending == 0)
+                                    {
+                                        StopSelf();
+                                    }
+                                }
+                            });
+                        }
+                    }
+                }, System.Threading.Tasks.TaskScheduler.Default);
             }
+            return StartCommandResult.NotSticky;
         }
     }
 }
