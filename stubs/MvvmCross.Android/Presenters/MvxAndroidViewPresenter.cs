@@ -8,6 +8,7 @@ using Android.App;
 using Android.Content;
 using AndroidX.AppCompat.App;
 using AndroidX.Fragment.App;
+using DialogFragment = AndroidX.Fragment.App.DialogFragment;
 using Fragment = AndroidX.Fragment.App.Fragment;
 using FragmentManager = AndroidX.Fragment.App.FragmentManager;
 using FragmentTransaction = AndroidX.Fragment.App.FragmentTransaction;
@@ -211,9 +212,7 @@ namespace MvvmCross.Platforms.Android.Presenters
             {
                 lock (_pendingFragments)
                     _pendingFragments.Add((hostType, viewType, attribute, request));
-                if (hostType != null && !LiveActivities().Any(a => IsHost(a, hostType) && !a.IsFinishing))
-                    return Show(new MvxViewModelRequest(hostType));
-                return Task.FromResult(true);
+                return hostType != null ? Show(new MvxViewModelRequest(hostType)) : Task.FromResult(true);
             }
             PerformShowFragment(activity, viewType, attribute, request);
             return Task.FromResult(true);

@@ -1,4 +1,3 @@
-using Gandalf.Persistence;
 using Persistence;
 
 namespace Gandalf.Features.WhatsNew.Data.Implementations
