@@ -211,7 +211,7 @@ namespace Google.Android.Material.Snackbar
             return this;
         }
 
-        public new Snackbar SetDuration(int duration)
+        public Snackbar SetDuration(int duration)
         {
             Duration = duration;
             return this;

@@ -226,7 +226,7 @@ namespace AndroidX.RecyclerView.Widget
             });
         }
 
-        public new void ScrollBy(int x, int y)
+        public virtual void ScrollBy(int x, int y)
         {
             if (x != 0 || y != 0)
             {
