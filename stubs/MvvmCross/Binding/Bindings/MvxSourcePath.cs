@@ -80,9 +80,18 @@ namespace MvvmCross.Binding.Bindings.SourceSteps
                 return false;
             var name = StepName(step);
             var property = FindProperty(current.GetType(), name);
-            if (property == null)
-                return false;
-            next = property.GetValue(current);
+            if (property != null)
+            {
+                next = property.GetValue(current);
+            }
+            else
+            {
+                // A public field is read as it is; it raises no change of its own.
+                var field = current.GetType().GetField(name, BindingFlags.Public | BindingFlags.Instance);
+                if (field == null)
+                    return false;
+                next = field.GetValue(current);
+            }
             var bracket = step.IndexOf('[');
             if (bracket >= 0 && next != null)
             {
