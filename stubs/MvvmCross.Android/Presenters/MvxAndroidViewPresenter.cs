@@ -68,7 +68,9 @@ namespace MvvmCross.Platforms.Android.Presenters
     /// ViewModelType), then presents it by its attribute: a dialog fragment is shown over the
     /// current activity; a fragment goes into FragmentContentId of its host activity (the host is
     /// started first when it is not on top, and the fragment follows once the host is created);
-    /// anything else is an activity started with an intent that carries the view model.
+    /// anything else is an activity started with an intent that carries the view model. A
+    /// fragment's tag (and back stack name) is its attribute's Tag, else the full name of the
+    /// view model type it shows.
     /// </summary>
     public class MvxAndroidViewPresenter : IMvxAndroidViewPresenter
     {
@@ -227,7 +229,7 @@ namespace MvvmCross.Platforms.Android.Presenters
             if (dialog is IMvxFragmentView view)
                 view.ViewModel = GetViewModel(request);
             dialog.Cancelable = attribute.Cancelable;
-            dialog.Show(activity.SupportFragmentManager, attribute.Tag ?? viewType.FullName);
+            dialog.Show(activity.SupportFragmentManager, attribute.Tag ?? request.ViewModelType?.FullName ?? viewType.FullName);
             return Task.FromResult(true);
         }
 
@@ -240,7 +242,7 @@ namespace MvvmCross.Platforms.Android.Presenters
                 if (host != null)
                     manager = host.ChildFragmentManager;
             }
-            var tag = attribute.Tag ?? viewType.FullName;
+            var tag = attribute.Tag ?? request.ViewModelType?.FullName ?? viewType.FullName;
 
             if (!string.IsNullOrEmpty(attribute.PopBackStackImmediateName))
                 manager.PopBackStackImmediate(attribute.PopBackStackImmediateName, attribute.PopBackStackImmediateFlag == MvxPopBackStack.Inclusive ? FragmentManager.PopBackStackInclusive : 0);
