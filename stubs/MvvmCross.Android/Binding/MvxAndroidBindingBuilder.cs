@@ -144,7 +144,7 @@ namespace MvvmCross.Platforms.Android.Binding.Builders
 {
     public static class MvxAndroidDefaultTargetBindings
     {
-        /// <summary>Click and LongClick with commands, Visible, Hidden, DataContext of binding-context owners, two-way Text, Checked and a spinner's SelectedItem.</summary>
+        /// <summary>Click and LongClick with commands, Visible, Hidden, BackgroundColor, TextColor, DataContext of binding-context owners, two-way Text, Checked and a spinner's SelectedItem.</summary>
         public static void Register(IMvxTargetBindingFactoryRegistry registry)
         {
             registry.RegisterCustomBindingFactory<View>(MvxAndroidPropertyBinding.Click, view => new MvxViewClickBinding(view, "Click"));
@@ -155,6 +155,8 @@ namespace MvvmCross.Platforms.Android.Binding.Builders
             registry.RegisterCustomBindingFactory<TextView>(MvxAndroidPropertyBinding.Text, view => new MvxReflectionTwoWayTargetBinding(view, "Text", "TextChanged"));
             registry.RegisterCustomBindingFactory<View>("Checked", view => new MvxReflectionTwoWayTargetBinding(view, "Checked", "CheckedChange"));
             registry.RegisterCustomBindingFactory<Views.MvxSpinner>("SelectedItem", view => new MvxReflectionTwoWayTargetBinding(view, "SelectedItem", "SelectedItemChanged"));
+            registry.RegisterCustomBindingFactory<View>("BackgroundColor", view => new MvxViewBackgroundColorBinding(view));
+            registry.RegisterCustomBindingFactory<TextView>("TextColor", view => new MvxTextViewTextColorBinding(view));
         }
     }
 }
@@ -263,6 +265,38 @@ namespace MvvmCross.Platforms.Android.Binding.Target
         {
             var visible = (bool)value ^ _inverted;
             ((View)target).Visibility = visible ? ViewStates.Visible : ViewStates.Gone;
+        }
+    }
+
+    /// <summary>A view's background colour (an Android Color; other colour types arrive through the automatic converters).</summary>
+    public class MvxViewBackgroundColorBinding : MvxAndroidTargetBinding
+    {
+        public MvxViewBackgroundColorBinding(View view) : base(view)
+        {
+        }
+
+        public override Type TargetValueType => typeof(global::Android.Graphics.Color);
+
+        protected override void SetValueImpl(object target, object value)
+        {
+            if (value is global::Android.Graphics.Color color)
+                ((View)target).SetBackgroundColor(color);
+        }
+    }
+
+    /// <summary>A text view's text colour (an Android Color).</summary>
+    public class MvxTextViewTextColorBinding : MvxAndroidTargetBinding
+    {
+        public MvxTextViewTextColorBinding(TextView view) : base(view)
+        {
+        }
+
+        public override Type TargetValueType => typeof(global::Android.Graphics.Color);
+
+        protected override void SetValueImpl(object target, object value)
+        {
+            if (value is global::Android.Graphics.Color color)
+                ((TextView)target).SetTextColor(color);
         }
     }
 
