@@ -30,6 +30,7 @@ namespace Android.Content
         public const string PowerService = "power";
         public const string AlarmService = "alarm";
         public const string ClipboardService = "clipboard";
+        public const string KeyguardService = "keyguard";
 
         /// <summary>The folder of this run that holds the app's files, cache and preferences. The host may set it before the app starts.</summary>
         public static string DataDirectory { get; set; } = Path.Combine(Path.GetTempPath(), "android-run-" + Environment.ProcessId);
@@ -40,7 +41,9 @@ namespace Android.Content
         protected Context(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public virtual Context ApplicationContext => Application.Current;
-        public virtual string PackageName => "com.gandalf.droid";
+        static string packageName;
+        /// <summary>The package of the app's AndroidManifest.xml (the entry assembly's name if no manifest is embedded).</summary>
+        public virtual string PackageName => (packageName ??= Res.ResourceTable.ManifestPackage) ?? System.Reflection.Assembly.GetEntryAssembly()?.GetName().Name?.ToLowerInvariant() ?? "app";
         public virtual Resources Resources => Resources.Instance;
         public virtual Resources.Theme Theme => Resources.NewTheme();
         public virtual ContentResolver ContentResolver => ContentResolver.Instance;
@@ -320,6 +323,12 @@ namespace Android.Content
         public string Label { get; }
         public string Text { get; }
         public static ClipData NewPlainText(string label, string text) => new ClipData(label, text);
+    }
+
+    public class ActivityNotFoundException : Java.Lang.RuntimeException
+    {
+        public ActivityNotFoundException() { }
+        public ActivityNotFoundException(string message) : base(message) { }
     }
 
     public class ContentResolver : Java.Lang.Object

@@ -175,6 +175,10 @@ namespace Android.Widget
         public int TextCursorDrawable { get; private set; }
         public void SetTextCursorDrawable(int drawable) => TextCursorDrawable = drawable;
         public void SetMaxLines(int maxLines) => MaxLines = maxLines;
+        public int MinLines { get; private set; }
+        public void SetMinLines(int minLines) => MinLines = minLines;
+        public void SetCompoundDrawablesRelativeWithIntrinsicBounds(int start, int top, int end, int bottom) { }
+        public void SetCompoundDrawablesRelativeWithIntrinsicBounds(Drawable start, Drawable top, Drawable end, Drawable bottom) { }
         public void SetLines(int lines) => MaxLines = lines;
         public void SetSingleLine(bool singleLine) => MaxLines = singleLine ? 1 : int.MaxValue;
         public void SetSingleLine() => SetSingleLine(true);
@@ -190,7 +194,6 @@ namespace Android.Widget
         public void SetCompoundDrawablesWithIntrinsicBounds(Drawable left, Drawable top, Drawable right, Drawable bottom) { }
         public void SetCompoundDrawables(Drawable left, Drawable top, Drawable right, Drawable bottom) { }
         public int CompoundDrawablePadding { get; set; }
-        public TextAlignment TextAlignment { get; set; }
         public IEditorActionHandler EditorAction { get; set; }
         public event EventHandler<EditorActionEventArgs> EditorActionEvent;
         public bool OnEditorAction(Android.Views.InputMethods.ImeAction action) { var a = new EditorActionEventArgs(false, action, null); EditorActionEvent?.Invoke(this, a); return a.Handled; }
@@ -207,7 +210,6 @@ namespace Android.Widget
         public interface IEditorActionHandler { }
     }
 
-    public enum TextAlignment { Inherit = 0, Gravity = 1, TextStart = 2, TextEnd = 3, Center = 4, ViewStart = 5, ViewEnd = 6 }
 
     public class Button : TextView
     {
@@ -283,7 +285,7 @@ namespace Android.Graphics.Drawables
     {
         public BitmapDrawable(Android.Content.Res.Resources res, Bitmap bitmap) { Bitmap = bitmap; }
         public BitmapDrawable(Bitmap bitmap) { Bitmap = bitmap; }
-        public Bitmap Bitmap { get; }
+        public Bitmap Bitmap { get; set; }
         public override int IntrinsicWidth => Bitmap?.Width ?? -1;
         public override int IntrinsicHeight => Bitmap?.Height ?? -1;
     }

@@ -218,6 +218,40 @@ namespace Java.Lang
         public RuntimeException(IntPtr handle, JniHandleOwnership transfer) : base(handle, transfer) { }
     }
 
+    public class NumberFormatException : IllegalArgumentException
+    {
+        public NumberFormatException() { }
+        public NumberFormatException(string message) : base(message) { }
+    }
+
+    public class SecurityException : RuntimeException
+    {
+        public SecurityException() { }
+        public SecurityException(string message) : base(message) { }
+    }
+
+    /// <summary>A thread that runs the runnable (or action) when started.</summary>
+    public class Thread : Object, IRunnable
+    {
+        readonly System.Action action;
+        System.Threading.Thread thread;
+        public Thread() { }
+        public Thread(IRunnable runnable) { action = runnable.Run; }
+        public Thread(System.Action runnable) { action = runnable; }
+        public string Name { get; set; }
+        public bool IsAlive => thread?.IsAlive == true;
+        public virtual void Run() => action?.Invoke();
+        public void Start()
+        {
+            thread = new System.Threading.Thread(Run) { IsBackground = true, Name = Name };
+            thread.Start();
+        }
+        public void Join() => thread?.Join();
+        public void Interrupt() => thread?.Interrupt();
+        public static Thread CurrentThread() => new Thread();
+        public static void Sleep(long millis) => System.Threading.Thread.Sleep((int)millis);
+    }
+
     public class IllegalStateException : RuntimeException
     {
         public IllegalStateException() { }
@@ -289,7 +323,7 @@ namespace Java.Lang.Reflect
             for (var t = type; t != null; t = t.BaseType)
             {
                 var m = t.GetMembers(All).FirstOrDefault(x => (x is System.Reflection.FieldInfo || x is System.Reflection.PropertyInfo) &&
-                    (string.Equals(x.Name, name, System.StringComparison.OrdinalIgnoreCase) || string.Equals(x.Name, bare, System.StringComparison.OrdinalIgnoreCase) || string.Equals(x.Name.TrimStart('_'), bare, System.StringComparison.OrdinalIgnoreCase)));
+                    (string.Equals(x.Name, name, System.StringComparison.OrdinalIgnoreCase) || string.Equals(x.Name, bare, System.StringComparison.OrdinalIgnoreCase) || string.Equals(x.Name.TrimStart('_'), bare, System.StringComparison.OrdinalIgnoreCase) || string.Equals(x.Name, name.Replace("_", ""), System.StringComparison.OrdinalIgnoreCase)));
                 if (m != null) return new Field(m);
             }
             throw new NoSuchFieldException(name);
@@ -297,6 +331,7 @@ namespace Java.Lang.Reflect
 
         public string Name => member.Name;
         public bool Accessible { get; set; }
+        public int GetInt(Java.Lang.Object obj) => System.Convert.ToInt32(member is System.Reflection.FieldInfo f ? f.GetValue(obj) : ((System.Reflection.PropertyInfo)member).GetValue(obj));
         public Java.Lang.Object Get(Java.Lang.Object obj) => (member is System.Reflection.FieldInfo f ? f.GetValue(obj) : ((System.Reflection.PropertyInfo)member).GetValue(obj)) as Java.Lang.Object;
         public void Set(Java.Lang.Object obj, Java.Lang.Object value)
         {
