@@ -1,9 +1,0 @@
-namespace CyveZo.App.Diagnostics.Firebase.Droid
-{
-    /// <summary>
-    /// Android diagnostics over Firebase.
-    /// </summary>
-    internal static class NamespaceDoc
-    {
-    }
-}

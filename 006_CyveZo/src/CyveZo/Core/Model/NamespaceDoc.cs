@@ -1,9 +1,0 @@
-namespace CyveZo.Core.Model
-{
-    /// <summary>
-    /// Models of the maker's core library.
-    /// </summary>
-    internal static class NamespaceDoc
-    {
-    }
-}

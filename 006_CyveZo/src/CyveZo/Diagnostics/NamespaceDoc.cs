@@ -1,9 +1,0 @@
-namespace CyveZo.Diagnostics
-{
-    /// <summary>
-    /// Diagnostics of the maker's libraries.
-    /// </summary>
-    internal static class NamespaceDoc
-    {
-    }
-}

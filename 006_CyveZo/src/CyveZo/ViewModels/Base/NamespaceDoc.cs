@@ -1,9 +1,0 @@
-namespace CyveZo.ViewModels.Base
-{
-    /// <summary>
-    /// Base view models of the maker's libraries.
-    /// </summary>
-    internal static class NamespaceDoc
-    {
-    }
-}

@@ -1,9 +1,0 @@
-namespace CyveZo.ViewModels.Settings
-{
-    /// <summary>
-    /// Settings view models of the maker's libraries.
-    /// </summary>
-    internal static class NamespaceDoc
-    {
-    }
-}

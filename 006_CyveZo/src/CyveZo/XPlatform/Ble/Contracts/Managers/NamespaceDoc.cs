@@ -1,9 +1,0 @@
-namespace CyveZo.XPlatform.Ble.Contracts.Managers
-{
-    /// <summary>
-    /// Managers of the Bluetooth contracts.
-    /// </summary>
-    internal static class NamespaceDoc
-    {
-    }
-}

@@ -1,9 +1,0 @@
-namespace CyveZo.XPlatform.Ble.Contracts.Models
-{
-    /// <summary>
-    /// Models of the Bluetooth contracts.
-    /// </summary>
-    internal static class NamespaceDoc
-    {
-    }
-}

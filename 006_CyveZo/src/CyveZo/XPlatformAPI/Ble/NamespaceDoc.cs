@@ -1,9 +1,0 @@
-namespace CyveZo.XPlatformAPI.Ble
-{
-    /// <summary>
-    /// Bluetooth of the cross-platform API.
-    /// </summary>
-    internal static class NamespaceDoc
-    {
-    }
-}

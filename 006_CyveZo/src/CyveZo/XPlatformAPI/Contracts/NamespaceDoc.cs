@@ -1,9 +1,0 @@
-namespace CyveZo.XPlatformAPI.Contracts
-{
-    /// <summary>
-    /// Contracts of the cross-platform API.
-    /// </summary>
-    internal static class NamespaceDoc
-    {
-    }
-}

@@ -1,9 +1,0 @@
-namespace CyveZoLink.ViewModels.SmartAdjust
-{
-    /// <summary>
-    /// View models of the smart adjustment feature.
-    /// </summary>
-    internal static class NamespaceDoc
-    {
-    }
-}

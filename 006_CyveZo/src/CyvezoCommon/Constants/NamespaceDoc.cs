@@ -1,9 +1,0 @@
-namespace CyvezoCommon.Constants
-{
-    /// <summary>
-    /// Constants shared by the maker's apps.
-    /// </summary>
-    internal static class NamespaceDoc
-    {
-    }
-}

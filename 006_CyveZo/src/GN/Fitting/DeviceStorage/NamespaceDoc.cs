@@ -1,9 +1,0 @@
-namespace GN.Fitting.DeviceStorage
-{
-    /// <summary>
-    /// The data the fitting stores in the instruments.
-    /// </summary>
-    internal static class NamespaceDoc
-    {
-    }
-}

@@ -1,9 +1,0 @@
-namespace NGResources
-{
-    /// <summary>
-    /// Resources of the maker's app framework.
-    /// </summary>
-    internal static class NamespaceDoc
-    {
-    }
-}

@@ -1,9 +1,0 @@
-namespace NovaSparkle.Managers.TelecarePairing
-{
-    /// <summary>
-    /// Pairing for the remote services.
-    /// </summary>
-    internal static class NamespaceDoc
-    {
-    }
-}

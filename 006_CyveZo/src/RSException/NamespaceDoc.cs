@@ -1,9 +1,0 @@
-namespace RSException
-{
-    /// <summary>
-    /// Exceptions of the remote services.
-    /// </summary>
-    internal static class NamespaceDoc
-    {
-    }
-}

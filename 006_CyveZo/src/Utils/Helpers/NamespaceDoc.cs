@@ -1,9 +1,0 @@
-namespace Utils.Helpers
-{
-    /// <summary>
-    /// Utility helpers.
-    /// </summary>
-    internal static class NamespaceDoc
-    {
-    }
-}
