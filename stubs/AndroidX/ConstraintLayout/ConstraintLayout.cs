@@ -17,14 +17,6 @@ namespace AndroidX.ConstraintLayout.Widget
         public ConstraintLayout(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
         protected ConstraintLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
-        public int OptimizationLevel { get; set; }
-        public int MaxWidth { get; set; }
-        public int MaxHeight { get; set; }
-        public int MinWidth { get; set; }
-        public int MinHeight { get; set; }
-
-        public void SetConstraintSet(ConstraintSet set) => set?.ApplyTo(this);
-
         protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() => new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);
         public override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs) => new LayoutParams(Context, attrs);
         protected override ViewGroup.LayoutParams GenerateLayoutParams(ViewGroup.LayoutParams p) => new LayoutParams(p);
@@ -122,38 +114,19 @@ namespace AndroidX.ConstraintLayout.Widget
             public int StartToEnd { get; set; } = Unset;
             public int EndToStart { get; set; } = Unset;
             public int EndToEnd { get; set; } = Unset;
-            public int CircleConstraint { get; set; } = Unset;
-            public int CircleRadius { get; set; }
-            public float CircleAngle { get; set; }
             public float HorizontalBias { get; set; } = 0.5f;
             public float VerticalBias { get; set; } = 0.5f;
             public string DimensionRatio { get; set; }
-            public float HorizontalWeight { get; set; } = Unset;
             public float VerticalWeight { get; set; } = Unset;
-            public int HorizontalChainStyle { get; set; } = ChainSpread;
             public int VerticalChainStyle { get; set; } = ChainSpread;
             public int MatchConstraintDefaultWidth { get; set; } = MatchConstraintSpread;
             public int MatchConstraintDefaultHeight { get; set; } = MatchConstraintSpread;
             public float MatchConstraintPercentWidth { get; set; } = 1f;
             public float MatchConstraintPercentHeight { get; set; } = 1f;
-            public int MatchConstraintMinWidth { get; set; }
-            public int MatchConstraintMinHeight { get; set; }
-            public int MatchConstraintMaxWidth { get; set; }
-            public int MatchConstraintMaxHeight { get; set; }
-            public bool ConstrainedWidth { get; set; }
-            public bool ConstrainedHeight { get; set; }
             public int GuideBegin { get; set; } = Unset;
             public int GuideEnd { get; set; } = Unset;
             public float GuidePercent { get; set; } = Unset;
             public int Orientation { get; set; } = Unset;
-            public int GoneLeftMargin { get; set; } = int.MinValue;
-            public int GoneTopMargin { get; set; } = int.MinValue;
-            public int GoneRightMargin { get; set; } = int.MinValue;
-            public int GoneBottomMargin { get; set; } = int.MinValue;
-            public int GoneStartMargin { get; set; } = int.MinValue;
-            public int GoneEndMargin { get; set; } = int.MinValue;
-
-            public void Validate() { }
 
             internal void CopyConstraintsTo(LayoutParams to)
             {
@@ -183,7 +156,6 @@ namespace AndroidX.ConstraintLayout.Widget
         public const int MatchConstraintSpread = 0;
         public const int MatchConstraintPercent = 2;
         public const int ChainSpread = 0, ChainSpreadInside = 1, ChainPacked = 2;
-        public const int Visible = 0, Invisible = 4, Gone = 8;
 
         sealed class Constraint
         {
@@ -196,8 +168,6 @@ namespace AndroidX.ConstraintLayout.Widget
 
         readonly Dictionary<int, Constraint> constraints = new Dictionary<int, Constraint>();
 
-        public int[] KnownIds => constraints.Keys.ToArray();
-
         Constraint Get(int viewId)
         {
             if (!constraints.TryGetValue(viewId, out var constraint))
@@ -205,12 +175,6 @@ namespace AndroidX.ConstraintLayout.Widget
                 constraints[viewId] = constraint = new Constraint();
             }
             return constraint;
-        }
-
-        public void Clone(Context context, int constraintLayoutId)
-        {
-            var layout = (ConstraintLayout)LayoutInflater.From(context).Inflate(constraintLayoutId, null);
-            Clone(layout);
         }
 
         /// <summary>Copies the constraints of every child of the layout.</summary>
@@ -365,14 +329,6 @@ namespace AndroidX.ConstraintLayout.Widget
 
         public void ConstrainWidth(int viewId, int width) => Get(viewId).Layout.Width = width;
         public void ConstrainHeight(int viewId, int height) => Get(viewId).Layout.Height = height;
-        public void ConstrainMinWidth(int viewId, int width) => Get(viewId).Layout.MatchConstraintMinWidth = width;
-        public void ConstrainMinHeight(int viewId, int height) => Get(viewId).Layout.MatchConstraintMinHeight = height;
-        public void ConstrainMaxWidth(int viewId, int width) => Get(viewId).Layout.MatchConstraintMaxWidth = width;
-        public void ConstrainMaxHeight(int viewId, int height) => Get(viewId).Layout.MatchConstraintMaxHeight = height;
-        public void ConstrainDefaultWidth(int viewId, int width) => Get(viewId).Layout.MatchConstraintDefaultWidth = width;
-        public void ConstrainDefaultHeight(int viewId, int height) => Get(viewId).Layout.MatchConstraintDefaultHeight = height;
-        public void ConstrainedWidth(int viewId, bool constrained) => Get(viewId).Layout.ConstrainedWidth = constrained;
-        public void ConstrainedHeight(int viewId, bool constrained) => Get(viewId).Layout.ConstrainedHeight = constrained;
 
         public void ConstrainPercentWidth(int viewId, float percent)
         {
@@ -391,34 +347,9 @@ namespace AndroidX.ConstraintLayout.Widget
         public void SetHorizontalBias(int viewId, float bias) => Get(viewId).Layout.HorizontalBias = bias;
         public void SetVerticalBias(int viewId, float bias) => Get(viewId).Layout.VerticalBias = bias;
         public void SetDimensionRatio(int viewId, string ratio) => Get(viewId).Layout.DimensionRatio = ratio;
-        public void SetHorizontalWeight(int viewId, float weight) => Get(viewId).Layout.HorizontalWeight = weight;
         public void SetVerticalWeight(int viewId, float weight) => Get(viewId).Layout.VerticalWeight = weight;
-        public void SetHorizontalChainStyle(int viewId, int chainStyle) => Get(viewId).Layout.HorizontalChainStyle = chainStyle;
         public void SetVerticalChainStyle(int viewId, int chainStyle) => Get(viewId).Layout.VerticalChainStyle = chainStyle;
         public void SetTranslationZ(int viewId, float translationZ) => Get(viewId).TranslationZ = translationZ;
-        public void SetElevation(int viewId, float elevation) => Get(viewId).Elevation = elevation;
-        public void SetAlpha(int viewId, float alpha) => Get(viewId).Alpha = alpha;
-        public void SetVisibility(int viewId, int visibility) => Get(viewId).Visibility = visibility;
-
-        public void SetMargin(int viewId, int anchor, int value)
-        {
-            var lp = Get(viewId).Layout;
-            switch (anchor)
-            {
-                case Left: lp.LeftMargin = value; break;
-                case Right: lp.RightMargin = value; break;
-                case Top: lp.TopMargin = value; break;
-                case Bottom: lp.BottomMargin = value; break;
-                case Start: lp.MarginStart = value; break;
-                case End: lp.MarginEnd = value; break;
-            }
-        }
-
-        public void Create(int guidelineId, int orientation)
-        {
-            var lp = Get(guidelineId).Layout;
-            lp.Orientation = orientation;
-        }
 
         public void SetGuidelinePercent(int guidelineId, float ratio)
         {
@@ -427,24 +358,6 @@ namespace AndroidX.ConstraintLayout.Widget
             lp.GuideBegin = Unset;
             lp.GuideEnd = Unset;
         }
-
-        public void SetGuidelineBegin(int guidelineId, int margin)
-        {
-            var lp = Get(guidelineId).Layout;
-            lp.GuideBegin = margin;
-            lp.GuideEnd = Unset;
-            lp.GuidePercent = Unset;
-        }
-
-        public void SetGuidelineEnd(int guidelineId, int margin)
-        {
-            var lp = Get(guidelineId).Layout;
-            lp.GuideEnd = margin;
-            lp.GuideBegin = Unset;
-            lp.GuidePercent = Unset;
-        }
-
-        public ConstraintLayout.LayoutParams GetParameters(int viewId) => Get(viewId).Layout;
     }
 
     /// <summary>An invisible line that other views are constrained to.</summary>
@@ -477,107 +390,15 @@ namespace AndroidX.ConstraintLayout.Widget
             lp.GuideEnd = ConstraintLayout.LayoutParams.Unset;
             LayoutParameters = lp;
         }
-
-        public void SetGuidelineBegin(int margin)
-        {
-            var lp = Params;
-            lp.GuideBegin = margin;
-            lp.GuidePercent = ConstraintLayout.LayoutParams.Unset;
-            LayoutParameters = lp;
-        }
-
-        public void SetGuidelineEnd(int margin)
-        {
-            var lp = Params;
-            lp.GuideEnd = margin;
-            lp.GuidePercent = ConstraintLayout.LayoutParams.Unset;
-            LayoutParameters = lp;
-        }
     }
 
     /// <summary>Base of the helpers that refer to other views by id.</summary>
     [Register("androidx/constraintlayout/widget/ConstraintHelper")]
     public abstract class ConstraintHelper : View
     {
-        int[] referencedIds = Array.Empty<int>();
-
         protected ConstraintHelper(Context context) : base(context) { }
         protected ConstraintHelper(Context context, IAttributeSet attrs) : base(context, attrs) { }
         protected ConstraintHelper(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-        public int[] GetReferencedIds() => referencedIds.ToArray();
-        public void SetReferencedIds(int[] ids) { referencedIds = ids?.ToArray() ?? Array.Empty<int>(); }
-        public void AddView(View view)
-        {
-            if (view != null && !referencedIds.Contains(view.Id))
-            {
-                referencedIds = referencedIds.Append(view.Id).ToArray();
-            }
-        }
-
-        public int RemoveView(View view)
-        {
-            var index = Array.IndexOf(referencedIds, view?.Id ?? View.NoId);
-            if (index >= 0)
-            {
-                referencedIds = referencedIds.Where((_, i) => i != index).ToArray();
-            }
-            return index;
-        }
-
-        protected IEnumerable<View> ReferencedViews()
-        {
-            var parent = Parent as ViewGroup;
-            return parent == null ? Enumerable.Empty<View>() : referencedIds.Select(id => parent.FindViewById(id)).Where(v => v != null);
-        }
-    }
-
-    /// <summary>Shows or hides the views it refers to together.</summary>
-    [Register("androidx/constraintlayout/widget/Group")]
-    public class Group : ConstraintHelper
-    {
-        public Group(Context context) : base(context) { }
-        public Group(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        protected Group(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-        public void UpdatePreLayout(ConstraintLayout container)
-        {
-            foreach (var view in ReferencedViews())
-            {
-                view.Visibility = Visibility;
-            }
-        }
-    }
-
-    [Register("androidx/constraintlayout/widget/Barrier")]
-    public class Barrier : ConstraintHelper
-    {
-        public const int Left = 0, Top = 2, Right = 1, Bottom = 3, Start = 5, End = 6;
-
-        public Barrier(Context context) : base(context) { }
-        public Barrier(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        protected Barrier(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-        public int Type { get; set; }
-        public int Margin { get; set; }
-        public bool AllowsGoneWidget { get; set; } = true;
-    }
-
-    /// <summary>Takes the place of the view whose id it holds.</summary>
-    [Register("androidx/constraintlayout/widget/Placeholder")]
-    public class Placeholder : View
-    {
-        public Placeholder(Context context) : base(context) { }
-        public Placeholder(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        protected Placeholder(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-        public View Content { get; private set; }
-        public int EmptyVisibility { get; set; } = (int)ViewStates.Invisible;
-
-        public void SetContentId(int id)
-        {
-            Content = id == View.NoId ? null : (Parent as ViewGroup)?.FindViewById(id);
-        }
     }
 }
 
@@ -587,33 +408,8 @@ namespace AndroidX.ConstraintLayout.Helper.Widget
     [Register("androidx/constraintlayout/helper/widget/Flow")]
     public class Flow : AndroidX.ConstraintLayout.Widget.ConstraintHelper
     {
-        public const int Horizontal = 0, Vertical = 1;
-        public const int WrapNone = 0, WrapChain = 1, WrapAligned = 2;
-        public const int ChainSpread = 0, ChainSpreadInside = 1, ChainPacked = 2;
-
         public Flow(Context context) : base(context) { }
         public Flow(Context context, IAttributeSet attrs) : base(context, attrs) { }
         protected Flow(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-        public int Orientation { get; private set; }
-        public int WrapMode { get; private set; }
-        public int HorizontalGap { get; private set; }
-        public int VerticalGap { get; private set; }
-        public int HorizontalStyle { get; private set; }
-        public int VerticalStyle { get; private set; }
-        public int MaxElementsWrap { get; private set; }
-
-        public void SetOrientation(int orientation) { Orientation = orientation; }
-        public void SetWrapMode(int mode) { WrapMode = mode; }
-        public void SetHorizontalGap(int gap) { HorizontalGap = gap; }
-        public void SetVerticalGap(int gap) { VerticalGap = gap; }
-        public void SetHorizontalStyle(int style) { HorizontalStyle = style; }
-        public void SetVerticalStyle(int style) { VerticalStyle = style; }
-        public void SetMaxElementsWrap(int max) { MaxElementsWrap = max; }
-        public void SetHorizontalBias(float bias) { }
-        public void SetVerticalBias(float bias) { }
-        public void SetHorizontalAlign(int align) { }
-        public void SetVerticalAlign(int align) { }
-        public void SetPadding(int padding) { }
     }
 }

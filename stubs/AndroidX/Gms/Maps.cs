@@ -155,16 +155,8 @@ namespace Android.Gms.Maps
         public static CameraUpdate NewLatLng(LatLng latLng) => new CameraUpdate(c => new CameraPosition(latLng, c.Zoom, c.Tilt, c.Bearing));
         public static CameraUpdate NewLatLngZoom(LatLng latLng, float zoom) => new CameraUpdate(c => new CameraPosition(latLng, zoom, c.Tilt, c.Bearing));
         public static CameraUpdate ZoomTo(float zoom) => new CameraUpdate(c => new CameraPosition(c.Target, zoom, c.Tilt, c.Bearing));
-        public static CameraUpdate ZoomIn() => new CameraUpdate(c => new CameraPosition(c.Target, c.Zoom + 1, c.Tilt, c.Bearing));
-        public static CameraUpdate ZoomOut() => new CameraUpdate(c => new CameraPosition(c.Target, c.Zoom - 1, c.Tilt, c.Bearing));
-        public static CameraUpdate NewLatLngBounds(LatLngBounds bounds, int padding) => new CameraUpdate(c => new CameraPosition(bounds.Center, c.Zoom, c.Tilt, c.Bearing));
     }
 
-    [Register("com/google/android/gms/maps/MapsInitializer")]
-    public sealed class MapsInitializer : Java.Lang.Object
-    {
-        public static int Initialize(Context context) => 0;
-    }
 }
 
 namespace Android.Gms.Maps.Model
@@ -184,23 +176,6 @@ namespace Android.Gms.Maps.Model
         public override bool Equals(object obj) => obj is LatLng other && other.Latitude == Latitude && other.Longitude == Longitude;
         public override int GetHashCode() => HashCode.Combine(Latitude, Longitude);
         public override string ToString() => "lat/lng: (" + Latitude + "," + Longitude + ")";
-    }
-
-    [Register("com/google/android/gms/maps/model/LatLngBounds")]
-    public sealed class LatLngBounds : Java.Lang.Object
-    {
-        public LatLngBounds(LatLng southwest, LatLng northeast)
-        {
-            Southwest = southwest;
-            Northeast = northeast;
-        }
-
-        public LatLng Southwest { get; }
-        public LatLng Northeast { get; }
-        public LatLng Center => new LatLng((Southwest.Latitude + Northeast.Latitude) / 2, (Southwest.Longitude + Northeast.Longitude) / 2);
-        public bool Contains(LatLng point) =>
-            point.Latitude >= Southwest.Latitude && point.Latitude <= Northeast.Latitude &&
-            point.Longitude >= Southwest.Longitude && point.Longitude <= Northeast.Longitude;
     }
 
     [Register("com/google/android/gms/maps/model/CameraPosition")]

@@ -17,21 +17,6 @@ namespace AndroidX.Lifecycle
     {
     }
 
-    public interface ILifecycleEventObserver : ILifecycleObserver
-    {
-        void OnStateChanged(ILifecycleOwner source, Lifecycle.Event e);
-    }
-
-    public interface IDefaultLifecycleObserver : ILifecycleObserver
-    {
-        void OnCreate(ILifecycleOwner owner);
-        void OnStart(ILifecycleOwner owner);
-        void OnResume(ILifecycleOwner owner);
-        void OnPause(ILifecycleOwner owner);
-        void OnStop(ILifecycleOwner owner);
-        void OnDestroy(ILifecycleOwner owner);
-    }
-
     [Register("androidx/lifecycle/Lifecycle")]
     public abstract class Lifecycle : Java.Lang.Object
     {
@@ -131,20 +116,6 @@ namespace AndroidX.Lifecycle
 
         void Notify(ILifecycleObserver observer, Event e)
         {
-            switch (observer)
-            {
-                case ILifecycleEventObserver eventObserver:
-                    eventObserver.OnStateChanged(owner, e);
-                    return;
-                case IDefaultLifecycleObserver defaultObserver:
-                    if (e == Event.OnCreateEvent) defaultObserver.OnCreate(owner);
-                    else if (e == Event.OnStartEvent) defaultObserver.OnStart(owner);
-                    else if (e == Event.OnResumeEvent) defaultObserver.OnResume(owner);
-                    else if (e == Event.OnPauseEvent) defaultObserver.OnPause(owner);
-                    else if (e == Event.OnStopEvent) defaultObserver.OnStop(owner);
-                    else if (e == Event.OnDestroyEvent) defaultObserver.OnDestroy(owner);
-                    return;
-            }
             foreach (var method in observer.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
             {
                 foreach (var attribute in method.GetCustomAttributes<Event.LifecycleEventAttribute>(true))

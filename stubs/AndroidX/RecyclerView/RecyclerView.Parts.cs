@@ -160,13 +160,6 @@ namespace AndroidX.RecyclerView.Widget
             public void Clear() { }
         }
 
-        [Register("androidx/recyclerview/widget/RecyclerView$RecycledViewPool")]
-        public class RecycledViewPool : Java.Lang.Object
-        {
-            public void SetMaxRecycledViews(int viewType, int max) { }
-            public void Clear() { }
-        }
-
         [Register("androidx/recyclerview/widget/RecyclerView$LayoutParams")]
         public class LayoutParams : ViewGroup.MarginLayoutParams
         {
@@ -451,14 +444,6 @@ namespace AndroidX.RecyclerView.Widget
         protected GridLayoutManager(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public virtual int SpanCount { get; set; }
-        public virtual SpanSizeLookup GetSpanSizeLookup() => spanSizeLookup;
-        public virtual void SetSpanSizeLookup(SpanSizeLookup lookup) { spanSizeLookup = lookup; }
-        SpanSizeLookup spanSizeLookup;
-
-        public abstract class SpanSizeLookup : Java.Lang.Object
-        {
-            public abstract int GetSpanSize(int position);
-        }
     }
 
     /// <summary>Scrolls to a target position along a straight line.</summary>
@@ -527,11 +512,6 @@ namespace AndroidX.RecyclerView.Widget
                 action.Update(-dx, -dy, time, null);
             }
         }
-    }
-
-    [Register("androidx/recyclerview/widget/DefaultItemAnimator")]
-    public class DefaultItemAnimator : RecyclerView.ItemAnimator
-    {
     }
 
     /// <summary>Draws a divider between the items.</summary>

@@ -43,7 +43,6 @@ namespace AndroidX.RecyclerView.Widget
         {
             observer = new RecyclerObserver(this);
             recycler = new Recycler(this);
-            itemAnimator = new DefaultItemAnimator();
         }
 
         public RecyclerView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
@@ -121,7 +120,6 @@ namespace AndroidX.RecyclerView.Widget
         public virtual void SetItemAnimator(ItemAnimator animator) { itemAnimator = animator; }
         public virtual void SetHasFixedSize(bool hasFixedSize) { HasFixedSize = hasFixedSize; }
         public virtual void SetItemViewCacheSize(int size) { }
-        public virtual void SetRecycledViewPool(RecycledViewPool pool) { }
         public virtual void SuppressLayout(bool suppress) { IsLayoutFrozen = suppress; }
 
         public virtual void AddItemDecoration(ItemDecoration decor) => decorations.Add(decor);

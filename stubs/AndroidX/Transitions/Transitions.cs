@@ -69,18 +69,6 @@ namespace AndroidX.Interpolator.View.Animation
         public float GetInterpolation(float input) => CubicBezier.Solve(input, 0.4f, 0f, 0.2f, 1f);
     }
 
-    [Register("androidx/interpolator/view/animation/LinearOutSlowInInterpolator")]
-    public class LinearOutSlowInInterpolator : Java.Lang.Object, IInterpolator
-    {
-        public float GetInterpolation(float input) => CubicBezier.Solve(input, 0f, 0f, 0.2f, 1f);
-    }
-
-    [Register("androidx/interpolator/view/animation/FastOutLinearInInterpolator")]
-    public class FastOutLinearInInterpolator : Java.Lang.Object, IInterpolator
-    {
-        public float GetInterpolation(float input) => CubicBezier.Solve(input, 0.4f, 0f, 1f, 1f);
-    }
-
     static class CubicBezier
     {
         /// <summary>The y of the curve from (0,0) to (1,1) with control points (x1,y1), (x2,y2), at x = input.</summary>

@@ -25,7 +25,6 @@ namespace AndroidX.ViewPager.Widget
 
         readonly List<ItemInfo> items = new List<ItemInfo>();
         readonly List<IOnPageChangeListener> pageChangeListeners = new List<IOnPageChangeListener>();
-        readonly List<IOnAdapterChangeListener> adapterChangeListeners = new List<IOnAdapterChangeListener>();
         PagerAdapter adapter;
         int currentItem;
         int offscreenPageLimit = DefaultOffscreenPages;
@@ -60,10 +59,6 @@ namespace AndroidX.ViewPager.Widget
                     adapter.Attach(this);
                     Populate();
                 }
-                foreach (var listener in adapterChangeListeners.ToList())
-                {
-                    listener.OnAdapterChanged(this, old, adapter);
-                }
             }
         }
 
@@ -93,8 +88,6 @@ namespace AndroidX.ViewPager.Widget
         public virtual void AddOnPageChangeListener(IOnPageChangeListener listener) => pageChangeListeners.Add(listener);
         public virtual void RemoveOnPageChangeListener(IOnPageChangeListener listener) => pageChangeListeners.Remove(listener);
         public virtual void ClearOnPageChangeListeners() => pageChangeListeners.Clear();
-        public virtual void AddOnAdapterChangeListener(IOnAdapterChangeListener listener) => adapterChangeListeners.Add(listener);
-        public virtual void RemoveOnAdapterChangeListener(IOnAdapterChangeListener listener) => adapterChangeListeners.Remove(listener);
 
         public virtual void SetPageTransformer(bool reverseDrawingOrder, IPageTransformer transformer)
         {
@@ -298,18 +291,6 @@ namespace AndroidX.ViewPager.Widget
             void OnPageScrolled(int position, float positionOffset, int positionOffsetPixels);
             void OnPageSelected(int position);
             void OnPageScrollStateChanged(int state);
-        }
-
-        public interface IOnAdapterChangeListener : IJavaObject
-        {
-            void OnAdapterChanged(ViewPager viewPager, PagerAdapter oldAdapter, PagerAdapter newAdapter);
-        }
-
-        public class SimpleOnPageChangeListener : Java.Lang.Object, IOnPageChangeListener
-        {
-            public virtual void OnPageScrolled(int position, float positionOffset, int positionOffsetPixels) { }
-            public virtual void OnPageSelected(int position) { }
-            public virtual void OnPageScrollStateChanged(int state) { }
         }
 
         public class PageSelectedEventArgs : EventArgs

@@ -145,20 +145,9 @@ namespace AndroidX.DrawerLayout.Widget
     [Register("androidx/drawerlayout/widget/DrawerLayout")]
     public class DrawerLayout : ViewGroup
     {
-        readonly System.Collections.Generic.HashSet<int> open = new System.Collections.Generic.HashSet<int>();
-
         public DrawerLayout(Context context) : base(context) { }
         public DrawerLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
         protected DrawerLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-        public void OpenDrawer(int gravity) => open.Add(gravity);
-        public void OpenDrawer(int gravity, bool animate) => open.Add(gravity);
-        public void CloseDrawer(int gravity) => open.Remove(gravity);
-        public void CloseDrawer(int gravity, bool animate) => open.Remove(gravity);
-        public void CloseDrawers() => open.Clear();
-        public bool IsDrawerOpen(int gravity) => open.Contains(gravity);
-        public void SetDrawerLockMode(int lockMode) { DrawerLockMode = lockMode; }
-        public int DrawerLockMode { get; private set; }
 
         protected override void OnLayout(bool changed, int l, int t, int r, int b)
         {
@@ -174,18 +163,5 @@ namespace AndroidX.Core.Widget
         public NestedScrollView(Context context) : base(context) { }
         public NestedScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
         protected NestedScrollView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-        public bool FillViewport { get; set; }
-        public bool SmoothScrollingEnabled { get; set; } = true;
-
-        public int ScrollPositionX { get; private set; }
-        public int ScrollPositionY { get; private set; }
-
-        public void SmoothScrollTo(int x, int y)
-        {
-            ScrollPositionX = x;
-            ScrollPositionY = y;
-        }
-        public bool FullScroll(int direction) => true;
     }
 }

@@ -8,7 +8,6 @@ using Java.Util.Concurrent;
 namespace AndroidX.Work
 {
     public enum ExistingPeriodicWorkPolicy { Replace, Keep, Update, CancelAndReenqueue }
-    public enum ExistingWorkPolicy { Replace, Keep, Append, AppendOrReplace }
 
     [Register("androidx/work/WorkerParameters")]
     public sealed class WorkerParameters : Java.Lang.Object
@@ -76,14 +75,6 @@ namespace AndroidX.Work
         public Guid Id { get; }
         public Type WorkerType { get; }
         public TimeSpan InitialDelay { get; }
-    }
-
-    [Register("androidx/work/OneTimeWorkRequest")]
-    public sealed class OneTimeWorkRequest : WorkRequest
-    {
-        internal OneTimeWorkRequest(Type workerType, TimeSpan initialDelay) : base(workerType, initialDelay) { }
-
-        public static OneTimeWorkRequest From<T>() where T : ListenableWorker => new OneTimeWorkRequest(typeof(T), TimeSpan.Zero);
     }
 
     [Register("androidx/work/PeriodicWorkRequest")]
