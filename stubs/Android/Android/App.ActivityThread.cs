@@ -129,7 +129,7 @@ namespace Android.App
         static void Close(Activity activity)
         {
             if (activity.state == Activity.State.Resumed) activity.PerformPause();
-            if (activity.state == Activity.State.Paused || activity.state == Activity.State.Started || activity.state == Activity.State.Created) activity.PerformStop();
+            if (activity.state == Activity.State.Paused || activity.state == Activity.State.Started) activity.PerformStop();
             if (activity.state != Activity.State.Destroyed) activity.PerformDestroy();
             lock (stack) stack.Remove(activity);
         }
