@@ -181,7 +181,7 @@ namespace Android.App
         internal void PerformNewIntent(Intent intent) => OnNewIntent(intent);
         internal void PerformActivityResult(int code, Result result, Intent data) => OnActivityResult(code, result, data);
 
-        public virtual void SetContentView(int layoutResID) => Window.SetContentView(LayoutInflater.Inflate(layoutResID, null, false));
+        public virtual void SetContentView(int layoutResID) => Window.SetContentView(layoutResID);
         public virtual void SetContentView(View view) => Window.SetContentView(view);
         public virtual void SetContentView(View view, ViewGroup.LayoutParams @params) { view.LayoutParameters = @params; Window.SetContentView(view); }
         public virtual void AddContentView(View view, ViewGroup.LayoutParams @params) { view.LayoutParameters = @params; Window.AddContentView(view); }

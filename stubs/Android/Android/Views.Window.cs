@@ -116,7 +116,13 @@ namespace Android.Views
             content.AddView(view, view.LayoutParameters ?? new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent));
             ScheduleTraversal();
         }
-        public void SetContentView(int layoutResID) => SetContentView(LayoutInflater.From(Context).Inflate(layoutResID, null, false));
+        /// <summary>Inflates the layout into the content frame (so its root keeps the layout params the XML gives it).</summary>
+        public void SetContentView(int layoutResID)
+        {
+            content.RemoveAllViews();
+            LayoutInflater.From(Context).Inflate(layoutResID, content, true);
+            ScheduleTraversal();
+        }
         internal void AddContentView(View view) => content.AddView(view);
         public View FindViewById(int id) => DecorView.FindViewById(id);
         public T FindViewById<T>(int id) where T : View => FindViewById(id) as T;

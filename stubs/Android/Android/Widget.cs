@@ -69,6 +69,22 @@ namespace Android.Widget
             }
             int width = (vertical ? across : along) + PaddingLeft + PaddingRight, height = (vertical ? along : across) + PaddingTop + PaddingBottom;
             SetMeasuredDimension(ResolveSize(Math.Max(width, MinimumWidth), widthMeasureSpec), ResolveSize(Math.Max(height, MinimumHeight), heightMeasureSpec));
+
+            // Space left along the orientation goes to the children with a weight, in proportion.
+            float totalWeight = WeightSum;
+            if (totalWeight <= 0)
+                for (int i = 0; i < ChildCount; i++)
+                    if (GetChildAt(i).Visibility != ViewStates.Gone && GetChildAt(i).LayoutParameters is LayoutParams wp) totalWeight += wp.Weight;
+            int available = (vertical ? MeasuredHeight - PaddingTop - PaddingBottom : MeasuredWidth - PaddingLeft - PaddingRight) - along;
+            if (totalWeight <= 0 || available <= 0) return;
+            for (int i = 0; i < ChildCount; i++)
+            {
+                var c = GetChildAt(i);
+                if (c.Visibility == ViewStates.Gone || !(c.LayoutParameters is LayoutParams lp) || lp.Weight <= 0) continue;
+                int share = (int)(available * lp.Weight / totalWeight);
+                if (vertical) c.Measure(MeasureSpec.MakeMeasureSpec(c.MeasuredWidth, MeasureSpecMode.Exactly), MeasureSpec.MakeMeasureSpec(c.MeasuredHeight + share, MeasureSpecMode.Exactly));
+                else c.Measure(MeasureSpec.MakeMeasureSpec(c.MeasuredWidth + share, MeasureSpecMode.Exactly), MeasureSpec.MakeMeasureSpec(c.MeasuredHeight, MeasureSpecMode.Exactly));
+            }
         }
 
         protected override void OnLayout(bool changed, int l, int t, int r, int b)
