@@ -121,6 +121,7 @@ namespace Android.Bluetooth
         public const string ExtraDevice = "android.bluetooth.device.extra.DEVICE";
         public const string ExtraBondState = "android.bluetooth.device.extra.BOND_STATE";
         public const string ExtraPreviousBondState = "android.bluetooth.device.extra.PREVIOUS_BOND_STATE";
+        public const int TransportLe = (int)BluetoothTransports.Le;
 
         internal BluetoothDevice(string address) { Address = address; }
         public string Address { get; }
@@ -142,6 +143,7 @@ namespace Android.Bluetooth
         public BluetoothGatt ConnectGatt(Context context, bool autoConnect, BluetoothGattCallback callback) => new BluetoothGatt(this, callback);
         public BluetoothGatt ConnectGatt(Context context, bool autoConnect, BluetoothGattCallback callback, BluetoothTransports transport) => new BluetoothGatt(this, callback);
         public BluetoothSocket CreateL2capChannel(int psm) => new BluetoothSocket();
+        public BluetoothSocket CreateInsecureL2capChannel(int psm) => new BluetoothSocket();
         public override string ToString() => Address;
         public override bool Equals(object obj) => obj is BluetoothDevice d && d.Address == Address;
         public override int GetHashCode() => Address.GetHashCode();

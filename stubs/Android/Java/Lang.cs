@@ -289,7 +289,7 @@ namespace Java.Lang.Reflect
             for (var t = type; t != null; t = t.BaseType)
             {
                 var m = t.GetMembers(All).FirstOrDefault(x => (x is System.Reflection.FieldInfo || x is System.Reflection.PropertyInfo) &&
-                    (string.Equals(x.Name, name, System.StringComparison.OrdinalIgnoreCase) || string.Equals(x.Name, bare, System.StringComparison.OrdinalIgnoreCase) || string.Equals(x.Name.TrimStart('_'), bare, System.StringComparison.OrdinalIgnoreCase)));
+                    (string.Equals(x.Name, name, System.StringComparison.OrdinalIgnoreCase) || string.Equals(x.Name, bare, System.StringComparison.OrdinalIgnoreCase) || string.Equals(x.Name.TrimStart('_'), bare, System.StringComparison.OrdinalIgnoreCase) || string.Equals(x.Name, name.Replace("_", ""), System.StringComparison.OrdinalIgnoreCase)));
                 if (m != null) return new Field(m);
             }
             throw new NoSuchFieldException(name);
@@ -297,6 +297,7 @@ namespace Java.Lang.Reflect
 
         public string Name => member.Name;
         public bool Accessible { get; set; }
+        public int GetInt(Java.Lang.Object obj) => System.Convert.ToInt32(member is System.Reflection.FieldInfo f ? f.GetValue(obj) : ((System.Reflection.PropertyInfo)member).GetValue(obj));
         public Java.Lang.Object Get(Java.Lang.Object obj) => (member is System.Reflection.FieldInfo f ? f.GetValue(obj) : ((System.Reflection.PropertyInfo)member).GetValue(obj)) as Java.Lang.Object;
         public void Set(Java.Lang.Object obj, Java.Lang.Object value)
         {
