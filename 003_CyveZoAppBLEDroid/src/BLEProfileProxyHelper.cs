@@ -99,6 +99,12 @@ namespace CyveZo.App.BLE.Droid
                 _taskCompletionSource = taskCompletionSource;
             }
 
+            public void OnServiceConnected(ProfileType profile, IBluetoothProfile proxy)
+            {
+                _taskCompletionSource?.TrySetResult(proxy?.ConnectedDevices);
+                GetBluetoothAdapter(_context)?.CloseProfileProxy(profile, proxy);
+            }
+
             /// <summary>
             /// Disconnection is ignored, so a pending lookup is ended only by the timeout.
             /// </summary>

@@ -240,6 +240,7 @@ namespace Android.Bluetooth
         public Stream OutputStream => buffer;
         public bool IsConnected { get; private set; }
         public void Connect() => IsConnected = true;
+        public Task ConnectAsync() { Connect(); return Task.CompletedTask; }
         public void Close() { IsConnected = false; }
     }
 

@@ -29,5 +29,9 @@ namespace CyveZo.App.BLE
             : base(device, "Device " + device?.UUID + " is disconnected")
         {
         }
+
+        public BLEDeviceDisconnectedException(IBLEDevice device, string message) : base(device, message)
+        {
+        }
     }
 }
