@@ -71,6 +71,13 @@ namespace Gandalf.Droid
     {
         protected override IMvxApplication CreateApp(IMvxIoCProvider iocProvider)
         {
+            // The Android managers are handed to the app's singletons before App.Initialize moves
+            // them into the container.
+            CyveZo.App.Common.Singleton.Set<IBLEManager>(new CyveZo.App.BLE.Droid.BLEDroidManagerFactory(ApplicationContext));
+            CyveZo.App.Common.Singleton.Set<IAppStateManager>(new AppStateManagerFactory());
+            iocProvider.LazyConstructAndRegisterSingleton<IDeviceLocaleManager, CyveZo.App.Model.Droid.Managers.DeviceLocaleManager.DeviceLocaleManager>();
+            iocProvider.LazyConstructAndRegisterSingleton<CyveZo.App.Model.PairingProvider.IPairingProvider, DroidPairingProvider>();
+
             // The flag telling the app whether it runs on a real device comes from
             // H.Mobile.Platform, and the app is always told it runs on Android.
             return new App(H.Mobile.Platform.IsRunningOnDevice, isDroid: true);

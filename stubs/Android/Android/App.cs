@@ -100,6 +100,10 @@ namespace Android.App
         public static Application Start(Type applicationType)
         {
             Looper.PrepareMainLooper();
+            // As the runtime does when the process starts: .NET's culture is the device's locale.
+            var culture = System.Globalization.CultureInfo.GetCultureInfo(Java.Util.Locale.Default.ToLanguageTag());
+            System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.CurrentUICulture = culture;
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = culture;
             var app = (Application)ActivityThread.Create(applicationType);
             current = app;
             app.OnCreate();

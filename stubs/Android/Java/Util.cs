@@ -12,7 +12,8 @@ namespace Java.Util
         public static Locale Us => new Locale("en", "US");
         public static Locale German => new Locale("de");
         public static Locale Germany => new Locale("de", "DE");
-        static Locale FromCulture(CultureInfo c) { var parts = c.Name.Split('-'); return new Locale(parts[0], parts.Length > 1 ? parts[^1] : ""); }
+        /// <summary>The device's locale follows the host's culture; a host without one (the invariant culture) gets Android's default, en_US.</summary>
+        static Locale FromCulture(CultureInfo c) { if (c.Name.Length == 0) return new Locale("en", "US"); var parts = c.Name.Split('-'); return new Locale(parts[0], parts.Length > 1 ? parts[^1] : ""); }
         public static Locale GetDefault(Locale.Category category) => Default;
         public static void SetDefault(Locale locale) => Default = locale;
         public static Locale ForLanguageTag(string tag) { var parts = (tag ?? "").Split('-', '_'); return new Locale(parts[0], parts.Length > 1 ? parts[^1] : ""); }
