@@ -96,6 +96,10 @@ namespace Android.App
             foreach (var c in list) call(c);
         }
 
+        /// <summary>Host: starts the assembly's <c>[Application]</c> class (a plain Application if it has none), as <see cref="Start(Type)"/>.</summary>
+        public static Application Start(System.Reflection.Assembly assembly) =>
+            Start(System.Linq.Enumerable.FirstOrDefault(assembly.GetTypes(), t => typeof(Application).IsAssignableFrom(t) && !t.IsAbstract && System.Reflection.CustomAttributeExtensions.GetCustomAttribute<ApplicationAttribute>(t) != null) ?? typeof(Application));
+
         /// <summary>Host: creates the application class (through its (IntPtr, JniHandleOwnership) or parameterless constructor), makes it the application context and calls OnCreate.</summary>
         public static Application Start(Type applicationType)
         {
@@ -181,7 +185,7 @@ namespace Android.App
         internal void PerformNewIntent(Intent intent) => OnNewIntent(intent);
         internal void PerformActivityResult(int code, Result result, Intent data) => OnActivityResult(code, result, data);
 
-        public virtual void SetContentView(int layoutResID) => Window.SetContentView(LayoutInflater.Inflate(layoutResID, null, false));
+        public virtual void SetContentView(int layoutResID) => Window.SetContentView(layoutResID);
         public virtual void SetContentView(View view) => Window.SetContentView(view);
         public virtual void SetContentView(View view, ViewGroup.LayoutParams @params) { view.LayoutParameters = @params; Window.SetContentView(view); }
         public virtual void AddContentView(View view, ViewGroup.LayoutParams @params) { view.LayoutParameters = @params; Window.AddContentView(view); }
