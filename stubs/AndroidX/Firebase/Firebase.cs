@@ -17,23 +17,12 @@ namespace Firebase.Messaging
 
         public static FirebaseMessaging Instance => instance;
 
-        public bool AutoInitEnabled { get; set; } = true;
-
         /// <summary>The registration token of this installation, made on first request and kept until deleted.</summary>
         public Task GetToken()
         {
             token ??= Guid.NewGuid().ToString("N");
             return Tasks.ForResult(new Java.Lang.String(token));
         }
-
-        public Task DeleteToken()
-        {
-            token = null;
-            return Tasks.ForResult(null);
-        }
-
-        public Task SubscribeToTopic(string topic) => Tasks.ForResult(null);
-        public Task UnsubscribeFromTopic(string topic) => Tasks.ForResult(null);
     }
 
     /// <summary>A received message: who sent it, its priority and its data.</summary>
@@ -55,7 +44,6 @@ namespace Firebase.Messaging
         public string From { get; }
         public IDictionary<string, string> Data { get; }
         public int Priority { get; }
-        public int OriginalPriority => Priority;
         public string MessageId { get; }
     }
 
@@ -69,6 +57,5 @@ namespace Firebase.Messaging
 
         public virtual void OnMessageReceived(RemoteMessage message) { }
         public virtual void OnNewToken(string token) { }
-        public virtual void OnDeletedMessages() { }
     }
 }

@@ -56,18 +56,6 @@ namespace Android.Gms.Tasks
             return source.Task.GetAwaiter();
         }
 
-        public System.Threading.Tasks.Task<Java.Lang.Object> AsAsync()
-        {
-            var source = new System.Threading.Tasks.TaskCompletionSource<Java.Lang.Object>();
-            AddOnCompleteListener(new CompleteListener(t =>
-            {
-                if (t.IsCanceled) source.TrySetCanceled();
-                else if (t.IsSuccessful) source.TrySetResult(t.Result);
-                else source.TrySetException(t.Exception ?? new Java.Lang.Exception("Task failed"));
-            }));
-            return source.Task;
-        }
-
         sealed class CompleteListener : Java.Lang.Object, IOnCompleteListener
         {
             readonly Action<Task> action;
@@ -182,13 +170,6 @@ namespace Android.Gms.Tasks
         {
             var source = new TaskCompletionSource();
             source.SetResult(result);
-            return source.Task;
-        }
-
-        public static Task ForException(Java.Lang.Exception e)
-        {
-            var source = new TaskCompletionSource();
-            source.SetException(e);
             return source.Task;
         }
     }

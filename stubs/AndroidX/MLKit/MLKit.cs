@@ -27,9 +27,6 @@ namespace Xamarin.Google.MLKit.Vision.Common
 
         public static InputImage FromMediaImage(Image image, int rotationDegrees) =>
             new InputImage(image.Width, image.Height, rotationDegrees, image, null);
-
-        public static InputImage FromBitmap(Bitmap bitmap, int rotationDegrees) =>
-            new InputImage(bitmap.Width, bitmap.Height, rotationDegrees, null, bitmap);
     }
 }
 
@@ -52,7 +49,6 @@ namespace Xamarin.Google.MLKit.Vision.Face
         public float HeadEulerAngleX { get; }
         public float HeadEulerAngleY { get; }
         public float HeadEulerAngleZ { get; }
-        public Java.Lang.Integer TrackingId => null;
     }
 
     [Register("com/google/mlkit/vision/face/FaceDetectorOptions")]
@@ -74,7 +70,6 @@ namespace Xamarin.Google.MLKit.Vision.Face
             ClassificationMode = builder.ClassificationMode;
             ContourMode = builder.ContourMode;
             MinFaceSize = builder.MinFaceSize;
-            TrackingEnabled = builder.TrackingEnabled;
         }
 
         public int PerformanceMode { get; }
@@ -82,7 +77,6 @@ namespace Xamarin.Google.MLKit.Vision.Face
         public int ClassificationMode { get; }
         public int ContourMode { get; }
         public float MinFaceSize { get; }
-        public bool TrackingEnabled { get; }
 
         public class Builder : Java.Lang.Object
         {
@@ -91,14 +85,12 @@ namespace Xamarin.Google.MLKit.Vision.Face
             internal int ClassificationMode = ClassificationModeNone;
             internal int ContourMode = ContourModeNone;
             internal float MinFaceSize = 0.1f;
-            internal bool TrackingEnabled;
 
             public Builder SetPerformanceMode(int mode) { PerformanceMode = mode; return this; }
             public Builder SetLandmarkMode(int mode) { LandmarkMode = mode; return this; }
             public Builder SetClassificationMode(int mode) { ClassificationMode = mode; return this; }
             public Builder SetContourMode(int mode) { ContourMode = mode; return this; }
             public Builder SetMinFaceSize(float size) { MinFaceSize = size; return this; }
-            public Builder EnableTracking() { TrackingEnabled = true; return this; }
             public FaceDetectorOptions Build() => new FaceDetectorOptions(this);
         }
     }

@@ -41,7 +41,6 @@ namespace Com.Google.Android.Material.Badge
 {
     public class BadgeDrawable : global::Google.Android.Material.Badge.BadgeDrawable
     {
-        public static new BadgeDrawable Create(Context context) => new BadgeDrawable();
     }
 }
 

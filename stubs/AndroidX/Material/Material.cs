@@ -37,8 +37,6 @@ namespace Google.Android.Material.Snackbar
         public View View { get; }
         public virtual int Duration { get; set; } = LengthShort;
         public bool IsShown { get; private set; }
-        public bool IsShownOrQueued => IsShown;
-        public int AnimationMode { get; set; }
 
         public BaseTransientBottomBar AddCallback(BaseCallback callback)
         {
@@ -46,12 +44,6 @@ namespace Google.Android.Material.Snackbar
             {
                 callbacks.Add(callback);
             }
-            return this;
-        }
-
-        public BaseTransientBottomBar RemoveCallback(BaseCallback callback)
-        {
-            callbacks.Remove(callback);
             return this;
         }
 
@@ -118,13 +110,8 @@ namespace Google.Android.Material.Snackbar
     [Register("com/google/android/material/snackbar/Snackbar")]
     public class Snackbar : BaseTransientBottomBar
     {
-        readonly global::Android.Widget.TextView textView;
-        readonly global::Android.Widget.Button actionView;
-
-        Snackbar(ViewGroup parent, SnackbarLayout layout, global::Android.Widget.TextView text, global::Android.Widget.Button action) : base(parent, layout)
+        Snackbar(ViewGroup parent, SnackbarLayout layout) : base(parent, layout)
         {
-            textView = text;
-            actionView = action;
         }
 
         /// <summary>Makes a bar for the nearest CoordinatorLayout or content frame above the view.</summary>
@@ -134,16 +121,12 @@ namespace Google.Android.Material.Snackbar
             var context = parent.Context;
             var layout = new SnackbarLayout(context);
             var message = new global::Android.Widget.TextView(context) { Id = LibraryIds.Find("snackbar_text"), Text = text };
-            var action = new global::Android.Widget.Button(context) { Id = LibraryIds.Find("snackbar_action"), Visibility = ViewStates.Gone };
             layout.AddView(message);
-            layout.AddView(action);
             layout.LayoutParameters = parent is AndroidX.CoordinatorLayout.Widget.CoordinatorLayout
                 ? new AndroidX.CoordinatorLayout.Widget.CoordinatorLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent)
                 : new global::Android.Widget.FrameLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
-            return new Snackbar(parent, layout, message, action) { Duration = duration };
+            return new Snackbar(parent, layout) { Duration = duration };
         }
-
-        public static Snackbar Make(View view, int resId, int duration) => Make(view, view.Resources.GetText(resId)?.ToString(), duration);
 
         static ViewGroup FindSuitableParent(View view)
         {
@@ -168,64 +151,11 @@ namespace Google.Android.Material.Snackbar
             return fallback ?? view as ViewGroup ?? view?.Parent as ViewGroup;
         }
 
-        public string Text => textView.Text;
-
-        public Snackbar SetText(string message)
-        {
-            textView.Text = message;
-            return this;
-        }
-
-        public Snackbar SetAction(string text, Action<View> listener)
-        {
-            actionView.Text = text;
-            if (string.IsNullOrEmpty(text) || listener == null)
-            {
-                actionView.Visibility = ViewStates.Gone;
-                return this;
-            }
-            actionView.Visibility = ViewStates.Visible;
-            actionView.Click += (s, e) =>
-            {
-                listener(actionView);
-                DispatchDismiss(BaseCallback.DismissEventAction);
-            };
-            return this;
-        }
-
-        public Snackbar SetActionTextColor(int color)
-        {
-            actionView.SetTextColor(new global::Android.Graphics.Color(color));
-            return this;
-        }
-
-        public Snackbar SetTextColor(int color)
-        {
-            textView.SetTextColor(new global::Android.Graphics.Color(color));
-            return this;
-        }
-
-        public Snackbar SetBackgroundTint(int color)
-        {
-            View.Background = new ColorDrawable(new global::Android.Graphics.Color(color));
-            return this;
-        }
-
-        public Snackbar SetDuration(int duration)
-        {
-            Duration = duration;
-            return this;
-        }
-
         [Register("com/google/android/material/snackbar/Snackbar$SnackbarLayout")]
         public class SnackbarLayout : global::Android.Widget.FrameLayout
         {
             public SnackbarLayout(Context context) : base(context) { }
             public SnackbarLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        }
-
-        public class Callback : BaseCallback
-        {
         }
     }
 
@@ -256,13 +186,6 @@ namespace Google.Android.Material.FloatingActionButton
         public FloatingActionButton(Context context) : base(context) { }
         public FloatingActionButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
         protected FloatingActionButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-        public int Size { get; set; }
-        public int CustomSize { get; set; }
-        public bool CompatElevationEnabled { get; set; }
-
-        public void Show() => Visibility = ViewStates.Visible;
-        public void Hide() => Visibility = ViewStates.Gone;
     }
 }
 
@@ -274,14 +197,6 @@ namespace Google.Android.Material.Button
         public MaterialButton(Context context) : base(context) { }
         public MaterialButton(Context context, IAttributeSet attrs) : base(context, attrs) { }
         protected MaterialButton(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-        public int CornerRadius { get; set; }
-        public Drawable Icon { get; set; }
-        public int IconSize { get; set; }
-        public int IconPadding { get; set; }
-        public int IconGravity { get; set; }
-        public int StrokeWidth { get; set; }
-        public bool Checkable { get; set; }
     }
 }
 
@@ -293,11 +208,6 @@ namespace Google.Android.Material.Chip
         public Chip(Context context) : base(context) { }
         public Chip(Context context, IAttributeSet attrs) : base(context, attrs) { }
         protected Chip(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-        public bool CloseIconVisible { get; set; }
-        public bool Checkable { get; set; }
-        public Drawable ChipIcon { get; set; }
-        public float ChipCornerRadius { get; set; }
     }
 
     [Register("com/google/android/material/chip/ChipGroup")]
@@ -306,46 +216,6 @@ namespace Google.Android.Material.Chip
         public ChipGroup(Context context) : base(context) { }
         public ChipGroup(Context context, IAttributeSet attrs) : base(context, attrs) { }
         protected ChipGroup(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-        public bool SingleSelection { get; set; }
-        public bool SelectionRequired { get; set; }
-
-        public int CheckedChipId
-        {
-            get
-            {
-                for (var i = 0; i < ChildCount; i++)
-                {
-                    if (GetChildAt(i) is Chip chip && chip.Checked)
-                    {
-                        return chip.Id;
-                    }
-                }
-                return View.NoId;
-            }
-        }
-
-        public void Check(int id)
-        {
-            for (var i = 0; i < ChildCount; i++)
-            {
-                if (GetChildAt(i) is Chip chip)
-                {
-                    chip.Checked = chip.Id == id || (!SingleSelection && chip.Checked);
-                }
-            }
-        }
-
-        public void ClearCheck()
-        {
-            for (var i = 0; i < ChildCount; i++)
-            {
-                if (GetChildAt(i) is Chip chip)
-                {
-                    chip.Checked = false;
-                }
-            }
-        }
     }
 }
 
@@ -365,70 +235,8 @@ namespace Google.Android.Material.BottomSheet
     [Register("com/google/android/material/bottomsheet/BottomSheetBehavior")]
     public class BottomSheetBehavior : AndroidX.CoordinatorLayout.Widget.CoordinatorLayout.Behavior
     {
-        public const int StateDragging = 1;
-        public const int StateSettling = 2;
-        public const int StateExpanded = 3;
-        public const int StateCollapsed = 4;
-        public const int StateHidden = 5;
-        public const int StateHalfExpanded = 6;
-
-        int state = StateCollapsed;
-
         public BottomSheetBehavior() { }
         public BottomSheetBehavior(Context context, IAttributeSet attrs) : base(context, attrs) { }
-
-        public static BottomSheetBehavior From(View view)
-        {
-            if (!(view.LayoutParameters is AndroidX.CoordinatorLayout.Widget.CoordinatorLayout.LayoutParams lp))
-            {
-                throw new Java.Lang.IllegalArgumentException("The view is not a child of CoordinatorLayout");
-            }
-            if (!(lp.Behavior is BottomSheetBehavior behavior))
-            {
-                lp.Behavior = behavior = new BottomSheetBehavior();
-            }
-            behavior.Sheet = view;
-            return behavior;
-        }
-
-        internal View Sheet { get; set; }
-        public int PeekHeight { get; set; }
-        public bool Hideable { get; set; }
-        public bool SkipCollapsed { get; set; }
-        public bool Draggable { get; set; } = true;
-        public bool FitToContents { get; set; } = true;
-
-        public int State
-        {
-            get => state;
-            set
-            {
-                if (state == value)
-                {
-                    return;
-                }
-                state = value;
-                if (Sheet != null)
-                {
-                    Sheet.Visibility = value == StateHidden ? ViewStates.Gone : ViewStates.Visible;
-                }
-                foreach (var callback in callbacks.ToList())
-                {
-                    callback.OnStateChanged(Sheet, value);
-                }
-            }
-        }
-
-        readonly List<BottomSheetCallback> callbacks = new List<BottomSheetCallback>();
-
-        public void AddBottomSheetCallback(BottomSheetCallback callback) => callbacks.Add(callback);
-        public void RemoveBottomSheetCallback(BottomSheetCallback callback) => callbacks.Remove(callback);
-
-        public abstract class BottomSheetCallback : Java.Lang.Object
-        {
-            public abstract void OnStateChanged(View bottomSheet, int newState);
-            public abstract void OnSlide(View bottomSheet, float slideOffset);
-        }
     }
 }
 
@@ -440,10 +248,6 @@ namespace Google.Android.Material.AppBar
         public AppBarLayout(Context context) : base(context) { }
         public AppBarLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
         protected AppBarLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-        public bool Expanded { get; private set; } = true;
-        public void SetExpanded(bool expanded) { Expanded = expanded; }
-        public void SetExpanded(bool expanded, bool animate) { Expanded = expanded; }
     }
 }
 
@@ -453,9 +257,6 @@ namespace Google.Android.Material.CircularProgressIndicator
     [Register("com/google/android/material/progressindicator/CircularProgressIndicatorSpec")]
     public class CircularProgressIndicatorSpec : Java.Lang.Object
     {
-        public int IndicatorSize { get; set; }
-        public int IndicatorInset { get; set; }
-        public int TrackThickness { get; set; }
     }
 }
 
@@ -467,16 +268,6 @@ namespace Google.Android.Material.ProgressIndicator
         public CircularProgressIndicator(Context context) : base(context) { }
         public CircularProgressIndicator(Context context, IAttributeSet attrs) : base(context, attrs) { }
         protected CircularProgressIndicator(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-        public int IndicatorSize { get; set; }
-        public int TrackThickness { get; set; }
-        public int TrackCornerRadius { get; set; }
-        public int[] IndicatorColor { get; set; } = Array.Empty<int>();
-        public int TrackColor { get; set; }
-
-        public void SetProgressCompat(int progress, bool animated) => Progress = progress;
-        public void Show() => Visibility = ViewStates.Visible;
-        public void Hide() => Visibility = ViewStates.Gone;
     }
 }
 
@@ -488,11 +279,6 @@ namespace Google.Android.Material.Slider
         public Slider(Context context) : base(context) { }
         public Slider(Context context, IAttributeSet attrs) : base(context, attrs) { }
         protected Slider(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-        public float Value { get; set; }
-        public float ValueFrom { get; set; }
-        public float ValueTo { get; set; } = 1f;
-        public float StepSize { get; set; }
     }
 }
 
@@ -501,17 +287,6 @@ namespace Google.Android.Material.Badge
     [Register("com/google/android/material/badge/BadgeDrawable")]
     public class BadgeDrawable : Drawable
     {
-        public int Number { get; set; }
-        public bool HasNumber => Number > 0;
-        public int MaxCharacterCount { get; set; } = 4;
-        public int BackgroundColor { get; set; }
-        public int BadgeTextColor { get; set; }
-        public bool Visible { get; set; } = true;
-
-        public static BadgeDrawable Create(Context context) => new BadgeDrawable();
-
-        public void ClearNumber() => Number = 0;
-
     }
 }
 
@@ -523,28 +298,6 @@ namespace Google.Android.Material.TextField
         public TextInputLayout(Context context) : base(context) { }
         public TextInputLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
         protected TextInputLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-        public string Hint { get; set; }
-        public string Error { get; set; }
-        public bool ErrorEnabled { get; set; }
-        public global::Android.Widget.EditText EditText => FindFirst<global::Android.Widget.EditText>(this);
-
-        static T FindFirst<T>(ViewGroup group) where T : View
-        {
-            for (var i = 0; i < group.ChildCount; i++)
-            {
-                var child = group.GetChildAt(i);
-                if (child is T match)
-                {
-                    return match;
-                }
-                if (child is ViewGroup inner && FindFirst<T>(inner) is T found)
-                {
-                    return found;
-                }
-            }
-            return null;
-        }
     }
 
     [Register("com/google/android/material/textfield/TextInputEditText")]
@@ -575,11 +328,6 @@ namespace Google.Android.Material.Card
         public MaterialCardView(Context context) : base(context) { }
         public MaterialCardView(Context context, IAttributeSet attrs) : base(context, attrs) { }
         protected MaterialCardView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-        public int StrokeColor { get; set; }
-        public int StrokeWidth { get; set; }
-        public bool Checkable { get; set; }
-        public bool Checked { get; set; }
     }
 }
 
@@ -591,7 +339,5 @@ namespace Google.Android.Material.Switch
         public SwitchMaterial(Context context) : base(context) { }
         public SwitchMaterial(Context context, IAttributeSet attrs) : base(context, attrs) { }
         protected SwitchMaterial(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-        public bool UseMaterialThemeColors { get; set; }
     }
 }

@@ -118,13 +118,11 @@ namespace Com.Opentok.Android
         public IReadOnlyList<SubscriberKit> Subscribers => subscribers;
 
         public event EventHandler<ConnectedEventArgs> Connected;
-        public event EventHandler<DisconnectedEventArgs> Disconnected;
         public event EventHandler<ErrorEventArgs> Error;
         public event EventHandler<StreamReceivedEventArgs> StreamReceived;
         public event EventHandler<StreamDroppedEventArgs> StreamDropped;
         public event EventHandler<ConnectionCreatedEventArgs> ConnectionCreated;
         public event EventHandler<ConnectionDestroyedEventArgs> ConnectionDestroyed;
-        public event EventHandler<SignalEventArgs> Signal;
 
         static void Post(Action action) => new Handler(Looper.MainLooper).Post(action);
 
@@ -167,7 +165,6 @@ namespace Com.Opentok.Android
                 Unsubscribe(subscriber);
             }
             Connection = null;
-            Post(() => Disconnected?.Invoke(this, new DisconnectedEventArgs(this)));
         }
 
         public virtual void Publish(PublisherKit publisher)
@@ -215,11 +212,7 @@ namespace Com.Opentok.Android
 
         public virtual void Unsubscribe(SubscriberKit subscriber)
         {
-            if (subscriber == null || !subscribers.Remove(subscriber))
-            {
-                return;
-            }
-            Post(() => subscriber.RaiseDisconnected());
+            subscribers.Remove(subscriber);
         }
 
         public virtual void SetSignalListener(ISignalListener listener) { signalListener = listener; }
@@ -252,7 +245,6 @@ namespace Com.Opentok.Android
             Post(() =>
             {
                 signalListener?.OnSignalReceived(this, type, data, from);
-                Signal?.Invoke(this, new SignalEventArgs(this, type, data, from));
             });
         }
 
@@ -267,12 +259,6 @@ namespace Com.Opentok.Android
         public class ConnectedEventArgs : EventArgs
         {
             public ConnectedEventArgs(Session p0) { P0 = p0; }
-            public Session P0 { get; }
-        }
-
-        public class DisconnectedEventArgs : EventArgs
-        {
-            public DisconnectedEventArgs(Session p0) { P0 = p0; }
             public Session P0 { get; }
         }
 
@@ -311,14 +297,6 @@ namespace Com.Opentok.Android
             public Connection P1 { get; }
         }
 
-        public class SignalEventArgs : EventArgs
-        {
-            public SignalEventArgs(Session p0, string p1, string p2, Connection p3) { P0 = p0; P1 = p1; P2 = p2; P3 = p3; }
-            public Session P0 { get; }
-            public string P1 { get; }
-            public string P2 { get; }
-            public Connection P3 { get; }
-        }
     }
 
     /// <summary>Publishes this device's camera and microphone into a session.</summary>
@@ -481,7 +459,6 @@ namespace Com.Opentok.Android
         }
 
         public event EventHandler<ConnectedEventArgs> Connected;
-        public event EventHandler<DisconnectedEventArgs> Disconnected;
         public event EventHandler<VideoEnabledEventArgs> VideoEnabled;
         public event EventHandler<VideoDisabledEventArgs> VideoDisabled;
         public event EventHandler<ErrorEventArgs> Error;
@@ -490,7 +467,6 @@ namespace Com.Opentok.Android
         public string GetStyle(string key) => styles.TryGetValue(key, out var value) ? value : null;
 
         internal void RaiseConnected() => Connected?.Invoke(this, new ConnectedEventArgs(this));
-        internal void RaiseDisconnected() => Disconnected?.Invoke(this, new DisconnectedEventArgs(this));
         internal void RaiseError(OpentokError.ErrorCode code, string message) =>
             Error?.Invoke(this, new ErrorEventArgs(this, new OpentokError(OpentokError.Domain.SubscriberErrorDomain, (int)code, message)));
 
@@ -506,12 +482,6 @@ namespace Com.Opentok.Android
         public class ConnectedEventArgs : EventArgs
         {
             public ConnectedEventArgs(SubscriberKit p0) { P0 = p0; }
-            public SubscriberKit P0 { get; }
-        }
-
-        public class DisconnectedEventArgs : EventArgs
-        {
-            public DisconnectedEventArgs(SubscriberKit p0) { P0 = p0; }
             public SubscriberKit P0 { get; }
         }
 

@@ -10,7 +10,6 @@ namespace Xamarin.TensorFlow.Lite
     public abstract class Tensor : Java.Lang.Object
     {
         public abstract int[] Shape();
-        public abstract int NumElements();
     }
 
     [Register("org/tensorflow/lite/Interpreter")]
@@ -29,20 +28,16 @@ namespace Xamarin.TensorFlow.Lite
 
         public Tensor GetInputTensor(int inputIndex) => throw new Java.Lang.IllegalStateException("Internal error: The Interpreter has already been closed.");
         public Tensor GetOutputTensor(int outputIndex) => throw new Java.Lang.IllegalStateException("Internal error: The Interpreter has already been closed.");
-        public void Run(Java.Lang.Object input, Java.Lang.Object output) => throw new Java.Lang.IllegalStateException("Internal error: The Interpreter has already been closed.");
         public void RunForMultipleInputsOutputs(Java.Lang.Object[] inputs, IDictionary<Java.Lang.Integer, Java.Lang.Object> outputs) =>
             throw new Java.Lang.IllegalStateException("Internal error: The Interpreter has already been closed.");
-        public void Close() { }
 
         public class Options : Java.Lang.Object
         {
             public int NumThreads { get; private set; } = -1;
             public bool UseXNNPACK { get; private set; }
-            public bool UseNNAPI { get; private set; }
 
             public Options SetNumThreads(int numThreads) { NumThreads = numThreads; return this; }
             public Options SetUseXNNPACK(bool useXNNPACK) { UseXNNPACK = useXNNPACK; return this; }
-            public Options SetUseNNAPI(bool useNNAPI) { UseNNAPI = useNNAPI; return this; }
         }
     }
 }
