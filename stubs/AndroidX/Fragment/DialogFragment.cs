@@ -47,8 +47,6 @@ namespace AndroidX.Fragment.App
             }
         }
 
-        public Dialog RequireDialog() => Dialog ?? throw new Java.Lang.IllegalStateException("DialogFragment " + this + " does not have a Dialog.");
-
         /// <summary>Adds this fragment to the manager under the tag; its dialog shows when the fragment starts.</summary>
         public virtual void Show(FragmentManager manager, string tag)
         {
@@ -63,13 +61,6 @@ namespace AndroidX.Fragment.App
             shownByMe = true;
             transaction.Add(this, tag);
             return transaction.Commit();
-        }
-
-        public virtual void ShowNow(FragmentManager manager, string tag)
-        {
-            dismissed = false;
-            shownByMe = true;
-            manager.BeginTransaction().Add(this, tag).CommitNow();
         }
 
         public virtual void Dismiss() => DismissInternal(false);

@@ -88,15 +88,10 @@ namespace AndroidX.Fragment.App
         public string Tag { get; internal set; }
         public int Id { get; internal set; }
         public View View { get; internal set; }
-        public virtual bool RetainInstance { get; set; }
-        public virtual bool HasOptionsMenu { get; private set; }
         public virtual bool UserVisibleHint { get; set; } = true;
         public virtual Java.Lang.Object EnterTransition { get; set; }
         public virtual Java.Lang.Object ExitTransition { get; set; }
         public virtual Java.Lang.Object ReturnTransition { get; set; }
-        public virtual Java.Lang.Object ReenterTransition { get; set; }
-        public virtual Java.Lang.Object SharedElementEnterTransition { get; set; }
-        public virtual Java.Lang.Object SharedElementReturnTransition { get; set; }
 
         public FragmentActivity Activity => HostManager?.HostActivity;
         public Context Context => HostManager?.HostActivity;
@@ -122,28 +117,22 @@ namespace AndroidX.Fragment.App
         public Resources Resources => RequireContext().Resources;
         public LayoutInflater LayoutInflater => LayoutInflater.From(RequireContext());
         public global::AndroidX.Lifecycle.Lifecycle Lifecycle => lifecycle;
-        public ILifecycleOwner ViewLifecycleOwner => this;
 
         public bool IsAdded => HostManager != null && State >= StateAttached && !IsRemoving;
         public bool IsDetached { get; internal set; }
         public bool IsRemoving { get; internal set; }
         public bool IsHidden { get; internal set; }
         public bool IsResumed => State >= StateResumed;
-        public bool IsInLayout => false;
-        public bool IsStateSaved => false;
         public bool IsVisible => IsAdded && !IsHidden && View != null && View.Visibility == ViewStates.Visible;
         public bool IsMenuVisible => menuVisible;
 
         public Context RequireContext() => Context ?? throw new Java.Lang.IllegalStateException("Fragment " + this + " not attached to a context.");
         public FragmentActivity RequireActivity() => Activity ?? throw new Java.Lang.IllegalStateException("Fragment " + this + " not attached to an activity.");
-        public View RequireView() => View ?? throw new Java.Lang.IllegalStateException("Fragment " + this + " did not return a View from onCreateView() or this was called before onCreateView().");
-        public Bundle RequireArguments() => Arguments ?? throw new Java.Lang.IllegalStateException("Fragment " + this + " does not have any arguments.");
 
         public string GetString(int resId) => Resources.GetString(resId);
         public string GetString(int resId, params Java.Lang.Object[] formatArgs) => RequireContext().GetString(resId, formatArgs);
 
         public virtual void SetMenuVisibility(bool menuVisible) { this.menuVisible = menuVisible; }
-        public virtual void SetHasOptionsMenu(bool hasMenu) { HasOptionsMenu = hasMenu; }
 
         public void StartActivity(Intent intent) => RequireActivity().StartActivity(intent);
         public void StartActivityForResult(Intent intent, int requestCode) => RequireActivity().StartActivityForResult(intent, requestCode);
@@ -154,8 +143,6 @@ namespace AndroidX.Fragment.App
             var activity = RequireActivity();
             activity.RequestPermissionsFromFragment(this, permissions, requestCode);
         }
-
-        public bool ShouldShowRequestPermissionRationale(string permission) => false;
 
         // Lifecycle callbacks, called by the fragment manager in order.
         public virtual void OnAttach(Context context) { }
@@ -176,14 +163,9 @@ namespace AndroidX.Fragment.App
         public virtual void OnDestroy() { }
         public virtual void OnDetach() { }
         public virtual void OnHiddenChanged(bool hidden) { }
-        public virtual void OnConfigurationChanged(Configuration newConfig) { }
-        public virtual void OnLowMemory() { }
         public virtual void OnActivityResult(int requestCode, int resultCode, Intent data) { }
         public virtual void OnRequestPermissionsResult(int requestCode, string[] permissions, Permission[] grantResults) { }
         public virtual Android.Views.Animations.Animation OnCreateAnimation(int transit, bool enter, int nextAnim) => null;
-        public virtual Android.Animation.Animator OnCreateAnimator(int transit, bool enter, int nextAnim) => null;
-        public virtual void OnCreateOptionsMenu(IMenu menu, MenuInflater inflater) { }
-        public virtual bool OnOptionsItemSelected(IMenuItem item) => false;
         public virtual LayoutInflater OnGetLayoutInflater(Bundle savedInstanceState) => LayoutInflater.From(RequireContext());
 
         static int ChildStateFor(int parentState) => parentState >= StateViewCreated ? parentState : Math.Min(parentState, StateCreated);
@@ -312,9 +294,5 @@ namespace AndroidX.Fragment.App
         internal virtual void OnViewDetached() { }
 
         public override string ToString() => GetType().Name + "{" + (Tag ?? Id.ToString()) + "}";
-
-        public class SavedState : Java.Lang.Object
-        {
-        }
     }
 }

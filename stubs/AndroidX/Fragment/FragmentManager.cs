@@ -38,8 +38,6 @@ namespace AndroidX.Fragment.App
 
         public int BackStackEntryCount => backStack.Count;
         public bool IsDestroyed => state < 0;
-        public bool IsStateSaved => false;
-        public Fragment PrimaryNavigationFragment { get; internal set; }
 
         public FragmentTransaction BeginTransaction() => new FragmentTransaction(this);
 
@@ -218,10 +216,6 @@ namespace AndroidX.Fragment.App
             else
             {
                 fragment.MoveToState(Fragment.StateInitializing);
-            }
-            if (PrimaryNavigationFragment == fragment)
-            {
-                PrimaryNavigationFragment = null;
             }
         }
 

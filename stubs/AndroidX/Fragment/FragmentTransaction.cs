@@ -10,12 +10,6 @@ namespace AndroidX.Fragment.App
     [Register("androidx/fragment/app/FragmentTransaction")]
     public class FragmentTransaction : Java.Lang.Object
     {
-        public const int TransitNone = 0;
-        public const int TransitUnset = -1;
-        public const int TransitFragmentOpen = 4097;
-        public const int TransitFragmentClose = 8194;
-        public const int TransitFragmentFade = 4099;
-
         internal enum OpKind { Add, Remove, Hide, Show, Detach, Attach, Replace }
 
         internal sealed class Op
@@ -29,7 +23,6 @@ namespace AndroidX.Fragment.App
 
         readonly FragmentManager manager;
         readonly List<Op> ops = new List<Op>();
-        readonly List<Action> commitRunnables = new List<Action>();
         readonly Action action;
         bool committed;
         bool addToBackStack;
@@ -42,8 +35,6 @@ namespace AndroidX.Fragment.App
         public int ExitAnim { get; private set; }
         public int PopEnterAnim { get; private set; }
         public int PopExitAnim { get; private set; }
-        public int Transition { get; private set; }
-        public bool IsAddToBackStackAllowed { get; private set; } = true;
         public bool IsEmpty => ops.Count == 0;
 
         FragmentTransaction AddOp(OpKind kind, Fragment fragment, int containerId = 0, string tag = null)
@@ -85,44 +76,10 @@ namespace AndroidX.Fragment.App
             return this;
         }
 
-        public FragmentTransaction SetTransition(int transit)
-        {
-            Transition = transit;
-            return this;
-        }
-
-        public FragmentTransaction SetReorderingAllowed(bool reorderingAllowed) => this;
-        public FragmentTransaction AddSharedElement(View sharedElement, string name) => this;
-        public FragmentTransaction SetPrimaryNavigationFragment(Fragment fragment)
-        {
-            commitRunnables.Insert(0, () => manager.PrimaryNavigationFragment = fragment);
-            return this;
-        }
-
         public FragmentTransaction AddToBackStack(string name)
         {
-            if (!IsAddToBackStackAllowed)
-            {
-                throw new Java.Lang.IllegalStateException("This FragmentTransaction is not allowed to be added to the back stack.");
-            }
             addToBackStack = true;
             backStackName = name;
-            return this;
-        }
-
-        public FragmentTransaction DisallowAddToBackStack()
-        {
-            if (addToBackStack)
-            {
-                throw new Java.Lang.IllegalStateException("This transaction is already being added to the back stack");
-            }
-            IsAddToBackStackAllowed = false;
-            return this;
-        }
-
-        public FragmentTransaction RunOnCommit(Java.Lang.IRunnable runnable)
-        {
-            commitRunnables.Add(runnable.Run);
             return this;
         }
 
@@ -215,10 +172,6 @@ namespace AndroidX.Fragment.App
             if (record != null)
             {
                 manager.AddToBackStack(record);
-            }
-            foreach (var runnable in commitRunnables)
-            {
-                runnable();
             }
         }
 

@@ -24,7 +24,6 @@ namespace AndroidX.RecyclerView.Widget
 
             public abstract int ItemCount { get; }
             public bool HasStableIds { get; private set; }
-            public bool HasObservers => observers.Count > 0;
 
             public abstract ViewHolder OnCreateViewHolder(ViewGroup parent, int viewType);
             public abstract void OnBindViewHolder(ViewHolder holder, int position);
@@ -58,7 +57,6 @@ namespace AndroidX.RecyclerView.Widget
             }
 
             public virtual void OnViewRecycled(Java.Lang.Object holder) { }
-            public virtual bool OnFailedToRecycleView(Java.Lang.Object holder) => false;
             public virtual void OnViewAttachedToWindow(Java.Lang.Object holder) { }
             public virtual void OnViewDetachedFromWindow(Java.Lang.Object holder) { }
             public virtual void OnAttachedToRecyclerView(RecyclerView recyclerView) { }
@@ -125,12 +123,9 @@ namespace AndroidX.RecyclerView.Widget
             public int AdapterPosition => Position;
             public int LayoutPosition => Position;
             public int BindingAdapterPosition => Position;
-            public int AbsoluteAdapterPosition => Position;
-            public int OldPosition => NoPosition;
             public long ItemId { get; internal set; } = NoId;
             public int ItemViewType { get; internal set; }
             public bool IsRecyclable => recyclable;
-            public Adapter BindingAdapter => Owner?.GetAdapter();
 
             public void SetIsRecyclable(bool recyclable) { this.recyclable = recyclable; }
 
@@ -142,11 +137,6 @@ namespace AndroidX.RecyclerView.Widget
         {
             public int ItemCount { get; internal set; }
             public int TargetScrollPosition { get; internal set; } = NoPosition;
-            public bool HasTargetScrollPosition => TargetScrollPosition != NoPosition;
-            public bool IsPreLayout => false;
-            public bool IsMeasuring => false;
-            public bool WillRunPredictiveAnimations() => false;
-            public bool WillRunSimpleAnimations() => false;
         }
 
         [Register("androidx/recyclerview/widget/RecyclerView$Recycler")]
@@ -156,8 +146,6 @@ namespace AndroidX.RecyclerView.Widget
             internal Recycler(RecyclerView owner) { this.owner = owner; }
 
             public View GetViewForPosition(int position) => owner.FindViewHolderForAdapterPosition(position)?.ItemView;
-            public void RecycleView(View view) { }
-            public void Clear() { }
         }
 
         [Register("androidx/recyclerview/widget/RecyclerView$LayoutParams")]
@@ -173,10 +161,6 @@ namespace AndroidX.RecyclerView.Widget
 
             public int ViewAdapterPosition => Holder?.AdapterPosition ?? NoPosition;
             public int ViewLayoutPosition => Holder?.LayoutPosition ?? NoPosition;
-            public int ViewPosition => Holder?.LayoutPosition ?? NoPosition;
-            public bool IsItemRemoved => false;
-            public bool IsItemChanged => false;
-            public bool IsViewInvalid => false;
         }
 
         /// <summary>Adds offsets and drawing around items.</summary>
@@ -188,18 +172,11 @@ namespace AndroidX.RecyclerView.Widget
 
             public virtual void GetItemOffsets(Rect outRect, View view, RecyclerView parent, State state) => outRect.Set(0, 0, 0, 0);
             public virtual void OnDraw(Canvas c, RecyclerView parent, State state) { }
-            public virtual void OnDrawOver(Canvas c, RecyclerView parent, State state) { }
         }
 
         [Register("androidx/recyclerview/widget/RecyclerView$ItemAnimator")]
         public abstract class ItemAnimator : Java.Lang.Object
         {
-            public long AddDuration { get; set; } = 120;
-            public long RemoveDuration { get; set; } = 120;
-            public long MoveDuration { get; set; } = 250;
-            public long ChangeDuration { get; set; } = 250;
-            public virtual bool IsRunning => false;
-            public virtual void EndAnimations() { }
         }
 
         [Register("androidx/recyclerview/widget/RecyclerView$OnScrollListener")]
@@ -221,7 +198,6 @@ namespace AndroidX.RecyclerView.Widget
 
             public int TargetPosition { get; set; } = NoPosition;
             public bool IsRunning { get; private set; }
-            public bool IsPendingInitialRun => false;
             public LayoutManager LayoutManager { get; private set; }
             public int ChildCount => LayoutManager?.ChildCount ?? 0;
 
@@ -274,9 +250,6 @@ namespace AndroidX.RecyclerView.Widget
             public virtual PointF ComputeScrollVectorForPosition(int targetPosition) =>
                 (LayoutManager as IScrollVectorProvider)?.ComputeScrollVectorForPosition(targetPosition);
 
-            public int GetChildPosition(View view) => LayoutManager?.GetPosition(view) ?? NoPosition;
-            public View FindViewByPosition(int position) => LayoutManager?.FindViewByPosition(position);
-
             protected abstract void OnStart();
             protected abstract void OnStop();
             protected abstract void OnSeekTargetStep(int dx, int dy, State state, Action action);
@@ -322,33 +295,19 @@ namespace AndroidX.RecyclerView.Widget
             public int PaddingRight => RecyclerView?.PaddingRight ?? 0;
             public int PaddingTop => RecyclerView?.PaddingTop ?? 0;
             public int PaddingBottom => RecyclerView?.PaddingBottom ?? 0;
-            public int PaddingStart => RecyclerView?.PaddingStart ?? 0;
-            public int PaddingEnd => RecyclerView?.PaddingEnd ?? 0;
             public bool IsSmoothScrolling => CurrentSmoothScroller?.IsRunning == true;
-            public bool IsAttachedToWindow => RecyclerView != null;
-            public virtual bool IsAutoMeasureEnabled => true;
-            public bool ItemPrefetchEnabled { get; set; } = true;
 
             public abstract LayoutParams GenerateDefaultLayoutParams();
             public virtual bool CanScrollHorizontally() => false;
             public virtual bool CanScrollVertically() => false;
-            public virtual bool SupportsPredictiveItemAnimations() => false;
             public virtual void OnLayoutChildren(Recycler recycler, State state) { }
             public virtual void OnLayoutCompleted(State state) { }
             public virtual void OnScrollStateChanged(int state) { }
-            public virtual void OnAttachedToWindow(RecyclerView view) { }
 
             public View GetChildAt(int index) => RecyclerView?.GetChildAt(index);
             public int GetPosition(View view) => RecyclerView?.GetChildLayoutPosition(view) ?? NoPosition;
             public int GetItemViewType(View view) => RecyclerView?.GetChildViewHolder(view)?.ItemViewType ?? InvalidType;
             public virtual View FindViewByPosition(int position) => RecyclerView?.FindViewHolderForAdapterPosition(position)?.ItemView;
-
-            public int GetDecoratedLeft(View child) => child.Left;
-            public int GetDecoratedRight(View child) => child.Right;
-            public int GetDecoratedTop(View child) => child.Top;
-            public int GetDecoratedBottom(View child) => child.Bottom;
-            public int GetDecoratedMeasuredWidth(View child) => child.MeasuredWidth;
-            public int GetDecoratedMeasuredHeight(View child) => child.MeasuredHeight;
 
             public virtual void ScrollToPosition(int position) => RecyclerView?.JumpTo(position);
 
@@ -371,8 +330,6 @@ namespace AndroidX.RecyclerView.Widget
 
             internal void StopSmoothScroller() => CurrentSmoothScroller?.Stop();
 
-            public virtual int ScrollHorizontallyBy(int dx, Recycler recycler, State state) => 0;
-            public virtual int ScrollVerticallyBy(int dy, Recycler recycler, State state) => 0;
             public void RequestLayout() => RecyclerView?.RequestLayout();
         }
     }
@@ -400,10 +357,6 @@ namespace AndroidX.RecyclerView.Widget
         protected Context Context { get; }
         public virtual int Orientation { get; set; }
         public virtual bool ReverseLayout { get; set; }
-        public virtual bool StackFromEnd { get; set; }
-        public virtual int InitialPrefetchItemCount { get; set; } = 2;
-        public virtual bool SmoothScrollbarEnabled { get; set; } = true;
-        public virtual bool RecycleChildrenOnDetach { get; set; }
 
         public override RecyclerView.LayoutParams GenerateDefaultLayoutParams() =>
             new RecyclerView.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
@@ -427,8 +380,6 @@ namespace AndroidX.RecyclerView.Widget
             var scroller = new LinearSmoothScroller(recyclerView.Context) { TargetPosition = position };
             StartSmoothScroll(scroller);
         }
-
-        public virtual void ScrollToPositionWithOffset(int position, int offset) => ScrollToPosition(position);
 
         public virtual int FindFirstVisibleItemPosition() => ItemCount == 0 ? RecyclerView.NoPosition : RecyclerView?.FirstPosition ?? RecyclerView.NoPosition;
         public virtual int FindFirstCompletelyVisibleItemPosition() => FindFirstVisibleItemPosition();
@@ -536,8 +487,6 @@ namespace AndroidX.RecyclerView.Widget
         }
 
         public void SetDrawable(Android.Graphics.Drawables.Drawable value) => Drawable = value;
-
-        public void SetOrientation(int orientation) { Orientation = orientation; }
 
         public override void GetItemOffsets(Rect outRect, View view, RecyclerView parent, RecyclerView.State state)
         {

@@ -22,8 +22,6 @@ namespace AndroidX.RecyclerView.Widget
         public const int ScrollStateIdle = 0;
         public const int ScrollStateDragging = 1;
         public const int ScrollStateSettling = 2;
-        public const int TouchSlopDefault = 0;
-        public const int TouchSlopPaging = 1;
 
         Adapter adapter;
         LayoutManager layoutManager;
@@ -53,12 +51,7 @@ namespace AndroidX.RecyclerView.Widget
 
         public int ScrollState { get; private set; }
         public bool HasFixedSize { get; private set; }
-        public int ItemDecorationCount => decorations.Count;
-        public bool IsComputingLayout => false;
-        public bool IsAnimating => false;
-        public bool IsLayoutFrozen { get; private set; }
         public virtual bool NestedScrollingEnabled { get; set; } = true;
-        public bool PreserveFocusAfterLayout { get; set; } = true;
 
         /// <summary>The first shown position, moved by the scroll calls.</summary>
         internal int FirstPosition { get; private set; }
@@ -89,8 +82,6 @@ namespace AndroidX.RecyclerView.Widget
             Populate();
         }
 
-        public virtual void SwapAdapter(Adapter newAdapter, bool removeAndRecycleExistingViews) => SetAdapter(newAdapter);
-
         public virtual LayoutManager GetLayoutManager() => layoutManager;
 
         public virtual void SetLayoutManager(LayoutManager layout)
@@ -119,19 +110,13 @@ namespace AndroidX.RecyclerView.Widget
         public virtual ItemAnimator GetItemAnimator() => itemAnimator;
         public virtual void SetItemAnimator(ItemAnimator animator) { itemAnimator = animator; }
         public virtual void SetHasFixedSize(bool hasFixedSize) { HasFixedSize = hasFixedSize; }
-        public virtual void SetItemViewCacheSize(int size) { }
-        public virtual void SuppressLayout(bool suppress) { IsLayoutFrozen = suppress; }
 
         public virtual void AddItemDecoration(ItemDecoration decor) => decorations.Add(decor);
         public virtual void AddItemDecoration(ItemDecoration decor, int index) => decorations.Insert(index < 0 ? decorations.Count : index, decor);
         public virtual void RemoveItemDecoration(ItemDecoration decor) => decorations.Remove(decor);
-        public virtual void RemoveItemDecorationAt(int index) => decorations.RemoveAt(index);
-        public virtual ItemDecoration GetItemDecorationAt(int index) => decorations[index];
-        public virtual void InvalidateItemDecorations() => Invalidate();
 
         public virtual void AddOnScrollListener(OnScrollListener listener) => scrollListeners.Add(listener);
         public virtual void RemoveOnScrollListener(OnScrollListener listener) => scrollListeners.Remove(listener);
-        public virtual void ClearOnScrollListeners() => scrollListeners.Clear();
 
         public event EventHandler<ScrollStateChangedEventArgs> ScrollStateChanged;
         public event EventHandler<ScrollEventArgs> Scroll;
@@ -203,7 +188,7 @@ namespace AndroidX.RecyclerView.Widget
 
         public virtual void SmoothScrollToPosition(int position)
         {
-            if (layoutManager == null || IsLayoutFrozen)
+            if (layoutManager == null)
             {
                 return;
             }
@@ -234,7 +219,7 @@ namespace AndroidX.RecyclerView.Widget
 
         public virtual bool Fling(int velocityX, int velocityY)
         {
-            if (layoutManager == null || IsLayoutFrozen)
+            if (layoutManager == null)
             {
                 return false;
             }
@@ -272,11 +257,8 @@ namespace AndroidX.RecyclerView.Widget
 
         public int GetChildAdapterPosition(View child) => GetChildViewHolder(child)?.AdapterPosition ?? NoPosition;
         public int GetChildLayoutPosition(View child) => GetChildViewHolder(child)?.LayoutPosition ?? NoPosition;
-        public long GetChildItemId(View child) => GetChildViewHolder(child)?.ItemId ?? NoId;
         public ViewHolder FindViewHolderForAdapterPosition(int position) => holders.FirstOrDefault(h => h.Position == position);
         public ViewHolder FindViewHolderForLayoutPosition(int position) => FindViewHolderForAdapterPosition(position);
-        public ViewHolder FindViewHolderForItemId(long id) => holders.FirstOrDefault(h => h.ItemId == id);
-        public View FindChildViewUnder(float x, float y) => null;
 
         internal IReadOnlyList<ViewHolder> Holders => holders;
         internal State CurrentState => state;

@@ -79,7 +79,6 @@ namespace AndroidX.ViewPager.Widget
         }
 
         public virtual int PageMargin { get; set; }
-        public bool IsFakeDragging => false;
 
         public event EventHandler<PageSelectedEventArgs> PageSelected;
         public event EventHandler<PageScrolledEventArgs> PageScrolled;
@@ -123,17 +122,6 @@ namespace AndroidX.ViewPager.Widget
             {
                 SetScrollState(ScrollStateIdle);
             }
-        }
-
-        public virtual bool ArrowScroll(int direction)
-        {
-            var target = currentItem + (direction == (int)FocusSearchDirection.Left || direction == (int)FocusSearchDirection.Backward ? -1 : 1);
-            if (adapter == null || target < 0 || target >= adapter.Count)
-            {
-                return false;
-            }
-            SetCurrentItem(target, true);
-            return true;
         }
 
         void SetScrollState(int newState)
@@ -346,8 +334,6 @@ namespace AndroidX.ViewPager.Widget
         public virtual void SetPrimaryItem(ViewGroup container, int position, Java.Lang.Object @object) { }
         public virtual int GetItemPosition(Java.Lang.Object @object) => PositionUnchanged;
         public virtual Java.Lang.ICharSequence GetPageTitleFormatted(int position) => null;
-        public string GetPageTitle(int position) => GetPageTitleFormatted(position)?.ToString();
-        public virtual float GetPageWidth(int position) => 1f;
         public virtual Android.OS.IParcelable SaveState() => null;
         public virtual void RestoreState(Android.OS.IParcelable state, Java.Lang.ClassLoader loader) { }
 

@@ -19,27 +19,11 @@ namespace AndroidX.CardView.Widget
         protected CardView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public virtual float Radius { get; set; }
-        public virtual float CardElevation { get; set; }
-        public virtual float MaxCardElevation { get; set; }
-        public virtual bool UseCompatPadding { get; set; }
-        public virtual bool PreventCornerOverlap { get; set; } = true;
         public virtual ColorStateList CardBackgroundColor { get; private set; }
-        public int ContentPaddingLeft { get; private set; }
-        public int ContentPaddingTop { get; private set; }
-        public int ContentPaddingRight { get; private set; }
-        public int ContentPaddingBottom { get; private set; }
 
         public virtual void SetCardBackgroundColor(Color color) => CardBackgroundColor = ColorStateList.ValueOf(color);
         public virtual void SetCardBackgroundColor(int color) => CardBackgroundColor = ColorStateList.ValueOf(new Color(color));
         public virtual void SetCardBackgroundColor(ColorStateList color) => CardBackgroundColor = color;
-
-        public virtual void SetContentPadding(int left, int top, int right, int bottom)
-        {
-            ContentPaddingLeft = left;
-            ContentPaddingTop = top;
-            ContentPaddingRight = right;
-            ContentPaddingBottom = bottom;
-        }
     }
 }
 
@@ -71,11 +55,6 @@ namespace AndroidX.CoordinatorLayout.Widget
             public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
 
             public Behavior Behavior { get; set; }
-            public int Gravity { get; set; }
-            public int AnchorGravity { get; set; }
-            public int AnchorId { get; set; } = View.NoId;
-            public int InsetEdge { get; set; }
-            public int DodgeInsetEdges { get; set; }
         }
 
         /// <summary>Interaction attached to a child of a CoordinatorLayout.</summary>
@@ -99,43 +78,15 @@ namespace AndroidX.SwipeRefreshLayout.Widget
         public SwipeRefreshLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
         protected SwipeRefreshLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
-        /// <summary>Setting it from code shows or hides the indicator without raising Refresh.</summary>
+        /// <summary>Setting it from code shows or hides the indicator.</summary>
         public virtual bool Refreshing
         {
             get => refreshing;
             set => refreshing = value;
         }
 
-        public int[] ColorScheme { get; private set; } = Array.Empty<int>();
-
-        public event EventHandler Refresh;
-
-        IOnRefreshListener listener;
-
-        public virtual void SetOnRefreshListener(IOnRefreshListener l) { listener = l; }
-        public virtual void SetColorSchemeColors(params int[] colors) { ColorScheme = colors; }
-        public virtual void SetColorSchemeResources(params int[] colorResIds) { ColorScheme = colorResIds; }
-        public virtual void SetProgressBackgroundColorSchemeColor(int color) { }
-
-        /// <summary>The user's pull gesture: starts refreshing and tells the listeners.</summary>
-        public void PerformRefresh()
-        {
-            if (!Enabled || refreshing)
-            {
-                return;
-            }
-            refreshing = true;
-            listener?.OnRefresh();
-            Refresh?.Invoke(this, EventArgs.Empty);
-        }
-
         protected override void OnLayout(bool changed, int l, int t, int r, int b)
         {
-        }
-
-        public interface IOnRefreshListener : IJavaObject
-        {
-            void OnRefresh();
         }
     }
 }
