@@ -14,12 +14,6 @@ namespace AndroidX.AppCompat.App
     {
         public AppCompatActivity() { }
         public AppCompatActivity(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-
-        public virtual bool OnSupportNavigateUp()
-        {
-            OnBackPressed();
-            return true;
-        }
     }
 }
 
@@ -73,8 +67,6 @@ namespace AndroidX.AppCompat.Widget
             iconifiedByDefault = iconified;
             Iconified = iconified;
         }
-
-        public bool IsIconfiedByDefault => iconifiedByDefault;
 
         public void SetQuery(string query, bool submit)
         {

@@ -44,10 +44,8 @@ namespace AndroidX.Camera.Core
     public sealed class CameraSelector : Java.Lang.Object
     {
         public const int LensFacingFront = 0;
-        public const int LensFacingBack = 1;
 
         public static CameraSelector DefaultFrontCamera { get; } = new CameraSelector(LensFacingFront);
-        public static CameraSelector DefaultBackCamera { get; } = new CameraSelector(LensFacingBack);
 
         CameraSelector(int lensFacing) { LensFacing = lensFacing; }
         public int LensFacing { get; }
@@ -88,7 +86,6 @@ namespace AndroidX.Camera.Core
     {
         internal SurfaceRequest(Size resolution) { Resolution = resolution; }
         public Size Resolution { get; }
-        public bool WillNotProvideSurface() => true;
     }
 
     [Register("androidx/camera/core/ImageAnalysis")]
@@ -105,12 +102,6 @@ namespace AndroidX.Camera.Core
             Analyzer = analyzer;
         }
 
-        public void ClearAnalyzer()
-        {
-            Executor = null;
-            Analyzer = null;
-        }
-
         public interface IAnalyzer : IJavaObject
         {
             void Analyze(IImageProxy image);
@@ -120,7 +111,6 @@ namespace AndroidX.Camera.Core
         {
             Size resolution;
             public Builder SetTargetResolution(Size size) { resolution = size; return this; }
-            public Builder SetBackpressureStrategy(int strategy) => this;
             public ImageAnalysis Build() => new ImageAnalysis(resolution);
         }
     }
@@ -166,7 +156,6 @@ namespace AndroidX.Camera.Core
         {
             Size resolution;
             public Builder SetTargetResolution(Size size) { resolution = size; return this; }
-            public Builder SetCaptureMode(int mode) => this;
             public ImageCapture Build() => new ImageCapture(resolution);
         }
     }
@@ -188,8 +177,6 @@ namespace AndroidX.Camera.Lifecycle
         public static IListenableFuture GetInstance(Context context) => new ImmediateFuture(instance);
 
         public bool HasCamera(CameraSelector cameraSelector) => cameraSelector == CameraSelector.DefaultFrontCamera;
-
-        public bool IsBound(UseCase useCase) => bound.Contains(useCase);
 
         public ICamera BindToLifecycle(ILifecycleOwner lifecycleOwner, CameraSelector cameraSelector, params UseCase[] useCases)
         {
@@ -216,16 +203,14 @@ namespace AndroidX.Camera.Lifecycle
             return new Camera(cameraSelector);
         }
 
-        public void Unbind(params UseCase[] useCases)
+        public void UnbindAll()
         {
-            foreach (var useCase in useCases)
+            foreach (var useCase in bound)
             {
                 useCase.BoundTo = null;
-                bound.Remove(useCase);
             }
+            bound.Clear();
         }
-
-        public void UnbindAll() => Unbind(bound.ToArray());
 
         sealed class Camera : Java.Lang.Object, ICamera
         {
@@ -258,11 +243,6 @@ namespace AndroidX.Camera.View
         public PreviewView(Context context, IAttributeSet attrs) : base(context, attrs) { SurfaceProvider = new Provider(); }
 
         public Preview.ISurfaceProvider SurfaceProvider { get; }
-        public ScaleType PreviewScaleType { get; set; } = ScaleType.FillCenter;
-        public ImplementationMode PreviewImplementationMode { get; set; } = ImplementationMode.Performance;
-
-        public enum ScaleType { FillStart, FillCenter, FillEnd, FitStart, FitCenter, FitEnd }
-        public enum ImplementationMode { Performance, Compatible }
 
         sealed class Provider : Java.Lang.Object, Preview.ISurfaceProvider
         {

@@ -32,11 +32,7 @@ namespace Android.Gms.Maps
         public int MapType { get; set; } = MapTypeNormal;
         public UiSettings UiSettings { get; } = new UiSettings();
         public bool MyLocationEnabled { get; set; }
-        public bool TrafficEnabled { get; set; }
-        public bool BuildingsEnabled { get; set; } = true;
         public CameraPosition CameraPosition { get; private set; } = new CameraPosition(new LatLng(0, 0), 2, 0, 0);
-        public IReadOnlyList<Marker> Markers => markers;
-        public IReadOnlyList<GroundOverlay> GroundOverlays => overlays;
         public int PaddingLeft { get; private set; }
         public int PaddingTop { get; private set; }
         public int PaddingRight { get; private set; }
@@ -46,7 +42,6 @@ namespace Android.Gms.Maps
         public event EventHandler<MapClickEventArgs> MapClick;
         public event EventHandler<MyLocationChangeEventArgs> MyLocationChange;
         public event EventHandler CameraMove;
-        public event EventHandler CameraIdle;
 
         public void SetPadding(int left, int top, int right, int bottom)
         {
@@ -73,12 +68,6 @@ namespace Android.Gms.Maps
         internal void Remove(Marker marker) => markers.Remove(marker);
         internal void Remove(GroundOverlay overlay) => overlays.Remove(overlay);
 
-        public void Clear()
-        {
-            markers.Clear();
-            overlays.Clear();
-        }
-
         public void MoveCamera(CameraUpdate update) => ApplyCamera(update);
         public void AnimateCamera(CameraUpdate update) => ApplyCamera(update);
         public void AnimateCamera(CameraUpdate update, int durationMs, ICancelableCallback callback)
@@ -91,7 +80,6 @@ namespace Android.Gms.Maps
         {
             CameraPosition = update.Apply(CameraPosition);
             CameraMove?.Invoke(this, EventArgs.Empty);
-            CameraIdle?.Invoke(this, EventArgs.Empty);
         }
 
         public interface ICancelableCallback : IJavaObject
@@ -127,16 +115,6 @@ namespace Android.Gms.Maps
         public bool CompassEnabled { get; set; } = true;
         public bool MyLocationButtonEnabled { get; set; } = true;
         public bool MapToolbarEnabled { get; set; } = true;
-        public bool ScrollGesturesEnabled { get; set; } = true;
-        public bool ZoomGesturesEnabled { get; set; } = true;
-        public bool TiltGesturesEnabled { get; set; } = true;
-        public bool RotateGesturesEnabled { get; set; } = true;
-        public bool IndoorLevelPickerEnabled { get; set; } = true;
-
-        public void SetAllGesturesEnabled(bool enabled)
-        {
-            ScrollGesturesEnabled = ZoomGesturesEnabled = TiltGesturesEnabled = RotateGesturesEnabled = enabled;
-        }
     }
 
     /// <summary>A change of camera, applied to the current position.</summary>
@@ -152,11 +130,8 @@ namespace Android.Gms.Maps
     public sealed class CameraUpdateFactory : Java.Lang.Object
     {
         public static CameraUpdate NewCameraPosition(CameraPosition position) => new CameraUpdate(_ => position);
-        public static CameraUpdate NewLatLng(LatLng latLng) => new CameraUpdate(c => new CameraPosition(latLng, c.Zoom, c.Tilt, c.Bearing));
         public static CameraUpdate NewLatLngZoom(LatLng latLng, float zoom) => new CameraUpdate(c => new CameraPosition(latLng, zoom, c.Tilt, c.Bearing));
-        public static CameraUpdate ZoomTo(float zoom) => new CameraUpdate(c => new CameraPosition(c.Target, zoom, c.Tilt, c.Bearing));
     }
-
 }
 
 namespace Android.Gms.Maps.Model
@@ -225,29 +200,19 @@ namespace Android.Gms.Maps.Model
     public sealed class BitmapDescriptorFactory : Java.Lang.Object
     {
         public static BitmapDescriptor FromBitmap(Bitmap image) => new BitmapDescriptor(image, 0);
-        public static BitmapDescriptor FromResource(int resourceId) => new BitmapDescriptor(null, resourceId);
-        public static BitmapDescriptor DefaultMarker() => new BitmapDescriptor(null, 0);
     }
 
     [Register("com/google/android/gms/maps/model/MarkerOptions")]
     public sealed class MarkerOptions : Java.Lang.Object
     {
         public LatLng Position { get; private set; }
-        public string Title { get; private set; }
-        public string Snippet { get; private set; }
         public BitmapDescriptor Icon { get; private set; }
         public float AnchorU { get; private set; } = 0.5f;
         public float AnchorV { get; private set; } = 1f;
-        public bool IsVisible { get; private set; } = true;
-        public float ZIndex { get; private set; }
 
         public MarkerOptions SetPosition(LatLng position) { Position = position; return this; }
-        public MarkerOptions SetTitle(string title) { Title = title; return this; }
-        public MarkerOptions SetSnippet(string snippet) { Snippet = snippet; return this; }
         public MarkerOptions SetIcon(BitmapDescriptor icon) { Icon = icon; return this; }
         public MarkerOptions Anchor(float u, float v) { AnchorU = u; AnchorV = v; return this; }
-        public MarkerOptions Visible(bool visible) { IsVisible = visible; return this; }
-        public MarkerOptions InvokeZIndex(float zIndex) { ZIndex = zIndex; return this; }
     }
 
     [Register("com/google/android/gms/maps/model/Marker")]
@@ -260,17 +225,11 @@ namespace Android.Gms.Maps.Model
             this.map = map;
             Id = "m" + Guid.NewGuid().ToString("N");
             Position = options.Position;
-            Title = options.Title;
-            Snippet = options.Snippet;
             Icon = options.Icon;
-            Visible = options.IsVisible;
-            ZIndex = options.ZIndex;
         }
 
         public string Id { get; }
         public LatLng Position { get; set; }
-        public string Title { get; set; }
-        public string Snippet { get; set; }
         public BitmapDescriptor Icon { get; private set; }
         public bool Visible { get; set; }
         public float ZIndex { get; set; }
@@ -288,16 +247,9 @@ namespace Android.Gms.Maps.Model
         public float Width { get; private set; }
         public float Height { get; private set; }
         public BitmapDescriptor Image { get; private set; }
-        public float Transparency { get; private set; }
-        public float ZIndex { get; private set; }
-        public bool IsVisible { get; private set; } = true;
 
         public GroundOverlayOptions Position(LatLng location, float width) { Location = location; Width = width; Height = -1; return this; }
-        public GroundOverlayOptions Position(LatLng location, float width, float height) { Location = location; Width = width; Height = height; return this; }
         public GroundOverlayOptions InvokeImage(BitmapDescriptor image) { Image = image; return this; }
-        public GroundOverlayOptions InvokeTransparency(float transparency) { Transparency = transparency; return this; }
-        public GroundOverlayOptions InvokeZIndex(float zIndex) { ZIndex = zIndex; return this; }
-        public GroundOverlayOptions Visible(bool visible) { IsVisible = visible; return this; }
     }
 
     [Register("com/google/android/gms/maps/model/GroundOverlay")]
@@ -312,9 +264,6 @@ namespace Android.Gms.Maps.Model
             Position = options.Location;
             Width = options.Width;
             Height = options.Height;
-            Transparency = options.Transparency;
-            ZIndex = options.ZIndex;
-            Visible = options.IsVisible;
             Image = options.Image;
         }
 
@@ -322,7 +271,6 @@ namespace Android.Gms.Maps.Model
         public LatLng Position { get; set; }
         public float Width { get; private set; }
         public float Height { get; private set; }
-        public float Transparency { get; set; }
         public float ZIndex { get; set; }
         public bool Visible { get; set; }
         public BitmapDescriptor Image { get; private set; }

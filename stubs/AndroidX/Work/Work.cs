@@ -15,7 +15,6 @@ namespace AndroidX.Work
         internal WorkerParameters(Guid id, ICollection<string> tags) { Id = id; Tags = tags; }
         public Guid Id { get; }
         public ICollection<string> Tags { get; }
-        public int RunAttemptCount { get; internal set; }
     }
 
     [Register("androidx/work/ListenableWorker")]
@@ -31,25 +30,15 @@ namespace AndroidX.Work
 
         public Context ApplicationContext { get; }
         public WorkerParameters Parameters { get; }
-        public bool IsStopped { get; private set; }
-        public virtual void OnStopped() { }
-
-        internal void Stop()
-        {
-            IsStopped = true;
-            OnStopped();
-        }
 
         /// <summary>The outcome of a run of the worker.</summary>
         public abstract class Result : Java.Lang.Object
         {
             public static Result InvokeSuccess() => new Success();
             public static Result InvokeFailure() => new Failure();
-            public static Result InvokeRetry() => new Retry();
 
             public sealed class Success : Result { }
             public sealed class Failure : Result { }
-            public sealed class Retry : Result { }
         }
     }
 
@@ -144,12 +133,6 @@ namespace AndroidX.Work
             {
                 uniqueWork[uniqueWorkName] = request;
             }
-            return new Operation();
-        }
-
-        public IOperation CancelUniqueWork(string uniqueWorkName)
-        {
-            uniqueWork.Remove(uniqueWorkName);
             return new Operation();
         }
 
