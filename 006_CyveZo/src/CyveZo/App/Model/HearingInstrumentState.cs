@@ -1,25 +1,29 @@
 namespace CyveZo.App.Model
 {
+	/// <summary>
+	/// Connection state of a hearing instrument, ordered: states below <see cref="Paired"/> are
+	/// not paired, states from <see cref="Connected"/> on are connected.
+	/// </summary>
 	public enum HearingInstrumentState
 	{
 		Unknown = 0,
+		Disposed,
+		NotUsed,
+		NotConfigured,
 		NotPaired,
 		Paired,
 		Disconnected,
-		Connecting,
-		Connected,
 		Disconnecting,
-		Disposed,
-		Initializing,
-		Processing,
-		SteadyConnection,
-		NotUsed,
 		Faulty,
+		Initializing,
+		Connecting,
+		Processing,
+		Connected,
+		SteadyConnection,
 		FittingConnected,
 		Connected_HaveUserAccess,
 		Streaming,
 		StreamingWithoutError,
-		NotConfigured,
 		Carried,
 		Worn,
 		Idle,
