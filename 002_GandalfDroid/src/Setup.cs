@@ -80,7 +80,7 @@ namespace Gandalf.Droid
 
             // The flag telling the app whether it runs on a real device comes from
             // H.Mobile.Platform, and the app is always told it runs on Android.
-            return new App(H.Mobile.Platform.IsRunningOnDevice, isDroid: true);
+            return new App(H.Mobile.Platform.IsRunningOnDevice, runningOnDroid: true);
         }
 
         protected override void FillTargetFactories(
