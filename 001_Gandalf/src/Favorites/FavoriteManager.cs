@@ -611,7 +611,7 @@ namespace Gandalf.Favorites
             {
                 // A streaming program blocks adding only while mix-in is in any state other than
                 // Inactive.
-                if (_hearingSystem.GetConnectedHearingInstruments().Any(x => x.MixInState != MixInState.Inactive))
+                if (_hearingSystem.GetConnectedHearingInstruments().Any(x => x.MixInState != HIMixInState.Inactive))
                     return AddFavoriteEnumStatus.InStreamerAndMixInActive;
             }
             if (_hearingSystem.GetConnectedHearingInstruments().Any(x => x.SelectedProgram.IsAutoProgram))

@@ -282,7 +282,7 @@ namespace Gandalf.ViewModels
             /* If User is in streamer, mix must be off */
             if(_hearingModel.CurrentHearingSystem.GetConnectedHearingInstruments().Any(x=> x.GetProgramForIndex((ProgramIndex)_currentFavorite.ProgramIndex).IsStreamingProgram))
             {
-                if(_hearingModel.CurrentHearingSystem.GetConnectedHearingInstruments().Any(x=> x.MixInState != CyveZo.App.Model.MixInState.MixInInactive))
+                if(_hearingModel.CurrentHearingSystem.GetConnectedHearingInstruments().Any(x=> x.MixInState != CyveZo.App.Model.HIMixInState.MixInInactive))
                 {
                     return false;
                 }

@@ -55,7 +55,7 @@ namespace Gandalf.Services.Tracking
         {
             // Mix-in counts as active if any instrument has a state other than none. With no
             // instruments it is false.
-            return hearingSystem.Instruments.Any(hi => hi.MixInState != MixInState.none);
+            return hearingSystem.Instruments.Any(hi => hi.MixInState != HIMixInState.none);
         }
 
         private void SetIsMixinActive(bool value)

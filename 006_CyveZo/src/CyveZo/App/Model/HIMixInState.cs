@@ -22,5 +22,8 @@ namespace CyveZo.App.Model
 		NoMixIn = None,
 		NoStreamMixIn = None,
 		Off = None,
+		Inactive = None,
+		MixInInactive = None,
+		none = None,
 	}
 }
