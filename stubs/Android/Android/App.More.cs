@@ -27,7 +27,9 @@ namespace Android.App
         public void SetContentView(int layoutResID) => Window.SetContentView(layoutResID);
         public View FindViewById(int id) => Window.FindViewById(id);
         public T FindViewById<T>(int id) where T : View => Window.FindViewById<T>(id);
-        public virtual void Show() { IsShowing = true; ShowEvent?.Invoke(this, EventArgs.Empty); }
+        public virtual void Show() { IsShowing = true; ShowEvent?.Invoke(this, EventArgs.Empty); DialogShown?.Invoke(this); }
+        /// <summary>Host: raised for every dialog shown.</summary>
+        public static event Action<Dialog> DialogShown;
         public virtual void Dismiss() { if (!IsShowing) return; IsShowing = false; DismissEvent?.Invoke(this, EventArgs.Empty); }
         public virtual void Cancel() { CancelEvent?.Invoke(this, EventArgs.Empty); Dismiss(); }
         public virtual void Hide() => IsShowing = false;
