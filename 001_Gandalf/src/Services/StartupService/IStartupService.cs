@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 using Gandalf.Managers;
 using CyveZo.App.Model.Managers;
 
-namespace Gandalf.Services.StartupService
+namespace Gandalf.Services
 {
     public interface IStartupService
     {
