@@ -32,9 +32,9 @@ namespace AndroidX.AppCompat.Widget
 
         public SearchView(Context context, IAttributeSet attrs) : base(context, attrs)
         {
-            searchIcon = new ImageView(context) { Id = LibraryIds.Find("search_mag_icon") };
-            searchText = new EditText(context) { Id = LibraryIds.Find("search_src_text") };
-            closeButton = new ImageView(context) { Id = LibraryIds.Find("search_close_btn") };
+            searchIcon = new ImageView(context) { Id = global::AndroidX.LibraryIds.Find("search_mag_icon") };
+            searchText = new EditText(context) { Id = global::AndroidX.LibraryIds.Find("search_src_text") };
+            closeButton = new ImageView(context) { Id = global::AndroidX.LibraryIds.Find("search_close_btn") };
             AddView(searchIcon);
             AddView(searchText);
             AddView(closeButton);
@@ -104,23 +104,5 @@ namespace AndroidX.AppCompat.Widget
         public LinearLayoutCompat(Context context) : base(context) { }
         public LinearLayoutCompat(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public LinearLayoutCompat(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-    }
-
-    /// <summary>Finds the ids of the library's own views among the app's generated resource ids.</summary>
-    internal static class LibraryIds
-    {
-        public static int Find(string name)
-        {
-            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                var idType = assembly.GetType("_Microsoft.Android.Resource.Designer.ResourceConstant+Id", false);
-                var field = idType?.GetField(name);
-                if (field != null)
-                {
-                    return (int)field.GetValue(null);
-                }
-            }
-            return View.NoId;
-        }
     }
 }

@@ -120,7 +120,7 @@ namespace Google.Android.Material.Snackbar
             var parent = FindSuitableParent(view) ?? throw new Java.Lang.IllegalArgumentException("No suitable parent found from the given view. Please provide a valid view.");
             var context = parent.Context;
             var layout = new SnackbarLayout(context);
-            var message = new global::Android.Widget.TextView(context) { Id = LibraryIds.Find("snackbar_text"), Text = text };
+            var message = new global::Android.Widget.TextView(context) { Id = global::AndroidX.LibraryIds.Find("snackbar_text"), Text = text };
             layout.AddView(message);
             layout.LayoutParameters = parent is AndroidX.CoordinatorLayout.Widget.CoordinatorLayout
                 ? new AndroidX.CoordinatorLayout.Widget.CoordinatorLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent)
@@ -156,24 +156,6 @@ namespace Google.Android.Material.Snackbar
         {
             public SnackbarLayout(Context context) : base(context) { }
             public SnackbarLayout(Context context, IAttributeSet attrs) : base(context, attrs) { }
-        }
-    }
-
-    /// <summary>Finds the ids of the library's own views among the app's generated resource ids.</summary>
-    internal static class LibraryIds
-    {
-        public static int Find(string name)
-        {
-            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                var idType = assembly.GetType("_Microsoft.Android.Resource.Designer.ResourceConstant+Id", false);
-                var field = idType?.GetField(name);
-                if (field != null)
-                {
-                    return (int)field.GetValue(null);
-                }
-            }
-            return View.NoId;
         }
     }
 }
