@@ -593,6 +593,12 @@ namespace CyveZo.App.Model
 			CurrentStreamSourceSlotIndex = -1;
 		}
 
+		/// <summary>Reports the stream sources again, as after reading them from the instrument.</summary>
+		public void RefreshStreamSources()
+		{
+			AllStreamSourcesUpdated?.Invoke(this, new AllStreamSourcesUpdatedEventArgs(Side, StreamSources.ToList()));
+		}
+
 		public Task<bool> GetAutoStreamEnabled(int programSlot) =>
 			Task.FromResult(StreamSources.FirstOrDefault(s => s.ProgramSlot == programSlot)?.IsAutoStreamEnabled ?? false);
 
