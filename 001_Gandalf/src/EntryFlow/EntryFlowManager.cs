@@ -66,7 +66,7 @@ namespace Gandalf.EntryFlow
 
         private bool IsInDemoMode => _hearingModel.DemoMode;
 
-        private bool HasPairedInstruments => _hearingModel.LiveHearingSystem.Configuration != HearingInstrumentConfiguration.Undefined;
+        private bool HasPairedInstruments => _hearingModel.LiveHearingSystem.Configuration != HearingSystemConfiguration.Undefined;
 
         public void EnterEntryFlow()
         {

@@ -107,7 +107,7 @@ namespace Gandalf.PairingFlow
         /// user has already chosen a scan pair.
         /// </summary>
         public bool ShouldScan => !_pairingFlowHelperFunctions.AnyHearingAidsInMFiSettings && PairingFlowUserData.SelectedBleScanPair == null;
-        public bool IsCreatingTrustedBond => _connectionManager.TrustedBondPhase != TrustedBondPhase.None;
+        public bool IsCreatingTrustedBond => _connectionManager.TrustedBondPhase != ConnectionManagerTrustedBondPhase.None;
 
         private readonly AsyncLock _lockOperations = new AsyncLock();
 

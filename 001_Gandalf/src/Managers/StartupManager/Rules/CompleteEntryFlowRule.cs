@@ -26,7 +26,7 @@ namespace Gandalf.Managers.StartupManager.Rules
         /// <summary>
         /// Any configuration other than None counts as paired.
         /// </summary>
-        private bool HasPairedInstruments => _hearingModel.LiveHearingSystem.Configuration != LiveHearingSystemConfiguration.None;
+        private bool HasPairedInstruments => _hearingModel.LiveHearingSystem.Configuration != HearingSystemConfiguration.None;
 
         public override Task<bool> IsMatchAsync()
         {

@@ -2,7 +2,7 @@ namespace CyveZo.App.Model
 {
 	public enum ConnectionManagerTrustedBondPhase
 	{
-		Idle = 0,
+		None = 0,
 		DataflowOngoing,
 		TrustedBondingFailed,
 	}
