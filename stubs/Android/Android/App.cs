@@ -104,6 +104,10 @@ namespace Android.App
         public static Application Start(Type applicationType)
         {
             Looper.PrepareMainLooper();
+            // As the runtime does when the process starts: .NET's culture is the device's locale.
+            var culture = System.Globalization.CultureInfo.GetCultureInfo(Java.Util.Locale.Default.ToLanguageTag());
+            System.Globalization.CultureInfo.CurrentCulture = System.Globalization.CultureInfo.CurrentUICulture = culture;
+            System.Globalization.CultureInfo.DefaultThreadCurrentCulture = System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = culture;
             var app = (Application)ActivityThread.Create(applicationType);
             current = app;
             app.OnCreate();
@@ -181,7 +185,7 @@ namespace Android.App
         internal void PerformNewIntent(Intent intent) => OnNewIntent(intent);
         internal void PerformActivityResult(int code, Result result, Intent data) => OnActivityResult(code, result, data);
 
-        public virtual void SetContentView(int layoutResID) => Window.SetContentView(LayoutInflater.Inflate(layoutResID, null, false));
+        public virtual void SetContentView(int layoutResID) => Window.SetContentView(layoutResID);
         public virtual void SetContentView(View view) => Window.SetContentView(view);
         public virtual void SetContentView(View view, ViewGroup.LayoutParams @params) { view.LayoutParameters = @params; Window.SetContentView(view); }
         public virtual void AddContentView(View view, ViewGroup.LayoutParams @params) { view.LayoutParameters = @params; Window.AddContentView(view); }
