@@ -1,9 +1,0 @@
-namespace CyveZo.App.Model.MobileDevice
-{
-    /// <summary>
-    /// The phone the app runs on, as the hearing model sees it.
-    /// </summary>
-    internal static class NamespaceDoc
-    {
-    }
-}
