@@ -23,13 +23,13 @@ using CyveZo.App.Tracking;
 using CyveZo.XPlatform.CommonDataFormatAPI.Models;
 using CyveZo.App.Model.Helpers;
 using CyveZo.XPlatform.CloudCommonData;
-using MenuItemGroupViewModel = Gandalf.ViewModels.MenuItemGroupViewModel;
+using MenuItemGroupViewModel = Gandalf.MenuItemGroupViewModel;
 using DialogViewModel = Gandalf.ViewModels.DialogViewModel;
-using ColorStyles = Gandalf.ViewModels.Common.ColorStyles;
+using ColorStyles = Gandalf.ColorStyles;
 using BadgeViewModel = Gandalf.ViewModels.UpdatesAndRequests.BadgeViewModel;
 using HeaderViewModelFactory = Gandalf.ViewModels.Common.Factories.HeaderViewModelFactory;
 using StringsIds = Gandalf.Classes.StringsIds;
-using UITestIDs = Gandalf.Cross.Platform.UITestIDs;
+using UITestIDs = Gandalf.UITestIDs;
 using IconViewModel = Gandalf.ViewModels.Common.IconViewModel;
 using Strings = Resources.Strings;
 using ActionQueue = Gandalf.Cross.Events.Queue.ActionQueue;
@@ -68,9 +68,9 @@ using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using MvvmCross.Plugin.Messenger;
 using MvvmCross.ViewModels;
-using MenuViewModel = Gandalf.ViewModels.MenuViewModel;
-using MenuItemViewModel = Gandalf.ViewModels.MenuItemViewModel;
-using CommandMenuItemViewModel = Gandalf.ViewModels.CommandMenuItemViewModel;
+using MenuViewModel = Gandalf.MenuViewModel;
+using MenuItemViewModel = Gandalf.MenuItemViewModel;
+using CommandMenuItemViewModel = Gandalf.CommandMenuItemViewModel;
 
 namespace Gandalf
 {

@@ -1,4 +1,3 @@
-using Gandalf.App;
 using Microsoft.Extensions.Logging;
 using Gandalf.Logging;
 using MvvmCross.Commands;

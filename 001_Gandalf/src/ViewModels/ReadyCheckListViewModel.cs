@@ -13,7 +13,7 @@ using CyveZo.App.Model.FirmwareUpdate;
 using Gandalf.Classes;
 using Gandalf.ViewModels.Common;
 using Gandalf.ViewModels.Common.Factories;
-using GNOrientation = Gandalf.ConnectionProgress.ConnectionProgressStepsElementViewModel.Orientation;
+using GNOrientation = Gandalf.ViewModels.GNOrientation;
 using Gandalf.Services;
 using Microsoft.Maui.Devices;
 using RadioButtonState = Gandalf.ConnectionProgress.RadioButtonElementViewModel.RadioButtonState;

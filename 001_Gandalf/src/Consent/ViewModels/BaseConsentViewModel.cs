@@ -5,7 +5,7 @@ using Gandalf.ViewModels.Common.Pages;
 using MvvmCross.Navigation;
 using CyveZo.App.Common.Extensions;
 using Gandalf.Classes;
-using Alignment = Gandalf.ViewModels.Common.Alignment;
+using Alignment = Gandalf.Alignment;
 
 namespace Gandalf.Consent.ViewModels
 {

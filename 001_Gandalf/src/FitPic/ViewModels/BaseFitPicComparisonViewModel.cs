@@ -89,12 +89,12 @@ namespace Gandalf.FitPic.ViewModels
         /// The text passed in is replaced by the subclass's button string; the secondary button
         /// works the same way.
         /// </summary>
-        protected override ButtonViewModel CreatePrimaryButton(IMvxCommand command, Classes.StringsIds text)
+        protected override ButtonViewModel CreatePrimaryButton(IMvxCommand command, Gandalf.Classes.StringsIds text)
         {
             return base.CreatePrimaryButton(command, new Classes.StringsIds(PrimaryButtonString));
         }
 
-        protected override ButtonViewModel CreateSecondaryButton(IMvxCommand command, Classes.StringsIds text)
+        protected override ButtonViewModel CreateSecondaryButton(IMvxCommand command, Gandalf.Classes.StringsIds text)
         {
           return base.CreateSecondaryButton(command, new Classes.StringsIds(SecondaryButtonString));
         }

@@ -2,19 +2,6 @@ using System;
 
 namespace Gandalf.OpenTok.SignalProtocol
 {
-    public enum DataChannel
-    {
-        Undefined,
-        ActionInfoMessage,
-        ChatMessage,
-        CommandRq,
-        CommandRs,
-        HandShakeInfo,
-        RemoteFittingData,
-        DS,
-        Pairing
-    }
-    
     public static class DataChannelExtension
     {
         /// <summary>

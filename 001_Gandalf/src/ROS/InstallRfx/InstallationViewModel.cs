@@ -60,7 +60,7 @@ namespace Gandalf.ROS.InstallRfx
         /// reconnect so that leaving after success reports nothing.
         /// </summary>
         private Action reportFailureAction;
-        private ConnectionProgressViewModel rfxConnectionProgressViewModel = new ConnectionProgressViewModel(true, false) { HideErrors = true };
+        private Gandalf.ViewModels.Common.Pages.ConnectionProgressViewModel rfxConnectionProgressViewModel = new Gandalf.ViewModels.Common.Pages.ConnectionProgressViewModel(true, false) { HideErrors = true };
         private CompositeProgressReporter<double> progressReporter;
         /// <summary>
         /// Set when the connected-instrument check fails, so the next retry waits
@@ -963,7 +963,7 @@ namespace Gandalf.ROS.InstallRfx
             public StringsIds FinalErrorMessage;
         }
 
-        private void DisplayProgress(ConnectionProgressViewModel status)
+        private void DisplayProgress(ConnectionProgress.ConnectionProgressViewModel status)
         {
             RosStylingHelper.UpdateStatusText(status);
         }

@@ -14,7 +14,7 @@ using Gandalf.ROS.Common.Views;
 using Gandalf.ViewModels;
 using Gandalf.ViewModels.Common;
 using Gandalf.ViewModels.Common.Pages;
-using Mfi2Checker = Gandalf.ROS.RemoteOptimization.WriteOps.Mfi2Checker;
+using Mfi2Checker = Gandalf.Mfi2Checker;
 using MvvmCross;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;

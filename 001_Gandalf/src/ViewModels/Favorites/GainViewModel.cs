@@ -99,7 +99,7 @@ public class GainViewModel : FineTuning.GainViewModel
         ApplyColorsOnSlider(sliderModel.Slider);
     }
 
-    private void ApplyColorsOnSlider(Home.SliderViewModel sliderModel)
+    private void ApplyColorsOnSlider(Gandalf.Home.SliderViewModel sliderModel)
     {
         sliderModel.BackgroundColor = SharedThemeManager.LightTheme.Element;
         sliderModel.BackgroundEndColor = SharedThemeManager.LightTheme.Element;

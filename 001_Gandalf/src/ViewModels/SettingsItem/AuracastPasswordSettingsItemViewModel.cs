@@ -2,7 +2,6 @@ using System;
 using Gandalf.Accessory.Dialogs;
 using Gandalf.Accessory.Settings.Interfaces;
 using Gandalf.Accessory.Settings.Page.Base;
-using Gandalf.App.HI.Personalization.ViewModel;
 using Gandalf.Classes;
 using Gandalf.Managers.FlowNavigationManager;
 using Gandalf.ViewModels.Common;

@@ -55,6 +55,7 @@ namespace Gandalf.ViewModels.Common.Pages
             }
         }
         public bool ClearsSelectionOnSelect { get; set; }
+        public object SelectedValue { get; set; }
 
         public PageElementViewModel PageElement
         {
