@@ -80,7 +80,7 @@ namespace Gandalf.Droid
 
             // The flag telling the app whether it runs on a real device comes from
             // H.Mobile.Platform, and the app is always told it runs on Android.
-            return new App(H.Mobile.Platform.IsRunningOnDevice, isDroid: true);
+            return new App(H.Mobile.Platform.IsRunningOnDevice, runningOnDroid: true);
         }
 
         protected override void FillTargetFactories(
@@ -221,6 +221,13 @@ namespace Gandalf.Droid
             // Each resolve runs the lambda, so it returns the application context current at that
             // moment.
             Mvx.IoCProvider.RegisterType(() => ApplicationContext);
+
+            // The platform's services, set before the app moves the singletons into the container.
+            CyveZo.App.Common.Singleton.Set<ITracer>(new CyveZo.App.Common.LazySingletonFactory(() => new Tracer(GetTracingLogPath())));
+            CyveZo.App.Common.Singleton.Set<LogManager>(new CyveZo.App.Common.LazySingletonFactory(() => new LogManager()));
+            CyveZo.App.Common.Singleton.Set<CyveZo.App.Common.INetworkMonitor>(new CyveZo.App.Common.LazySingletonFactory(() => new DroidNetworkMonitor(ApplicationContext)));
+            CyveZo.App.Common.Singleton.Set<global::Persistence.IFileSystemAdapter>(new CyveZo.App.Common.LazySingletonFactory(() => new global::Persistence.FileSystemAdapter(ApplicationContext.FilesDir.AbsolutePath)));
+            CyveZo.App.Common.Singleton.Set<H.Interfaces.IMobilePlatformHelper>(new CyveZo.App.Common.LazySingletonFactory(() => new Gandalf.Droid.Helpers.Mobile.DroidMobilePlatformHelper()));
         }
 
         /// <summary>

@@ -12,7 +12,7 @@ namespace CyveZo.App.Common
         /// <summary>
         /// Raised when the network comes, goes or changes kind.
         /// </summary>
-        event EventHandler StatusChanged;
+        event EventHandler<NetworkMonitorEventArgs> StatusChanged;
 
         /// <summary>
         /// The kinds of network in use (e.g. "WiFi"), or "None".
@@ -28,5 +28,18 @@ namespace CyveZo.App.Common
         /// The link's upload speed in kbit/s; null when the platform does not tell.
         /// </summary>
         int? GetUpSpeed();
+    }
+
+    /// <summary>
+    /// Tells whether a network is available after a change.
+    /// </summary>
+    public class NetworkMonitorEventArgs : EventArgs
+    {
+        public NetworkMonitorEventArgs(bool isNetworkAvailable)
+        {
+            IsNetworkAvailable = isNetworkAvailable;
+        }
+
+        public bool IsNetworkAvailable { get; }
     }
 }
