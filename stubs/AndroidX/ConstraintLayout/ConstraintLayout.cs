@@ -143,7 +143,7 @@ namespace AndroidX.ConstraintLayout.Widget
 
     /// <summary>A set of constraints, read from a layout's children and written back to them.</summary>
     [Register("androidx/constraintlayout/widget/ConstraintSet")]
-    public class ConstraintSet : Java.Lang.Object
+    public partial class ConstraintSet : Java.Lang.Object
     {
         public const int ParentId = 0;
         public const int Unset = -1;

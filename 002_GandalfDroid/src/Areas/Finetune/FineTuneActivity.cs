@@ -12,6 +12,7 @@ using Gandalf.ViewModels;
 using Google.Android.Material.Snackbar;
 using MvvmCross.Binding.BindingContext;
 using CyveZo.App.IoC.MvvmCross;
+using Fragment = AndroidX.Fragment.App.Fragment;
 
 namespace Gandalf.Droid.Areas.Finetune
 {

@@ -14,6 +14,7 @@ using AndroidX.ConstraintLayout.Widget;
 using System.Buffers;
 using Android.Content.Res;
 using Android.Util;
+using ConstraintLayout = AndroidX.ConstraintLayout;
 
 namespace Gandalf.Droid.Areas.Accessory.FirmwareUpdate
 {
