@@ -8,7 +8,6 @@ using Java.Util.Concurrent;
 namespace AndroidX.Work
 {
     public enum ExistingPeriodicWorkPolicy { Replace, Keep, Update, CancelAndReenqueue }
-    public enum ExistingWorkPolicy { Replace, Keep, Append, AppendOrReplace }
 
     [Register("androidx/work/WorkerParameters")]
     public sealed class WorkerParameters : Java.Lang.Object
@@ -16,7 +15,6 @@ namespace AndroidX.Work
         internal WorkerParameters(Guid id, ICollection<string> tags) { Id = id; Tags = tags; }
         public Guid Id { get; }
         public ICollection<string> Tags { get; }
-        public int RunAttemptCount { get; internal set; }
     }
 
     [Register("androidx/work/ListenableWorker")]
@@ -32,25 +30,15 @@ namespace AndroidX.Work
 
         public Context ApplicationContext { get; }
         public WorkerParameters Parameters { get; }
-        public bool IsStopped { get; private set; }
-        public virtual void OnStopped() { }
-
-        internal void Stop()
-        {
-            IsStopped = true;
-            OnStopped();
-        }
 
         /// <summary>The outcome of a run of the worker.</summary>
         public abstract class Result : Java.Lang.Object
         {
             public static Result InvokeSuccess() => new Success();
             public static Result InvokeFailure() => new Failure();
-            public static Result InvokeRetry() => new Retry();
 
             public sealed class Success : Result { }
             public sealed class Failure : Result { }
-            public sealed class Retry : Result { }
         }
     }
 
@@ -76,14 +64,6 @@ namespace AndroidX.Work
         public Guid Id { get; }
         public Type WorkerType { get; }
         public TimeSpan InitialDelay { get; }
-    }
-
-    [Register("androidx/work/OneTimeWorkRequest")]
-    public sealed class OneTimeWorkRequest : WorkRequest
-    {
-        internal OneTimeWorkRequest(Type workerType, TimeSpan initialDelay) : base(workerType, initialDelay) { }
-
-        public static OneTimeWorkRequest From<T>() where T : ListenableWorker => new OneTimeWorkRequest(typeof(T), TimeSpan.Zero);
     }
 
     [Register("androidx/work/PeriodicWorkRequest")]
@@ -153,12 +133,6 @@ namespace AndroidX.Work
             {
                 uniqueWork[uniqueWorkName] = request;
             }
-            return new Operation();
-        }
-
-        public IOperation CancelUniqueWork(string uniqueWorkName)
-        {
-            uniqueWork.Remove(uniqueWorkName);
             return new Operation();
         }
 
