@@ -84,7 +84,7 @@ namespace Gandalf.ViewModels.FineTuning
                 FontStyle =
                          new FontStyle()
                          {
-                             Name = CyveZo.XPlatform.Helpers.Resources.CommonConfig.FontName,
+                             Name = global::Resources.CommonConfig.FontName,
                              Weight = "",
                              Size = 20f,
                              TextColor = PelnoDor.WhiteColor
