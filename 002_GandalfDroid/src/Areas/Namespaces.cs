@@ -75,3 +75,4 @@ namespace Gandalf.ViewModels.HearingAid.Settings.PSAP { internal static class Na
 namespace Gandalf.ViewModels.Home.EnvironmentClassification { internal static class NamespaceDoc { } }
 namespace Gandalf.ViewModels.Home.History { internal static class NamespaceDoc { } }
 namespace Gandalf.ViewModels.Main { internal static class NamespaceDoc { } }
+namespace RS.Xamarin.Framework.Bindings { internal static class NamespaceDoc { } }

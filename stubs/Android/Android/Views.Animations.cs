@@ -87,6 +87,7 @@ namespace Android.Views.Animations
 
         IAnimationListener listener;
         readonly Handler handler = new Handler(Looper.MainLooper);
+        public const int Infinite = -1;
         public Animation() { }
         protected Animation(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 

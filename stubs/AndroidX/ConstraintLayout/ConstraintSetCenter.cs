@@ -49,4 +49,11 @@ namespace AndroidX.ConstraintLayout.Widget
     {
         Parent = ConstraintSet.ParentId,
     }
+
+    /// <summary>The sizes a constrained dimension takes, as ConstraintSet's constants.</summary>
+    public enum Dimension
+    {
+        Spread = ConstraintSet.MatchConstraintSpread,
+        Wrap = ConstraintSet.WrapContent,
+    }
 }

@@ -157,6 +157,7 @@ namespace MvvmCross.Platforms.Android.Binding.Builders
             registry.RegisterCustomBindingFactory<Views.MvxSpinner>("SelectedItem", view => new MvxReflectionTwoWayTargetBinding(view, "SelectedItem", "SelectedItemChanged"));
             registry.RegisterCustomBindingFactory<View>("BackgroundColor", view => new MvxViewBackgroundColorBinding(view));
             registry.RegisterCustomBindingFactory<TextView>("TextColor", view => new MvxTextViewTextColorBinding(view));
+            registry.RegisterCustomBindingFactory<ImageView>(MvxImageViewResourceNamePropertyBinding.ResourceName, view => new MvxImageViewResourceNameBinding(view));
         }
     }
 }

@@ -79,7 +79,7 @@ namespace Gandalf.Droid.Areas.FitPic.FaceDetection
         {
             if (!result.HasFace)
             {
-                SetState(FaceFramingState.NoFaceFound);
+                SetState(FaceFramingState.NoFaceDetected);
                 return;
             }
 
@@ -91,17 +91,17 @@ namespace Gandalf.Droid.Areas.FitPic.FaceDetection
             // Order sets which problem is reported when several apply. Distance comes first,
             // centering last.
             if (TooFarAway(result))
-                SetState(FaceFramingState.TooFarAway);
+                SetState(FaceFramingState.TooFar);
             else if (TooClose(result))
                 SetState(FaceFramingState.TooClose);
             else if (TooUpOrDown(result))
-                SetState(FaceFramingState.TooUpOrDown);
+                SetState(FaceFramingState.Tilted);
             else if (TooRotated(result))
-                SetState(FaceFramingState.TooUpOrDown);
+                SetState(FaceFramingState.Tilted);
             else if (TooFarFromCenter(result))
-                SetState(FaceFramingState.TooFarOffCenter);
+                SetState(FaceFramingState.NotCentered);
             else
-                SetState(FaceFramingState.Ok);
+                SetState(FaceFramingState.InPosition);
         }
 
         private bool IsFaceStandingStill (FaceResult result)

@@ -7,6 +7,7 @@ using MvvmCross.Binding.BindingContext;
 using Android.Content;
 using Android.Runtime;
 using Android.Util;
+using Android.Views;
 
 namespace Gandalf.Droid.Areas.Home.ProgramOverview
 {

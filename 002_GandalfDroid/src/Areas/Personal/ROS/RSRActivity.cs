@@ -225,11 +225,11 @@ namespace Gandalf.Droid.Areas.Personal.ROS
                     // otherwise on the right-aligned header button.
                     if (ShowSpinnerOnLastButton)
                     {
-                        nextButton = _footer.ButtonViews.FirstOrDefault(x => x.HorizontalAlignment == Alignment.ALIGN_RIGHT);
+                        nextButton = _footer.ButtonViews.FirstOrDefault(x => x.HorizontalAlignment == Alignment.Right);
                     }
                     else
                     {
-                        nextButton = _header.ButtonViews.FirstOrDefault(x => x.HorizontalAlignment == Alignment.ALIGN_RIGHT);
+                        nextButton = _header.ButtonViews.FirstOrDefault(x => x.HorizontalAlignment == Alignment.Right);
                     }
 
                     if (nextButton == null)
@@ -244,11 +244,11 @@ namespace Gandalf.Droid.Areas.Personal.ROS
                     ButtonControl nextButton = null;
                     if (ShowSpinnerOnLastButton)
                     {
-                        nextButton = _footer.ButtonViews.FirstOrDefault(x => x.HorizontalAlignment == Alignment.ALIGN_RIGHT);
+                        nextButton = _footer.ButtonViews.FirstOrDefault(x => x.HorizontalAlignment == Alignment.Right);
                     }
                     else
                     {
-                        nextButton = _header.ButtonViews.FirstOrDefault(x => x.HorizontalAlignment == Alignment.ALIGN_RIGHT);
+                        nextButton = _header.ButtonViews.FirstOrDefault(x => x.HorizontalAlignment == Alignment.Right);
                     }
 
                     if (nextButton == null)

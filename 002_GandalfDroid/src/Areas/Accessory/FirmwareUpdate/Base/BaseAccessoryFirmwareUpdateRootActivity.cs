@@ -25,7 +25,7 @@ namespace Gandalf.Droid.Areas.Accessory.FirmwareUpdate.Base
         {
             // Forwarded to Essentials so its pending permission requests complete, then to the
             // base activity.
-            Platform.OnRequestPermissionsResult(requestCode, permissions, grantResults);
+            Microsoft.Maui.ApplicationModel.Platform.OnRequestPermissionsResult(requestCode, permissions, grantResults);
             base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
         }
         public override void OnBackPressed()

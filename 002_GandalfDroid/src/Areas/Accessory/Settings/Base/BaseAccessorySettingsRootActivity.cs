@@ -37,7 +37,7 @@ namespace Gandalf.Droid.Areas.Accessory.Settings.Base
         {
             // Forwards permission results to Essentials first so its pending permission requests
             // can complete.
-            Platform.OnRequestPermissionsResult(requestCode, permissions, grantResults);
+            Microsoft.Maui.ApplicationModel.Platform.OnRequestPermissionsResult(requestCode, permissions, grantResults);
             base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
         }
     }
