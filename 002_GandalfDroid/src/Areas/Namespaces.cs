@@ -45,7 +45,6 @@ namespace Gandalf.Droid.Shared.Controls { internal static class NamespaceDoc { }
 namespace Gandalf.Droid.Shared.DataSources { internal static class NamespaceDoc { } }
 namespace Gandalf.Droid.Shared.DialogBuilders { internal static class NamespaceDoc { } }
 namespace Gandalf.Droid.Shared.GNBindableLayouts.BindableViewControls { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.Shared.GNBindableLayouts.ViewPager { internal static class NamespaceDoc { } }
 namespace Gandalf.Droid.Shared.Helpers { internal static class NamespaceDoc { } }
 namespace Gandalf.Droid.Shared.MvxBindings { internal static class NamespaceDoc { } }
 namespace Gandalf.Droid.Shared.ViewControls.Updates { internal static class NamespaceDoc { } }

@@ -9,7 +9,7 @@ public static class LayoutParamsBuilderExtensions
     /// Replaces any existing layout parameters on the view and returns the new ones, so calls can
     /// be chained.
     /// </summary>
-    public static RelativeLayout.LayoutParams AddRelativeLayoutParams(this View view, int width, int height)
+    public static RelativeLayout.LayoutParams AddRelativeLayoutParams(this View view, int width = ViewGroup.LayoutParams.WrapContent, int height = ViewGroup.LayoutParams.WrapContent)
     {
         var layoutParams = new RelativeLayout.LayoutParams(width, height);
         view.LayoutParameters = layoutParams;

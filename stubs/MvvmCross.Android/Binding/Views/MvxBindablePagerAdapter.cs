@@ -68,6 +68,15 @@ namespace MvvmCross.Platforms.Android.Binding.Views
 
         public override bool IsViewFromObject(View view, Java.Lang.Object @object) => ReferenceEquals(view, @object);
 
+        /// <summary>The page view the pager shows as its current item.</summary>
+        public View SelectedView { get; private set; }
+
+        public override void SetPrimaryItem(ViewGroup container, int position, Java.Lang.Object @object)
+        {
+            SelectedView = @object as View;
+            base.SetPrimaryItem(container, position, @object);
+        }
+
         /// <summary>Every item's page is rebuilt when the data set changes.</summary>
         public override int GetItemPosition(Java.Lang.Object @object) => PositionNone;
 

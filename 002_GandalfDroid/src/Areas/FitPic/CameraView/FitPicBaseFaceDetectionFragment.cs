@@ -16,6 +16,7 @@ using Gandalf.FitPic.ViewModels.FaceDetection;
 using Color = Android.Graphics.Color;
 using Math = System.Math;
 using PointF = Android.Graphics.PointF;
+using static Android.Views.View;
 
 namespace Gandalf.Droid.Areas.FitPic.CameraView
 {
