@@ -38,7 +38,7 @@ namespace Gandalf.Droid.Areas.Connectivity
     /// Presented as a fragment inside the main view model's content frame; the final argument asks
     /// the presenter to add it to the back stack.
     /// </summary>
-    [MvxFragmentPresentation(typeof(MainViewModel), Resource.IdFrameLayoutContent, true)]
+    [MvxFragmentPresentation(typeof(MainViewModel), Resource.Id.FrameLayoutContent, true)]
 
     [Register("gandalf.droid.areas.connectivity.ConnectivityFragment")]
     public class ConnectivityFragment : MvxFragment<ConnectivityViewModel>

@@ -2,7 +2,6 @@ using Android.OS;
 using Android.Runtime;
 using Android.Views;
 using Gandalf.Droid.Areas.Main.BottomMenu;
-using Gandalf.Droid.Shared.Base.View;
 using Gandalf.ViewModels;
 using MvvmCross.Platforms.Android.Binding.Views;
 using MvvmCross.Platforms.Android.Presenters.Attributes;

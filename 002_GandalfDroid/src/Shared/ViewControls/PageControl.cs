@@ -46,7 +46,7 @@ namespace Gandalf.Droid.Shared.ViewControls
             // The frame gets a fixed resource id, so content such as fragments can be placed into
             // it by that id.
             this.Frame = new FrameLayout(this.Context);
-            this.Frame.Id = Resource.Id.gn_control_page_frame;
+            this.Frame.Id = Resource.Id.fittingRatingContentFrame;
             this.AddView(this.Frame);
 
             this.BindingContext = new MvxAndroidBindingContext(this.Context, new MvxSimpleLayoutInflaterHolder(new MvxLayoutInflater(this.Context)));

@@ -25,7 +25,7 @@ namespace Gandalf.Droid.Areas.Personal.FittingRating
     /// <summary>
     /// Hosted in the content frame of the rating activity's PageControl.
     /// </summary>
-    [MvxFragmentPresentation(typeof(FittingRatingParentViewModel), Resource.Id.contentFrame)]
+    [MvxFragmentPresentation(typeof(FittingRatingParentViewModel), Resource.Id.fittingRatingContentFrame)]
     [Register(nameof(FittingRatingCompareFragment))]
     public class FittingRatingCompareFragment : MvxFragment<FittingRatingCompareViewModel>
     {

@@ -12,7 +12,7 @@ namespace CyveZo.App.Common
         /// <summary>
         /// Raised when the network comes, goes or changes kind.
         /// </summary>
-        event EventHandler StatusChanged;
+        event EventHandler<NetworkMonitorEventArgs> StatusChanged;
 
         /// <summary>
         /// The kinds of network in use (e.g. "WiFi"), or "None".

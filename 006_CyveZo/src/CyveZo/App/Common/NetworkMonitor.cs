@@ -21,7 +21,7 @@ namespace CyveZo.App.Common
         public bool IsNetworkAvailable => Connectivity.NetworkAccess == NetworkAccess.Internet
                                          || Connectivity.NetworkAccess == NetworkAccess.ConstrainedInternet;
 
-        public event EventHandler StatusChanged;
+        public event EventHandler<NetworkMonitorEventArgs> StatusChanged;
 
         public string GetNetworkType()
         {
@@ -40,7 +40,7 @@ namespace CyveZo.App.Common
 
         private void Connectivity_ConnectivityChanged(object sender, ConnectivityChangedEventArgs e)
         {
-            StatusChanged?.Invoke(this, EventArgs.Empty);
+            StatusChanged?.Invoke(this, new NetworkMonitorEventArgs(IsNetworkAvailable));
         }
     }
 }

@@ -4,7 +4,6 @@ using AndroidX.AppCompat.App;
 using AndroidX.ViewPager.Widget;
 using AndroidX.Lifecycle;
 using Android.Views;
-using Gandalf.Droid.Managers;
 using Gandalf.Managers;
 using Gandalf.ViewModels.Error;
 using MvvmCross.Platforms.Android.Views;
