@@ -96,3 +96,5 @@ namespace Gandalf.Views.Hearing { }
 namespace Gandalf.Views.Theming { }
 namespace Gandalf.i18n.BLE { }
 namespace Gandalf.iOS.Permissions { }
+namespace Resources.ObreNix.Logical { }
+namespace Resources.ViewModels { }
