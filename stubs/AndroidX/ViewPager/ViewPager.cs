@@ -25,7 +25,6 @@ namespace AndroidX.ViewPager.Widget
 
         readonly List<ItemInfo> items = new List<ItemInfo>();
         readonly List<IOnPageChangeListener> pageChangeListeners = new List<IOnPageChangeListener>();
-        readonly List<IOnAdapterChangeListener> adapterChangeListeners = new List<IOnAdapterChangeListener>();
         PagerAdapter adapter;
         int currentItem;
         int offscreenPageLimit = DefaultOffscreenPages;
@@ -60,10 +59,6 @@ namespace AndroidX.ViewPager.Widget
                     adapter.Attach(this);
                     Populate();
                 }
-                foreach (var listener in adapterChangeListeners.ToList())
-                {
-                    listener.OnAdapterChanged(this, old, adapter);
-                }
             }
         }
 
@@ -84,7 +79,6 @@ namespace AndroidX.ViewPager.Widget
         }
 
         public virtual int PageMargin { get; set; }
-        public bool IsFakeDragging => false;
 
         public event EventHandler<PageSelectedEventArgs> PageSelected;
         public event EventHandler<PageScrolledEventArgs> PageScrolled;
@@ -93,8 +87,6 @@ namespace AndroidX.ViewPager.Widget
         public virtual void AddOnPageChangeListener(IOnPageChangeListener listener) => pageChangeListeners.Add(listener);
         public virtual void RemoveOnPageChangeListener(IOnPageChangeListener listener) => pageChangeListeners.Remove(listener);
         public virtual void ClearOnPageChangeListeners() => pageChangeListeners.Clear();
-        public virtual void AddOnAdapterChangeListener(IOnAdapterChangeListener listener) => adapterChangeListeners.Add(listener);
-        public virtual void RemoveOnAdapterChangeListener(IOnAdapterChangeListener listener) => adapterChangeListeners.Remove(listener);
 
         public virtual void SetPageTransformer(bool reverseDrawingOrder, IPageTransformer transformer)
         {
@@ -130,17 +122,6 @@ namespace AndroidX.ViewPager.Widget
             {
                 SetScrollState(ScrollStateIdle);
             }
-        }
-
-        public virtual bool ArrowScroll(int direction)
-        {
-            var target = currentItem + (direction == (int)FocusSearchDirection.Left || direction == (int)FocusSearchDirection.Backward ? -1 : 1);
-            if (adapter == null || target < 0 || target >= adapter.Count)
-            {
-                return false;
-            }
-            SetCurrentItem(target, true);
-            return true;
         }
 
         void SetScrollState(int newState)
@@ -300,18 +281,6 @@ namespace AndroidX.ViewPager.Widget
             void OnPageScrollStateChanged(int state);
         }
 
-        public interface IOnAdapterChangeListener : IJavaObject
-        {
-            void OnAdapterChanged(ViewPager viewPager, PagerAdapter oldAdapter, PagerAdapter newAdapter);
-        }
-
-        public class SimpleOnPageChangeListener : Java.Lang.Object, IOnPageChangeListener
-        {
-            public virtual void OnPageScrolled(int position, float positionOffset, int positionOffsetPixels) { }
-            public virtual void OnPageSelected(int position) { }
-            public virtual void OnPageScrollStateChanged(int state) { }
-        }
-
         public class PageSelectedEventArgs : EventArgs
         {
             public PageSelectedEventArgs(int position) { Position = position; }
@@ -365,8 +334,6 @@ namespace AndroidX.ViewPager.Widget
         public virtual void SetPrimaryItem(ViewGroup container, int position, Java.Lang.Object @object) { }
         public virtual int GetItemPosition(Java.Lang.Object @object) => PositionUnchanged;
         public virtual Java.Lang.ICharSequence GetPageTitleFormatted(int position) => null;
-        public string GetPageTitle(int position) => GetPageTitleFormatted(position)?.ToString();
-        public virtual float GetPageWidth(int position) => 1f;
         public virtual Android.OS.IParcelable SaveState() => null;
         public virtual void RestoreState(Android.OS.IParcelable state, Java.Lang.ClassLoader loader) { }
 
