@@ -76,3 +76,12 @@ namespace NovaSparkle.Managers.TelecarePairing { internal static class Namespace
 namespace RSException { internal static class NamespaceDoc { } }
 namespace RemoteCommunication.Domain.Common.CommonModels { internal static class NamespaceDoc { } }
 namespace Utils.Helpers { internal static class NamespaceDoc { } }
+namespace CyveZo.App.Persistence { internal static class NamespaceDoc { } }
+namespace CyveZo.App.Final.Favorites { internal static class NamespaceDoc { } }
+namespace CyveZo.App.Model.Audiograms { internal static class NamespaceDoc { } }
+namespace CyveZo.App.Model.ScreenPoints { internal static class NamespaceDoc { } }
+namespace CyveZo.App.Model.UserIntent { internal static class NamespaceDoc { } }
+namespace CyveZo.App.Model.FirmwareUpdate.Contract { internal static class NamespaceDoc { } }
+namespace CyveZo.App.Model.FirmwareUpdate.Contract.Tracking { internal static class NamespaceDoc { } }
+namespace CyveZo.Test { internal static class NamespaceDoc { } }
+namespace CyveZo.App.Resources { internal static class NamespaceDoc { } }

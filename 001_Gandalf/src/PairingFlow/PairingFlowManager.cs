@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using Gandalf.EntryFlow;
+using Gandalf.Extensions;
 using Gandalf.Managers;
 using Gandalf.PairingFlow.ErrorDetection;
 using Gandalf.PairingFlow.Interfaces;

@@ -74,10 +74,10 @@ public class AccessoryAuracastPasswordDialogViewModel : BaseAccessoryDialogViewM
             MaxByteLength = AccessorySettingsConfiguration.BroadcastCodeMaxByteLength,
             IsSingleLine = true
         };
-        PrimaryAction.Label.Text = new StringsIds(nameof(StringsIds.ConsentPopupButtonOK));
+        PrimaryAction.Label.Text = new StringsIds(nameof(Resources.Strings.ConsentPopupButtonOK));
         PrimaryAction.Enabled = false;
         SecondaryActionVisible = true;
-        SecondaryAction.Label.Text = new StringsIds(nameof(StringsIds.ConsentMenuToolbarItemBack));
+        SecondaryAction.Label.Text = new StringsIds(nameof(Resources.Strings.ConsentMenuToolbarItemBack));
     }
 
     public override void Prepare(AccessorySettingsFlowParameter parameter)
@@ -120,7 +120,7 @@ public class AccessoryAuracastPasswordDialogViewModel : BaseAccessoryDialogViewM
             await CloseCommand();
             if(await GetDialogPopupResult<ConfirmAuracastPasswordChangeViewModel>())
             {
-                var spinnerPopup = new SpinnerPopup(NavigationService, new StringsIds(nameof(StringsIds.SpinnerWaitingACC)));
+                var spinnerPopup = new SpinnerPopup(NavigationService, new StringsIds(nameof(Resources.Strings.SpinnerWaitingACC)));
                 await UpdatePassword(spinnerPopup);
             }
         }

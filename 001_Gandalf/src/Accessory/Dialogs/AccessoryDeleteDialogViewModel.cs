@@ -41,11 +41,11 @@ public class AccessoryDeleteDialogViewModel : BaseAccessoryDialogViewModel<Acces
     public override async Task Initialize()
     {
         await base.Initialize();
-        Title.Text = new StringsIds(nameof(StringsIds.ACCPopupDeleteHeader));
-        Message.Text = new StringsIds(nameof(StringsIds.ACCPopupDeleteBody));
-        PrimaryAction.Label.Text = new StringsIds(nameof(StringsIds.ACCPopupDeleteAction));
+        Title.Text = new StringsIds(nameof(Resources.Strings.ACCPopupDeleteHeader));
+        Message.Text = new StringsIds(nameof(Resources.Strings.ACCPopupDeleteBody));
+        PrimaryAction.Label.Text = new StringsIds(nameof(Resources.Strings.ACCPopupDeleteAction));
         SecondaryActionVisible = true;
-        SecondaryAction.Label.Text = new StringsIds(nameof(StringsIds.CompatibilityButtonCancel));
+        SecondaryAction.Label.Text = new StringsIds(nameof(Resources.Strings.CompatibilityButtonCancel));
     }
     
     public override void Prepare(AccessorySettingsFlowParameter parameter)

@@ -34,13 +34,13 @@ public class AccessoryEditDialogViewModel : BaseAccessoryDialogViewModel<Accesso
     public override async Task Initialize()
     {
         await base.Initialize();
-        Title.Text = new StringsIds(nameof(StringsIds.ACCPopupEditHeader));
-        Message.Text = new StringsIds(nameof(StringsIds.ACCPopupEditBody));
-        PrimaryAction.Label.Text = new StringsIds(nameof(StringsIds.EditProgramLabelRename));
+        Title.Text = new StringsIds(nameof(Resources.Strings.ACCPopupEditHeader));
+        Message.Text = new StringsIds(nameof(Resources.Strings.ACCPopupEditBody));
+        PrimaryAction.Label.Text = new StringsIds(nameof(Resources.Strings.EditProgramLabelRename));
         SecondaryActionVisible = true;
-        SecondaryAction.Label.Text = new StringsIds(nameof(StringsIds.ACCButtonRemoveACC));
+        SecondaryAction.Label.Text = new StringsIds(nameof(Resources.Strings.ACCButtonRemoveACC));
         TertiaryActionVisible = true;
-        TertiaryAction.Label.Text = new StringsIds(nameof(StringsIds.CompatibilityButtonCancel));
+        TertiaryAction.Label.Text = new StringsIds(nameof(Resources.Strings.CompatibilityButtonCancel));
         VerticalButtonAlignment = true;
         // Rename stays visible but is disabled when the flow parameter does not allow it.
         IsPrimaryButtonDisabled = !Parameter.IsRenameEnabled;

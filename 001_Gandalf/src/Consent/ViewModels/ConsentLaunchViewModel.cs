@@ -34,8 +34,8 @@ namespace Gandalf.Consent.ViewModels
             base.Prepare();
             // The cancel button is added both to the wizard buttons and to the header, so the user
             // can leave the flow from either place.
-            Buttons.Add(CreateCancelButton(ROS.MvvmCross.Wizard.ViewModels.Alignment.Right));
-            Header.ButtonList.Add(CreateCancelButton(ROS.MvvmCross.Wizard.ViewModels.Alignment.Right));
+            Buttons.Add(CreateCancelButton(Gandalf.Alignment.Right));
+            Header.ButtonList.Add(CreateCancelButton(Gandalf.Alignment.Right));
             // The start command can always execute; every tap begins a new consent flow through
             // StartConsent.
             Footer.AddButton(CreateButton(new SimplePageButtonCommand(async m =>
@@ -45,8 +45,8 @@ namespace Gandalf.Consent.ViewModels
                 CreateButtonLabel(new StringsIds("ConsentPopupToolbarItemStart"), SharedThemeManager.LightTheme.FontStyles.ToolbarItemActionActiveRight),
                 null,
                 ToolbarButtonType.Standard,
-                ROS.MvvmCross.Wizard.ViewModels.Alignment.Center,
-                ROS.MvvmCross.Wizard.ViewModels.Alignment.Left));
+                Gandalf.Alignment.Center,
+                Gandalf.Alignment.Left));
         }
 
         /// <summary>

@@ -87,8 +87,8 @@ namespace Gandalf.Consent.ViewModels
             _editButton = 
                 CreateButton(_editConsentCommandButton, CreateButtonLabel(new StringsIds("ConsentPopupToolbarItemEdit")), null,
                     ToolbarButtonType.Standard,
-                    ROS.MvvmCross.Wizard.ViewModels.Alignment.Right,
-                    ROS.MvvmCross.Wizard.ViewModels.Alignment.Left);
+                    Gandalf.Alignment.Right,
+                    Gandalf.Alignment.Left);
                 // Calling InitMenu again adds another edit button and another back button to the
                 // header.
                 Header.ButtonList.Add(_editButton);

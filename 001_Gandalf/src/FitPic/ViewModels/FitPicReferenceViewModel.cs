@@ -1,4 +1,5 @@
 using Gandalf.Classes;
+using Resources;
 using Gandalf.FitPic.Interfaces;
 using MvvmCross.Base;
 using MvvmCross.Navigation;

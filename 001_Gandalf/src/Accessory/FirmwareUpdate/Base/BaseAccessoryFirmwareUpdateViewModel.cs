@@ -36,7 +36,7 @@ public abstract class BaseAccessoryFirmwareUpdateViewModel : BaseStandardViewMod
     {
         await base.Initialize();
         
-        NavigationBarTitleLabel.Text = new StringsIds(nameof(StringsIds.RemoteOptimizationRFUUpdateTitle));
+        NavigationBarTitleLabel.Text = new StringsIds(nameof(Resources.Strings.RemoteOptimizationRFUUpdateTitle));
     }
     
     /// <summary>

@@ -32,8 +32,8 @@ namespace Gandalf.Accessory.Pairing.ViewModels
                     ImagePath = "accessory_multimic_pairing_mode";
                     Steps = new System.Collections.ObjectModel.ObservableCollection<StepModel>
                     {
-                        StepModel.CreateStepModelWithImage(imageName: "accessory_multimic_onoff", text: new StringsIds("AccTurnOnMic4")),
-                        StepModel.CreateStepModelWithImage(imageName: "accessory_led", text: new StringsIds("AccPairButtonMic4"))
+                        StepModel.CreateStepModelWithImage(imageSource: "accessory_multimic_onoff", text: new StringsIds("AccTurnOnMic4")),
+                        StepModel.CreateStepModelWithImage(imageSource: "accessory_led", text: new StringsIds("AccPairButtonMic4"))
                     };
                     break;
 
@@ -44,8 +44,8 @@ namespace Gandalf.Accessory.Pairing.ViewModels
                     ImagePath = "accessory_tvstreamer_pairing_mode";
                     Steps = new System.Collections.ObjectModel.ObservableCollection<StepModel>
                     {
-                        StepModel.CreateStepModelWithImage(imageName: "accessory_multimic_onoff", text: new StringsIds("AccTurnOnTV4")),
-                        StepModel.CreateStepModelWithImage(imageName: "accessory_led", text: new StringsIds("AccPairButtonTV4"))
+                        StepModel.CreateStepModelWithImage(imageSource: "accessory_multimic_onoff", text: new StringsIds("AccTurnOnTV4")),
+                        StepModel.CreateStepModelWithImage(imageSource: "accessory_led", text: new StringsIds("AccPairButtonTV4"))
                     };
                     break;
             }

@@ -32,7 +32,7 @@ namespace Gandalf.Accessory.Pairing.ViewModels
                     ImagePath = "accessory_magic_multimic";
                     Steps = new System.Collections.ObjectModel.ObservableCollection<StepModel>
                     {
-                        StepModel.CreateStepModelWithImage(imageName: "accessory_20_cm", text: new StringsIds("AccMagicPairMM2"))
+                        StepModel.CreateStepModelWithImage(imageSource: "accessory_20_cm", text: new StringsIds("AccMagicPairMM2"))
                     };
                     break;
 
@@ -44,7 +44,7 @@ namespace Gandalf.Accessory.Pairing.ViewModels
                     ImagePath = "accessory_magic_tvstreamer";
                     Steps = new System.Collections.ObjectModel.ObservableCollection<StepModel>
                     {
-                        StepModel.CreateStepModelWithImage(imageName: "accessory_20_cm", text: new StringsIds("AccMagicPairMM2"))
+                        StepModel.CreateStepModelWithImage(imageSource: "accessory_20_cm", text: new StringsIds("AccMagicPairMM2"))
                     };
                     break;
             }

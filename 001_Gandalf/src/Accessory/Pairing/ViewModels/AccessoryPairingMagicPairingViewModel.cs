@@ -62,7 +62,7 @@ namespace Gandalf.Accessory.Pairing.ViewModels
                     ImagePath = "accessory_multimic_pairing_mode";
                     Steps = new System.Collections.ObjectModel.ObservableCollection<StepModel>
                     {
-                        StepModel.CreateStepModelWithImage(imageName: "accessory_led", text: new StringsIds("AccPairButtonMic4"))
+                        StepModel.CreateStepModelWithImage(imageSource: "accessory_led", text: new StringsIds("AccPairButtonMic4"))
                     };
                     break;
 
@@ -72,7 +72,7 @@ namespace Gandalf.Accessory.Pairing.ViewModels
                     ImagePath = "accessory_tvstreamer_pairing_mode";
                     Steps = new System.Collections.ObjectModel.ObservableCollection<StepModel>
                     {
-                        StepModel.CreateStepModelWithImage(imageName: "accessory_led", text: new StringsIds("AccPairButtonTV4"))
+                        StepModel.CreateStepModelWithImage(imageSource: "accessory_led", text: new StringsIds("AccPairButtonTV4"))
                     };
                     break;
             }

@@ -66,8 +66,8 @@ namespace Gandalf.Accessory.Pairing.ViewModels
 
 					Steps = new System.Collections.ObjectModel.ObservableCollection<StepModel>
 					{
-						StepModel.CreateStepModelWithImage(imageName: "accessory_multimic_onoff", titleStringIds: new StringsIds("AccTurnOnMic4")),
-						StepModel.CreateStepModelWithImage(imageName: "accessory_led", titleStringIds: new StringsIds("AccPairButtonMic4"))
+						StepModel.CreateStepModelWithImage(imageSource: "accessory_multimic_onoff", text: new StringsIds("AccTurnOnMic4")),
+						StepModel.CreateStepModelWithImage(imageSource: "accessory_led", text: new StringsIds("AccPairButtonMic4"))
 					};
 					break;
 				case CyveZo.App.Accessory.Enums.AccessoryType.TVStreamer3:
@@ -76,8 +76,8 @@ namespace Gandalf.Accessory.Pairing.ViewModels
 
 					Steps = new System.Collections.ObjectModel.ObservableCollection<StepModel>
 					{
-						StepModel.CreateStepModelWithImage(imageName: "accessory_multimic_onoff", titleStringIds: new StringsIds("AccTurnOnTV4")),
-						StepModel.CreateStepModelWithImage(imageName: "accessory_led", titleStringIds: new StringsIds("AccPairButtonTV4"))
+						StepModel.CreateStepModelWithImage(imageSource: "accessory_multimic_onoff", text: new StringsIds("AccTurnOnTV4")),
+						StepModel.CreateStepModelWithImage(imageSource: "accessory_led", text: new StringsIds("AccPairButtonTV4"))
 					};
 					break;
 				default:
