@@ -7,5 +7,6 @@ public enum RieErrorState
     /// </summary>
     Unknown,
     Ok,
-    NotOk
+    NotOk,
+    Unsupported
 }

@@ -51,7 +51,7 @@ namespace Gandalf.ReceiverInEar
         }
 
         /// <summary>
-        /// Sides that are not part of the configuration start as Unknown; present sides start as Ok
+        /// Sides that are not part of the configuration start as Unsupported; present sides start as Ok
         /// until receiver data says otherwise.
         /// </summary>
         private void InitRieStatus(IHearingSystem hearingSystem)
@@ -63,16 +63,16 @@ namespace Gandalf.ReceiverInEar
                     RightRieStatus = new RieStatus(RieErrorSide.Right, RieErrorState.Ok);
                     break;
                 case HearingSystemConfiguration.RightOnly:
-                    LeftRieStatus = new RieStatus(RieErrorSide.Left, RieErrorState.Unknown);
+                    LeftRieStatus = new RieStatus(RieErrorSide.Left, RieErrorState.Unsupported);
                     RightRieStatus = new RieStatus(RieErrorSide.Right, RieErrorState.Ok);
                     break;
                 case HearingSystemConfiguration.LeftOnly:
                     LeftRieStatus = new RieStatus(RieErrorSide.Left, RieErrorState.Ok);
-                    RightRieStatus = new RieStatus(RieErrorSide.Right, RieErrorState.Unknown);
+                    RightRieStatus = new RieStatus(RieErrorSide.Right, RieErrorState.Unsupported);
                     break;
                 case HearingSystemConfiguration.NoBilateral:
-                    LeftRieStatus = new RieStatus(RieErrorSide.Left, RieErrorState.Unknown);
-                    RightRieStatus = new RieStatus(RieErrorSide.Right, RieErrorState.Unknown);
+                    LeftRieStatus = new RieStatus(RieErrorSide.Left, RieErrorState.Unsupported);
+                    RightRieStatus = new RieStatus(RieErrorSide.Right, RieErrorState.Unsupported);
                     break;
             }
             // A null instrument recomputes CurrentRieStatus without raising RieStatusChanged.
@@ -210,10 +210,9 @@ namespace Gandalf.ReceiverInEar
         /// </summary>
         private RieStatus GetSystemRieStatus()
         {
-            // Combines the two sides into one status. Unknown on either side falls through to
-            // Unknown, so one-sided configurations never report a fault, because InitRieStatus
-            // marks the absent side Unknown, not Unsupported. Example: Ok and Unknown gives (None,
-            // Unknown); NotOk and Ok gives (Left, NotOk).
+            // Combines the two sides into one status. InitRieStatus marks the absent side
+            // Unsupported, so a one-sided configuration reports its present side's fault.
+            // Example: NotOk and Unsupported gives (Left, NotOk); NotOk and Ok gives (Left, NotOk).
             var leftErrorState = LeftRieStatus.ErrorState;
             var rightErrorState = RightRieStatus.ErrorState;
 

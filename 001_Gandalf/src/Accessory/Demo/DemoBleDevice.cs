@@ -1,3 +1,4 @@
+using System.Threading;
 using CyveZo.App.BLE;
 
 namespace Gandalf.Accessory.Demo;

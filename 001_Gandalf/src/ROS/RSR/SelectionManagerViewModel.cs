@@ -2,6 +2,7 @@ using Gandalf.ViewModels.Common.Pages;
 using MvvmCross.Navigation;
 using Gandalf.ViewModels.Common.Validation;
 using Gandalf.Managers;
+using Gandalf.ROS.Common;
 
 namespace Gandalf.ROS.RSR
 {

@@ -5,12 +5,16 @@ namespace CyveZo.App.BLE
     /// </summary>
     public class BLEAdvertisementFlags
     {
+        public BLEAdvertisementFlags()
+        {
+        }
+
         public BLEAdvertisementFlags(int flags)
         {
             Flags = flags;
         }
 
-        public int Flags { get; }
+        public int Flags { get; set; }
 
         public bool LimitedDiscoverable => (Flags & 0x01) != 0;
 
