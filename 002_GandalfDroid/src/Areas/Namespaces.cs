@@ -1,77 +1,38 @@
-// Namespaces the code imports that hold no type of their own here; a type is needed for the compiler to know them.
-namespace CyveZo.App.Model.HearingDevice { internal static class NamespaceDoc { } }
-namespace CyveZo.App.Model.Product { internal static class NamespaceDoc { } }
-namespace CyveZo.App.Model.Settings.Model.UserSettings { internal static class NamespaceDoc { } }
-namespace CyveZo.App.Model.UseCases.Sessions.SwitchProgram { internal static class NamespaceDoc { } }
-namespace CyveZo.Attributes.Hearing { internal static class NamespaceDoc { } }
-namespace Gandalf.AppVariant { internal static class NamespaceDoc { } }
-namespace Gandalf.Areas.Connectivity { internal static class NamespaceDoc { } }
-namespace Gandalf.Areas.Connectivity.Util { internal static class NamespaceDoc { } }
-namespace Gandalf.Areas.Home.Compatibility { internal static class NamespaceDoc { } }
-namespace Gandalf.Consent.ViewModels.Collection { internal static class NamespaceDoc { } }
-namespace Gandalf.Core { internal static class NamespaceDoc { } }
-namespace Gandalf.Core.Extensions { internal static class NamespaceDoc { } }
-namespace Gandalf.Core.Tasks { internal static class NamespaceDoc { } }
-namespace Gandalf.Cross.Converters { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.Analytics { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.Areas.CustomViews { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.Areas.EnvironmentClassification.Types { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.Areas.FitPic.Grid { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.Areas.Home.History { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.Areas.Home.Program { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.Areas.Introduction.Splashscreen1 { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.Areas.Main.Settings { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.Areas.Onboarding { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.Areas.Onboarding.ConnectHearingAid { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.Areas.Onboarding.DiscoverHearingAids { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.Areas.Onboarding.SetupHearingAid { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.Areas.Personal.ROS.Listeners { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.Areas.Sidebar { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.Areas.Sidebar.Pages { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.Compatibility { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.Controls { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.Controls.PullToRefresh { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.Converters { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.Cross.Handlers { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.Cross.ValueConverters { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.DeeplinkRouting { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.Dialogs { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.Extensions.Autosizing { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.Extensions.Comparer { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.Properties { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.Shared.Behaviors { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.Shared.Binding { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.Shared.Controls { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.Shared.DataSources { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.Shared.DialogBuilders { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.Shared.GNBindableLayouts.BindableViewControls { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.Shared.Helpers { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.Shared.MvxBindings { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.Shared.ViewControls.Updates { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.Shared.ViewHelpers { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.TypeFactories { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.ViewControls { internal static class NamespaceDoc { } }
-namespace Gandalf.Droid.Views.Base { internal static class NamespaceDoc { } }
-namespace Gandalf.MvxBinding.Bindings { internal static class NamespaceDoc { } }
-namespace Gandalf.PairingCenter.ViewModels { internal static class NamespaceDoc { } }
-namespace Gandalf.ROI { internal static class NamespaceDoc { } }
-namespace Gandalf.Transformers { internal static class NamespaceDoc { } }
-namespace Gandalf.Types { internal static class NamespaceDoc { } }
-namespace Gandalf.Utilities { internal static class NamespaceDoc { } }
-namespace Gandalf.Utilities.Utils { internal static class NamespaceDoc { } }
-namespace Gandalf.ViewModels.Common.CTA { internal static class NamespaceDoc { } }
-namespace Gandalf.ViewModels.Common.Collection { internal static class NamespaceDoc { } }
-namespace Gandalf.ViewModels.EnvironmentClassification { internal static class NamespaceDoc { } }
-namespace Gandalf.ViewModels.EnvironmentClassification.Types { internal static class NamespaceDoc { } }
-namespace Gandalf.ViewModels.Error { internal static class NamespaceDoc { } }
-namespace Gandalf.ViewModels.HearingAid { internal static class NamespaceDoc { } }
-namespace Gandalf.ViewModels.HearingAid.DAL { internal static class NamespaceDoc { } }
-namespace Gandalf.ViewModels.HearingAid.Settings.Adaptivity { internal static class NamespaceDoc { } }
-namespace Gandalf.ViewModels.HearingAid.Settings.EnvironmentClassifier { internal static class NamespaceDoc { } }
-namespace Gandalf.ViewModels.HearingAid.Settings.FittingRange { internal static class NamespaceDoc { } }
-namespace Gandalf.ViewModels.HearingAid.Settings.Geofencing { internal static class NamespaceDoc { } }
-namespace Gandalf.ViewModels.HearingAid.Settings.PSAP { internal static class NamespaceDoc { } }
-namespace Gandalf.ViewModels.Home.EnvironmentClassification { internal static class NamespaceDoc { } }
-namespace Gandalf.ViewModels.Home.History { internal static class NamespaceDoc { } }
-namespace Gandalf.ViewModels.Main { internal static class NamespaceDoc { } }
-namespace RS.Xamarin.Framework.Bindings { internal static class NamespaceDoc { } }
+// Namespaces that files of Areas import and that hold no types of their own here (the rest are in ../Namespaces.cs).
+namespace CyveZo.App.Model.HearingDevice { }
+namespace CyveZo.App.Model.Product { }
+namespace CyveZo.App.Model.Settings.Model.UserSettings { }
+namespace CyveZo.App.Model.UseCases.Sessions.SwitchProgram { }
+namespace CyveZo.Attributes.Hearing { }
+namespace Gandalf.AppVariant { }
+namespace Gandalf.Areas.Connectivity { }
+namespace Gandalf.Areas.Connectivity.Util { }
+namespace Gandalf.Areas.Home.Compatibility { }
+namespace Gandalf.Consent.ViewModels.Collection { }
+namespace Gandalf.Core { }
+namespace Gandalf.Core.Extensions { }
+namespace Gandalf.Core.Tasks { }
+namespace Gandalf.Cross.Converters { }
+namespace Gandalf.MvxBinding.Bindings { }
+namespace Gandalf.PairingCenter.ViewModels { }
+namespace Gandalf.ROI { }
+namespace Gandalf.Transformers { }
+namespace Gandalf.Types { }
+namespace Gandalf.Utilities { }
+namespace Gandalf.Utilities.Utils { }
+namespace Gandalf.ViewModels.Common.CTA { }
+namespace Gandalf.ViewModels.Common.Collection { }
+namespace Gandalf.ViewModels.EnvironmentClassification { }
+namespace Gandalf.ViewModels.EnvironmentClassification.Types { }
+namespace Gandalf.ViewModels.Error { }
+namespace Gandalf.ViewModels.HearingAid { }
+namespace Gandalf.ViewModels.HearingAid.DAL { }
+namespace Gandalf.ViewModels.HearingAid.Settings.Adaptivity { }
+namespace Gandalf.ViewModels.HearingAid.Settings.EnvironmentClassifier { }
+namespace Gandalf.ViewModels.HearingAid.Settings.FittingRange { }
+namespace Gandalf.ViewModels.HearingAid.Settings.Geofencing { }
+namespace Gandalf.ViewModels.HearingAid.Settings.PSAP { }
+namespace Gandalf.ViewModels.Home.EnvironmentClassification { }
+namespace Gandalf.ViewModels.Home.History { }
+namespace Gandalf.ViewModels.Main { }
+namespace RS.Xamarin.Framework.Bindings { }

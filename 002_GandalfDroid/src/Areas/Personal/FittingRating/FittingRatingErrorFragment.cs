@@ -12,7 +12,7 @@ namespace Gandalf.Droid.Areas.Personal.FittingRating
     /// Shown inside the parent view model's content frame and added to the back stack, so Back
     /// returns to the previous rating step.
     /// </summary>
-    [MvxFragmentPresentation(typeof(FittingRatingParentViewModel), Resource.Id.gn_control_page_frame, addToBackStack: true)]
+    [MvxFragmentPresentation(typeof(FittingRatingParentViewModel), Resource.Id.fittingRatingContentFrame, addToBackStack: true)]
     [Android.Runtime.Register(nameof(FittingRatingErrorFragment))]
     public class FittingRatingErrorFragment : MvxFragment<FittingRatingErrorUploadViewModel>
     {

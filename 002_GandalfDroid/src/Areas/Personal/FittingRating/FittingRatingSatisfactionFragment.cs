@@ -14,7 +14,7 @@ namespace Gandalf.Droid.Areas.Personal.FittingRating
     /// First screen of the rating flow, hosted in the same content frame as the upload, success and
     /// error screens.
     /// </summary>
-    [MvxFragmentPresentation(typeof(FittingRatingParentViewModel), Resource.Id.gn_control_page_frame, addToBackStack: true)]
+    [MvxFragmentPresentation(typeof(FittingRatingParentViewModel), Resource.Id.fittingRatingContentFrame, addToBackStack: true)]
     [Android.Runtime.Register(nameof(FittingRatingSatisfactionFragment))]
     public class FittingRatingSatisfactionFragment : MvxFragment<FittingRatingSatisfactionViewModel>
     {

@@ -14,7 +14,7 @@ namespace Gandalf.Droid.Areas.Personal.FittingRating
     /// <summary>
     /// Shown after a rating is sent, in the flow's shared content frame.
     /// </summary>
-    [MvxFragmentPresentation(typeof(FittingRatingParentViewModel), Resource.Id.gn_control_page_frame, addToBackStack: true)]
+    [MvxFragmentPresentation(typeof(FittingRatingParentViewModel), Resource.Id.fittingRatingContentFrame, addToBackStack: true)]
     [Android.Runtime.Register(nameof(FittingRatingSuccessFragment))]
     public class FittingRatingSuccessFragment : MvxFragment<FittingRatingThankYouViewModel>
     {

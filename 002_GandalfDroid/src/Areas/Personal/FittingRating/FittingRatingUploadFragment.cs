@@ -8,7 +8,7 @@ namespace Gandalf.Droid.Areas.Personal.FittingRating
     /// <summary>
     /// Upload-progress step; it has no bindings and shows only its layout.
     /// </summary>
-    [MvxFragmentPresentation(typeof(FittingRatingParentViewModel), Resource.Id.gn_control_page_frame, addToBackStack: true)]
+    [MvxFragmentPresentation(typeof(FittingRatingParentViewModel), Resource.Id.fittingRatingContentFrame, addToBackStack: true)]
     [Android.Runtime.Register(nameof(FittingRatingUploadFragment))]
     public class FittingRatingUploadFragment : MvxFragment<FittingRatingUploadingViewModel>
     {
