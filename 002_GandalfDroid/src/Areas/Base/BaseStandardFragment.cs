@@ -611,12 +611,12 @@ namespace Gandalf.Droid.Areas.Base
         {
             // These read the system display metrics, which describe the whole display rather than
             // this fragment's container.
-            return Resources.System.DisplayMetrics.WidthPixels;
+            return Android.Content.Res.Resources.System.DisplayMetrics.WidthPixels;
         }
 
         protected int GetScreenHeight()
         {
-            return Resources.System.DisplayMetrics.HeightPixels;
+            return Android.Content.Res.Resources.System.DisplayMetrics.HeightPixels;
         }
 
         protected virtual void MeasureVideoViewDimensions()

@@ -25,7 +25,7 @@ using MvvmCross.Platforms.Android.Presenters.Attributes;
 using MvvmCross.Platforms.Android.Views.Fragments;
 using System;
 using Gandalf.Classes;
-using Resources = Gandalf.Resources;
+using Resources = global::Resources;
 using Gandalf.Droid.Shared.ViewControls;
 using Google.Android.Material.Snackbar;
 using Gandalf.Droid.Utils;
@@ -495,7 +495,7 @@ namespace Gandalf.Droid.Areas.Connectivity
                 buttonViewModel.ShowBorder = true;
                 buttonViewModel.Click = new MvxCommand(TurnOnBluetooth);
                 btn.DataContext = buttonViewModel;
-                view.FindViewById<TextView>(Resource.Id.connectivityTurnOnBluetoothBody).Text = Resources.Strings.ErrorBluetoothConnectionBody;
+                view.FindViewById<TextView>(Resource.Id.connectivityTurnOnBluetoothBody).Text = global::Resources.Strings.ErrorBluetoothConnectionBody;
             }
             else if (ViewModel.NoPairedHearingAids)
             {
@@ -533,10 +533,10 @@ namespace Gandalf.Droid.Areas.Connectivity
 
                 TextView rightBatteryText = view.FindViewById<TextView>(Resource.Id.connectivityRightBatteryLeft);
                 TextView statusText = view.FindViewById<TextView>(Resource.Id.connectivityStatusTextViewLeft);
-                FontStyle fontStyle = new FontStyle { Name = Resources.CommonConfig.FontName, Weight = "Light" };
+                FontStyle fontStyle = new FontStyle { Name = global::Resources.CommonConfig.FontName, Weight = "Light" };
                 statusText.Typeface = TypefaceHelper.GetTypeface(fontStyle);
 
-                rightBatteryText.Text = statusText.Text = Resources.Strings.ConnectivityLeftHITitle;
+                rightBatteryText.Text = statusText.Text = global::Resources.Strings.ConnectivityLeftHITitle;
                 statusText.SetTextColor(color);
 
                 ImageView leftBatteryImage = view.FindViewById<ImageView>(Resource.Id.connectivityBatteryImageDivider);
@@ -576,10 +576,10 @@ namespace Gandalf.Droid.Areas.Connectivity
 
                 TextView rightBatteryText = view.FindViewById<TextView>(Resource.Id.connectivityRightBatteryRight);
                 TextView statusText = view.FindViewById<TextView>(Resource.Id.connectivityStatusTextViewRight);
-                FontStyle fontStyle = new FontStyle { Name = Resources.CommonConfig.FontName, Weight = "Light" };
+                FontStyle fontStyle = new FontStyle { Name = global::Resources.CommonConfig.FontName, Weight = "Light" };
                 statusText.Typeface = TypefaceHelper.GetTypeface(fontStyle);
 
-                rightBatteryText.Text = statusText.Text = Resources.Strings.ConnectivityRightHITitle;
+                rightBatteryText.Text = statusText.Text = global::Resources.Strings.ConnectivityRightHITitle;
                 statusText.SetTextColor(color);
 
                 ImageView rightBatteryImage = view.FindViewById<ImageView>(Resource.Id.connectivityBatteryImageDivider2);

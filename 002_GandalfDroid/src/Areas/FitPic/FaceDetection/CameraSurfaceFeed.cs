@@ -31,7 +31,7 @@ namespace Gandalf.Droid.Areas.FitPic.FaceDetection
             // Square target equal to the screen height, for example 2400 by 2400 on a 2400 px tall
             // display.
             ImageCapture =new ImageCapture.Builder()
-                .SetTargetResolution(new Size(Resources.System.DisplayMetrics.HeightPixels, Resources.System.DisplayMetrics.HeightPixels))
+                .SetTargetResolution(new Size(Android.Content.Res.Resources.System.DisplayMetrics.HeightPixels, Android.Content.Res.Resources.System.DisplayMetrics.HeightPixels))
                 .Build();
         }
         public void AttachAndStart(ILifecycleOwner lifecycleOwner, Preview.ISurfaceProvider surfaceProvider, ImageAnalysis.IAnalyzer analyzer)

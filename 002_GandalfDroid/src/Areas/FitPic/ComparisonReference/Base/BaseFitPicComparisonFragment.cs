@@ -24,7 +24,7 @@ using Android.Graphics.Drawables;
 using System.Numerics;
 using Matrix = Android.Graphics.Matrix;
 using Gandalf.Droid.Areas.FitPic.Resources;
-using Resources = Gandalf.Droid.Resources;
+using Resources = global::Resources;
 using MvvmCross.Plugin.Color.Platforms.Android;
 
 namespace Gandalf.Droid.Areas.FitPic.ComparisonReference.Base
@@ -67,7 +67,7 @@ namespace Gandalf.Droid.Areas.FitPic.ComparisonReference.Base
             _leftButton = new TextView(context)
             {
                 Id = View.GenerateViewId(),
-                Text = Resources.Strings.ProgramItemTopLeftLetter,
+                Text = global::Resources.Strings.ProgramItemTopLeftLetter,
                 Gravity = GravityFlags.Center,
                 TextSize = 15,
                 LayoutParameters = new global::Android.Views.ViewGroup.LayoutParams(buttonWidth, buttonWidth),
@@ -88,7 +88,7 @@ namespace Gandalf.Droid.Areas.FitPic.ComparisonReference.Base
             _rightButton = new TextView(context)
             {
                 Id = View.GenerateViewId(),
-                Text = Resources.Strings.ProgramItemTopRightLetter,
+                Text = global::Resources.Strings.ProgramItemTopRightLetter,
                 Gravity = GravityFlags.Center,
                 TextSize = 15,
                 LayoutParameters = new global::Android.Views.ViewGroup.LayoutParams(buttonWidth, buttonWidth),
