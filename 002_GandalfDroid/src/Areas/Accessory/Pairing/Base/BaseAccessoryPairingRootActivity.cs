@@ -4,7 +4,6 @@ using AndroidX.AppCompat.App;
 using AndroidX.ViewPager.Widget;
 using AndroidX.Lifecycle;
 using Android.Views;
-using Gandalf.Droid.Managers;
 using Gandalf.Managers;
 using Gandalf.ViewModels.Error;
 using MvvmCross.Platforms.Android.Views;
@@ -38,7 +37,7 @@ namespace Gandalf.Droid.Areas.Accessory.Pairing.Base
         /// </summary>
         public override void OnRequestPermissionsResult(int requestCode, string[] permissions, [GeneratedEnum] Permission[] grantResults)
         {
-            Platform.OnRequestPermissionsResult(requestCode, permissions, grantResults);
+            Microsoft.Maui.ApplicationModel.Platform.OnRequestPermissionsResult(requestCode, permissions, grantResults);
             base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
         }
 

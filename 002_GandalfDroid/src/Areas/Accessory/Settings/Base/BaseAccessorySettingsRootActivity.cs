@@ -4,7 +4,6 @@ using AndroidX.AppCompat.App;
 using AndroidX.ViewPager.Widget;
 using AndroidX.Lifecycle;
 using Android.Views;
-using Gandalf.Droid.Managers;
 using Gandalf.Managers;
 using Gandalf.ViewModels.Error;
 using MvvmCross.Platforms.Android.Views;
@@ -37,7 +36,7 @@ namespace Gandalf.Droid.Areas.Accessory.Settings.Base
         {
             // Forwards permission results to Essentials first so its pending permission requests
             // can complete.
-            Platform.OnRequestPermissionsResult(requestCode, permissions, grantResults);
+            Microsoft.Maui.ApplicationModel.Platform.OnRequestPermissionsResult(requestCode, permissions, grantResults);
             base.OnRequestPermissionsResult(requestCode, permissions, grantResults);
         }
     }
