@@ -289,6 +289,9 @@ namespace Gandalf.Droid
 
             ioCProvider.ConstructAndRegisterSingleton<ITrackingEnabledService, TrackingEnabledService>();
             ioCProvider.ConstructAndRegisterSingleton<IHearingInstrumentTrackingService, HearingInstrumentTrackingService>();
+
+            // Region and location callbacks go to the app's listener from here on.
+            CrossGeofence.Initialize<Gandalf.Location.CrossGeofenceListener>();
         }
     }
 }

@@ -8,6 +8,7 @@ using Gandalf.Accessory.Dialogs;
 using Gandalf.Droid.Areas.Accessory.Base;
 using Gandalf.Droid.Shared.ViewControls;
 using MvvmCross.Binding.BindingContext;
+using ConstraintLayout = AndroidX.ConstraintLayout;
 
 namespace Gandalf.Droid.Areas.Accessory.Dialogs
 {

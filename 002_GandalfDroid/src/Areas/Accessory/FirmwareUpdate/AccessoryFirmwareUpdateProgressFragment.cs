@@ -9,6 +9,7 @@ using Gandalf.Droid.Extensions;
 using Gandalf.Droid.Shared.ViewControls;
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Presenters.Attributes;
+using ConstraintLayout = AndroidX.ConstraintLayout;
 
 namespace Gandalf.Droid.Areas.Accessory.FirmwareUpdate
 {

@@ -11,6 +11,7 @@ using MvvmCross.DroidX.RecyclerView;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Presenters.Attributes;
 using AndroidX.ConstraintLayout.Widget;
+using ConstraintLayout = AndroidX.ConstraintLayout;
 using System.Buffers;
 using Android.Content.Res;
 using Android.Util;

@@ -2,6 +2,7 @@ using Gandalf.Accessory.FirmwareUpdate.Base;
 using Gandalf.Droid.Areas.Base;
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Presenters.Attributes;
+using ConstraintLayout = AndroidX.ConstraintLayout;
 
 namespace Gandalf.Droid.Areas.Accessory.FirmwareUpdate.Base
 {

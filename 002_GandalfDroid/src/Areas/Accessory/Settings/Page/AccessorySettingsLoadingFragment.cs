@@ -12,6 +12,7 @@ using Gandalf.Droid.Shared.ViewControls;
 using MvvmCross.Platforms.Android.Binding;
 using MvvmCross.Platforms.Android.Presenters.Attributes;
 using Gandalf.Cross;
+using ConstraintLayout = AndroidX.ConstraintLayout;
 
 namespace Gandalf.Droid.Areas.Accessory.Settings.Page
 {

@@ -7,6 +7,7 @@ using Gandalf.Droid.Extensions;
 using Gandalf.Droid.Helpers;
 using Gandalf.FitPic.ViewModels;
 using AndroidX.ConstraintLayout.Widget;
+using ConstraintLayout = AndroidX.ConstraintLayout;
 using System.Linq;
 using Gandalf.Droid.Areas.FitPic.ComparisonReference.Base;
 using ConstraintSet = AndroidX.ConstraintLayout.Widget.ConstraintSet;
