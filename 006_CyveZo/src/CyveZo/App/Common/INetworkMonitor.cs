@@ -29,4 +29,17 @@ namespace CyveZo.App.Common
         /// </summary>
         int? GetUpSpeed();
     }
+
+    /// <summary>
+    /// Tells whether a network is available after a change.
+    /// </summary>
+    public class NetworkMonitorEventArgs : EventArgs
+    {
+        public NetworkMonitorEventArgs(bool isNetworkAvailable)
+        {
+            IsNetworkAvailable = isNetworkAvailable;
+        }
+
+        public bool IsNetworkAvailable { get; }
+    }
 }
