@@ -29,6 +29,7 @@ namespace Gandalf.CustomerFeatureSettings { }
 namespace Gandalf.CyveZoDataServices.Cache { }
 namespace Gandalf.CyveZoResources { }
 namespace Gandalf.DemoMode { }
+namespace Gandalf.Devices { internal static class NamespaceDoc { } }
 namespace Gandalf.Dialogs { }
 namespace Gandalf.DirectAudioStreaming { }
 namespace Gandalf.EarTrumpet { }

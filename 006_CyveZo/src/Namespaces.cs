@@ -15,6 +15,9 @@ namespace CyveZo.App.Diagnostics.Firebase.Crashes { internal static class Namesp
 namespace CyveZo.App.Diagnostics.Firebase.Tracking { internal static class NamespaceDoc { } }
 namespace CyveZo.App.IoC.MvvmCross { internal static class NamespaceDoc { } }
 namespace CyveZo.App.Messages { internal static class NamespaceDoc { } }
+namespace CyveZo.App.Model.HearingDevice { internal static class NamespaceDoc { } }
+namespace CyveZo.App.Model.Product { internal static class NamespaceDoc { } }
+namespace CyveZo.App.Persistence { internal static class NamespaceDoc { } }
 namespace CyveZo.App.Services { internal static class NamespaceDoc { } }
 namespace CyveZo.App.Tracking.EventArguments { internal static class NamespaceDoc { } }
 namespace CyveZo.App.Tracking.EventArguments.Model.BaseData.AvailableChoices.AdaptiveDataLogging { internal static class NamespaceDoc { } }

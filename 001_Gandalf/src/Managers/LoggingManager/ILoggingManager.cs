@@ -6,12 +6,14 @@ using CyveZo.App.Common.Logging;
 namespace Gandalf.Managers.LoggingManager
 {
     /// <summary>
-    /// Logs and UserLogs are separate sets of files; each method acts on only one.
+    /// Each log type is a separate set of files; each method acts on only one.
     /// </summary>
     public enum LogType
     {
         Logs,
-        UserLogs
+        UserLogs,
+        Persistent,
+        CyveZoAppComponent
     }
 
     public interface ILoggingManager
