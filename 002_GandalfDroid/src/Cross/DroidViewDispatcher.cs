@@ -17,7 +17,7 @@ namespace Gandalf.Droid.Cross
     /// Routes navigation onto the main thread and raises events that let listeners track shows,
     /// closes and refreshes.
     /// </summary>
-    public class DroidViewDispatcher : MvxAndroidMainThreadDispatcher, IGNViewDispatcher
+    public class DroidViewDispatcher : MvxAndroidMainThreadDispatcher, IGNViewDispatcher, MvvmCross.Views.IMvxViewDispatcher
     {
         private static readonly ILogger Logger = LogProvider.LogManager.GetLogger<DroidViewDispatcher>();
         private readonly IMvxAndroidViewPresenter _presenter;
