@@ -100,5 +100,4 @@ namespace NovaSparkle.Managers.TelecarePairing { internal static class Namespace
 namespace RSException { internal static class NamespaceDoc { } }
 namespace RemoteCommunication.Domain.Common.CommonModels { internal static class NamespaceDoc { } }
 namespace Utils.Helpers { internal static class NamespaceDoc { } }
-namespace CyveZo.App.Model.Assistance { internal static class NamespaceDoc { } }
 namespace CyveZo.App.Model.MobileDevice { internal static class NamespaceDoc { } }
