@@ -4,19 +4,34 @@ using MvvmCross.ViewModels;
 namespace Gandalf.FitPic.ViewModels
 {
     /// <summary>
-    /// One fit photo entry of a FitPic list: the ear side, which fit it shows, and its image once
-    /// loaded. HasBeenLoaded turns true after FitInfo is set.
+    /// One photo of the FitPic comparison: its side and kind, and the fit info once it has been loaded.
+    /// HasBeenLoaded and FitInfo raise PropertyChanged, so views can show the photo when it arrives.
     /// </summary>
     public class ItemModel : MvxNotifyPropertyChanged
     {
         private FitInfo _fitInfo;
         private bool _hasBeenLoaded;
 
-        public HearingSide HearingSide { get; private set; }
+        public ItemModel(HearingSide hearingSide, FitType fitType, bool isReference)
+        {
+            HearingSide = hearingSide;
+            FitType = fitType;
+            IsReference = isReference;
+        }
 
-        public FitType FitType { get; private set; }
+        /// <summary>
+        /// An item whose photo is still to be loaded.
+        /// </summary>
+        public static ItemModel BuildItemModelInLoadingState(HearingSide hearingSide, FitType fitType, bool isReference)
+        {
+            return new ItemModel(hearingSide, fitType, isReference) { HasBeenLoaded = false };
+        }
 
-        public bool IsReference { get; private set; }
+        public HearingSide HearingSide { get; }
+
+        public FitType FitType { get; }
+
+        public bool IsReference { get; }
 
         public FitInfo FitInfo
         {
@@ -28,20 +43,6 @@ namespace Gandalf.FitPic.ViewModels
         {
             get => _hasBeenLoaded;
             set => SetProperty(ref _hasBeenLoaded, value);
-        }
-
-        /// <summary>
-        /// An entry whose photo is still to be loaded.
-        /// </summary>
-        public static ItemModel BuildItemModelInLoadingState(HearingSide hearingSide, FitType fitType, bool isReference)
-        {
-            return new ItemModel
-            {
-                HearingSide = hearingSide,
-                FitType = fitType,
-                IsReference = isReference,
-                HasBeenLoaded = false
-            };
         }
     }
 }
