@@ -71,7 +71,7 @@ namespace Gandalf.ConnectionProgress
 
         public bool Visible
         {
-            get { return status != ConnectionStatus.Inactive; }
+            get { return status != ConnectionStatus.NotAvailable; }
         }
 
         public bool Error

@@ -269,7 +269,7 @@ namespace Gandalf.Home
             if (eventArgs.NewSystem != eventArgs.OldSystem)
             {
                 Tracker.DemoModeEvent().TransitionChanged(
-                    hearingModel.DemoMode ? DemoModeTransition.EnteredExploreMode : DemoModeTransition.ExitedExploreMode);
+                    hearingModel.DemoMode ? DemoModeTransition.Enter : DemoModeTransition.Exit);
             }
             weakPropertyChangedLeft = eventArgs.NewSystem.Left.WeakSubscribe(DelayedHearingSystemPropertyListener);
             weakPropertyChangedRight = eventArgs.NewSystem.Right.WeakSubscribe(DelayedHearingSystemPropertyListener);

@@ -30,5 +30,7 @@ namespace Gandalf.ROS
     {
         InstallRft = 1,
         InstallRfu,
+        InstallRfxAfterStreamer,
+        InstallRsrAfterStreamer,
     }
 }

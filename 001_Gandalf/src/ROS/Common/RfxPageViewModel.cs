@@ -66,7 +66,7 @@ namespace Gandalf.ROS.Common
         /// </summary>
         protected virtual void SetAutomaticTitle()
         {
-            if (StateData != null && StateData.Action != PageViewModelAction.Apply && StateData.Action != PageViewModelAction.None)
+            if (StateData != null && StateData.Action != PageViewModelAction.Apply && StateData.Action != PageViewModelAction.Undefined)
             {
                 SetTitle(new StringsIds("RFTRestoreTitle"));
             }
@@ -232,7 +232,7 @@ namespace Gandalf.ROS.Common
         protected virtual void SetAutomaticTitle()
         {
             // Any action other than Apply or None gets the restore title.
-            if (StateData != null && StateData.Action != PageViewModelAction.Apply && StateData.Action != PageViewModelAction.None)
+            if (StateData != null && StateData.Action != PageViewModelAction.Apply && StateData.Action != PageViewModelAction.Undefined)
             {
                 SetTitle(new StringsIds("RFTRestoreTitle"));
             }

@@ -61,7 +61,7 @@ namespace Gandalf.ROS.Common
             if(StateData != null)
             {
                 // delete from cache if its save state is Draft
-                if (StateData.FlowState == RsrFlowState.Draft)
+                if (StateData.FlowState == RsrFlowState.New)
                 {
                     StateDataManager.Remove(StateData.Id);
                 }

@@ -37,9 +37,9 @@ namespace Gandalf.ROS.RSR
         {
             base.OnInitComplete();
 
-            // Only an Inceptive flow is updated, so reopening the page never rewrites a saved
+            // Only a New flow is updated, so reopening the page never rewrites a saved
             // result. Demo mode never persists anything.
-            if(!IsInDemoMode && StateData.FlowState == RsrFlowState.Inceptive)
+            if(!IsInDemoMode && StateData.FlowState == RsrFlowState.New)
             {
                 // Any status other than Failed is recorded as Sent.
                 StateData.FlowState = StateData.Response.Status == RSRStatus.Failed ? RsrFlowState.Failed : RsrFlowState.Sent;

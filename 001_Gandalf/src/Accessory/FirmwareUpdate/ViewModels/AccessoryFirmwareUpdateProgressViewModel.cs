@@ -206,7 +206,7 @@ namespace Gandalf.Accessory.FirmwareUpdate.ViewModels
             StopFirmwareUpdate();
 
             FlowManager.FlowNavigationEvents.RaiseFirmwareUpdateSucceeded();
-            _tracker.GetEvent<IAccessoryFirmwareUpdateEvent>().AccessoryFirmwareUpdateResult(Parameter.AccessoryType, AccessoryPairingState.Success);
+            _tracker.GetEvent<IAccessoryFirmwareUpdateEvent>().AccessoryFirmwareUpdateResult(Parameter.AccessoryType, AccessoryPairingState.Succeeded);
         }
 
         private async Task ConfirmFirmwareUpdate()

@@ -11,6 +11,7 @@ namespace Gandalf.Accessory.Pairing.ErrorDetection
         None = 0,
         BLEOff = 1,
         BLEPermissionDenied = 2,
-        HIsDisconnected = 4
+        HIsDisconnected = 4,
+        LocationServicesDisabled = 8
     }
 }

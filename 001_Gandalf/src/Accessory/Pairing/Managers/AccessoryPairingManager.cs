@@ -84,7 +84,7 @@ namespace Gandalf.Accessory.Pairing.Managers
             FlowNavigationManager = new AccessoryPairingFlowNavigationManagerForPhonePairing(_navigationService, _presenter, FlowNavigationEvents);
             ErrorReporter = new AccessoryPairingFlowErrorReporter(_bleManager, _connectionManager, _hearingModel)
             {
-                ErrorFlags = DemoModeHelper.IsInDemoMode ? default : AccessoryPairingFlowErrorReporterFlags.BluetoothDisabled | AccessoryPairingFlowErrorReporterFlags.BluetoothPermissionDenied
+                ErrorFlags = DemoModeHelper.IsInDemoMode ? default : AccessoryPairingFlowErrorReporterFlags.BLEOff | AccessoryPairingFlowErrorReporterFlags.BLEPermissionDenied
             };
 
             var hearingSystemIsFullyConnected = _hearingModel.CurrentHearingSystem.HearingSystemFullyConnected();
@@ -109,7 +109,7 @@ namespace Gandalf.Accessory.Pairing.Managers
             // If a check fails, the error screen is shown and the flow returns. It resumes only
             // when the reporter raises ErrorCleared, which calls StartFlow again.
             var errorType = await ErrorReporter.PerformErrorCheckAsync();
-            if (errorType != ErrorDetection.AccessoryPairingFlowError.None)
+            if (errorType != ErrorDetection.AccessoryPairingFlowError.OK)
             {
                 IsShowingError = true;
                 await FlowNavigationManager.ShowError(errorType);
@@ -193,7 +193,7 @@ namespace Gandalf.Accessory.Pairing.Managers
             ErrorReporter?.DisposeReporter();
             ErrorReporter = new AccessoryPairingFlowErrorReporter(_bleManager, _connectionManager, _hearingModel)
             {
-                ErrorFlags = DemoModeHelper.IsInDemoMode ? default : AccessoryPairingFlowErrorReporterFlags.BluetoothDisabled | AccessoryPairingFlowErrorReporterFlags.BluetoothPermissionDenied | AccessoryPairingFlowErrorReporterFlags.LocationServicesDisabled
+                ErrorFlags = DemoModeHelper.IsInDemoMode ? default : AccessoryPairingFlowErrorReporterFlags.BLEOff | AccessoryPairingFlowErrorReporterFlags.BLEPermissionDenied | AccessoryPairingFlowErrorReporterFlags.LocationServicesDisabled
             };
 
             Attach();

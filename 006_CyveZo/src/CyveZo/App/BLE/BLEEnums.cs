@@ -8,9 +8,11 @@ namespace CyveZo.App.BLE
     public enum BLEState
     {
         Unknown = 0,
+        Initial = Unknown,
         Unsupported = 1,
         NotAuthorized = 2,
         Unauthorized = NotAuthorized,
+        NotOn = NotAuthorized,
         Off = 3,
         PoweredOff = Off,
         POWERED_OFF = Off,

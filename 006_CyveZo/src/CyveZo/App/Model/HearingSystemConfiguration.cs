@@ -27,7 +27,7 @@ namespace CyveZo.App.Model
 		BiLateral = Binaural,
 		Bilateral = Binaural,
 		DoubleDevice = Binaural,
-		NoBilateral = Binaural,
+		NoBilateral = None,
 		LeftOnly = Left,
 		LeftHearingInstrument = Left,
 		MonauralLeft = Left,

@@ -156,7 +156,7 @@ public class AccessoryPairingErrorHINotConnectedViewModel : BaseAccessoryPairing
         base.OnErrorCleared();
 
         // Clears only the not-connected bit and leaves any other error flags set.
-        _accessoryPairingManager.ErrorReporter.ErrorFlags &= ~(AccessoryPairingFlowErrorReporterFlags.HINotConnectedError);
+        _accessoryPairingManager.ErrorReporter.ErrorFlags &= ~(AccessoryPairingFlowErrorReporterFlags.HIsDisconnected);
     }
 #endregion
 }

@@ -34,5 +34,21 @@ public enum ViewType
 	/// <summary>
 	/// Fallback for screens with no matching value.
 	/// </summary>
-	Unknown
+	Unknown,
+	Consent,
+	Finder,
+	FittingRatingErrorUpload,
+	HelpAndInformation,
+	More,
+	Normal,
+	NudgingArchive,
+	PageSheet,
+	PairingHealthcareProviderFitPicIntroView,
+	PairingPatientFitPicIntroView,
+	ROSInstallDetailsEvent,
+	ROSPrepareCheckingForHearingInstrument,
+	ROSRFTDetails,
+	Terms,
+	TermsOfUse,
+	UpdatesAndRequestsList
 }
