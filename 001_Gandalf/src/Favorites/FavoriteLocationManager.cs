@@ -10,6 +10,7 @@ using Gandalf.Location;
 using Gandalf.Managers.NotificationPermission;
 using Gandalf;
 using Gandalf.Classes;
+using UIStrings = Resources.Strings;
 using Gandalf.Extensions;
 using Persistence;
 using IPermissionManager = Gandalf.Classes.IPermissionManager;

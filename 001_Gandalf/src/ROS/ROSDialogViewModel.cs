@@ -12,6 +12,7 @@ using MvvmCross.ViewModels;
 using CyveZo.App.Common;
 using CyveZo.App.Common.Logging;
 using CyveZo.App.Cloud;
+using HearingInstrumentInfo = CyveZo.App.Cloud.HearingInstrumentInfo;
 using Gandalf.ROS.InstallRfx;
 
 namespace Gandalf.ROS
@@ -67,7 +68,7 @@ namespace Gandalf.ROS
                     {
                         if (storedRbi.LastFittedId != null)
                         {
-                            if (storedRbi.LastFittedId == hi.LastFittedId && storedRbi.AppliedPackage == PageViewModelAction.Undefined)
+                            if (storedRbi.LastFittedId == hi.LastFittedId && storedRbi.AppliedPackage == RftRollBackAppliedPackage.None)
                             {
                                 rbi = storedRbi;
                             }
@@ -141,7 +142,7 @@ namespace Gandalf.ROS
                     {
                         if (rbi.LastFittedId != null)
                         {
-                            if (rbi.LastFittedId == hi.LastFittedId && rbi.AppliedPackage == PageViewModelAction.Undefined)
+                            if (rbi.LastFittedId == hi.LastFittedId && rbi.AppliedPackage == RftRollBackAppliedPackage.None)
                             {
                                 result = true;
                             }

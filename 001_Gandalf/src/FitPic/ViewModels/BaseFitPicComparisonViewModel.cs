@@ -91,12 +91,12 @@ namespace Gandalf.FitPic.ViewModels
         /// </summary>
         protected override ButtonViewModel CreatePrimaryButton(IMvxCommand command, Gandalf.Classes.StringsIds text)
         {
-            return base.CreatePrimaryButton(command, new Classes.StringsIds(PrimaryButtonString));
+            return base.CreatePrimaryButton(command, new Gandalf.Classes.StringsIds(PrimaryButtonString));
         }
 
         protected override ButtonViewModel CreateSecondaryButton(IMvxCommand command, Gandalf.Classes.StringsIds text)
         {
-          return base.CreateSecondaryButton(command, new Classes.StringsIds(SecondaryButtonString));
+          return base.CreateSecondaryButton(command, new Gandalf.Classes.StringsIds(SecondaryButtonString));
         }
 
         protected abstract void InitializeItems();

@@ -3,6 +3,7 @@ using CyveZo.App.Cloud;
 using CyveZo.App.Common;
 using CyveZo.App.Common.Logging;
 using CyveZo.App.Model;
+using MvvmCross;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;

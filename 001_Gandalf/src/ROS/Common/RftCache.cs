@@ -5,6 +5,7 @@ using System.Linq;
 using Gandalf.Classes;
 using Newtonsoft.Json;
 using CyveZo.App.Cloud;
+using HearingInstrumentInfo = CyveZo.App.Cloud.HearingInstrumentInfo;
 
 namespace Gandalf.ROS.Common
 {

@@ -1,3 +1,4 @@
+using System.Linq;
 using Gandalf.Analytics;
 using Gandalf.Classes;
 using Gandalf.NavigationFlow;

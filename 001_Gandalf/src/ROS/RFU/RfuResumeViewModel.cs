@@ -1,3 +1,4 @@
+using System.Linq;
 using Gandalf.NavigationFlow;
 using Gandalf.ROS.Common;
 using Gandalf.ROS.RFU.States;

@@ -13,46 +13,46 @@ namespace Gandalf.ROS.RFU.States
 
         public RfuResumeStateMachine(string name = DefaultName) : base(name)
         {
-            var initial = this.CreatePseudoState(nameof(initial), PseudoStateKind.Initial);
-            var end = this.CreatePseudoState(nameof(end), PseudoStateKind.Final);
+            var initial = this.CreatePseudoState("initial", PseudoStateKind.Initial);
+            var end = this.CreatePseudoState("end", PseudoStateKind.Final);
 
-            var initializing = this.CreateState(nameof(initializing))
+            var initializing = this.CreateState("initializing")
                 .Entry(async (s) => { await s.SetupAsync(); });
-            var resuming = this.CreateState(nameof(resuming));
-            var displayingIntro = resuming.CreateState(nameof(displayingIntro))
+            var resuming = this.CreateState("resuming");
+            var displayingIntro = resuming.CreateState("displayingIntro")
                 .Entry((s) => s.SetupIntroDisplay());
-            var cancelling = resuming.CreateState(nameof(cancelling))
+            var cancelling = resuming.CreateState("cancelling")
                 .Entry((s) => s.SetupCancellingDisplay());
-            var handlingRebootNeeded = this.CreateState(nameof(handlingRebootNeeded));
-            var displayingRebootNeeded = handlingRebootNeeded.CreateState(nameof(displayingRebootNeeded))
+            var handlingRebootNeeded = this.CreateState("handlingRebootNeeded");
+            var displayingRebootNeeded = handlingRebootNeeded.CreateState("displayingRebootNeeded")
                 .Entry((s) => s.SetupRebootNeededDisplay());
-            var cancellingReboot = handlingRebootNeeded.CreateState(nameof(cancellingReboot))
+            var cancellingReboot = handlingRebootNeeded.CreateState("cancellingReboot")
                 .Entry((s) => s.SetupCancellingRebootDisplay());
-            var waitingForReboot = handlingRebootNeeded.CreateState(nameof(waitingForReboot))
+            var waitingForReboot = handlingRebootNeeded.CreateState("waitingForReboot")
                 .Entry(async (s) =>
                 {
                     s.SetupWaitingForRebootDisplay();
                     await s.HandleWaitForRebootAsync();
                 });
-            var displayingRebootCompleted = handlingRebootNeeded.CreateState(nameof(displayingRebootCompleted))
+            var displayingRebootCompleted = handlingRebootNeeded.CreateState("displayingRebootCompleted")
                 .Entry(async (s) =>
                 {
                     s.SetupRebootCompletedDisplay();
                     await s.HandleRebootCompletedAsync();
                 });
-            var cancellingWaitingForReboot = handlingRebootNeeded.CreateState(nameof(cancellingWaitingForReboot))
+            var cancellingWaitingForReboot = handlingRebootNeeded.CreateState("cancellingWaitingForReboot")
                 .Entry((s) => s.SetupCancellingWaitingForRebootDisplay());
             // Both failure screens are children, so entering either first reports the failure and
             // cleans up, then shows its own display.
-            var recoveryCancelled = this.CreateState(nameof(recoveryCancelled))
+            var recoveryCancelled = this.CreateState("recoveryCancelled")
                 .Entry(async (s) =>
                 {
                     await s.ReportFailureAsync();
                     s.Cleanup();
                 });
-            var failedNotWorking = recoveryCancelled.CreateState(nameof(failedNotWorking))
+            var failedNotWorking = recoveryCancelled.CreateState("failedNotWorking")
                 .Entry((s) => s.SetupFailedNotWorkingDisplay());
-            var failedWithWorkingHIs = recoveryCancelled.CreateState(nameof(failedWithWorkingHIs))
+            var failedWithWorkingHIs = recoveryCancelled.CreateState("failedWithWorkingHIs")
                 .Entry((s) => s.SetupFailedWithWorkingHIsDisplay());
 
             initial.To(initializing);
