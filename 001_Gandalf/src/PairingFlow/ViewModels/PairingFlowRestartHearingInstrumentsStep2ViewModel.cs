@@ -27,7 +27,7 @@ namespace Gandalf.PairingFlow.ViewModels
         {            
             await base.Initialize();
 
-            ActivityIndicator = new ViewModels.Common.ActivityIndicatorViewModel(new StringsIds("GCConnecting0Header"));
+            ActivityIndicator = new Gandalf.ViewModels.Common.ActivityIndicatorViewModel(new StringsIds("GCConnecting0Header"));
         }
 
         public override void Prepare(PairingFlowViewModelParameters parameter)

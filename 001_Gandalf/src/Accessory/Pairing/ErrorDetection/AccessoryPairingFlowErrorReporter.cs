@@ -126,7 +126,7 @@ namespace Gandalf.Accessory.Pairing.ErrorDetection
         public void RaiseErrorCleared()
         {
             Logger.Trace("RaiseErrorCleared");
-            ErrorCleared?.Invoke(this, EventArgs.Empty);
+            ErrorCleared?.Invoke(this, System.EventArgs.Empty);
         }
 
         #region IDisposable Support
