@@ -58,6 +58,17 @@ namespace Gandalf.Classes
         }
 
 
+        /// <summary>
+        /// Looks the text up by key, as the key-only constructor does, and formats it with args.
+        /// </summary>
+        public StringsIds(string key, params object[] args) : this(key)
+        {
+            if(args != null && args.Length > 0 && !string.IsNullOrEmpty(Text))
+            {
+                Text = string.Format(Text, args);
+            }
+        }
+
         public string UITestID { get; }
         public string Text { get; }
         public int Length => Text?.Length ?? 0;

@@ -918,8 +918,8 @@ namespace Gandalf.ViewModels
 
             CenterStreamerImageViewModel = new IconViewModel();
             
-            BatteryDialogLearnMoreButton = DialogViewModelInitArguments.CreateDefaultButton(new StringsIds(nameof(Resources.Strings.ConnectivityBatteryStatusInfoButtonLearnMore)), new MvxCommand(BatteryAlerthandleLearnMore), confirmButton: true);
-            BatteryDialogCancelButton = DialogViewModelInitArguments.CreateDefaultButton(new StringsIds(nameof(Resources.Strings.ConnectivityBatteryStatusInfoButtonCancel)), new MvxCommand(BatteryAlertHandleCancel), confirmButton: true);
+            BatteryDialogLearnMoreButton = DialogViewModelInitArguments.CreateDefaultButton(new StringsIds(nameof(Resources.Strings.ConnectivityBatteryStatusInfoButtonLearnMore)), new MvxCommand(BatteryAlerthandleLearnMore), isCloseButton: true);
+            BatteryDialogCancelButton = DialogViewModelInitArguments.CreateDefaultButton(new StringsIds(nameof(Resources.Strings.ConnectivityBatteryStatusInfoButtonCancel)), new MvxCommand(BatteryAlertHandleCancel), isCloseButton: true);
 
             HeaderViewModel = Factories.HeaderViewModelFactory.CreateHeader(new StringsIds(nameof(Resources.Strings.TabBarStatusTitle)), ColorStyles.Dark);
 
@@ -1777,7 +1777,7 @@ namespace Gandalf.ViewModels
             // An empty text means no side is lost, so no dialog is shown.
             if (!string.IsNullOrEmpty(txt.Text))
                 DialogViewModel.ShowDialog(new StringsIds(nameof(Resources.Strings.ConnectivityInfoTitle)),
-                    txt, yPos: 130f, DialogPlacement.Top, testId: UITestIDs.DialogBoxHiConnectionIssue);
+                    txt, yOffset: 130f, DialogPlacement.Top, uitestid: UITestIDs.DialogBoxHiConnectionIssue);
         }
 
         private void DoShowDeviceDialog()
@@ -1793,7 +1793,7 @@ namespace Gandalf.ViewModels
 
             if (!string.IsNullOrEmpty(txt.Text))
                 DialogViewModel.ShowDialog(new StringsIds(nameof(Resources.Strings.ConnectivityInfoTitle)),
-                   txt, yPos: 296f, DialogPlacement.Bottom, testId: UITestIDs.DialogBoxHiConnectionIssue);
+                   txt, yOffset: 296f, DialogPlacement.Bottom, uitestid: UITestIDs.DialogBoxHiConnectionIssue);
         }
 
         /// <summary>
@@ -1857,7 +1857,7 @@ namespace Gandalf.ViewModels
                 DialogViewModel.ShowDialog(new StringsIds(nameof(Resources.Strings.HomeBatteryLowTitle)),
                     new StringsIds((hi.Side == HearingInstrumentSide.Left) ?
                         nameof(Resources.Strings.HomeBatteryLowTextLeft) : nameof(Resources.Strings.HomeBatteryLowTextRight)),
-                    testId: UITestIDs.DialogBoxHiBatteriesLow);
+                    uitestid: UITestIDs.DialogBoxHiBatteriesLow);
                 if (hi.Side == HearingInstrumentSide.Left)
                     LeftLowBatteryDialogSeen = true;
                 else
@@ -1869,7 +1869,7 @@ namespace Gandalf.ViewModels
             {
                 DialogViewModel.ShowDialog(new StringsIds(nameof(Resources.Strings.HomeBatteryStatusTextSingle)),
                   new StringsIds(nameof(Resources.Strings.HomeBatteryStatusTitle)),
-                  testId: UITestIDs.DialogBoxHiBatteriesLow);
+                  uitestid: UITestIDs.DialogBoxHiBatteriesLow);
             }            
         }
 
@@ -1896,7 +1896,7 @@ namespace Gandalf.ViewModels
                 DialogViewModel.ShowDialog(new StringsIds(nameof(Resources.Strings.ConnectivityBatteryStatusInfoTitle)),
                                               txt,
                                               new DialogButtonViewModel[] { this.BatteryDialogLearnMoreButton },
-                                              yPos: 130f,
+                                              yOffset: 130f,
                                               DialogPlacement.Top,
                                               testId: UITestIDs.DialogBoxHiBatteriesLow);
             }

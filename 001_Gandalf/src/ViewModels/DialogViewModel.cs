@@ -404,10 +404,10 @@ namespace Gandalf.ViewModels
         }
 
         /// <summary>
-        /// Minimal overload. AndroidDismiss stays false here, unlike the true default of the other
-        /// overloads, and Orientation stays at the enum default.
+        /// Overload for a caller that names the UI test id. AndroidDismiss stays false here, unlike
+        /// the true default of the other overloads, and Orientation stays at the enum default.
         /// </summary>
-        public static async void ShowDialog(StringsIds title, StringsIds message, IEnumerable<DialogButtonViewModel> buttons, string uitestid = null)
+        public static async void ShowDialog(StringsIds title, StringsIds message, IEnumerable<DialogButtonViewModel> buttons, string uitestid)
         {
             if (buttons == null)
             {
@@ -491,7 +491,7 @@ namespace Gandalf.ViewModels
             this.CornerRadius = DefaultCornerRadius;
         }
 
-        public static DialogButtonViewModel CreateDefaultButton(StringsIds text, IMvxCommand cmd, bool isCloseButton = true)
+        public static DialogButtonViewModel CreateDefaultButton(StringsIds text, IMvxCommand cmd = null, bool isCloseButton = true)
         {
             var button = new DialogButtonViewModel()
             {
@@ -507,7 +507,7 @@ namespace Gandalf.ViewModels
             return button;
         }
 
-        public static DialogButtonViewModel CreateBoldButton(StringsIds text, IMvxCommand cmd, bool isCloseButton = true)
+        public static DialogButtonViewModel CreateBoldButton(StringsIds text, IMvxCommand cmd = null, bool isCloseButton = true)
         {
             var button = CreateDefaultButton(text, cmd, isCloseButton);
             var fontStyle = SharedThemeManager.LightTheme.FontStyles.Button2;

@@ -231,12 +231,12 @@ namespace Gandalf.ViewModels
         var buttonViewModels = new[]
         {
           DialogViewModelInitArguments.CreateDefaultButton(
-            new StringsIds("FinderInfoMFiOptimizedDisableButtonText"), new MvxCommand(DisableOptimizeConnection), asAction:true),
+            new StringsIds("FinderInfoMFiOptimizedDisableButtonText"), new MvxCommand(DisableOptimizeConnection)),
           DialogViewModelInitArguments.CreateBoldButton(new StringsIds("FinderInfoMFiOptimizedEnableButtonText"),
             new MvxCommand(() =>
               {
                 _tracker.FinderEvent().FindMyHearingAidsDecision("KeepIt");
-              }), asAction:true)
+              }))
         };
         DialogViewModel.ShowDialog(new StringsIds("FinderInfoMFiOptimizedOnTitle"),
           new StringsIds("FinderInfoMFiOptimizedOnBody"), buttonViewModels,
@@ -261,7 +261,7 @@ namespace Gandalf.ViewModels
         {
           var buttonViewModels = new[]
           {
-            DialogViewModelInitArguments.CreateDefaultButton(new StringsIds("FinderInfoHaveLostButtonOK"), asAction:true)
+            DialogViewModelInitArguments.CreateDefaultButton(new StringsIds("FinderInfoHaveLostButtonOK"))
           };
           DialogViewModel.ShowDialog(new StringsIds("FinderInfoTitleHaveLost"),
             new StringsIds("FinderInfoMessageHaveLostShort"), buttonViewModels,

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Gandalf.Classes;
+using Gandalf.Extensions;
 using Gandalf.Home;
 using Gandalf.Home.TopCarousel;
 using Gandalf.Managers;

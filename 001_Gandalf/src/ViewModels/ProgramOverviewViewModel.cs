@@ -379,7 +379,7 @@ namespace Gandalf.ViewModels
                 {
                     DialogViewModel.ShowDialog(new StringsIds("ProgramOverviewTitleEditAutoprogram"),
                                                new StringsIds("ProgramOverviewMessageEditAutoprogram"),
-                                               ui_test_id: UITestIDs.DialogBoxUnable);
+                                               uitestid: UITestIDs.DialogBoxUnable);
                     return;
                 }
 

@@ -821,14 +821,14 @@ namespace Gandalf.ViewModels
                 buttons.Add(
                     DialogViewModelInitArguments.CreateDefaultButton(
                         new Classes.StringsIds("CompatibilityButtonCancel"),
-                        commandArgument: cancel
+                        cmd: cancel
                     ));
             }
 
             buttons.Add(
                 DialogViewModelInitArguments.CreateDefaultButton(
-                    titleKey: new Classes.StringsIds("RemoteOptimizationRFXInstallationRetryButtonText"),
-                    commandArgument: reconnect
+                    text: new Classes.StringsIds("RemoteOptimizationRFXInstallationRetryButtonText"),
+                    cmd: reconnect
                 ));
 
             FontStyle bfs = SharedThemeManager.LightTheme.FontStyles.Button2;
@@ -845,7 +845,7 @@ namespace Gandalf.ViewModels
                 hiSidesCount < 2 ? new Classes.StringsIds("RemoteOptimizationRFXInstallationLabelNoConnectionToHISingle")
                                    : new Classes.StringsIds("RemoteOptimizationRFXInstallationLabelNoConnectionToHI"),
                 buttons,
-                close: async dlg =>
+                completionHandler: async dlg =>
                 {
                     // Abort happens only when a cancellation handler was supplied. Without one,
                     // pressing cancel takes the same path as reconnect and refreshes again.

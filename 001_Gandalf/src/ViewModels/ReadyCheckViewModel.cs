@@ -495,7 +495,7 @@ namespace Gandalf.ViewModels
             
             var numberOfPairedHis = hearingModel.CurrentHearingSystem.GetPairedHearingInstruments().Count;
 
-            DialogViewModel.ShowDialog(new StringsIds("HelpConnectivityMissingTitle"), numberOfPairedHis < 2 ? new StringsIds("RemoteOptimizationRFXInstallationLabelNoConnectionToHISingle") : new StringsIds("RemoteOptimizationRFXInstallationLabelNoConnectionToHI"), buttons, dismissed: async (dlg) =>
+            DialogViewModel.ShowDialog(new StringsIds("HelpConnectivityMissingTitle"), numberOfPairedHis < 2 ? new StringsIds("RemoteOptimizationRFXInstallationLabelNoConnectionToHISingle") : new StringsIds("RemoteOptimizationRFXInstallationLabelNoConnectionToHI"), buttons, completionHandler: async (dlg) =>
            {
                // Cancel ends the flow only when a cancellation handler was supplied; without one,
                // a cancel falls through to the retry path below.

@@ -522,9 +522,9 @@ t =>
                 new StringsIds("RFXInstallationErrorAbortNotificationTitle"),
                 message,
                 buttons, 
-                onClose: onCloseAction,
+                completionHandler: onCloseAction,
                 orientation: GNOrientation.Horizontal,
-                automationTestID: UITestIDs.DialogBoxHiInstallationAbort);
+                uitestid: UITestIDs.DialogBoxHiInstallationAbort);
         }
         #endregion Protected methods
 

@@ -78,9 +78,8 @@ namespace Gandalf.ViewModels.Favorites
 
 						DialogViewModel.ShowDialog(new StringsIds("FavoriteDetailsLocationNotAvailableTitle"),
 							callManager.IsInCall ? new StringsIds("FavoriteDetailsLocationNotAvailablePhoneCallBody") : new StringsIds("FavoriteDetailsLocationNotAvailableAudioStreamingBody"),
-							dialogPlacement: DialogPlacement.NotSet,
-							showWithEntryAnimation: true,
-							uiTestId: UITestIDs.DialogBoxFavoriteNotAvailable);
+							dPlacement: DialogPlacement.NotSet,
+							uitestid: UITestIDs.DialogBoxFavoriteNotAvailable);
 
 						return;
 					}
@@ -103,7 +102,7 @@ namespace Gandalf.ViewModels.Favorites
 						}));
 
 						DialogViewModel.ShowDialog(new StringsIds("FavoriteDetailsLocationQueryAutoChangeHeader"), new StringsIds("FavoriteDetailsLocationQueryAutoChange"), new[]{noButton, yesButton},
-						   uiTestId: UITestIDs.DialogBoxFavoriteAutoChange);
+						   uitestid: UITestIDs.DialogBoxFavoriteAutoChange);
 
 						_persistenceManager.SetUserSetting("settings.auto.program.change.dialog.shown", true);
 					}
@@ -156,7 +155,7 @@ namespace Gandalf.ViewModels.Favorites
 								FavoriteKeepRegion(false);
 							}));
 
-							DialogViewModel.ShowDialog(new StringsIds("FavoriteDetailsLocationPlaceTakenHeader"), new StringsIds("FavoriteDetailsLocationPlaceTakenOption"), new[] { yesButton, noButton }, uiTestId: UITestIDs.DialogBoxFavoriteLocationNotAvailable);
+							DialogViewModel.ShowDialog(new StringsIds("FavoriteDetailsLocationPlaceTakenHeader"), new StringsIds("FavoriteDetailsLocationPlaceTakenOption"), new[] { yesButton, noButton }, uitestid: UITestIDs.DialogBoxFavoriteLocationNotAvailable);
 						}
 					}
 					else
@@ -192,7 +191,7 @@ namespace Gandalf.ViewModels.Favorites
 							FavoriteKeepRegion(true);
 						}));
 
-						DialogViewModel.ShowDialog(new StringsIds("FavoriteDetailsLocationDeleteLocationHeader"), new StringsIds("FavoriteDetailsLocationDeleteLocation"), new[] { yesButton, noButton }, uiTestId: UITestIDs.DialogBoxAreYouSure);
+						DialogViewModel.ShowDialog(new StringsIds("FavoriteDetailsLocationDeleteLocationHeader"), new StringsIds("FavoriteDetailsLocationDeleteLocation"), new[] { yesButton, noButton }, uitestid: UITestIDs.DialogBoxAreYouSure);
 						return;
 					}
 

@@ -48,7 +48,7 @@ namespace Gandalf.ViewModels.FineTuning
             this.AmplitudeLabel = new LabelViewModel
             {
                 FontStyle = SharedThemeManager.DarkTheme.FontStyles.BodyLeft,
-                Text = new StringsIds(nameof(CyveZo.XPlatform.Helpers.Resources.FavoritesDetailsTsgWhiteNoise))
+                Text = new StringsIds(nameof(global::Resources.Strings.FavoritesDetailsTsgWhiteNoise))
             };
 
             this.NoiseLabel = new LabelViewModel();
@@ -58,13 +58,13 @@ namespace Gandalf.ViewModels.FineTuning
             this.SoundsLabel = new LabelViewModel
             {
                 FontStyle = SharedThemeManager.DarkTheme.FontStyles.BodyLeft,
-                Text = new StringsIds(nameof(CyveZo.XPlatform.Helpers.Resources.TsgNatucyveZosNatucyveZoTabTitle))
+                Text = new StringsIds(nameof(global::Resources.Strings.TsgNatucyveZosNatucyveZoTabTitle))
             };
 
             this.VolumeLabel = new LabelViewModel
             {
                 FontStyle = SharedThemeManager.DarkTheme.FontStyles.BodyLeft,
-                Text = new StringsIds(nameof(CyveZo.XPlatform.Helpers.Resources.SliderLabelTsgVolume))
+                Text = new StringsIds(nameof(global::Resources.Strings.SliderLabelTsgVolume))
             };
             VolumeLabel.NormalColor = PelnoDor.WhiteColor;
             this.SelectedFeatureLabel = new LabelViewModel
@@ -77,24 +77,24 @@ namespace Gandalf.ViewModels.FineTuning
                              Size = SharedThemeManager.DarkTheme.FontStyles.BodyLeft.Size * 0.8f,
                              TextColor = SharedThemeManager.DarkTheme.FontStyles.BodyLeft.TextColor
                          },
-                Text = new StringsIds(nameof(CyveZo.XPlatform.Helpers.Resources.TsgFrequencyModulationPitchLabel))
+                Text = new StringsIds(nameof(global::Resources.Strings.TsgFrequencyModulationPitchLabel))
             };
             this.SelectedFeatureValueLabel = new LabelViewModel
             {
                 FontStyle =
                          new FontStyle()
                          {
-                             Name = CyveZo.XPlatform.Helpers.Resources.CommonConfig.FontName,
+                             Name = global::Resources.CommonConfig.FontName,
                              Weight = "",
                              Size = 20f,
                              TextColor = PelnoDor.WhiteColor
                          },
-                Text = new StringsIds(nameof(CyveZo.XPlatform.Helpers.Resources.TsgWhiteNoiseVariationsNone))
+                Text = new StringsIds(nameof(global::Resources.Strings.TsgWhiteNoiseVariationsNone))
             };
 
             this.notAvailable = new LabelViewModel
             {
-                Text = new StringsIds(nameof(CyveZo.XPlatform.Helpers.Resources.TsgTitleNoSupport)),
+                Text = new StringsIds(nameof(global::Resources.Strings.TsgTitleNoSupport)),
                 FontStyle = SharedThemeManager.DarkTheme.FontStyles.CaptionCentered,
                 NormalColor = SharedThemeManager.DarkTheme.Background3
             };
@@ -266,7 +266,7 @@ namespace Gandalf.ViewModels.FineTuning
 
                     Amplitude.OnOffMode = false;
 
-                    this.AmplitudeLabel.Text = new StringsIds(nameof(CyveZo.XPlatform.Helpers.Resources.FavoritesDetailsTsgWhiteNoise));
+                    this.AmplitudeLabel.Text = new StringsIds(nameof(global::Resources.Strings.FavoritesDetailsTsgWhiteNoise));
 
                     // An existing natural sound selection takes precedence over the amplitude
                     // selection.
@@ -281,7 +281,7 @@ namespace Gandalf.ViewModels.FineTuning
 
                     Amplitude.OnOffMode = true;
 
-                    this.AmplitudeLabel.Text = new StringsIds(nameof(CyveZo.XPlatform.Helpers.Resources.TsgNatucyveZosWhiteNoiseTabTitle));
+                    this.AmplitudeLabel.Text = new StringsIds(nameof(global::Resources.Strings.TsgNatucyveZosWhiteNoiseTabTitle));
 
                     if (!NaturalSounds.Buttons.Any(e => e.Selected))
                         Amplitude.SelectedButton("Off", false);
@@ -306,7 +306,7 @@ namespace Gandalf.ViewModels.FineTuning
             if (this.Enabled && button != null)
             {
                 this.SoundsLabel.NormalColor = PelnoDor.WhiteColor;
-                this.SelectedFeatureLabel.Text = new StringsIds(nameof(CyveZo.XPlatform.Helpers.Resources.TsgNatucyveZosNatucyveZoTabTitle));
+                this.SelectedFeatureLabel.Text = new StringsIds(nameof(global::Resources.Strings.TsgNatucyveZosNatucyveZoTabTitle));
                 if (NatucyveZosUnifiedValueToTitle.ContainsKey(button.Value))
                 {
                     SelectedFeatureValueLabel.Text = NatucyveZosUnifiedValueToTitle[button.Value];
@@ -321,7 +321,7 @@ namespace Gandalf.ViewModels.FineTuning
             if (this.Enabled && amplitudeButton != null)
             {
                 this.AmplitudeLabel.NormalColor = PelnoDor.WhiteColor;
-                this.SelectedFeatureLabel.Text = new StringsIds(nameof(CyveZo.XPlatform.Helpers.Resources.TsgNatucyveZosWhiteNoiseTabTitle));
+                this.SelectedFeatureLabel.Text = new StringsIds(nameof(global::Resources.Strings.TsgNatucyveZosWhiteNoiseTabTitle));
                 if (Amplitude.OnOffMode)
                 {
                     SelectedFeatureValueLabel.Text = new StringsIds();

@@ -134,7 +134,7 @@ namespace Gandalf.ViewModels.FittingRating
                 DialogViewModelInitArguments.CreateBoldButton(new StringsIds("FPRAbortAlertButtonLabelDontClose"))
             };
 
-            DialogViewModel.ShowDialog(new StringsIds("FPRAbortAlertHeader"), new StringsIds("FPRAbortAlertBody"), dialogBtns, uiTestID: UITestIDs.DialogBoxAreYouSure);
+            DialogViewModel.ShowDialog(new StringsIds("FPRAbortAlertHeader"), new StringsIds("FPRAbortAlertBody"), dialogBtns, uitestid: UITestIDs.DialogBoxAreYouSure);
         }
 
 

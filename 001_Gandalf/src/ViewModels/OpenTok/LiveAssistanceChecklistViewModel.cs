@@ -612,13 +612,12 @@ namespace Gandalf.ViewModels.OpenTok
 				buttons, //Buttons
 				float.NaN, //WidthPct
 				DialogPlacement.NotSet,
-				dismissMessage: null, // null will cause an exception if there are no buttons, StringsIds object cast to null will work.
-				showOnTop: false, // Should the dialog show on top of other dialogs, prevent overlays
-				onDismiss: null, // Called even when the second button is pressed
-				useZeroCornerRadius: true, // Corners greater than zero looked ugly on iOS
+				checkboxText: null,
+				isChecked: false,
+				completionHandler: null,
+				androidDismiss: true,
 				GNOrientation.Vertical,
-				UITestIDs.DialogBoxAreYouSure,
-				forceIconColor: true);
+				UITestIDs.DialogBoxAreYouSure);
 		}
 
 		void HandleGotoSettingsAction()

@@ -27,6 +27,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Gandalf.Auracast;
 using Gandalf.Classes;
+using Gandalf.Extensions;
 using Gandalf.Accessory.Dialogs;
 using Gandalf.Accessory.Demo;
 using Gandalf.ViewModels.Common;
@@ -1503,9 +1504,7 @@ namespace Gandalf.ViewModels.Home.AudioStreamOverAir
             DialogViewModel.ShowDialog(new StringsIds("ACCSettingsAuracastToggle"),
                                         new StringsIds("AuracastInfoDialogBody"),
                                         new[] { okButton, searchButton },
-                                        imageViewModel: new IconViewModel { IconName = "Auracast_120", NormalColor = new PelnoDor { Red = 0, Green = 130, Blue = 252, Alpha = 255 } },
-                                        mediumText: true,
-                                        center: true);
+                                        image: new IconViewModel { IconName = "Auracast_120", NormalColor = new PelnoDor { Red = 0, Green = 130, Blue = 252, Alpha = 255 } });
 
             await _auracastIntroDialogCompletionSource.Task;
         }
