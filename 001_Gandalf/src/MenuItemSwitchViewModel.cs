@@ -10,7 +10,7 @@ namespace Gandalf
     /// </summary>
     public class MenuItemSwitchViewModel : MenuSimpleItemViewModel
     {
-        public MenuItemSwitchViewModel(Type destinationViewModelType,
+        public MenuItemSwitchViewModel(Type destinationViewModelType = null,
             object parameterValues = null) : base(destinationViewModelType, parameterValues)
         {
         }

@@ -31,7 +31,7 @@ namespace Gandalf
 
 		public bool IsBimodal()
 		{
-			return _persistenceManager.BimodalLockedIn() != BimodalMode.Unknown;
+			return _persistenceManager.BimodalLockedIn() != BimodalSide.Unknown;
 		}
 
 		/// <summary>

@@ -1123,12 +1123,12 @@ namespace Gandalf.ViewModels
                 // Dooku-or-later platforms use MixInState: Supported is treated as the BTB case
                 // and Detected as a phone mix-in outside a call. Any state other than NotSupported
                 // during a call counts as the in-call case.
-                DookuSpecialBtbCaseLeft = (HiLeft.Info.ProductInfo.Platform >= Platform.Dooku && HiLeft.MixInSupported && HiLeft.MixInState == HIMixInState.Supported) && HiLeftConnected;
-                DookuSpecialBtbCaseRight = (HiRight.Info.ProductInfo.Platform >= Platform.Dooku && HiRight.MixInSupported && HiRight.MixInState == HIMixInState.Supported) && HiRightConnected;
-                DookuMixInCaseIphoneLeft = (HiLeft.Info.ProductInfo.Platform >= Platform.Dooku && HiLeft.MixInSupported && HiLeft.MixInState == HIMixInState.Detected) && HiLeftConnected && !InCallState;
-                DookuMixInCaseIphoneRight = (HiRight.Info.ProductInfo.Platform >= Platform.Dooku && HiRight.MixInSupported && HiRight.MixInState == HIMixInState.Detected) && HiRightConnected && !InCallState;
-                DookuMixInCaseInCallLeft = (HiLeft.Info.ProductInfo.Platform >= Platform.Dooku && HiLeft.MixInSupported && HiLeft.MixInState != HIMixInState.NotSupported) && HiLeftConnected && InCallState;
-                DookuMixInCaseInCallRight = (HiRight.Info.ProductInfo.Platform >= Platform.Dooku && HiRight.MixInSupported && HiRight.MixInState != HIMixInState.NotSupported) && HiRightConnected && InCallState;
+                DookuSpecialBtbCaseLeft = (HiLeft.Info.ProductInfo.Platform >= ProductInformationPlatform.D && HiLeft.MixInSupported && HiLeft.MixInState == HIMixInState.Supported) && HiLeftConnected;
+                DookuSpecialBtbCaseRight = (HiRight.Info.ProductInfo.Platform >= ProductInformationPlatform.D && HiRight.MixInSupported && HiRight.MixInState == HIMixInState.Supported) && HiRightConnected;
+                DookuMixInCaseIphoneLeft = (HiLeft.Info.ProductInfo.Platform >= ProductInformationPlatform.D && HiLeft.MixInSupported && HiLeft.MixInState == HIMixInState.Detected) && HiLeftConnected && !InCallState;
+                DookuMixInCaseIphoneRight = (HiRight.Info.ProductInfo.Platform >= ProductInformationPlatform.D && HiRight.MixInSupported && HiRight.MixInState == HIMixInState.Detected) && HiRightConnected && !InCallState;
+                DookuMixInCaseInCallLeft = (HiLeft.Info.ProductInfo.Platform >= ProductInformationPlatform.D && HiLeft.MixInSupported && HiLeft.MixInState != HIMixInState.NotSupported) && HiLeftConnected && InCallState;
+                DookuMixInCaseInCallRight = (HiRight.Info.ProductInfo.Platform >= ProductInformationPlatform.D && HiRight.MixInSupported && HiRight.MixInState != HIMixInState.NotSupported) && HiRightConnected && InCallState;
 
                 if (LeftSideConnectedAndStreamerPaired || RightSideConnectedAndStreamerPaired
                     || LeftSideConnectedAndInLegalAutoprogram || RightSideConnectedAndInLegalAutoprogram
@@ -1898,7 +1898,7 @@ namespace Gandalf.ViewModels
                                               new DialogButtonViewModel[] { this.BatteryDialogLearnMoreButton },
                                               yOffset: 130f,
                                               DialogPlacement.Top,
-                                              testId: UITestIDs.DialogBoxHiBatteriesLow);
+                                              uitestid: UITestIDs.DialogBoxHiBatteriesLow);
             }
         }
 
@@ -2153,7 +2153,7 @@ namespace Gandalf.ViewModels
 
             // The checks run in order, so BTB mix-in and the BTB or phone program index take
             // precedence over program category.
-            if (hi.Info.ProductInfo.Platform >= Platform.Dooku && hi.MixInSupported && hi.MixInState == HIMixInState.Supported)
+            if (hi.Info.ProductInfo.Platform >= ProductInformationPlatform.D && hi.MixInSupported && hi.MixInState == HIMixInState.Supported)
             {
                 return BTBImage;
             }

@@ -729,7 +729,7 @@ namespace Gandalf.ViewModels
                 DialogViewModel.ShowDialog(new StringsIds(LocalizedString.People.MoreApplicationMFiOptimizeNotificationTitle),
                                            new StringsIds(LocalizedString.People.MoreApplicationMFiOptimizeNotificationBody),
                                            buttons: new[] { cancelButton, okButton }, 
-                                           uiTestId: UITestIDs.DialogBoxMFiOptimizeNotification);
+                                           uitestid: UITestIDs.DialogBoxMFiOptimizeNotification);
             }
         }
 
@@ -826,7 +826,7 @@ namespace Gandalf.ViewModels
         /// <summary>
         /// Gets the favorites update setting for the app.
         /// </summary>
-        public bool? AutoProgramStatus => GetFavoritesAutoUpdate(_persistenceManager, _hearingModel.DemoMode);
+        public bool? AutoProgramStatus => _persistenceManager.GetFavoritesAutoUpdate(_hearingModel.DemoMode);
 
         /// <summary>
         /// Gets or sets the favorites update setting for the app.
@@ -835,7 +835,7 @@ namespace Gandalf.ViewModels
         {
             get
             {
-                return GetFavoritesAutoUpdate(_persistenceManager, _hearingModel.DemoMode);
+                return _persistenceManager.GetFavoritesAutoUpdate(_hearingModel.DemoMode);
             }
 
             // Syncs the switch before persisting. When the switch itself triggers this setter, the
@@ -846,7 +846,7 @@ namespace Gandalf.ViewModels
                 {
                     AutoActivateSwitch.SwitchViewModel.SelectedValue = value;
                 }
-                SetFavoritesAutoUpdate(_persistenceManager, value, _hearingModel.DemoMode);
+                _persistenceManager.SetFavoritesAutoUpdate(value, _hearingModel.DemoMode);
                 RaisePropertyChanged(() => FavoritesAutoUpdate);
             }
         }
@@ -858,7 +858,7 @@ namespace Gandalf.ViewModels
         {
             get
             {
-                return GetAuracastIntroductory(_persistenceManager);
+                return _persistenceManager.GetAuracastIntroductory();
             }
 
             set
@@ -867,7 +867,7 @@ namespace Gandalf.ViewModels
                 {
                     AuracastIntroductorySwitch.SwitchViewModel.SelectedValue = value;
                 }
-                SetAuracastIntroductory(_persistenceManager, value);
+                _persistenceManager.SetAuracastIntroductory(value);
                 RaisePropertyChanged(() => AuracastIntroductory);
                 _auracastIntroductoryManager?.SetAuracastIntroductory(AuracastIntroductory);
             }
@@ -922,7 +922,7 @@ namespace Gandalf.ViewModels
                 DialogViewModelInitArguments.CreateDefaultButton(new StringsIds(LocalizedString.People.ConsentPopupButtonNo), new MvxCommand(() => { })),
                 DialogViewModelInitArguments.CreateDefaultButton(new StringsIds(LocalizedString.People.ConnectingNewHiNotificationPairButtonLabel), confirmNewHi)
             };
-            DialogViewModel.ShowDialog(new StringsIds(LocalizedString.People.ConnectingNewHiNotificationHeader), new StringsIds(LocalizedString.People.ConnectingNewHiNotificationBody), buttons: buttons, uiTestId: UITestIDs.DialogBoxHiPairNew);
+            DialogViewModel.ShowDialog(new StringsIds(LocalizedString.People.ConnectingNewHiNotificationHeader), new StringsIds(LocalizedString.People.ConnectingNewHiNotificationBody), buttons: buttons, uitestid: UITestIDs.DialogBoxHiPairNew);
         }
 
         /// <summary>
@@ -979,7 +979,7 @@ namespace Gandalf.ViewModels
             DialogViewModel.ShowDialog(new StringsIds(LocalizedString.People.FitPicMoreFitPicMenuItemTitle),
                                        new StringsIds(LocalizedString.People.FitPicMoreDeactivateFitGuideDialogBody),
                                        buttons: buttons,
-                                       uiTestId: UITestIDs.DialogBoxDeactivateFitGuide,
+                                       uitestid: UITestIDs.DialogBoxDeactivateFitGuide,
                                        orientation: GNOrientation.Vertical);
         }
 

@@ -869,8 +869,8 @@ namespace Gandalf.ViewModels
                         }
                     }
                 },
-                isEvaluated: true, orientation: GNOrientation.Horizontal,
-                dialogId: UITestIDs.DialogBoxHiReconnect
+                orientation: GNOrientation.Horizontal,
+                uitestid: UITestIDs.DialogBoxHiReconnect
             );
         }
 

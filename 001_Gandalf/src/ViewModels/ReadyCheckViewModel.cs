@@ -512,7 +512,7 @@ namespace Gandalf.ViewModels
                    await Task.Delay(500);
                    await Refresh();
                }
-           }, uiTestId: UITestIDs.DialogBoxHiConnectionIssue);
+           }, uitestid: UITestIDs.DialogBoxHiConnectionIssue);
         }
 
         private BatteryLevel GetBatteryLevel(IHearingInstrument hi)

@@ -2,6 +2,7 @@ using Gandalf.Favorites;
 using Gandalf.Home;
 using Gandalf.Home.SmartAdjust;
 using Gandalf.Managers;
+using Gandalf.Utils;
 using Gandalf.ViewModels.Common;
 using MvvmCross;
 using CyveZo.App.Model;

@@ -7,6 +7,7 @@ using Gandalf.ROS.Common;
 using Gandalf.ViewModels.Common;
 using MvvmCross.Commands;
 using CyveZo.XPlatform.CloudCommonData;
+using CyveZo.XPlatform.CloudCommonData.Models;
 
 namespace Gandalf.ViewModels.FittingRating
 {

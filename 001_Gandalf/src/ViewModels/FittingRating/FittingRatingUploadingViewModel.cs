@@ -9,6 +9,7 @@ using Gandalf.ROS;
 using Gandalf.ViewModels.Common;
 using CyveZo.App.Tracking.Gandalf.Extensions;
 using CyveZo.XPlatform.CloudCommonData;
+using CyveZo.XPlatform.CloudCommonData.Models;
 
 namespace Gandalf.ViewModels.FittingRating
 {

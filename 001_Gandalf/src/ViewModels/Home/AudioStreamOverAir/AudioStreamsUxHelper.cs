@@ -1,3 +1,4 @@
+using Resources;
 namespace Gandalf.ViewModels.Home.AudioStreamOverAir;
 
 /// <summary>

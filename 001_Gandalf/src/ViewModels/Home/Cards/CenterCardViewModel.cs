@@ -1,3 +1,6 @@
+using System.Linq;
+using Gandalf.Utils;
+using Resources;
  namespace Gandalf.ViewModels.Home.Cards;
 
 /// <summary>

@@ -10,5 +10,10 @@ public enum HearingInstrumentSetupType
 	Binaural,
 	LeftBimodal,
 	RightBimodal,
-	CROS
+	CROS,
+	Monaural,
+	Bimodal,
+	BimodalLockedInLeft,
+	BimodalLockedInRight,
+	Unknown
 }
