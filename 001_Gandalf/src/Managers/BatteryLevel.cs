@@ -34,5 +34,12 @@ namespace Gandalf.Managers;
 
         Level9 = 9,
 
-        Full = 10
+        Full = 10,
+
+        /// <summary>
+        /// The steps above Empty, counted from the first: a rise to Transition1 leaves Empty.
+        /// </summary>
+        Transition1 = Level2,
+
+        Transition3 = Level4
     }

@@ -24,7 +24,7 @@ namespace Gandalf.ViewModels
     using CyveZo.App.Tracking.Gandalf.Extensions;
     using CyveZo.App.Tracking.Gandalf.Events;
 
-    using PelnoDor = CyveZo.App.Model.PelnoDor;
+    using PelnoDor = Gandalf.PelnoDor;
 
     using BLEState = CyveZo.App.BLE.BLEState;
     using IBLEManager = CyveZo.App.BLE.IBLEManager;
@@ -921,7 +921,7 @@ namespace Gandalf.ViewModels
             BatteryDialogLearnMoreButton = DialogViewModelInitArguments.CreateDefaultButton(new StringsIds(nameof(Resources.Strings.ConnectivityBatteryStatusInfoButtonLearnMore)), new MvxCommand(BatteryAlerthandleLearnMore), isCloseButton: true);
             BatteryDialogCancelButton = DialogViewModelInitArguments.CreateDefaultButton(new StringsIds(nameof(Resources.Strings.ConnectivityBatteryStatusInfoButtonCancel)), new MvxCommand(BatteryAlertHandleCancel), isCloseButton: true);
 
-            HeaderViewModel = Factories.HeaderViewModelFactory.CreateHeader(new StringsIds(nameof(Resources.Strings.TabBarStatusTitle)), ColorStyles.Dark);
+            HeaderViewModel = Common.Factories.HeaderViewModelFactory.CreateHeader(new StringsIds(nameof(Resources.Strings.TabBarStatusTitle)), ColorStyles.Dark);
 
             ShowDeviceDialogCommand = new MvxCommand(DoShowDeviceDialog);
             ShowHiDialogCommand = new MvxCommand(DoShowHiDialog);
@@ -1612,7 +1612,7 @@ namespace Gandalf.ViewModels
             if (connectedNotCharging != ConnectedNotCharging)
             {
                 ConnectedNotCharging = connectedNotCharging;
-                _tracker.UserProfileEvent().SetUserProfile(ConnectedNotCharging.ToString(), Events.UserProfile.ConnectedNotCharging);
+                _tracker.UserProfileEvent().SetUserProfile(ConnectedNotCharging.ToString(), UserProfile.ConnectedNotCharging);
             }
 
         }

@@ -289,7 +289,7 @@ namespace Gandalf.ViewModels
             }
             // A favourite limit or other add failure blocks new favourites only; edits may still
             // be saved.
-            if (!_editingFavorite && resultFromCanAddFavorite != AddFavoriteEnumStatus.OK)
+            if (!_editingFavorite && resultFromCanAddFavorite != AddFavoriteEnumStatus.IsPossible)
             {
                 return false;
             }

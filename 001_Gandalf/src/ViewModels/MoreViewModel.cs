@@ -31,6 +31,7 @@ namespace Gandalf.ViewModels
     using Gandalf.Accessory.Pairing.Interfaces;
     using MvvmCross;
     using Nudging;
+    using Gandalf.Nudging;
     using CyveZo.App.Accessory.Managers;
     using CyveZo.App.Accessory.Scanning;
     using CyveZo.App.Tracking;
@@ -985,9 +986,9 @@ namespace Gandalf.ViewModels
 
         private void SetTrackingDimension(bool val)
         {
-            // The app-user-type dimension is reported as DemoMode in demo mode, otherwise as
-            // Platform.
-            _tracker.CustomDimensionEvent().SetCustomDimension(val ? CustomDimension.DemoMode : CustomDimension.Platform, UserDimension.AppUserType);
+            // The demo-mode dimension is reported as Demo in demo mode, otherwise as
+            // SmartPhone.
+            _tracker.CustomDimensionEvent().SetCustomDimension(val ? CustomDimension.Demo : CustomDimension.SmartPhone, UserDimension.DemoMode);
         }
 
         public override void ViewAppearing()

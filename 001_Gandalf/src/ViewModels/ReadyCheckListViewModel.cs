@@ -711,7 +711,7 @@ namespace Gandalf.ViewModels
             if (!value.HasValue)
                 model.State = RadioButtonState.Undefined;
             else
-                model.State = value.GetValueOrDefault(false) ? RadioButtonState.Checked : RadioButtonState.WithXMark;
+                model.State = value.GetValueOrDefault(false) ? RadioButtonState.Selected : RadioButtonState.Unselected;
 
             this.OnOkStateChanged();
         }

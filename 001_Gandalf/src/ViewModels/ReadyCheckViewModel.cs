@@ -368,8 +368,8 @@ namespace Gandalf.ViewModels
             else
             {
                 model.State = value.GetValueOrDefault()
-                    ? RadioButtonElementViewModel.RadioButtonState.Ok
-                    : RadioButtonElementViewModel.RadioButtonState.Error;
+                    ? RadioButtonElementViewModel.RadioButtonState.Selected
+                    : RadioButtonElementViewModel.RadioButtonState.Unselected;
             }
 
             // Every change of any single check notifies listeners, including the three resets at

@@ -38,13 +38,16 @@ namespace MvvmCross.Commands
     {
         public event EventHandler CanExecuteChanged;
 
+        /// <summary>When false, CanExecuteChanged is raised on the calling thread.</summary>
+        public bool ShouldAlwaysRaiseCECOnUserInterfaceThread { get; set; } = true;
+
         /// <summary>Raised on the main thread (posted there when called from another thread).</summary>
         public void RaiseCanExecuteChanged()
         {
             void Raise() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
 
             var dispatcher = MvxSingleton<IMvxMainThreadDispatcher>.Instance;
-            if (dispatcher == null || dispatcher.IsOnMainThread)
+            if (!ShouldAlwaysRaiseCECOnUserInterfaceThread || dispatcher == null || dispatcher.IsOnMainThread)
                 Raise();
             else
                 dispatcher.RequestMainThreadAction(Raise);

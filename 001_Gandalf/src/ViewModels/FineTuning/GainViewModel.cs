@@ -288,7 +288,7 @@ namespace Gandalf.ViewModels.FineTuning
                     (uint)owner.ProgramManager.GetCurrentSelectedProgramIndex(),
                     owner.ProgramManager.GetCurrentSelectedEnvironmentID(),
                     owner.ProgramManager.IsInFavorite,
-                    externalDeviceName: "SmartPhone");
+                    sourceDimension: "SmartPhone");
 
             // Writes the slider positions into the shared GainInfo instance, then hands it to the
             // owner for the instrument.

@@ -276,7 +276,7 @@ namespace Gandalf.ViewModels.FineTuning
                         (uint)owner.ProgramManager.GetCurrentSelectedProgramIndex(),
                         owner.ProgramManager.GetCurrentSelectedEnvironmentID(),
                         owner.ProgramManager.IsInFavorite,
-                        externalDeviceName: "SmartPhone");
+                        sourceDimension: "SmartPhone");
 
                 return;
             }
@@ -290,7 +290,7 @@ namespace Gandalf.ViewModels.FineTuning
                         (uint)owner.ProgramManager.GetCurrentSelectedProgramIndex(),
                         owner.ProgramManager.GetCurrentSelectedEnvironmentID(),
                         owner.ProgramManager.IsInFavorite,
-                        externalDeviceName: "SmartPhone");
+                        sourceDimension: "SmartPhone");
 
                 return;
             }
@@ -304,7 +304,7 @@ namespace Gandalf.ViewModels.FineTuning
                         (uint)owner.ProgramManager.GetCurrentSelectedProgramIndex(),
                         owner.ProgramManager.GetCurrentSelectedEnvironmentID(),
                         owner.ProgramManager.IsInFavorite,
-                        externalDeviceName: "SmartPhone");
+                        sourceDimension: "SmartPhone");
 
                 return;
             }

@@ -83,7 +83,7 @@ namespace Gandalf.ViewModels.FineTuning
         /// </summary>
         public static SEFeaturesDAO LoadFeatures(IHearingModel hearingModel)
         {
-            string resourceName = Home.SmartAdjust.SEFeaturesResourceHelper.GetSEFeaturesResourceName(hearingModel.CurrentHearingSystem.GetHearingInstrumentWithBestAvailableState().Info.ProductInfo);
+            string resourceName = Gandalf.Home.SmartAdjust.SEFeaturesResourceHelper.GetSEFeaturesResourceName(hearingModel.CurrentHearingSystem.GetHearingInstrumentWithBestAvailableState().Info.ProductInfo);
             Stream stream;
             
             stream = typeof(SEViewModel).GetTypeInfo().Assembly.GetManifestResourceStream(resourceName);

@@ -47,7 +47,7 @@ namespace Gandalf.ViewModels.FineTuning
         /// </summary>
         private bool ShouldSplit()
         {
-            if (ProgramManager.IsInTwoDifferentProgramsOrMixIns(includeMixIns: true, includeManualMode: false))
+            if (ProgramManager.IsInTwoDifferentProgramsOrMixIns(deviceSlider: true, tsgCheck: false))
             {
                 return false;
             }

@@ -45,7 +45,7 @@ namespace Gandalf.ViewModels.Help
             var texts = new StringsIds("DirectStreamingCompatibilityLink");
             // Takes the first instrument whose state is not NotPaired; with no hearing system, no
             // instruments or none paired the result is null.
-            var instruments = _hearingModel?.CurrentHearingSystem?.Instruments?.FirstOrDefault(x => x.State != Domain.Model.HearingInstrumentState.NotPaired)?.Info;
+            var instruments = _hearingModel?.CurrentHearingSystem?.Instruments?.FirstOrDefault(x => x.State != HearingInstrumentState.NotPaired)?.Info;
 
             // Info is a nullable value type here, hence the null check before reading Value.
             if (instruments != null && instruments.Value.ProductInfo.Brand == ProductInformationBrand.Fenlario)

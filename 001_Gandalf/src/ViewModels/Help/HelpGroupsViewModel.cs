@@ -129,7 +129,7 @@ namespace Gandalf.ViewModels.Help
                // The paginator count is fixed at this moment; items added later are not reflected
                // until CreateFooter runs again.
                this.FooterViewModel.AddPaginator(NumberOfSubSections
-                   , startPage: 0);
+                   , currentPage: 0);
                this.FooterViewModel.ButtonList.Add(nxtButton);
                this.EvaluateExecuteChanged();
             }

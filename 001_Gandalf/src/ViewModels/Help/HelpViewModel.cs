@@ -779,7 +779,7 @@ namespace Gandalf.ViewModels.Help
             var helpVMArgs = Mvx.IoCProvider.GetSingleton<HelpViewModelStateManager>().StartNew(Guid.NewGuid());
 
             // A new enabled footer replaces any footer left from an earlier tap on the same group.
-            GroupViewModel.FooterViewModel = GroupViewModel.CreateFooter(isEnabled: true);
+            GroupViewModel.FooterViewModel = GroupViewModel.CreateFooter(showFooterElementsForSinglePage: true);
 
             helpVMArgs.HelpGroup = GroupViewModel;
 

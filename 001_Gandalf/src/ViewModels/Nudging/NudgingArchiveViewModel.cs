@@ -371,7 +371,7 @@ namespace Gandalf.ViewModels.Nudging
         /// </summary>
         public void Close(MenuItemNudgeViewModel selectedItem)
         {
-            _nudgingManager.ShowFromArchiveNudgeItem(selectedItem.NudingItem);
+            _nudgingManager.ShowFromArchiveNudgeItem(selectedItem.NudingItem, true);
             _nudgingManager.NudgingDoneSetTab(0);
         }
 

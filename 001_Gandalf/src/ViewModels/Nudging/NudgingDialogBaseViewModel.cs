@@ -282,8 +282,8 @@ namespace Gandalf.ViewModels.Nudging
             args.TitleViewModel = NudgingDialogViewModelInitArguments.CreateDefaultTitleViewModel(new StringsIds(NudgeMessage.NudgeKeyHeader));
             args.MessageViewModel
                 = NudgingDialogViewModelInitArguments.CreateDefaultMessageViewModel(new StringsIds(NudgeMessage.NudgeKey));
-            // Only Cards nudges point to the right. Every other item gets no direction.
-            args.NudgeDirection = NudgeMessage.NudgeItem == NudgeItem.Cards ? NudgeDirection.Right : NudgeDirection.None;
+            // Only Cards nudges get the arrow beside them; every other item gets it above or below.
+            args.NudgeDirection = NudgeMessage.NudgeItem == NudgeItem.Cards ? NudgeDirection.Horizontical : NudgeDirection.Vertical;
             //Here we override always the image asset - be careful who sets it.
             args.NudgingImage = NudgeMessage.NudgeImage;
             if (NudgingMessageType != TipType.NoTip)

@@ -93,7 +93,7 @@ namespace Gandalf.ViewModels.Nudging
             persistenceManager.SetUserSetting("settings.nudging.level", (int)choice.SelectedValue);
             //Track the guiding tips state - enable
             Tracker.CustomDimensionEvent().
-                                  SetCustomDimension((int)choice.SelectedValue, UserDimension.GuidingTipsLevel);
+                                  SetCustomDimension((int)choice.SelectedValue, UserDimension.ExperienceLevel);
             Tracker.GuidingTipsEvent().
                             GuidingTips("Menu", "Enable");
             var manager = Mvx.IoCProvider.Resolve<NudgingManager>();

@@ -464,14 +464,14 @@ namespace Gandalf.ViewModels.OpenTok
             var dontHangUpButton = new MvxCommand(() =>
             {
                 _closingDialogIsVisible = false;
-                _tracker.GetEvent<ILiveAssistanceEvent>().SessionHangup(userHangup: false);
+                _tracker.GetEvent<ILiveAssistanceEvent>().SessionHangup(hangup: false);
             });
 
             var hangUpButton = new MvxCommand(() =>
             {
                 _closingDialogIsVisible = false;
                 CyveZo.App.Common.Extensions.EventExtensions.Raise(this.EndVoipCall, this, EventArgs.Empty);
-                _tracker.GetEvent<ILiveAssistanceEvent>().SessionHangup(userHangup: true);
+                _tracker.GetEvent<ILiveAssistanceEvent>().SessionHangup(hangup: true);
                 // Cancelling stops call start-up tasks that have not begun yet; tasks already
                 // running are not interrupted by it.
                 _startCallCancellationTokenSource.Cancel();

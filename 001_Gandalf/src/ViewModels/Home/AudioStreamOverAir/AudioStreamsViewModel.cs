@@ -1136,7 +1136,7 @@ namespace Gandalf.ViewModels.Home.AudioStreamOverAir
                 var streamer = GetStreamer(streamSource);
                 if (streamer != null)
                 {
-                    AudioStreamsUxHelper.UpdateStreamer(streamer, streamSource);
+                    AudioStreamsUxHelper.UpdateStreamer(streamer, streamSource, false);
                 }
 
                 return streamer ?? AudioStreamsUxHelper.CreateStreamerViewModel(streamSource, false, OnStreamerClicked);

@@ -1,3 +1,4 @@
+using MvvmCross;
 namespace Gandalf.ViewModels.Home.Cards;
 
 /// <summary>

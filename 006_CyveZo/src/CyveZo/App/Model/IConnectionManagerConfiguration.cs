@@ -3,7 +3,7 @@ namespace CyveZo.App.Model
 	/// <summary>
 	/// How the connection manager finds and keeps the hearing instruments.
 	/// </summary>
-	public interface IConnectionManagerConfiguration
+	public interface IConnectionManagerConfiguration : System.ComponentModel.INotifyPropertyChanged
 	{
 		bool DisconnectWhenGoingToBackground { get; set; }
 

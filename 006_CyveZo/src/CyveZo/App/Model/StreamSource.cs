@@ -17,7 +17,7 @@ namespace CyveZo.App.Model
 		public ProgramCategory Category { get; set; }
 		public ProgramAccessoryType ProximityAccessoryCategory { get; set; }
 		public StreamStatusType StreamStatusType { get; set; }
-		public bool HasBattery { get; set; }
+		public bool? HasBattery { get; set; }
 
 		/// <summary>True for a streamer the hearing instruments can join without a bond.</summary>
 		public bool IsSasStreamer { get; set; }

@@ -8,5 +8,6 @@ public enum UserProfile
 	Hearing_Aid_Connected,
 	Firmware_Version,
 	Number_Of_Favorites,
-	Number_Of_TSG_Enabled_Programs
+	Number_Of_TSG_Enabled_Programs,
+	ConnectedNotCharging
 }
