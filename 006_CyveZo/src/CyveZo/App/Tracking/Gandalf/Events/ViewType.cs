@@ -31,22 +31,6 @@ public enum ViewType
 	MoreMenu,
 	ActivateCheckMyFit,
 	CheckMyFit,
-	Finder,
-	FittingRatingErrorUpload,
-	HelpAndInformation,
-	NudgingArchive,
-	Terms,
-	More,
-	Consent,
-	TermsOfUse,
-	UpdatesAndRequestsList,
-	PairingHealthcareProviderFitPicIntroView,
-	PairingPatientFitPicIntroView,
-	ROSInstallDetailsEvent,
-	ROSPrepareCheckingForHearingInstrument,
-	ROSRFTDetails,
-	Normal,
-	PageSheet,
 	/// <summary>
 	/// Fallback for screens with no matching value.
 	/// </summary>
