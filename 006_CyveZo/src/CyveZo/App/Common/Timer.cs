@@ -23,7 +23,7 @@ namespace CyveZo.App.Common
 
         public event EventHandler timerExpired;
 
-        public bool IsRunning
+        public bool TimerRunning
         {
             get
             {
