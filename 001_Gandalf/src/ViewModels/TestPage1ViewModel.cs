@@ -620,7 +620,7 @@ namespace Gandalf.ViewModels
             var hi = hearingSystem.InstrumentForSide(side) as HearingInstrument;
             Boolean hadDevice = hi.HasDevice;
             
-            var selectedProgram = hi.SelectedProgram as Program;
+            var selectedProgram = hi.SelectedProgram as HearingInstrumentProgram;
             
        // Only programs 2, 3 and 5 change here, and the change is made through the program
        // category. Programs 2 and 5 switch between Standard and Exclusive. Program 3 switches

@@ -596,7 +596,7 @@ namespace Gandalf.ViewModels
 
             foreach (HearingInstrument hi in hearingSystem.Instruments)
             {
-                (hi.GetProgramForIndex(programIndex) as Program).SetIsAvailable(!programWasAvailable);
+                (hi.GetProgramForIndex(programIndex) as HearingInstrumentProgram).SetIsAvailable(!programWasAvailable);
 
                 // If the program is being disabled and it's the currently selected program,
                 // then need to update the selected program

@@ -352,7 +352,7 @@ namespace Gandalf.ViewModels
 			// HasDevice is not set directly. It is changed by switching the selected program's
 			// category, and it is read again afterwards to see whether the switch had any effect.
 			bool oldHasDeviceValue = hearingInstrument.HasDevice;
-			Program selectedProgram = hearingInstrument.SelectedProgram as Program;
+			HearingInstrumentProgram selectedProgram = hearingInstrument.SelectedProgram as HearingInstrumentProgram;
 			// Programs 2 and 5 alternate between Conversation and Mic, and program 3 between
 			// Conversation and TV. Other programs are left unchanged, which matches
 			// IsProgramWithConfigurableDevice.

@@ -47,8 +47,7 @@ namespace Gandalf.ViewModels.Help
             // instruments or none paired the result is null.
             var instruments = _hearingModel?.CurrentHearingSystem?.Instruments?.FirstOrDefault(x => x.State != HearingInstrumentState.NotPaired)?.Info;
 
-            // Info is a nullable value type here, hence the null check before reading Value.
-            if (instruments != null && instruments.Value.ProductInfo.Brand == ProductInformationBrand.Fenlario)
+            if (instruments != null && instruments.ProductInfo.Brand == ProductInformationBrand.Fenlario)
             {
                 // Only the Fenlario brand gets a concrete support address; every other case keeps
                 // the key alone.

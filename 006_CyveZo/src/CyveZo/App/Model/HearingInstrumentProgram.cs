@@ -97,6 +97,11 @@ namespace CyveZo.App.Model
 			SetProperty(ref _category, category, nameof(Category));
 		}
 
+		public void SetIsAvailable(bool isAvailable)
+		{
+			IsAvailable = isAvailable;
+		}
+
 		public FeatureDescriptor GetFeatureDescriptorForFeatureWithName(string featureName) =>
 			featureName != null && _features.TryGetValue(featureName, out var descriptor) ? descriptor : null;
 

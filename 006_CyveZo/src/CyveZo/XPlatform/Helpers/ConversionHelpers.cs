@@ -7,7 +7,7 @@ namespace CyveZo.XPlatform.Helpers
         /// <summary>
         /// The bytes as Base64 text; null for null.
         /// </summary>
-        public static string GetBase64StringFromBytes(byte[] bytes)
+        public static string GetBase64StringFromBytes(this byte[] bytes)
         {
             return bytes == null ? null : Convert.ToBase64String(bytes);
         }
