@@ -1,21 +1,33 @@
-namespace Resources
-{
+namespace Resources {
     /// <summary>
-    /// The app's common configuration values, as strings, the form the app reads them in.
-    /// Tracking is off: "1" or "1234" would switch it on.
+    ///   The app's common settings, read by key from the CommonConfig table (CommonConfig.resx).
     /// </summary>
-    public static class CommonConfig
-    {
-        public static string FontName => "sans-serif";
-
-        public static string IsTrackingEnabled => "0";
-
-        public static string SoundsEnabled => "1";
-
-        public static string MaxNumberOfFavorites => "20";
-
-        public static string FavoriteNameMinLength => "1";
-
-        public static string FavoriteNameMaxLength => "20";
+    public class CommonConfig {
+        
+        private static global::System.Resources.ResourceManager resourceMan;
+        
+        internal CommonConfig() {
+        }
+        
+        public static global::System.Resources.ResourceManager ResourceManager {
+            get {
+                if (object.ReferenceEquals(resourceMan, null)) {
+                    resourceMan = new global::System.Resources.ResourceManager("Resources.CommonConfig", typeof(CommonConfig).Assembly);
+                }
+                return resourceMan;
+            }
+        }
+        
+        public static string FavoriteNameMaxLength => ResourceManager.GetString("FavoriteNameMaxLength");
+        
+        public static string FavoriteNameMinLength => ResourceManager.GetString("FavoriteNameMinLength");
+        
+        public static string FontName => ResourceManager.GetString("FontName");
+        
+        public static string IsTrackingEnabled => ResourceManager.GetString("IsTrackingEnabled");
+        
+        public static string MaxNumberOfFavorites => ResourceManager.GetString("MaxNumberOfFavorites");
+        
+        public static string SoundsEnabled => ResourceManager.GetString("SoundsEnabled");
     }
 }
