@@ -368,8 +368,8 @@ namespace Gandalf.ViewModels
             else
             {
                 model.State = value.GetValueOrDefault()
-                    ? RadioButtonElementViewModel.RadioButtonState.Ok
-                    : RadioButtonElementViewModel.RadioButtonState.Error;
+                    ? RadioButtonElementViewModel.RadioButtonState.Selected
+                    : RadioButtonElementViewModel.RadioButtonState.Unselected;
             }
 
             // Every change of any single check notifies listeners, including the three resets at
@@ -495,7 +495,7 @@ namespace Gandalf.ViewModels
             
             var numberOfPairedHis = hearingModel.CurrentHearingSystem.GetPairedHearingInstruments().Count;
 
-            DialogViewModel.ShowDialog(new StringsIds("HelpConnectivityMissingTitle"), numberOfPairedHis < 2 ? new StringsIds("RemoteOptimizationRFXInstallationLabelNoConnectionToHISingle") : new StringsIds("RemoteOptimizationRFXInstallationLabelNoConnectionToHI"), buttons, dismissed: async (dlg) =>
+            DialogViewModel.ShowDialog(new StringsIds("HelpConnectivityMissingTitle"), numberOfPairedHis < 2 ? new StringsIds("RemoteOptimizationRFXInstallationLabelNoConnectionToHISingle") : new StringsIds("RemoteOptimizationRFXInstallationLabelNoConnectionToHI"), buttons, completionHandler: async (dlg) =>
            {
                // Cancel ends the flow only when a cancellation handler was supplied; without one,
                // a cancel falls through to the retry path below.
@@ -512,7 +512,7 @@ namespace Gandalf.ViewModels
                    await Task.Delay(500);
                    await Refresh();
                }
-           }, uiTestId: UITestIDs.DialogBoxHiConnectionIssue);
+           }, uitestid: UITestIDs.DialogBoxHiConnectionIssue);
         }
 
         private BatteryLevel GetBatteryLevel(IHearingInstrument hi)
