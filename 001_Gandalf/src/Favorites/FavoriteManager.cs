@@ -269,7 +269,7 @@ namespace Gandalf.Favorites
                 return;
 
             var program = hearingInstrument.SelectedProgram;
-            favorite.ProgramEnvironmentId = program.UnifiedEnvironmentId;
+            favorite.ProgramEnvironmentId = (uint) program.UnifiedEnvironmentId;
             favorite.ProgramIndex = (uint) program.Index;
 
 
