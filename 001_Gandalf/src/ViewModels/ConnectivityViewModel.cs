@@ -24,7 +24,7 @@ namespace Gandalf.ViewModels
     using CyveZo.App.Tracking.Gandalf.Extensions;
     using CyveZo.App.Tracking.Gandalf.Events;
 
-    using PelnoDor = CyveZo.App.Model.PelnoDor;
+    using PelnoDor = Gandalf.PelnoDor;
 
     using BLEState = CyveZo.App.BLE.BLEState;
     using IBLEManager = CyveZo.App.BLE.IBLEManager;
@@ -918,10 +918,10 @@ namespace Gandalf.ViewModels
 
             CenterStreamerImageViewModel = new IconViewModel();
             
-            BatteryDialogLearnMoreButton = DialogViewModelInitArguments.CreateDefaultButton(new StringsIds(nameof(Resources.Strings.ConnectivityBatteryStatusInfoButtonLearnMore)), new MvxCommand(BatteryAlerthandleLearnMore), confirmButton: true);
-            BatteryDialogCancelButton = DialogViewModelInitArguments.CreateDefaultButton(new StringsIds(nameof(Resources.Strings.ConnectivityBatteryStatusInfoButtonCancel)), new MvxCommand(BatteryAlertHandleCancel), confirmButton: true);
+            BatteryDialogLearnMoreButton = DialogViewModelInitArguments.CreateDefaultButton(new StringsIds(nameof(Resources.Strings.ConnectivityBatteryStatusInfoButtonLearnMore)), new MvxCommand(BatteryAlerthandleLearnMore), isCloseButton: true);
+            BatteryDialogCancelButton = DialogViewModelInitArguments.CreateDefaultButton(new StringsIds(nameof(Resources.Strings.ConnectivityBatteryStatusInfoButtonCancel)), new MvxCommand(BatteryAlertHandleCancel), isCloseButton: true);
 
-            HeaderViewModel = Factories.HeaderViewModelFactory.CreateHeader(new StringsIds(nameof(Resources.Strings.TabBarStatusTitle)), ColorStyles.Dark);
+            HeaderViewModel = Common.Factories.HeaderViewModelFactory.CreateHeader(new StringsIds(nameof(Resources.Strings.TabBarStatusTitle)), ColorStyles.Dark);
 
             ShowDeviceDialogCommand = new MvxCommand(DoShowDeviceDialog);
             ShowHiDialogCommand = new MvxCommand(DoShowHiDialog);
@@ -1123,12 +1123,12 @@ namespace Gandalf.ViewModels
                 // Dooku-or-later platforms use MixInState: Supported is treated as the BTB case
                 // and Detected as a phone mix-in outside a call. Any state other than NotSupported
                 // during a call counts as the in-call case.
-                DookuSpecialBtbCaseLeft = (HiLeft.Info.ProductInfo.Platform >= Platform.Dooku && HiLeft.MixInSupported && HiLeft.MixInState == HIMixInState.Supported) && HiLeftConnected;
-                DookuSpecialBtbCaseRight = (HiRight.Info.ProductInfo.Platform >= Platform.Dooku && HiRight.MixInSupported && HiRight.MixInState == HIMixInState.Supported) && HiRightConnected;
-                DookuMixInCaseIphoneLeft = (HiLeft.Info.ProductInfo.Platform >= Platform.Dooku && HiLeft.MixInSupported && HiLeft.MixInState == HIMixInState.Detected) && HiLeftConnected && !InCallState;
-                DookuMixInCaseIphoneRight = (HiRight.Info.ProductInfo.Platform >= Platform.Dooku && HiRight.MixInSupported && HiRight.MixInState == HIMixInState.Detected) && HiRightConnected && !InCallState;
-                DookuMixInCaseInCallLeft = (HiLeft.Info.ProductInfo.Platform >= Platform.Dooku && HiLeft.MixInSupported && HiLeft.MixInState != HIMixInState.NotSupported) && HiLeftConnected && InCallState;
-                DookuMixInCaseInCallRight = (HiRight.Info.ProductInfo.Platform >= Platform.Dooku && HiRight.MixInSupported && HiRight.MixInState != HIMixInState.NotSupported) && HiRightConnected && InCallState;
+                DookuSpecialBtbCaseLeft = (HiLeft.Info.ProductInfo.Platform >= ProductInformationPlatform.D && HiLeft.MixInSupported && HiLeft.MixInState == HIMixInState.Supported) && HiLeftConnected;
+                DookuSpecialBtbCaseRight = (HiRight.Info.ProductInfo.Platform >= ProductInformationPlatform.D && HiRight.MixInSupported && HiRight.MixInState == HIMixInState.Supported) && HiRightConnected;
+                DookuMixInCaseIphoneLeft = (HiLeft.Info.ProductInfo.Platform >= ProductInformationPlatform.D && HiLeft.MixInSupported && HiLeft.MixInState == HIMixInState.Detected) && HiLeftConnected && !InCallState;
+                DookuMixInCaseIphoneRight = (HiRight.Info.ProductInfo.Platform >= ProductInformationPlatform.D && HiRight.MixInSupported && HiRight.MixInState == HIMixInState.Detected) && HiRightConnected && !InCallState;
+                DookuMixInCaseInCallLeft = (HiLeft.Info.ProductInfo.Platform >= ProductInformationPlatform.D && HiLeft.MixInSupported && HiLeft.MixInState != HIMixInState.NotSupported) && HiLeftConnected && InCallState;
+                DookuMixInCaseInCallRight = (HiRight.Info.ProductInfo.Platform >= ProductInformationPlatform.D && HiRight.MixInSupported && HiRight.MixInState != HIMixInState.NotSupported) && HiRightConnected && InCallState;
 
                 if (LeftSideConnectedAndStreamerPaired || RightSideConnectedAndStreamerPaired
                     || LeftSideConnectedAndInLegalAutoprogram || RightSideConnectedAndInLegalAutoprogram
@@ -1612,7 +1612,7 @@ namespace Gandalf.ViewModels
             if (connectedNotCharging != ConnectedNotCharging)
             {
                 ConnectedNotCharging = connectedNotCharging;
-                _tracker.UserProfileEvent().SetUserProfile(ConnectedNotCharging.ToString(), Events.UserProfile.ConnectedNotCharging);
+                _tracker.UserProfileEvent().SetUserProfile(ConnectedNotCharging.ToString(), UserProfile.ConnectedNotCharging);
             }
 
         }
@@ -1777,7 +1777,7 @@ namespace Gandalf.ViewModels
             // An empty text means no side is lost, so no dialog is shown.
             if (!string.IsNullOrEmpty(txt.Text))
                 DialogViewModel.ShowDialog(new StringsIds(nameof(Resources.Strings.ConnectivityInfoTitle)),
-                    txt, yPos: 130f, DialogPlacement.Top, testId: UITestIDs.DialogBoxHiConnectionIssue);
+                    txt, yOffset: 130f, DialogPlacement.Top, uitestid: UITestIDs.DialogBoxHiConnectionIssue);
         }
 
         private void DoShowDeviceDialog()
@@ -1793,7 +1793,7 @@ namespace Gandalf.ViewModels
 
             if (!string.IsNullOrEmpty(txt.Text))
                 DialogViewModel.ShowDialog(new StringsIds(nameof(Resources.Strings.ConnectivityInfoTitle)),
-                   txt, yPos: 296f, DialogPlacement.Bottom, testId: UITestIDs.DialogBoxHiConnectionIssue);
+                   txt, yOffset: 296f, DialogPlacement.Bottom, uitestid: UITestIDs.DialogBoxHiConnectionIssue);
         }
 
         /// <summary>
@@ -1857,7 +1857,7 @@ namespace Gandalf.ViewModels
                 DialogViewModel.ShowDialog(new StringsIds(nameof(Resources.Strings.HomeBatteryLowTitle)),
                     new StringsIds((hi.Side == HearingInstrumentSide.Left) ?
                         nameof(Resources.Strings.HomeBatteryLowTextLeft) : nameof(Resources.Strings.HomeBatteryLowTextRight)),
-                    testId: UITestIDs.DialogBoxHiBatteriesLow);
+                    uitestid: UITestIDs.DialogBoxHiBatteriesLow);
                 if (hi.Side == HearingInstrumentSide.Left)
                     LeftLowBatteryDialogSeen = true;
                 else
@@ -1869,7 +1869,7 @@ namespace Gandalf.ViewModels
             {
                 DialogViewModel.ShowDialog(new StringsIds(nameof(Resources.Strings.HomeBatteryStatusTextSingle)),
                   new StringsIds(nameof(Resources.Strings.HomeBatteryStatusTitle)),
-                  testId: UITestIDs.DialogBoxHiBatteriesLow);
+                  uitestid: UITestIDs.DialogBoxHiBatteriesLow);
             }            
         }
 
@@ -1896,9 +1896,9 @@ namespace Gandalf.ViewModels
                 DialogViewModel.ShowDialog(new StringsIds(nameof(Resources.Strings.ConnectivityBatteryStatusInfoTitle)),
                                               txt,
                                               new DialogButtonViewModel[] { this.BatteryDialogLearnMoreButton },
-                                              yPos: 130f,
+                                              yOffset: 130f,
                                               DialogPlacement.Top,
-                                              testId: UITestIDs.DialogBoxHiBatteriesLow);
+                                              uitestid: UITestIDs.DialogBoxHiBatteriesLow);
             }
         }
 
@@ -2153,7 +2153,7 @@ namespace Gandalf.ViewModels
 
             // The checks run in order, so BTB mix-in and the BTB or phone program index take
             // precedence over program category.
-            if (hi.Info.ProductInfo.Platform >= Platform.Dooku && hi.MixInSupported && hi.MixInState == HIMixInState.Supported)
+            if (hi.Info.ProductInfo.Platform >= ProductInformationPlatform.D && hi.MixInSupported && hi.MixInState == HIMixInState.Supported)
             {
                 return BTBImage;
             }

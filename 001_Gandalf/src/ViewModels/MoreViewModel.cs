@@ -31,6 +31,7 @@ namespace Gandalf.ViewModels
     using Gandalf.Accessory.Pairing.Interfaces;
     using MvvmCross;
     using Nudging;
+    using Gandalf.Nudging;
     using CyveZo.App.Accessory.Managers;
     using CyveZo.App.Accessory.Scanning;
     using CyveZo.App.Tracking;
@@ -729,7 +730,7 @@ namespace Gandalf.ViewModels
                 DialogViewModel.ShowDialog(new StringsIds(LocalizedString.People.MoreApplicationMFiOptimizeNotificationTitle),
                                            new StringsIds(LocalizedString.People.MoreApplicationMFiOptimizeNotificationBody),
                                            buttons: new[] { cancelButton, okButton }, 
-                                           uiTestId: UITestIDs.DialogBoxMFiOptimizeNotification);
+                                           uitestid: UITestIDs.DialogBoxMFiOptimizeNotification);
             }
         }
 
@@ -826,7 +827,7 @@ namespace Gandalf.ViewModels
         /// <summary>
         /// Gets the favorites update setting for the app.
         /// </summary>
-        public bool? AutoProgramStatus => GetFavoritesAutoUpdate(_persistenceManager, _hearingModel.DemoMode);
+        public bool? AutoProgramStatus => _persistenceManager.GetFavoritesAutoUpdate(_hearingModel.DemoMode);
 
         /// <summary>
         /// Gets or sets the favorites update setting for the app.
@@ -835,7 +836,7 @@ namespace Gandalf.ViewModels
         {
             get
             {
-                return GetFavoritesAutoUpdate(_persistenceManager, _hearingModel.DemoMode);
+                return _persistenceManager.GetFavoritesAutoUpdate(_hearingModel.DemoMode);
             }
 
             // Syncs the switch before persisting. When the switch itself triggers this setter, the
@@ -846,7 +847,7 @@ namespace Gandalf.ViewModels
                 {
                     AutoActivateSwitch.SwitchViewModel.SelectedValue = value;
                 }
-                SetFavoritesAutoUpdate(_persistenceManager, value, _hearingModel.DemoMode);
+                _persistenceManager.SetFavoritesAutoUpdate(value, _hearingModel.DemoMode);
                 RaisePropertyChanged(() => FavoritesAutoUpdate);
             }
         }
@@ -858,7 +859,7 @@ namespace Gandalf.ViewModels
         {
             get
             {
-                return GetAuracastIntroductory(_persistenceManager);
+                return _persistenceManager.GetAuracastIntroductory();
             }
 
             set
@@ -867,7 +868,7 @@ namespace Gandalf.ViewModels
                 {
                     AuracastIntroductorySwitch.SwitchViewModel.SelectedValue = value;
                 }
-                SetAuracastIntroductory(_persistenceManager, value);
+                _persistenceManager.SetAuracastIntroductory(value);
                 RaisePropertyChanged(() => AuracastIntroductory);
                 _auracastIntroductoryManager?.SetAuracastIntroductory(AuracastIntroductory);
             }
@@ -922,7 +923,7 @@ namespace Gandalf.ViewModels
                 DialogViewModelInitArguments.CreateDefaultButton(new StringsIds(LocalizedString.People.ConsentPopupButtonNo), new MvxCommand(() => { })),
                 DialogViewModelInitArguments.CreateDefaultButton(new StringsIds(LocalizedString.People.ConnectingNewHiNotificationPairButtonLabel), confirmNewHi)
             };
-            DialogViewModel.ShowDialog(new StringsIds(LocalizedString.People.ConnectingNewHiNotificationHeader), new StringsIds(LocalizedString.People.ConnectingNewHiNotificationBody), buttons: buttons, uiTestId: UITestIDs.DialogBoxHiPairNew);
+            DialogViewModel.ShowDialog(new StringsIds(LocalizedString.People.ConnectingNewHiNotificationHeader), new StringsIds(LocalizedString.People.ConnectingNewHiNotificationBody), buttons: buttons, uitestid: UITestIDs.DialogBoxHiPairNew);
         }
 
         /// <summary>
@@ -979,15 +980,15 @@ namespace Gandalf.ViewModels
             DialogViewModel.ShowDialog(new StringsIds(LocalizedString.People.FitPicMoreFitPicMenuItemTitle),
                                        new StringsIds(LocalizedString.People.FitPicMoreDeactivateFitGuideDialogBody),
                                        buttons: buttons,
-                                       uiTestId: UITestIDs.DialogBoxDeactivateFitGuide,
+                                       uitestid: UITestIDs.DialogBoxDeactivateFitGuide,
                                        orientation: GNOrientation.Vertical);
         }
 
         private void SetTrackingDimension(bool val)
         {
-            // The app-user-type dimension is reported as DemoMode in demo mode, otherwise as
-            // Platform.
-            _tracker.CustomDimensionEvent().SetCustomDimension(val ? CustomDimension.DemoMode : CustomDimension.Platform, UserDimension.AppUserType);
+            // The demo-mode dimension is reported as Demo in demo mode, otherwise as
+            // SmartPhone.
+            _tracker.CustomDimensionEvent().SetCustomDimension(val ? CustomDimension.Demo : CustomDimension.SmartPhone, UserDimension.DemoMode);
         }
 
         public override void ViewAppearing()
