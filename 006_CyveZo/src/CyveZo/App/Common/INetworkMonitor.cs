@@ -29,17 +29,4 @@ namespace CyveZo.App.Common
         /// </summary>
         int? GetUpSpeed();
     }
-
-    /// <summary>
-    /// Tells whether a network is available after a change.
-    /// </summary>
-    public class NetworkMonitorEventArgs : EventArgs
-    {
-        public NetworkMonitorEventArgs(bool isNetworkAvailable)
-        {
-            IsNetworkAvailable = isNetworkAvailable;
-        }
-
-        public bool IsNetworkAvailable { get; }
-    }
 }
