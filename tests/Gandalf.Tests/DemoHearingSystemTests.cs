@@ -9,7 +9,7 @@ namespace Gandalf.Tests
     /// <summary>The demo hearing system as App hands it to the hearing model factory, driven through the app's managers.</summary>
     public class DemoHearingSystemTests
     {
-        private sealed class EmbeddedDemoConfiguration : IDemoModeConfiguration
+        internal sealed class EmbeddedDemoConfiguration : IDemoModeConfiguration
         {
             public DemoModeConfiguration Configuration { get; } = DemoModeConfiguration.LoadDemoModeConfiguration(
                 new StreamReader(typeof(Resources.Strings).GetTypeInfo().Assembly.GetManifestResourceStream("Resources.DemoModeConfiguration.json")).ReadToEnd());

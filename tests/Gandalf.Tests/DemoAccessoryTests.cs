@@ -1,0 +1,34 @@
+using System.IO;
+using System.Linq;
+using CyveZo.App.Accessory.Enums;
+using CyveZo.App.Accessory.Managers;
+using Gandalf.Accessory.Demo;
+using Persistence;
+using Xunit;
+
+namespace Gandalf.Tests
+{
+    public class DemoAccessoryTests
+    {
+        [Fact]
+        public void DemoAccessoriesComeFromTheDemoConfiguration()
+        {
+            var folder = Directory.CreateTempSubdirectory().FullName;
+            var accessories = new AccessoryManager(new PersistenceManager(folder));
+            var model = new CyveZo.App.Model.HearingModelFactory(false, true, new DemoHearingSystemTests.EmbeddedDemoConfiguration(), new CyveZo.App.Model.HearingInstrumentCheckerFactory());
+            IDemoAccessoryManager demo = new DemoAccessoryManager(accessories, (CyveZo.App.Model.IHearingModel)model.CreateInstance().Result);
+
+            Assert.True(demo.DemoDevicesAvailable);
+            demo.InitDemoDevices();
+            Assert.Equal(2, accessories.StoredDevices().Count);
+
+            // An unpaired demo accessory of a type is offered for pairing until it is stored.
+            var unpaired = demo.GetFirstAvailableUnpairedDemoBleDevice(AccessoryType.TVConnector);
+            Assert.NotNull(unpaired);
+            Assert.Null(demo.GetFirstAvailableUnpairedDemoBleDevice(AccessoryType.Tvstreamer));
+
+            demo.RemoveAllDemoDevices();
+            Assert.Empty(accessories.StoredDevices());
+        }
+    }
+}
