@@ -19,9 +19,10 @@ namespace Gandalf.Managers
         private readonly HashSet<ISelectableItemPageElement> selectedItems = new HashSet<ISelectableItemPageElement>();
         private IPageElementOwner owner;
 
-        public SelectionManager(IPageElementOwner owner, bool autoTrack = false)
+        public SelectionManager(IPageElementOwner owner, bool autoTrack = false, bool allowMultipleSelection = false)
         {
             this.owner = owner;
+            AllowMultiSelect = allowMultipleSelection;
             // The list is copied first so that tracking cannot be disturbed by changes to the
             // owner's collection during the loop.
             var copyOfOwnersElements = owner.Elements.OfType<ISelectableItemPageElement>().ToList();

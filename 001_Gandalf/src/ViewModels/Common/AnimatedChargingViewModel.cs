@@ -38,7 +38,7 @@ namespace Gandalf.ViewModels.Common
         {
             // Recomputed on every read; ShouldAnimate holds the last computed value, and only
             // IsCharging and BatteryLevel setters refresh it.
-            get => IsCharging && BatteryLevel < Managers.BatteryLevel.Ten;
+            get => IsCharging && BatteryLevel < Managers.BatteryLevel.Full;
         }
         public readonly PelnoDor DefaultColor = SharedThemeManager.DarkTheme.Background3;
         public readonly PelnoDor ChargingColor = SharedThemeManager.DarkTheme.Success;

@@ -96,7 +96,7 @@ namespace Gandalf.ViewModels.Common
             ButtonVisible = text != null;
 
             var buttonVM = ButtonViewModelFactory.CreateButton(
-                uiTestId: null,
+                iconName: null,
                 text ?? new StringsIds(),
                 command,
                 ColorStyles.Light);

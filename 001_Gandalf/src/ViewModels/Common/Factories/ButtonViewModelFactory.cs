@@ -5,22 +5,22 @@ namespace Gandalf.ViewModels.Common.Factories
 {
     public static class ButtonViewModelFactory
     {
-        public static ToolbarButtonViewModel CreateToolbarButton(string iconName, StringsIds title, IMvxCommand clickCommand, ColorStyles buttonColorStyle, Alignment alignment = Alignment.Default)
+        public static ToolbarButtonViewModel CreateToolbarButton(string iconName, StringsIds title, IMvxCommand clickCommand, ColorStyles colors, Alignment alignment = Alignment.Default)
         {
-            ToolbarButtonViewModel toolbarButtonViewModel = CreateButton<ToolbarButtonViewModel>(iconName, title, clickCommand, buttonColorStyle);
+            ToolbarButtonViewModel toolbarButtonViewModel = CreateButton<ToolbarButtonViewModel>(iconName, title, clickCommand, colors);
             toolbarButtonViewModel.HorizontalAlignment = alignment;
             toolbarButtonViewModel.IconHorizontalAlignment = alignment;
             return toolbarButtonViewModel;
         }
 
-        public static ButtonViewModel CreateButton(string iconName, StringsIds title, IMvxCommand clickCommand, ColorStyles buttonColorStyle)
+        public static ButtonViewModel CreateButton(string iconName, StringsIds text, IMvxCommand command = null, ColorStyles colorStyle = ColorStyles.Light)
         {
-            return CreateButton<ButtonViewModel>(iconName, title, clickCommand, buttonColorStyle);
+            return CreateButton<ButtonViewModel>(iconName, text, command, colorStyle);
         }
 
-        public static ButtonViewModel CreateBorderedButton(string iconName, StringsIds title, IMvxCommand clickCommand, ColorStyles buttonColorStyle)
+        public static ButtonViewModel CreateBorderedButton(string iconName, StringsIds text, IMvxCommand command = null, ColorStyles buttonColorStyle = ColorStyles.Light)
         {
-            ButtonViewModel btn = CreateButton<ButtonViewModel>(iconName, title, clickCommand, buttonColorStyle);
+            ButtonViewModel btn = CreateButton<ButtonViewModel>(iconName, text, command, buttonColorStyle);
 
             btn.BorderColor = SharedThemeManager.GetTheme(buttonColorStyle).Brand;
             btn.BorderWidth = 1;

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.ObjectModel;
 using CyveZo.App.Common.Extensions;
 
 namespace Gandalf.ViewModels.Common.Pages
@@ -10,6 +11,8 @@ namespace Gandalf.ViewModels.Common.Pages
         object SelectedValue { get; set; }
 
         PageElementViewModel PageElement { get; }
+        ObservableCollection<PageElementViewModel> ChildElements { get; }
+        event EventHandler SelectedChanged;
     }
 
     public abstract class SelectableItemPageElementBase : PageElementViewModel, ISelectableItemPageElement
