@@ -116,7 +116,7 @@ namespace Gandalf.Nudging
             SetFunctionalNudgingIntervals(level);
 
             // The tracking dimension receives the raw level number read from settings.
-            tracker.CustomDimensionEvent().SetCustomDimension((int)level, UserDimension.Nudging);
+            tracker.CustomDimensionEvent().SetCustomDimension((int)level, UserDimension.ExperienceLevel);
         }        
         #endregion
 

@@ -323,7 +323,7 @@ namespace Gandalf.Managers.ChargingManager
                 if (RightSideIsCharging != isCharging)
                 {
                     RightSideIsCharging = isCharging;
-                    Tracker.ChargingEvent().BatteryChargingChanged(Side.Right, (int)RightBatteryLevel, RightSideIsCharging ? ChargingStatus.Started : ChargingStatus.Finished);
+                    Tracker.ChargingEvent().BatteryChargingChanged(Side.Right, (int)RightBatteryLevel, RightSideIsCharging ? ChargingStatus.ChargingStarted : ChargingStatus.ChargingStopped);
                 }
             }
             else
@@ -331,7 +331,7 @@ namespace Gandalf.Managers.ChargingManager
                 if (LeftSideIsCharging != isCharging)
                 {
                     LeftSideIsCharging = isCharging;
-                    Tracker.ChargingEvent().BatteryChargingChanged(Side.Left, (int)LeftBatteryLevel, LeftSideIsCharging ? ChargingStatus.Started : ChargingStatus.Finished);
+                    Tracker.ChargingEvent().BatteryChargingChanged(Side.Left, (int)LeftBatteryLevel, LeftSideIsCharging ? ChargingStatus.ChargingStarted : ChargingStatus.ChargingStopped);
                 }
             }
 

@@ -467,7 +467,7 @@ namespace Gandalf.Managers.NPSManager
                 return ScoreType.Second;
             }
 
-            return ScoreType.Unknown;
+            return ScoreType.None;
         }
 
         protected void ResetSettings(string baseKey)

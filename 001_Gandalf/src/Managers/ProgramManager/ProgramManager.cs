@@ -180,7 +180,7 @@ public class ProgramManager : IProgramManager
             if (_trackTSGStatus != value)
             {
                 _trackTSGStatus = value;
-                _tracker.CustomDimensionEvent().SetCustomDimension(_trackTSGStatus ? CustomDimension.Dimension_1 : CustomDimension.Dimension_2, UserDimension.Total_TSG_programs);
+                _tracker.CustomDimensionEvent().SetCustomDimension(_trackTSGStatus ? CustomDimension.Enabled : CustomDimension.Disabled, UserDimension.TSG);
             }
         }
     }
@@ -214,12 +214,12 @@ public class ProgramManager : IProgramManager
 
         if (_hearingModel.CurrentHearingSystem.AnyEnabledHighLevelTinnitusManagerFeaturesForStdFeaturesPrograms())
         {
-            _tracker.CustomDimensionEvent().SetCustomDimension(CustomDimension.Dimension_1, UserDimension.Total_TSG_programs);
+            _tracker.CustomDimensionEvent().SetCustomDimension(CustomDimension.Enabled, UserDimension.TSG);
             _trackTSGStatus = true;
         }
         else
         {
-            _tracker.CustomDimensionEvent().SetCustomDimension(CustomDimension.Dimension_2, UserDimension.Total_TSG_programs);
+            _tracker.CustomDimensionEvent().SetCustomDimension(CustomDimension.Disabled, UserDimension.TSG);
             _trackTSGStatus = false;
         }
 
@@ -280,7 +280,7 @@ public class ProgramManager : IProgramManager
 
     private void RaiseSelectedProgramWithSourceEvent()
     {
-        ProgramSelectionChangedWithSrc.Raise(this, new ProgramTriggerSourceEventArgs(DidLocationTriggerPresetChange ? ProgramTriggerSource.Location : ProgramTriggerSource.Card));
+        ProgramSelectionChangedWithSrc.Raise(this, new ProgramTriggerSourceEventArgs(DidLocationTriggerPresetChange ? ProgramTriggerSource.Location : ProgramTriggerSource.User));
         DidLocationTriggerPresetChange = false;
     }
 
@@ -1423,8 +1423,8 @@ public class ProgramManager : IProgramManager
 
         // Each connected side is flagged, and nothing is realigned when neither side is connected.
         var didHIPropertyChange = SideDidProgramChange.None;
-        didHIPropertyChange |= hiLeft.State == HearingInstrumentState.Connected ? SideDidProgramChange.DidLeftProgramChange : SideDidProgramChange.None;
-        didHIPropertyChange |= hiRight.State == HearingInstrumentState.Connected ? SideDidProgramChange.DidRightProgramChange : SideDidProgramChange.None;
+        didHIPropertyChange |= hiLeft.State == HearingInstrumentState.Connected ? SideDidProgramChange.Left : SideDidProgramChange.None;
+        didHIPropertyChange |= hiRight.State == HearingInstrumentState.Connected ? SideDidProgramChange.Right : SideDidProgramChange.None;
 
         if (didHIPropertyChange != SideDidProgramChange.None)
         {
@@ -1559,12 +1559,12 @@ public class ProgramManager : IProgramManager
             AvailableProgramDefinitions = programDefinitions;
             AvailableProgramCollectionChanged.Raise(this);
 
-            _tracker.UserProfileEvent().SetUserProfile(favorites.Count.ToString(), UserProfile.Total_favorite_programs);
+            _tracker.UserProfileEvent().SetUserProfile(favorites.Count.ToString(), UserProfile.Number_Of_Favorites);
             int numberOfManual = programDefinitions.Count(IsManualProgram);
-            _tracker.CustomDimensionEvent().SetCustomDimension(numberOfManual, UserDimension.Total_manual_programs);
+            _tracker.CustomDimensionEvent().SetCustomDimension(numberOfManual, UserDimension.NumberOfPrograms);
 
             int numberOfTSG = programDefinitions.Count(IsTSGEnabled);
-            _tracker.UserProfileEvent().SetUserProfile(numberOfTSG.ToString(), UserProfile.Total_TSG_programs);
+            _tracker.UserProfileEvent().SetUserProfile(numberOfTSG.ToString(), UserProfile.Number_Of_TSG_Enabled_Programs);
         }
         logger.Trace("{0} LoadPrograms result - AvailableProgramDefinitions: {1}", hi.Side,
                      AvailableProgramDefinitions != null && AvailableProgramDefinitions.Any() ? AvailableProgramDefinitions.Select(p => p.NameHi).Aggregate((s1, s2) => s1 + ", " + s2) : "");
@@ -1758,7 +1758,7 @@ public class ProgramManager : IProgramManager
                     }
                 }
 
-                _tracker.UserProfileEvent().SetUserProfile(favorites.Count.ToString(), UserProfile.Total_favorite_programs);
+                _tracker.UserProfileEvent().SetUserProfile(favorites.Count.ToString(), UserProfile.Number_Of_Favorites);
 
                 break;
             case NotifyCollectionChangedAction.Remove:
@@ -1803,7 +1803,7 @@ public class ProgramManager : IProgramManager
                     AvailableProgramDefinitions.Remove(program);
                 }
 
-                _tracker.UserProfileEvent().SetUserProfile(favorites.Count.ToString(), UserProfile.Total_favorite_programs);
+                _tracker.UserProfileEvent().SetUserProfile(favorites.Count.ToString(), UserProfile.Number_Of_Favorites);
 
                 break;
             case NotifyCollectionChangedAction.Replace:

@@ -3,6 +3,7 @@ using System.Collections.ObjectModel;
 using Gandalf.Classes;
 using Gandalf.ROS.Common;
 using CyveZo.App.Cloud;
+using CyveZo.XPlatform.CloudCommonData.Models;
 
 namespace Gandalf.ROS.RSR
 {
