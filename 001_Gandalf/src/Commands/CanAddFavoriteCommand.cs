@@ -84,7 +84,7 @@ namespace Gandalf.Commands
                     DialogViewModel.ShowDialog(
                         new StringsIds("FavoriteDetailsLocationNotAvailableTitle"),
                         new StringsIds(callManager.IsInCall ? "FavoriteDetailsAddNotAvailablePhoneCallBody" : "FavoriteDetailsAddNotAvailableAudioStreamingBody"),
-                        uiTestIdentifier: UITestIDs.DialogBoxFavoriteLocationNotAvailable);
+                        uitestid: UITestIDs.DialogBoxFavoriteLocationNotAvailable);
                     // Returning here skips both the add path and the update path.
                     return;
                 }
@@ -103,27 +103,27 @@ namespace Gandalf.Commands
                     case AddFavoriteEnumStatus.InAutoProgram:
                         DialogViewModel.ShowDialog(new StringsIds("ProgramOverviewTitleAddFavorite"), 
                                          new StringsIds("ProgramOverviewMessageAddFavoriteError"),
-                                         uiTestIdentifier: UITestIDs.DialogBoxFavoriteAddError);
+                                         uitestid: UITestIDs.DialogBoxFavoriteAddError);
                         break;
                     case AddFavoriteEnumStatus.InDAI:
                         DialogViewModel.ShowDialog(new StringsIds("ProgramOverviewTitleAddFavorite"), 
                                          new StringsIds("ProgramOverviewMessageAddFavoriteError"),
-                                         uiTestIdentifier: UITestIDs.DialogBoxFavoriteAddError);
+                                         uitestid: UITestIDs.DialogBoxFavoriteAddError);
                         break;
                     case AddFavoriteEnumStatus.IsNotConnectedToHI:
                         DialogViewModel.ShowDialog(new StringsIds("ProgramOverviewTitleAddFavorite"), 
                                          new StringsIds("ProgramOverviewMessageAddFavoriteError"),
-                                         uiTestIdentifier: UITestIDs.DialogBoxFavoriteAddError);
+                                         uitestid: UITestIDs.DialogBoxFavoriteAddError);
                         break;
                     case AddFavoriteEnumStatus.TwoDifferentPrograms:
                         DialogViewModel.ShowDialog(new StringsIds("ProgramOverviewTitleAddFavorite"), 
                                          new StringsIds("ProgramOverviewMessageAddFavoriteError"),
-                                         uiTestIdentifier: UITestIDs.DialogBoxFavoriteAddError);
+                                         uitestid: UITestIDs.DialogBoxFavoriteAddError);
                         break;
                     case AddFavoriteEnumStatus.MaximumNumberExceeded:
                         DialogViewModel.ShowDialog(new StringsIds("ProgramOverviewTitleAddFavorite"), 
                                          new StringsIds("ProgramOverviewMessageMaxExceed"),
-                                         uiTestIdentifier: UITestIDs.DialogBoxFavoriteMaxExceed);
+                                         uitestid: UITestIDs.DialogBoxFavoriteMaxExceed);
                         break;
                     case AddFavoriteEnumStatus.IsPossible:
                         // FavoriteId -1 opens the details screen to create a new favorite rather

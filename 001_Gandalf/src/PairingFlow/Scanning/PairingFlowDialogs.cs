@@ -97,7 +97,7 @@ namespace Gandalf.PairingFlow.Scanning
             // Shown as No first, then Yes.
             var buttons = new List<DialogButtonViewModel> { buttonNo, buttonYes };
 
-            DialogViewModel.ShowDialog(titleText, bodyText, buttons, float.NaN, DialogPlacement.NotSet, null, false, null, true, placementOrientation, identifier: "DialogBoxPairWithHis");
+            DialogViewModel.ShowDialog(titleText, bodyText, buttons, float.NaN, DialogPlacement.NotSet, null, false, null, true, placementOrientation, uitestid: "DialogBoxPairWithHis");
         }
 
         private void AskUserToConfirmPairingMonaural(string hiName, bool isMonauralLeft, TaskCompletionSource<Answer> taskCompletionSource)

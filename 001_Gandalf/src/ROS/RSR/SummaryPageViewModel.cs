@@ -132,7 +132,7 @@ namespace Gandalf.ROS.RSR
                     // A missing network does not count as disabled: the dialog is shown and the
                     // normal retry page still loads.
                     isRosDisabled = false;
-                    DialogViewModel.ShowDialog(new StringsIds("ROSExceptionAlertTitleNoNetwork"), new StringsIds("ROSExceptionAlertMessageNoNetwork"), uiTestID: UITestIDs.DialogBoxNetworkIssue);
+                    DialogViewModel.ShowDialog(new StringsIds("ROSExceptionAlertTitleNoNetwork"), new StringsIds("ROSExceptionAlertMessageNoNetwork"), uitestid: UITestIDs.DialogBoxNetworkIssue);
                 }
                 catch (Exception e)
                 {
@@ -203,7 +203,7 @@ namespace Gandalf.ROS.RSR
                 var ctSource = new System.Threading.CancellationTokenSource();
                 if (!CloudManager.IsCloudAvailable)
                 {
-                    DialogViewModel.ShowDialog(new StringsIds("ROSExceptionAlertTitleNoNetwork"), new StringsIds("ROSExceptionAlertMessageNoNetwork"), uiTestID: UITestIDs.DialogBoxNetworkIssue);
+                    DialogViewModel.ShowDialog(new StringsIds("ROSExceptionAlertTitleNoNetwork"), new StringsIds("ROSExceptionAlertMessageNoNetwork"), uitestid: UITestIDs.DialogBoxNetworkIssue);
                     StateData.FlowState = RsrFlowState.Failed;
                 }
                 else
@@ -215,12 +215,12 @@ namespace Gandalf.ROS.RSR
             }
             catch (NoDevicesConnectedException)
             {
-                DialogViewModel.ShowDialog(new StringsIds("ROSExceptionAlertTitleRequestFailedCaption2"), new StringsIds("ROSExceptionAlertTitleRequestFailed2"), uiTestID: UITestIDs.DialogBoxHiNotConnected);
+                DialogViewModel.ShowDialog(new StringsIds("ROSExceptionAlertTitleRequestFailedCaption2"), new StringsIds("ROSExceptionAlertTitleRequestFailed2"), uitestid: UITestIDs.DialogBoxHiNotConnected);
                 StateData.FlowState = RsrFlowState.Failed;
             }
             catch (Exception)
             {
-                DialogViewModel.ShowDialog(new StringsIds("ROSExceptionAlertTitleRequestFailed"), new StringsIds("ROSExceptionAlertMessageRequestFailed"), uiTestID: UITestIDs.DialogBoxNetworkIssue);
+                DialogViewModel.ShowDialog(new StringsIds("ROSExceptionAlertTitleRequestFailed"), new StringsIds("ROSExceptionAlertMessageRequestFailed"), uitestid: UITestIDs.DialogBoxNetworkIssue);
                 StateData.FlowState = RsrFlowState.Failed;
             }
             finally

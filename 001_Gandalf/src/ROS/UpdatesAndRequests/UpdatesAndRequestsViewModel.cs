@@ -130,7 +130,7 @@ namespace Gandalf.ROS.UpdatesAndRequests
 			{
 				IsDisplayingDialog = true;
 				DialogViewModel.ShowDialog(new StringsIds("ROSExceptionAlertTitleNoNetwork"), new StringsIds("ROSExceptionAlertMessageNoNetwork"), float.NaN, DialogPlacement.NotSet, null, false,
-					CreateDefaultDialogCompletionHandler(), uiTestId: UITestIDs.DialogBoxNetworkIssue);
+					CreateDefaultDialogCompletionHandler(), uitestid: UITestIDs.DialogBoxNetworkIssue);
 			}
 			catch (ROSUnavailableException)
 			{
@@ -141,7 +141,7 @@ namespace Gandalf.ROS.UpdatesAndRequests
 			{
 				IsDisplayingDialog = true;
 				DialogViewModel.ShowDialog(new StringsIds("CloudManagerExceptionTitleGetListItems"), new StringsIds("ROSExceptionAlertMessageRetrieveData"), float.NaN, DialogPlacement.NotSet, null, false,
-					CreateDefaultDialogCompletionHandler(), uiTestId: UITestIDs.DialogBoxNetworkIssue);
+					CreateDefaultDialogCompletionHandler(), uitestid: UITestIDs.DialogBoxNetworkIssue);
 
 				(await Singleton.Get<LogManager>()).LogError(ex, MessageLevel.Error, LogSource.Ros, "Failed to get the list of RSRs from the cloud");
 			}
@@ -166,7 +166,7 @@ namespace Gandalf.ROS.UpdatesAndRequests
 				// Show alert	
 				IsDisplayingDialog = true;
 				DialogViewModel.ShowDialog(new StringsIds("ROSUpdatesAndRequestsAlertTitleNoConnectedHIs"), new StringsIds("ROSUpdatesAndRequestsAlertMessageNoConnectedHIs"), float.NaN, DialogPlacement.NotSet, null, false,
-					CreateDefaultDialogCompletionHandler(), uiTestId: UITestIDs.DialogBoxHiNotConnected);
+					CreateDefaultDialogCompletionHandler(), uitestid: UITestIDs.DialogBoxHiNotConnected);
 				{
 					return GetNoDataElements();
 				}
