@@ -204,8 +204,8 @@ namespace Gandalf.ROS
         private List<PageElementViewModel> CreateRFTElements(HIUpdateItemViewModel vm)
         {
             var rosReceivedElement = new ReceivedPageElementViewModel(
-                                            receivedText: new StringsIds(UITestIDs.RtfElements, vm.ReceivedDateText),
-                                            backgroundColorOverride: SharedThemeManager.LightTheme.Background);
+                                            text: new StringsIds(UITestIDs.RtfElements, vm.ReceivedDateText),
+                                            backgroundColor: SharedThemeManager.LightTheme.Background);
 
             var result = new List<PageElementViewModel>
             {

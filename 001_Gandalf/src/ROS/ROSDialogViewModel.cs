@@ -119,11 +119,11 @@ namespace Gandalf.ROS
             };
 
             DialogViewModel.ShowDialog(
-                header: new StringsIds("FPROfferRollbackAlertHeader"),
+                title: new StringsIds("FPROfferRollbackAlertHeader"),
                 message: new StringsIds("FPROfferRollbackAlertBody"),
                 buttons: buttons,
-                gNOrientation: GNOrientation.Horizontal,
-                testId: UITestIDs.DialogBoxHiFittingRollback
+                orientation: GNOrientation.Horizontal,
+                uitestid: UITestIDs.DialogBoxHiFittingRollback
                 );
         }
         

@@ -318,9 +318,9 @@ namespace Gandalf.ROS
                 new StringsIds("FPRTitle"),
                 new StringsIds("FPRNotificationBody"),
                 dialogButtons,
-                doneAction: doneAction,
+                completionHandler: doneAction,
                 orientation: GNOrientation.Vertical,
-                identifier: UITestIDs.DialogBoxNotification
+                uitestid: UITestIDs.DialogBoxNotification
             );
         }
         private static void ShowRFTRatingDialog(RosRemoteNotificationType type)
@@ -362,9 +362,9 @@ namespace Gandalf.ROS
                 new StringsIds("FPRTitle"),
                 new StringsIds("FPRNotificationBody"),
                 dialogButtons,
-                doneAction: doneAction,
+                completionHandler: doneAction,
                 orientation: GNOrientation.Vertical,
-                identifier: UITestIDs.DialogBoxNotification
+                uitestid: UITestIDs.DialogBoxNotification
             );
         }
 
@@ -404,9 +404,9 @@ namespace Gandalf.ROS
                 new StringsIds("RFUIntroSubtitle"),
                 new StringsIds("RfuNotificationText"),
                 dialogButtons,
-                doneAction: doneAction,
+                completionHandler: doneAction,
                 orientation: GNOrientation.Horizontal,
-                identifier: UITestIDs.DialogBoxHiFirmwareNew
+                uitestid: UITestIDs.DialogBoxHiFirmwareNew
             );
         }
 
@@ -434,9 +434,9 @@ namespace Gandalf.ROS
                 new StringsIds("ROSAlertTitleNewFittingAvailable"),
                 new StringsIds("ROSAlertMessageNewFittingAvailable"),
                 dialogButtons,
-                doneAction: doneAction,
+                completionHandler: doneAction,
                 orientation: GNOrientation.Horizontal,
-                identifier: UITestIDs.DialogBoxHiFittingNew
+                uitestid: UITestIDs.DialogBoxHiFittingNew
             );
         }
 
@@ -469,9 +469,9 @@ namespace Gandalf.ROS
                 new StringsIds("ROSAlertNewFittingRequestTitle"),
                 new StringsIds("ROSAlertNewFittingRequestBody"),
                 dialogButtons,
-                doneAction: doneAction,
+                completionHandler: doneAction,
                 orientation: GNOrientation.Horizontal,
-                identifier: UITestIDs.DialogBoxHiFittingUpdate
+                uitestid: UITestIDs.DialogBoxHiFittingUpdate
             );
         }
 

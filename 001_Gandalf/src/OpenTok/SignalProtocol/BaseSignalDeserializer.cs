@@ -33,6 +33,8 @@ namespace Gandalf.OpenTok.SignalProtocol
             }
         }
 
+        public static T DeserializeSignal<T>(DataChannel dataChannel, string json) where T : BaseSignal => (T)DeserializeSignal(dataChannel, json);
+
         private static CommandRq DeserializeCommandRq(string json)
         {
             // The typed pass fills every field except a usable RqId, which is read again from the

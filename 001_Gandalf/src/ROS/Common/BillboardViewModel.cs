@@ -56,12 +56,12 @@ public class BillboardViewModel : PageElementViewModel
             headerLabel = RosStylingHelper.CreateHeaderLabel(headerText),
             headerBackgroundColor = RosStylingHelper.MessageHeaderBackgroundColor,
             instructionLabel1 = RosStylingHelper.CreateCenteredMessageLabel(instruction1)
-                .Weighted()
-                .Spaced(),
+                .Weighted("Bold")
+                .Spaced(1.2f, LineSpaceUnit.Lines),
             image = new IconViewModel { NormalColor = PelnoDor.Empty, IconName = imageName, UITestID = imageName },
             instructionLabel2 = RosStylingHelper.CreateCenteredMessageLabel(instruction2)
                 .Bolded()
-                .Spaced()
+                .Spaced(1.2f, LineSpaceUnit.Lines)
         };
     }
 }

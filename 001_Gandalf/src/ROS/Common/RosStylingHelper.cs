@@ -81,7 +81,7 @@ namespace Gandalf.ROS.Common
         /// Creates a label view model with the text applied to it.
         /// </summary>
         /// <param name="text">The text to apply to the text element</param>
-        public static LabelViewModel CreateMessageLabel(StringsIds text)
+        public static LabelViewModel CreateMessageLabel(this StringsIds text)
         {
             return new LabelViewModel
             {
@@ -158,7 +158,7 @@ namespace Gandalf.ROS.Common
         /// Creates an icon view model with a default icon tint color.
         /// </summary>
         /// <param name="imageName">The name of the image to show</param>
-        public static IconViewModel CreateTintedIcon(string imageName)
+        public static IconViewModel CreateTintedIcon(this string imageName)
         {
             return new IconViewModel()
             {

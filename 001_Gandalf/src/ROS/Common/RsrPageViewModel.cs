@@ -226,8 +226,8 @@ namespace Gandalf.ROS.Common
                     };
 
                 DialogViewModel.ShowDialog(new StringsIds("ROSNewRSRDemoModeHeader"), new StringsIds("ROSNewRSRLabelDemoYouAreInDemoMode2"), buttonViewModels, float.NaN,
-                DialogPlacement.NotSet, new StringsIds("ROSNewRSRLabelDemoModeDontShowAgain"), false, onClose: onClose,
-                dismissable: true, orientation: GNOrientation.Horizontal, UITestID: UITestIDs.DialogBoxDemoMode);
+                DialogPlacement.NotSet, new StringsIds("ROSNewRSRLabelDemoModeDontShowAgain"), false, completionHandler: onClose,
+                androidDismiss: true, orientation: GNOrientation.Horizontal, uitestid: UITestIDs.DialogBoxDemoMode);
             }
             else
             {

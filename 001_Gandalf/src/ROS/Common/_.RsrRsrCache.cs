@@ -101,7 +101,7 @@ namespace Gandalf.ROS.Common
         {
             // Sample ids count up from 1, giving "1" and "2".
             var i = 0;
-            result.Add(new RsrViewModel(new StringsIds(nameof(RosUI.ROSNewRSRDefineProblemStepOneChoiceLabelTooLoud)),
+            result.Add(new RsrViewModel(new StringsIds(nameof(Strings.ROSNewRSRDefineProblemStepOneChoiceLabelTooLoud)),
                 System.DateTime.Now, RSRStatus.Responded, IconNameRead)
             {
                 RsrData = new RSRResponseInfo
@@ -112,7 +112,7 @@ namespace Gandalf.ROS.Common
                     ReceivedDate = new System.DateTime(2016, 08, 08)
                 }
             });
-            result.Add(new RsrViewModel(new StringsIds(nameof(RosUI.ROSNewRSRDefineProblemStepOneChoiceLabelTooSoft)),
+            result.Add(new RsrViewModel(new StringsIds(nameof(Strings.ROSNewRSRDefineProblemStepOneChoiceLabelTooSoft)),
                 System.DateTime.Now, RSRStatus.Responded, IconNameRead)
             {
                 RsrData = new RSRResponseInfo

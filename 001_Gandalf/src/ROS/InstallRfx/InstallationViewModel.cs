@@ -113,7 +113,7 @@ namespace Gandalf.ROS.InstallRfx
         }
 
         protected override Task<PageElementViewModel[]> CreateItems()
-            => Task.FromResult(new[]
+            => Task.FromResult(new PageElementViewModel[]
             {
                 MessagePageElementViewModel.CreateHeaderMessageWithText(new StringsIds()),
                 MessagePageElementViewModel.CreateHeaderWithText(new StringsIds("RemoteOptimizationRFXInstallationLabelInstallUpdatePleaseWait")),
@@ -718,8 +718,8 @@ namespace Gandalf.ROS.InstallRfx
 
             var buttons = new List<DialogButtonViewModel>
             {
-                DialogViewModelInitArguments.CreateDefaultButton(new StringsIds("RFXInstallationErrorAbortNotificationConfirmButtonText"), cancelCommand, autoClose: true),
-                DialogViewModelInitArguments.CreateBoldButton(new StringsIds("RFXInstallationErrorAbortNotificationDeclineButtonText"), declineCommand, autoClose: true),
+                DialogViewModelInitArguments.CreateDefaultButton(new StringsIds("RFXInstallationErrorAbortNotificationConfirmButtonText"), cancelCommand, isCloseButton: true),
+                DialogViewModelInitArguments.CreateBoldButton(new StringsIds("RFXInstallationErrorAbortNotificationDeclineButtonText"), declineCommand, isCloseButton: true),
             };
 
             DialogViewModel.ShowDialog(

@@ -60,7 +60,7 @@ public class RfuDetailsHeaderViewModel : PageElementViewModel
 
     private LabelViewModel CreateCaptionHeader(StringsIds caption)
     {
-        return caption.CreateMessageLabel().CenterAligned().Weighted(BoldFont);
+        return caption.CreateMessageLabel().CenterAligned().Weighted(FontStyle.FontWeightBold);
     }
 
     public LabelViewModel Caption

@@ -55,7 +55,7 @@ namespace Gandalf.ROS.RSR
             this.hearingModel = hearingModel;
             Footer.AddButton(CreateRsrCancelButtonWithConfirmation());
             Footer.AddButton(CreateGoToPreviousButton());
-            Footer.AddButton(CreateContinueButton<DefineSeverityViewModel>(enabled: true));
+            Footer.AddButton(CreateContinueButton<DefineSeverityViewModel>(includeIcon: true));
 
             // Continue is governed by this strategy over the page elements; NavigationWillOccur
             // relies on it, because First throws if no category header is selected.

@@ -116,8 +116,8 @@ namespace Gandalf.ROS.RSR
                                             DialogViewModelInitArguments.CreateDefaultButton(new StringsIds("RemoteOptimizationRFXInstallationLabelCloseAfterInstall"), new MvvmCross.Commands.MvxCommand(async () => await NavigationService.Close(this)), true),
                                             DialogViewModelInitArguments.CreateBoldButton(new StringsIds("FPRAbortAlertButtonLabelDontClose"), null, true)
                                    },
-                                   isHorizontal: false,
-                                   accessId: UITestIDs.DialogBoxAreYouSure);
+                                   orientation: GNOrientation.Vertical,
+                                   uitestid: UITestIDs.DialogBoxAreYouSure);
         }
 
         private void AddDemoModeElements()

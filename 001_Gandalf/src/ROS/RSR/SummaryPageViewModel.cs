@@ -5,6 +5,7 @@ using Gandalf.ROS.Common;
 using MvvmCross.Navigation;
 using CyveZo.App.Cloud;
 using CyveZo.App.Common;
+using CyveZo.App.Common.Extensions;
 using CyveZo.App.Common.Logging;
 using Gandalf.NavigationFlow;
 using CyveZo.App.Tracking.Gandalf.Extensions;
@@ -96,7 +97,7 @@ namespace Gandalf.ROS.RSR
                 // cleared afterwards.
                 if (WizardStatusViewModel == null)
                 {
-                    Header = new WizardStatusViewModel();
+                    Header = new WizardStatusViewModel(null);
                     Header.ColorStyle = ColorStyles.Light;
                     this.Header.AddBackButton(this);
                     Header.Title = this.Title;

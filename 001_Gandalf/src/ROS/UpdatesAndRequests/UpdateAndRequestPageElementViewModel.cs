@@ -29,7 +29,7 @@ namespace Gandalf.ROS.UpdatesAndRequests
 	/// </summary>
 	public class UpdateAndRequestPageElementViewModel : PageElementViewModel
 	{
-		private static readonly ILogger logger = new LogFactory().CreateLogger(nameof(Gandalf.ROS.UpdatesAndRequests.UpdateAndRequestPageElementViewModel));
+		private static readonly ILogger logger = LogProvider.LogManager.GetLogger<UpdateAndRequestPageElementViewModel>();
 
 		private static readonly PelnoDor BrandColor = SharedThemeManager.LightTheme.Brand;
 		private static readonly PelnoDor Element = SharedThemeManager.LightTheme.Element;
@@ -52,12 +52,12 @@ namespace Gandalf.ROS.UpdatesAndRequests
 		private float borderWidth = 1.0f;
 
 
-		private static readonly IFontStyles fontStyles = MainThemeManager.Theme.FontStyles;
-		private static readonly FontStyle CaptionHeaderLeft = fontStyles.FontStyle(FontUsages.D);
-		private static readonly FontStyle BodyLeft = fontStyles.FontStyle(FontUsages.F);
-		private static readonly FontStyle Button1 = fontStyles.FontStyle(FontUsages.C);
-		private static readonly FontStyle Button2 = fontStyles.FontStyle(FontUsages.C);
-		private static readonly FontStyle BadgeFontStyle = fontStyles.FontStyle(FontUsages.G);
+		private static readonly IFontStyles fontStyles = SharedThemeManager.Theme.FontStyles;
+		private static readonly FontStyle CaptionHeaderLeft = fontStyles.CaptionHeaderLeft;
+		private static readonly FontStyle BodyLeft = fontStyles.BodyLeft;
+		private static readonly FontStyle Button1 = fontStyles.Button1;
+		private static readonly FontStyle Button2 = fontStyles.Button2;
+		private static readonly FontStyle BadgeFontStyle = fontStyles.Badge;
 		private RFXInfo rfxInfo;
 		private static readonly RFTStatus[] RftReadStatusList = { RFTStatus.ErrorOrunknown, RFTStatus.FailureUserRestore, RFTStatus.FailureAncRestore, RFTStatus.FailureFittingFailed, RFTStatus.FailureDspFwAncCheckSum, RFTStatus.FailureDspCS };
 		private UpdateAndRequestCardDeleteState cardDeleteState;

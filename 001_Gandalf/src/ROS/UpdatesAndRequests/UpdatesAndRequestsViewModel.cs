@@ -197,7 +197,7 @@ namespace Gandalf.ROS.UpdatesAndRequests
 
 					// RFT items are removed when the cloud responds that they're gone.  However, the
 					// cloud only responds with active RFTs, so deleted RFTs in the cache need to be removed manually.
-					foreach (var rft in RftCache.Items.Where(x => x.RFTStatus == RftStatus.Invalid).ToArray())
+					foreach (var rft in RftCache.Items.Where(x => x.RFTStatus == RFTStatus.Invalid).ToArray())
 					{
 						if (!rftData.Any(x => x.RFTID == rft.RFXInfo.RFTID))
 						{
@@ -311,7 +311,7 @@ namespace Gandalf.ROS.UpdatesAndRequests
 						if (rollbackInfo is { LastFittedId: not null })
 						{
 							if (rollbackInfo.LastFittedId.Value == hiDetails.LastFittedId &&
-							    rollbackInfo.AppliedPackage == RemoteOptimizationService.FittingPackageType.Unknown)
+							    rollbackInfo.AppliedPackage == RftRollBackAppliedPackage.None)
 							{
 								// don't show the card if the RFT is already applied
 								if (rollbackInfo.RollbackPackage != null)

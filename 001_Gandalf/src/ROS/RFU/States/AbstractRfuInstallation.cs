@@ -706,17 +706,17 @@ protected ReadyCheckListViewModel ReadyCheck
             var continueCommand = new MvxCommand(() => { cancel = false; });
             var cancelButtonLabels = new List<DialogButtonViewModel>
             {
-                DialogViewModelInitArguments.CreateDefaultButton(new StringsIds("RFXInstallationErrorAbortNotificationConfirmButtonText"), cancelCommand, isVolatile: true),
-                DialogViewModelInitArguments.CreateBoldButton(new StringsIds("RFXInstallationErrorAbortNotificationDeclineButtonText"), continueCommand, isVolatile: true),
+                DialogViewModelInitArguments.CreateDefaultButton(new StringsIds("RFXInstallationErrorAbortNotificationConfirmButtonText"), cancelCommand, isCloseButton: true),
+                DialogViewModelInitArguments.CreateBoldButton(new StringsIds("RFXInstallationErrorAbortNotificationDeclineButtonText"), continueCommand, isCloseButton: true),
             };
 
             var helper = new ErrorDisplayHelper();
             DialogViewModel.ShowDialog(
                 title: new StringsIds("RFXInstallationErrorAbortNotificationTitle"), 
                 message: helper.CancelRfuInstallationMessage, 
-                buttonLabels: cancelButtonLabels,
-                onCloseCallback: callback, 
-                uiTestId: UITestIDs.DialogBoxHiInstallationAbort
+                buttons: cancelButtonLabels,
+                completionHandler: callback, 
+                uitestid: UITestIDs.DialogBoxHiInstallationAbort
                 );
         }
 
@@ -863,15 +863,15 @@ protected ReadyCheckListViewModel ReadyCheck
             var retryContinueCommand = new MvxCommand(() => { });
             var retryButtonLabels = new List<DialogButtonViewModel>()
             {
-                DialogViewModelInitArguments.CreateBoldButton(new StringsIds("RemoteOptimizationRFXInstallationRetryButtonText"), retryContinueCommand, isVolatile: true)
+                DialogViewModelInitArguments.CreateBoldButton(new StringsIds("RemoteOptimizationRFXInstallationRetryButtonText"), retryContinueCommand, isCloseButton: true)
             };
 
             DialogViewModel.ShowDialog(
                 title: IsBinaural? new StringsIds("RFUInstallationNotificationReplaceBatteriesTitle") : new StringsIds("RFUInstallationNotificationReplaceBatteriesTitleSingle"),
                 message: IsBinaural ? new StringsIds("RFUInstallationNotificationReplaceBatteriesBody") : new StringsIds("RFUInstallationNotificationReplaceBatteriesBodySingle"),
-                buttonLabels: retryButtonLabels,
-                onCloseCallback: Callback, 
-                uiTestId: UITestIDs.DialogBoxHiBatteriesLow);
+                buttons: retryButtonLabels,
+                completionHandler: Callback, 
+                uitestid: UITestIDs.DialogBoxHiBatteriesLow);
         }
     
         public void SetAbortedStatus()

@@ -550,7 +550,7 @@ namespace Gandalf.ROS.RFU.States
             // The body text is picked by side here, where CreateIntroElements tests for Left
             // instead. An Earside value that is neither Left nor Right therefore gets the
             // left-side text here and the right-side text on the intro screen.
-            DialogViewModel.ShowDialog(new StringsIds("RFUInstallationResumeCloseNotificationHeader"), Side == Earside.Right ? new StringsIds("RFUInstallationResumeRetryBodyRightHI") : new StringsIds("RFUInstallationResumeRetryBody"), buttons, finishingHandler: FinishingHandler, dialogID: UITestIDs.DialogBoxHiInstallationRetry);
+            DialogViewModel.ShowDialog(new StringsIds("RFUInstallationResumeCloseNotificationHeader"), Side == Earside.Right ? new StringsIds("RFUInstallationResumeRetryBodyRightHI") : new StringsIds("RFUInstallationResumeRetryBody"), buttons, completionHandler: FinishingHandler, uitestid: UITestIDs.DialogBoxHiInstallationRetry);
         }
 
         /// <summary>

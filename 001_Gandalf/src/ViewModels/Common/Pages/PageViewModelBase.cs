@@ -316,6 +316,8 @@ namespace Gandalf.ViewModels.Common.Pages
         /// and only if the blocking count changed. A null sequence throws, including a null
         /// ChildElements.
         /// </summary>
+        protected void AddElements(params PageElementViewModel[] elements) => AddElements((IEnumerable<PageElementViewModel>)elements);
+
         protected void AddElements(IEnumerable<PageElementViewModel> elements)
         {
             if (elements == null)

@@ -145,12 +145,13 @@ namespace CyveZo.App.Model
 			return Task.CompletedTask;
 		}
 
-		public void ResumeConnections()
+		public Task ResumeConnections()
 		{
 			if (HasStoredInstruments())
 			{
 				TriggerDiscoveryAttempt(true, null, null);
 			}
+			return Task.CompletedTask;
 		}
 
 		public Task DisconnectAsync()

@@ -142,6 +142,42 @@ namespace CyveZo.App.Model
 			return Task.FromResult(new ADLInfo { ADLData = data, Timestamp = DateTimeOffset.UtcNow.ToUnixTimeSeconds() });
 		}
 
+		/// <summary>
+		/// The package is written in blocks while the instrument is connected; the written
+		/// payload becomes the instrument's fitting data. A cancelled or failed write leaves the
+		/// fitting data as it was.
+		/// </summary>
+		public async Task ApplyRemoteFineTuningPackageAsync(byte[] authenticationData, byte[] payloadData, IProgress<double> progress, System.Threading.CancellationToken cancellationToken)
+		{
+			if (authenticationData is not { Length: > 0 } || payloadData is not { Length: > 0 })
+				throw new ArgumentException("The fine tuning package holds no authentication data or payload.");
+			if (!IsDeviceConnected)
+				throw new InvalidOperationException($"The {Side} hearing instrument is not connected.");
+
+			const int blockSize = 256;
+			ApplyingRemoteFineTuningPackage = true;
+			try
+			{
+				var written = new List<byte>(payloadData.Length);
+				for (var offset = 0; offset < payloadData.Length; offset += blockSize)
+				{
+					cancellationToken.ThrowIfCancellationRequested();
+					if (!IsDeviceConnected)
+						throw new InvalidOperationException($"The {Side} hearing instrument disconnected during the update.");
+					written.AddRange(payloadData.Skip(offset).Take(blockSize));
+					progress?.Report((double)written.Count / payloadData.Length);
+					await Task.Yield();
+				}
+
+				FittingData = written.ToArray();
+				RaisePropertyChanged(nameof(FittingData));
+			}
+			finally
+			{
+				ApplyingRemoteFineTuningPackage = false;
+			}
+		}
+
 		private void LogUsage(byte kind, byte value)
 		{
 			var seconds = (uint)DateTimeOffset.UtcNow.ToUnixTimeSeconds();

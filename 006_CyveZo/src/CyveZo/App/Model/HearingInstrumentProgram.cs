@@ -24,7 +24,7 @@ namespace CyveZo.App.Model
 		{
 			Index = index;
 			_name = name;
-			UnifiedEnvironmentId = unifiedEnvironmentId;
+			UnifiedEnvironmentId = (uint)unifiedEnvironmentId;
 			EnvironmentId = environmentId;
 			_category = category;
 			InputMode = inputMode;
@@ -52,7 +52,7 @@ namespace CyveZo.App.Model
 			set => SetProperty(ref _name, value);
 		}
 
-		public int UnifiedEnvironmentId { get; }
+		public uint UnifiedEnvironmentId { get; }
 
 		public int EnvironmentId { get; }
 

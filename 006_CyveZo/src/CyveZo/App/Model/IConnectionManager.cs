@@ -26,7 +26,7 @@ namespace CyveZo.App.Model
 		void SuspendConnectionManager();
 		void ResumeConnectionManager(bool triggerDiscovery);
 		Task DisableConnections();
-		void ResumeConnections();
+		Task ResumeConnections();
 		Task DisconnectAsync();
 		void ForgetSystem(bool removeBonds);
 		void Reset();

@@ -102,6 +102,12 @@ namespace CyveZo.App.Model
 		/// <summary>Reads the data logging gathered since the last read.</summary>
 		Task<ADLInfo> GetADLInfoAsync();
 
+		/// <summary>
+		/// Writes a remote fine tuning package (its authentication data and payload) to the
+		/// instrument, reporting the written fraction (0 to 1).
+		/// </summary>
+		Task ApplyRemoteFineTuningPackageAsync(byte[] authenticationData, byte[] payloadData, IProgress<double> progress, System.Threading.CancellationToken cancellationToken);
+
 		void SetBatteryLevel(int batteryLevel);
 		void SetBatteryChargerState(HIBatteryChargingState state);
 		void SetMixInState(HIMixInState mixInState);

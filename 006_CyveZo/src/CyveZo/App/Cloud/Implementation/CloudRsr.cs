@@ -28,13 +28,18 @@ namespace CyveZo.App.Cloud.Implementation
             var instrument = earSide == Earside.Left ? info?.HILeftInfo
                 : earSide == Earside.Right ? info?.HIRightInfo
                 : info?.HearingInstrumentInfos.FirstOrDefault();
-            var model = instrument?.ToHIDataModel();
+            if (instrument == null)
+            {
+                throw new NoDevicesConnectedException();
+            }
+
+            var model = instrument.ToHIDataModel();
 
             var stored = Connection.Backend.AddServiceRequest(new ServiceRequestRecord
             {
                 MobileDeviceId = Connection.RequireDevice(),
-                HIID = model?.HIID,
-                BTAddress = model?.BTAddress,
+                HIID = model.HIID,
+                BTAddress = model.BTAddress,
                 EarSide = earSide.ToString(),
                 Title = title,
                 Message = message,
