@@ -444,19 +444,19 @@ public class ModelMapper
 			{
 				if (configuration == HearingSystemConfiguration.LeftOnly)
 				{
-					if (hearingSystem.Left.Info.ProductInfo.Platform >= Platform.Pico)
+					if (hearingSystem.Left.Info.ProductInfo.Platform >= ProductInformationPlatform.P)
 					{
 						advancedFeaturePerEnvironment = true;
 					}
 				}
 				else if (configuration == HearingSystemConfiguration.RightOnly)
 				{
-					if (hearingSystem.Right.Info.ProductInfo.Platform >= Platform.Pico)
+					if (hearingSystem.Right.Info.ProductInfo.Platform >= ProductInformationPlatform.P)
 					{
 						advancedFeaturePerEnvironment = true;
 					}
 				}
-				else if (hearingSystem.Left.Info.ProductInfo.Platform >= Platform.Pico && hearingSystem.Right.Info.ProductInfo.Platform >= Platform.Pico)
+				else if (hearingSystem.Left.Info.ProductInfo.Platform >= ProductInformationPlatform.P && hearingSystem.Right.Info.ProductInfo.Platform >= ProductInformationPlatform.P)
 				{
 					advancedFeaturePerEnvironment = true;
 				}
@@ -819,7 +819,7 @@ public class ModelMapper
 					// excluded here so that the plain program is the one selected.
 					if (availableProgramDefinition.Favorite == null && availableProgramDefinition.Index == programIndex)
 					{
-						programManager.ChangeSelectedProgram(availableProgramDefinition, sendModelKeys: true);
+						programManager.ChangeSelectedProgram(availableProgramDefinition, writeToHearingInstrument: true);
 						_watchTracker.ProgramChanged((int)programManager.GetCurrentSelectedProgramIndex().Value, programManager.GetCurrentSelectedEnvironmentID(), programManager.IsInFavorite);
 						break;
 					}
@@ -995,7 +995,7 @@ public class ModelMapper
 				// the selection is reset so it still sees the active adjustment.
 				if (selection == -1 && selectedSmartAdjustment != -1)
 				{
-					_watchTracker.QuickButton(smartAdjustments.Adjustments[selectedSmartAdjustment].EnvironmentId, programInformation.Index, smartAdjustments.Adjustments[selectedSmartAdjustment].Id, isEnabled: false);
+					_watchTracker.QuickButton(smartAdjustments.Adjustments[selectedSmartAdjustment].EnvironmentId, programInformation.Index, smartAdjustments.Adjustments[selectedSmartAdjustment].Id, status: false);
 					smartManager.ApplyUndoAdjustmentToInstrument(hearingSystem.Left, smartAdjustments, null);
 					smartManager.ApplyUndoAdjustmentToInstrument(hearingSystem.Right, smartAdjustments, null);
 					smartAdjustments.SelectDefinitionWithIndex(-1);
@@ -1006,7 +1006,7 @@ public class ModelMapper
 					smartManager.ApplyAdjustmentToInstrument(hearingSystem.Left, smartAdjustments, adjustment);
 					smartManager.ApplyAdjustmentToInstrument(hearingSystem.Right, smartAdjustments, adjustment);
 					smartAdjustments.SelectDefinitionWithIndex(selection);
-					_watchTracker.QuickButton(adjustment.EnvironmentId, programInformation.Index, adjustment.Id, isEnabled: true);
+					_watchTracker.QuickButton(adjustment.EnvironmentId, programInformation.Index, adjustment.Id, status: true);
 				}
 			}
 			else if (key == ModelKey.Favorites)
@@ -1023,7 +1023,7 @@ public class ModelMapper
 					{
 						if (index == favoritePosition)
 						{
-							programManager.ChangeSelectedProgram(definition, sendModelKeys: true);
+							programManager.ChangeSelectedProgram(definition, writeToHearingInstrument: true);
 							_watchTracker.ProgramChanged((int)programManager.GetCurrentSelectedProgramIndex().Value, programManager.GetCurrentSelectedEnvironmentID(), programManager.IsInFavorite);
 							break;
 						}

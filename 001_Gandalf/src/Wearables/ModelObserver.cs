@@ -312,7 +312,7 @@ namespace Gandalf.Wearables
 
         private void OnSmartAdjustmentPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
-            if (e.PropertyName == nameof(ISmartAdjustmentFromEnvironment.SelectedDefinition))
+            if (e.PropertyName == nameof(SmartAdjustments.SelectedDefinition))
             {
                 var modelMapper = new ModelMapper(hearingModel.CurrentHearingSystem);
 

@@ -123,7 +123,7 @@ namespace CyveZo.App.Model
 			}
 		}
 
-		public void SetCurrentFeatureValueToFeatureValueWithIndex(string featureName, int valueIndex, bool writeToHearingInstrument = true)
+		public void SetCurrentFeatureValueToFeatureValueWithIndex(string featureName, int valueIndex, bool forceSend = true)
 		{
 			var descriptor = GetFeatureDescriptorForFeatureWithName(featureName);
 			if (descriptor == null || valueIndex < 0 || valueIndex >= descriptor.FeatureValueDescriptors.Count)

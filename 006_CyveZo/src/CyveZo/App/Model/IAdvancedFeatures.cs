@@ -13,7 +13,7 @@ namespace CyveZo.App.Model
 		string GetDefaultFeatureValueNameForFeatureWithName(string featureName);
 		int GetIndexOfCurrentFeatureValueForFeatureWithName(string featureName);
 		void SetCurrentFeatureValueForFeatureWithName(string featureName, string valueName, bool writeToHearingInstrument = true);
-		void SetCurrentFeatureValueToFeatureValueWithIndex(string featureName, int valueIndex, bool writeToHearingInstrument = true);
+		void SetCurrentFeatureValueToFeatureValueWithIndex(string featureName, int valueIndex, bool forceSend = true);
 
 		/// <summary>True when the program has a sound enhancer feature.</summary>
 		bool AnyEnabledHighLevelSoundEnhancerFeatures();

@@ -20,6 +20,8 @@ namespace CyveZo.App.Model
 		D,
 		E,
 		F,
+		/// <summary>The "Pico" platform.</summary>
+		P,
 	}
 
 	/// <summary>
