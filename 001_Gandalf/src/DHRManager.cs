@@ -107,7 +107,7 @@ namespace Gandalf
 
 		private bool DidLastFittedIDChange(DHRModel dHRModel, IHearingInstrument hearingInstrument)
 		{
-			return dHRModel.LastFittedID != hearingInstrument.LastFittedId;
+			return dHRModel.LastFittedID != CyveZo.App.HI.LastFittedIDUtility.ExtractTimestampFromLastFittedID(hearingInstrument.LastFittedId);
 		}
 
 		/// <summary>

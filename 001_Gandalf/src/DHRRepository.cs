@@ -89,7 +89,7 @@ namespace Gandalf
 			return new DHRModel
 			{
 				UUID = hearingInstrument.UUID,
-				LastFittedID = hearingInstrument.LastFittedId,
+				LastFittedID = CyveZo.App.HI.LastFittedIDUtility.ExtractTimestampFromLastFittedID(hearingInstrument.LastFittedId),
 				Firmware = hearingInstrument.Info.FirmwareRevision
 			};
 		}

@@ -14,6 +14,10 @@ namespace Gandalf
         {
         }
 
+        public MenuItemViewModel() : this(null)
+        {
+        }
+
         #region Public Properties
 
         private BadgeViewModel badge;

@@ -78,8 +78,7 @@ namespace Gandalf.AppDeprecation
                 {
                     tcs.SetResult(true);
                 }
-                , gnOrientation:GNOrientation.Vertical, symbolName: null, iconViewModel: null,
-                hideNavigator: true);
+                , orientation:GNOrientation.Vertical);
           
            await tcs.Task;
         }
@@ -92,8 +91,8 @@ namespace Gandalf.AppDeprecation
         {
             var mxvCommand = new MvvmCross.Commands.MvxCommand(() => FollowLink(appDeprecationModel));
             
-            yield return DialogViewModelInitArguments.CreateBoldButton(new StringsIds(null, appDeprecationModel.DialogOkButton), mxvCommand, hideDialogOnPress:true);
-            yield return DialogViewModelInitArguments.CreateDefaultButton(new StringsIds(null, appDeprecationModel.DialogCancelButton), null, hideDialogOnPress:true);
+            yield return DialogViewModelInitArguments.CreateBoldButton(new StringsIds(null, appDeprecationModel.DialogOkButton), mxvCommand, isCloseButton:true);
+            yield return DialogViewModelInitArguments.CreateDefaultButton(new StringsIds(null, appDeprecationModel.DialogCancelButton), null, isCloseButton:true);
         }
 
         /// <summary>

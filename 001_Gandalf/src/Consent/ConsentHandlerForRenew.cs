@@ -115,16 +115,16 @@ namespace Gandalf.Consent
                 Action<DialogViewModel> dialogCallback = dlg => { mgr.AbortConsentFlow(); };
 
                 DialogViewModel.ShowDialog(title: new StringsIds("ConsentPopupErrorTitle"),
-                                            description: new StringsIds("MyCyvezoCyveZoAssistEndedWithErrorText"),
-                                            autoHideTime: float.NaN,
-                                            dialogPlacement: DialogPlacement.NotSet,
-                                            dialogType: null,
-                                            isDescriptionCenterized: false,
-                                            callback: dialogCallback,
-                                            isSlidingModeSupported: true,
-                                            icon: null,
+                                            message: new StringsIds("MyCyvezoCyveZoAssistEndedWithErrorText"),
+                                            yOffset: float.NaN,
+                                            dPlacement: DialogPlacement.NotSet,
+                                            checkboxText: null,
+                                            isChecked: false,
+                                            completionHandler: dialogCallback,
+                                            androidDismiss: true,
+                                            image: null,
                                             orientation: GNOrientation.Horizontal,
-                                            dialogUITestID: UITestIDs.DialogBoxConsentMissing);
+                                            uitestid: UITestIDs.DialogBoxConsentMissing);
 
                 logger.Error(ex, "Failed to handle existing consent");
                 // Any failure while fetching or navigating is reported as Deferred, so the caller
@@ -245,9 +245,9 @@ namespace Gandalf.Consent
                 DialogViewModelInitArguments.CreateDefaultButton(ShowContinueButtonText(state), renewCallback)
             };
             DialogViewModel.ShowDialog(title: new StringsIds("ConsentPopupTitleExpiredOrRenewal"),
-                                       description: ShowInfoMessage(state),
-                                        contexts: contexts,
-                                       dialogUITestID: UITestIDs.DialogBoxConsentMissing);
+                                       message: ShowInfoMessage(state),
+                                        buttons: contexts,
+                                       uitestid: UITestIDs.DialogBoxConsentMissing);
             await Task.Run(() => { consentDialogResponseSignal.WaitOne(); });
             return proceed;
         }

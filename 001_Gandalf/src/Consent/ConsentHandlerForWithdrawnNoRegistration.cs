@@ -118,16 +118,16 @@ namespace Gandalf.Consent
                 Action<DialogViewModel> dialogCallback = dlg => { mgr.AbortConsentFlow(); };
 
                 DialogViewModel.ShowDialog(title: new StringsIds("ConsentPopupErrorTitle"),
-                                            description: new StringsIds("MyCyvezoCyveZoAssistEndedWithErrorText"),
-                                            autoHideTime: float.NaN,
-                                            dialogPlacement: DialogPlacement.NotSet,
-                                            dialogType: null,
-                                            isDescriptionCenterized: false,
-                                            callback: dialogCallback,
-                                            isSlidingModeSupported: true,
-                                            icon: null,
+                                            message: new StringsIds("MyCyvezoCyveZoAssistEndedWithErrorText"),
+                                            yOffset: float.NaN,
+                                            dPlacement: DialogPlacement.NotSet,
+                                            checkboxText: null,
+                                            isChecked: false,
+                                            completionHandler: dialogCallback,
+                                            androidDismiss: true,
+                                            image: null,
                                             orientation: GNOrientation.Horizontal,
-                                            dialogUITestID: UITestIDs.DialogBoxConsentMissing);
+                                            uitestid: UITestIDs.DialogBoxConsentMissing);
 
                 logger.Error(ex, "Failed to handle existing consent. Exception");
 

@@ -34,9 +34,7 @@ namespace Gandalf.Terms
                 new StringsIds(
                     "TermsAndConditionsBody",
                     StringsLegal.TermsAndConditionsBody
-                ),
-                isVisibleMenu: true,
-                isNavigationBarVisible: false)
+                ))
         {
             Tracker.NavigationEvent().NavigatedTo(ViewType.TermsOfUse);
 

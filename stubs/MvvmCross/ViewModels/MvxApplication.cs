@@ -24,8 +24,10 @@ namespace MvvmCross.ViewModels
 
     public class MvxApplication : IMvxApplication
     {
+        /// <summary>Loads the [MvxPlugin] classes the application's own assembly holds.</summary>
         public virtual void LoadPlugins(Plugin.IMvxPluginManager pluginManager)
         {
+            pluginManager.LoadPlugins(new[] { GetType().Assembly });
         }
 
         public virtual void Initialize()

@@ -169,18 +169,16 @@ namespace Gandalf.Consent.ViewModels
                     {
                         DialogViewModelInitArguments.CreateDefaultButton(
                             new StringsIds("ConsentPopupButtonNo"),
-                            stayCommand,
-                            IsRELColor: true),
+                            stayCommand),
                         DialogViewModelInitArguments.CreateDefaultButton(
                             new StringsIds("ConsentPopupButtonYes"),
-                            confirmCommand,
-                            IsRELColor: true)
+                            confirmCommand)
                     };
 
             DialogViewModel.ShowDialog(
                 new StringsIds("ConsentPopupTitleAgreeToDecline"),
                 ShowDeclineMessage(),
-                acceptedDialogButtons, closeDialogCallback : closeHandler, testId: UITestIDs.DialogBoxConsentDecline);
+                acceptedDialogButtons, completionHandler : closeHandler, uitestid: UITestIDs.DialogBoxConsentDecline);
         }
 
         private StringsIds ShowDeclineMessage()

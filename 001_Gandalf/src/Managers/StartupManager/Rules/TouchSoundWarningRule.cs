@@ -84,7 +84,7 @@ public class TouchSoundWarningRule : IRuleAsync, IExecuteOnce
     {
         var okButton = DialogViewModelInitArguments.CreateDefaultButton(
             new StringsIds("ConsentPopupButtonOK"),
-            new MvvmCross.Commands.MvxCommand(Ok), isFocused: true
+            new MvvmCross.Commands.MvxCommand(Ok)
         );
 
         DialogViewModel.ShowDialog(

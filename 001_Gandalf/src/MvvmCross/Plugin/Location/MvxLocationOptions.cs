@@ -21,7 +21,7 @@ namespace MvvmCross.Plugin.Location
         /// <summary>
         /// Minimal distance between updates
         /// </summary>
-        public int MovementThresholdInM { get; set; }
+        public double MovementThresholdInM { get; set; }
 
         /// <summary>
         /// Foreground and background settings

@@ -12,6 +12,8 @@ namespace CyveZo.App.Model
 
         ConsentCheckboxInfo CurrentStep { get; set; }
 
+        ConsentCheckboxInfo PreviousStep { get; }
+
         IStateIterator Iterator { get; }
 
         IConsentState ConsentState { get; }

@@ -1,0 +1,9 @@
+// Stand-in for MvvmCross: the Location plugin's error codes.
+namespace MvvmCross.Plugin.Location
+{
+    public enum MvxLocationErrorCode
+    {
+        ServiceUnavailable,
+        PositionUnavailable
+    }
+}
