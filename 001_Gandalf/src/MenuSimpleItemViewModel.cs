@@ -15,7 +15,7 @@ namespace Gandalf
         /// A null destination type means the item does not navigate unless it has parameters or a
         /// command.
         /// </summary>
-        public MenuSimpleItemViewModel(Type destinationViewModelType, object parameterValues = null)
+        public MenuSimpleItemViewModel(Type destinationViewModelType = null, object parameterValues = null)
         {
             DestinationViewModelType = destinationViewModelType;
             ParameterValues = parameterValues;

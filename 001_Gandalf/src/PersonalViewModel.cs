@@ -49,6 +49,7 @@ using Gandalf.Managers.VoipManager;
 using Gandalf.ROS.RFU;
 using Gandalf.ROS.RSR;
 using Gandalf.Helpers;
+using Gandalf.Extensions;
 using Gandalf.Accessory.FirmwareUpdate.Helpers;
 using Gandalf.Accessory.Settings.Base;
 using Gandalf.Accessory.Settings.Interfaces;

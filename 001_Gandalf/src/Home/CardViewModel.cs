@@ -12,6 +12,7 @@ using MvvmCross;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
+using MvvmCross.WeakSubscription;
 using CyveZo.App.Model;
 
 namespace Gandalf.Home

@@ -312,7 +312,7 @@ namespace Gandalf.Home
         {
             var selectedProgram = hi.SelectedProgram;
             // A streamer mix-in counts as a device even when the instrument is not connected.
-            return (hi.State != HearingInstrumentState.NotConnected && selectedProgram.DeviceType != ProgramDeviceType.None && selectedProgram.HasDevice) || hi.HasStreamerMixedIn;
+            return (hi.State != HearingInstrumentState.NotConnected && selectedProgram.DeviceType != AudioDeviceType.None && selectedProgram.HasDevice) || hi.HasStreamerMixedIn;
         }
 
         private void SetIfSmartButtonsAreDisplayed()

@@ -41,7 +41,7 @@ public class VolumeSliderPairViewModel : SliderPairViewModel
                 .VolumeMuted("Right", muted, 
                     owner.ProgramManager.GetCurrentSelectedEnvironmentID(),
                     (int)owner.ProgramManager.GetCurrentSelectedProgramIndex(),
-                    owner.ProgramManager.IsInFavorite);
+                    owner.ProgramManager.IsInFavorite, "Volume");
         });
     }
 
@@ -62,7 +62,7 @@ public class VolumeSliderPairViewModel : SliderPairViewModel
             var newVolumeRight = VolumeMapper.FromSliderToUi(value);
 
             owner.CardModel.VolumeChangedByUser(new Classes.StringsIds(UITestIDs.VolumeChanged,
-                VolumeMapper.FromSliderToUi(value).ToString()));
+                VolumeMapper.FromSliderToUi(value).ToString()), false, true);
 
             owner.CardModel.VolumeAdjustedByUser();
             owner.CardsVisible = true;
@@ -78,7 +78,7 @@ public class VolumeSliderPairViewModel : SliderPairViewModel
         DelayHearingUpdates(() =>
         {
             base.DoTopSliderChanging(value);
-            owner.CardModel.VolumeChangingByUser(new Classes.StringsIds(UITestIDs.VolumeChanging, VolumeMapper.FromSliderToUi(value).ToString()));
+            owner.CardModel.VolumeChangingByUser(new Classes.StringsIds(UITestIDs.VolumeChanging, VolumeMapper.FromSliderToUi(value).ToString()), false, true);
             owner.CardsVisible = false;
         });
     }
@@ -98,7 +98,7 @@ public class VolumeSliderPairViewModel : SliderPairViewModel
                 Tracker.MuteEvent().VolumeMuted("Left", muted, 
                     owner.ProgramManager.GetCurrentSelectedEnvironmentID(),
                     (int)owner.ProgramManager.GetCurrentSelectedProgramIndex(),
-                    owner.ProgramManager.IsInFavorite);
+                    owner.ProgramManager.IsInFavorite, "Volume");
             }
             else
             {
@@ -106,7 +106,7 @@ public class VolumeSliderPairViewModel : SliderPairViewModel
                 Tracker.MuteEvent().VolumeMuted("Both", muted, 
                     owner.ProgramManager.GetCurrentSelectedEnvironmentID(),
                     (int)owner.ProgramManager.GetCurrentSelectedProgramIndex(),
-                    owner.ProgramManager.IsInFavorite);
+                    owner.ProgramManager.IsInFavorite, "Volume");
             }
             
             owner.CardModel.VolumeAdjustedByUser();

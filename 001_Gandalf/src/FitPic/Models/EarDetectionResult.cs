@@ -11,6 +11,8 @@ namespace Gandalf.FitPic.Models
 
         public double? ConfidenceScore { get; }
 
+        public bool EarDetected => NormalizedBoundingBox.HasValue && ConfidenceScore.HasValue;
+
         public EarDetectionResult(RectangleF? normalizedBoundingBox, double? confidencePercentage)
         {
             NormalizedBoundingBox = normalizedBoundingBox;

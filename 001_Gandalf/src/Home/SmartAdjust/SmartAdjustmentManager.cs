@@ -50,7 +50,7 @@ namespace Gandalf.Home.SmartAdjust
 
             // Caches belong to the previous hearing system, so a system switch drops them and
             // raises "SelectedState" so bound views rebuild.
-            hearingModel.CurrentHearingSystemChanged += (o, n) => { ClearState(); Raise(PropertyChanged, this, "SelectedState"); };
+            hearingModel.CurrentHearingSystemChanged += (o, n) => { ClearState(); PropertyChanged.Raise(this, "SelectedState"); };
         }
 
         private void ClearState()

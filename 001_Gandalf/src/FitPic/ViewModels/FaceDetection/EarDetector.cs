@@ -55,7 +55,7 @@ namespace Gandalf.FitPic.ViewModels.FaceDetection
 		{
 			if (!IsProcessing)
 			{
-				_ = DetectEarAsync(imageBytes).FireAndForgetSafeAsync();
+				DetectEarAsync(imageBytes).FireAndForgetSafeAsync();
 			}
 		}
 
@@ -87,7 +87,7 @@ namespace Gandalf.FitPic.ViewModels.FaceDetection
 				{
 					// we now have a final image frame that has our ear aligned -restart at a higher resolution for clarity
 					await hiResHelper.PrepareAsync();
-					var hiresImageBytes = await hiResHelper.CaptureAsync(ct: _photoCaptureCancelled.Token);
+					var hiresImageBytes = await hiResHelper.CaptureAsync(null, _photoCaptureCancelled.Token);
 					// A null hi-res capture falls back to the original frame and result.
 					if (hiresImageBytes is not null)
 					{

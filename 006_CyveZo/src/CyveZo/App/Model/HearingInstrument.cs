@@ -78,6 +78,7 @@ namespace CyveZo.App.Model
 				if (slot >= 0 && slot < ProgramSlotCount)
 				{
 					_programs[slot] = program;
+					program.CurrentFeatureValuesChanged += () => RaisePropertyChanged(AccessoryMessages.CurrentFeatureValuesChanged);
 				}
 			}
 
@@ -179,7 +180,7 @@ namespace CyveZo.App.Model
 
 		public byte[] ReceiverInEar => _receiverInEar;
 
-		public void SetReceiverInEarData(byte[] data)
+		public void SetReceiverInEarState(byte[] data)
 		{
 			_receiverInEar = data ?? Array.Empty<byte>();
 			RaisePropertyChanged(nameof(ReceiverInEar));
@@ -230,7 +231,7 @@ namespace CyveZo.App.Model
 
 		#region Battery
 
-		public int BatteryLevel => _batteryLevel;
+		public byte BatteryLevel => (byte)_batteryLevel;
 
 		public bool BatteryChargingSupported => _batteryChargingSupported;
 
@@ -651,6 +652,7 @@ namespace CyveZo.App.Model
 						IsAvailable = source.IsAvailable,
 					};
 					_programs[slot] = program;
+					program.CurrentFeatureValuesChanged += () => RaisePropertyChanged(AccessoryMessages.CurrentFeatureValuesChanged);
 					ProgramCategoryArray[slot] = source.Category;
 				}
 				else if (source == null && current.IsAvailable && current.IsStreamingProgram)

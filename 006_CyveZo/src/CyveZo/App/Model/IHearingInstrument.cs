@@ -27,7 +27,7 @@ namespace CyveZo.App.Model
 		bool IsDeviceConnected { get; }
 		double ConnectingProgress { get; }
 
-		int BatteryLevel { get; }
+		byte BatteryLevel { get; }
 		bool BatteryChargingSupported { get; }
 		HIBatteryChargingState BatteryChargingState { get; }
 		bool IsBatteryFull { get; }
