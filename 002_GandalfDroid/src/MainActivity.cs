@@ -261,7 +261,7 @@ namespace Gandalf.Droid
 			BottomMenu = FindViewById<BottomMenuLayout>(Resource.Id.bottomMenu);
             BottomMenu.DataContext = ViewModel;
 			// The tag ties the personal tab to its nudge item.
-			BottomMenu.PersonalTab.Tag = NudgeItem.PersonalTab.ToNudgeItemTag();
+			BottomMenu.PersonalTab.Tag = NudgeItem.AssistAndRemoteTab.ToNudgeItemTag();
 
             BottomMenu.TabItemClickedEvent += BottomMenuTabItemClickedEvent;
 			_viewPager.SetupTabBarListener(BottomMenu);

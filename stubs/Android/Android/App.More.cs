@@ -10,6 +10,20 @@ using Android.Views;
 
 namespace Android.App
 {
+    /// <summary>Options for starting an activity; the custom animation's resources are kept in the bundle.</summary>
+    public class ActivityOptions : Java.Lang.Object
+    {
+        readonly Bundle bundle = new Bundle();
+        public static ActivityOptions MakeCustomAnimation(Context context, int enterResId, int exitResId)
+        {
+            var options = new ActivityOptions();
+            options.bundle.PutInt("android:activity.animEnterRes", enterResId);
+            options.bundle.PutInt("android:activity.animExitRes", exitResId);
+            return options;
+        }
+        public Bundle ToBundle() => new Bundle(bundle);
+    }
+
     public class Dialog : Java.Lang.Object, IDialogInterface
     {
         Window window;

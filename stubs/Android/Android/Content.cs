@@ -41,6 +41,7 @@ namespace Android.Content
         protected Context(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public virtual Context ApplicationContext => Application.Current;
+        public virtual Looper MainLooper => Looper.MainLooper;
         static string packageName;
         /// <summary>The package of the app's AndroidManifest.xml (the entry assembly's name if no manifest is embedded).</summary>
         public virtual string PackageName => (packageName ??= Res.ResourceTable.ManifestPackage) ?? System.Reflection.Assembly.GetEntryAssembly()?.GetName().Name?.ToLowerInvariant() ?? "app";

@@ -184,11 +184,18 @@ namespace MvvmCross.Platforms.Android.Views
     /// <summary>The launcher activity: when it first resumes it starts the app through the registered IMvxAppStart.</summary>
     public abstract class MvxStartActivity : MvxActivity
     {
+        private readonly int _resourceId;
         private Bundle _bundle;
         private bool _appStartRequested;
 
         protected MvxStartActivity()
         {
+        }
+
+        /// <summary>The layout shown while the app starts; 0 when the activity sets its own content.</summary>
+        protected MvxStartActivity(int resourceId)
+        {
+            _resourceId = resourceId;
         }
 
         protected MvxStartActivity(IntPtr javaReference, global::Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
@@ -199,6 +206,8 @@ namespace MvvmCross.Platforms.Android.Views
         {
             _bundle = bundle;
             base.OnCreate(bundle);
+            if (_resourceId != 0)
+                SetContentView(_resourceId);
         }
 
         protected override void OnResume()

@@ -42,6 +42,7 @@ using Gandalf.Managers.LoggingManager;
 using System.Collections.Generic;
 using static Android.Views.ViewTreeObserver;
 using ILogger = CyveZo.App.Common.Logging.ILogger;
+using AudioDeviceType = Android.Media.AudioDeviceType;
 using Java.Lang;
 
 namespace Gandalf.Droid.Areas.Main

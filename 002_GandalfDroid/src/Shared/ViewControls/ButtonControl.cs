@@ -401,7 +401,7 @@ public class ButtonControl : ViewGroupBase<ButtonControl, ButtonViewModel>
         {
             // Showing the border makes BorderDrawable the background; hiding it clears the
             // background entirely.
-            SetProperty(ref _showBorder, value, _ =>
+            this.SetProperty(ref _showBorder, value, _ =>
                 Background = _showBorder ? BorderDrawable : null);
         }
     }
@@ -409,43 +409,43 @@ public class ButtonControl : ViewGroupBase<ButtonControl, ButtonViewModel>
     public string ImageSrc
     {
         get => _imageSrc;
-        set => SetProperty(ref _imageSrc, value, _ => SetupIcon());
+        set => this.SetProperty(ref _imageSrc, value, _ => SetupIcon());
     }
 
     public PelnoDor NormalColor
     {
         get => _normalColor;
-        set => SetProperty(ref _normalColor, value, _ => SetupColors());
+        set => this.SetProperty(ref _normalColor, value, _ => SetupColors());
     }
 
     public PelnoDor PressedColor
     {
         get => _pressedColor;
-        set => SetProperty(ref _pressedColor, value, _ => SetupColors());
+        set => this.SetProperty(ref _pressedColor, value, _ => SetupColors());
     }
 
     public PelnoDor DisabledColor
     {
         get => _disabledColor;
-        set => SetProperty(ref _disabledColor, value, _ => SetupColors());
+        set => this.SetProperty(ref _disabledColor, value, _ => SetupColors());
     }
 
     public PelnoDor BorderColor
     {
         get => _borderColor;
-        set => SetProperty(ref _borderColor, value, _ => SetupColors());
+        set => this.SetProperty(ref _borderColor, value, _ => SetupColors());
     }
 
     public float BorderCornerRadius
     {
         get => _borderCornerRadius;
-        set => SetProperty(ref _borderCornerRadius, value, _ => SetupColors());
+        set => this.SetProperty(ref _borderCornerRadius, value, _ => SetupColors());
     }
 
     public float BorderWidth
     {
         get => _borderWidth;
-        set => SetProperty(ref _borderWidth, value, _ => SetupColors());
+        set => this.SetProperty(ref _borderWidth, value, _ => SetupColors());
     }
 
     public Alignment HorizontalAlignment { get; set; }

@@ -39,6 +39,8 @@ namespace Gandalf.Droid.Shared.ViewControls.Base
         #region public API
         public IMvxBindingContext BindingContext { get; set; }
 
+        protected TViewModel ViewModel => (TViewModel)DataContext;
+
         [MvxSetToNullAfterBinding]
         public virtual object DataContext {
             get {

@@ -157,6 +157,8 @@ namespace Gandalf.Droid.Shared.ViewControls.Base
 		#region public API
 		public IMvxBindingContext BindingContext { get; set; }
 
+		protected TViewModel ViewModel => (TViewModel)DataContext;
+
 		[MvxSetToNullAfterBinding]
 		public virtual object DataContext
 		{

@@ -78,6 +78,8 @@ namespace Gandalf.Droid.Shared.ViewControls.Base
             base.Dispose(disposing);
         }
 
+        protected TViewModel ViewModel => (TViewModel)DataContext;
+
         [MvxSetToNullAfterBinding]
         public virtual object DataContext
         {
