@@ -9,6 +9,12 @@ namespace Gandalf
 
         Light = 0,
 
-        Dark = 1
+        Dark = 1,
+
+        Shared = 2,
+
+        SharedDark = 3,
+
+        Secondary = 4
     }
 }

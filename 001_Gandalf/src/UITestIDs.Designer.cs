@@ -1122,6 +1122,15 @@ namespace Gandalf {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to SettingsDemoModeTabIndicator.
+        /// </summary>
+        public static string SettingsDemoModeTabIndicator {
+            get {
+                return ResourceManager.GetString("SettingsDemoModeTabIndicator", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to RsrValue.
         /// </summary>
         public static string RsrValue {

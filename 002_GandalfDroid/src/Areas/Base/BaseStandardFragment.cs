@@ -15,6 +15,7 @@ using Gandalf.Droid.Shared.Base;
 using Gandalf.Droid.Shared.ViewControls;
 using Gandalf.ViewModels.Base;
 using MvvmCross.Binding.BindingContext;
+using MvvmCross.Platforms.Android.Binding;
 
 namespace Gandalf.Droid.Areas.Base
 {

@@ -105,8 +105,8 @@ namespace Gandalf.Droid.Areas.Home
             _sliderMargin = Context.GetPxValue(12);
             _cardHeightTreshold = Context.GetPxValue(90);
 
-            _dragButton.Tag = NudgeItem.HomeDragHandle.ToNudgeItemTag();
-            _fineTuneButton.Tag = NudgeItem.HomeFineTune.ToNudgeItemTag();
+            _dragButton.Tag = NudgeItem.ProgramOverViewThumb.ToNudgeItemTag();
+            _fineTuneButton.Tag = NudgeItem.SoundEnhancer.ToNudgeItemTag();
         }
 
         private void CreateTransition()
@@ -570,7 +570,7 @@ namespace Gandalf.Droid.Areas.Home
         private void OnNudgeMessageReceived()
         {
             List<View> foundViews = null;
-            if (NudgeMessage.NudgeItem == NudgeItem.HomeCardsContainer)
+            if (NudgeMessage.NudgeItem == NudgeItem.Cards)
             {
                 foundViews = GetNudgedViews(NudgeMessage.NudgeItem);
                 if (!ViewModel.ProgramManager.IsInManualProgram)
@@ -617,7 +617,7 @@ namespace Gandalf.Droid.Areas.Home
         /// </summary>
         private void DisplayNudgingMessage(List<View> foundViews)
         {
-            if (NudgeMessage.TipType == TipType.Motivational)
+            if (NudgeMessage.TipType == TipType.MotivationalTip)
             {
                 NudgingMotivationalDialogViewModel.ShowMotivationalDialog(NudgeMessage,
                 ViewModel.GetNudgeDialogButtons(NudgeMessage));
@@ -692,13 +692,13 @@ namespace Gandalf.Droid.Areas.Home
         {
             var nudgedViews = new List<View>();
 
-            if (nugdeitem == NudgeItem.HomeRemoteConfiguration)
+            if (nugdeitem == NudgeItem.AssistAndRemoteTab)
             {
                 var mainActivity = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity as MainActivity;
                 if (mainActivity == null) return nudgedViews;
                 nudgedViews.Add(mainActivity.BottomMenu.PersonalTab);
             }
-            else if (nugdeitem == NudgeItem.HomeCardsContainer)
+            else if (nugdeitem == NudgeItem.Cards)
             {
                 int childCount = _cardsContainer.CardsViewPager.ChildCount;
 

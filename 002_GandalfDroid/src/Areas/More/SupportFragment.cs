@@ -47,7 +47,7 @@ namespace Gandalf.Droid.Areas.More
 
             // Only divider and HTML message elements have a cell view here; any other element type
             // in the page elements needs an entry added to this map.
-            listView.Adapter = ROSListAdapter.Create(this.Context, BindingContext, new Dictionary<Type, Type>
+            listView.Adapter = ROSListAdapter.Create(this.Context, (IMvxAndroidBindingContext)BindingContext, new Dictionary<Type, Type>
             {
                 { typeof(DividerPageElementViewModel), typeof(DividerView) },
                 { typeof(HtmlMessagePageElementViewModel), typeof(HtmlMessageControl) }

@@ -15,7 +15,6 @@ using ConstraintLayout = AndroidX.ConstraintLayout;
 using System.Buffers;
 using Android.Content.Res;
 using Android.Util;
-using ConstraintLayout = AndroidX.ConstraintLayout;
 
 namespace Gandalf.Droid.Areas.Accessory.FirmwareUpdate
 {

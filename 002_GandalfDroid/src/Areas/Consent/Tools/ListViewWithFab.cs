@@ -8,7 +8,7 @@ using Gandalf.Droid.Shared.ViewControls.Base;
 using Gandalf.ViewModels.Common.Pages;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Binding.Views;
-using ViewGroupExtensions = Gandalf.Droid.Extensions.ViewGroupExtensions;
+using ViewGroupExtensions = Gandalf.Droid.ViewGroupExtensions;
 
 namespace Gandalf.Droid.Areas.Consent.Tools
 {
@@ -26,7 +26,7 @@ namespace Gandalf.Droid.Areas.Consent.Tools
         {
             this.AddFrameLayoutParams(-1, -1);
 
-            ListView = (MvxListView)RosListHelper.GenerateListView(context, (IMvxAndroidBindingContext)BindingContext);
+            ListView = (MvxListView)RosListHelper.GenerateListView(context, (IMvxAndroidBindingContext)BindingContext, null, null);
             this.AddView(ListView);
 
             Fab = this.InitAndAdd<Android.Widget.ImageView>();

@@ -60,8 +60,8 @@ namespace Gandalf.Droid.Areas.Home.Cards
             set.Bind(this).For(v => v.IsVolumeVisible).To(vm => vm.CenterVolumeVisible);
 
             set.Apply();
-            Tag = NudgeItem.CardLayout.ToNudgeItemTag();
-            _smartButtonsContainer.Tag = NudgeItem.VolumeButton.ToNudgeItemTag();
+            Tag = NudgeItem.Cards.ToNudgeItemTag();
+            _smartButtonsContainer.Tag = NudgeItem.QuickButtonsAll.ToNudgeItemTag();
         }
 
         public ImageView CardBackgroundView => _cardBgImage;

@@ -48,7 +48,7 @@ namespace Gandalf.Droid.Areas.More.Legal
             set.Apply();
 
             // Element types missing from this map have no view to draw them with.
-            listView.Adapter = ROSListAdapter.Create(this.Context, BindingContext, new Dictionary<Type, Type>
+            listView.Adapter = ROSListAdapter.Create(this.Context, (IMvxAndroidBindingContext)BindingContext, new Dictionary<Type, Type>
             {
                 { typeof(DividerPageElementViewModel), typeof(DividerView) },
                 { typeof(HtmlMessagePageElementViewModel), typeof(HtmlMessageControl) }

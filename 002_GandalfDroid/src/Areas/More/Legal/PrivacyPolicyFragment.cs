@@ -47,7 +47,7 @@ namespace Gandalf.Droid.Areas.More.Legal
 
             // Maps each page element view model type to its cell view; only divider and HTML
             // message elements can be shown.
-            listView.Adapter = ROSListAdapter.Create(this.Context, BindingContext, new Dictionary<Type, Type>
+            listView.Adapter = ROSListAdapter.Create(this.Context, (IMvxAndroidBindingContext)BindingContext, new Dictionary<Type, Type>
             {
                 { typeof(DividerPageElementViewModel), typeof(DividerView) },
                 { typeof(HtmlMessagePageElementViewModel), typeof(HtmlMessageControl) }

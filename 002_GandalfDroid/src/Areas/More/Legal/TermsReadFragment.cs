@@ -47,7 +47,7 @@ namespace Gandalf.Droid.Areas.More.Legal
 
             // Rows can only be divider or HTML message elements; other types have no view in this
             // map.
-            listView.Adapter = ROSListAdapter.Create(this.Context, BindingContext, new Dictionary<Type, Type>
+            listView.Adapter = ROSListAdapter.Create(this.Context, (IMvxAndroidBindingContext)BindingContext, new Dictionary<Type, Type>
             {
                 { typeof(DividerPageElementViewModel), typeof(DividerView) },
                 { typeof(HtmlMessagePageElementViewModel), typeof(HtmlMessageControl) }

@@ -94,6 +94,6 @@ namespace Gandalf.Droid.Areas.Personal.Learning
             base.OnPause();
         }
 
-        protected override ColorStyles ColorStyle => ColorStyles.LightStyle;
+        protected override ColorStyles ColorStyle => ColorStyles.Light;
     }
 }

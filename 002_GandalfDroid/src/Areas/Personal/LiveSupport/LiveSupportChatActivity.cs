@@ -63,7 +63,7 @@ namespace Gandalf.Droid.Areas.Personal.LiveSupport
             _messageInput = FindViewById<EditText>(Resource.Id.et_messageInput);
             _chatViewSendMessageButton = FindViewById<CardView>(Resource.Id.btn_sendMessage);
 
-            _chatRecyclerViewAdapter = new ChatRecyclerViewAdapter(BindingContext);
+            _chatRecyclerViewAdapter = new ChatRecyclerViewAdapter((MvvmCross.Platforms.Android.Binding.BindingContext.IMvxAndroidBindingContext)BindingContext);
             _chatViewRecyclerView.Adapter = _chatRecyclerViewAdapter;
             _chatViewRecyclerView.ItemTemplateSelector = new ChatRecyclerViewTemplateSelector();
 

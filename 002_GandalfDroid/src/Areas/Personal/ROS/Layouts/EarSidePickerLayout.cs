@@ -7,7 +7,6 @@ using Android.Widget;
 using Gandalf.Classes;
 using Gandalf.Droid.Areas.Personal.ROS.CellViews;
 using Gandalf.Droid.Extensions;
-using Gandalf.Droid.Resources;
 using Gandalf.Droid.Shared.ViewControls;
 using Gandalf.ROS.RSR;
 using Gandalf.ROS.RSR.Aid;
