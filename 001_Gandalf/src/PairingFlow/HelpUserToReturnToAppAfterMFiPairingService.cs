@@ -88,7 +88,7 @@ namespace Gandalf.PairingFlow
         private void ScheduleReturnToAppNotification(LocalNotificationIdentifier identifier, TimeSpan delay)
         {
             Logger.Trace($"ScheduleReturnToAppNotification, delay = {delay}");
-            _localNotification.SendLocalNotification("", "", Resources.Strings.ParingReturnToAppNotification, identifier, true, delayTimeInMilliSecs: delay.TotalMilliseconds);
+            _localNotification.SendLocalNotification("", "", Resources.Strings.ParingReturnToAppNotification, identifier, true, delay: delay.TotalMilliseconds);
         }
 
         private void ClearReturnToAppNotification()

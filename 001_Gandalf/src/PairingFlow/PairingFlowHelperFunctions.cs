@@ -42,7 +42,7 @@ namespace Gandalf.PairingFlow
         /// Only iOS counts here; on other platforms this is always false, whatever the pairing
         /// configuration reports.
         /// </summary>
-        public bool AnyHearingAidsInMFiSettings => Mobile.Platform.IsIOS && _pairingProvider.Configuration != PairingConfiguration.None;
+        public bool AnyHearingAidsInMFiSettings => H.Mobile.Platform.IsIOS && _pairingProvider.Configuration != PairingConfiguration.None;
 
         public async Task<int> CountMFiDevicesConnectedAsync()
         {

@@ -210,7 +210,7 @@ namespace Gandalf.PairingFlow
             // is not treated as done.
             _persistenceManager.EntryFlowCompleted(false);
 
-            if (!Mobile.Platform.IsIOS)
+            if (!H.Mobile.Platform.IsIOS)
             {
                 _bleManager.Initialize();
             }
@@ -481,7 +481,7 @@ namespace Gandalf.PairingFlow
             // Demo mode must be set before exiting, so the startup rules that run next see it and
             // show the main screen.
             _hearingModel.DemoMode = true;
-            StartupManager.Rules.MainScreenRule.ShowMainScreen = true;
+            Gandalf.Managers.StartupManager.Rules.MainScreenRule.ShowMainScreen = true;
             _entryFlowManager.ExitEntryFlow();
             await ExitPairingFlowAsync();
         }

@@ -181,7 +181,7 @@ namespace Gandalf.Accessory.FirmwareUpdate.ViewModels
 
             StopFirmwareUpdate();
 
-            FlowManager.FlowNavigationEvents.RaiseFirmwareUpdateFailed(confirmFailed: false);
+            FlowManager.FlowNavigationEvents.RaiseFirmwareUpdateFailed(failedToConfirm: false);
             _tracker.GetEvent<IAccessoryFirmwareUpdateEvent>().AccessoryFirmwareUpdateResult(Parameter.AccessoryType, AccessoryPairingState.Failed);
         }
 
@@ -195,7 +195,7 @@ namespace Gandalf.Accessory.FirmwareUpdate.ViewModels
 
             StopFirmwareUpdate();
 
-            FlowManager.FlowNavigationEvents.RaiseFirmwareUpdateFailed(confirmFailed: true);
+            FlowManager.FlowNavigationEvents.RaiseFirmwareUpdateFailed(failedToConfirm: true);
             _tracker.GetEvent<IAccessoryFirmwareUpdateEvent>().AccessoryFirmwareUpdateResult(Parameter.AccessoryType, AccessoryPairingState.Failed);
         }
 

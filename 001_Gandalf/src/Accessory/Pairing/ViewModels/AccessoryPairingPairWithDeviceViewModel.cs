@@ -68,7 +68,7 @@ namespace Gandalf.Accessory.Pairing.ViewModels
                     break;
             }
 
-            Title.Text = new StringsIds(textID: GetTitleText());
+            Title.Text = new StringsIds(null, GetTitleText());
             Description.Text = new StringsIds("PairACCBodyTxt");
 
             PrimaryAction.Label.Text = new StringsIds("ConnectivityButtonOK");

@@ -52,7 +52,7 @@ namespace Gandalf.Accessory.Settings.FlowPages
 			Description.Text = new StringsIds("ACCPopupWithinRangeBody");
 			// This overrides the type-specific title set in the switch above, so the bar shows the
 			// device name.
-			NavigationBarTitleLabel.Text = new StringsIds(deviceName: Parameter.Device.Name);
+			NavigationBarTitleLabel.Text = new StringsIds(null, Parameter.Device.Name);
 			
 			PrimaryActionVisible = true;
 			PrimaryAction.Label.Text = new StringsIds("NoHearingAidsMainButton");

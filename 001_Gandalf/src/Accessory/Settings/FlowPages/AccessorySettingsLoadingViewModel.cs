@@ -83,7 +83,7 @@ namespace Gandalf.Accessory.Settings.FlowPages
 				.Replace("{$accessory.name}",Parameter.Device.Name));
 			ActivityIndicator = new ActivityIndicatorViewModel(new StringsIds("ConnectingACC"));
 			// Replaces the type-specific title from the switch with the device name.
-			NavigationBarTitleLabel.Text = new StringsIds(deviceName: Parameter.Device.Name);
+			NavigationBarTitleLabel.Text = new StringsIds(null, Parameter.Device.Name);
 
 			PrimaryActionVisible = false;
 			IsProgressing = true;

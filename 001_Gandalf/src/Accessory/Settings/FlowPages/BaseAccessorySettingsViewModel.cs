@@ -55,7 +55,7 @@ namespace Gandalf.Accessory.Settings.FlowPages
 
 			// Initialize sets the title from the device name; subclasses that set the title again
 			// later replace this value.
-			NavigationBarTitleLabel.Text = new StringsIds(deviceName: Parameter.Device.Name);
+			NavigationBarTitleLabel.Text = new StringsIds(null, Parameter.Device.Name);
 			LeftNavigationBarActionVisible = true;
 			RightNavigationBarActionVisible = true;
 			PrimaryActionVisible = true;
@@ -80,8 +80,8 @@ namespace Gandalf.Accessory.Settings.FlowPages
 			await FlowManager.FlowNavigationManager.NavigateAsync(
 	            new FlowNavigationParameters<AccessorySettingsFlowParameter>(
 		            typeof(AccessoryEditDialogViewModel), 
-		            addToTheBackStack: false, 
-		            secondParameter: Parameter));
+		            backButtonIsEnabled: false, 
+		            viewModelParameter: Parameter));
 		}
 
 		/// <summary>

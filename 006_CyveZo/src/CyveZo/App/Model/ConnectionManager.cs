@@ -182,12 +182,13 @@ namespace CyveZo.App.Model
 			SetDiscoverState(ConnectionManagerDiscoverState.IdleState, ConnectionManagerDiscoverIdleStatus.NoPairedHIs);
 		}
 
-		public void Reset()
+		public Task Reset()
 		{
 			StopDiscovery();
 			_suspended = false;
 			_discoverySuspended = false;
 			SetDiscoverState(ConnectionManagerDiscoverState.IdleState, HasStoredInstruments() ? ConnectionManagerDiscoverIdleStatus.None : ConnectionManagerDiscoverIdleStatus.NoPairedHIs);
+			return Task.CompletedTask;
 		}
 
 		/// <summary>True when the phone holds a bond with one of the user's instruments.</summary>

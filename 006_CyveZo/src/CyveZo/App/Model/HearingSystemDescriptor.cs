@@ -8,7 +8,7 @@ namespace CyveZo.App.Model
 		public HearingSystemConfiguration HearingSystemConfiguration { get; set; }
 		public DiscoveredHearingSystemStatus DiscoveredHearingSystemStatus { get; set; }
 		public HearingSystemSupportedStatus HearingSystemSupportedStatus { get; set; }
-		public ProductInformationFormFactor FormFactor { get; set; }
+		public CyveZo.XPlatform.BleIdentifier.FormFactor? FormFactor { get; set; }
 		public bool IsRechargeableSupported { get; set; }
 		public bool TrustedBondRequired { get; set; }
 

@@ -29,7 +29,7 @@ namespace CyveZo.App.Model
 		void ResumeConnections();
 		Task DisconnectAsync();
 		void ForgetSystem(bool removeBonds);
-		void Reset();
+		Task Reset();
 		bool AnyHearingInstrumentsPairedAtOSLevel();
 		HIPlatformBinding GetHIPlatformBindingForHI(IHearingInstrument hearingInstrument);
 	}

@@ -58,7 +58,7 @@ public class AccessoryPairingErrorHINotConnectedViewModel : BaseAccessoryPairing
             }
         }
 
-        NavigationBarTitleLabel.Text = new StringsIds(format: selectedAccessoryName);
+        NavigationBarTitleLabel.Text = new StringsIds(null, selectedAccessoryName);
         ImagePath = "accessory_fail";
         Title.Text = new StringsIds("ConnectivityMainTitle");
         Description.Text = new StringsIds("NotConnectedACCPairing");

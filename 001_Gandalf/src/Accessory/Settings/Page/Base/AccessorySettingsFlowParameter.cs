@@ -3,7 +3,7 @@ using CyveZo.App.Accessory.DataModels;
 using CyveZo.App.Accessory.Device;
 
 namespace Gandalf.Accessory.Settings.Page.Base;
-public class AccessorySettingsFlowParameter(AccessorySettings settings, IAccessoryDevice device, System.Version deviceFirmwareVersion, Version appPackageFirmwareVersion, bool isAutomaticStreamingEnabled, bool isRenameEnabled)
+public class AccessorySettingsFlowParameter(AccessorySettings settings, IAccessoryDevice device, System.Version deviceFirmwareVersion, Version appPackageFirmwareVersion, bool isAutomaticStreamingEnabled = false, bool isRenameEnabled = true)
 {
 	public IAccessoryDevice Device { get; private set; } = device;
 	public AccessorySettings Settings { get; } = settings;

@@ -7,9 +7,10 @@ namespace CyveZo.App.Accessory.Scanning
 {
     /// <summary>
     /// What an accessory advertises: its type, serial number, firmware version, battery level
-    /// and whether it accepts a new bond. Read from the manufacturer data of its advertisement.
+    /// and whether it accepts a new bond. Read from the manufacturer data of its advertisement,
+    /// whose other parts (local name, services) it keeps.
     /// </summary>
-    public class AccessoryAdvertisementPackage
+    public class AccessoryAdvertisementPackage : BLEAdvertisementPackage
     {
         public AccessoryAdvertisementPackage()
         {
@@ -22,8 +23,10 @@ namespace CyveZo.App.Accessory.Scanning
                 return;
             }
 
+            SetAdvertisementPackage(advertisementPackage.RawData, advertisementPackage.PackageType);
             LocalName = advertisementPackage.LocalName;
             AdvertisementFlags = advertisementPackage.AdvertisementFlags;
+            ManufacturerSpecificData = advertisementPackage.ManufacturerSpecificData;
 
             var data = AccessoryManufacturerData.Parse(advertisementPackage.ManufacturerSpecificData);
             if (data == null)
@@ -42,10 +45,6 @@ namespace CyveZo.App.Accessory.Scanning
         /// True when the advertisement carried accessory data.
         /// </summary>
         public bool IsAccessory => Serialnumber != null;
-
-        public string LocalName { get; set; }
-
-        public BLEAdvertisementFlags AdvertisementFlags { get; set; }
 
         public AccessoryType AccessoryType { get; set; } = AccessoryType.NotSet;
 

@@ -5,6 +5,7 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using CyveZo.App.Accessory.Device;
+using CyveZo.App.Accessory.Managers;
 using CyveZo.App.BLE;
 using CyveZo.App.Common.Logging;
 
@@ -13,7 +14,8 @@ namespace CyveZo.App.Accessory.Scanning
     /// <summary>
     /// Scans for accessories over Bluetooth. An advertisement that carries accessory data adds
     /// the accessory to <see cref="FoundDevices"/> (or refreshes it); an accessory not heard for
-    /// <see cref="LostAfter"/> is removed again.
+    /// <see cref="LostAfter"/> is removed again. A stored accessory that is heard gets its fresh
+    /// advertisement (battery level, firmware version).
     /// </summary>
     public class AccessoryScanManager : IAccessoryScanManager
     {
@@ -22,13 +24,15 @@ namespace CyveZo.App.Accessory.Scanning
         public static readonly TimeSpan LostAfter = TimeSpan.FromSeconds(10);
 
         private readonly IBLEManager _bleManager;
+        private readonly IAccessoryManager _accessoryManager;
         private readonly object _lock = new object();
         private readonly Dictionary<Guid, DateTime> _lastSeen = new Dictionary<Guid, DateTime>();
         private CancellationTokenSource _scanCancellation;
 
-        public AccessoryScanManager(IBLEManager bleManager)
+        public AccessoryScanManager(IBLEManager bleManager, IAccessoryManager accessoryManager)
         {
             _bleManager = bleManager ?? throw new ArgumentNullException(nameof(bleManager));
+            _accessoryManager = accessoryManager ?? throw new ArgumentNullException(nameof(accessoryManager));
         }
 
         public ObservableCollection<AccessoryScanItem> FoundDevices { get; } = new ObservableCollection<AccessoryScanItem>();
@@ -118,6 +122,8 @@ namespace CyveZo.App.Accessory.Scanning
                 item.Rssi = rssi;
                 _lastSeen[device.UUID] = DateTime.UtcNow;
             }
+
+            _accessoryManager.GetDevice(device.UUID)?.UpdateAdvertisementPackageData(accessoryAdvertisement);
 
             if (isNew)
             {

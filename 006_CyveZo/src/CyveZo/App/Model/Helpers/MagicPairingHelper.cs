@@ -14,7 +14,7 @@ namespace CyveZo.App.Model.Helpers
 		/// Asks the connected instruments; the call fails (first value false) when none is
 		/// connected.
 		/// </summary>
-		public static Task<(bool callSuccessful, bool isPaired)> IsAccessoryMagicPaired(IAccessoryDevice accessoryDevice, IHearingSystem hearingSystem)
+		public static Task<(bool IsSuccess, bool IsMagicPairingSupportedAndExist)> IsAccessoryMagicPaired(IAccessoryDevice accessoryDevice, IHearingSystem hearingSystem)
 		{
 			var connected = hearingSystem?.GetConnectedHearingInstruments();
 			if (connected == null || connected.Count == 0)
