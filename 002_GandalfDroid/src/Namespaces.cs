@@ -147,3 +147,27 @@ namespace Gandalf.Droid.Shared.ViewControls.TSG { }
 namespace Gandalf.Droid.Shared.ViewControls.Thumb { }
 namespace Gandalf.Droid.Shared.ViewPagerTransformers { }
 namespace Gandalf.Droid.Utils { }
+namespace GandalfApp { }
+namespace Gandalf.Classes.Commands { }
+namespace Gandalf.Classes.Messaging { }
+namespace Gandalf.Common.Helpers { }
+namespace Gandalf.Cross.Exceptions { }
+namespace Gandalf.Cross.Services.Interfaces { }
+namespace Gandalf.Cross.ViewModels { }
+namespace Gandalf.Custom.BLE.Reporting { }
+namespace Gandalf.DataLayer.Services.Interfaces { }
+namespace Gandalf.Interfaces { }
+namespace Gandalf.Interfaces.Helpers { }
+namespace Gandalf.Interfaces.Services.Common { }
+namespace Gandalf.Interfaces.Services.OpenTok { }
+namespace Gandalf.SDK.Extensions { }
+namespace Gandalf.ViewModels.Common.Enums { }
+namespace Gandalf.ViewModels.EmailSkypeAssistance { }
+namespace Gandalf.ViewModels.Extensions { }
+namespace Gandalf.ViewModels.Modal.FeatureTooltip { }
+namespace Gandalf.ViewModels.Reporting { }
+namespace Gandalf.ViewModels.Themes { }
+// Targets of using aliases that nothing in the files reads.
+namespace Gandalf.Extensions.TypeConverter { }
+namespace Gandalf.Managers.SettingsProvider.ISettingsProvider { }
+namespace CyveZo.XPlatform.CloudCommonData.Infrastructure.Logging.Log { }

@@ -32,7 +32,7 @@ namespace Gandalf.Droid.Utils
         /// </summary>
         private static PorterDuff.Mode TintMode = PorterDuff.Mode.Multiply;
 
-        public static void TintImageDrawableWithStates(ImageView imageView, ColorStateList colorStateList)
+        public static void TintImageDrawableWithStates(this ImageView imageView, ColorStateList colorStateList)
         {
             if (imageView == null)
                 return;

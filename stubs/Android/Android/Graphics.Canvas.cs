@@ -328,5 +328,7 @@ namespace Android.Graphics
             if (stream == null) return Decode(new byte[] { 0 }, opts);
             using (stream) { using var ms = new System.IO.MemoryStream(); stream.CopyTo(ms); return Decode(ms.ToArray(), opts); }
         }
+        public static System.Threading.Tasks.Task<Bitmap> DecodeResourceAsync(Android.Content.Res.Resources res, int id) => System.Threading.Tasks.Task.Run(() => DecodeResource(res, id));
+        public static System.Threading.Tasks.Task<Bitmap> DecodeByteArrayAsync(byte[] data, int offset, int length) => System.Threading.Tasks.Task.Run(() => DecodeByteArray(data, offset, length));
     }
 }

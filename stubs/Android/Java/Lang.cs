@@ -134,6 +134,11 @@ namespace Java.Lang
         public static Class Type => Class.FromType(typeof(bool));
     }
 
+    public static class JavaSystem
+    {
+        public static long CurrentTimeMillis() => DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+    }
+
     public static class Math
     {
         public static int Abs(int a) => System.Math.Abs(a);

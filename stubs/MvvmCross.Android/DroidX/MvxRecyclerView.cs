@@ -51,14 +51,14 @@ namespace MvvmCross.DroidX.RecyclerView
     {
         object DataContext { get; set; }
         int Id { get; set; }
-        ICommand Click { get; set; }
-        ICommand LongClick { get; set; }
+        event EventHandler<EventArgs> Click;
+        event EventHandler<EventArgs> LongClick;
         void OnAttachedToWindow();
         void OnDetachedFromWindow();
         void OnViewRecycled();
     }
 
-    /// <summary>A view holder with its own binding context; clicks on the item view run Click / LongClick with the item.</summary>
+    /// <summary>A view holder with its own binding context; clicks on the item view raise Click / LongClick with the holder as sender.</summary>
     public class MvxRecyclerViewHolder : AndroidX.RecyclerView.Widget.RecyclerView.ViewHolder, IMvxRecyclerViewHolder
     {
         public MvxRecyclerViewHolder(View itemView, IMvxAndroidBindingContext context) : base(itemView)
@@ -82,21 +82,13 @@ namespace MvvmCross.DroidX.RecyclerView
 
         public int Id { get; set; }
 
-        public ICommand Click { get; set; }
+        public event EventHandler<EventArgs> Click;
 
-        public ICommand LongClick { get; set; }
+        public event EventHandler<EventArgs> LongClick;
 
-        private void OnItemViewClick(object sender, EventArgs e)
-        {
-            if (Click != null && Click.CanExecute(DataContext))
-                Click.Execute(DataContext);
-        }
+        private void OnItemViewClick(object sender, EventArgs e) => Click?.Invoke(this, EventArgs.Empty);
 
-        private void OnItemViewLongClick(object sender, EventArgs e)
-        {
-            if (LongClick != null && LongClick.CanExecute(DataContext))
-                LongClick.Execute(DataContext);
-        }
+        private void OnItemViewLongClick(object sender, EventArgs e) => LongClick?.Invoke(this, EventArgs.Empty);
 
         public virtual void OnAttachedToWindow()
         {
@@ -196,12 +188,22 @@ namespace MvvmCross.DroidX.RecyclerView
         {
             var itemBindingContext = new MvxAndroidBindingContext(parent.Context, BindingContext?.LayoutInflaterHolder
                 ?? new MvvmCross.Platforms.Android.Views.MvxSimpleLayoutInflaterHolder(new MvxLayoutInflater(parent.Context)));
-            var viewHolder = new MvxRecyclerViewHolder(InflateViewForHolder(parent, viewType, itemBindingContext), itemBindingContext)
-            {
-                Click = ItemClick,
-                LongClick = ItemLongClick
-            };
+            var viewHolder = new MvxRecyclerViewHolder(InflateViewForHolder(parent, viewType, itemBindingContext), itemBindingContext);
+            viewHolder.Click += OnItemViewClick;
+            viewHolder.LongClick += OnItemViewLongClick;
             return viewHolder;
+        }
+
+        /// <summary>Runs ItemClick with the clicked holder's item.</summary>
+        protected virtual void OnItemViewClick(object sender, EventArgs e) => ExecuteCommandOnItem(ItemClick, (sender as IMvxRecyclerViewHolder)?.DataContext);
+
+        /// <summary>Runs ItemLongClick with the long-clicked holder's item.</summary>
+        protected virtual void OnItemViewLongClick(object sender, EventArgs e) => ExecuteCommandOnItem(ItemLongClick, (sender as IMvxRecyclerViewHolder)?.DataContext);
+
+        protected virtual void ExecuteCommandOnItem(ICommand command, object itemDataContext)
+        {
+            if (command != null && itemDataContext != null && command.CanExecute(itemDataContext))
+                command.Execute(itemDataContext);
         }
 
         protected virtual View InflateViewForHolder(ViewGroup parent, int viewType, IMvxAndroidBindingContext bindingContext)
@@ -216,10 +218,6 @@ namespace MvvmCross.DroidX.RecyclerView
             if (holder is IMvxRecyclerViewHolder viewHolder)
             {
                 viewHolder.DataContext = item;
-                if (viewHolder.Click == null)
-                    viewHolder.Click = ItemClick;
-                if (viewHolder.LongClick == null)
-                    viewHolder.LongClick = ItemLongClick;
             }
         }
 

@@ -1,6 +1,7 @@
 // Stand-in for MvvmCross: interactions a view model raises and its view handles.
 using System;
 using MvvmCross.Base;
+using MvvmCross.WeakSubscription;
 
 namespace MvvmCross.ViewModels
 {
@@ -26,5 +27,15 @@ namespace MvvmCross.ViewModels
         public event EventHandler<MvxValueEventArgs<T>> Requested;
 
         public void Raise(T request) => Requested?.Invoke(this, new MvxValueEventArgs<T>(request));
+    }
+
+    /// <summary>Weak subscriptions to an interaction's Requested event: the interaction does not keep the subscriber alive.</summary>
+    public static class MvxInteractionExtensions
+    {
+        public static MvxWeakEventSubscription<IMvxInteraction> WeakSubscribe(this IMvxInteraction interaction, EventHandler eventHandler) =>
+            new MvxWeakEventSubscription<IMvxInteraction>(interaction, nameof(IMvxInteraction.Requested), eventHandler);
+
+        public static MvxWeakEventSubscription<IMvxInteraction<T>, MvxValueEventArgs<T>> WeakSubscribe<T>(this IMvxInteraction<T> interaction, EventHandler<MvxValueEventArgs<T>> eventHandler) =>
+            new MvxWeakEventSubscription<IMvxInteraction<T>, MvxValueEventArgs<T>>(interaction, nameof(IMvxInteraction<T>.Requested), eventHandler);
     }
 }

@@ -174,12 +174,6 @@ namespace MvvmCross.WeakSubscription
         public static MvxCanExecuteChangedEventSubscription WeakSubscribe(this ICommand source, EventHandler<EventArgs> eventHandler) =>
             new MvxCanExecuteChangedEventSubscription(source, eventHandler);
 
-        public static MvxWeakEventSubscription<IMvxInteraction> WeakSubscribe(this IMvxInteraction interaction, EventHandler eventHandler) =>
-            new MvxWeakEventSubscription<IMvxInteraction>(interaction, nameof(IMvxInteraction.Requested), eventHandler);
-
-        public static MvxWeakEventSubscription<IMvxInteraction<T>, Base.MvxValueEventArgs<T>> WeakSubscribe<T>(this IMvxInteraction<T> interaction, EventHandler<Base.MvxValueEventArgs<T>> eventHandler) =>
-            new MvxWeakEventSubscription<IMvxInteraction<T>, Base.MvxValueEventArgs<T>>(interaction, nameof(IMvxInteraction<T>.Requested), eventHandler);
-
         public static MvxGeneralEventSubscription WeakSubscribe(this EventInfo eventInfo, object source, EventHandler eventHandler) =>
             new MvxGeneralEventSubscription(source, eventInfo, eventHandler);
     }

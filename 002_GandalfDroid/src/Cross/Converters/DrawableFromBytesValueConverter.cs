@@ -16,7 +16,7 @@ public class DrawableFromBytesValueConverter : MvxValueConverter<byte[], Drawabl
         if (value == null) return null;
         var bitmap = BitmapFactory.DecodeByteArray(value, 0, value.Length);
         // Uses the current activity's resources for density, so it needs a live activity.
-        var currentActivity = Platform.CurrentActivity;
+        var currentActivity = Microsoft.Maui.ApplicationModel.Platform.CurrentActivity;
         return new BitmapDrawable(currentActivity.Resources, bitmap);
     }
 }

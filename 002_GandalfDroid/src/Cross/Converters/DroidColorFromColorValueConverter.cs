@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 using Android.Graphics;
-using PelnoDor = CyveZo.XPlatform.CloudCommonData.Criteria.Common.PelnoDor;
+using PelnoDor = Gandalf.PelnoDor;
 using DroidColor = Android.Graphics.Color;
 using MvvmCross.Converters;
 

@@ -2,7 +2,7 @@ using System;
 using System.Globalization;
 using Android.Content.Res;
 using DroidColor = Android.Graphics.Color;
-using PelnoDor = CyveZo.XPlatform.CloudCommonData.Criteria.Common.PelnoDor;
+using PelnoDor = Gandalf.PelnoDor;
 using MvvmCross.Converters;
 
 namespace Gandalf.Droid.Cross.Converters;

@@ -25,7 +25,7 @@ namespace Gandalf.Droid.Cross.Presenter
                 return false;
             }
 
-            PermissionStatus locationPermissionStatus = await Mvx.IoCProvider.Resolve<ICrossPlatformPermissions>().CheckPermissionStatusAsync(GandalfPermissionEnums.BackgroundFinderLocationPermission);
+            PermissionStatus locationPermissionStatus = await Mvx.IoCProvider.Resolve<ICrossPlatformPermissions>().CheckPermissionStatusAsync(GandalfPermissionEnums.LocationAlways);
             if (locationPermissionStatus == PermissionStatus.Granted)
             {
                 // -- Location permission are ok right now, show the Finder --
@@ -40,14 +40,14 @@ namespace Gandalf.Droid.Cross.Presenter
         {
             // On Android 10 and below the background permission alone is enough, so a single
             // screen is shown.
-            if (Platform.IsAndroid_11_OrAbove == false)
+            if (H.Mobile.Platform.IsAndroid_11_OrAbove == false)
             {
                 // -- For lower versions of Android (less or eq. 10) 'ACCESS_BACKGROUND_LOCATION' equates with BFL and is sufficient --
                 return await Presenter.InvokeShow(new MvxViewModelRequest<DroidFinderBackgroundLocationPermissionRequestFlowViewModel>());
             }
 
             // -- check WhenInUse, should be checked first, as 'Background' must be triggered after 'WhenInUse is approved on Android 11 and higher --
-            PermissionStatus whenInUsePermissionStatus = await Mvx.IoCProvider.Resolve<ICrossPlatformPermissions>().CheckPermissionStatusAsync(GandalfPermissionEnums.ForegroundFinderLocationPermission);
+            PermissionStatus whenInUsePermissionStatus = await Mvx.IoCProvider.Resolve<ICrossPlatformPermissions>().CheckPermissionStatusAsync(GandalfPermissionEnums.LocationWhenInUse);
             // On Android 11 and above, background location can only be asked for after when-in-use
             // has been granted, so that step must come first.
             bool isAvailable = whenInUsePermissionStatus == PermissionStatus.Granted;

@@ -110,7 +110,7 @@ namespace Gandalf.Droid.Platform.Location
             // would throw InvalidCastException. A location-triggered change gets the formatted
             // "location activated" text, and any other source shows just the program name, or
             // empty when it is null.
-            var currentProgramText = ((ProgramTriggerSourceEventArgs) args).ProgramTriggerSource != ProgramTriggerSource.SourceLocation
+            var currentProgramText = ((ProgramTriggerSourceEventArgs) args).ProgramTriggerSource != ProgramTriggerSource.Location
                 ? (_programManager.ProgramName ?? "")
                 : string.Format(Strings.ServiceNotificationLocationActivated, _programManager.ProgramName);
 

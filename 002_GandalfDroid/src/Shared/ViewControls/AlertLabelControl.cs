@@ -4,6 +4,7 @@ using Android.Views;
 using Gandalf.Droid.Areas.Connectivity;
 using Gandalf.Droid.Extensions;
 using Gandalf.Droid.Shared.ViewControls.Base;
+using Gandalf.Droid.Shared.ViewControls.Connectivity;
 using Gandalf.ViewModels.Common;
 using MvvmCross.Binding.BindingContext;
 

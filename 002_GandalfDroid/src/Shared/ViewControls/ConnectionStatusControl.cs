@@ -6,6 +6,7 @@ using Gandalf.ConnectionProgress;
 using Gandalf.Converters;
 using Gandalf.Droid.Areas.Connectivity;
 using Gandalf.Droid.Shared.ViewControls.Base;
+using Gandalf.Droid.Shared.ViewControls.Connectivity;
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.Plugin.Visibility;
 

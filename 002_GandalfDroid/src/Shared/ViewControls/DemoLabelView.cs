@@ -64,7 +64,7 @@ namespace Gandalf.Droid.Shared.ViewControls
 
         private void ShowTestPages(object sender, LongClickEventArgs e)
         {
-            if (!(Platform.CurrentActivity is GNBaseActivity activity))
+            if (!(Microsoft.Maui.ApplicationModel.Platform.CurrentActivity is GNBaseActivity activity))
             {
                 return;
             }

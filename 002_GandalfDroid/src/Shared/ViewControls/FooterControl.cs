@@ -56,7 +56,7 @@ namespace Gandalf.Droid.Shared.ViewControls
             // units to pixels once at construction.
             _defaultHeight = Context.GetPxValue(48);
             _borderHeight = Context.GetPxValue(1);
-            _pagination = InitAndAdd<LabelControl>();
+            _pagination = this.InitAndAdd<LabelControl>();
             _buttonViews = new List<ButtonControl>();
             // ViewGroups skip OnDraw by default; without this the top border line is never drawn.
             SetWillNotDraw(false);
@@ -115,7 +115,7 @@ namespace Gandalf.Droid.Shared.ViewControls
                 var enzoneWidth = MeasuredWidth / _buttonViews.Count;
                 var halfEnzoneWidth = enzoneWidth / 2;
 
-                // Left and Right ignore the zone and pin to the footer edges; Center and Auto use
+                // Left and Right ignore the zone and pin to the footer edges; Center and Default use
                 // the zone centre.
                 if (buttonView.HorizontalAlignment == Alignment.Left)
                 {
@@ -126,7 +126,7 @@ namespace Gandalf.Droid.Shared.ViewControls
                     buttonView.Layout(MeasuredWidth - buttonView.MeasuredWidth, 0, MeasuredWidth, buttonView.MeasuredHeight);
                 }
                 else if (buttonView.HorizontalAlignment == Alignment.Center
-                         || buttonView.HorizontalAlignment == Alignment.Auto)
+                         || buttonView.HorizontalAlignment == Alignment.Default)
                 {
                     var center = i * enzoneWidth + halfEnzoneWidth;
                     // Odd widths lose a pixel to integer division, e.g. width 41 at centre 60

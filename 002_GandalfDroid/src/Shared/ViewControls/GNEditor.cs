@@ -73,7 +73,7 @@ namespace Gandalf.Droid.Shared.ViewControls
             {
                 // Before Android 10 there is no public setter for the cursor drawable, so the
                 // private field is written through JNI by its name and int signature.
-                int fCursorDrawableRes = Android.Runtime.JNIEnv.GetFieldID(
+                IntPtr fCursorDrawableRes = Android.Runtime.JNIEnv.GetFieldID(
                     Android.Runtime.JNIEnv.FindClass(typeof(Android.Widget.EditText)),
                     "mCursorDrawableRes",
                     "I");

@@ -165,7 +165,7 @@ namespace Gandalf.Droid.Shared.ViewControls
                     return;
                 }
                 var alignment = ButtonList[i].HorizontalAlignment;
-                // Center and Fill buttons each get an equal slot of the width and are centred in
+                // Center and Default buttons each get an equal slot of the width and are centred in
                 // it. With a 300px width and 3 buttons, button 1 is centred at 150.
                 var linearLayoutWidth = MeasuredWidth / ViewModel.ButtonList.Count;
                 var offsetOfILinearLayout = linearLayoutWidth / 2;
@@ -178,7 +178,7 @@ namespace Gandalf.Droid.Shared.ViewControls
                 {
                     buttonView.Layout(MeasuredWidth - buttonView.MeasuredWidth, 0, MeasuredWidth, MeasuredHeight);
                 }
-                else if (alignment == Alignment.Center || alignment == Alignment.Fill)
+                else if (alignment == Alignment.Center || alignment == Alignment.Default)
                 {
                     int offsetCentreOfBuutonables = linearLayoutWidth * i + offsetOfILinearLayout;
                     int offsetLeft = offsetCentreOfBuutonables - buttonView.MeasuredWidth / 2;
