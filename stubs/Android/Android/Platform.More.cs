@@ -144,6 +144,11 @@ namespace Android.Locations
 
 namespace Android.Provider
 {
+    public static class DocumentsContract
+    {
+        public const string ExtraInitialUri = "android.provider.extra.INITIAL_URI";
+    }
+
     public static class Settings
     {
         public const string ActionLocationSourceSettings = "android.settings.LOCATION_SOURCE_SETTINGS";
@@ -279,6 +284,8 @@ namespace Android.Webkit
         public WebSettings Settings { get; } = new WebSettings();
         public string Url { get; private set; }
         public string Data { get; private set; }
+        /// <summary>Height of the shown page: the view's measured height once a page is loaded, 0 before.</summary>
+        public int ContentHeight => Url == null ? 0 : MeasuredHeight;
         public bool VerticalScrollBarEnabled { get; set; } = true;
         public bool ScrollbarFadingEnabled { get; set; } = true;
         public void SetWebViewClient(WebViewClient client) => this.client = client;

@@ -237,6 +237,7 @@ namespace Android.Widget
         public Drawable Divider { get; set; }
         public int DividerHeight { get; set; }
         public bool ItemsCanFocus { get; set; }
+        public Drawable OverscrollFooter { get; set; }
         public void AddHeaderView(View v) => AddView(v, 0);
         public void AddFooterView(View v) => AddView(v);
     }

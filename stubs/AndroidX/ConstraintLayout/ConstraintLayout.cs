@@ -123,6 +123,7 @@ namespace AndroidX.ConstraintLayout.Widget
             public int MatchConstraintDefaultHeight { get; set; } = MatchConstraintSpread;
             public float MatchConstraintPercentWidth { get; set; } = 1f;
             public float MatchConstraintPercentHeight { get; set; } = 1f;
+            public int MatchConstraintMaxWidth { get; set; }
             public int GuideBegin { get; set; } = Unset;
             public int GuideEnd { get; set; } = Unset;
             public float GuidePercent { get; set; } = Unset;
@@ -200,6 +201,9 @@ namespace AndroidX.ConstraintLayout.Widget
                 constraint.TranslationZ = view.TranslationZ;
             }
         }
+
+        /// <summary>Copies the constraints of the children of a ConstraintLayout layout file.</summary>
+        public void Clone(Context context, int constraintLayoutId) => Clone((ConstraintLayout)LayoutInflater.From(context).Inflate(constraintLayoutId, null));
 
         public void Clone(ConstraintSet set)
         {
@@ -328,6 +332,7 @@ namespace AndroidX.ConstraintLayout.Widget
         }
 
         public void ConstrainWidth(int viewId, int width) => Get(viewId).Layout.Width = width;
+        public void ConstrainMaxWidth(int viewId, int width) => Get(viewId).Layout.MatchConstraintMaxWidth = width;
         public void ConstrainHeight(int viewId, int height) => Get(viewId).Layout.Height = height;
 
         public void ConstrainPercentWidth(int viewId, float percent)

@@ -273,6 +273,7 @@ namespace Android.Gms.Maps.Model
         public float Height { get; private set; }
         public float ZIndex { get; set; }
         public bool Visible { get; set; }
+        public float Transparency { get; set; }
         public BitmapDescriptor Image { get; private set; }
 
         public void SetDimensions(float width) { Width = width; }

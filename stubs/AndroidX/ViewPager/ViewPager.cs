@@ -33,6 +33,21 @@ namespace AndroidX.ViewPager.Widget
 
         public ViewPager(Context context) : base(context) { }
         public ViewPager(Context context, IAttributeSet attrs) : base(context, attrs) { }
+
+        /// <summary>Horizontal scroll: the current page's offset, one client width a page.</summary>
+        public int ScrollX => currentItem * (MeasuredWidth - PaddingLeft - PaddingRight);
+
+        public new class LayoutParams : ViewGroup.LayoutParams
+        {
+            public LayoutParams() : base(MatchParent, MatchParent) { }
+            public LayoutParams(Context context, IAttributeSet attrs) : base(context, attrs) { }
+            /// <summary>A decor view (a title strip) stays put instead of being a page.</summary>
+            public bool IsDecor { get; set; }
+        }
+
+        protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() => new LayoutParams();
+        public override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs) => new LayoutParams(Context, attrs);
+        public override void AddView(View child, int index, ViewGroup.LayoutParams @params) => base.AddView(child, index, @params as LayoutParams ?? new LayoutParams());
         protected ViewPager(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public virtual PagerAdapter Adapter

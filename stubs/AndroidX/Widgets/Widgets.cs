@@ -19,6 +19,8 @@ namespace AndroidX.CardView.Widget
         protected CardView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         public virtual float Radius { get; set; }
+        public virtual bool PreventCornerOverlap { get; set; } = true;
+        public virtual bool UseCompatPadding { get; set; }
         public virtual ColorStateList CardBackgroundColor { get; private set; }
 
         public virtual void SetCardBackgroundColor(Color color) => CardBackgroundColor = ColorStateList.ValueOf(color);

@@ -245,6 +245,10 @@ namespace MvvmCross.DroidX.RecyclerView
     /// <summary>A RecyclerView with an MvxRecyclerAdapter: ItemsSource, ItemTemplateId or ItemTemplateSelector, ItemClick.</summary>
     public class MvxRecyclerView : AndroidX.RecyclerView.Widget.RecyclerView
     {
+        public MvxRecyclerView(Context context) : this(context, null)
+        {
+        }
+
         public MvxRecyclerView(Context context, IAttributeSet attrs) : this(context, attrs, 0, new MvxRecyclerAdapter())
         {
         }

@@ -140,7 +140,7 @@ namespace Gandalf.Droid.Areas.Finetune
 
         private void ShowToast(Classes.StringsIds message)
         {
-            var snackbar = GNSnackbarBuilder.SetupStyle(Snackbar.Make(_contentView, message.Text, Snackbar.LengthLong), GNSnackbarStyle.Error1, message.UITestID);
+            var snackbar = GNSnackbarBuilder.SetupStyle(Snackbar.Make(_contentView, message.Text, Snackbar.LengthLong), uitestid: message.UITestID);
             GNSnackbarBuilder.DisableSwipeToDismiss(snackbar).Show();
         }
 

@@ -63,7 +63,7 @@ namespace Gandalf.Droid.Areas.FitPic
                 Id = View.GenerateViewId(),
                 TextSize = 26
             };
-            _pageCounter.Background = AndroidDrawables.Circle(SharedThemeManager.Theme.Brand.ToDroidColor().ToInt());
+            _pageCounter.Background = AndroidDrawables.Circle(SharedThemeManager.Theme.Brand.ToDroidIntColor());
             _pageCounter.SetTextColor(Color.White);
             return _pageCounter;
         }

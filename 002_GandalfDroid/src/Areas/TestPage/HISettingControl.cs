@@ -42,7 +42,7 @@ namespace Gandalf.Droid.Areas.TestPage
         {
             // Create UI controls programmatically
             var sectionNameTextViewLayoutParams = new RelativeLayout.LayoutParams(RelativeLayout.LayoutParams.WrapContent, RelativeLayout.LayoutParams.WrapContent);
-            sectionNameTextViewLayoutParams.AddRule(LayoutRules.Centered);
+            sectionNameTextViewLayoutParams.AddRule(LayoutRules.CenterInParent);
             TextView sectionName = new TextView(context)
             {
                 LayoutParameters = sectionNameTextViewLayoutParams,

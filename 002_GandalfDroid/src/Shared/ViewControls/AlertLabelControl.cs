@@ -2,6 +2,7 @@ using Android.Content;
 using Android.Util;
 using Android.Views;
 using Gandalf.Droid.Areas.Connectivity;
+using Gandalf.Droid.Shared.ViewControls.Connectivity;
 using Gandalf.Droid.Extensions;
 using Gandalf.Droid.Shared.ViewControls.Base;
 using Gandalf.ViewModels.Common;

@@ -91,17 +91,17 @@ namespace Gandalf.Droid.Areas.FitPic.CameraView
                 animation.Scale(1.2f, 1f, 300);
         }
 
-        private CaptureState _captureState = CaptureState.Idle;
+        private CaptureState _captureState = CaptureState.Framing;
 
         public CaptureState CaptureState
         {
             get => _captureState;
-            // Any state other than Idle shows the viewfinder as locked. This assumes the
+            // Any state other than Framing shows the viewfinder as locked. This assumes the
             // viewfinder already exists, so the binding must not fire before the controls are
             // created.
             set => this.SetProperty(ref _captureState, value, state =>
             {
-                _viewFinder.SetState(state == CaptureState.Idle
+                _viewFinder.SetState(state == CaptureState.Framing
                     ? ViewFinder.State.Searching
                     : ViewFinder.State.Locked);
             });

@@ -76,11 +76,11 @@ namespace Gandalf.Droid.Areas.FitPic.FaceDetection
 
             var environmentTooDark = false;
 
-            // Light is only checked in Ready or FaceCentered; in every other state the too-dark
+            // Light is only checked in Framing or Framed; in every other state the too-dark
             // flag is cleared.
             if (_viewModel.CaptureState is 
-                CaptureState.Ready or 
-                CaptureState.FaceCentered
+                CaptureState.Framing or 
+                CaptureState.Framed
                 )
             {
                 environmentTooDark = _luminosityAnalyzer.AnalyzeAverageLuma(imageProxy) < LuminosityThreshold;
@@ -110,7 +110,7 @@ namespace Gandalf.Droid.Areas.FitPic.FaceDetection
         /// </summary>
         private void ProceedWithPossibleEarDetection()
         {
-            if (_viewModel.CaptureState == CaptureState.Acquired)
+            if (_viewModel.CaptureState == CaptureState.EarDetection)
             {
                 // The analysed frame stays open until the capture finishes, so no new frame is
                 // analysed in the meantime.
@@ -147,7 +147,7 @@ namespace Gandalf.Droid.Areas.FitPic.FaceDetection
         /// </summary>
         private bool InitializeProcessing(IImageProxy inputImage)
         {
-            if (_viewModel.CaptureState == CaptureState.Timeout)
+            if (_viewModel.CaptureState == CaptureState.EarDetectionFailed)
             {
                 return false;
             }

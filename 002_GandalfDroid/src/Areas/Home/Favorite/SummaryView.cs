@@ -62,7 +62,7 @@ namespace Gandalf.Droid.Areas.Home.Favorite
             _topBorder.SetBackgroundColor(SharedThemeManager.LightTheme.Divider.ToDroidColor(1));
 
             _summaryContainer = FindViewById<LinearLayout>(Resource.Id.favorite_root);
-            _summaryContainer.SetDividerDrawable(new ListDividerDrawable(Context, Context.GetPxValue(18)));
+            _summaryContainer.SetDividerDrawable(new ListDividerDrawable(Context, Context.GetPxValue(18), Context.GetPxValue(18), Context.GetPxValue(18), Context.GetPxValue(18)));
             _summaryContainer.ShowDividers = ShowDividers.Middle;
         
             _basedOnTitle = FindViewById<LabelControl>(Resource.Id.favoriteBasedOnTitle);

@@ -16,6 +16,7 @@ using Gandalf.ViewModels.Common;
 using MvvmCross.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
 using Color = Android.Graphics.Color;
+using static Gandalf.Droid.Extensions.GNLayoutParams;
 
 namespace Gandalf.Droid.Areas.Home.Notification
 {

@@ -5,6 +5,7 @@ using Android.Graphics.Drawables;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
+using Gandalf.Droid.Extensions;
 using Gandalf.Droid.Shared.Controls;
 using Gandalf.Droid.Shared.Graphics;
 using Gandalf.Droid.Shared.ViewControls;

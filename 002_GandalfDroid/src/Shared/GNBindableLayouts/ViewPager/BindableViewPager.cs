@@ -95,16 +95,21 @@ namespace Gandalf.Droid.Shared.GNBindableLayouts.ViewPager
 
         private void OnPageSelected(object sender, PageSelectedEventArgs e)
         {
-            var command = ItemPageSelected;
-            if (command != null && ItemsSource != null && e.Position < ItemsSource.Count())
+            ExecuteCommandOnItem(ItemPageSelected, e.Position);
+            SelectedIndexChanged?.Invoke(this, EventArgs.Empty);
+        }
+
+        /// <summary>Runs the command with the item at that position of ItemsSource, when it can execute.</summary>
+        protected void ExecuteCommandOnItem(ICommand command, int position)
+        {
+            if (command != null && ItemsSource != null && position < ItemsSource.Count())
             {
-                var item = ItemsSource.ElementAt(e.Position);
+                var item = ItemsSource.ElementAt(position);
                 if (command.CanExecute(item))
                 {
                     command.Execute(item);
                 }
             }
-            SelectedIndexChanged?.Invoke(this, EventArgs.Empty);
         }
     }
 }

@@ -97,7 +97,7 @@ namespace Gandalf.Droid.Areas.Personal.RFU.CellViews
 
             using (var drawable = ResourcesCompat.GetDrawable(Resources, iconId, null))
             {
-                drawable.TintDrawable(IconColor.ToDroidColor());
+                TintHelper.TintDrawable(drawable, IconColor.ToDroidColor());
                 _rotateDrawable.Drawable = drawable;
                 _label.SetCompoundDrawablesRelativeWithIntrinsicBounds(null, null, _rotateDrawable, null);
             }

@@ -2,6 +2,7 @@ using Android.Content;
 using Android.Views;
 using Android.Widget;
 using Gandalf.Droid.Areas.Connectivity;
+using Gandalf.Droid.Shared.ViewControls.Connectivity;
 using Gandalf.Droid.Extensions;
 using Gandalf.Droid.Shared.ViewControls;
 using Gandalf.Droid.Shared.ViewControls.Base;
