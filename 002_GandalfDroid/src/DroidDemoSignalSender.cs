@@ -48,7 +48,7 @@ namespace Gandalf.Droid {
                 return;
             }
 
-            if (enumDataChannel == DataChannel.ChatX)
+            if (enumDataChannel == DataChannel.ChatMessage)
             {
                 // The message is Base64 of the signal JSON. Only the chat text reaches the
                 // manager; the sender and timestamp are dropped.
@@ -74,7 +74,7 @@ namespace Gandalf.Droid {
 
             object m = null;
 
-            if (channel == DataChannel.ChatX)
+            if (channel == DataChannel.ChatMessage)
             {
                 // Incoming demo text gets a fixed sender and is re-encoded as Base64 JSON, so
                 // handlers see the same Tag/Data shape as from the live sender.
