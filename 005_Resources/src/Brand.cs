@@ -22,5 +22,9 @@ namespace Resources {
         public static string CardBackgroundImageAlpha => ResourceManager.GetString("CardBackgroundImageAlpha");
         
         public static string programicons => ResourceManager.GetString("programicons");
+        
+        public static string nudgefunctionalinfo => ResourceManager.GetString("nudgefunctionalinfo");
+        
+        public static string nudgemotivationalinfo => ResourceManager.GetString("nudgemotivationalinfo");
     }
 }

@@ -34,6 +34,7 @@ using Gandalf.Helpers;
 using Gandalf.ViewModels.Nudging;
 using Gandalf.Presenters;
 using CyveZo.XPlatform.CloudCommonData;
+using Resources;
 
 namespace Gandalf.Nudging
 {
