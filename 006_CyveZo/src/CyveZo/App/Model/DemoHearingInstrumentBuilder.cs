@@ -27,7 +27,7 @@ namespace CyveZo.App.Model
 				new HearingInstrumentProgram(
 					p.Index,
 					translator?.Translate(p.UnifiedEnvironmentId, p.AccessoryType) ?? p.Name,
-					p.UnifiedEnvironmentId,
+					(uint)p.UnifiedEnvironmentId,
 					p.EnvironmentId,
 					p.Category,
 					p.InputMode,

@@ -18,7 +18,7 @@ namespace CyveZo.App.Model
 		private Volume _lastKnownDeviceVolume;
 		private Volume _lastKnownMicrophoneVolume;
 
-		public HearingInstrumentProgram(ProgramIndex index, string name, int unifiedEnvironmentId, int environmentId, ProgramCategory category,
+		public HearingInstrumentProgram(ProgramIndex index, string name, uint unifiedEnvironmentId, int environmentId, ProgramCategory category,
 			ProgramInputMode inputMode, ProgramAccessoryType accessoryType, bool isAutoProgram, bool tsgEnabled, bool isFitted,
 			IEnumerable<FeatureDescriptor> features)
 		{
@@ -52,7 +52,7 @@ namespace CyveZo.App.Model
 			set => SetProperty(ref _name, value);
 		}
 
-		public int UnifiedEnvironmentId { get; }
+		public uint UnifiedEnvironmentId { get; }
 
 		public int EnvironmentId { get; }
 

@@ -11,7 +11,7 @@ namespace CyveZo.App.Model
 	{
 		ProgramIndex Index { get; }
 		string Name { get; set; }
-		int UnifiedEnvironmentId { get; }
+		uint UnifiedEnvironmentId { get; }
 		int EnvironmentId { get; }
 		ProgramCategory Category { get; }
 		ProgramInputMode InputMode { get; }
