@@ -128,8 +128,8 @@ namespace Gandalf.Home
             }
 
             Tracker.VolumeEvent().VolumeChanged("Right",
-                volumeValueFrom, toValue, (uint)ProgramManager.GetCurrentSelectedProgramIndex().Value,
-                (int)ProgramManager.GetCurrentSelectedEnvironmentID(),
+                volumeValueFrom, toValue, ProgramManager.GetCurrentSelectedEnvironmentID(),
+                (int)ProgramManager.GetCurrentSelectedProgramIndex().Value,
                 ProgramManager.GetCurrentSelectedProgram().DeviceType.ToString(),
                 ProgramManager.IsInFavorite,
                 "SmartPhone");
@@ -236,8 +236,8 @@ namespace Gandalf.Home
                 }
 
                 Tracker.VolumeEvent().VolumeChanged(channel,
-                    volumeValueFrom, toValue, (uint)ProgramManager.GetCurrentSelectedProgramIndex().Value,
-                    (int)ProgramManager.GetCurrentSelectedEnvironmentID(),
+                    volumeValueFrom, toValue, ProgramManager.GetCurrentSelectedEnvironmentID(),
+                    (int)ProgramManager.GetCurrentSelectedProgramIndex().Value,
                     ProgramManager.GetCurrentSelectedProgram().DeviceType.ToString(),
                     ProgramManager.IsInFavorite,
                     "SmartPhone");
@@ -250,8 +250,8 @@ namespace Gandalf.Home
                 SetDeviceVolumeBoth(ConvertFromFloatToVolume(value));
 
                 Tracker.VolumeEvent().VolumeChanged(channel,
-                    volumeValueFrom, toValue, (uint)ProgramManager.GetCurrentSelectedProgramIndex().Value,
-                    (int)ProgramManager.GetCurrentSelectedEnvironmentID(),
+                    volumeValueFrom, toValue, ProgramManager.GetCurrentSelectedEnvironmentID(),
+                    (int)ProgramManager.GetCurrentSelectedProgramIndex().Value,
                     ProgramManager.GetCurrentSelectedProgram().DeviceType.ToString(),
                     ProgramManager.IsInFavorite,
                     "SmartPhone");

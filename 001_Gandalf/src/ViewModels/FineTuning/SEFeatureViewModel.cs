@@ -273,8 +273,8 @@ namespace Gandalf.ViewModels.FineTuning
                     .SoundEnhancerEvent()
                     .NoiseChanged(
                         selectedValue,
-                        (uint)owner.ProgramManager.GetCurrentSelectedProgramIndex(),
                         owner.ProgramManager.GetCurrentSelectedEnvironmentID(),
+                        (uint)owner.ProgramManager.GetCurrentSelectedProgramIndex(),
                         owner.ProgramManager.IsInFavorite,
                         sourceDimension: "SmartPhone");
 
@@ -287,8 +287,8 @@ namespace Gandalf.ViewModels.FineTuning
                     .SoundEnhancerEvent()
                     .SpeechFocusChanged(
                         selectedValue,
-                        (uint)owner.ProgramManager.GetCurrentSelectedProgramIndex(),
                         owner.ProgramManager.GetCurrentSelectedEnvironmentID(),
+                        (uint)owner.ProgramManager.GetCurrentSelectedProgramIndex(),
                         owner.ProgramManager.IsInFavorite,
                         sourceDimension: "SmartPhone");
 
@@ -301,8 +301,8 @@ namespace Gandalf.ViewModels.FineTuning
                     .SoundEnhancerEvent()
                     .WindReductionChanged(
                         selectedValue,
-                        (uint)owner.ProgramManager.GetCurrentSelectedProgramIndex(),
                         owner.ProgramManager.GetCurrentSelectedEnvironmentID(),
+                        (uint)owner.ProgramManager.GetCurrentSelectedProgramIndex(),
                         owner.ProgramManager.IsInFavorite,
                         sourceDimension: "SmartPhone");
 
