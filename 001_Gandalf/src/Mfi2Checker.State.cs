@@ -3,8 +3,12 @@ namespace Gandalf
 	public partial class Mfi2Checker
 	{
 		/// <summary>
-		/// True once an MFi2 negotiated state has been stored, whatever its value.
+		/// Whether a negotiated MFi2 state has been stored yet, so the first check has something
+		/// to compare with.
 		/// </summary>
-		private bool IsMfi2StatePersisted() => _persistenceManager.GetUserSettingAsBoolNullable("mfi2.negotiated").HasValue;
+		private bool IsMfi2StatePersisted()
+		{
+			return _persistenceManager.GetUserSettingAsBoolNullable("mfi2.negotiated").HasValue;
+		}
 	}
 }
