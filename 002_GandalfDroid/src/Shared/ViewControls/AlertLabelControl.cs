@@ -2,8 +2,10 @@ using Android.Content;
 using Android.Util;
 using Android.Views;
 using Gandalf.Droid.Areas.Connectivity;
+using Gandalf.Droid.Shared.ViewControls.Connectivity;
 using Gandalf.Droid.Extensions;
 using Gandalf.Droid.Shared.ViewControls.Base;
+using Gandalf.Droid.Shared.ViewControls.Connectivity;
 using Gandalf.ViewModels.Common;
 using MvvmCross.Binding.BindingContext;
 
