@@ -38,10 +38,10 @@ namespace Gandalf.Droid
             _ = System.Threading.Tasks.Task.Delay(1000).ContinueWith(
                     t =>
                     {   
-                        StreamStatusChanged?.Invoke(this, new SessionStreamStatusEventArgs(true));
+                        StreamStatusChanged?.Invoke(this, new SessionStreamStatusEventArgs(true, null));
                     });
 
-            return System.Threading.Tasks.Task.FromResult(new ConnectionResponse(true));
+            return System.Threading.Tasks.Task.FromResult(new ConnectionResponse(true, SessionConnectionIssue.None));
         }
 
         #endregion

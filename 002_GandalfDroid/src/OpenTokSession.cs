@@ -149,7 +149,7 @@ namespace Gandalf.Droid
         private void OnConnected(object sender, Com.Opentok.Android.Session.ConnectedEventArgs e)
         {
             logger.Debug("OpenTokSession OnConnected");
-            _connectionCompletionSource.TrySetResult(new ConnectionResponse(true, SessionConnectionIssue.undefined));
+            _connectionCompletionSource.TrySetResult(new ConnectionResponse(true, SessionConnectionIssue.None));
         }
 
         private void OnStreamReceived(object sender, Com.Opentok.Android.Session.StreamReceivedEventArgs e)
@@ -175,13 +175,13 @@ namespace Gandalf.Droid
         {
             if (opentokError == Com.Opentok.Android.OpentokError.ErrorCode.AuthorizationFailure)
             {
-                return SessionConnectionIssue.authorizationError;
+                return SessionConnectionIssue.AuthorizationFailure;
             }
             if (opentokError == Com.Opentok.Android.OpentokError.ErrorCode.ConnectionFailed)
             {
-                return SessionConnectionIssue.connectionFailed;
+                return SessionConnectionIssue.NoNetwork;
             }
-            return SessionConnectionIssue.other;
+            return SessionConnectionIssue.NotKnown;
         }
     }
 }

@@ -9,7 +9,7 @@ public static class ContextCompatHelper
     /// <summary>
     /// Resolves a colour resource to a Color through ContextCompat.
     /// </summary>
-    public static Color GetColorObject(Context context, int colorId)
+    public static Color GetColorObject(this Context context, int colorId)
     {
         return new Color(ContextCompat.GetColor(context, colorId));
     }

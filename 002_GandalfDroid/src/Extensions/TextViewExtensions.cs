@@ -11,7 +11,7 @@ public static class TextViewExtensions
     public static void SetTextStyle(this TextView textView, FontStyle fontStyle)
     {
         // Sizes not in dip go through the TextSize property, which Android interprets as sp.
-        if (fontStyle.TextSizeUnit == TextSizeUnit.Dip)
+        if (fontStyle.TextSizeUnit == TextSizeUnit.DeviceIndependentPoints)
         {
             textView.SetTextSize(ComplexUnitType.Dip, fontStyle.Size);
         }
@@ -24,12 +24,12 @@ public static class TextViewExtensions
         textView.Gravity = fontStyle.HorizontalAlignment.ToGravityFlags();
         textView.SetTextColor(fontStyle.TextColor.ToDroidColor());
 
-        if (fontStyle.LineSpaceUnit == LineSpaceUnit.Dip)
+        if (fontStyle.LineSpaceUnit == LineSpaceUnit.Points)
         {
             //Line height(in pixels)
             textView.SetLineSpacing(textView.Context.GetPxValue(fontStyle.LineSpace), 0);
         }
-        else if (fontStyle.LineSpaceUnit == LineSpaceUnit.Multiply)
+        else if (fontStyle.LineSpaceUnit == LineSpaceUnit.Lines)
         {
             textView.SetLineSpacing(0, fontStyle.LineSpace);
         }

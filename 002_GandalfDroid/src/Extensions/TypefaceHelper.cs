@@ -12,7 +12,7 @@ public static class TypefaceHelper
     private const string FontExtension = "otf";
     private const string RegularFontEndName = "-Regular";
 
-    public static Typeface GetTypeface(FontStyle fontstyle)
+    public static Typeface GetTypeface(this FontStyle fontstyle)
     {
         return GetTypefaceFromString(fontstyle.FullName);
     }
@@ -20,7 +20,7 @@ public static class TypefaceHelper
     /// <summary>
     /// Falls back to the default typeface on blank names, Arial names or any load failure.
     /// </summary>
-    public static Typeface GetTypefaceFromString(string fontName)
+    public static Typeface GetTypefaceFromString(this string fontName)
     {
         try
         {

@@ -26,7 +26,7 @@ namespace Android.Content.PM
         public string PackageName { get; set; }
         public string DataDir { get; set; }
         public Android.OS.Bundle MetaData { get; set; } = new Android.OS.Bundle();
-        public int TargetSdkVersion { get; set; } = 35;
+        public Android.OS.BuildVersionCodes TargetSdkVersion { get; set; } = Android.OS.BuildVersionCodes.VanillaIceCream;
         public string Label { get; set; } = Android.Content.Res.ResourceTable.ManifestLabel ?? "";
         public string LoadLabel(PackageManager pm) => Label;
         public Java.Lang.ICharSequence LoadLabelFormatted(PackageManager pm) => new Java.Lang.String(Label);

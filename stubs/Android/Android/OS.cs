@@ -67,6 +67,7 @@ namespace Android.OS
         public static string Product { get; set; } = "sdk_gphone64_x86_64";
         public static string Fingerprint { get; set; } = "generic";
         public static string Hardware { get; set; } = "ranchu";
+        public static string Id { get; set; } = "UE1A.230829.036";
         public static string RadioVersion => "";
 
         public static class VERSION

@@ -162,6 +162,26 @@ namespace Android.Provider
             public static int GetInt(ContentResolver cr, string name) => GetInt(cr, name, 0);
             public static bool PutInt(ContentResolver cr, string name, int value) { lock (values) values[name] = value; return true; }
         }
+
+        /// <summary>The device's secure settings; the Android id is made once per device (the run's data folder) and kept.</summary>
+        public static class Secure
+        {
+            public const string AndroidId = "android_id";
+            public static string GetString(ContentResolver resolver, string name)
+            {
+                var prefs = Android.Content.SharedPreferences.Open("settings_secure");
+                lock (prefs)
+                {
+                    var value = prefs.GetString(name, null);
+                    if (value == null && name == AndroidId)
+                    {
+                        value = Guid.NewGuid().ToString("N").Substring(0, 16);
+                        prefs.Edit().PutString(name, value).Commit();
+                    }
+                    return value;
+                }
+            }
+        }
     }
 }
 

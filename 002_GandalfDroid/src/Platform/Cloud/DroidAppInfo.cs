@@ -35,7 +35,7 @@ public class DroidAppInfo : IAppInfo
     public Version AppVersion { get; private set; }
     public string AppName { get; private set; }
     public DateTime AppManufactureDate => BuildInfo.TimeStampUtc;
-    public AppConfiguration AppConfiguration => AppConfiguration.Release;
+    public AppConfiguration AppConfiguration => AppConfiguration.Production;
     public PlatformType Platform => PlatformType.Droid;
     public Version PlatformVersion { get; private set; }
 

@@ -131,7 +131,7 @@ namespace Gandalf.Droid.Platform.DirectStreaming
         private async Task ComparePairedHisWithBondedHis()
         {
             var hearingAidsBondedCorrectly = false;
-            var bondedDevices = await _context.GetBondedHearingAidsAsync();
+            var bondedDevices = await BLEProfileProxyHelper.GetBondedHearingAidsAsync(_context);
             var bondedHearingAids = bondedDevices?.ToList();
 
             // Null when the bonded list is not available; the stored bonding flag is then left
@@ -269,7 +269,7 @@ namespace Gandalf.Droid.Platform.DirectStreaming
 
         public bool IsMobileDeviceSupportingStreaming()
         {
-            return _context.IsOsSupportedHearingAids();
+            return BLEProfileProxyHelper.IsOsSupportedHearingAids(_context);
         }
         
         public bool IsHearingSystemSupportingStreaming()

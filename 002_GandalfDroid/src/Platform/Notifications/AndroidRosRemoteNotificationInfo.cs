@@ -38,9 +38,9 @@ namespace Gandalf.Droid.Platform.Notifications
                     info.Message = data[MessageDataType];
                 }
 
-                if (data.ContainsKey(messageKeyRsrId))
+                if (data.ContainsKey(RsrIdKey))
                 {
-                    info.RsrId = data[messageKeyRsrId];
+                    info.RsrId = data[RsrIdKey];
                 }
 
                 PopulateInstance(info, typeValue);
@@ -65,7 +65,7 @@ namespace Gandalf.Droid.Platform.Notifications
                 string typeValue = data.GetString(messageKeyType);
 
                 info.Message = data.GetString(MessageDataType);
-                info.RsrId = data.GetString(messageKeyRsrId);
+                info.RsrId = data.GetString(RsrIdKey);
 
                 PopulateInstance(info, typeValue);
             }
@@ -83,32 +83,32 @@ namespace Gandalf.Droid.Platform.Notifications
             {
                 switch (typeValue)
                 {
-                    case RsrRftApsKey:
-                        instance.NotificationType = RosRemoteNotificationType.RSR_RFT;
+                    case RftTypeStringValue:
+                        instance.NotificationType = RosRemoteNotificationType.RFT;
                         break;
-                    case RsrRfuApsKey:
-                        instance.NotificationType = RosRemoteNotificationType.RSR_RFU;
+                    case RfuTypeStringValue:
+                        instance.NotificationType = RosRemoteNotificationType.RFU;
                         break;
-                    case RsrCloseApsKey:
-                        instance.NotificationType = RosRemoteNotificationType.RSR_CLOSE;
+                    case CloseRsrTypeStringValue:
+                        instance.NotificationType = RosRemoteNotificationType.CloseRSR;
                         break;
-                    case RsrRftRatingApsKey:
-                        instance.NotificationType = RosRemoteNotificationType.RSR_RFT_RATING;
+                    case RftRatingTypeStringValue:
+                        instance.NotificationType = RosRemoteNotificationType.RFTRating;
                         break;
-                    case RsrRftRatingReminderApsKey:
-                        instance.NotificationType = RosRemoteNotificationType.RSR_RFT_RATING_REMINDER;
+                    case RftRatingReminderTypeStringValue:
+                        instance.NotificationType = RosRemoteNotificationType.RFTRatingReminder;
                         break;
-                    case RsrRftRatingFinalApsKey:
-                        instance.NotificationType = RosRemoteNotificationType.RSR_RFT_RATING_FINAL;
+                    case RftRatingFinalTypeStringValue:
+                        instance.NotificationType = RosRemoteNotificationType.RFTRatingFinal;
                         break;
                     default:
-                        instance.NotificationType = RosRemoteNotificationType.NOT_SUPPORTED;
+                        instance.NotificationType = RosRemoteNotificationType.NotSupported;
                         break;
                 }
             }
             else
             {
-                instance.NotificationType = RosRemoteNotificationType.NOT_SUPPORTED;
+                instance.NotificationType = RosRemoteNotificationType.NotSupported;
             }
         }
 
@@ -116,7 +116,7 @@ namespace Gandalf.Droid.Platform.Notifications
 
         #region Properties
 
-        public bool IsValid => NotificationType != RosRemoteNotificationType.NOT_SUPPORTED;
+        public bool IsValid => NotificationType != RosRemoteNotificationType.NotSupported;
 
         /// <summary>
         /// Gets the message of Voip notification

@@ -54,7 +54,7 @@ namespace Gandalf.Droid.Platform.Notifications
         {
             intent?.Extras?.Remove(AndroidRosRemoteNotificationInfo.MessageDataType);
             intent?.Extras?.Remove(AndroidRosRemoteNotificationInfo.messageKeyType);
-            intent?.Extras?.Remove(AndroidRosRemoteNotificationInfo.messageKeyRsrId);
+            intent?.Extras?.Remove(AndroidRosRemoteNotificationInfo.RsrIdKey);
         }
 
         #region Static members and private values

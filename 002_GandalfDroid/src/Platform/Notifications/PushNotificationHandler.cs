@@ -227,14 +227,14 @@ namespace Gandalf.Droid.Platform.Notifications
                 .PutExtra(RosRemoteNotificationInfo.messageKeyType, notificationInfo.NotificationType.ToString())
                 .PutExtra("gn-rsr-id", notificationInfo.RsrId);
 
-            // The rate-type notifications open the app with the Rate action and get a Rate button.
+            // The rate-type notifications open the app with the Now action and get a Rate button.
             switch (notificationInfo.NotificationType)
             {
-                case RosRemoteNotificationType.Email:
-                case RosRemoteNotificationType.Repeat:
-                case RosRemoteNotificationType.RepeatLater:
+                case RosRemoteNotificationType.RFTRatingFinal:
+                case RosRemoteNotificationType.RFTRating:
+                case RosRemoteNotificationType.RFTRatingReminder:
                     {
-                        intent.SetAction(RosRemoteActionType.Rate.ToString());
+                        intent.SetAction(RosRemoteActionType.Now.ToString());
 
                         // CancelCurrent invalidates earlier rate intents, so only the newest
                         // notification's extras are delivered.
@@ -244,8 +244,8 @@ namespace Gandalf.Droid.Platform.Notifications
                         builder.AddAction(0, Resources.Strings.FPRNotificationButtonLabelRate, contentIntent);
 
                         // This depends on the enum's declared order. Only types numbered below
-                        // Email get the Later button, so the Email type itself never does.
-                        if (notificationInfo.NotificationType < RosRemoteNotificationType.Email)
+                        // RFTRatingFinal get the Later button, so the final rating itself never does.
+                        if (notificationInfo.NotificationType < RosRemoteNotificationType.RFTRatingFinal)
                         {
                             var laterReceiverIntent = new Intent(Application.Context, typeof(NotificationRateLaterReceiver));
                             // A broadcast with OneShot means the Later button can fire only once.

@@ -11,6 +11,7 @@ using MvvmCross.Platforms.Android;
 using CyveZo.App.Persistence;
 using CyveZo.App.Tracking.Extensions;
 using static Android.App.Notification;
+using Action = Android.App.Notification.Action;
 
 using Application = Android.App.Application;
 

@@ -2,6 +2,7 @@ using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
 using Android.Net;
+using Uri = Android.Net.Uri;
 using Android.Provider;
 using Gandalf.Managers.OpenUrlManager;
 

@@ -30,9 +30,9 @@ namespace Gandalf.Droid.Platform.Vibration
                 // Android 10 and above use predefined system haptics instead of a timed one-shot.
                 var effectId = style switch
                     {
-                        VibrationStyle.Soft => VibrationEffect.EffectTick,
+                        VibrationStyle.Light => VibrationEffect.EffectTick,
                         VibrationStyle.Error => VibrationEffect.EffectDoubleClick,
-                        VibrationStyle.Hard => VibrationEffect.EffectHeavyClick,
+                        VibrationStyle.Heavy => VibrationEffect.EffectHeavyClick,
                         _ => VibrationEffect.EffectClick
                 };
                 PerformVibration(VibrationEffect.CreatePredefined(effectId));
@@ -49,8 +49,8 @@ namespace Gandalf.Droid.Platform.Vibration
 
                 var effectAmplitude = style switch
                     {
-                        VibrationStyle.Soft => 1,
-                        VibrationStyle.Hard => 255,
+                        VibrationStyle.Light => 1,
+                        VibrationStyle.Heavy => 255,
                         _ => -1
                     };
                 Vibrate(TimeSpan.FromMilliseconds(150), effectAmplitude);

@@ -46,7 +46,7 @@ namespace Gandalf.Droid.Shared.Base
 			// Reads ViewModel.Title.Text before the null checks below, so a null Title throws
 			// here.
 			HeaderViewModel headerViewModel =
-				HeaderViewModelFactory.CreateHeader(ViewModel.Title.Text, ColorStyles.Standard);
+				HeaderViewModelFactory.CreateHeader(ViewModel.Title.Text, ColorStyles.Light);
 
             // Priority order: wizard status, then header, then a plain title. The first two keep
             // their own model but take the title and colours from the factory header.

@@ -7,7 +7,7 @@ namespace Gandalf.Droid.Shared.Factories
         /// <summary>
         /// Fill style with anti-aliasing; the border height is stored as the stroke width.
         /// </summary>
-        public static void SetupBorderPaint(Paint borderPaint, int borderHeight)
+        public static void SetupBorderPaint(this Paint borderPaint, int borderHeight)
         {
             borderPaint.SetStyle(Paint.Style.Fill);
             borderPaint.StrokeWidth = borderHeight;

@@ -123,7 +123,7 @@ class CircularImageView : RelativeLayout
             LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent)
         };
 
-        var drawable = AndroidDrawables.Circle(fillColor: (int)Color.Transparent, 
+        var drawable = AndroidDrawables.Circle(backgroundColor: (int)Color.Transparent, 
             strokeWidth: _circleStrokeWidth, strokeColor: (int)_circleStrokeColor);
         circleView.SetImageDrawable(drawable);
 
@@ -165,12 +165,12 @@ class CircularImageView : RelativeLayout
         var animation = this.Animate();
         animation.Scale(1.2f, duration: 300, 
             interpolator: new AccelerateInterpolator(),
-            completedAction: () =>
+            endAction: () =>
             {
                 animation.Scale(1f,
                     duration: 500,
                     interpolator: new BounceInterpolator(),
-                    completedAction: null);
+                    endAction: null);
             });
     }
 

@@ -133,7 +133,7 @@ namespace MvvmCross.Platforms.Android.Binding.Views
     /// position a view inflated from ItemTemplateId and bound to the item (a view handed back for
     /// reuse is rebound).
     /// </summary>
-    public class MvxAdapter : BaseAdapter, IMvxAdapter, ISpinnerAdapter
+    public class MvxAdapter : BaseAdapter, IMvxAdapterWithChangedEvent, ISpinnerAdapter
     {
         private IEnumerable _itemsSource;
         private IDisposable _subscription;
@@ -176,12 +176,19 @@ namespace MvvmCross.Platforms.Android.Binding.Views
             _itemsSource = value;
             if (_itemsSource is INotifyCollectionChanged observable)
                 _subscription = observable.WeakSubscribe(OnItemsSourceCollectionChanged);
-            NotifyDataSetChanged();
+            NotifyDataSetChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }
 
         protected virtual void OnItemsSourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) => NotifyDataSetChanged(e);
 
-        public virtual void NotifyDataSetChanged(NotifyCollectionChangedEventArgs e) => base.NotifyDataSetChanged();
+        /// <summary>Raised after each change of the items has been announced to the adapter's views.</summary>
+        public event EventHandler<NotifyCollectionChangedEventArgs> DataSetChanged;
+
+        public virtual void NotifyDataSetChanged(NotifyCollectionChangedEventArgs e)
+        {
+            base.NotifyDataSetChanged();
+            DataSetChanged?.Invoke(this, e);
+        }
 
         public override int Count => _itemsSource.Count();
 

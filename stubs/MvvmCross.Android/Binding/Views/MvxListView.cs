@@ -165,13 +165,6 @@ namespace MvvmCross.Platforms.Android.Binding.Views
         {
         }
 
-        public event EventHandler<NotifyCollectionChangedEventArgs> DataSetChanged;
-
-        public override void NotifyDataSetChanged(NotifyCollectionChangedEventArgs e)
-        {
-            base.NotifyDataSetChanged(e);
-            DataSetChanged?.Invoke(this, e);
-        }
     }
 
     /// <summary>
