@@ -36,7 +36,7 @@ namespace Gandalf.Droid.Platform.Notifications
 
                 if (!remoteNotificationResult.IsValid) { return false; }
 
-                RosNotificationHelper.HandleNotification(this, remoteNotificationResult, intent.Action, isNativeNotification: true);
+                RosNotificationHelper.HandleNotification(this, remoteNotificationResult, intent.Action, enable: true);
 
                 // Extras are removed after handling so the same intent is not processed twice.
                 TryClearIntentExtras(intent);
