@@ -167,6 +167,10 @@ namespace Gandalf.ViewModels.Extensions { }
 namespace Gandalf.ViewModels.Modal.FeatureTooltip { }
 namespace Gandalf.ViewModels.Reporting { }
 namespace Gandalf.ViewModels.Themes { }
+namespace Gandalf.Platform.Extensions { }
+namespace Gandalf.Platform.Notifications { }
+namespace Gandalf.Shared.Cloud { }
+namespace Gandalf.Shared.Diagnostics { }
 // Targets of using aliases that nothing in the files reads.
 namespace Gandalf.Extensions.TypeConverter { }
 namespace Gandalf.Managers.SettingsProvider.ISettingsProvider { }

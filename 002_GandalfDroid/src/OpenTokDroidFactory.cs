@@ -1,4 +1,4 @@
-using Gandalf.Android;
+using Gandalf;
 using Gandalf.OpenTok.SignalProtocol;
 
 namespace Gandalf.Droid

@@ -35,6 +35,13 @@ namespace Android.Bluetooth
         public const string ExtraPreviousState = "android.bluetooth.profile.extra.PREVIOUS_STATE";
     }
 
+    /// <summary>The headset profile's broadcasts.</summary>
+    public static class BluetoothHeadset
+    {
+        public const string ActionConnectionStateChanged = "android.bluetooth.headset.profile.action.CONNECTION_STATE_CHANGED";
+        public const string ActionAudioStateChanged = "android.bluetooth.headset.profile.action.AUDIO_STATE_CHANGED";
+    }
+
     public interface IBluetoothProfileServiceListener : IJavaObject
     {
         void OnServiceConnected(ProfileType profile, IBluetoothProfile proxy);

@@ -7,6 +7,9 @@ using Android.Runtime;
 
 namespace Android.Telecom
 {
+    [Flags]
+    public enum VideoProfileState { AudioOnly = 0, TxEnabled = 1, RxEnabled = 2, Bidirectional = 3, Paused = 4 }
+
     public enum Presentation { Allowed = 1, Restricted = 2, Unknown = 3, Payphone = 4 }
     [Flags]
     public enum ConnectionProperties { None = 0, SelfManaged = 128 }

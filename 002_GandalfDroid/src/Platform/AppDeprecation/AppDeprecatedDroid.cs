@@ -72,14 +72,14 @@ public class AppDeprecatedDroid : Gandalf.AppDeprecation.AppDeprecated, IAppDepr
         var notificationBody = GetDeprecationModel().NotificationContent;
 
         localNotification.SendLocalNotification(
-            localNotificationTitle: string.Empty,
-            localNotificationSubtitle: string.Empty,
-            notificationBody: notificationBody,
-            identifier: LocalNotificationIdentifier.DeprecatedNotification,
-            isUserNotification: true,
-            intentData: notificationIntentData,
-            systemNotificationTimeoutInSeconds: null,
-                targetClass: typeof(SplashScreenActivity));
+            title: string.Empty,
+            subtitle: string.Empty,
+            body: notificationBody,
+            identifier: LocalNotificationIdentifier.AppDeprecated,
+            playSound: true,
+            extras: notificationIntentData,
+            delay: null,
+                androidActivityType: typeof(SplashScreenActivity));
     }
 
     public bool HasPendingNotifications(bool clearPendingNotifications)

@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Android.App;
 using Android.Media;
 using Android.Content;
+using Android.Content.Res;
 using Gandalf.Classes;
 
 namespace Gandalf.Droid.Platform.AudioPlayer

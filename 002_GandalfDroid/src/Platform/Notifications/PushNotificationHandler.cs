@@ -667,7 +667,7 @@ namespace Gandalf.Droid.Platform.Notifications
 
             var intentExtras = new Dictionary<string, string>() { { MissedCallNotificationIntentExtra, MissedCallNotificationIntentExtra } };
 
-            localNotification.SendLocalNotification(title.Text, default, text.Text, LocalNotificationIdentifier.LiveAssistance, true, intentExtras);
+            localNotification.SendLocalNotification(title.Text, default, text.Text, LocalNotificationIdentifier.LiveAssistanceMissedCall, true, intentExtras);
         }
 
         private const string MissedCallNotificationIntentExtra = nameof(MissedCallNotificationIntentExtra);

@@ -28,7 +28,7 @@ using Gandalf.Managers.VoipManager;
 
 using Gandalf.ViewModels.EmailSkypeAssistance;
 
-using Gandalf.Resources;
+using Resources;
 using Gandalf.ViewModels.OpenTok;
 
 using Gandalf.Extensions;

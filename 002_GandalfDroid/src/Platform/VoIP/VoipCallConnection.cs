@@ -8,7 +8,7 @@ using MvvmCross.Plugin.Messenger;
 using Gandalf.Classes;
 using Gandalf.Classes.Messaging;
 using CyveZo.App.Model;
-using Gandalf.Resources;
+using Resources;
 using Gandalf.Managers.VoipManager;
 using H.Mobile;
 using Gandalf.Droid.Platform.Notifications;

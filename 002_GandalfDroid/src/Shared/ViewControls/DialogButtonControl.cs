@@ -9,7 +9,7 @@ using Gandalf.Cross.ViewModels;
 using Gandalf.DataLayer.Services.Interfaces;
 using Gandalf.Droid.Extensions;
 using Gandalf.Droid.Shared.ViewControls.Base;
-using Gandalf.Resources;
+using Resources;
 using Gandalf.Droid.Shared.Graphics.Drawables;
 using MvvmCross.Base;
 using MvvmCross.Binding.BindingContext;
