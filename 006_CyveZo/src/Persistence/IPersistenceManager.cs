@@ -46,5 +46,11 @@ namespace Persistence
         /// The firmware update package description placed for testing, or null when there is none.
         /// </summary>
         string GetTestFirmwareUpdateData();
+
+        /// <summary>
+        /// Places a firmware package description for testing under its key ("update_firmware",
+        /// "restore_firmware"); the "update_firmware" one is what GetTestFirmwareUpdateData returns.
+        /// </summary>
+        void SetTestFirmwareData(string key, string data);
     }
 }

@@ -17,7 +17,7 @@ namespace Persistence
     {
         public const string SettingsFileName = "usersettings.json";
         public const string PlainPreferencesFileName = "preferences.json";
-        public const string TestFirmwareUpdateDataFileName = "testfirmwareupdate.json";
+        public const string TestFirmwareUpdateKey = "update_firmware";
 
         private readonly object _sync = new object();
         private readonly string _folder;
@@ -161,9 +161,16 @@ namespace Persistence
 
         public string GetTestFirmwareUpdateData()
         {
-            var path = Path.Combine(_folder, TestFirmwareUpdateDataFileName);
+            var path = TestFirmwareDataPath(TestFirmwareUpdateKey);
             return File.Exists(path) ? File.ReadAllText(path) : null;
         }
+
+        public void SetTestFirmwareData(string key, string data)
+        {
+            File.WriteAllText(TestFirmwareDataPath(key), data);
+        }
+
+        private string TestFirmwareDataPath(string key) => Path.Combine(_folder, $"test_{key}.json");
 
         private object GetValue(string key)
         {

@@ -432,7 +432,7 @@ namespace Gandalf.Droid.Areas.Connectivity
             if (!BluetoothAdapter.DefaultAdapter.IsEnabled)
             {
                 Intent enableBtIntent = new Intent(BluetoothAdapter.ActionRequestEnable);
-                Platform.CurrentActivity.StartActivityForResult(enableBtIntent, REQUEST_ENABLE_BT);
+                Microsoft.Maui.ApplicationModel.Platform.CurrentActivity.StartActivityForResult(enableBtIntent, REQUEST_ENABLE_BT);
             }
             // The adapter state is read again after the request is started, so the "waiting for
             // connection" snackbar appears only if Bluetooth is already reported as enabled at

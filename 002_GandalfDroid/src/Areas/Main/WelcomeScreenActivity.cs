@@ -79,7 +79,7 @@ namespace Gandalf.Droid.Areas.Main
         {
             HandleButtonClick();
             SetDemoMode(true);
-            StartupManager.Rules.MainScreenRule.ShowMainScreen = true;
+            Gandalf.Managers.StartupManager.Rules.MainScreenRule.ShowMainScreen = true;
             Mvx.IoCProvider.GetSingleton<IEntryFlowManager>().ExitEntryFlow();
             Mvx.IoCProvider.GetSingleton<IStartupManager>().Start().FireAndForgetSafeAsync();
         }

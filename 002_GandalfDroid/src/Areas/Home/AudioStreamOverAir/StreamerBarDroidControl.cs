@@ -225,11 +225,11 @@ namespace Gandalf.Droid.Areas.Home.AudioStreamOverAir
             set.Bind(_loadingIndicator).To(vm => vm.ActivityIndicator);
             // Invisible, not Gone, keeps the view's size, so the constrained layout does not
             // shift.
-            set.BindToMethod(x => x.IsPlaying, isPlaying => _animatingBars.Visibility = isPlaying ? ViewStates.Visible : ViewStates.Invisible);
-            set.BindToMethod(x => x.IsPlayButtonVisible, isPlayVisible => _rightIcon.Visibility = isPlayVisible ? ViewStates.Visible : ViewStates.Invisible);
+            set.BindToMethod(x => x.IsPlaying, (bool isPlaying) => _animatingBars.Visibility = isPlaying ? ViewStates.Visible : ViewStates.Invisible);
+            set.BindToMethod(x => x.IsPlayButtonVisible, (bool isPlayVisible) => _rightIcon.Visibility = isPlayVisible ? ViewStates.Visible : ViewStates.Invisible);
             // Show and Hide are posted to the indicator's message queue, so they run later on the
             // UI thread and not inside the binding callback.
-            set.BindToMethod(x => x.IsLoading, isLoading => _loadingIndicator.Post(() => { if (isLoading) _loadingIndicator.Show(); else _loadingIndicator.Hide(); }));
+            set.BindToMethod(x => x.IsLoading, (bool isLoading) => _loadingIndicator.Post(() => { if (isLoading) _loadingIndicator.Show(); else _loadingIndicator.Hide(); }));
         }
 
         public new static StreamerPlayBarDroidControl CreateDefault(Context context) =>

@@ -13,6 +13,7 @@ using Gandalf.Home.TopCarousel;
 using Gandalf.ViewModels.Common;
 using MvvmCross.Binding.Attributes;
 using MvvmCross.Binding.BindingContext;
+using MvvmCross.Binding.Extensions;
 using MvvmCross.Commands;
 using MvvmCross.DroidX.RecyclerView;
 using MvvmCross.Platforms.Android.Binding.BindingContext;

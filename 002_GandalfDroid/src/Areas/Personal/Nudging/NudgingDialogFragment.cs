@@ -280,7 +280,7 @@ namespace Gandalf.Droid.Areas.Personal.Nudging
                 int i = 0;
                 foreach (var r in nudgeRectangles)
                 {
-                    holes[i++] = new RectF(r.NudgeWindowX, r.NudgeWindowY, r.NudgeWindowX + r.NudgeWindowWidth, r.NudgeWindowY + r.NudgeWindowHeight);
+                    holes[i++] = new RectF((float)r.NudgeWindowX, (float)r.NudgeWindowY, (float)(r.NudgeWindowX + r.NudgeWindowWidth), (float)(r.NudgeWindowY + r.NudgeWindowHeight));
                 }
             }
         }

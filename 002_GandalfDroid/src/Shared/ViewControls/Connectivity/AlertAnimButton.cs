@@ -36,9 +36,18 @@ namespace Gandalf.Droid.Shared.ViewControls.Connectivity
             });
         }
 
+        private bool _stopable = true;
+
+        /// <summary>Whether the pulse stops when the button leaves the window; a non-stopable alert keeps pulsing.</summary>
+        public void Stopable(bool stopable)
+        {
+            _stopable = stopable;
+        }
+
         protected override void OnDetachedFromWindow()
         {
-            ClearAnimation();
+            if (_stopable)
+                ClearAnimation();
             base.OnDetachedFromWindow();
         }
     }

@@ -21,10 +21,10 @@ namespace Gandalf.Droid.Areas.Personal.RFT.CellViews
 			int paddingSide = Resources.GetDimensionPixelSize(Resource.Dimension.gn_styleguide_spacingx3);
 			int paddingVertical = Context.GetPxValue(14);
 
-			BluetoothCheck = new IndicatorLabelControl(Context);
+			BluetoothCheck = new IndicatorLabelControl(Context, null);
 
-			HiBatteryCheck = new IndicatorLabelControl(Context);
-			MobileBatteryCheck = new IndicatorLabelControl(Context);
+			HiBatteryCheck = new IndicatorLabelControl(Context, null);
+			MobileBatteryCheck = new IndicatorLabelControl(Context, null);
 			// Title is added before the three indicators, so the child order is title first, then
 			// the checks in their listed order.
 			Title = this.InitAndAdd<LabelControl>(ViewGroup.LayoutParams.MatchParent);

@@ -10,6 +10,7 @@ using Gandalf.Droid.Extensions;
 using Gandalf.Droid.Shared.ViewControls;
 using Gandalf.Droid.Shared.ViewControls.Base;
 using Gandalf.ViewModels.Common.Pages;
+using ConnectionProgressViewModel = Gandalf.ViewModels.Common.Pages.ConnectionProgressViewModel;
 using MvvmCross;
 using MvvmCross.Binding.BindingContext;
 using System;
