@@ -398,5 +398,17 @@ namespace Resources {
                 return ResourceManager.GetString("WhatsNewLearnMoreButtonLabel", resourceCulture);
             }
         }
+        
+        public static string DialogGenericError {
+            get {
+                return ResourceManager.GetString("DialogGenericError", resourceCulture);
+            }
+        }
+        
+        public static string HearingInstrumentNotSupported {
+            get {
+                return ResourceManager.GetString("HearingInstrumentNotSupported", resourceCulture);
+            }
+        }
     }
 }

@@ -12,5 +12,11 @@ namespace Gandalf.Brands
         public bool FitPicEnabled { get; set; }
         public bool IsAppDeprecated { get; set; }
         public string OptionalAppIsDeprecatedSpecializationName { get; set; }
+        public bool Draneria { get; set; }
+
+        /// <summary>
+        /// The loaded brand configuration is the Draneria brand; false before it is loaded.
+        /// </summary>
+        public static bool IsDraneria => CommonCheckerJSON.CommonBrandData?.Draneria ?? false;
     }
 }

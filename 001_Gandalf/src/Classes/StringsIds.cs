@@ -69,6 +69,9 @@ namespace Gandalf.Classes
             }
         }
 
+        public static StringsIds DialogGenericError => new StringsIds(nameof(DialogGenericError));
+        public static StringsIds HearingInstrumentNotSupported => new StringsIds(nameof(HearingInstrumentNotSupported));
+
         public string UITestID { get; }
         public string Text { get; }
         public int Length => Text?.Length ?? 0;

@@ -68,6 +68,25 @@ namespace Gandalf.EntryFlow
 
         private bool HasPairedInstruments => _hearingModel.LiveHearingSystem.Configuration != HearingSystemConfiguration.Undefined;
 
+        public bool PreventUpwardNavigation { get; set; }
+
+        /// <summary>
+        /// The welcome module is passed once the user has started the entry flow from the welcome
+        /// screen (or completed it); the pairing module once instruments are paired.
+        /// </summary>
+        public bool HasPassedModulePointer(Type module)
+        {
+            switch (module?.Name)
+            {
+                case "PairingFlowManager":
+                    return HasPairedInstruments;
+                case nameof(Gandalf.ViewModels.Welcome.CyvezoWelcomeViewModel):
+                    return IsInEntryFlow || IsEntryFlowCompleted;
+                default:
+                    return false;
+            }
+        }
+
         public void EnterEntryFlow()
         {
             // Re-entering while already inside raises only DidRestartEntryFlow and keeps the

@@ -19,6 +19,16 @@ public interface IEntryFlowManager
 
     bool IsEntryFlowCompleted { get; set; }
 
+    /// <summary>
+    /// True once the entry flow has passed the module (a flow manager type) that the pointer names.
+    /// </summary>
+    bool HasPassedModulePointer(Type module);
+
+    /// <summary>
+    /// Set while an entry flow step must not be left upwards.
+    /// </summary>
+    bool PreventUpwardNavigation { get; set; }
+
     void EnterEntryFlow();
 
     void ExitEntryFlow();

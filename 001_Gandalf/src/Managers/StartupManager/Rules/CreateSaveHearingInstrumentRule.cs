@@ -11,6 +11,10 @@ using Gandalf.ViewModels;
 using Gandalf.ViewModels.BleDevice;
 using MvvmCross.Navigation;
 using CyveZo.App.Model;
+using Gandalf.Brands;
+using Gandalf.Classes;
+using IBleManager = CyveZo.App.BLE.IBLEManager;
+using LocalizedStrings = Gandalf.Classes.StringsIds;
 
 namespace Gandalf.Managers.StartupManager.Rules
 {
@@ -60,7 +64,7 @@ namespace Gandalf.Managers.StartupManager.Rules
 			//Show after pairing, but below 'WelcomeFlow'
 			bool pairingAndWelcomeFlowPassed =
 				_entryFlowManager.HasPassedModulePointer(typeof(PairingFlow.PairingFlowManager)) &&
-				_entryFlowManager.HasPassedModulePointer(typeof(WelcomeFlow.WelcomeFlowManager));
+				_entryFlowManager.HasPassedModulePointer(typeof(ViewModels.Welcome.CyvezoWelcomeViewModel));
 
 			return Task.FromResult(
 				hearingInstrumentProfileIsNull &&
