@@ -12,7 +12,6 @@ using Gandalf.ViewModels.BleDevice;
 using MvvmCross.Navigation;
 using CyveZo.App.Model;
 using Gandalf.Brands;
-using Gandalf.Classes;
 using IBleManager = CyveZo.App.BLE.IBLEManager;
 using LocalizedStrings = Gandalf.Classes.StringsIds;
 
