@@ -78,7 +78,7 @@ namespace Gandalf.EntryFlow
         {
             switch (module?.Name)
             {
-                case "PairingFlowManager":
+                case nameof(Gandalf.PairingFlow.PairingFlowManager):
                     return HasPairedInstruments;
                 case nameof(Gandalf.ViewModels.Welcome.CyvezoWelcomeViewModel):
                     return IsInEntryFlow || IsEntryFlowCompleted;
