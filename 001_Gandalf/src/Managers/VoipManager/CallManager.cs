@@ -60,7 +60,8 @@ namespace Gandalf.Managers.VoipManager
     public enum VoipAudioRoute
     {
         Speaker,
-        HI
+        HI,
+        Earpiece = HI
     }
 
     /// <summary>

@@ -144,7 +144,7 @@ namespace Gandalf.Droid.Areas.Home
 
         private int GetHomeLayoutBottomMargin(bool compact = false)
         {
-            var occupiedSpace = ViewModel.AudioStreams.GetOccupiedSpace();
+            var occupiedSpace = (float)ViewModel.AudioStreams.GetOccupiedSpace();
             // Compact mode reserves only half the stream space, for example 80 dp becomes 40 dp.
             occupiedSpace *= compact ? 0.5f : 1.0f;
 

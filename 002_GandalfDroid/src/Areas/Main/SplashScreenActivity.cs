@@ -102,7 +102,7 @@ namespace Gandalf.Droid.Areas.Main
 
         protected override Task RunAppStartAsync(Bundle bundle)
         {
-            if (!StartupManager.Rules.MainScreenRule.DidShowMainScreen)
+            if (!Gandalf.Managers.StartupManager.Rules.MainScreenRule.DidShowMainScreen)
             {
                 lock (_splashControl)
                 {
@@ -128,10 +128,10 @@ namespace Gandalf.Droid.Areas.Main
         { 
             base.OnResume();
 
-            if (StartupManager.Rules.MainScreenRule.DidShowMainScreen)
+            if (Gandalf.Managers.StartupManager.Rules.MainScreenRule.DidShowMainScreen)
             {
                 Mvx.IoCProvider.GetSingleton<IStartupManager>().Stop();
-                StartupManager.Rules.MainScreenRule.ShowMainScreen = true;
+                Gandalf.Managers.StartupManager.Rules.MainScreenRule.ShowMainScreen = true;
             }
         }
 

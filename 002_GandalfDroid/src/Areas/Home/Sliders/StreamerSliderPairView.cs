@@ -28,7 +28,6 @@ using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.Versioning;
 using System.Windows.Input;
-using static Gandalf.Classes.AppDefinitions;
 
 namespace Gandalf.Droid.Areas.Home.Sliders
 {

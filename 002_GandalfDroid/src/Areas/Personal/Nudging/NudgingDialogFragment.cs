@@ -11,6 +11,7 @@ using Gandalf.Droid.Shared.GNBindableLayouts;
 using Gandalf.Droid.Shared.ViewControls;
 using Gandalf.Nudging;
 using Gandalf.ViewModels.Nudging;
+using MvvmCross.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Views.Fragments;
 using System;

@@ -8,6 +8,7 @@ using AndroidX.CardView.Widget;
 using Gandalf.Droid.Shared.GNBindableLayouts;
 using Gandalf.Droid.Shared.ViewControls;
 using Gandalf.ViewModels.Nudging;
+using MvvmCross.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Views.Fragments;
 using System;

@@ -91,6 +91,8 @@ namespace Gandalf.Droid.Shared.ViewControls.Base
         /// MvvmCross resets this property to null after binding, so the control does not hold the
         /// view model past its binding.
         /// </summary>
+        protected TViewModel ViewModel => (TViewModel)DataContext;
+
         [MvxSetToNullAfterBinding]
         public virtual object DataContext
         {
