@@ -67,7 +67,7 @@ namespace Gandalf.Droid
     /// presenters, configures Serilog logging, and registers crash reporting and tracking in the
     /// IoC container.
     /// </summary>
-    public class Setup : MvxAndroidSetup
+    public partial class Setup : MvxAndroidSetup
     {
         protected override IMvxApplication CreateApp(IMvxIoCProvider iocProvider)
         {
@@ -77,6 +77,7 @@ namespace Gandalf.Droid
             CyveZo.App.Common.Singleton.Set<IAppStateManager>(new AppStateManagerFactory());
             iocProvider.LazyConstructAndRegisterSingleton<IDeviceLocaleManager, CyveZo.App.Model.Droid.Managers.DeviceLocaleManager.DeviceLocaleManager>();
             iocProvider.LazyConstructAndRegisterSingleton<CyveZo.App.Model.PairingProvider.IPairingProvider, DroidPairingProvider>();
+            RegisterPlatformServices(iocProvider);
 
             // The flag telling the app whether it runs on a real device comes from
             // H.Mobile.Platform, and the app is always told it runs on Android.
