@@ -8,22 +8,43 @@ using Xunit;
 
 namespace Gandalf.Tests
 {
+    /// <summary>
+    /// Starts the app once for the tests of its collection, as Android launches it: the application
+    /// class, its OnCreate, the launcher activity; then pumps the main loop until the first screen shows.
+    /// </summary>
+    public sealed class RunningApp
+    {
+        public RunningApp()
+        {
+            Android.Content.Context.DataDirectory = Directory.CreateTempSubdirectory().FullName;
+            Application.Start(typeof(Gandalf.Droid.GandalfApplication));
+            ActivityThread.StartLauncherActivity(typeof(Gandalf.Droid.GandalfApplication).Assembly);
+            PumpUntil(() => ActivityThread.Activities.LastOrDefault() is Gandalf.Droid.Areas.Main.WelcomeScreenActivity);
+        }
+
+        /// <summary>Runs the main loop until the condition holds or 30 seconds pass.</summary>
+        public static bool PumpUntil(Func<bool> condition)
+        {
+            var deadline = DateTime.UtcNow.AddSeconds(30);
+            while (!condition() && DateTime.UtcNow < deadline)
+            {
+                Looper.PumpMainLoop(TimeSpan.FromMilliseconds(100));
+            }
+            return condition();
+        }
+    }
+
+    [CollectionDefinition(nameof(RunningApp))]
+    public class RunningAppCollection : ICollectionFixture<RunningApp>
+    {
+    }
+
+    [Collection(nameof(RunningApp))]
     public class StartTests
     {
         [Fact]
         public void AFreshStartShowsTheEntryFlowsWelcomeScreen()
         {
-            // As Android launches the app: the application class, its OnCreate, the launcher activity.
-            Android.Content.Context.DataDirectory = Directory.CreateTempSubdirectory().FullName;
-            Application.Start(typeof(Gandalf.Droid.GandalfApplication));
-            ActivityThread.StartLauncherActivity(typeof(Gandalf.Droid.GandalfApplication).Assembly);
-
-            var deadline = DateTime.UtcNow.AddSeconds(30);
-            while (DateTime.UtcNow < deadline && !(ActivityThread.Activities.LastOrDefault() is Gandalf.Droid.Areas.Main.WelcomeScreenActivity))
-            {
-                Looper.PumpMainLoop(TimeSpan.FromMilliseconds(100));
-            }
-
             var welcome = Assert.IsType<Gandalf.Droid.Areas.Main.WelcomeScreenActivity>(ActivityThread.Activities.Last());
             Assert.IsType<Gandalf.ViewModels.Welcome.CyvezoWelcomeViewModel>(((IMvxView)welcome).ViewModel);
         }
