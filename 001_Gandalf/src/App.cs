@@ -153,6 +153,8 @@ namespace Gandalf
 
 			Mvx.IoCProvider.LazyConstructAndRegisterSingleton(() => Mvx.IoCProvider.IoCConstruct<FavoriteManager>());
 			Mvx.IoCProvider.LazyConstructAndRegisterSingleton(() => Mvx.IoCProvider.IoCConstruct<ADLManager>());
+			Mvx.IoCProvider.LazyConstructAndRegisterSingleton(() => new Gandalf.ViewModels.Common.HomeNotificationData());
+			Mvx.IoCProvider.LazyConstructAndRegisterSingleton(() => Mvx.IoCProvider.IoCConstruct<Mfi2Checker>());
 
 			// The interface registrations resolve the concrete singletons registered above, so
 			// IProgramManager and ProgramManager share one instance. These lines must stay after

@@ -51,15 +51,19 @@ namespace Gandalf.Droid
             iocProvider.LazyConstructAndRegisterSingleton<IDeviceInfoManager, DroidDeviceInfoManager>();
             iocProvider.LazyConstructAndRegisterSingleton<IDirectStreamingManager, DroidDirectStreamingManager>();
             iocProvider.LazyConstructAndRegisterSingleton<IEarDetection, DroidEarDetection>();
+            iocProvider.LazyConstructAndRegisterSingleton<FenreVioPicManager, Areas.FitPic.DroidFitPicManager>();
             iocProvider.LazyConstructAndRegisterSingleton<IFenlarioEnhanceSelectAppLauncher, FenlarioEnhanceSelectAppLauncher>();
             iocProvider.LazyConstructAndRegisterSingleton<IFullScreenIntentPermission, DroidFullScreenIntentPermission>();
             iocProvider.LazyConstructAndRegisterSingleton<IHomeViewModelProvider, PlatfromHomeViewModelProvider>();
             iocProvider.LazyConstructAndRegisterSingleton<ILocalNotification, DroidLocalNotification>();
+            iocProvider.LazyConstructAndRegisterSingleton<Gandalf.Managers.LoggingManager.ILoggingManager, Gandalf.Droid.Platform.Logging.LoggingManager>();
             iocProvider.LazyConstructAndRegisterSingleton<INotificationCreationManager, DroidNotificationCreationManager>();
             iocProvider.LazyConstructAndRegisterSingleton<INotificationPermissionManager, DroidNotificationPermissionManager>();
             iocProvider.LazyConstructAndRegisterSingleton<IOpenUrlService, DroidOpenUrlService>();
             iocProvider.LazyConstructAndRegisterSingleton<IPairingFlowAppLauncher, DroidPairingFlowAppLauncher>();
             iocProvider.LazyConstructAndRegisterSingleton<IPermissionManager, DroidPermissionManager>();
+            iocProvider.LazyConstructAndRegisterSingleton<IPushNotificationReceiver, PushNotificationReceiver>();
+            iocProvider.LazyConstructAndRegisterSingleton<IPushNotificationHandler, PushNotificationHandler>();
             iocProvider.LazyConstructAndRegisterSingleton<IPhoneCallPermissionsSdk30AndBelow, PhoneCallPermissionsSdk30AndBelow>();
             iocProvider.LazyConstructAndRegisterSingleton<IPhoneCallPermissionsSdk31AndAbove, PhoneCallPermissionsSdk31AndAbove>();
             iocProvider.LazyConstructAndRegisterSingleton<IRosNotificationChecker, DroidRosNotificationChecker>();
@@ -71,6 +75,7 @@ namespace Gandalf.Droid
             iocProvider.LazyConstructAndRegisterSingleton<IVoipTester, DroidVoipTester>();
             iocProvider.LazyConstructAndRegisterSingleton<IDroidVoipCallingPrepManager, DroidVoipCallingPrepManager>();
             iocProvider.LazyConstructAndRegisterSingleton<IWebRTCFactory, OpenTokDroidFactory>();
+            iocProvider.LazyConstructAndRegisterSingleton<IWhatsNewRepository, Gandalf.Features.WhatsNew.Data.Implementations.DroidWhatsNewRepository>();
         }
     }
 }

@@ -17,6 +17,19 @@ namespace Android.Graphics.Drawables
             if (id == 0) return null;
             var value = ResourceTable.Value(id);
             if (value != null && value.StartsWith("#")) return new ColorDrawable(new Color(ResourceTable.ParseColor(value))) { ResourceId = id };
+            // A layer list becomes a LayerDrawable whose layers keep their ids.
+            using (var stream = ResourceTable.Open(id, out _))
+            {
+                var root = stream == null ? null : System.Xml.Linq.XDocument.Load(stream).Root;
+                if (root?.Name.LocalName == "layer-list")
+                {
+                    var items = System.Linq.Enumerable.ToList(root.Elements("item"));
+                    var layers = new LayerDrawable(System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(items, i => new Drawable()))) { ResourceId = id };
+                    for (var i = 0; i < items.Count; i++)
+                        layers.SetId(i, ResourceTable.IdOf((string)items[i].Attribute(System.Xml.Linq.XName.Get("id", "http://schemas.android.com/apk/res/android")) ?? ""));
+                    return layers;
+                }
+            }
             return new Drawable { ResourceId = id };
         }
 

@@ -572,9 +572,13 @@ namespace CyveZo.App.Model
 			set => SetStreamStatus(value);
 		}
 
+		/// <summary>
+		/// The program slot the instrument plays from: the stream's slot while one streams or is
+		/// mixed in, else the selected program's slot (callers index the slot arrays with it).
+		/// </summary>
 		public int CurrentStreamSourceSlotIndex
 		{
-			get => _currentStreamSourceSlotIndex;
+			get => _currentStreamSourceSlotIndex < 0 ? (int)_selectedProgramIndex : _currentStreamSourceSlotIndex;
 			set => SetProperty(ref _currentStreamSourceSlotIndex, value < 0 ? -1 : value);
 		}
 
