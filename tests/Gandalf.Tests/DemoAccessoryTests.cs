@@ -16,7 +16,9 @@ namespace Gandalf.Tests
             var folder = Directory.CreateTempSubdirectory().FullName;
             var accessories = new AccessoryManager(new PersistenceManager(folder));
             var model = new CyveZo.App.Model.HearingModelFactory(false, true, new DemoHearingSystemTests.EmbeddedDemoConfiguration(), new CyveZo.App.Model.HearingInstrumentCheckerFactory());
-            IDemoAccessoryManager demo = new DemoAccessoryManager(accessories, (CyveZo.App.Model.IHearingModel)model.CreateInstance().Result);
+            var hearingModel = (CyveZo.App.Model.IHearingModel)model.CreateInstance().Result;
+            hearingModel.DemoMode = true;
+            IDemoAccessoryManager demo = new DemoAccessoryManager(accessories, hearingModel);
 
             Assert.True(demo.DemoDevicesAvailable);
             demo.InitDemoDevices();

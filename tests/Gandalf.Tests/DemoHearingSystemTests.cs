@@ -20,7 +20,9 @@ namespace Gandalf.Tests
         private static IHearingModel CreateDemoModel()
         {
             var factory = new HearingModelFactory(false, true, new EmbeddedDemoConfiguration(), new HearingInstrumentCheckerFactory());
-            return (IHearingModel)factory.CreateInstance().Result;
+            var model = (IHearingModel)factory.CreateInstance().Result;
+            model.DemoMode = true; // as the pairing flow does when the user goes to demo mode
+            return model;
         }
 
         [Fact]
