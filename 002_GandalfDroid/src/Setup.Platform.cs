@@ -71,6 +71,7 @@ namespace Gandalf.Droid
             iocProvider.LazyConstructAndRegisterSingleton<IVoipTester, DroidVoipTester>();
             iocProvider.LazyConstructAndRegisterSingleton<IDroidVoipCallingPrepManager, DroidVoipCallingPrepManager>();
             iocProvider.LazyConstructAndRegisterSingleton<IWebRTCFactory, OpenTokDroidFactory>();
+            iocProvider.LazyConstructAndRegisterSingleton<IWhatsNewRepository, Gandalf.Features.WhatsNew.Data.Implementations.DroidWhatsNewRepository>();
         }
     }
 }
