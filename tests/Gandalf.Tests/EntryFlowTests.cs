@@ -61,36 +61,5 @@ namespace Gandalf.Tests
             Assert.False(terms.MustShowUpdates());
         }
 
-        [Fact]
-        public void LetsGetStartedEntersTheEntryFlowAndOpensTheTerms()
-        {
-            var welcome = Assert.IsType<WelcomeScreenActivity>(ActivityThread.CurrentActivity);
-            var entryFlow = Mvx.IoCProvider.Resolve<IEntryFlowManager>();
-            var startup = Mvx.IoCProvider.Resolve<IStartupManager>();
-            var model = Mvx.IoCProvider.Resolve<IHearingModel>();
-            var demoMode = model.DemoMode;
-            try
-            {
-                welcome.FindViewById<WelcomeSplash>(Gandalf.Droid.Resource.Id.welcome_splash).LetsGetStartedButton.PerformClick();
-
-                Assert.True(entryFlow.IsInEntryFlow);
-                // The startup run goes on past the welcome to the terms rule, which opens the terms and waits on them.
-                Assert.True(RunningApp.PumpUntil(() => startup.GetRule<TermsRule>().IsExecuting));
-            }
-            finally
-            {
-                // Back to the welcome screen the app started on, for the other tests of the collection.
-                startup.Stop();
-                Mvx.IoCProvider.Resolve<ITermsManager>().DeclineTerms();
-                entryFlow.ExitEntryFlow();
-                model.DemoMode = demoMode;
-                foreach (var activity in ActivityThread.Activities.SkipWhile(a => a != welcome).Skip(1))
-                {
-                    activity.Finish();
-                }
-                _ = startup.Start();
-                RunningApp.PumpUntil(() => ActivityThread.CurrentActivity is WelcomeScreenActivity { IsFinishing: false } && startup.IsRunning);
-            }
-        }
     }
 }

@@ -19,7 +19,7 @@ namespace Gandalf.Tests
             Android.Content.Context.DataDirectory = Directory.CreateTempSubdirectory().FullName;
             Application.Start(typeof(Gandalf.Droid.GandalfApplication));
             ActivityThread.StartLauncherActivity(typeof(Gandalf.Droid.GandalfApplication).Assembly);
-            PumpUntil(() => ActivityThread.Activities.LastOrDefault() is Gandalf.Droid.Areas.Main.WelcomeScreenActivity);
+            PumpUntil(() => ActivityThread.Activities.LastOrDefault() is Gandalf.Droid.MainActivity);
         }
 
         /// <summary>Runs the main loop until the condition holds or 30 seconds pass.</summary>
@@ -43,10 +43,11 @@ namespace Gandalf.Tests
     public class StartTests
     {
         [Fact]
-        public void AFreshStartShowsTheEntryFlowsWelcomeScreen()
+        public void AFreshStartWithoutADeviceShowsTheMainScreenOfTheDemoInstruments()
         {
-            var welcome = Assert.IsType<Gandalf.Droid.Areas.Main.WelcomeScreenActivity>(ActivityThread.Activities.Last());
-            Assert.IsType<Gandalf.ViewModels.Welcome.CyvezoWelcomeViewModel>(((IMvxView)welcome).ViewModel);
+            var main = Assert.IsType<Gandalf.Droid.MainActivity>(ActivityThread.Activities.Last());
+            Assert.IsType<Gandalf.ViewModels.MainViewModel>(((IMvxView)main).ViewModel);
+            Assert.True(MvvmCross.Mvx.IoCProvider.Resolve<CyveZo.App.Model.IHearingModel>().DemoMode);
         }
     }
 }

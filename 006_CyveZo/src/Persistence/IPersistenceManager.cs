@@ -22,7 +22,7 @@ namespace Persistence
 
         int GetUserSettingAsInt(string key, int defaultValue = 0);
 
-        string GetUserSettingAsString(string key, string defaultValue = null);
+        string GetUserSettingAsString(string key, string defaultValue = "");
 
         void DeleteUserSetting(string key);
 

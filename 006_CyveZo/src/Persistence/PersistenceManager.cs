@@ -91,7 +91,7 @@ namespace Persistence
             }
         }
 
-        public string GetUserSettingAsString(string key, string defaultValue = null)
+        public string GetUserSettingAsString(string key, string defaultValue = "")
         {
             var value = GetValue(key);
             return value == null ? defaultValue : Convert.ToString(value, CultureInfo.InvariantCulture);

@@ -44,7 +44,7 @@ namespace Android.Content.Res
             public void ApplyStyle(int resId, bool force) { }
             public bool ResolveAttribute(int resid, TypedValue outValue, bool resolveRefs) { outValue.ResourceId = resid; outValue.Data = resid; return false; }
             public TypedArray ObtainStyledAttributes(int[] attrs) => new TypedArray(null, null, attrs);
-            public TypedArray ObtainStyledAttributes(IAttributeSet set, int[] attrs, int defStyleAttr, int defStyleRes) => new TypedArray(null, set, attrs);
+            public TypedArray ObtainStyledAttributes(IAttributeSet set, int[] attrs, int defStyleAttr, int defStyleRes) => new TypedArray(null, set, attrs, defStyleRes);
         }
 
         public DisplayMetrics DisplayMetrics { get; } = new DisplayMetrics();
@@ -114,18 +114,19 @@ namespace Android.Content.Res
         readonly Context context;
         readonly string[] values;
 
-        internal TypedArray(Context context, IAttributeSet set, int[] attrs)
+        /// <summary>Each attribute's value from the set, else from the default style (defStyleRes) and its parents.</summary>
+        internal TypedArray(Context context, IAttributeSet set, int[] attrs, int defStyleRes = 0)
         {
             this.context = context;
             attrs ??= new int[0];
             values = new string[attrs.Length];
-            if (set == null) return;
             for (int i = 0; i < attrs.Length; i++)
             {
                 var name = ResourceTable.Find(attrs[i])?.Name ?? Android.Resource.NameOf(attrs[i]);
                 if (name == null) continue;
-                for (int j = 0; j < set.AttributeCount; j++)
+                for (int j = 0; j < (set?.AttributeCount ?? 0); j++)
                     if (set.GetAttributeName(j) == name) { values[i] = set.GetAttributeValue(j); break; }
+                if (values[i] == null && defStyleRes != 0) values[i] = ResourceTable.StyleItem(defStyleRes, name);
             }
         }
 

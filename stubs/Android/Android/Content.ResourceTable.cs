@@ -87,6 +87,14 @@ namespace Android.Content.Res
                 var kind = e.Name.LocalName == "item" ? (string)e.Attribute("type") : e.Name.LocalName;
                 if (kind == "string-array" || kind == "integer-array" || kind == "array")
                     arrs.TryAdd("array/" + key, e.Elements("item").Select(i => Unescape(i.Value)).ToArray());
+                else if (kind == "style")
+                {
+                    var style = key.Replace('.', '_');
+                    var parent = (string)e.Attribute("parent") ?? (key.Contains('.') ? key.Substring(0, key.LastIndexOf('.')) : null);
+                    if (parent != null) vals.TryAdd("styleparent/" + style, parent.Split('/').Last().Replace('.', '_'));
+                    foreach (var item in e.Elements("item"))
+                        vals.TryAdd("styleitem/" + style + "/" + ((string)item.Attribute("name")).Split(':').Last(), item.Value.Trim());
+                }
                 else if (kind == "string" || kind == "color" || kind == "dimen" || kind == "integer" || kind == "bool" || kind == "fraction")
                     vals.TryAdd(kind + "/" + key.Replace('.', '_'), kind == "string" ? Unescape(string.Concat(e.Nodes().Select(n => n is XElement x ? x.Value : n.ToString()))) : e.Value.Trim());
             }
@@ -97,6 +105,19 @@ namespace Android.Content.Res
             s = s.Trim();
             if (s.Length >= 2 && s[0] == '"' && s[^1] == '"') s = s.Substring(1, s.Length - 2);
             return s.Replace("\\n", "\n").Replace("\\'", "'").Replace("\\\"", "\"").Replace("\\t", "\t");
+        }
+
+        /// <summary>An attribute's value in a style or the styles it inherits from; null when none sets it.</summary>
+        internal static string StyleItem(int styleId, string attribute)
+        {
+            var style = Find(styleId)?.Name;
+            lock (gate)
+                for (var depth = 0; style != null && depth < 16; depth++)
+                {
+                    if (values.TryGetValue("styleitem/" + style + "/" + attribute, out var value)) return value;
+                    values.TryGetValue("styleparent/" + style, out style);
+                }
+            return null;
         }
 
         internal static Entry Find(int id)

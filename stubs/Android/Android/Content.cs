@@ -99,7 +99,7 @@ namespace Android.Content
         public Android.Graphics.Color GetColor(int resId) => Resources.GetColor(resId, null);
         public Android.Graphics.Drawables.Drawable GetDrawable(int resId) => Resources.GetDrawable(resId, null);
         public TypedArray ObtainStyledAttributes(Android.Util.IAttributeSet set, int[] attrs) => new TypedArray(this, set, attrs);
-        public TypedArray ObtainStyledAttributes(Android.Util.IAttributeSet set, int[] attrs, int defStyleAttr, int defStyleRes) => new TypedArray(this, set, attrs);
+        public TypedArray ObtainStyledAttributes(Android.Util.IAttributeSet set, int[] attrs, int defStyleAttr, int defStyleRes) => new TypedArray(this, set, attrs, defStyleRes);
         public TypedArray ObtainStyledAttributes(int[] attrs) => new TypedArray(this, null, attrs);
         public TypedArray ObtainStyledAttributes(int resId, int[] attrs) => new TypedArray(this, null, attrs);
     }

@@ -29,6 +29,15 @@ namespace Android.Graphics.Drawables
                         layers.SetId(i, ResourceTable.IdOf((string)items[i].Attribute(System.Xml.Linq.XName.Get("id", "http://schemas.android.com/apk/res/android")) ?? ""));
                     return layers;
                 }
+                // An animation list becomes an AnimationDrawable with its frames and their durations.
+                if (root?.Name.LocalName == "animation-list")
+                {
+                    System.Xml.Linq.XNamespace android = "http://schemas.android.com/apk/res/android";
+                    var animation = new AnimationDrawable { ResourceId = id, OneShot = (bool?)root.Attribute(android + "oneshot") ?? false };
+                    foreach (var item in root.Elements("item"))
+                        animation.AddFrame(new Drawable(), (int?)item.Attribute(android + "duration") ?? 0);
+                    return animation;
+                }
             }
             return new Drawable { ResourceId = id };
         }

@@ -84,8 +84,8 @@ namespace Android.Widget
         public string TextOn { get; set; }
         public string TextOff { get; set; }
         public bool ShowText { get; set; }
-        public Drawable ThumbDrawable { get; set; }
-        public Drawable TrackDrawable { get; set; }
+        public Drawable ThumbDrawable { get; set; } = new Drawable(); // the platform theme's thumb and track
+        public Drawable TrackDrawable { get; set; } = new Drawable();
         public ColorStateList ThumbTintList { get; set; }
         public ColorStateList TrackTintList { get; set; }
         public void SetThumbResource(int resId) => ThumbDrawable = Drawable.FromResource(resId);

@@ -81,7 +81,7 @@ namespace MvvmCross.Platforms.Android.Views
     /// OnStart, OnResume, OnPause, OnStop and OnDestroy call ViewAppearing, ViewAppeared,
     /// ViewDisappearing, ViewDisappeared and ViewDestroy(IsFinishing).
     /// </summary>
-    public class MvxActivity : AppCompatActivity, IMvxAndroidView
+    public class MvxActivity : AppCompatActivity, IMvxAndroidView, IMvxLayoutInflaterHolder
     {
         protected MvxActivity()
         {

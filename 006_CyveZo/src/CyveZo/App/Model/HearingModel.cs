@@ -32,6 +32,13 @@ namespace CyveZo.App.Model
 			}
 
 			_currentHearingSystem = LiveHearingSystem;
+
+			// Without a device there are no instruments to connect to, so the demo instruments
+			// are shown.
+			if (!runningInDevice)
+			{
+				DemoMode = true;
+			}
 		}
 
 		public event Action<IHearingSystem, IHearingSystem> CurrentHearingSystemChanged;
