@@ -1,10 +1,4 @@
-using System.Linq;
-using Android.App;
-using CyveZo.App.Model;
-using Gandalf.Droid.Areas.Main;
-using Gandalf.EntryFlow;
 using Gandalf.Managers;
-using Gandalf.Managers.StartupManager.Rules;
 using Gandalf.Terms;
 using MvvmCross;
 using Persistence;
