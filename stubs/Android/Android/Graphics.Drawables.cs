@@ -1,5 +1,7 @@
 // Stand-in for Android: Android.Graphics.Drawables (drawables keep their bounds, colors and state).
 using System;
+using System.Linq;
+using System.Xml.Linq;
 using Android.Content.Res;
 using Android.Runtime;
 
@@ -17,22 +19,22 @@ namespace Android.Graphics.Drawables
             if (id == 0) return null;
             var value = ResourceTable.Value(id);
             if (value != null && value.StartsWith("#")) return new ColorDrawable(new Color(ResourceTable.ParseColor(value))) { ResourceId = id };
-            // A layer list becomes a LayerDrawable whose layers keep their ids.
             using (var stream = ResourceTable.Open(id, out _))
             {
-                var root = stream == null ? null : System.Xml.Linq.XDocument.Load(stream).Root;
+                var root = stream == null ? null : XDocument.Load(stream).Root;
+                XNamespace android = "http://schemas.android.com/apk/res/android";
+                // A layer list becomes a LayerDrawable whose layers keep their ids.
                 if (root?.Name.LocalName == "layer-list")
                 {
-                    var items = System.Linq.Enumerable.ToList(root.Elements("item"));
-                    var layers = new LayerDrawable(System.Linq.Enumerable.ToArray(System.Linq.Enumerable.Select(items, i => new Drawable()))) { ResourceId = id };
+                    var items = root.Elements("item").ToList();
+                    var layers = new LayerDrawable(items.Select(i => new Drawable()).ToArray()) { ResourceId = id };
                     for (var i = 0; i < items.Count; i++)
-                        layers.SetId(i, ResourceTable.IdOf((string)items[i].Attribute(System.Xml.Linq.XName.Get("id", "http://schemas.android.com/apk/res/android")) ?? ""));
+                        layers.SetId(i, ResourceTable.IdOf((string)items[i].Attribute(android + "id") ?? ""));
                     return layers;
                 }
                 // An animation list becomes an AnimationDrawable with its frames and their durations.
                 if (root?.Name.LocalName == "animation-list")
                 {
-                    System.Xml.Linq.XNamespace android = "http://schemas.android.com/apk/res/android";
                     var animation = new AnimationDrawable { ResourceId = id, OneShot = (bool?)root.Attribute(android + "oneshot") ?? false };
                     foreach (var item in root.Elements("item"))
                         animation.AddFrame(new Drawable(), (int?)item.Attribute(android + "duration") ?? 0);
