@@ -1,6 +1,7 @@
 // Stand-in for MvvmCross: Android views (activities) that own a view model and a binding context and run its lifecycle.
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using Android.Content;
 using Android.OS;
@@ -48,14 +49,30 @@ namespace MvvmCross.Platforms.Android.Views
 
     public static class MvxViewModelTypeFinder
     {
-        /// <summary>The TViewModel of the IMvxView&lt;TViewModel&gt; a view implements, or null.</summary>
-        public static Type FindViewModelType(Type viewType) =>
-            viewType.GetInterfaces()
+        /// <summary>
+        /// The TViewModel of the IMvxView&lt;TViewModel&gt; a view implements, else the type of the
+        /// ViewModel property its nearest class declares with a concrete view model type
+        /// (`new TViewModel ViewModel` in a generic base), or null.
+        /// </summary>
+        public static Type FindViewModelType(Type viewType)
+        {
+            var declared = viewType.GetInterfaces()
                 .Where(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IMvxView<>))
                 .Select(i => i.GetGenericArguments()[0])
-                .Where(t => !t.IsGenericParameter && !t.IsAbstract && !t.IsInterface)
+                .Where(IsConcreteViewModel)
                 .OrderByDescending(t => t.BaseType == null ? 0 : Depth(t))
                 .FirstOrDefault();
+            for (var type = viewType; declared == null && type != null; type = type.BaseType)
+            {
+                var property = type.GetProperty("ViewModel", BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+                if (property != null && IsConcreteViewModel(property.PropertyType))
+                    declared = property.PropertyType;
+            }
+            return declared;
+        }
+
+        private static bool IsConcreteViewModel(Type type) =>
+            !type.IsGenericParameter && !type.IsAbstract && !type.IsInterface && typeof(IMvxViewModel).IsAssignableFrom(type);
 
         private static int Depth(Type type)
         {
