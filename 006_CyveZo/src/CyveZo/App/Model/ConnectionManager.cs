@@ -22,6 +22,7 @@ namespace CyveZo.App.Model
 		public const string RightUuidKey = "connectionmanager.right.uuid";
 
 		private static readonly TimeSpan DiscoveryTimeout = TimeSpan.FromSeconds(20);
+		private static readonly TimeSpan ProgramReadTime = TimeSpan.FromMilliseconds(150);
 		private static readonly ILogger Logger = LogProvider.LogManager.GetLogger<ConnectionManager>();
 
 		private readonly IHearingModel _hearingModel;
@@ -180,7 +181,7 @@ namespace CyveZo.App.Model
 			}
 
 			SetLiveStates(HearingInstrumentState.NotPaired);
-			SetDiscoverState(ConnectionManagerDiscoverState.IdleState, ConnectionManagerDiscoverIdleStatus.NoPairedHIs);
+			SetDiscoverState(ConnectionManagerDiscoverState.IdleState, ConnectionManagerDiscoverIdleStatus.None);
 		}
 
 		public Task Reset()
@@ -212,13 +213,13 @@ namespace CyveZo.App.Model
 			DiscoverProgressChanged?.Invoke(0.0);
 			SetLiveStates(HearingInstrumentState.Connecting);
 
-			_bleManager.StartScanning((device, package, rssi) =>
+			void Heard(Guid uuid)
 			{
-				if (device != null && wanted.TryGetValue(device.UUID, out var side))
+				if (wanted.TryGetValue(uuid, out var side))
 				{
 					lock (found)
 					{
-						found[side] = device.UUID;
+						found[side] = uuid;
 						DiscoverProgressChanged?.Invoke((double)found.Count / wanted.Count);
 						if (found.Count == wanted.Count)
 						{
@@ -226,7 +227,27 @@ namespace CyveZo.App.Model
 						}
 					}
 				}
-			}, null);
+			}
+
+			if (_hearingModel.RunningInDevice)
+			{
+				_bleManager.StartScanning((device, package, rssi) =>
+				{
+					if (device != null)
+					{
+						Heard(device.UUID);
+					}
+				}, new List<Guid>());
+			}
+			else
+			{
+				// Without a device the live system's instruments are the demo instruments, always
+				// within reach.
+				foreach (var instrument in _hearingModel.LiveHearingSystem.Instruments)
+				{
+					Heard(Guid.Parse(instrument.UUID));
+				}
+			}
 
 			using (discovery.Token.Register(() => allFound.TrySetCanceled()))
 			{
@@ -263,7 +284,35 @@ namespace CyveZo.App.Model
 			SetDiscoverState(ConnectionManagerDiscoverState.DevicesFound, ConnectionManagerDiscoverIdleStatus.None);
 			Remember(found);
 			SetDiscoverState(ConnectionManagerDiscoverState.Paired, ConnectionManagerDiscoverIdleStatus.None);
-			SetDiscoverState(ConnectionManagerDiscoverState.IdleState, automatic ? ConnectionManagerDiscoverIdleStatus.AppPairingSuccess : ConnectionManagerDiscoverIdleStatus.DirectPairingSuccess);
+			if (!_hearingModel.RunningInDevice)
+			{
+				SetLiveStates(HearingInstrumentState.Connected);
+			}
+
+			if (automatic)
+			{
+				SetDiscoverState(ConnectionManagerDiscoverState.IdleState, ConnectionManagerDiscoverIdleStatus.AppPairingSuccess);
+				return;
+			}
+
+			// Instruments paired by the user make no trusted bond here: their data is downloaded
+			// over the new connection, which the pairing flow shows, and then the system is ready.
+			SetTrustedBondPhase(ConnectionManagerTrustedBondPhase.TrustedBondingFailed);
+			await DownloadAsync().ConfigureAwait(false);
+			SetDiscoverState(ConnectionManagerDiscoverState.IdleState, ConnectionManagerDiscoverIdleStatus.Success);
+			SetTrustedBondPhase(ConnectionManagerTrustedBondPhase.None);
+		}
+
+		/// <summary>Reads the programs of the paired instruments, reporting the progress.</summary>
+		private async Task DownloadAsync()
+		{
+			var programs = _hearingModel.LiveHearingSystem.GetPairedHearingInstruments().SelectMany(hi => hi.FittedPrograms).ToList();
+			DiscoverProgressChanged?.Invoke(0.0);
+			for (var i = 0; i < programs.Count; i++)
+			{
+				await Task.Delay(ProgramReadTime).ConfigureAwait(false);
+				DiscoverProgressChanged?.Invoke((double)(i + 1) / programs.Count);
+			}
 		}
 
 		private void Remember(Dictionary<HearingInstrumentSide, Guid> found)
@@ -336,6 +385,12 @@ namespace CyveZo.App.Model
 			{
 				instrument.SetState(state);
 			}
+		}
+
+		private void SetTrustedBondPhase(ConnectionManagerTrustedBondPhase phase)
+		{
+			TrustedBondPhase = phase;
+			TrustedBondPhaseChanged?.Invoke(phase);
 		}
 
 		private void SetDiscoverState(ConnectionManagerDiscoverState state, ConnectionManagerDiscoverIdleStatus idleStatus)

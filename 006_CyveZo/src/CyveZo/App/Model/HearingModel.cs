@@ -22,10 +22,16 @@ namespace CyveZo.App.Model
 			HearingInstrumentChecker = hearingInstrumentChecker;
 			_demoModeConfiguration = demoModeConfiguration;
 
-			LiveHearingSystem = new HearingSystem(
-				new HearingInstrument(HearingInstrumentSide.Left, new HearingInstrumentInfo { Side = HearingInstrumentSide.Left }, null, new Volume(128), new Volume(128), null),
-				new HearingInstrument(HearingInstrumentSide.Right, new HearingInstrumentInfo { Side = HearingInstrumentSide.Right }, null, new Volume(128), new Volume(128), null),
-				HearingSystemConfiguration.None);
+			// Without a device the instruments within reach are the demo instruments: the pairing
+			// flow finds and pairs them as the user's own.
+			var live = runningInDevice
+				? new HearingSystem(
+					new HearingInstrument(HearingInstrumentSide.Left, new HearingInstrumentInfo { Side = HearingInstrumentSide.Left }, null, new Volume(128), new Volume(128), null),
+					new HearingInstrument(HearingInstrumentSide.Right, new HearingInstrumentInfo { Side = HearingInstrumentSide.Right }, null, new Volume(128), new Volume(128), null),
+					HearingSystemConfiguration.None)
+				: CreateDemoHearingSystem();
+			live.SetConfiguration(HearingSystemConfiguration.None);
+			LiveHearingSystem = live;
 			foreach (HearingInstrument instrument in LiveHearingSystem.Instruments)
 			{
 				instrument.SetState(HearingInstrumentState.NotPaired);
@@ -55,6 +61,10 @@ namespace CyveZo.App.Model
 		public IHearingSystem CurrentHearingSystem => _currentHearingSystem;
 
 		public HearingInstrumentProfile HearingInstrumentProfile => _hearingInstrumentProfile;
+
+		/// <summary>Which of the demo instruments the demo configuration uses.</summary>
+		public HearingSystemConfiguration DemoHearingSystemConfiguration =>
+			(_demoModeConfiguration?.Configuration ?? new DemoModeConfiguration()).HearingSystemConfiguration;
 
 		/// <summary>
 		/// Entering demo mode builds the demo hearing system afresh from the configuration and makes

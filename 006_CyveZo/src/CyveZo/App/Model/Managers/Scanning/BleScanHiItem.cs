@@ -57,4 +57,23 @@ namespace CyveZo.App.Model.Managers.Scanning
 
 		public override bool IsMissing => true;
 	}
+
+	/// <summary>
+	/// A demo hearing instrument, heard by a scan made without a device.
+	/// </summary>
+	public class DemoBleScanHiItem : BleScanHiItem
+	{
+		private readonly IHearingInstrument _instrument;
+
+		public DemoBleScanHiItem(IHearingInstrument instrument)
+		{
+			_instrument = instrument;
+		}
+
+		public override string Uuid => _instrument.UUID;
+
+		public override string Name => _instrument.Info.DeviceName;
+
+		public override HearingInstrumentSide Side => _instrument.Side;
+	}
 }

@@ -19,14 +19,16 @@ namespace CyveZo.App.Model.Managers.Scanning
 		private static readonly ILogger Logger = LogProvider.LogManager.GetLogger<BleScanManager>();
 
 		private readonly IBLEManager _bleManager;
+		private readonly IHearingModel _hearingModel;
 		private readonly object _lock = new object();
 		private readonly Dictionary<Guid, BleScanHiItem> _found = new Dictionary<Guid, BleScanHiItem>();
 		private ScanManagerConfiguration _configuration = new ScanManagerConfiguration();
 		private TaskCompletionSource<bool> _firstFound;
 
-		public BleScanManager(IBLEManager bleManager)
+		public BleScanManager(IBLEManager bleManager, IHearingModel hearingModel)
 		{
 			_bleManager = bleManager ?? throw new ArgumentNullException(nameof(bleManager));
+			_hearingModel = hearingModel;
 		}
 
 		public event EventHandler<ScanningEvent> ScanStatusChanged;
@@ -38,6 +40,11 @@ namespace CyveZo.App.Model.Managers.Scanning
 
 		public async Task<IEnumerable<BleScanPair>> SearchForDevices(CancellationToken cancellationToken, bool returnWhenFound)
 		{
+			if (_hearingModel is HearingModel { RunningInDevice: false } model)
+			{
+				return HearDemoInstruments(model);
+			}
+
 			TaskCompletionSource<bool> firstFound;
 			lock (_lock)
 			{
@@ -45,7 +52,7 @@ namespace CyveZo.App.Model.Managers.Scanning
 				firstFound = _firstFound = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
 			}
 
-			_bleManager.StartScanning(OnDeviceFound, null);
+			_bleManager.StartScanning(OnDeviceFound, new List<Guid>());
 			ScanStatusChanged?.Invoke(this, ScanningEvent.ScanStarted);
 
 			try
@@ -85,6 +92,23 @@ namespace CyveZo.App.Model.Managers.Scanning
 				_bleManager.StopScanning();
 				ScanStatusChanged?.Invoke(this, ScanningEvent.ScanStopped);
 			}
+		}
+
+		/// <summary>
+		/// Without a device the demo instruments, the live system's own, are within reach: they are
+		/// heard at once, as the one hearing system the demo configuration describes.
+		/// </summary>
+		private List<BleScanPair> HearDemoInstruments(HearingModel model)
+		{
+			ScanStatusChanged?.Invoke(this, ScanningEvent.ScanStarted);
+			var configuration = model.DemoHearingSystemConfiguration;
+			var pair = new BleScanPair
+			{
+				LeftHearingInstrument = configuration == HearingSystemConfiguration.Right ? null : new DemoBleScanHiItem(model.LiveHearingSystem.Left),
+				RightHearingInstrument = configuration == HearingSystemConfiguration.Left ? null : new DemoBleScanHiItem(model.LiveHearingSystem.Right),
+			};
+			ScanStatusChanged?.Invoke(this, ScanningEvent.HiFound);
+			return new List<BleScanPair> { pair };
 		}
 
 		private bool HasFound()
