@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Android.App;
 using CyveZo.App.Model;
-using Gandalf.EntryFlow;
 using Gandalf.Managers;
 using Gandalf.PairingFlow.Interfaces;
 using Gandalf.PairingFlow.ViewModels;
@@ -33,14 +32,16 @@ namespace Gandalf.Tests
             navigation.DidNavigate += record;
             try
             {
-                // The demo mode notice of the start is answered; then, with the terms accepted, what
-                // the welcome screen's "Let's get started" does: leave demo mode, enter the entry flow.
+                // The demo mode notice of the start is answered; with the terms accepted, demo mode is
+                // left as the More screen does, and the welcome screen's "Let's get started" is tapped.
                 var activity = (AndroidX.Fragment.App.FragmentActivity)ActivityThread.Activities.Last();
                 activity.SupportFragmentManager.Fragments.OfType<IMvxView>().Select(f => f.ViewModel).OfType<DialogViewModel>().LastOrDefault()?.Buttons[0].Click.Execute(null);
                 terms.AcceptTerms();
                 hearingModel.DemoMode = false;
-                Mvx.IoCProvider.Resolve<IEntryFlowManager>().EnterEntryFlow();
                 _ = Mvx.IoCProvider.Resolve<IStartupManager>().Start();
+                Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.LastOrDefault() is Gandalf.Droid.Areas.Main.WelcomeScreenActivity));
+                var welcome = ActivityThread.Activities.Last();
+                welcome.FindViewById<Gandalf.Droid.Areas.Main.WelcomeSplash>(welcome.Resources.GetIdentifier("welcome_splash", "id", welcome.PackageName)).LetsGetStartedButton.PerformClick();
 
                 Shown<PairingFlowSelectHearingInstrumentTypeViewModel>().Items.Last().Command.Execute(null);
                 Shown<PairingFlowRestartHearingInstrumentsStep1ViewModel>().PrimaryAction.Click.Execute(null);
