@@ -29,6 +29,8 @@ namespace Gandalf.Tests
             T Shown<T>() where T : class =>
                 RunningApp.PumpUntil(() => shown.LastOrDefault() is T) ? (T)shown.Last() : throw new Xunit.Sdk.XunitException($"no {typeof(T).Name} after {string.Join(", ", shown)}");
 
+            // The test drives the app from its main thread, as Android's own main thread would.
+            Android.OS.Looper.PrepareMainLooper();
             navigation.DidNavigate += record;
             try
             {

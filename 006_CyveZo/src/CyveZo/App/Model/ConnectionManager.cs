@@ -22,7 +22,7 @@ namespace CyveZo.App.Model
 		public const string RightUuidKey = "connectionmanager.right.uuid";
 
 		private static readonly TimeSpan DiscoveryTimeout = TimeSpan.FromSeconds(20);
-		private static readonly TimeSpan ProgramReadTime = TimeSpan.FromMilliseconds(150);
+		private static readonly TimeSpan ReadTime = TimeSpan.FromMilliseconds(150);
 		private static readonly ILogger Logger = LogProvider.LogManager.GetLogger<ConnectionManager>();
 
 		private readonly IHearingModel _hearingModel;
@@ -303,15 +303,16 @@ namespace CyveZo.App.Model
 			SetTrustedBondPhase(ConnectionManagerTrustedBondPhase.None);
 		}
 
-		/// <summary>Reads the programs of the paired instruments, reporting the progress.</summary>
+		/// <summary>Reads each paired instrument and its programs, reporting the progress.</summary>
 		private async Task DownloadAsync()
 		{
-			var programs = _hearingModel.LiveHearingSystem.GetPairedHearingInstruments().SelectMany(hi => hi.FittedPrograms).ToList();
+			var instruments = _hearingModel.LiveHearingSystem.GetPairedHearingInstruments();
+			var steps = instruments.Count + instruments.Sum(hi => hi.FittedPrograms.Count());
 			DiscoverProgressChanged?.Invoke(0.0);
-			for (var i = 0; i < programs.Count; i++)
+			for (var step = 1; step <= steps; step++)
 			{
-				await Task.Delay(ProgramReadTime).ConfigureAwait(false);
-				DiscoverProgressChanged?.Invoke((double)(i + 1) / programs.Count);
+				await Task.Delay(ReadTime).ConfigureAwait(false);
+				DiscoverProgressChanged?.Invoke((double)step / steps);
 			}
 		}
 
