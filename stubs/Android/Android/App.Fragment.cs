@@ -100,14 +100,15 @@ namespace Android.App
             _ => Fragment.State.Initial,
         };
 
-        internal void Add(int containerId, Fragment fragment, string tag)
+        /// <summary>Adds the fragment; one from a layout's &lt;fragment&gt; element (inLayout) has no container: its view is placed by the inflater.</summary>
+        internal void Add(int containerId, Fragment fragment, string tag, bool inLayout = false)
         {
             fragment.Activity = activity;
             fragment.FragmentManager = this;
             fragment.Id = containerId;
             fragment.Tag = tag;
             added.Add(fragment);
-            var container = containerId == 0 ? null : activity.FindViewById(containerId) as ViewGroup;
+            var container = containerId == 0 || inLayout ? null : activity.FindViewById(containerId) as ViewGroup;
             fragment.MoveTo(Target == Fragment.State.Initial ? Fragment.State.Created : Target, container);
         }
 

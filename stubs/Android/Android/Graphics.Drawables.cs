@@ -32,6 +32,15 @@ namespace Android.Graphics.Drawables
                         layers.SetId(i, ResourceTable.IdOf((string)items[i].Attribute(android + "id") ?? ""));
                     return layers;
                 }
+                // A shape becomes a GradientDrawable with its shape and fill colour.
+                if (root?.Name.LocalName == "shape")
+                {
+                    var shape = new GradientDrawable { ResourceId = id };
+                    shape.SetShape((string)root.Attribute(android + "shape") switch { "oval" => ShapeType.Oval, "line" => ShapeType.Line, "ring" => ShapeType.Ring, _ => ShapeType.Rectangle });
+                    var solid = (string)root.Element("solid")?.Attribute(android + "color");
+                    if (solid != null && solid.StartsWith("#")) shape.SetColor(ResourceTable.ParseColor(solid));
+                    return shape;
+                }
                 // An animation list becomes an AnimationDrawable with its frames and their durations.
                 if (root?.Name.LocalName == "animation-list")
                 {

@@ -123,8 +123,47 @@ namespace Android.Views
             if (name == "view") name = attrs.Find("", "class") ?? name;
             var view = Factory2?.OnCreateView(parent, name, Context, attrs) ?? Factory?.OnCreateView(name, Context, attrs);
             if (view != null) return view;
-            if (name == "fragment") return new Android.Widget.FrameLayout(Context, attrs);
+            if (name == "fragment") return CreateFragmentView(attrs) ?? new Android.Widget.FrameLayout(Context, attrs);
             return name.Contains('.') ? CreateView(Context, name, attrs) : OnCreateView(name, attrs);
+        }
+
+        /// <summary>
+        /// A &lt;fragment&gt; naming a platform fragment (android:name or class): the fragment is created, added to the
+        /// activity's fragment manager under the element's id (or found there again), and its view takes the element's place.
+        /// </summary>
+        View CreateFragmentView(XmlAttributeSet attrs)
+        {
+            var className = attrs.Find(AndroidNs, "name") ?? attrs.Find("", "class");
+            var activity = Context as Android.App.Activity ?? (Context as ContextWrapper)?.BaseContext as Android.App.Activity;
+            var type = className == null || activity == null ? null : FindFragmentType(className);
+            if (type == null) return null;
+            var id = ResourceTable.IdOf(attrs.Find(AndroidNs, "id"));
+            var fragment = activity.FragmentManager.FindFragmentById(id);
+            if (fragment == null || fragment.GetType() != type)
+            {
+                fragment = (Android.App.Fragment)Activator.CreateInstance(type);
+                activity.FragmentManager.Add(id, fragment, attrs.Find(AndroidNs, "tag"), inLayout: true);
+            }
+            var view = fragment.View;
+            if (view == null || view.Parent != null) return null;
+            view.Id = id;
+            return view;
+        }
+
+        static Type FindFragmentType(string className)
+        {
+            var javaName = className.Replace('.', '/');
+            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+            {
+                if (assembly.IsDynamic) continue;
+                Type[] types;
+                try { types = assembly.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); } catch { continue; }
+                foreach (var t in types)
+                    if (typeof(Android.App.Fragment).IsAssignableFrom(t) && !t.IsAbstract
+                        && (string.Equals(t.FullName, className, StringComparison.OrdinalIgnoreCase) || t.GetCustomAttribute<RegisterAttribute>()?.Name == javaName))
+                        return t;
+            }
+            return null;
         }
 
         protected virtual View OnCreateView(string name, IAttributeSet attrs)
