@@ -139,6 +139,9 @@ namespace Android.Widget
         {
             Indeterminate = defStyleAttr != Android.Resource.Attribute.ProgressBarStyleHorizontal && (attrs?.GetAttributeBooleanValue(null, "indeterminate", defStyleRes == 0) ?? defStyleRes == 0);
             if (attrs != null) { max = attrs.GetAttributeIntValue(null, "max", 100); progress = attrs.GetAttributeIntValue(null, "progress", 0); }
+            // The progress drawable named by the element, else by its style.
+            var drawable = attrs?.GetAttributeValue(null, "progressDrawable") ?? (defStyleRes != 0 ? Android.Content.Res.ResourceTable.StyleItem(defStyleRes, "progressDrawable") : null);
+            if (drawable != null) ProgressDrawable = Drawable.FromResource(Android.Content.Res.ResourceTable.IdOf(drawable));
         }
         protected ProgressBar(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
