@@ -48,12 +48,16 @@ namespace MvvmCross.Platforms.Android.Views
 
     public static class MvxViewModelTypeFinder
     {
-        /// <summary>The TViewModel of the IMvxView&lt;TViewModel&gt; a view implements, or null.</summary>
+        /// <summary>
+        /// The TViewModel of the IMvxView&lt;TViewModel&gt; a view implements, else the concrete view model type
+        /// of its ViewModel property (a view that redeclares it with its own type); null when neither names one.
+        /// </summary>
         public static Type FindViewModelType(Type viewType) =>
             viewType.GetInterfaces()
                 .Where(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IMvxView<>))
                 .Select(i => i.GetGenericArguments()[0])
-                .Where(t => !t.IsGenericParameter && !t.IsAbstract && !t.IsInterface)
+                .Concat(viewType.GetProperties().Where(p => p.Name == "ViewModel").Select(p => p.PropertyType))
+                .Where(t => !t.IsGenericParameter && !t.IsAbstract && !t.IsInterface && typeof(IMvxViewModel).IsAssignableFrom(t))
                 .OrderByDescending(t => t.BaseType == null ? 0 : Depth(t))
                 .FirstOrDefault();
 
