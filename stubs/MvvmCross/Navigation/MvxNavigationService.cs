@@ -189,10 +189,15 @@ namespace MvvmCross.Navigation
 
         public async Task<bool> Close<TResult>(IMvxViewModelResult<TResult> viewModel, TResult result, CancellationToken cancellationToken = default)
         {
+            // Taken from the view model while it closes, so a view destroyed during the close does
+            // not complete the navigation with the default result first.
             var completion = viewModel.CloseCompletionSource;
+            viewModel.CloseCompletionSource = null;
             var closed = await Close((IMvxViewModel)viewModel, cancellationToken).ConfigureAwait(false);
             if (closed)
                 completion?.TrySetResult(result);
+            else
+                viewModel.CloseCompletionSource = completion;
             return closed;
         }
 

@@ -1,10 +1,8 @@
-// Stand-in for MvvmCross: fragments and dialog fragments that own a view model and a binding context and run its lifecycle.
+// Stand-in for MvvmCross: fragments that own a view model and a binding context and run its lifecycle.
 using System;
 using Android.OS;
-using Android.Views;
 using AndroidX.Fragment.App;
 using MvvmCross.Binding.BindingContext;
-using MvvmCross.Platforms.Android.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Views;
 using MvvmCross.ViewModels;
 
@@ -14,87 +12,28 @@ namespace MvvmCross.Platforms.Android.Views.Fragments
     /// OnCreate builds the view model its type names when none was handed to it, and calls
     /// ViewCreated; OnStart, OnResume, OnPause, OnStop and OnDestroy call ViewAppearing,
     /// ViewAppeared, ViewDisappearing, ViewDisappeared and ViewDestroy; OnDestroyView clears the
-    /// bindings made for the view.
+    /// bindings made for the view. MvxDialogFragment does the same (see MvxFragmentViews).
     /// </summary>
     public class MvxFragment : Fragment, IMvxFragmentView
     {
-        public MvxFragment()
-        {
-            BindingContext = new MvxAndroidBindingContext(null, new MvxContextLayoutInflaterHolder(() => Context));
-        }
+        public MvxFragment() => BindingContext = MvxFragmentViews.NewBindingContext(this);
 
-        protected MvxFragment(IntPtr javaReference, global::Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer)
-        {
-            BindingContext = new MvxAndroidBindingContext(null, new MvxContextLayoutInflaterHolder(() => Context));
-        }
+        protected MvxFragment(IntPtr javaReference, global::Android.Runtime.JniHandleOwnership transfer) : base(javaReference, transfer) =>
+            BindingContext = MvxFragmentViews.NewBindingContext(this);
 
         public IMvxBindingContext BindingContext { get; set; }
-
-        public object DataContext
-        {
-            get => BindingContext?.DataContext;
-            set => BindingContext.DataContext = value;
-        }
-
-        public virtual IMvxViewModel ViewModel
-        {
-            get => DataContext as IMvxViewModel;
-            set
-            {
-                DataContext = value;
-                OnViewModelSet();
-            }
-        }
-
-        public virtual void OnViewModelSet()
-        {
-        }
-
+        public object DataContext { get => BindingContext?.DataContext; set => BindingContext.DataContext = value; }
+        public virtual IMvxViewModel ViewModel { get => DataContext as IMvxViewModel; set { DataContext = value; OnViewModelSet(); } }
+        public virtual void OnViewModelSet() { }
         public virtual string UniqueImmutableCacheTag => Tag;
 
-        public override void OnCreate(Bundle savedInstanceState)
-        {
-            base.OnCreate(savedInstanceState);
-            if (ViewModel == null)
-                ViewModel = MvxViewModelTypeFinder.LoadFor(GetType());
-            ViewModel?.ViewCreated();
-        }
-
-        public override void OnStart()
-        {
-            base.OnStart();
-            ViewModel?.ViewAppearing();
-        }
-
-        public override void OnResume()
-        {
-            base.OnResume();
-            ViewModel?.ViewAppeared();
-        }
-
-        public override void OnPause()
-        {
-            ViewModel?.ViewDisappearing();
-            base.OnPause();
-        }
-
-        public override void OnStop()
-        {
-            ViewModel?.ViewDisappeared();
-            base.OnStop();
-        }
-
-        public override void OnDestroyView()
-        {
-            base.OnDestroyView();
-            BindingContext?.ClearAllBindings();
-        }
-
-        public override void OnDestroy()
-        {
-            ViewModel?.ViewDestroy(IsRemoving || Activity?.IsFinishing != false);
-            base.OnDestroy();
-        }
+        public override void OnCreate(Bundle savedInstanceState) { base.OnCreate(savedInstanceState); MvxFragmentViews.Created(this); }
+        public override void OnStart() { base.OnStart(); ViewModel?.ViewAppearing(); }
+        public override void OnResume() { base.OnResume(); ViewModel?.ViewAppeared(); }
+        public override void OnPause() { ViewModel?.ViewDisappearing(); base.OnPause(); }
+        public override void OnStop() { ViewModel?.ViewDisappeared(); base.OnStop(); }
+        public override void OnDestroyView() { base.OnDestroyView(); BindingContext?.ClearAllBindings(); }
+        public override void OnDestroy() { ViewModel?.ViewDestroy(IsRemoving || Activity?.IsFinishing != false); base.OnDestroy(); }
     }
 
     public class MvxFragment<TViewModel> : MvxFragment, IMvxFragmentView<TViewModel> where TViewModel : IMvxViewModel
