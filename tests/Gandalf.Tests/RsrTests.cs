@@ -31,7 +31,10 @@ namespace Gandalf.Tests
             flow.Title = new StringsIds(null, "Wind outdoors");
             var sent = await cloud.RSR.SendRSRAsync(flow.CreateQuestionnaire(), flow.EarSide.ToCloudEarSide(), flow.Title.Text, flow.Message?.Text);
 
-            var held = (await cloud.RSR.GetRSRStatusListAsync()).Single(r => r.Id == sent.Id);
+            await ROSCacheHelper.SynchronizeRsrCount();
+
+            // The status list the app reads back from the cloud holds the request.
+            var held = ROSCacheHelper.RsrCache.GetByRsrId(sent.Id).RsrData;
             Assert.Equal("Wind outdoors", held.Description);
             Assert.Equal(cloud.CurrentRegistrationInfo.HILeftInfo.HIIDAsString, held.HiId);
         }
