@@ -17,6 +17,7 @@ namespace Gandalf.Tests
         public RunningApp()
         {
             Android.Content.Context.DataDirectory = Directory.CreateTempSubdirectory().FullName;
+            Environment.SetEnvironmentVariable("CYVEZO_CLOUD_DATA", Path.Combine(Android.Content.Context.DataDirectory, "cloud"));
             Application.Start(typeof(Gandalf.Droid.GandalfApplication));
             ActivityThread.StartLauncherActivity(typeof(Gandalf.Droid.GandalfApplication).Assembly);
             PumpUntil(() => ActivityThread.Activities.LastOrDefault() is Gandalf.Droid.MainActivity);
