@@ -102,6 +102,7 @@ namespace Android.OS
                 {
                     entry.Action();
                     count++;
+                    if (!untilIdle && clock.ElapsedMilliseconds >= deadline) return count;
                     continue;
                 }
                 lock (gate)
