@@ -1,0 +1,45 @@
+using System;
+using System.Linq;
+using Android.App;
+using Android.OS;
+using Gandalf.Droid.Areas.Terms;
+using Gandalf.Managers;
+using Gandalf.Managers.StartupManager.Rules;
+using Gandalf.ViewModels.Terms;
+using MvvmCross;
+using Xunit;
+
+namespace Gandalf.Tests
+{
+    [Collection(nameof(RunningApp))]
+    public class TermsNavigationTests
+    {
+        /// <summary>
+        /// The entry flow's terms rule (run after "Let's get started" outside demo mode) navigates
+        /// to the terms: their fragment comes in its host activity; declining there closes both and
+        /// ends the rule, back on the screen the app was on.
+        /// </summary>
+        [Fact]
+        public void TheTermsRuleShowsTheTermsInTheirRootActivityAndDecliningClosesThem()
+        {
+            var execution = Mvx.IoCProvider.Resolve<IStartupManager>().GetRule<TermsRule>().ExecuteAsync();
+
+            Assert.True(PumpBriefly(() => ShownTerms() != null));
+            ShownTerms().LeftNavigationBarAction.Click.Execute(null);
+
+            Assert.True(PumpBriefly(() => execution.IsCompleted && ActivityThread.Activities.Last() is Gandalf.Droid.MainActivity));
+            Assert.True(execution.Result);
+        }
+
+        private static TermsViewModel ShownTerms() =>
+            (ActivityThread.Activities.LastOrDefault() as TermsRootView)?.SupportFragmentManager.Fragments.OfType<TermsFragment>().FirstOrDefault()?.ViewModel;
+
+        /// <summary>Up to five seconds of the main loop: the home screen's animations flood it when it stays up much longer.</summary>
+        private static bool PumpBriefly(Func<bool> condition)
+        {
+            for (var i = 0; i < 50 && !condition(); i++)
+                Looper.PumpMainLoop(TimeSpan.FromMilliseconds(100));
+            return condition();
+        }
+    }
+}
