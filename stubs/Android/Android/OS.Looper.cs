@@ -102,6 +102,7 @@ namespace Android.OS
                 {
                     entry.Action();
                     count++;
+                    if (max > TimeSpan.Zero && clock.ElapsedMilliseconds >= deadline) return count;
                     continue;
                 }
                 lock (gate)

@@ -280,8 +280,17 @@ namespace AndroidX.ViewPager.Widget
             }
         }
 
+        /// <summary>Each page side by side at its position, one page width apart (the pager scrolls by <see cref="ScrollX"/>).</summary>
         protected override void OnLayout(bool changed, int l, int t, int r, int b)
         {
+            var width = r - l - PaddingLeft - PaddingRight;
+            for (var i = 0; i < ChildCount; i++)
+            {
+                var child = GetChildAt(i);
+                var info = adapter == null ? null : items.FirstOrDefault(it => adapter.IsViewFromObject(child, it.Object));
+                var x = PaddingLeft + (info?.Position ?? 0) * width;
+                child.Layout(x, PaddingTop, x + child.MeasuredWidth, PaddingTop + child.MeasuredHeight);
+            }
         }
 
         public interface IPageTransformer : IJavaObject
