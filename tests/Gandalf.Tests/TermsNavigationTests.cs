@@ -1,7 +1,5 @@
-using System;
 using System.Linq;
 using Android.App;
-using Android.OS;
 using Gandalf.Droid.Areas.Terms;
 using Gandalf.Managers;
 using Gandalf.Managers.StartupManager.Rules;
@@ -24,22 +22,14 @@ namespace Gandalf.Tests
         {
             var execution = Mvx.IoCProvider.Resolve<IStartupManager>().GetRule<TermsRule>().ExecuteAsync();
 
-            Assert.True(PumpBriefly(() => ShownTerms() != null));
+            Assert.True(RunningApp.PumpUntil(() => ShownTerms() != null));
             ShownTerms().LeftNavigationBarAction.Click.Execute(null);
 
-            Assert.True(PumpBriefly(() => execution.IsCompleted && ActivityThread.Activities.Last() is Gandalf.Droid.MainActivity));
+            Assert.True(RunningApp.PumpUntil(() => execution.IsCompleted && ActivityThread.Activities.Last() is Gandalf.Droid.MainActivity));
             Assert.True(execution.Result);
         }
 
         private static TermsViewModel ShownTerms() =>
             (ActivityThread.Activities.LastOrDefault() as TermsRootView)?.SupportFragmentManager.Fragments.OfType<TermsFragment>().FirstOrDefault()?.ViewModel;
-
-        /// <summary>Up to five seconds of the main loop: the home screen's animations flood it when it stays up much longer.</summary>
-        private static bool PumpBriefly(Func<bool> condition)
-        {
-            for (var i = 0; i < 50 && !condition(); i++)
-                Looper.PumpMainLoop(TimeSpan.FromMilliseconds(100));
-            return condition();
-        }
     }
 }
