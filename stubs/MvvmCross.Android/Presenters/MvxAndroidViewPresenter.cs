@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
@@ -77,6 +78,7 @@ namespace MvvmCross.Platforms.Android.Presenters
         private readonly Dictionary<Type, Func<MvxPresentationHint, Task<bool>>> _hintHandlers = new Dictionary<Type, Func<MvxPresentationHint, Task<bool>>>();
         private readonly List<(Type HostViewModelType, Type ViewType, MvxFragmentPresentationAttribute Attribute, MvxViewModelRequest Request)> _pendingFragments =
             new List<(Type, Type, MvxFragmentPresentationAttribute, MvxViewModelRequest)>();
+        private readonly ConditionalWeakTable<IMvxViewModel, ShownFragment> _shownFragments = new ConditionalWeakTable<IMvxViewModel, ShownFragment>();
         private Dictionary<Type, Type> _viewsByViewModel;
         private bool _listening;
 
@@ -146,13 +148,32 @@ namespace MvvmCross.Platforms.Android.Presenters
                     if (fragment is DialogFragment dialog)
                         return CloseFragmentDialog(dialog);
                     if (fragment != null)
-                        return await CloseFragment(viewModel, GetPresentationAttribute(fragment.GetType(), viewModel.GetType()) as MvxFragmentPresentationAttribute
-                                                              ?? new MvxFragmentPresentationAttribute());
+                        return await CloseFragment(viewModel, GetFragmentAttribute(fragment, viewModel));
                 }
                 if (activity is IMvxAndroidView view && ReferenceEquals(view.ViewModel, viewModel))
                     return CloseActivity(activity);
             }
+            var stacked = FindStackedFragment(viewModel);
+            if (stacked.Fragment != null)
+                return await CloseFragment(viewModel, GetFragmentAttribute(stacked.Fragment, viewModel));
             return false;
+        }
+
+        private sealed record ShownFragment(Fragment Fragment, FragmentManager Manager);
+
+        private MvxFragmentPresentationAttribute GetFragmentAttribute(Fragment fragment, IMvxViewModel viewModel) =>
+            GetPresentationAttribute(fragment.GetType(), viewModel.GetType()) as MvxFragmentPresentationAttribute ?? new MvxFragmentPresentationAttribute();
+
+        /// <summary>
+        /// A fragment this presenter showed with a back stack entry that later fragments replaced:
+        /// it is no longer among its manager's fragments but waits on that entry (its tag).
+        /// </summary>
+        private (Fragment Fragment, FragmentManager Manager) FindStackedFragment(IMvxViewModel viewModel)
+        {
+            if (!_shownFragments.TryGetValue(viewModel, out var shown) || shown.Manager.IsDestroyed || shown.Fragment.Tag == null)
+                return (null, null);
+            var onBackStack = Enumerable.Range(0, shown.Manager.BackStackEntryCount).Any(i => shown.Manager.GetBackStackEntryAt(i).Name == shown.Fragment.Tag);
+            return onBackStack ? (shown.Fragment, shown.Manager) : (null, null);
         }
 
         protected virtual bool CloseActivity(Activity activity)
@@ -170,9 +191,12 @@ namespace MvvmCross.Platforms.Android.Presenters
         /// <summary>Pops the fragment's back stack entry when it is on the back stack, else removes it.</summary>
         protected virtual Task<bool> CloseFragment(IMvxViewModel viewModel, MvxFragmentPresentationAttribute attribute)
         {
-            foreach (var activity in LiveActivities().OfType<FragmentActivity>().Reverse())
+            var found = LiveActivities().OfType<FragmentActivity>().Reverse()
+                .Select(activity => FindFragment(activity.SupportFragmentManager, viewModel))
+                .Where(f => f.Fragment != null)
+                .Append(FindStackedFragment(viewModel));
+            foreach (var (fragment, manager) in found)
             {
-                var (fragment, manager) = FindFragment(activity.SupportFragmentManager, viewModel);
                 if (fragment == null)
                     continue;
                 var tag = fragment.Tag;
@@ -261,7 +285,11 @@ namespace MvvmCross.Platforms.Android.Presenters
 
             var fragment = (Fragment)Activator.CreateInstance(viewType);
             if (fragment is IMvxFragmentView view)
+            {
                 view.ViewModel = GetViewModel(request);
+                if (view.ViewModel != null)
+                    _shownFragments.AddOrUpdate(view.ViewModel, new ShownFragment(fragment, manager));
+            }
 
             var transaction = manager.BeginTransaction();
             OnFragmentChanging(transaction, fragment, attribute, request);
