@@ -158,7 +158,7 @@ namespace Gandalf.Droid.Areas.Personal.ROS
 
         protected override View GetFirstContentViewToInject()
         {
-            return new View (this);
+            return new FrameLayout(this) { Id = CyveZo.Gandalf.Droid.Shared.Resource.Id.body };
         }
 
         private void ConfigureBindingAndEvents(ObservableCollection<ToolbarButtonViewModel> buttonList)
