@@ -166,11 +166,12 @@ namespace MvvmCross.Platforms.Android.Presenters
 
         /// <summary>
         /// A fragment this presenter showed with a back stack entry that later fragments replaced:
-        /// it is no longer among its manager's fragments but waits on that entry (its tag).
+        /// it is no longer among its manager's fragments but waits, created, on that entry (its tag).
         /// </summary>
         private (Fragment Fragment, FragmentManager Manager) FindStackedFragment(IMvxViewModel viewModel)
         {
-            if (!_shownFragments.TryGetValue(viewModel, out var shown) || shown.Manager.IsDestroyed || shown.Fragment.Tag == null)
+            if (!_shownFragments.TryGetValue(viewModel, out var shown) || shown.Manager.IsDestroyed || shown.Fragment.Tag == null
+                || !shown.Fragment.Lifecycle.CurrentState.IsAtLeast(global::AndroidX.Lifecycle.Lifecycle.State.Created))
                 return (null, null);
             var onBackStack = Enumerable.Range(0, shown.Manager.BackStackEntryCount).Any(i => shown.Manager.GetBackStackEntryAt(i).Name == shown.Fragment.Tag);
             return onBackStack ? (shown.Fragment, shown.Manager) : (null, null);
