@@ -1,5 +1,8 @@
 namespace CyveZo.App.Cloud
 {
+    /// <summary>
+    /// The state of a remote fine tuning; an update ready for the app (RFTReady) is one sent to it.
+    /// </summary>
     public enum RFTStatus
     {
         Undefined,
@@ -11,7 +14,6 @@ namespace CyveZo.App.Cloud
         SavedInCloud,
         SentToApp,
         DowloadedByApp,
-        RFTReady,
         AcceptedAndAppliedByApp,
         AppliedSuccessfullyEntAck,
         AppliedSuccessfullyWithAnrReset,
@@ -32,5 +34,6 @@ namespace CyveZo.App.Cloud
         FailureFittingFailed,
         FailureUserRestore,
         ErrorOrunknown,
+        RFTReady = SentToApp,
     }
 }
