@@ -150,21 +150,8 @@ namespace Android.Views
             return view;
         }
 
-        static Type FindFragmentType(string className)
-        {
-            var javaName = className.Replace('.', '/');
-            foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
-            {
-                if (assembly.IsDynamic) continue;
-                Type[] types;
-                try { types = assembly.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); } catch { continue; }
-                foreach (var t in types)
-                    if (typeof(Android.App.Fragment).IsAssignableFrom(t) && !t.IsAbstract
-                        && (string.Equals(t.FullName, className, StringComparison.OrdinalIgnoreCase) || t.GetCustomAttribute<RegisterAttribute>()?.Name == javaName))
-                        return t;
-            }
-            return null;
-        }
+        static Type FindFragmentType(string className) =>
+            FindType(className) is Type type && typeof(Android.App.Fragment).IsAssignableFrom(type) ? type : null;
 
         protected virtual View OnCreateView(string name, IAttributeSet attrs)
         {
@@ -196,7 +183,7 @@ namespace Android.Views
             catch (TargetInvocationException e) { throw new InflateException("Error inflating class " + name, e.InnerException); }
         }
 
-        /// <summary>A view class by its full name, matched case-insensitively against the loaded assemblies (and those they reference).</summary>
+        /// <summary>A view (or platform fragment) class by its full name, matched case-insensitively against the loaded assemblies (and those they reference).</summary>
         internal static Type FindType(string fullName)
         {
             lock (typeCache)
@@ -226,7 +213,16 @@ namespace Android.Views
                     Type[] types;
                     try { types = assembly.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); } catch { continue; }
                     foreach (var t in types)
-                        if (t.FullName != null && typeof(View).IsAssignableFrom(t) && !t.IsAbstract) typeCache.TryAdd(t.FullName.Replace('+', '.'), t);
+                    {
+                        if (t.FullName == null || t.IsAbstract) continue;
+                        if (typeof(View).IsAssignableFrom(t)) typeCache.TryAdd(t.FullName.Replace('+', '.'), t);
+                        // A platform fragment (a layout's <fragment>) also goes by its Java name.
+                        else if (typeof(Android.App.Fragment).IsAssignableFrom(t))
+                        {
+                            typeCache.TryAdd(t.FullName.Replace('+', '.'), t);
+                            if (t.GetCustomAttribute<RegisterAttribute>()?.Name is string javaName) typeCache.TryAdd(javaName.Replace('/', '.'), t);
+                        }
+                    }
                 }
             }
             return typeCache.TryGetValue(fullName, out type);
