@@ -37,10 +37,8 @@ namespace Gandalf.Tests
             navigation.DidNavigate += record;
             try
             {
-                // The demo mode notice of the start is answered, demo mode left and, the first time,
-                // "Let's get started" tapped and the demo instruments paired.
-                var activity = (AndroidX.Fragment.App.FragmentActivity)ActivityThread.Activities.Last();
-                activity.SupportFragmentManager.Fragments.OfType<IMvxView>().Select(f => f.ViewModel).OfType<DialogViewModel>().LastOrDefault()?.Buttons[0].Click.Execute(null);
+                // Demo mode is left and, the first time, "Let's get started" tapped and the demo
+                // instruments paired.
                 Mvx.IoCProvider.Resolve<ITermsManager>().AcceptTerms();
                 HearingModel.DemoMode = false;
                 _ = Mvx.IoCProvider.Resolve<IStartupManager>().Start();

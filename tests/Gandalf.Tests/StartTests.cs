@@ -21,7 +21,20 @@ namespace Gandalf.Tests
             Application.Start(typeof(Gandalf.Droid.GandalfApplication));
             ActivityThread.StartLauncherActivity(typeof(Gandalf.Droid.GandalfApplication).Assembly);
             PumpUntil(() => ActivityThread.Activities.LastOrDefault() is Gandalf.Droid.MainActivity);
+
+            // The start's rules then show their notices on the main screen, each answered by the user.
+            var startup = MvvmCross.Mvx.IoCProvider.Resolve<Gandalf.Managers.IStartupManager>();
+            Gandalf.ViewModels.DialogViewModel answered = null;
+            while (PumpUntil(() => !startup.IsRunning || (ShownDialog() ?? answered) != answered) && startup.IsRunning)
+            {
+                answered = ShownDialog();
+                answered.Buttons[0].Click.Execute(null);
+            }
         }
+
+        private static Gandalf.ViewModels.DialogViewModel ShownDialog() =>
+            ((AndroidX.Fragment.App.FragmentActivity)ActivityThread.Activities.Last()).SupportFragmentManager.Fragments
+                .OfType<IMvxView>().Select(f => f.ViewModel).OfType<Gandalf.ViewModels.DialogViewModel>().LastOrDefault();
 
         /// <summary>Runs the main loop until the condition holds or 30 seconds pass.</summary>
         public static bool PumpUntil(Func<bool> condition)
