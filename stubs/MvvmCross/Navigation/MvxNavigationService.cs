@@ -126,7 +126,9 @@ namespace MvvmCross.Navigation
         public Task<bool> Navigate<TParameter>(IMvxViewModel<TParameter> viewModel, TParameter param, IMvxBundle presentationBundle = null, CancellationToken cancellationToken = default)
         {
             var request = new MvxViewModelInstanceRequest(viewModel) { PresentationValues = presentationBundle?.Data };
-            viewModel.Init(new MvxBundle(request.ParameterValues));
+            var parameters = new MvxBundle(request.ParameterValues);
+            viewModel.Init(parameters);
+            MvxViewModelLoader.CallCustomInitMethods(viewModel, parameters);
             viewModel.Start();
             viewModel.Prepare(param);
             viewModel.InitializeTask = viewModel.Initialize() ?? Task.CompletedTask;

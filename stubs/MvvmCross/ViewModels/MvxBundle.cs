@@ -79,7 +79,7 @@ namespace MvvmCross.ViewModels
             return result;
         }
 
-        private static bool IsSimple(Type type)
+        internal static bool IsSimple(Type type)
         {
             type = Nullable.GetUnderlyingType(type) ?? type;
             return type.IsPrimitive || type.IsEnum || type == typeof(string) || type == typeof(decimal)

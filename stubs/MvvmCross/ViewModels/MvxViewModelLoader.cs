@@ -18,9 +18,10 @@ namespace MvvmCross.ViewModels
     }
 
     /// <summary>
-    /// The lifecycle run on a new view model, in this order: Init(parameter bundle),
-    /// ReloadState(saved state, when there is one), Start(), Prepare() or Prepare(parameter),
-    /// then Initialize() is started and kept in InitializeTask.
+    /// The lifecycle run on a new view model, in this order: Init(parameter bundle) and the view
+    /// model's own public Init methods (CallCustomInitMethods), ReloadState(saved state, when there
+    /// is one), Start(), Prepare() or Prepare(parameter), then Initialize() is started and kept in
+    /// InitializeTask.
     /// </summary>
     public class MvxViewModelLoader : IMvxViewModelLoader
     {
@@ -69,7 +70,9 @@ namespace MvvmCross.ViewModels
 
         private static void RunViewModelLifecycle(IMvxViewModel viewModel, MvxViewModelRequest request, IMvxBundle savedState, Action<IMvxViewModel> prepare)
         {
-            viewModel.Init(new MvxBundle(request?.ParameterValues));
+            var parameters = new MvxBundle(request?.ParameterValues);
+            viewModel.Init(parameters);
+            CallCustomInitMethods(viewModel, parameters);
             if (savedState != null)
                 viewModel.ReloadState(savedState);
             viewModel.Start();
@@ -87,6 +90,47 @@ namespace MvvmCross.ViewModels
             {
                 return Task.FromException(exception);
             }
+        }
+
+        /// <summary>
+        /// Calls every public Init method of the view model other than Init(IMvxBundle), as
+        /// MvvmCross does with the navigation parameters: a single parameter of a type that is not
+        /// simple (string, number, enum ...) is read from the bundle as an object; otherwise each
+        /// parameter takes the bundle's value under its name, or its default when there is none.
+        /// </summary>
+        internal static void CallCustomInitMethods(IMvxViewModel viewModel, IMvxBundle parameters)
+        {
+            var methods = viewModel.GetType()
+                .GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.FlattenHierarchy)
+                .Where(m => m.Name == "Init" && !m.IsAbstract);
+            foreach (var method in methods.ToList())
+            {
+                var declared = method.GetParameters();
+                if (declared.Length == 1 && declared[0].ParameterType == typeof(IMvxBundle))
+                    continue;
+                object[] arguments;
+                if (declared.Length == 1 && !MvxSimplePropertyDictionaryExtensions.IsSimple(declared[0].ParameterType))
+                    arguments = new[] { parameters.Read(declared[0].ParameterType) };
+                else
+                    arguments = declared.Select(p => Argument(p, parameters.Data)).ToArray();
+                try
+                {
+                    method.Invoke(viewModel, arguments);
+                }
+                catch (TargetInvocationException ex) when (ex.InnerException != null)
+                {
+                    System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
+                }
+            }
+        }
+
+        private static object Argument(ParameterInfo parameter, System.Collections.Generic.IDictionary<string, string> data)
+        {
+            if (data.TryGetValue(parameter.Name, out var text))
+                return MvxSimplePropertyDictionaryExtensions.ConvertFromString(text, parameter.ParameterType);
+            if (parameter.HasDefaultValue)
+                return parameter.DefaultValue;
+            return parameter.ParameterType.IsValueType ? Activator.CreateInstance(parameter.ParameterType) : null;
         }
 
         /// <summary>
