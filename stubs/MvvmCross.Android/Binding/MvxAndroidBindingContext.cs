@@ -1,6 +1,5 @@
 // Stand-in for MvvmCross: Android binding contexts, layout inflation that applies MvxBind attributes, and BindingInflate.
 using System;
-using System.Collections.Generic;
 using Android.Content;
 using Android.Util;
 using Android.Views;
@@ -29,7 +28,8 @@ namespace MvvmCross.Platforms.Android.Binding.BindingContext
 
     /// <summary>
     /// A binding context that inflates layouts: every view whose XML element carries an MvxBind
-    /// attribute gets those bindings, registered here so they follow this context's DataContext.
+    /// attribute gets those bindings as soon as the view is created (before its children are
+    /// inflated and its OnFinishInflate runs), registered here so they follow this context's DataContext.
     /// </summary>
     public class MvxAndroidBindingContext : MvxBindingContext, IMvxAndroidBindingContext
     {
@@ -53,18 +53,16 @@ namespace MvvmCross.Platforms.Android.Binding.BindingContext
         {
             var inflater = LayoutInflaterHolder?.LayoutInflater as MvxLayoutInflater
                            ?? new MvxLayoutInflater(LayoutInflaterHolder?.LayoutInflater?.Context ?? _droidContext);
-            var found = new List<KeyValuePair<View, string>>();
-            View view;
-            using (MvxLayoutInflater.CollectBindings(found))
+            using (MvxLayoutInflater.CollectBindings(BindView))
             {
-                view = inflater.Inflate(resourceId, viewGroup, attachToParent);
+                return inflater.Inflate(resourceId, viewGroup, attachToParent);
             }
-            foreach (var pair in found)
-            {
-                foreach (var description in MvxBindingTextParser.Parse(pair.Value))
-                    RegisterBinding(pair.Key, new MvxFullBinding(pair.Key, description));
-            }
-            return view;
+        }
+
+        private void BindView(View view, string bindText)
+        {
+            foreach (var description in MvxBindingTextParser.Parse(bindText))
+                RegisterBinding(view, new MvxFullBinding(view, description));
         }
     }
 
@@ -116,13 +114,13 @@ namespace MvvmCross.Platforms.Android.Views
 namespace MvvmCross.Platforms.Android.Binding.Views
 {
     /// <summary>
-    /// A layout inflater that notes, for each view it creates, the MvxBind text of its element,
-    /// so that BindingInflate can bind it.
+    /// A layout inflater that hands each view it creates, with the MvxBind text of its element,
+    /// to the BindingInflate that is running, so that it binds the view at once.
     /// </summary>
     public class MvxLayoutInflater : LayoutInflater
     {
         [ThreadStatic]
-        private static List<KeyValuePair<View, string>> _collector;
+        private static Action<View, string> _collector;
 
         public MvxLayoutInflater(Context context) : base(context)
         {
@@ -136,7 +134,7 @@ namespace MvvmCross.Platforms.Android.Binding.Views
 
         public override LayoutInflater CloneInContext(Context newContext) => new MvxLayoutInflater(this, newContext);
 
-        internal static IDisposable CollectBindings(List<KeyValuePair<View, string>> collector)
+        internal static IDisposable CollectBindings(Action<View, string> collector)
         {
             var previous = _collector;
             _collector = collector;
@@ -180,7 +178,7 @@ namespace MvvmCross.Platforms.Android.Binding.Views
                 var view = _owner.CreateNamedView(name, context, attrs);
                 var bindText = FindBindText(attrs);
                 if (view != null && !string.IsNullOrWhiteSpace(bindText))
-                    _collector?.Add(new KeyValuePair<View, string>(view, bindText));
+                    _collector?.Invoke(view, bindText);
                 return view;
             }
         }

@@ -92,7 +92,10 @@ namespace MvvmCross.Platforms.Android.Binding.Views
         object DataContext { get; set; }
     }
 
-    /// <summary>An item view: the template inflated with its own binding context, whose DataContext is the item.</summary>
+    /// <summary>
+    /// An item view: the template inflated with its own binding context, whose DataContext is the
+    /// item; Content is the template's root view, the item view's only child.
+    /// </summary>
     public class MvxListItemView : FrameLayout, IMvxListItemView, IMvxBindingContextOwner
     {
         public MvxListItemView(Context context, IMvxLayoutInflaterHolder layoutInflaterHolder, object dataContext, ViewGroup parent, int templateId)
@@ -101,7 +104,10 @@ namespace MvvmCross.Platforms.Android.Binding.Views
             TemplateId = templateId;
             BindingContext = new MvxAndroidBindingContext(context, layoutInflaterHolder, dataContext);
             if (templateId != 0)
-                Content = ((IMvxAndroidBindingContext)BindingContext).BindingInflate(templateId, this, true);
+            {
+                Content = ((IMvxAndroidBindingContext)BindingContext).BindingInflate(templateId, this, false);
+                AddView(Content);
+            }
         }
 
         protected MvxListItemView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer)
@@ -137,6 +143,8 @@ namespace MvvmCross.Platforms.Android.Binding.Views
     {
         private IEnumerable _itemsSource;
         private IDisposable _subscription;
+        private int _itemTemplateId;
+        private int _dropDownItemTemplateId;
 
         public MvxAdapter(Context context) : this(context, null)
         {
@@ -156,9 +164,32 @@ namespace MvvmCross.Platforms.Android.Binding.Views
 
         protected IMvxAndroidBindingContext BindingContext { get; }
 
-        public int ItemTemplateId { get; set; }
+        /// <summary>A template set after the items rebuilds the rows from it.</summary>
+        public int ItemTemplateId
+        {
+            get => _itemTemplateId;
+            set
+            {
+                if (_itemTemplateId == value)
+                    return;
+                _itemTemplateId = value;
+                if (_itemsSource != null)
+                    NotifyDataSetChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+            }
+        }
 
-        public int DropDownItemTemplateId { get; set; }
+        public int DropDownItemTemplateId
+        {
+            get => _dropDownItemTemplateId;
+            set
+            {
+                if (_dropDownItemTemplateId == value)
+                    return;
+                _dropDownItemTemplateId = value;
+                if (_itemsSource != null)
+                    NotifyDataSetChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+            }
+        }
 
         [MvxSetToNullAfterBinding]
         public virtual IEnumerable ItemsSource
