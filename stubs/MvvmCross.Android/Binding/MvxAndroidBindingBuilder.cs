@@ -22,8 +22,10 @@ namespace MvvmCross.Platforms.Android.Binding
 {
     /// <summary>
     /// Registers the Android bindings (Click and LongClick with commands, Visible, Hidden,
-    /// DataContext of binding-context owners, two-way Text of text views and Checked) and the
-    /// MvxVisibility to ViewStates conversion, then runs the Fill* steps handed to it by setup.
+    /// DataContext of binding-context owners, two-way Text of text views, Checked of compound
+    /// buttons and Progress of seek bars), the default binding names (a button's Click, a text
+    /// view's Text, a compound button's Checked, a seek bar's Progress) and the MvxVisibility to
+    /// ViewStates conversion, then runs the Fill* steps handed to it by setup.
     /// </summary>
     public class MvxAndroidBindingBuilder : MvxBindingBuilder
     {
@@ -101,6 +103,8 @@ namespace MvvmCross.Platforms.Android.Binding
             base.FillBindingNames(registry);
             registry.AddOrOverwrite(typeof(Button), MvxAndroidPropertyBinding.Click);
             registry.AddOrOverwrite(typeof(TextView), MvxAndroidPropertyBinding.Text);
+            registry.AddOrOverwrite(typeof(CompoundButton), MvxAndroidPropertyBinding.Checked);
+            registry.AddOrOverwrite(typeof(SeekBar), MvxAndroidPropertyBinding.Progress);
             _fillBindingNames?.Invoke(registry);
         }
 
@@ -131,6 +135,8 @@ namespace MvvmCross.Platforms.Android.Binding
         public const string Visible = "Visible";
         public const string Hidden = "Hidden";
         public const string Text = "Text";
+        public const string Checked = "Checked";
+        public const string Progress = "Progress";
 
         public static string BindClick(this View view) => Click;
         public static string BindLongClick(this View view) => LongClick;
@@ -144,7 +150,7 @@ namespace MvvmCross.Platforms.Android.Binding.Builders
 {
     public static class MvxAndroidDefaultTargetBindings
     {
-        /// <summary>Click and LongClick with commands, Visible, Hidden, BackgroundColor, TextColor, DataContext of binding-context owners, two-way Text, Checked and a spinner's SelectedItem.</summary>
+        /// <summary>Click and LongClick with commands, Visible, Hidden, BackgroundColor, TextColor, DataContext of binding-context owners, two-way Text, Checked, a seek bar's Progress and a spinner's SelectedItem.</summary>
         public static void Register(IMvxTargetBindingFactoryRegistry registry)
         {
             registry.RegisterCustomBindingFactory<View>(MvxAndroidPropertyBinding.Click, view => new MvxViewClickBinding(view, "Click"));
@@ -153,7 +159,8 @@ namespace MvvmCross.Platforms.Android.Binding.Builders
             registry.RegisterCustomBindingFactory<View>(MvxAndroidPropertyBinding.Hidden, view => new MvxViewVisibleBinding(view, true));
             registry.RegisterCustomBindingFactory<IMvxBindingContextOwner>(MvvmCross.Binding.Resources.MvxBindingNames.DataContext, owner => new MvxDataContextTargetBinding(owner));
             registry.RegisterCustomBindingFactory<TextView>(MvxAndroidPropertyBinding.Text, view => new MvxReflectionTwoWayTargetBinding(view, "Text", "TextChanged"));
-            registry.RegisterCustomBindingFactory<View>("Checked", view => new MvxReflectionTwoWayTargetBinding(view, "Checked", "CheckedChange"));
+            registry.RegisterCustomBindingFactory<View>(MvxAndroidPropertyBinding.Checked, view => new MvxReflectionTwoWayTargetBinding(view, "Checked", "CheckedChange"));
+            registry.RegisterCustomBindingFactory<SeekBar>(MvxAndroidPropertyBinding.Progress, view => new MvxSeekBarProgressTargetBinding(view));
             registry.RegisterCustomBindingFactory<Views.MvxSpinner>("SelectedItem", view => new MvxReflectionTwoWayTargetBinding(view, "SelectedItem", "SelectedItemChanged"));
             registry.RegisterCustomBindingFactory<View>("BackgroundColor", view => new MvxViewBackgroundColorBinding(view));
             registry.RegisterCustomBindingFactory<TextView>("TextColor", view => new MvxTextViewTextColorBinding(view));
@@ -373,6 +380,46 @@ namespace MvvmCross.Platforms.Android.Binding.Target
 
 namespace MvvmCross.Platforms.Android.Binding.Target
 {
+    /// <summary>A seek bar's progress, two-way: a change the user makes (dragging) updates the source.</summary>
+    public class MvxSeekBarProgressTargetBinding : MvxAndroidTargetBinding
+    {
+        private bool _subscribed;
+
+        public MvxSeekBarProgressTargetBinding(SeekBar seekBar) : base(seekBar)
+        {
+        }
+
+        protected SeekBar SeekBar => Target as SeekBar;
+
+        public override Type TargetValueType => typeof(int);
+
+        public override MvvmCross.Binding.MvxBindingMode DefaultMode => MvvmCross.Binding.MvxBindingMode.TwoWay;
+
+        public override void SubscribeToEvents()
+        {
+            var seekBar = SeekBar;
+            if (seekBar == null || _subscribed)
+                return;
+            seekBar.ProgressChanged += OnProgressChanged;
+            _subscribed = true;
+        }
+
+        private void OnProgressChanged(object sender, SeekBar.ProgressChangedEventArgs e)
+        {
+            if (e.FromUser)
+                FireValueChanged(e.Progress);
+        }
+
+        protected override void SetValueImpl(object target, object value) => ((SeekBar)target).Progress = (int)value;
+
+        protected override void Dispose(bool isDisposing)
+        {
+            if (isDisposing && _subscribed && SeekBar != null)
+                SeekBar.ProgressChanged -= OnProgressChanged;
+            base.Dispose(isDisposing);
+        }
+    }
+
     /// <summary>The query text of an AppCompat SearchView, two-way: typing updates the source.</summary>
     public class MvxAppCompatSearchViewQueryTextTargetBinding : MvxAndroidTargetBinding
     {
