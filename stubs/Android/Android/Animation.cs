@@ -193,12 +193,20 @@ namespace Android.Animation
                 if (h.Values.Length > 0) SetProperty(h.PropertyName, AnimatedFraction >= 1f ? h.Values[^1] : h.Values[0]);
         }
 
-        /// <summary>Sets the target's property by its Java name ("alpha" -> Alpha, or a SetAlpha method).</summary>
+        /// <summary>
+        /// Calls the target's Java setter of the property, as Android does: a method the target
+        /// exports to Java under that name ([Export] "setValue" for "value"), else the binding's
+        /// property ("alpha" -> Alpha) or its SetAlpha method.
+        /// </summary>
         void SetProperty(string name, object value)
         {
             if (Target == null || value == null) return;
             var pascal = char.ToUpperInvariant(name[0]) + name.Substring(1);
             var type = Target.GetType();
+            var javaSetter = "set" + pascal;
+            var exported = type.GetMethods(BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(m =>
+                m.GetParameters().Length == 1 && m.GetCustomAttribute<Java.Interop.ExportAttribute>() is { } export && (export.Name ?? m.Name) == javaSetter);
+            if (exported != null) { exported.Invoke(Target, new[] { ConvertTo(value, exported.GetParameters()[0].ParameterType) }); return; }
             var prop = type.GetProperty(pascal, BindingFlags.Public | BindingFlags.Instance);
             if (prop != null && prop.CanWrite) { prop.SetValue(Target, ConvertTo(value, prop.PropertyType)); return; }
             var method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(m => m.Name == "Set" + pascal && m.GetParameters().Length == 1);
