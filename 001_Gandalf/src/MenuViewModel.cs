@@ -160,8 +160,9 @@ namespace Gandalf
             {
                 command.Command.Execute(null);
             }
-            // An item with neither destination nor parameters stops after running its command.
-            if (item.DestinationViewModelType == null && item.ParameterValues == null)
+            // An item with neither destination nor parameters stops after running its command;
+            // a switch item goes on, so that its tap flips the switch below.
+            if (item.DestinationViewModelType == null && item.ParameterValues == null && !(item is MenuItemSwitchViewModel))
             {
                 return;
             }
