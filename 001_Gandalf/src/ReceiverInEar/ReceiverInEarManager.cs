@@ -97,6 +97,7 @@ namespace Gandalf.ReceiverInEar
         {
             oldHearingSystem.Left.PropertyChanged -= OnHiPropertyChanged;
             oldHearingSystem.Right.PropertyChanged -= OnHiPropertyChanged;
+            oldHearingSystem.HearingSystemConfigurationChanged -= OnHearingSystemConfigurationChanged;
         }
 
         private void AttachToHearingSystem(IHearingSystem newHearingSystem)
@@ -107,6 +108,7 @@ namespace Gandalf.ReceiverInEar
 
             HiLeft.PropertyChanged += OnHiPropertyChanged;
             HiRight.PropertyChanged += OnHiPropertyChanged;
+            _hearingSystem.HearingSystemConfigurationChanged += OnHearingSystemConfigurationChanged;
 
             // If both Hi's are connected, check the RiE.
             if (_hearingSystem.HearingSystemFullyConnected())
@@ -116,6 +118,11 @@ namespace Gandalf.ReceiverInEar
                     OnReceiverInEarDataChanged(hearingInstrument);
                 }
             }
+        }
+
+        private void OnHearingSystemConfigurationChanged(HearingSystemConfiguration configuration)
+        {
+            InitRieStatus(_hearingSystem);
         }
 
         private void OnHiPropertyChanged(object sender, PropertyChangedEventArgs e)
