@@ -66,6 +66,7 @@ namespace Gandalf.Managers.DirectStreamingManager
                     streamingIsSupported = rightHearingAidSupportsStreaming;
                     break;
                 case HearingSystemConfiguration.Binaural:
+                case HearingSystemConfiguration.Make2:
                     streamingIsSupported = leftHearingAidSupportsStreaming && rightHearingAidSupportsStreaming;
                     break;
                 default:
