@@ -355,6 +355,8 @@ namespace Gandalf
 			// before app start.
 			Mvx.IoCProvider.GetSingleton<IDHRManager>();
 
+			Gandalf.Cross.Events.Queue.ActionQueueConfigurator.Initialize();
+
 			var migrationManager = Mvx.IoCProvider.Resolve<IMigrationManager>();
 
 			// Migration tasks are added in this order, which is the order the manager receives
