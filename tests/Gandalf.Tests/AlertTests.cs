@@ -1,0 +1,92 @@
+using System.Linq;
+using Android.Views;
+using CyveZo.App.Model;
+using CyveZo.XPlatform.HardwareExtensions;
+using Gandalf.Droid;
+using Gandalf.Droid.Areas.Connectivity;
+using Gandalf.Managers;
+using Gandalf.Classes;
+using Gandalf.ReceiverInEar;
+using MvvmCross;
+using Xunit;
+
+namespace Gandalf.Tests
+{
+    [Collection(nameof(RunningApp))]
+    public class AlertTests
+    {
+        /// <summary>The receiver data an instrument reports: version 1, a receiver attached or not, checksummed.</summary>
+        private static byte[] ReceiverData(bool attached)
+        {
+            var data = new byte[] { 1, (byte)(attached ? 0x11 : 0x10), 2, 1, 0, 3, 2, 1, 0, 3, 0, 0 };
+            var crc = ReceiverDataParser.Crc16(data, 0, 10);
+            data[10] = (byte)crc;
+            data[11] = (byte)(crc >> 8);
+            return data;
+        }
+
+        /// <summary>
+        /// With the instruments paired, a receiver fault on the left shows its dialog and the
+        /// status tab's fault mark; once repaired the status is Ok again, and a second fault shows
+        /// the dialog again.
+        /// </summary>
+        [Fact]
+        public void AReceiverFaultShowsItsDialogAgainAfterARepair()
+        {
+            using var paired = new PairedDemoInstruments();
+            var rie = Mvx.IoCProvider.Resolve<IReceiverInEarManager>();
+            var left = (HearingInstrument)paired.HearingModel.LiveHearingSystem.Left;
+            var status = Screen.Fragment<ConnectivityFragment>();
+            try
+            {
+                for (var fault = 1; fault <= 2; fault++)
+                {
+                    left.SetReceiverInEarState(ReceiverData(attached: false));
+                    Assert.True(RunningApp.PumpUntil(() => Screen.DialogTitle() == "RieNotificationTitleCriticalError"), $"no dialog for fault {fault}");
+                    Assert.Equal("RieNotificationBodyCriticalErrorLeft", Screen.Dialog().ViewModel.MessageViewModel.Text.Text);
+                    Assert.Equal(ViewStates.Visible, status.View.FindViewById(Resource.Id.connectivityRechargeCapsuleErrorImageLeft).Visibility);
+                    Screen.CloseDialog();
+
+                    left.SetReceiverInEarState(ReceiverData(attached: true));
+                    Assert.True(RunningApp.PumpUntil(() => rie.CurrentRieStatus.ErrorState == RieErrorState.Ok));
+                    Assert.NotEqual(ViewStates.Visible, status.View.FindViewById(Resource.Id.connectivityRechargeCapsuleErrorImageLeft).Visibility);
+                }
+            }
+            finally
+            {
+                left.SetReceiverInEarState(ReceiverData(attached: true));
+            }
+        }
+
+        /// <summary>
+        /// With the instruments paired as a system of the UltraFocus platform and only the left
+        /// one connected (the right in its charger), selecting the UltraFocus program shows its
+        /// dialog.
+        /// </summary>
+        [Fact]
+        public void SelectingTheUltraFocusProgramShowsItsDialog()
+        {
+            using var paired = new PairedDemoInstruments();
+            var programs = Mvx.IoCProvider.Resolve<IProgramManager>();
+            var system = (HearingSystem)paired.HearingModel.LiveHearingSystem;
+            var right = (HearingInstrument)system.Right;
+            system.SelectedProgramIndex(ProgramIndex.P2, false);
+            try
+            {
+                system.SetConfiguration(HearingSystemConfiguration.Make2);
+                right.SetState(HearingInstrumentState.Disconnected);
+
+                programs.TopCollectionViewItemClickCommand.Execute(programs.AvailableProgramDefinitions.Single(p => p.EnvironmentId == 15));
+                Assert.True(RunningApp.PumpUntil(() => Screen.DialogTitle() == "BeastOneHearingAidNotificationTitle"));
+                Assert.Equal(15u, system.Left.SelectedProgram.UnifiedEnvironmentId);
+                Screen.CloseDialog();
+            }
+            finally
+            {
+                system.SetConfiguration(HearingSystemConfiguration.Binaural);
+                right.SetState(HearingInstrumentState.Connected);
+                system.SelectedProgramIndex(ProgramIndex.P1, false);
+            }
+        }
+    }
+}

@@ -1,0 +1,72 @@
+using System.Collections.Generic;
+using System.Linq;
+using Android.App;
+using Android.Views;
+using Android.Widget;
+using Gandalf.Droid;
+using Gandalf.Droid.Areas.Personal;
+using Gandalf.Droid.Shared.Dialogs;
+using Gandalf.Droid.Shared.ViewControls;
+using Gandalf.Droid.Shared.ViewControls.MenuList;
+using Gandalf.ViewModels;
+using Gandalf.ViewModels.Common;
+using Xunit;
+
+namespace Gandalf.Tests
+{
+    /// <summary>What the user sees and taps: the main screen, its tabs and dialogs, and the views of a screen.</summary>
+    internal static class Screen
+    {
+        public static MainActivity Main => ActivityThread.Activities.OfType<MainActivity>().Last(a => !a.IsDestroyed);
+
+        public static T Fragment<T>() => Main.SupportFragmentManager.Fragments.OfType<T>().Single();
+
+        public static T Find<T>(View view) where T : View => All<T>(view).FirstOrDefault();
+
+        public static IEnumerable<T> All<T>(View view) where T : View =>
+            (view is T found ? new[] { found } : Enumerable.Empty<T>())
+                .Concat((view as ViewGroup)?.Children().SelectMany(All<T>) ?? Enumerable.Empty<T>());
+
+        private static IEnumerable<View> Children(this ViewGroup group) =>
+            Enumerable.Range(0, group.ChildCount).Select(group.GetChildAt);
+
+        /// <summary>The user taps, on the Personal tab, the menu item of the given text.</summary>
+        public static void TapPersonalMenuItem(string text)
+        {
+            Main.ViewModel.SelectedIndex = (int)LandingPageTabEnum.PersonalTab;
+            var personal = Fragment<PersonalFragment>();
+            var menu = personal.View.FindViewById<MenuListLayout>(Resource.Id.menu);
+            var items = personal.ViewModel.Menu.Groups.SelectMany(g => g.Items).ToList();
+            var item = items.SingleOrDefault(i => i.Text?.UITestID == text)
+                ?? throw new Xunit.Sdk.XunitException($"no {text} among {string.Join(", ", items.Select(i => i.Text?.UITestID))}");
+            menu.ItemClick.Execute(item);
+        }
+
+        /// <summary>The user taps the button that shows the given button model.</summary>
+        public static void Tap(View screen, ButtonViewModel button) =>
+            All<ButtonControl>(screen).Single(b => b.DataContext == button).PerformClick();
+
+        /// <summary>The fragment of the given type in the top activity, once shown.</summary>
+        public static T Shown<T>() where T : class =>
+            RunningApp.PumpUntil(() => Top<T>() != null) ? Top<T>() : throw new Xunit.Sdk.XunitException($"no {typeof(T).Name} on {ActivityThread.Activities.Last()}");
+
+        private static T Top<T>() where T : class =>
+            (ActivityThread.Activities.LastOrDefault() as AndroidX.Fragment.App.FragmentActivity)?.SupportFragmentManager.Fragments.OfType<T>().LastOrDefault();
+
+        /// <summary>The dialog shown over the top screen, if any.</summary>
+        public static GNDialogFragment Dialog() =>
+            ((AndroidX.Fragment.App.FragmentActivity)ActivityThread.Activities.Last()).SupportFragmentManager.Fragments
+                .OfType<GNDialogFragment>().LastOrDefault(d => d.ViewModel != null && d.IsAdded);
+
+        public static string DialogTitle() =>
+            Dialog()?.View?.FindViewById<TextView>(Resource.Id.TitleTextView)?.Text;
+
+        /// <summary>The user taps the dialog's first button.</summary>
+        public static void CloseDialog()
+        {
+            var dialog = Dialog();
+            Find<ButtonControl>(dialog.View.FindViewById(Resource.Id.ButtonsContainer)).PerformClick();
+            Assert.True(RunningApp.PumpUntil(() => Dialog() != dialog));
+        }
+    }
+}

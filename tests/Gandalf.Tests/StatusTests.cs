@@ -1,0 +1,72 @@
+using System.Linq;
+using Android.App;
+using Android.Views;
+using Android.Widget;
+using CyveZo.App.Model;
+using Gandalf.Droid;
+using Gandalf.Droid.Areas.Connectivity;
+using Gandalf.Droid.Areas.Personal.Learning;
+using Gandalf.ViewModels;
+using Gandalf.ViewModels.Help;
+using MvvmCross;
+using MvvmCross.Views;
+using Xunit;
+
+namespace Gandalf.Tests
+{
+    [Collection(nameof(RunningApp))]
+    public class StatusTests
+    {
+        private readonly IHearingModel model = Mvx.IoCProvider.Resolve<IHearingModel>();
+
+        /// <summary>
+        /// The status tab names each side and shows its battery level, and the low-battery dialog
+        /// once a battery is empty; a side that is lost shows its alert, whose tap tells which;
+        /// "Show me how" opens the help pages on turning Bluetooth on.
+        /// </summary>
+        [Fact]
+        public void TheStatusTabShowsEachSidesBatteryAndConnectionAndHowToTurnOnBluetooth()
+        {
+            var left = (HearingInstrument)model.CurrentHearingSystem.Left;
+            var right = (HearingInstrument)model.CurrentHearingSystem.Right;
+            Screen.Main.ViewModel.SelectedIndex = (int)LandingPageTabEnum.ConnectivityTab;
+            var status = Screen.Fragment<ConnectivityFragment>().View;
+            try
+            {
+                Assert.Equal("ConnectivityLeftHITitle", status.FindViewById<TextView>(Resource.Id.connectivityStatusTextViewLeft).Text);
+                var leftBattery = Screen.Find<MultiCircleView>(status.FindViewById(Resource.Id.connectivityChargingLeft));
+                Assert.Equal(100, leftBattery.CurrentPrecentage);
+
+                left.SetBatteryLevel(3);
+                Assert.True(RunningApp.PumpUntil(() => leftBattery.CurrentPrecentage == 30));
+                left.SetBatteryLevel(1);
+                Assert.True(RunningApp.PumpUntil(() => Screen.DialogTitle() == "HomeBatteryLowTitle"));
+                Assert.Equal("HomeBatteryLowTextLeft", Screen.Dialog().ViewModel.MessageViewModel.Text.Text);
+                Screen.CloseDialog();
+
+                right.SetState(HearingInstrumentState.Disconnected);
+                Assert.True(RunningApp.PumpUntil(() => status.FindViewById(Resource.Id.alertButtonHiRight).Visibility == ViewStates.Visible));
+                status.FindViewById(Resource.Id.alertButtonHiRight).PerformClick();
+                Assert.True(RunningApp.PumpUntil(() => Screen.DialogTitle() == "ConnectivityInfoTitle"));
+                Assert.Equal("ConnectivityInfoRightHILost", Screen.Dialog().ViewModel.MessageViewModel.Text.Text);
+                Screen.CloseDialog();
+            }
+            finally
+            {
+                left.SetBatteryLevel(10);
+                right.SetState(HearingInstrumentState.Connected);
+            }
+
+            // "Show me how" sits in the box shown while Bluetooth is off, which this host never is.
+            var showMeHow = status.FindViewById<TextView>(Resource.Id.connectivityShowMeHowButton);
+            Assert.Equal("BluetoothShowHowToEnableButtonText", showMeHow.Text);
+            showMeHow.PerformClick();
+            Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is HelpViewPagerActivity));
+            var help = (HelpViewPagerViewModel)((IMvxView)ActivityThread.Activities.Last()).ViewModel;
+            help.CloseViewCommand.Execute(null);
+            Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is MainActivity));
+            Assert.Equal("HelpBluetoothTurnOnTitle", help.Group.HelpItems.Single().Title.Text.Text);
+            Screen.Main.ViewModel.SelectedIndex = (int)LandingPageTabEnum.HomeTab;
+        }
+    }
+}
