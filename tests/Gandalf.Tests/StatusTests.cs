@@ -5,6 +5,7 @@ using Android.Widget;
 using CyveZo.App.Model;
 using Gandalf.Droid;
 using Gandalf.Droid.Areas.Connectivity;
+using Gandalf.Droid.Areas.Home;
 using Gandalf.Droid.Areas.Personal.Learning;
 using Gandalf.ViewModels;
 using Gandalf.ViewModels.Help;
@@ -18,6 +19,37 @@ namespace Gandalf.Tests
     public class StatusTests
     {
         private readonly IHearingModel model = Mvx.IoCProvider.Resolve<IHearingModel>();
+
+        /// <summary>
+        /// Home is usable (its overlay hidden) while the instruments are connected; while both are
+        /// in their charger the overlay covers it, and it goes once they are taken out and have
+        /// reconnected.
+        /// </summary>
+        [Fact]
+        public void HomeIsUsableWhileConnectedAndCoveredWhileCharging()
+        {
+            var instruments = model.CurrentHearingSystem.Instruments.Cast<HearingInstrument>().ToList();
+            var outOfCharger = instruments.Select(hi => hi.BatteryChargingState).ToList();
+            var overlay = Screen.Find<HomeDisableStateView>(Screen.Fragment<HomeFragment>().View);
+            var state = Screen.Fragment<HomeFragment>().ViewModel.DisableStateModel;
+            Assert.True(RunningApp.PumpUntil(() => overlay.Visibility == ViewStates.Gone));
+            Assert.Equal(HomeDisableStateEnum.Enabled, state.HomeDisableState);
+            try
+            {
+                instruments.ForEach(hi => hi.SetBatteryChargerState(HIBatteryChargingState.Charging));
+                Assert.True(RunningApp.PumpUntil(() => overlay.Visibility == ViewStates.Visible));
+                Assert.Equal(HomeDisableStateEnum.DisabledBatteriesCharging, state.HomeDisableState);
+                Assert.Equal("HomeBatteryChargeTitle", overlay.ChargingTitle.Text);
+            }
+            finally
+            {
+                instruments.ForEach(hi => hi.SetBatteryChargerState(outOfCharger[instruments.IndexOf(hi)]));
+                instruments.ForEach(hi => hi.SetState(HearingInstrumentState.Connecting));
+                instruments.ForEach(hi => hi.SetState(HearingInstrumentState.Connected));
+            }
+            Assert.True(RunningApp.PumpUntil(() => overlay.Visibility == ViewStates.Gone));
+            Assert.Equal(HomeDisableStateEnum.Enabled, state.HomeDisableState);
+        }
 
         /// <summary>
         /// The status tab names each side and shows its battery level, and the low-battery dialog

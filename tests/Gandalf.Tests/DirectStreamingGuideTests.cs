@@ -1,0 +1,37 @@
+using System.Linq;
+using Gandalf.ViewModels;
+using Gandalf.ViewModels.Help;
+using MvvmCross.Platforms.Android.Views.Fragments;
+using Xunit;
+
+namespace Gandalf.Tests
+{
+    [Collection(nameof(RunningApp))]
+    public class DirectStreamingGuideTests
+    {
+        /// <summary>
+        /// With the demo instruments paired, the Personal tab lists the direct-streaming guide,
+        /// and its item opens the guide's page for this phone and instruments; its back button
+        /// closes it.
+        /// </summary>
+        [Fact]
+        public void WithTheInstrumentsPairedThePersonalTabOpensTheDirectStreamingGuide()
+        {
+            using var paired = new PairedDemoInstruments();
+            try
+            {
+                Screen.TapPersonalMenuItem("MyCyvezoLearningMenuTitleDirectStreaming");
+                Assert.True(RunningApp.PumpUntil(() => Guide() != null));
+                Guide().HeaderControl.ButtonList.Single().Click.Execute(null);
+                Assert.True(RunningApp.PumpUntil(() => Guide() == null));
+            }
+            finally
+            {
+                Screen.Main.ViewModel.SelectedIndex = (int)LandingPageTabEnum.HomeTab;
+            }
+        }
+
+        private static AshaGuideBaseViewModel Guide() =>
+            Screen.Main.SupportFragmentManager.Fragments.OfType<MvxFragment>().Select(f => f.ViewModel).OfType<AshaGuideBaseViewModel>().LastOrDefault();
+    }
+}
