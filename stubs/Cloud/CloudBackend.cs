@@ -24,6 +24,11 @@ namespace CloudStandIn
         /// </summary>
         public const string DataFolderVariable = "CYVEZO_CLOUD_DATA";
 
+        /// <summary>
+        /// The sender the backend's pushes come from.
+        /// </summary>
+        public const string SenderId = "CloudStandIn";
+
         private static readonly ConcurrentDictionary<string, CloudBackend> Backends = new ConcurrentDictionary<string, CloudBackend>();
         private static readonly JsonSerializerOptions JsonOptions = new JsonSerializerOptions { WriteIndented = true };
 
@@ -281,16 +286,40 @@ namespace CloudStandIn
         #region Live assistance
 
         /// <summary>
-        /// A professional opens a session with the phone.
+        /// A professional opens a session with the phone and calls it: the phone gets the call as a
+        /// push to the handle it registered (when it registered for calls), carrying what it needs to
+        /// join the video session.
         /// </summary>
-        public LiveSessionRecord StartLiveSession(string mobileDeviceId)
+        public LiveSessionRecord StartLiveSession(string mobileDeviceId, string callerName)
         {
-            return Change(state =>
+            var (session, device) = Change(state =>
             {
-                var session = new LiveSessionRecord { SessionId = Guid.NewGuid().ToString(), MobileDeviceId = mobileDeviceId };
-                state.LiveSessions.Add(session);
-                return Copy(session);
+                var started = new LiveSessionRecord
+                {
+                    SessionId = Guid.NewGuid().ToString(),
+                    MobileDeviceId = mobileDeviceId,
+                    CallerName = callerName,
+                    Token = Guid.NewGuid().ToString("N"),
+                    ApiKey = Guid.NewGuid().ToString("N"),
+                };
+                state.LiveSessions.Add(started);
+                return (Copy(started), Copy(state.Devices.FirstOrDefault(d => d.MobileDeviceId == mobileDeviceId)));
             });
+
+            if (device?.IsVOIPNotificationEnabled == true)
+            {
+                Firebase.Messaging.FirebaseMessaging.Send(device.VOIPPNSHandle, SenderId, new Dictionary<string, string>
+                {
+                    ["type"] = "StartCall",
+                    ["sessionid"] = session.SessionId,
+                    ["tokenid"] = session.Token,
+                    ["hasvideo"] = session.HasVideo ? "1" : "0",
+                    ["callername"] = session.CallerName,
+                    ["apikey"] = session.ApiKey,
+                });
+            }
+
+            return session;
         }
 
         public void EndLiveSession(string sessionId)

@@ -140,6 +140,11 @@ namespace CloudStandIn
     {
         public string SessionId { get; set; }
         public string MobileDeviceId { get; set; }
+        public string CallerName { get; set; }
+        public bool HasVideo { get; set; } = true;
+        /// <summary>The phone's token for the video session, and the video service's key.</summary>
+        public string Token { get; set; }
+        public string ApiKey { get; set; }
         public string ProfessionalStatus { get; set; } = "Connected";
         public string PatientStatus { get; set; } = "Unknown";
         public string RejectedReason { get; set; }

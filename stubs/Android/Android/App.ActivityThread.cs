@@ -44,21 +44,33 @@ namespace Android.App
             return Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { IntPtr.Zero, JniHandleOwnership.DoNotTransfer }, null);
         }
 
-        internal static Type Resolve(Intent intent)
+        internal static Type Resolve(Intent intent) => Resolve(intent.Component, typeof(Activity));
+
+        /// <summary>The app's class of the kind (activity, service ...) a component names: by its full name, or the name its attribute declares.</summary>
+        internal static Type Resolve(ComponentName component, Type kind)
         {
-            var component = intent.Component;
             if (component == null) return null;
             if (component.Type != null) return component.Type;
             var name = component.ClassName;
+            return Types(kind).FirstOrDefault(t => string.Equals(t.FullName, name, StringComparison.OrdinalIgnoreCase) ||
+                string.Equals(t.GetCustomAttribute<ActivityAttribute>()?.Name ?? t.GetCustomAttribute<ServiceAttribute>()?.Name, name, StringComparison.OrdinalIgnoreCase));
+        }
+
+        /// <summary>An intent that names no class but the app's package and an action: the app's class of the kind that declares an intent filter for the action.</summary>
+        static Type ResolveAction(Intent intent, Type kind)
+        {
+            if (intent.Action == null || intent.Package != Application.Current?.PackageName) return null;
+            return Types(kind).FirstOrDefault(t => !t.IsAbstract && t.GetCustomAttributes<IntentFilterAttribute>().Any(f => f.Actions?.Contains(intent.Action) == true));
+        }
+
+        static IEnumerable<Type> Types(Type kind)
+        {
             foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
             {
                 Type[] types;
                 try { types = assembly.GetTypes(); } catch (ReflectionTypeLoadException e) { types = e.Types.Where(t => t != null).ToArray(); }
-                var match = types.FirstOrDefault(t => typeof(Activity).IsAssignableFrom(t) &&
-                    (string.Equals(t.FullName, name, StringComparison.OrdinalIgnoreCase) || string.Equals(t.GetCustomAttribute<ActivityAttribute>()?.Name, name, StringComparison.OrdinalIgnoreCase)));
-                if (match != null) return match;
+                foreach (var type in types.Where(kind.IsAssignableFrom)) yield return type;
             }
-            return null;
         }
 
         internal static void StartActivity(Context source, Intent intent, int requestCode, Bundle options)
@@ -157,7 +169,7 @@ namespace Android.App
         /// <summary>Creates the service (once), then runs OnStartCommand, on the main loop.</summary>
         internal static ComponentName StartService(Context context, Intent intent)
         {
-            var type = intent.Component?.Type ?? (intent.Component != null ? Type.GetType(intent.Component.ClassName) : null);
+            var type = intent.Component != null ? Resolve(intent.Component, typeof(Service)) : ResolveAction(intent, typeof(Service));
             if (type == null || !typeof(Service).IsAssignableFrom(type)) return null;
             handler.Post(() =>
             {
@@ -171,7 +183,7 @@ namespace Android.App
                 if (created) service.OnCreate();
                 service.OnStartCommand(intent, 0, 1);
             });
-            return intent.Component;
+            return intent.Component ?? new ComponentName(context, type);
         }
 
         internal static bool StopService(Context context, Intent intent)

@@ -144,7 +144,7 @@ namespace Android.Telecom
         public bool IsIncomingCallPermitted(PhoneAccountHandle phoneAccountHandle) => true;
         public void AddNewIncomingCall(PhoneAccountHandle phoneAccount, Bundle extras)
         {
-            var type = phoneAccount.ComponentName?.Type ?? Type.GetType(phoneAccount.ComponentName?.ClassName ?? "");
+            var type = Android.App.ActivityThread.Resolve(phoneAccount.ComponentName, typeof(ConnectionService));
             new Handler(Looper.MainLooper).Post(() =>
             {
                 if (type == null || !(Activator.CreateInstance(type) is ConnectionService service)) return;

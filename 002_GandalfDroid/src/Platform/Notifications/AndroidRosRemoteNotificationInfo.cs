@@ -29,9 +29,9 @@ namespace Gandalf.Droid.Platform.Notifications
 
             if (data != null)
             {
-                // The indexer throws KeyNotFoundException when the type key is absent, whereas the
-                // message and RsrId keys are optional and guarded.
-                string typeValue = data[messageKeyType];
+                // A payload without the type key (a call push) yields NOT_SUPPORTED, as the Bundle
+                // variant does.
+                data.TryGetValue(messageKeyType, out string typeValue);
 
                 if (data.ContainsKey(MessageDataType))
                 {
