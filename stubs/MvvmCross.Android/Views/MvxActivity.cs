@@ -68,7 +68,28 @@ namespace MvvmCross.Platforms.Android.Views
                 if (property != null && IsConcreteViewModel(property.PropertyType))
                     declared = property.PropertyType;
             }
-            return declared;
+            return declared ?? FindViewModelTypeByName(viewType);
+        }
+
+        private static readonly string[] ViewPostfixes = { "View", "ViewController", "Activity", "Fragment", "Page" };
+        private static ILookup<string, Type> _viewModelsByName;
+
+        /// <summary>
+        /// MvvmCross's naming convention, for a view that names no concrete view model: FooView,
+        /// FooActivity or FooFragment shows the app's FooViewModel.
+        /// </summary>
+        private static Type FindViewModelTypeByName(Type viewType)
+        {
+            var postfix = ViewPostfixes.FirstOrDefault(p => viewType.Name.EndsWith(p, StringComparison.Ordinal));
+            if (postfix == null)
+                return null;
+            if (_viewModelsByName == null)
+            {
+                if (!Mvx.IoCProvider.TryResolve(out IMvxApplication app))
+                    return null;
+                _viewModelsByName = app.GetType().Assembly.GetTypes().Where(IsConcreteViewModel).ToLookup(t => t.Name);
+            }
+            return _viewModelsByName[viewType.Name.Substring(0, viewType.Name.Length - postfix.Length) + "ViewModel"].FirstOrDefault();
         }
 
         private static bool IsConcreteViewModel(Type type) =>
