@@ -52,7 +52,7 @@ namespace MvvmCross.Platforms.Android.Views
         /// <summary>
         /// The TViewModel of the IMvxView&lt;TViewModel&gt; a view implements, else the type of the
         /// ViewModel property its nearest class declares with a concrete view model type
-        /// (`new TViewModel ViewModel` in a generic base), or null.
+        /// (`new TViewModel ViewModel` in a generic base), else the view model its name names, or null.
         /// </summary>
         public static Type FindViewModelType(Type viewType)
         {
