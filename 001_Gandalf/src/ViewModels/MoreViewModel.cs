@@ -777,7 +777,7 @@ namespace Gandalf.ViewModels
                         }
                         else
                         {
-                            var nudgingStatus = (NudgingLevel)_persistenceManager.GetUserSettingAsInt("settings.nudging.status.on.demo.mode");
+                            var nudgingStatus = (NudgingLevel)_persistenceManager.GetUserSettingAsInt("settings.nudging.status.on.demo.mode", (int)NudgingLevel.NoNudgingLevel);
                             _persistenceManager.SetUserSetting("settings.nudging.level", (int)nudgingStatus);
                             _nudgingManager.NudgingEnabled = nudgingStatus != NudgingLevel.NoNudgingLevel && !value;
                         }

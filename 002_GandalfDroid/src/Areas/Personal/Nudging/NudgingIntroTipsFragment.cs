@@ -5,8 +5,8 @@ using MvvmCross.Platforms.Android.Presenters.Attributes;
 
 namespace Gandalf.Droid.Areas.Personal.Nudging
 {
-    [MvxFragmentPresentation(typeof(NudgingIntroViewModel), Resource.Id.nav_host_fragment, true)]
-    [MvxFragmentPresentation(typeof(NudgingRestartViewModel), Resource.Id.nav_host_fragment, true)]
+    [MvxFragmentPresentation(typeof(NudgingIntroViewModel), Resource.Id.WizardPageContainer, true)]
+    [MvxFragmentPresentation(typeof(NudgingRestartViewModel), Resource.Id.WizardPageContainer, true)]
     [Register("gandalf.droid.areas.personal.nudging.NudgingIntroTipsFragment")]
     public class NudgingIntroTipsFragment : RosFragment<NudgingIntroTipsViewModel>
     {
