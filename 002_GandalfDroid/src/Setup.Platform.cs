@@ -56,7 +56,7 @@ namespace Gandalf.Droid
             iocProvider.LazyConstructAndRegisterSingleton<IFullScreenIntentPermission, DroidFullScreenIntentPermission>();
             iocProvider.LazyConstructAndRegisterSingleton<IHomeViewModelProvider, PlatfromHomeViewModelProvider>();
             iocProvider.LazyConstructAndRegisterSingleton<ILocalNotification, DroidLocalNotification>();
-            iocProvider.LazyConstructAndRegisterSingleton<Gandalf.Managers.LoggingManager.ILoggingManager, Gandalf.Droid.Platform.Logging.LoggingManager>();
+            iocProvider.LazyConstructAndRegisterSingleton<Gandalf.Managers.LoggingManager.ILoggingManager>(() => PlatformSingletons.LoggingManager);
             iocProvider.LazyConstructAndRegisterSingleton<INotificationCreationManager, DroidNotificationCreationManager>();
             iocProvider.LazyConstructAndRegisterSingleton<INotificationPermissionManager, DroidNotificationPermissionManager>();
             iocProvider.LazyConstructAndRegisterSingleton<IOpenUrlService, DroidOpenUrlService>();

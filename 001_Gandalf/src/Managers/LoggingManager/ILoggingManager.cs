@@ -6,14 +6,15 @@ using CyveZo.App.Common.Logging;
 namespace Gandalf.Managers.LoggingManager
 {
     /// <summary>
-    /// Each log type is a separate set of files; each method acts on only one.
+    /// Each log type is a separate set of files; each method acts on only one. Persistent is
+    /// the Logs set, under the name the Android file log writes it by.
     /// </summary>
     public enum LogType
     {
         Logs,
         UserLogs,
-        Persistent,
-        CyveZoAppComponent
+        CyveZoAppComponent,
+        Persistent = Logs
     }
 
     public interface ILoggingManager
