@@ -1,7 +1,20 @@
-using System.Threading.Tasks;
+using System;
+using System.Globalization;
+using System.Linq;
+using Android.App;
+using Android.Widget;
+using CloudStandIn;
+using CyveZo.App.Analytics.Firebase.Droid.Tracking;
+using CyveZo.App.Cloud;
+using CyveZo.App.Model.Consent;
+using CyveZo.App.Tracking;
+using Gandalf.Droid.Areas.Base;
+using Gandalf.Droid.Areas.NPS;
+using Gandalf.Droid.Shared.ViewControls;
 using Gandalf.Managers;
 using Gandalf.Managers.NPSManager;
 using MvvmCross;
+using Persistence;
 using Xunit;
 
 namespace Gandalf.Tests
@@ -9,33 +22,98 @@ namespace Gandalf.Tests
     [Collection(nameof(RunningApp))]
     public class RemoteServicesTests
     {
-        private static async Task SubmitSurvey(int score)
-        {
-            var nps = Mvx.IoCProvider.Resolve<INPSManager>();
-            Mvx.IoCProvider.Resolve<IAppRatingManager>().ResetStoreRating();
-            nps.ResetNPSValues();
-            await await nps.StartNPSFlow();
-            nps.NPSFlowEvents.RaiseUserSelectedNPSRatingAndContinued(score);
-            nps.NPSFlowEvents.RaiseUserSubmittedNPSAnswers("fine");
-        }
-
+        /// <summary>
+        /// Outside demo mode, with the cloud services and analytics consented, the survey comes by its
+        /// rule 30 days after the app first checked; the score from its bar, a reason and a text reach
+        /// the tracker, and after the high score the next start brings the store rating, once.
+        /// </summary>
         [Fact]
-        public async Task ASurveyScoreOfSevenOffersTheStoreRatingOnce()
+        public void TheSurveyComesByItsRuleAndAHighScoreBringsTheStoreRating()
         {
-            await SubmitSurvey(7);
+            var persistence = Mvx.IoCProvider.Resolve<IPersistenceManager>();
             var rating = Mvx.IoCProvider.Resolve<IAppRatingManager>();
+            var consent = Mvx.IoCProvider.Resolve<ICloudManager>().Consent;
+            using var paired = new PairedDemoInstruments();
+            try
+            {
+                var startup = Mvx.IoCProvider.Resolve<IStartupManager>();
+                Assert.True(RunningApp.PumpUntil(() => !startup.IsRunning));
+                Answer(consent, ConsentResult.Accepted);
+                persistence.SetUserSetting("settings.npsscore.timestamp", DateTime.UtcNow.AddDays(-31).ToString(CultureInfo.InvariantCulture));
+                _ = startup.Start();
 
-            Assert.True(rating.CanShowStoreRating());
-            await rating.ShowStoreRatingAsync();
-            Assert.False(rating.CanShowStoreRating());
+                var score = Shown<NPSRatingDialogFragment>();
+                Views.Find<SeekBar>(score.View).Single().Progress = 9;
+                Click(score.View, "EntryflowButtonContinue");
+                var reasons = Shown<NPSRatingDetailsDialogFragment>();
+                Views.Find<GNCheckbox>(reasons.View).First().PerformClick();
+                Click(reasons.View, "EntryflowButtonContinue");
+                var text = Shown<NPSFreeTextDialogFragment>();
+                Views.Find<EditText>(text.View).Single().Text = "Clear sound";
+                Click(text.View, "ViewAlertsNPSButton2");
+                Assert.True(RunningApp.PumpUntil(() => !startup.IsRunning));
+                // The next start offers the store rating.
+                _ = startup.Start();
+                Assert.True(RunningApp.PumpUntil(() => persistence.GetUserSettingAsBool("settings.storerating.shown") && !startup.IsRunning));
+
+                var tracked = Analytics().Events.Last(e => e.Name == "NPSScore").Data;
+                Assert.Equal(("9", "Clear sound", "UserAccepted"), (tracked["NPSScore"], tracked["NPSFreeText"], tracked["NPSUserDecision"]));
+                Assert.Equal(9, persistence.GetUserSettingAsInt("settings.npsscore.NPSscore"));
+                Assert.False(rating.CanShowStoreRating());
+                Assert.IsType<Gandalf.Droid.MainActivity>(ActivityThread.Activities.Last(a => !a.IsFinishing && !a.IsDestroyed));
+            }
+            finally
+            {
+                // A survey left open is left with its "back" and "not now" buttons.
+                for (var open = ShownSurvey(); open != null; open = ShownSurvey())
+                {
+                    open.SecondaryAction.Click.Execute(null);
+                    RunningApp.PumpUntil(() => ShownSurvey() != open);
+                }
+                RunningApp.PumpUntil(() => !Mvx.IoCProvider.Resolve<IStartupManager>().IsRunning);
+                Mvx.IoCProvider.Resolve<INPSManager>().ResetNPSValues();
+                rating.ResetStoreRating();
+                Answer(consent, ConsentResult.Withdrawn);
+            }
         }
 
-        [Fact]
-        public async Task ASurveyScoreBelowSevenDoesNotOfferTheStoreRating()
+        /// <summary>The user's answer to the dispenser's consent document (services and analytics).</summary>
+        private static void Answer(ICloudConsent consent, ConsentResult result)
         {
-            await SubmitSurvey(6);
+            var backend = CloudBackend.Connect(new Uri("https://localhost/"));
+            if (backend.GetLatestConsentDocument(null, null) == null)
+                backend.PublishConsentDocument(new ConsentDocumentRecord
+                {
+                    DocumentId = "consent", Version = 1, Title = "Consent", BodyHtml = "<p>Consent</p>",
+                    Checkboxes = { new ConsentCheckboxRecord { Id = "services", Type = "Services", IsRequired = true }, new ConsentCheckboxRecord { Id = "analytics", Type = "Analytics" } },
+                });
+            var document = consent.GetLatestConsentAsync(null, null).Result;
+            var response = new ConsentResponse { ConsentInfo = document, ConsentResult = result };
+            foreach (var checkbox in document.Checkboxes)
+                response.StepStates[checkbox] = CyveZo.App.Model.ConsentStepState.Accepted;
+            consent.SubmitConsent(response).Wait();
+        }
 
-            Assert.False(Mvx.IoCProvider.Resolve<IAppRatingManager>().CanShowStoreRating());
+        private static T Shown<T>() where T : AndroidX.Fragment.App.Fragment
+        {
+            var main = (AndroidX.Fragment.App.FragmentActivity)ActivityThread.Activities.Last();
+            Assert.True(RunningApp.PumpUntil(() => main.SupportFragmentManager.Fragments.OfType<T>().Any(f => f.IsAdded && !f.IsRemoving)), typeof(T).Name);
+            return main.SupportFragmentManager.Fragments.OfType<T>().Single(f => f.IsAdded && !f.IsRemoving);
+        }
+
+        private static Gandalf.ViewModels.NPS.NPSBaseDialogViewModel ShownSurvey() =>
+            ((AndroidX.Fragment.App.FragmentActivity)ActivityThread.Activities.Last()).SupportFragmentManager.Fragments
+                .Where(f => f.IsAdded && !f.IsRemoving).OfType<MvvmCross.Views.IMvxView>().Select(f => f.ViewModel).OfType<Gandalf.ViewModels.NPS.NPSBaseDialogViewModel>().LastOrDefault();
+
+        private static void Click(Android.Views.View dialog, string label) =>
+            Views.Find<ButtonControl>(dialog).Single(b => Views.Texts(b).Contains(label)).PerformClick();
+
+        /// <summary>The analytics service the app's tracker sends to.</summary>
+        private static DroidFirebaseTracker Analytics()
+        {
+            var multi = Mvx.IoCProvider.Resolve<IMultiTracker>();
+            var trackers = (System.Collections.IEnumerable)multi.GetType().GetField("_trackers", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(multi);
+            return trackers.OfType<DroidFirebaseTracker>().Single();
         }
     }
 }

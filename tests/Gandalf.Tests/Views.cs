@@ -1,0 +1,27 @@
+using System.Collections.Generic;
+using Android.Views;
+using Android.Widget;
+
+namespace Gandalf.Tests
+{
+    /// <summary>Finds the views a test drives in a shown view tree.</summary>
+    internal static class Views
+    {
+        public static IEnumerable<T> Find<T>(View view) where T : View
+        {
+            if (view is T found)
+                yield return found;
+            if (view is ViewGroup group)
+                for (var i = 0; i < group.ChildCount; i++)
+                    foreach (var child in Find<T>(group.GetChildAt(i)))
+                        yield return child;
+        }
+
+        /// <summary>The texts shown in the view and its children.</summary>
+        public static IEnumerable<string> Texts(View view)
+        {
+            foreach (var text in Find<TextView>(view))
+                yield return text.Text;
+        }
+    }
+}
