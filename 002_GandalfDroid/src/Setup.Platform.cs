@@ -59,7 +59,7 @@ namespace Gandalf.Droid
             iocProvider.LazyConstructAndRegisterSingleton<IGraphicsHelper, DroidGraphicsHelper>();
             iocProvider.LazyConstructAndRegisterSingleton<IHomeViewModelProvider, PlatfromHomeViewModelProvider>();
             iocProvider.LazyConstructAndRegisterSingleton<ILocalNotification, DroidLocalNotification>();
-            iocProvider.LazyConstructAndRegisterSingleton<Gandalf.Managers.LoggingManager.ILoggingManager, Gandalf.Droid.Platform.Logging.LoggingManager>();
+            iocProvider.LazyConstructAndRegisterSingleton<Gandalf.Managers.LoggingManager.ILoggingManager>(() => PlatformSingletons.LoggingManager);
             iocProvider.LazyConstructAndRegisterSingleton<INotificationCreationManager, DroidNotificationCreationManager>();
             iocProvider.LazyConstructAndRegisterSingleton<INotificationPermissionManager, DroidNotificationPermissionManager>();
             iocProvider.LazyConstructAndRegisterSingleton<IOpenUrlService, DroidOpenUrlService>();
