@@ -21,8 +21,12 @@ namespace Gandalf.Tests
             Application.Start(typeof(Gandalf.Droid.GandalfApplication));
             ActivityThread.StartLauncherActivity(typeof(Gandalf.Droid.GandalfApplication).Assembly);
             PumpUntil(() => ActivityThread.Activities.LastOrDefault() is Gandalf.Droid.MainActivity);
+            AnswerStartNotices();
+        }
 
-            // The start's rules then show their notices on the main screen, each answered by the user.
+        /// <summary>The start's rules show their notices on the main screen, each answered by the user.</summary>
+        public static void AnswerStartNotices()
+        {
             var startup = MvvmCross.Mvx.IoCProvider.Resolve<Gandalf.Managers.IStartupManager>();
             Gandalf.ViewModels.DialogViewModel answered = null;
             while (PumpUntil(() => !startup.IsRunning || (ShownDialog() ?? answered) != answered) && startup.IsRunning)

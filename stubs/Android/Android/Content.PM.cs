@@ -47,9 +47,13 @@ namespace Android.Content.PM
             public NameNotFoundException(string name) : base(name) { }
         }
 
+        /// <summary>The app itself is the only package installed on this virtual phone: any other name throws, as Android does for a package it does not have.</summary>
         public PackageInfo GetPackageInfo(string packageName, PackageInfoFlags flags) => new PackageInfo { PackageName = packageName, ApplicationInfo = GetApplicationInfo(packageName, flags) };
         public PackageInfo GetPackageInfo(string packageName, int flags) => GetPackageInfo(packageName, (PackageInfoFlags)flags);
-        public ApplicationInfo GetApplicationInfo(string packageName, PackageInfoFlags flags) => new ApplicationInfo { PackageName = packageName, DataDir = Context.DataDirectory };
+        public ApplicationInfo GetApplicationInfo(string packageName, PackageInfoFlags flags) =>
+            packageName == Android.App.Application.Context?.PackageName
+                ? new ApplicationInfo { PackageName = packageName, DataDir = Context.DataDirectory }
+                : throw new NameNotFoundException(packageName);
         public bool HasSystemFeature(string name) => true;
         public Permission CheckPermission(string permName, string packageName) => Android.App.ActivityThread.Check(permName);
         public Intent GetLaunchIntentForPackage(string packageName) => null;
