@@ -4,6 +4,7 @@ using System.Linq;
 using Android.App;
 using CyveZo.App.Model;
 using CyveZo.App.Model.Managers.Scanning;
+using Gandalf.EntryFlow;
 using Gandalf.Managers;
 using Gandalf.PairingFlow.Interfaces;
 using Gandalf.PairingFlow.ViewModels;
@@ -18,9 +19,10 @@ using Xunit;
 namespace Gandalf.Tests
 {
     /// <summary>
-    /// Leaves demo mode with the terms accepted, as the More screen does, and pairs the demo instruments
-    /// through the welcome screen's pairing flow, as the user does (the first time in a run; they stay
-    /// paired); disposing goes back to demo mode, as the other tests expect.
+    /// Leaves demo mode with the terms accepted, as the More screen does, and, when the start shows
+    /// the welcome screen (the first time in a run, or after the instruments were forgotten), taps
+    /// "Let's get started" and pairs the demo instruments through the pairing flow, as the user does;
+    /// disposing goes back to demo mode, as the other tests expect.
     /// </summary>
     internal sealed class PairedDemoInstruments : IDisposable
     {
@@ -37,28 +39,17 @@ namespace Gandalf.Tests
             navigation.DidNavigate += record;
             try
             {
-                // Demo mode is left and, the first time, "Let's get started" tapped and the demo
-                // instruments paired.
                 Mvx.IoCProvider.Resolve<ITermsManager>().AcceptTerms();
                 HearingModel.DemoMode = false;
+                var welcome = Mvx.IoCProvider.Resolve<IEntryFlowManager>().IsEntryFlowPending;
                 _ = Mvx.IoCProvider.Resolve<IStartupManager>().Start();
-                if (found == null)
+                if (welcome)
                 {
-                    Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.LastOrDefault() is Gandalf.Droid.Areas.Main.WelcomeScreenActivity));
-                    var welcome = ActivityThread.Activities.Last();
-                    welcome.FindViewById<Gandalf.Droid.Areas.Main.WelcomeSplash>(welcome.Resources.GetIdentifier("welcome_splash", "id", welcome.PackageName)).LetsGetStartedButton.PerformClick();
-
-                    Shown<PairingFlowSelectHearingInstrumentTypeViewModel>().Items.Last().Command.Execute(null);
-                    Shown<PairingFlowRestartHearingInstrumentsStep1ViewModel>().PrimaryAction.Click.Execute(null);
-                    Shown<PairingFlowRestartHearingInstrumentsStep2ViewModel>().PrimaryAction.Click.Execute(null);
-
-                    // The scan found one hearing system; the user pairs it and starts after the download.
-                    Shown<DialogViewModel>().Buttons.Last().Click.Execute(null);
-                    var pair = Mvx.IoCProvider.Resolve<IPairingFlowManager>().PairingFlowUserData.SelectedBleScanPair;
-                    var download = Shown<PairingFlowDownloadHearingInstrumentViewModel>();
-                    Assert.True(RunningApp.PumpUntil(() => download.PrimaryActionVisible));
-                    download.PrimaryAction.Click.Execute(null);
-                    found = pair;
+                    TapLetsGetStarted();
+                    if (HearingModel.LiveHearingSystem.Configuration == HearingSystemConfiguration.Undefined)
+                    {
+                        PairThroughWizard();
+                    }
                 }
                 Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.LastOrDefault() is Gandalf.Droid.MainActivity));
             }
@@ -69,13 +60,44 @@ namespace Gandalf.Tests
             }
         }
 
+        /// <summary>Taps "Let's get started" on the welcome screen once it shows.</summary>
+        public void TapLetsGetStarted()
+        {
+            Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.LastOrDefault() is Gandalf.Droid.Areas.Main.WelcomeScreenActivity));
+            var welcome = ActivityThread.Activities.Last();
+            welcome.FindViewById<Gandalf.Droid.Areas.Main.WelcomeSplash>(welcome.Resources.GetIdentifier("welcome_splash", "id", welcome.PackageName)).LetsGetStartedButton.PerformClick();
+        }
+
+        /// <summary>From the pairing wizard's first page: picks the type, restarts the instruments, pairs the hearing system the scan found and starts after the download.</summary>
+        public void PairThroughWizard()
+        {
+            Shown<PairingFlowSelectHearingInstrumentTypeViewModel>().Items.Last().Command.Execute(null);
+            Shown<PairingFlowRestartHearingInstrumentsStep1ViewModel>().PrimaryAction.Click.Execute(null);
+            Shown<PairingFlowRestartHearingInstrumentsStep2ViewModel>().PrimaryAction.Click.Execute(null);
+
+            // The scan found one hearing system; the user pairs it and starts after the download.
+            Shown<DialogViewModel>().Buttons.Last().Click.Execute(null);
+            var pair = Mvx.IoCProvider.Resolve<IPairingFlowManager>().PairingFlowUserData.SelectedBleScanPair;
+            var download = Shown<PairingFlowDownloadHearingInstrumentViewModel>();
+            Assert.True(RunningApp.PumpUntil(() => download.PrimaryActionVisible));
+            download.PrimaryAction.Click.Execute(null);
+            found = pair;
+            Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.LastOrDefault() is Gandalf.Droid.MainActivity));
+        }
+
         public IHearingModel HearingModel { get; } = Mvx.IoCProvider.Resolve<IHearingModel>();
 
-        /// <summary>The hearing system the pairing flow's scan found and the user paired (once a run).</summary>
+        /// <summary>The hearing system the pairing flow's scan found and the user paired last.</summary>
         public BleScanPair Found => found;
 
-        private T Shown<T>() where T : class =>
-            RunningApp.PumpUntil(() => shown.LastOrDefault() is T) ? (T)shown.Last() : throw new Xunit.Sdk.XunitException($"no {typeof(T).Name} after {string.Join(", ", shown)}");
+        /// <summary>The view model navigated to last, once its view is on the top screen (the user taps what is shown).</summary>
+        public T Shown<T>() where T : class =>
+            RunningApp.PumpUntil(() => shown.LastOrDefault() is T viewModel && OnTop(viewModel)) ? (T)shown.Last() : throw new Xunit.Sdk.XunitException($"no {typeof(T).Name} after {string.Join(", ", shown)}");
+
+        private static bool OnTop(object viewModel) =>
+            ActivityThread.Activities.LastOrDefault() is AndroidX.Fragment.App.FragmentActivity top
+            && (ReferenceEquals(((IMvxView)top).ViewModel, viewModel)
+                || top.SupportFragmentManager.Fragments.OfType<IMvxView>().Any(f => ReferenceEquals(f.ViewModel, viewModel)));
 
         public void Dispose()
         {
@@ -97,6 +119,8 @@ namespace Gandalf.Tests
             Assert.Equal(HearingSystemConfiguration.Binaural, paired.HearingModel.LiveHearingSystem.Configuration);
             Assert.True(paired.HearingModel.LiveHearingSystem.HearingSystemFullyConnected());
             Assert.Equal(paired.Found.RightHearingInstrument.Uuid, paired.HearingModel.LiveHearingSystem.Right.UUID);
+            // The welcome screen and the pairing screens ended: only the main screen is left.
+            Assert.Equal(new[] { typeof(Gandalf.Droid.MainActivity) }, ActivityThread.Activities.Select(a => a.GetType()));
         }
     }
 }

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
+using System.Xml.Linq;
 using Android.Content;
 using Android.Content.PM;
 using Android.OS;
@@ -68,10 +69,39 @@ namespace Android.App
             handler.Post(() => Launch(source as Activity, type, intent, requestCode));
         }
 
+        static readonly Dictionary<Type, (LaunchMode LaunchMode, bool NoHistory)> declared = new Dictionary<Type, (LaunchMode, bool)>();
+
+        /// <summary>
+        /// The launch mode and no-history of an activity as Android reads them: from its entry in the
+        /// app's AndroidManifest.xml (where the build writes an [Activity] attribute's values), else
+        /// from its [Activity] attribute.
+        /// </summary>
+        static (LaunchMode LaunchMode, bool NoHistory) Declared(Type type)
+        {
+            lock (declared)
+            {
+                if (declared.TryGetValue(type, out var known)) return known;
+                var attr = type.GetCustomAttribute<ActivityAttribute>();
+                var mode = attr?.LaunchMode ?? LaunchMode.Multiple;
+                var noHistory = attr?.NoHistory == true;
+                XNamespace android = "http://schemas.android.com/apk/res/android";
+                var entry = Android.Content.Res.ResourceTable.Manifest?.Root?.Element("application")?.Elements("activity")
+                    .FirstOrDefault(e => (string)e.Attribute(android + "name") is string name && (name == type.FullName || name == attr?.Name));
+                switch ((string)entry?.Attribute(android + "launchMode"))
+                {
+                    case "standard": mode = LaunchMode.Multiple; break;
+                    case "singleTop": mode = LaunchMode.SingleTop; break;
+                    case "singleTask": mode = LaunchMode.SingleTask; break;
+                    case "singleInstance": mode = LaunchMode.SingleInstance; break;
+                }
+                if ((string)entry?.Attribute(android + "noHistory") is string value) noHistory = value == "true";
+                return declared[type] = (mode, noHistory);
+            }
+        }
+
         static void Launch(Activity caller, Type type, Intent intent, int requestCode)
         {
-            var attr = type.GetCustomAttribute<ActivityAttribute>();
-            var mode = attr?.LaunchMode ?? LaunchMode.Multiple;
+            var mode = Declared(type).LaunchMode;
             var top = CurrentActivity;
             if ((intent.Flags & ActivityFlags.ClearTask) != 0)
             {
@@ -110,7 +140,7 @@ namespace Android.App
             activity.PerformResume();
             if (top != null && top != activity)
             {
-                var noHistory = top.GetType().GetCustomAttribute<ActivityAttribute>()?.NoHistory == true || (top.Intent?.Flags & ActivityFlags.NoHistory) != 0;
+                var noHistory = Declared(top.GetType()).NoHistory || (top.Intent?.Flags & ActivityFlags.NoHistory) != 0;
                 if (noHistory) Close(top);
                 else if (top.state == Activity.State.Paused) top.PerformStop();
             }
