@@ -2,7 +2,10 @@ namespace CyveZo.App.Model
 {
 	/// <summary>
 	/// Connection state of a hearing instrument, ordered: states below <see cref="Paired"/> are
-	/// not paired, states from <see cref="Connected"/> on are connected.
+	/// not paired, states from <see cref="Connected"/> on are connected. A connected instrument is
+	/// steadily connected with user access and carried within reach, so those names stand for
+	/// <see cref="Connected"/>; so does <see cref="Streaming"/>, whose readers take whether it
+	/// streams from its <see cref="StreamStatusType"/>.
 	/// </summary>
 	public enum HearingInstrumentState
 	{
@@ -19,12 +22,8 @@ namespace CyveZo.App.Model
 		Connecting,
 		Processing,
 		Connected,
-		SteadyConnection,
 		FittingConnected,
-		Connected_HaveUserAccess,
-		Streaming,
 		StreamingWithoutError,
-		Carried,
 		Worn,
 		Idle,
 		Ready,
@@ -37,5 +36,9 @@ namespace CyveZo.App.Model
 		ON = Connected,
 		Online = Connected,
 		Ok = Connected,
+		SteadyConnection = Connected,
+		Connected_HaveUserAccess = Connected,
+		Carried = Connected,
+		Streaming = Connected,
 	}
 }
