@@ -26,6 +26,8 @@ namespace Gandalf.Tests
         /// <summary>The instruments switch program on their own, as with their push button.</summary>
         private void InstrumentsSwitchTo(ProgramIndex index)
         {
+            // Each test starts here: it drives the app from its main thread, so the app's async handlers run on the main loop.
+            Android.OS.Looper.PrepareMainLooper();
             model.CurrentHearingSystem.SelectedProgramIndex(index, false);
             Assert.True(RunningApp.PumpUntil(() => programs.GetCurrentSelectedProgramIndex() == index));
         }
