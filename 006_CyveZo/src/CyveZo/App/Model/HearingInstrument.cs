@@ -445,9 +445,13 @@ namespace CyveZo.App.Model
 			get => _deviceVolume;
 			set
 			{
-				if (SetProperty(ref _deviceVolume, value) && !value.Muted && SelectedProgram != null)
+				if (SetProperty(ref _deviceVolume, value) && SelectedProgram != null)
 				{
-					LogUsage(AdlVolumeRecord, value.CurrentVolume);
+					if (!value.Muted)
+					{
+						LogUsage(AdlVolumeRecord, value.CurrentVolume);
+					}
+
 					SelectedProgram.LastKnownDeviceVolume = value;
 				}
 			}
@@ -458,7 +462,7 @@ namespace CyveZo.App.Model
 			get => _microphoneVolume;
 			set
 			{
-				if (SetProperty(ref _microphoneVolume, value) && !value.Muted && SelectedProgram != null)
+				if (SetProperty(ref _microphoneVolume, value) && SelectedProgram != null)
 				{
 					SelectedProgram.LastKnownMicrophoneVolume = value;
 				}
