@@ -1,7 +1,8 @@
 namespace Gandalf.ViewModels
 {
     /// <summary>
-    /// Why the home screen is enabled or disabled.
+    /// Why the home screen is enabled or disabled. The home screen's overlay reads an enabled home
+    /// screen as <see cref="Charging"/>, the state it hides itself for.
     /// </summary>
     public enum HomeDisableStateEnum
     {
@@ -9,10 +10,10 @@ namespace Gandalf.ViewModels
         Enabled,
         Connecting,
         WaitForBoot,
-        Charging,
         DisabledBatteriesCharging,
         DisabledBatteriesFull,
         DisabledIssue,
         ReplacemetBatterie,
+        Charging = Enabled,
     }
 }
