@@ -199,10 +199,28 @@ namespace CyveZo.App.Model
 			&& configuration != PairingConfiguration.None;
 
 		/// <summary>
-		/// The platform binding of a live instrument connected through the instrument protocol;
-		/// null for instruments without one (demo instruments and instruments not connected).
+		/// The platform binding of a connected instrument of the live hearing system, with the
+		/// advertisement it is known by; null for other instruments (demo mode's and instruments
+		/// not connected).
 		/// </summary>
-		public HIPlatformBinding GetHIPlatformBindingForHI(IHearingInstrument hearingInstrument) => null;
+		public HIPlatformBinding GetHIPlatformBindingForHI(IHearingInstrument hearingInstrument)
+		{
+			if (hearingInstrument is not HearingInstrument instrument || !_hearingModel.LiveHearingSystem.Instruments.Contains(instrument)
+				|| instrument.State != HearingInstrumentState.Connected)
+			{
+				return null;
+			}
+
+			var info = instrument.Info;
+			return new HIPlatformBinding(new HearingInstrumentPlatform(instrument), new HIAdvertisementPackage
+			{
+				IsLeftSide = instrument.Side == HearingInstrumentSide.Left,
+				ProductId = info.ProductId,
+				Serialnumber = uint.TryParse(info.SerialNumber, out var serialNumber) ? serialNumber : 0,
+				LastFittedId = uint.TryParse(instrument.LastFittedId, out var lastFittedId) ? lastFittedId : 0,
+				FirmwareVersion = info.FirmwareRevision,
+			});
+		}
 
 		private async Task DiscoverAsync(bool automatic, Dictionary<Guid, HearingInstrumentSide> wanted, CancellationTokenSource discovery)
 		{

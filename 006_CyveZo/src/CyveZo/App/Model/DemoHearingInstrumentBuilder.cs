@@ -46,6 +46,7 @@ namespace CyveZo.App.Model
 				IsRFUEnabled = descriptor.IsRFUEnabled,
 				IsRFTEnabled = descriptor.IsRFTEnabled,
 				MixInSupported = descriptor.MixInSupported,
+				IsAshaStreamingSupported = descriptor.IsAshaStreamingSupported,
 			};
 
 			foreach (var feature in descriptor.SupportedFeatures ?? Enumerable.Empty<SupportedFeatures>())

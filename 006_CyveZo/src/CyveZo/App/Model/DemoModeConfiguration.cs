@@ -50,6 +50,7 @@ namespace CyveZo.App.Model
 		public byte DefaultMicrophoneVolume { get; set; } = 128;
 		public ProgramIndex SelectedProgramIndex { get; set; }
 		public bool MixInSupported { get; set; }
+		public bool IsAshaStreamingSupported { get; set; }
 		public bool IsReceiverInEarSupported { get; set; }
 		public bool IsRFUEnabled { get; set; }
 		public bool IsRFTEnabled { get; set; }

@@ -228,6 +228,9 @@ namespace CyveZo.App.Model
 
 		public bool MixInSupported { get; set; }
 
+		/// <summary>Whether the instrument offers the hearing-aid audio streaming (ASHA) service.</summary>
+		public bool IsAshaStreamingSupported { get; set; }
+
 		public void SetState(HearingInstrumentState state)
 		{
 			if (SetProperty(ref _state, state, nameof(State)))
