@@ -472,9 +472,13 @@ namespace CyveZo.App.Model
 			}
 		}
 
+		/// <summary>
+		/// A copy of the instrument's gain: a change made to it reaches the instrument only when
+		/// it is set back.
+		/// </summary>
 		public GainInfo GainInfo
 		{
-			get => _gainInfo;
+			get => _gainInfo.Clone();
 			set => SetGainInfo(value);
 		}
 
