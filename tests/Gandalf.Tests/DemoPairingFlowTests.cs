@@ -61,6 +61,7 @@ namespace Gandalf.Tests
                     found = pair;
                 }
                 Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.LastOrDefault() is Gandalf.Droid.MainActivity));
+                RunningApp.AnswerStartNotices();
             }
             catch
             {

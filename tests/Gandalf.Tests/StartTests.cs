@@ -22,7 +22,12 @@ namespace Gandalf.Tests
             ActivityThread.StartLauncherActivity(typeof(Gandalf.Droid.GandalfApplication).Assembly);
             PumpUntil(() => ActivityThread.Activities.LastOrDefault() is Gandalf.Droid.MainActivity);
 
-            // The start's rules then show their notices on the main screen, each answered by the user.
+            AnswerStartNotices();
+        }
+
+        /// <summary>The start's rules show their notices on the main screen, each answered by the user.</summary>
+        internal static void AnswerStartNotices()
+        {
             var startup = MvvmCross.Mvx.IoCProvider.Resolve<Gandalf.Managers.IStartupManager>();
             Gandalf.ViewModels.DialogViewModel answered = null;
             while (PumpUntil(() => !startup.IsRunning || (ShownDialog() ?? answered) != answered) && startup.IsRunning)
