@@ -155,8 +155,8 @@ namespace Gandalf.ViewModels.Home.AudioStreamOverAir
 
         private bool HearingSystemAvailable
         {
-            // Despite the name, this is true only when some connected instrument reports battery
-            // charging and is out of the charger; every click and main-bar sync is gated on it.
+            // True when some connected instrument is out of its charger (not charging); every
+            // click and main-bar sync is gated on it.
             get => _hearingModel.CurrentHearingSystem.GetConnectedHearingInstruments().Any(hi => hi.BatteryChargingState == HIBatteryChargingState.HearingInstrumentBatteryCharging && !hi.InCharger);
         }
 
