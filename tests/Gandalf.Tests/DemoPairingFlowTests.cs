@@ -52,6 +52,7 @@ namespace Gandalf.Tests
                     }
                 }
                 Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.LastOrDefault() is Gandalf.Droid.MainActivity));
+                RunningApp.AnswerStartNotices();
             }
             catch
             {

@@ -228,6 +228,9 @@ namespace CyveZo.App.Model
 
 		public bool MixInSupported { get; set; }
 
+		/// <summary>Whether the instrument offers the hearing-aid audio streaming (ASHA) service.</summary>
+		public bool IsAshaStreamingSupported { get; set; }
+
 		public void SetState(HearingInstrumentState state)
 		{
 			if (SetProperty(ref _state, state, nameof(State)))
@@ -445,9 +448,13 @@ namespace CyveZo.App.Model
 			get => _deviceVolume;
 			set
 			{
-				if (SetProperty(ref _deviceVolume, value) && !value.Muted && SelectedProgram != null)
+				if (SetProperty(ref _deviceVolume, value) && SelectedProgram != null)
 				{
-					LogUsage(AdlVolumeRecord, value.CurrentVolume);
+					if (!value.Muted)
+					{
+						LogUsage(AdlVolumeRecord, value.CurrentVolume);
+					}
+
 					SelectedProgram.LastKnownDeviceVolume = value;
 				}
 			}
@@ -458,16 +465,20 @@ namespace CyveZo.App.Model
 			get => _microphoneVolume;
 			set
 			{
-				if (SetProperty(ref _microphoneVolume, value) && !value.Muted && SelectedProgram != null)
+				if (SetProperty(ref _microphoneVolume, value) && SelectedProgram != null)
 				{
 					SelectedProgram.LastKnownMicrophoneVolume = value;
 				}
 			}
 		}
 
+		/// <summary>
+		/// A copy of the instrument's gain: a change made to it reaches the instrument only when
+		/// it is set back.
+		/// </summary>
 		public GainInfo GainInfo
 		{
-			get => _gainInfo;
+			get => _gainInfo.Clone();
 			set => SetGainInfo(value);
 		}
 
