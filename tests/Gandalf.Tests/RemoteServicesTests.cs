@@ -43,7 +43,7 @@ namespace Gandalf.Tests
                 _ = startup.Start();
 
                 var score = Shown<NPSRatingDialogFragment>();
-                Views.Find<SeekBar>(score.View).Single().Progress = 9;
+                Views.Find<SeekBar>(score.View).Single().PerformUserSeek(9);
                 Click(score.View, "EntryflowButtonContinue");
                 var reasons = Shown<NPSRatingDetailsDialogFragment>();
                 Views.Find<GNCheckbox>(reasons.View).First().PerformClick();
