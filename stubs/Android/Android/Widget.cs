@@ -1,5 +1,6 @@
 // Stand-in for Android: Android.Widget basic views (layouts, text, buttons, images).
 using System;
+using System.Linq;
 using Android.Content;
 using Android.Content.Res;
 using Android.Graphics;
@@ -23,6 +24,7 @@ namespace Android.Widget
         public FrameLayout(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { }
         protected FrameLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs) => new LayoutParams(Context, attrs);
+        protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() => new LayoutParams(LayoutParams.MatchParent, LayoutParams.MatchParent);
         public GravityFlags ForegroundGravity { get; private set; }
         public void SetForegroundGravity(GravityFlags foregroundGravity) => ForegroundGravity = foregroundGravity;
 
@@ -214,6 +216,16 @@ namespace Android.Widget
         public event EventHandler<EditorActionEventArgs> EditorActionEvent;
         public bool OnEditorAction(Android.Views.InputMethods.ImeAction action) { var a = new EditorActionEventArgs(false, action, null); EditorActionEvent?.Invoke(this, a); return a.Handled; }
         public Paint Paint { get; } = new Paint();
+
+        /// <summary>Wraps its text unless the size is exact: a line is the text size and a fifth high, a character about half the text size wide.</summary>
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            var shown = string.IsNullOrEmpty(text) ? Hint ?? "" : text;
+            var lines = Math.Max(MinLines, Math.Min(MaxLines, Math.Max(1, shown.Split('\n').Length)));
+            int width = (int)(shown.Split('\n').Max(l => l.Length) * TextSize * 0.55f) + PaddingLeft + PaddingRight;
+            int height = (int)(lines * TextSize * 1.2f) + PaddingTop + PaddingBottom;
+            SetMeasuredDimension(ResolveSize(Math.Max(width, MinimumWidth), widthMeasureSpec), ResolveSize(Math.Max(height, MinimumHeight), heightMeasureSpec));
+        }
 
         public class EditorActionEventArgs : EventArgs
         {
