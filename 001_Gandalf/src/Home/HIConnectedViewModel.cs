@@ -41,6 +41,7 @@ namespace Gandalf.Home
         private MvxGeneralEventSubscription availableProgramCollectionChanged;
         private MvxNotifyPropertyChangedEventSubscription weakPropertyChangedLeft;
         private MvxNotifyPropertyChangedEventSubscription weakPropertyChangedRight;
+        private MvxNotifyPropertyChangedEventSubscription weakSmartManagerChanged;
 
         private MvxNotifyCollectionChangedEventSubscription availableProgramCollectionChangedSubscription;
 
@@ -73,6 +74,7 @@ namespace Gandalf.Home
             DisposeIt(ref weakHearingModelChanged);
             DisposeIt(ref weakPropertyChangedLeft);
             DisposeIt(ref weakPropertyChangedRight);
+            DisposeIt(ref weakSmartManagerChanged);
             DisposeIt(ref availableProgramCollectionChangedSubscription);
         }
 
@@ -114,8 +116,7 @@ namespace Gandalf.Home
                 hearingModel.CurrentHearingSystem.Left.WeakSubscribe(DelayedHearingSystemPropertyListener);
             weakPropertyChangedRight =
                 hearingModel.CurrentHearingSystem.Right.WeakSubscribe(DelayedHearingSystemPropertyListener);
-            // This subscription is not stored in a field, so Dispose does not release it.
-            SmartManager.WeakSubscribe(DelayedHearingSystemPropertyListener);
+            weakSmartManagerChanged = SmartManager.WeakSubscribe(DelayedHearingSystemPropertyListener);
         }
 
         ~HIConnectedViewModel()
