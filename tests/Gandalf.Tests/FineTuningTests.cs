@@ -1,0 +1,82 @@
+using System.Linq;
+using Android.Views;
+using CyveZo.App.Model;
+using Gandalf.Droid.Shared.ViewControls;
+using Gandalf.Droid.Shared.ViewControls.GainControl;
+using Gandalf.Droid.Shared.ViewControls.SoundEnhancer;
+using MvvmCross;
+using Xunit;
+
+namespace Gandalf.Tests
+{
+    /// <summary>Fine tuning and the tinnitus sound generator, from the main screen of the demo instruments.</summary>
+    [Collection(nameof(RunningApp))]
+    public class FineTuningTests
+    {
+        private readonly IHearingSystem system = Mvx.IoCProvider.Resolve<IHearingModel>().CurrentHearingSystem;
+
+        [Fact]
+        public void ASoundEnhancerSliderAndAGainSliderChangeBothInstrumentsAndResetBringsBackTheFittedProgram()
+        {
+            var found = HomeScreen.ProgramOnInstruments;
+            try
+            {
+                HomeScreen.PressInstrumentsButton(ProgramIndex.P2);
+                var fineTuning = HomeScreen.OpenFineTuning();
+
+                // The first sound enhancer slider is noise; its far end reduces noise most.
+                var noise = ((LabelAndSliderControl)fineTuning.View<ViewGroup>("slider_container").GetChildAt(0)).Slider;
+                Assert.True(RunningApp.PumpUntil(() => noise.Width > 0));
+                HomeScreen.Touch(noise, noise.Width - 1, 0);
+                Assert.All(system.Instruments, hi => Assert.Equal("High", hi.SelectedProgram.GetCurrentFeatureValueNameForFeatureWithName("Pnr.Mode")));
+
+                // The bass slider's top is the most bass.
+                var bass = fineTuning.View<View>("gain_control").Views<GainSliderControl>().First();
+                HomeScreen.Touch(bass, 0, 0);
+                Assert.All(system.Instruments, hi => Assert.Equal(ViewModels.FineTuningViewModel.MaxGain, hi.GainInfo.Bass));
+
+                var reset = fineTuning.View<FooterControl>("footer").ButtonViews[0];
+                Assert.True(reset.Enabled);
+                reset.PerformClick();
+                Assert.True(RunningApp.PumpUntil(() => system.Instruments.All(hi => hi.IsSelectedProgramAtFittedValues())));
+                Assert.True(fineTuning.Window.DecorView.Shows("FineTuneToastReset"));
+                Assert.False(reset.Enabled);
+                RunningApp.PumpUntil(() => string.IsNullOrEmpty(fineTuning.ViewModel.Toast.Text)); // the toast's own time
+
+                fineTuning.View<HeaderControl>("navigation").ButtonViews[0].PerformClick();
+                HomeScreen.Opens<Droid.MainActivity>();
+            }
+            finally
+            {
+                HomeScreen.BackToMain();
+                HomeScreen.PressInstrumentsButton(found);
+            }
+        }
+
+        [Fact]
+        public void ATinnitusControlChangesTheInstrumentsOfTheTinnitusProgram()
+        {
+            var found = HomeScreen.ProgramOnInstruments;
+            try
+            {
+                HomeScreen.PressInstrumentsButton(ProgramIndex.P4);
+                var fineTuning = HomeScreen.OpenFineTuning();
+                ((ViewGroup)fineTuning.View<ViewGroup>("tabPane").GetChildAt(0)).GetChildAt(1).PerformClick();
+                Assert.True(RunningApp.PumpUntil(() => fineTuning.View<ViewGroup>("amplitude_modulation")?.Visibility == ViewStates.Visible));
+
+                // The sound variations: none, mild, moderate, strong.
+                var variations = (ViewGroup)fineTuning.View<ViewGroup>("amplitude_modulation").GetChildAt(0);
+                variations.GetChildAt(1).PerformClick();
+                Assert.All(system.Instruments, hi => Assert.Equal("Mild", hi.SelectedProgram.GetCurrentFeatureValueNameForFeatureWithName("Tsg.AmplitudeModulationAttenuation")));
+                Assert.True(fineTuning.View<View>("noise").Shows("TsgWhiteNoiseVariationsSlight"));
+
+                variations.GetChildAt(0).PerformClick(); // back to none, as fitted
+            }
+            finally
+            {
+                HomeScreen.BackToMain();
+                HomeScreen.PressInstrumentsButton(found);
+            }
+        }
+    }
+}
