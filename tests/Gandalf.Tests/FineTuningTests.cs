@@ -16,7 +16,7 @@ namespace Gandalf.Tests
         private readonly IHearingSystem system = Mvx.IoCProvider.Resolve<IHearingModel>().CurrentHearingSystem;
 
         [Fact]
-        public void ASoundEnhancerSliderAndAGainSliderChangeBothInstrumentsAndResetBringsBackTheFittedProgram()
+        public void AGainSliderAndASoundEnhancerSliderChangeBothInstrumentsAndResetBringsBackTheFittedProgram()
         {
             var found = HomeScreen.ProgramOnInstruments;
             try
@@ -24,16 +24,16 @@ namespace Gandalf.Tests
                 HomeScreen.PressInstrumentsButton(ProgramIndex.P2);
                 var fineTuning = HomeScreen.OpenFineTuning();
 
-                // The first sound enhancer slider is noise; its far end reduces noise most.
-                var noise = ((LabelAndSliderControl)fineTuning.View<ViewGroup>("slider_container").GetChildAt(0)).Slider;
-                Assert.True(RunningApp.PumpUntil(() => noise.Width > 0));
-                HomeScreen.Touch(noise, noise.Width - 1, 0);
-                Assert.All(system.Instruments, hi => Assert.Equal("High", hi.SelectedProgram.GetCurrentFeatureValueNameForFeatureWithName("Pnr.Mode")));
-
                 // The bass slider's top is the most bass.
                 var bass = fineTuning.View<View>("gain_control").Views<GainSliderControl>().First();
+                Assert.True(RunningApp.PumpUntil(() => bass.Height > 0));
                 HomeScreen.Touch(bass, 0, 0);
                 Assert.All(system.Instruments, hi => Assert.Equal(ViewModels.FineTuningViewModel.MaxGain, hi.GainInfo.Bass));
+
+                // The first sound enhancer slider is noise; its far end reduces noise most.
+                var noise = ((LabelAndSliderControl)fineTuning.View<ViewGroup>("slider_container").GetChildAt(0)).Slider;
+                HomeScreen.Touch(noise, noise.Width - 1, 0);
+                Assert.All(system.Instruments, hi => Assert.Equal("High", hi.SelectedProgram.GetCurrentFeatureValueNameForFeatureWithName("Pnr.Mode")));
 
                 var reset = fineTuning.View<FooterControl>("footer").ButtonViews[0];
                 Assert.True(reset.Enabled);

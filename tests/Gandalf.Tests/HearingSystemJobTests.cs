@@ -67,37 +67,6 @@ namespace Gandalf.Tests
         }
 
         [Fact]
-        public void ASavedFavoriteIsKeptAndCanBeAppliedBack()
-        {
-            InstrumentsSwitchTo(ProgramIndex.P3);
-            var snapshot = favorites.CreateFavoriteSnapShotFromHI();
-            snapshot.FriendlyName = "Kitchen";
-            var saved = favorites.AddFavorite(snapshot);
-            try
-            {
-                var kept = favorites.GetFavorite(saved.Id);
-                Assert.Equal("Kitchen", kept.FriendlyName);
-                Assert.Equal((uint)ProgramIndex.P3, kept.ProgramIndex);
-                var card = programs.AvailableProgramDefinitions.Single(p => p.Favorite?.Id == saved.Id);
-
-                programs.ChangeSelectedProgram(ManualProgramOtherThanCurrent());
-                Assert.NotEqual(saved.ProgramIndex, (uint)model.CurrentHearingSystem.Left.SelectedProgram.Index);
-
-                programs.ChangeSelectedProgram(card);
-                Assert.Equal(saved.ProgramIndex, (uint)model.CurrentHearingSystem.Left.SelectedProgram.Index);
-                Assert.Equal(saved.ProgramIndex, (uint)model.CurrentHearingSystem.Right.SelectedProgram.Index);
-                Assert.True(programs.IsInFavorite);
-                Assert.Equal(saved.Id, programs.Favorite.Id);
-            }
-            finally
-            {
-                favorites.DeleteFavorite(saved);
-            }
-            Assert.Null(favorites.GetFavorite(saved.Id));
-            Assert.DoesNotContain(programs.AvailableProgramDefinitions, p => p.Favorite?.Id == saved.Id);
-        }
-
-        [Fact]
         public void NoFavoriteIsAddedBeyondTheMaximum()
         {
             InstrumentsSwitchTo(ProgramIndex.P2);

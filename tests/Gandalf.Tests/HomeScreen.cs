@@ -40,6 +40,9 @@ namespace Gandalf.Tests
             return (T)Shown;
         }
 
+        public static ViewModels.DialogViewModel DialogShown() =>
+            RunningApp.PumpUntil(() => Dialog() != null) ? Dialog() : throw new Xunit.Sdk.XunitException($"no dialog on {Shown}");
+
         public static ViewModels.DialogViewModel Dialog() =>
             ((AndroidX.Fragment.App.FragmentActivity)Shown).SupportFragmentManager.Fragments
                 .OfType<IMvxView>().Select(f => f.ViewModel).OfType<ViewModels.DialogViewModel>().LastOrDefault();
@@ -54,6 +57,7 @@ namespace Gandalf.Tests
         {
             HearingSystem.SelectedProgramIndex(index, false);
             Assert.True(RunningApp.PumpUntil(() => Mvx.IoCProvider.Resolve<IProgramManager>().GetCurrentSelectedProgramIndex() == index));
+            Android.OS.Looper.PumpMainLoop(System.TimeSpan.FromMilliseconds(300)); // the screens' own handlers of the switch
         }
 
         public static Droid.Areas.Finetune.FineTuneActivity OpenFineTuning()

@@ -1,0 +1,167 @@
+using System.Linq;
+using Android.Views;
+using Android.Widget;
+using CyveZo.App.Model;
+using Gandalf.Droid.Areas.Home.Favorite;
+using Gandalf.Droid.Areas.Home.ProgramOverview;
+using Gandalf.Droid.Shared.ViewControls;
+using Gandalf.Favorites;
+using Gandalf.Managers;
+using Position = Microsoft.Maui.Devices.Sensors.Location;
+using Geolocation = Microsoft.Maui.Devices.Sensors.Geolocation;
+using MvvmCross;
+using Persistence;
+using Plugin.Geofence;
+using Xunit;
+
+namespace Gandalf.Tests
+{
+    /// <summary>Favourites, with a name and a place, from fine tuning and from the program overview.</summary>
+    [Collection(nameof(RunningApp))]
+    public class FavoritesTests
+    {
+        private readonly IFavoriteManager favorites = Mvx.IoCProvider.Resolve<IFavoriteManager>();
+        private readonly IProgramManager programs = Mvx.IoCProvider.Resolve<IProgramManager>();
+        private readonly IHearingSystem system = Mvx.IoCProvider.Resolve<IHearingModel>().CurrentHearingSystem;
+
+        [Fact]
+        public void AFavoriteSavedFromFineTuningWithANameAndAPlaceIsListedRenamedAppliedAndDeleted()
+        {
+            var found = HomeScreen.ProgramOnInstruments;
+            Geolocation.Report(new Position(55.6761, 12.5683)); // where the phone is
+            try
+            {
+                HomeScreen.PressInstrumentsButton(ProgramIndex.P2);
+                var fineTuning = HomeScreen.OpenFineTuning();
+                fineTuning.View<FooterControl>("footer").ButtonViews[1].PerformClick();
+                Save(Named("Kitchen", WithPlace(HomeScreen.Opens<FavoriteDetailsActivity>())));
+                HomeScreen.Opens<Droid.Areas.Finetune.FineTuneActivity>();
+                var saved = favorites.Favorites.Single(f => f.FriendlyName == "Kitchen");
+                Assert.Equal(((uint)ProgramIndex.P2, 55.6761, 12.5683), (saved.ProgramIndex, saved.Latitude, saved.Longitude));
+                Assert.True(fineTuning.View<View>("footer").Shows("FavoriteDetailsButtonSave"));
+                fineTuning.View<HeaderControl>("navigation").ButtonViews[0].PerformClick();
+
+                var overview = OpenOverview();
+                Assert.True(overview.Shows("Kitchen"));
+
+                Footer(overview).ButtonViews[0].PerformClick(); // edit
+                Item(overview, "Kitchen").PerformClick();
+                var details = HomeScreen.Opens<FavoriteDetailsActivity>();
+                Assert.Equal("Kitchen", details.View<EditText>("featureNameEditText").Text);
+                Save(Named("Cellar", details));
+                Assert.True(RunningApp.PumpUntil(() => overview.Shows("Cellar")));
+                Assert.Equal("Cellar", favorites.GetFavorite(saved.Id).FriendlyName);
+                Footer(overview).ButtonViews[0].PerformClick(); // done
+
+                Item(overview, "ProgramNameMusic").PerformClick();
+                Assert.True(RunningApp.PumpUntil(() => !programs.IsInFavorite));
+                Item(overview, "Cellar").PerformClick();
+                Assert.True(RunningApp.PumpUntil(() => programs.Favorite?.Id == saved.Id));
+                Assert.All(system.Instruments, hi => Assert.Equal(ProgramIndex.P2, hi.SelectedProgram.Index));
+
+                Footer(overview).ButtonViews[0].PerformClick(); // edit
+                Item(overview, "Cellar").PerformClick();
+                details = HomeScreen.Opens<FavoriteDetailsActivity>();
+                details.View<FooterControl>("footer").ButtonViews[0].PerformClick(); // delete
+                HomeScreen.DialogShown().Buttons[1].Click.Execute(null); // yes
+                HomeScreen.Opens<Droid.MainActivity>();
+                Assert.Null(favorites.GetFavorite(saved.Id));
+                Assert.False(CrossGeofence.Current.Regions.ContainsKey(saved.Id.ToString()));
+                Assert.True(RunningApp.PumpUntil(() => !overview.Shows("Cellar")));
+                Footer(overview).ButtonViews[0].PerformClick(); // done
+            }
+            finally
+            {
+                CleanUp(found, "Kitchen", "Cellar");
+            }
+        }
+
+        [Fact]
+        public void EnteringTheFavoritesPlaceAppliesIt()
+        {
+            var found = HomeScreen.ProgramOnInstruments;
+            Geolocation.Report(new Position(48.8566, 2.3522));
+            try
+            {
+                HomeScreen.PressInstrumentsButton(ProgramIndex.P3);
+                Footer(OpenOverview()).ButtonViews[1].PerformClick(); // add
+                Save(Named("Garden", WithPlace(HomeScreen.Opens<FavoriteDetailsActivity>())));
+                HomeScreen.Opens<Droid.MainActivity>();
+                var saved = favorites.Favorites.Single(f => f.FriendlyName == "Garden");
+                CloseOverview();
+
+                // The user walks off, changes program, and comes back.
+                CrossGeofence.ReportLocation(48.80, 2.30);
+                HomeScreen.PressInstrumentsButton(ProgramIndex.P2);
+                CrossGeofence.ReportLocation(48.8566, 2.3522);
+
+                Assert.True(RunningApp.PumpUntil(() => programs.Favorite?.Id == saved.Id));
+                Assert.All(system.Instruments, hi => Assert.Equal(ProgramIndex.P3, hi.SelectedProgram.Index));
+                Assert.True(HomeScreen.OpenFineTuning().View<View>("navigation").Shows("Garden"));
+            }
+            finally
+            {
+                CleanUp(found, "Garden");
+            }
+        }
+
+        /// <summary>
+        /// Opens the details' location section and turns its place on; the first time, the app asks whether
+        /// favourites switch by themselves at their place, and the user keeps that on.
+        /// </summary>
+        private static FavoriteDetailsActivity WithPlace(FavoriteDetailsActivity details)
+        {
+            details.View<View>("expandable").Views<SectionHeaderView>().ElementAt(1).PerformClick();
+            var place = details.View<Switch>("locationSwitch");
+            Assert.True(RunningApp.PumpUntil(() => place.Enabled));
+            var asked = !Mvx.IoCProvider.Resolve<IPersistenceManager>().GetUserSettingAsBool("settings.auto.program.change.dialog.shown");
+            place.PerformClick();
+            if (asked)
+                HomeScreen.DialogShown().Buttons[1].Click.Execute(null); // OK
+            Assert.True(place.Checked);
+            return details;
+        }
+
+        private static FavoriteDetailsActivity Named(string name, FavoriteDetailsActivity details)
+        {
+            details.View<EditText>("featureNameEditText").Text = name;
+            return details;
+        }
+
+        private static void Save(FavoriteDetailsActivity details)
+        {
+            var save = details.View<HeaderControl>("header").ButtonViews[1];
+            Assert.True(save.Enabled);
+            save.PerformClick();
+            Assert.True(RunningApp.PumpUntil(() => HomeScreen.Shown != details));
+        }
+
+        private static ProgramOverviewLayout OpenOverview()
+        {
+            var main = HomeScreen.Opens<Droid.MainActivity>();
+            HomeScreen.Touch(main.View<View>("dragbutton"), 0, 0);
+            var overview = main.Window.DecorView.Views<ProgramOverviewLayout>().Single();
+            Assert.Equal(ViewStates.Visible, overview.Visibility);
+            return overview;
+        }
+
+        private static void CloseOverview()
+        {
+            var overview = HomeScreen.Shown.Window.DecorView.Views<ProgramOverviewLayout>().Single();
+            overview.Views<HeaderControl>().Single().ButtonViews[0].PerformClick();
+        }
+
+        private static FooterControl Footer(View overview) => overview.Views<FooterControl>().Single();
+
+        private static View Item(View overview, string name) => overview.Views<PresetItemControl>().Single(item => item.Shows(name));
+
+        private void CleanUp(ProgramIndex found, params string[] names)
+        {
+            HomeScreen.BackToMain();
+            CloseOverview();
+            foreach (var favorite in favorites.Favorites.Where(f => names.Contains(f.FriendlyName)).ToList())
+                favorites.DeleteFavorite(favorite);
+            HomeScreen.PressInstrumentsButton(found);
+        }
+    }
+}
