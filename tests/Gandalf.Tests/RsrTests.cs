@@ -23,7 +23,7 @@ namespace Gandalf.Tests
         /// with its title; closing the results page ends the flow, back on the main screen.
         /// </summary>
         [Fact]
-        public async Task AServiceRequestSentThroughTheRsrFlowIsHeldByTheCloud()
+        public void AServiceRequestSentThroughTheRsrFlowIsHeldByTheCloud()
         {
             using var paired = new PairedDemoInstruments();
 
@@ -53,7 +53,9 @@ namespace Gandalf.Tests
             summary.Footer.ButtonList.Single(b => b.Label?.Text?.UITestID == "ROSNewRSRButtonSendToDispenser").Click.Execute(summary);
             Assert.True(RunningApp.PumpUntil(() => Page() is ResultsPageViewModel));
 
-            var held = (await Mvx.IoCProvider.Resolve<ICloudManager>().RSR.GetRSRStatusListAsync()).Single(r => r.Description == "Wind outdoors");
+            var requests = Mvx.IoCProvider.Resolve<ICloudManager>().RSR.GetRSRStatusListAsync();
+            Assert.True(RunningApp.PumpUntil(() => requests.IsCompleted));
+            var held = requests.Result.Single(r => r.Description == "Wind outdoors");
             Assert.Contains(held.HiId, paired.HearingModel.LiveHearingSystem.Instruments.Select(hi => hi.HIIDAsString));
 
             var results = (ResultsPageViewModel)Page();

@@ -81,7 +81,7 @@ namespace Android.Animation
         }
 
         readonly List<IAnimatorUpdateListener> updateListeners = new List<IAnimatorUpdateListener>();
-        object[] values = new object[0];
+        internal object[] values = new object[0];
         int cycle;
 
         public ValueAnimator() { }
@@ -185,6 +185,22 @@ namespace Android.Animation
         public static ObjectAnimator OfArgb(Java.Lang.Object target, string propertyName, params int[] values) => OfInt(target, propertyName, values);
         public static ObjectAnimator OfPropertyValuesHolder(Java.Lang.Object target, params PropertyValuesHolder[] values) => new ObjectAnimator { Target = target, holders = values };
         public new ObjectAnimator SetDuration(long duration) { Duration = duration; return this; }
+
+        /// <summary>With one value, that is the end: the animation starts from the property's value now, read with its Java getter.</summary>
+        public override void Start()
+        {
+            if (PropertyName != null && values.Length == 1 && GetProperty(PropertyName) is { } now) values = new[] { now, values[0] };
+            base.Start();
+        }
+
+        object GetProperty(string name)
+        {
+            var pascal = char.ToUpperInvariant(name[0]) + name.Substring(1);
+            var type = Target?.GetType();
+            var exported = type?.GetMethods(BindingFlags.Public | BindingFlags.Instance).FirstOrDefault(m =>
+                m.GetParameters().Length == 0 && m.GetCustomAttribute<Java.Interop.ExportAttribute>() is { } export && (export.Name ?? m.Name) == "get" + pascal);
+            return exported != null ? exported.Invoke(Target, null) : type?.GetProperty(pascal, BindingFlags.Public | BindingFlags.Instance)?.GetValue(Target);
+        }
 
         protected override void Apply(object value)
         {

@@ -80,8 +80,9 @@ namespace CyveZo.App.Common
                 context = _context;
             }
 
+            // A stop or restart before the posted tick runs cancels it too.
             if (context != null)
-                context.Post(_ => timerExpired?.Invoke(this, EventArgs.Empty), null);
+                context.Post(_ => { if (generation == Volatile.Read(ref _generation)) timerExpired?.Invoke(this, EventArgs.Empty); }, null);
             else
                 timerExpired?.Invoke(this, EventArgs.Empty);
         }
