@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Threading.Tasks;
 using Android.App;
 using CyveZo.App.Cloud;
 using Gandalf.Classes;
@@ -23,7 +22,7 @@ namespace Gandalf.Tests
         /// with its title; closing the results page ends the flow, back on the main screen.
         /// </summary>
         [Fact]
-        public async Task AServiceRequestSentThroughTheRsrFlowIsHeldByTheCloud()
+        public void AServiceRequestSentThroughTheRsrFlowIsHeldByTheCloud()
         {
             using var paired = new PairedDemoInstruments();
 
@@ -53,7 +52,7 @@ namespace Gandalf.Tests
             summary.Footer.ButtonList.Single(b => b.Label?.Text?.UITestID == "ROSNewRSRButtonSendToDispenser").Click.Execute(summary);
             Assert.True(RunningApp.PumpUntil(() => Page() is ResultsPageViewModel));
 
-            var held = (await Mvx.IoCProvider.Resolve<ICloudManager>().RSR.GetRSRStatusListAsync()).Single(r => r.Description == "Wind outdoors");
+            var held = Cloud.Await(Mvx.IoCProvider.Resolve<ICloudManager>().RSR.GetRSRStatusListAsync()).Single(r => r.Description == "Wind outdoors");
             Assert.Contains(held.HiId, paired.HearingModel.LiveHearingSystem.Instruments.Select(hi => hi.HIIDAsString));
 
             var results = (ResultsPageViewModel)Page();

@@ -77,7 +77,7 @@ namespace CyveZo.App.Cloud
 
         public ICloudDhr DHR => _uploads;
 
-        public Task RegisterAppAsync(AppRegistrationInfo registrationInfo)
+        public async Task RegisterAppAsync(AppRegistrationInfo registrationInfo)
         {
             if (registrationInfo == null)
             {
@@ -87,7 +87,7 @@ namespace CyveZo.App.Cloud
             _register.SetState(CloudManagerRegistrationState.Registering);
             try
             {
-                _connection.Register(registrationInfo);
+                await _connection.RegisterAsync(registrationInfo);
             }
             catch (Exception)
             {
@@ -98,7 +98,6 @@ namespace CyveZo.App.Cloud
             Logger.Info("Registered with the cloud at {0} as {1}", _connection.Endpoint, _connection.MobileDeviceId);
             _consent.Refresh();
             _register.SetState(CloudManagerRegistrationState.Ready);
-            return Task.CompletedTask;
         }
     }
 }

@@ -26,100 +26,114 @@ namespace CyveZo.XPlatform.CloudAgentMobile
         /// </summary>
         public static Task<string> RegisterMobileDeviceAsync(MobileDeviceWithHearingInstruments device)
         {
-            if (device == null)
+            return Task.Run(() =>
             {
-                throw new ArgumentNullException(nameof(device));
-            }
-
-            var known = string.IsNullOrEmpty(device.DeviceID) ? null : Backend.FindDevice(device.DeviceID);
-            var registered = Backend.RegisterDevice(new DeviceRecord
-            {
-                UniqueDeviceId = known?.UniqueDeviceId ?? device.DeviceID ?? Guid.NewGuid().ToString(),
-                Model = device.Model,
-                Manufacturer = device.Manufacturer,
-                OSVersion = device.OSVersion,
-                UILanguage = device.Language,
-                PNSHandle = device.PNSHandle,
-                Instruments = device.HearingInstruments.Where(i => i != null).Select(i => new InstrumentRecord
+                if (device == null)
                 {
-                    HIID = i.HIID,
-                    BTAddress = i.BTAddress,
-                    EarSide = i.EarSide.ToString(),
-                    DeviceName = i.DeviceName,
-                    FirmwareVersion = i.FirmwareVersion,
-                    LastFittedID = i.LastFittedID.ToString(),
-                }).ToList(),
-            });
+                    throw new ArgumentNullException(nameof(device));
+                }
 
-            return Task.FromResult(registered.MobileDeviceId);
+                var known = string.IsNullOrEmpty(device.DeviceID) ? null : Backend.FindDevice(device.DeviceID);
+                var registered = Backend.RegisterDevice(new DeviceRecord
+                {
+                    UniqueDeviceId = known?.UniqueDeviceId ?? device.DeviceID ?? Guid.NewGuid().ToString(),
+                    Model = device.Model,
+                    Manufacturer = device.Manufacturer,
+                    OSVersion = device.OSVersion,
+                    UILanguage = device.Language,
+                    PNSHandle = device.PNSHandle,
+                    Instruments = device.HearingInstruments.Where(i => i != null).Select(i => new InstrumentRecord
+                    {
+                        HIID = i.HIID,
+                        BTAddress = i.BTAddress,
+                        EarSide = i.EarSide.ToString(),
+                        DeviceName = i.DeviceName,
+                        FirmwareVersion = i.FirmwareVersion,
+                        LastFittedID = i.LastFittedID.ToString(),
+                    }).ToList(),
+                });
+
+                return registered.MobileDeviceId;
+            });
         }
 
         public static Task<ConsentModel> GetLatestConsentAsync(string language, HearingInstrumentDataModel right, HearingInstrumentDataModel left, string deviceId, string countryCode)
         {
-            var document = Backend.GetLatestConsentDocument(null, null);
-            if (document == null)
+            return Task.Run(() =>
             {
-                return Task.FromResult(new ConsentModel { Status = ConsentStatus.Unknown });
-            }
+                var document = Backend.GetLatestConsentDocument(null, null);
+                if (document == null)
+                {
+                    return new ConsentModel { Status = ConsentStatus.Unknown };
+                }
 
-            var answer = Backend.GetConsentAnswers(deviceId).LastOrDefault(a => a.DocumentId == document.DocumentId && a.Version == document.Version);
-            var status = answer == null ? ConsentStatus.ConsentRequired
-                : answer.IsWithdrawn || answer.Result == nameof(ConsentResult.Missing_Rejected) ? ConsentStatus.Declined
-                : ConsentStatus.Accepted;
+                var answer = Backend.GetConsentAnswers(deviceId).LastOrDefault(a => a.DocumentId == document.DocumentId && a.Version == document.Version);
+                var status = answer == null ? ConsentStatus.ConsentRequired
+                    : answer.IsWithdrawn || answer.Result == nameof(ConsentResult.Missing_Rejected) ? ConsentStatus.Declined
+                    : ConsentStatus.Accepted;
 
-            return Task.FromResult(new ConsentModel
-            {
-                ConsentID = document.DocumentId,
-                Version = document.Version,
-                Title = document.Title,
-                Text = document.BodyHtml,
-                Status = status,
+                return new ConsentModel
+                {
+                    ConsentID = document.DocumentId,
+                    Version = document.Version,
+                    Title = document.Title,
+                    Text = document.BodyHtml,
+                    Status = status,
+                };
             });
         }
 
         public static Task SubmitPatientConsent(string hcpId, string consentId, ConsentStatus status, HearingInstrumentDataModel right, HearingInstrumentDataModel left, string deviceId, string language, string storeId, string countryCode)
         {
-            var document = Backend.GetLatestConsentDocument(storeId, hcpId);
-            Backend.SaveConsentAnswer(new ConsentAnswerRecord
+            return Task.Run(() =>
             {
-                MobileDeviceId = deviceId,
-                DocumentId = consentId,
-                Version = document?.DocumentId == consentId ? document.Version : 0,
-                Result = status == ConsentStatus.Accepted ? nameof(ConsentResult.Accepted) : nameof(ConsentResult.Missing_Rejected),
-                AcceptedCheckboxIds = status == ConsentStatus.Accepted && document != null ? document.Checkboxes.Select(c => c.Id).ToList() : new List<string>(),
+                var document = Backend.GetLatestConsentDocument(storeId, hcpId);
+                Backend.SaveConsentAnswer(new ConsentAnswerRecord
+                {
+                    MobileDeviceId = deviceId,
+                    DocumentId = consentId,
+                    Version = document?.DocumentId == consentId ? document.Version : 0,
+                    Result = status == ConsentStatus.Accepted ? nameof(ConsentResult.Accepted) : nameof(ConsentResult.Missing_Rejected),
+                    AcceptedCheckboxIds = status == ConsentStatus.Accepted && document != null ? document.Checkboxes.Select(c => c.Id).ToList() : new List<string>(),
+                });
             });
-
-            return Task.CompletedTask;
         }
 
         public static Task<List<RemoteFirmwareUpdateDataModel>> GetRFUHIStatusAsync(HearingInstrumentDataModel right, HearingInstrumentDataModel left, string deviceId)
         {
-            var instruments = new[] { right, left }.Where(i => i != null).ToList();
-            var updates = Backend.GetRemoteUpdates(RfuKind, instruments.Select(i => i.HIID));
-            return Task.FromResult(updates.Select(u => ToDataModel(u, instruments.FirstOrDefault(i => i.HIID == u.HIID))).ToList());
+            return Task.Run(() =>
+            {
+                var instruments = new[] { right, left }.Where(i => i != null).ToList();
+                var updates = Backend.GetRemoteUpdates(RfuKind, instruments.Select(i => i.HIID));
+                return updates.Select(u => ToDataModel(u, instruments.FirstOrDefault(i => i.HIID == u.HIID))).ToList();
+            });
         }
 
         public static Task<RemoteFirmwareUpdateDataModel> DownloadRFUAsync(string rfuId, HearingInstrumentDataModel right, HearingInstrumentDataModel left)
         {
-            var instrument = right ?? left;
-            var update = Backend.GetRemoteUpdatesById(rfuId).FirstOrDefault(u => instrument == null || u.HIID == instrument.HIID)
-                ?? throw new KeyNotFoundException($"The cloud holds no firmware update {rfuId} for this instrument.");
-            return Task.FromResult(ToDataModel(update, instrument));
+            return Task.Run(() =>
+            {
+                var instrument = right ?? left;
+                var update = Backend.GetRemoteUpdatesById(rfuId).FirstOrDefault(u => instrument == null || u.HIID == instrument.HIID)
+                    ?? throw new KeyNotFoundException($"The cloud holds no firmware update {rfuId} for this instrument.");
+                return ToDataModel(update, instrument);
+            });
         }
 
         public static Task UpdateRFUHIStatusAsync(RemoteFirmwareUpdateDataModel model)
         {
-            if (model == null)
+            return Task.Run(() =>
             {
-                throw new ArgumentNullException(nameof(model));
-            }
+                if (model == null)
+                {
+                    throw new ArgumentNullException(nameof(model));
+                }
 
-            if (!Backend.SetRemoteUpdateStatus(model.RFUID, model.HearingInstrument?.HIID, model.Status.ToString()))
-            {
-                throw new KeyNotFoundException($"The cloud holds no firmware update {model.RFUID}.");
-            }
-
-            return Task.CompletedTask;
+                if (!Backend.SetRemoteUpdateStatus(model.RFUID, model.HearingInstrument?.HIID, model.Status.ToString()))
+                {
+                    throw new KeyNotFoundException($"The cloud holds no firmware update {model.RFUID}.");
+                }
+            });
         }
 
         internal const string RfuKind = "RFU";

@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading.Tasks;
 using CloudStandIn;
 using CyveZo.App.Cloud.Extensions;
 using CyveZo.App.Cloud.Web;
@@ -54,6 +55,20 @@ namespace CyveZo.App.Cloud.Connection
         /// </summary>
         internal CloudBackend Backend => _backend ??= CloudBackend.Connect(Endpoint);
 
+        /// <summary>
+        /// A call to the backend, answered as a server answers: later, on another thread. The
+        /// task completes with the answer, or faults with what the call threw.
+        /// </summary>
+        internal Task<T> Call<T>(Func<CloudBackend, T> call)
+        {
+            return Task.Run(() => call(Backend));
+        }
+
+        internal Task Call(Action<CloudBackend> call)
+        {
+            return Task.Run(() => call(Backend));
+        }
+
         internal bool IsRegistered => !string.IsNullOrEmpty(MobileDeviceId) && Backend.FindDevice(MobileDeviceId) != null;
 
         /// <summary>
@@ -69,7 +84,7 @@ namespace CyveZo.App.Cloud.Connection
             return MobileDeviceId;
         }
 
-        internal void Register(AppRegistrationInfo info)
+        internal async Task RegisterAsync(AppRegistrationInfo info)
         {
             var device = info.DeviceInfo;
             var record = new DeviceRecord
@@ -95,7 +110,7 @@ namespace CyveZo.App.Cloud.Connection
                 }).ToList(),
             };
 
-            var registered = Backend.RegisterDevice(record);
+            var registered = await Call(backend => backend.RegisterDevice(record));
             MobileDeviceId = registered.MobileDeviceId;
             RegistrationInfo = info;
             _persistenceManager?.SetUserSetting(MobileDeviceIdSetting, MobileDeviceId);

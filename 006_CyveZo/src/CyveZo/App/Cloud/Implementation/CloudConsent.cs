@@ -45,25 +45,30 @@ namespace CyveZo.App.Cloud.Implementation
 
         public Task<ConsentInfo> GetLatestConsentAsync(string storeId, string hcpId)
         {
-            var document = Connection.Backend.GetLatestConsentDocument(storeId, hcpId);
-            return Task.FromResult(ToInfo(document, LatestAnswer()));
+            return Connection.Call(backend => ToInfo(backend.GetLatestConsentDocument(storeId, hcpId), LatestAnswer()));
         }
 
         public Task<ConsentInfo> GetPatientConsentedInfoAsync()
         {
-            var answer = LatestAnswer();
-            var document = answer == null ? null : Connection.Backend.GetConsentDocument(answer.DocumentId, answer.Version);
-            return Task.FromResult(ToInfo(document, answer));
+            return Connection.Call(backend =>
+            {
+                var answer = LatestAnswer();
+                var document = answer == null ? null : backend.GetConsentDocument(answer.DocumentId, answer.Version);
+                return ToInfo(document, answer);
+            });
         }
 
         public Task<ConsentInfo> GetPatientConsentStatusAsync()
         {
-            var answer = LatestAnswer();
-            var latest = Connection.Backend.GetLatestConsentDocument(null, null);
-            var answered = answer == null ? null : Connection.Backend.GetConsentDocument(answer.DocumentId, answer.Version);
-            var info = ToInfo(answered ?? latest, answer);
-            info.IsNewVersionAvailable = answer != null && latest != null && (latest.DocumentId != answer.DocumentId || latest.Version > answer.Version);
-            return Task.FromResult(info);
+            return Connection.Call(backend =>
+            {
+                var answer = LatestAnswer();
+                var latest = backend.GetLatestConsentDocument(null, null);
+                var answered = answer == null ? null : backend.GetConsentDocument(answer.DocumentId, answer.Version);
+                var info = ToInfo(answered ?? latest, answer);
+                info.IsNewVersionAvailable = answer != null && latest != null && (latest.DocumentId != answer.DocumentId || latest.Version > answer.Version);
+                return info;
+            });
         }
 
         public Task SubmitConsent(ConsentResponse response)
@@ -76,7 +81,7 @@ namespace CyveZo.App.Cloud.Implementation
             return SaveAnswer(response);
         }
 
-        private Task SaveAnswer(ConsentResponse response)
+        private async Task SaveAnswer(ConsentResponse response)
         {
             if (response == null)
             {
@@ -84,7 +89,7 @@ namespace CyveZo.App.Cloud.Implementation
             }
 
             var document = response.ConsentInfo;
-            Connection.Backend.SaveConsentAnswer(new ConsentAnswerRecord
+            var answer = new ConsentAnswerRecord
             {
                 MobileDeviceId = Connection.RequireDevice(),
                 DocumentId = document?.Id,
@@ -93,10 +98,10 @@ namespace CyveZo.App.Cloud.Implementation
                 IsWithdrawn = response.ConsentResult == ConsentResult.Withdrawn,
                 AcceptedCheckboxIds = response.StepStates.Where(s => s.Value == ConsentStepState.Accepted).Select(s => s.Key.Id).ToList(),
                 DeclinedCheckboxIds = response.StepStates.Where(s => s.Value != ConsentStepState.Accepted).Select(s => s.Key.Id).ToList(),
-            });
+            };
+            await Connection.Call(backend => backend.SaveConsentAnswer(answer));
 
             Refresh();
-            return Task.CompletedTask;
         }
 
         /// <summary>

@@ -23,21 +23,22 @@ namespace CyveZo.App.Cloud.Implementation
 
         public event EventHandler RemoteFineTuningRatingsModelChanged;
 
-        public Task<RemoteFineTuningRatingsModel> GetFittingRatingAsync()
+        public async Task<RemoteFineTuningRatingsModel> GetFittingRatingAsync()
         {
-            var record = Connection.Backend.GetFittingRating(Connection.RequireDevice());
+            var device = Connection.RequireDevice();
+            var record = await Connection.Call(backend => backend.GetFittingRating(device));
             SetModel(record == null ? null : ToModel(record));
-            return Task.FromResult(RemoteFineTuningRatingsModel);
+            return RemoteFineTuningRatingsModel;
         }
 
-        public Task<bool> UpdateFittingRatingAsync(RemoteFineTuningRatingsModel model)
+        public async Task<bool> UpdateFittingRatingAsync(RemoteFineTuningRatingsModel model)
         {
             if (model == null)
             {
                 throw new ArgumentNullException(nameof(model));
             }
 
-            var stored = Connection.Backend.SaveFittingRating(new FittingRatingRecord
+            var record = new FittingRatingRecord
             {
                 Id = model.Id,
                 MobileDeviceId = Connection.RequireDevice(),
@@ -46,13 +47,14 @@ namespace CyveZo.App.Cloud.Implementation
                 FittingComparison = model.FittingComparison.ToString(),
                 IsFirstFit = model.IsFirstFit,
                 Comment = model.Comment,
-            });
+            };
+            var stored = await Connection.Call(backend => backend.SaveFittingRating(record));
 
             model.Id = stored.Id;
             model.SubmitState = SubmitStateEnum.Submitted;
             model.SubmittedDate = stored.UpdatedAt;
             SetModel(ToModel(stored));
-            return Task.FromResult(true);
+            return true;
         }
 
         private void SetModel(RemoteFineTuningRatingsModel model)

@@ -48,13 +48,11 @@ namespace CyveZo.App.Cloud.Implementation
             }
         }
 
-        public Task<bool> IsRemoteOptimizationServiceAvailableAsync()
+        public async Task<bool> IsRemoteOptimizationServiceAvailableAsync()
         {
-            var available = Connection.IsAvailable
-                && Connection.IsRegistered
-                && Connection.Backend.Settings.RemoteOptimizationAvailable
-                && _consent.CloudAvailability.IsRosAvailable == true;
-            return Task.FromResult(available);
+            return Connection.IsAvailable
+                && _consent.CloudAvailability.IsRosAvailable == true
+                && await Connection.Call(backend => Connection.IsRegistered && backend.Settings.RemoteOptimizationAvailable);
         }
 
         public void LiveAssistCallReceived()

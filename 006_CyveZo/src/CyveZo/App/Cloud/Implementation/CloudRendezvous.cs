@@ -22,9 +22,9 @@ namespace CyveZo.App.Cloud.Implementation
             _register = register;
         }
 
-        public Task<TeleAudiologySessionStatus> GetLiveAssistanceSessionStatusAsync(string sessionId)
+        public async Task<TeleAudiologySessionStatus> GetLiveAssistanceSessionStatusAsync(string sessionId)
         {
-            var session = Connection.Backend.GetLiveSession(sessionId);
+            var session = await Connection.Call(backend => backend.GetLiveSession(sessionId));
             var status = new TeleAudiologySessionStatus
             {
                 SessionId = sessionId,
@@ -35,21 +35,24 @@ namespace CyveZo.App.Cloud.Implementation
                 RejectedReason = session?.RejectedReason == null ? null : CloudConnection.Parse(session.RejectedReason, TAAppRejectedReasonCode.SYSTEM_ERROR),
             };
 
-            return Task.FromResult(status);
+            return status;
         }
 
-        public Task<string> GetLiveAssistanceStatusAsString(string rightHiId, string rightBtAddress, string leftHiId, string leftBtAddress)
+        public async Task<string> GetLiveAssistanceStatusAsString(string rightHiId, string rightBtAddress, string leftHiId, string leftBtAddress)
         {
-            var registered = Connection.RegisteredInstrumentIds();
             var instruments = new[] { rightHiId, leftHiId }.Where(i => !string.IsNullOrEmpty(i)).ToList();
-            var enabled = _register.IsTeleAudiologyEnabled && instruments.Count > 0 && instruments.All(registered.Contains);
-            return Task.FromResult(enabled.ToString());
+            var enabled = await Connection.Call(backend =>
+            {
+                var registered = Connection.RegisteredInstrumentIds();
+                return _register.IsTeleAudiologyEnabled && instruments.Count > 0 && instruments.All(registered.Contains);
+            });
+            return enabled.ToString();
         }
 
-        public Task<LiveAssistanceConnectionEventResponse> NotifyLiveAssistanceConnectionEventAsync(string sessionId, TAAppConnectionStatus status, TAAppRejectedReasonCode? reasonCode = null)
+        public async Task<LiveAssistanceConnectionEventResponse> NotifyLiveAssistanceConnectionEventAsync(string sessionId, TAAppConnectionStatus status, TAAppRejectedReasonCode? reasonCode = null)
         {
-            var allowed = Connection.Backend.ReportLiveSessionEvent(sessionId, status.ToString(), reasonCode?.ToString());
-            return Task.FromResult(new LiveAssistanceConnectionEventResponse { IsEventAllowed = allowed });
+            var allowed = await Connection.Call(backend => backend.ReportLiveSessionEvent(sessionId, status.ToString(), reasonCode?.ToString()));
+            return new LiveAssistanceConnectionEventResponse { IsEventAllowed = allowed };
         }
     }
 }

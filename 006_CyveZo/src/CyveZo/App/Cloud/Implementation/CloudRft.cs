@@ -23,47 +23,51 @@ namespace CyveZo.App.Cloud.Implementation
         {
         }
 
-        public Task<List<RFXInfo>> GetRFTDataItemsAsync()
+        public async Task<List<RFXInfo>> GetRFTDataItemsAsync()
         {
-            if (!Connection.Backend.Settings.RemoteOptimizationAvailable)
+            var updates = await Connection.Call(backend =>
             {
-                throw new ROSUnavailableException();
-            }
+                if (!backend.Settings.RemoteOptimizationAvailable)
+                {
+                    throw new ROSUnavailableException();
+                }
 
-            var updates = Connection.Backend.GetRemoteUpdates(Kind, Connection.RegisteredInstrumentIds());
-            var items = updates.GroupBy(u => u.Id).Select(ToInfo).OrderBy(i => i.ReceivedDate).ToList();
-            return Task.FromResult(items);
+                return backend.GetRemoteUpdates(Kind, Connection.RegisteredInstrumentIds());
+            });
+
+            return updates.GroupBy(u => u.Id).Select(ToInfo).OrderBy(i => i.ReceivedDate).ToList();
         }
 
-        public Task<RFXDataInfo> GetRFTDataAsync(string rftId)
+        public async Task<RFXDataInfo> GetRFTDataAsync(string rftId)
         {
-            var updates = Connection.Backend.GetRemoteUpdatesById(rftId);
-            var update = updates.FirstOrDefault() ?? throw new KeyNotFoundException($"The cloud holds no remote fine tuning {rftId}.");
-            var request = update.ServiceRequestId == null ? null : Connection.Backend.GetServiceRequest(update.ServiceRequestId);
+            var (update, updates, request) = await Connection.Call(backend =>
+            {
+                var all = backend.GetRemoteUpdatesById(rftId);
+                var first = all.FirstOrDefault() ?? throw new KeyNotFoundException($"The cloud holds no remote fine tuning {rftId}.");
+                return (first, all, first.ServiceRequestId == null ? null : backend.GetServiceRequest(first.ServiceRequestId));
+            });
 
-            return Task.FromResult(new RFXDataInfo
+            return new RFXDataInfo
             {
                 ID = update.Id,
                 DispenserMsg = update.DispenserMessage,
                 Status = request == null ? RSRStatus.NotSpecified : CloudConnection.Parse(request.Status, RSRStatus.Unknown),
                 Packages = updates.SelectMany(u => u.Packages.Select(p => ToPackage(u.HIID, p))).ToList(),
-            });
+            };
         }
 
-        public Task SetRFTStatusAsync(string rftId, RFTStatus status)
+        public async Task SetRFTStatusAsync(string rftId, RFTStatus status)
         {
-            if (!Connection.Backend.SetRemoteUpdateStatus(rftId, null, status.ToString()))
+            if (!await Connection.Call(backend => backend.SetRemoteUpdateStatus(rftId, null, status.ToString())))
             {
                 throw new KeyNotFoundException($"The cloud holds no remote fine tuning {rftId}.");
             }
-
-            return Task.CompletedTask;
         }
 
-        public Task<bool> CanPerfromROSOnGivenHi(HearingInstrumentDataModel hearingInstrument)
+        public async Task<bool> CanPerfromROSOnGivenHi(HearingInstrumentDataModel hearingInstrument)
         {
-            var registered = hearingInstrument != null && Connection.RegisteredInstrumentIds().Contains(hearingInstrument.HIID);
-            return Task.FromResult(registered && hearingInstrument.IsRFTEnabled && Connection.Backend.Settings.RemoteOptimizationAvailable);
+            return hearingInstrument != null && hearingInstrument.IsRFTEnabled && await Connection.Call(backend =>
+                Connection.RegisteredInstrumentIds().Contains(hearingInstrument.HIID) && backend.Settings.RemoteOptimizationAvailable);
         }
 
         private static RFXPackageInfo ToPackage(string hiid, FittingPackageRecord package)

@@ -27,60 +27,56 @@ namespace CyveZo.App.Cloud.Implementation
         {
         }
 
-        public Task<List<RemoteFirmwareUpdateDataModel>> GetRfuStatusAsync()
+        public async Task<List<RemoteFirmwareUpdateDataModel>> GetRfuStatusAsync()
         {
-            var updates = Connection.Backend.GetRemoteUpdates(Kind, Connection.RegisteredInstrumentIds());
-            return Task.FromResult(updates.Select(ToDataModel).ToList());
+            var updates = await Connection.Call(backend => backend.GetRemoteUpdates(Kind, Connection.RegisteredInstrumentIds()));
+            return updates.Select(ToDataModel).ToList();
         }
 
-        public Task<RemoteFirmwareUpdateInfo> GetRfuDataAsync(string rfuId, HearingInstrumentInfo right, HearingInstrumentInfo left)
+        public async Task<RemoteFirmwareUpdateInfo> GetRfuDataAsync(string rfuId, HearingInstrumentInfo right, HearingInstrumentInfo left)
         {
             var instrument = right ?? left;
-            var update = Connection.Backend.GetRemoteUpdatesById(rfuId).FirstOrDefault(u => instrument == null || u.HIID == instrument.HIIDAsString)
+            var update = await Connection.Call(backend => backend.GetRemoteUpdatesById(rfuId).FirstOrDefault(u => instrument == null || u.HIID == instrument.HIIDAsString))
                 ?? throw new KeyNotFoundException($"The cloud holds no firmware update {rfuId} for this instrument.");
 
             var package = new RemoteFirmwareUpdatePackage();
             package.DeSerializeData(CloudAgent.ToDataModel(update, null).PackageData);
 
-            return Task.FromResult(new RemoteFirmwareUpdateInfo
+            return new RemoteFirmwareUpdateInfo
             {
                 RfuId = update.Id,
                 FirmwareVersion = update.FirmwareVersion,
                 HearingInstrument = instrument,
                 UpdateData = Firmware(package, RemotePackageDataTypeRFU.FirmwareUpdate, RemotePackageDataTypeRFU.MainFirmware, RemotePackageDataTypeRFU.Update, RemotePackageDataTypeRFU.PRFU, RemotePackageDataTypeRFU.SingleSideUpdate),
                 RestoreData = Firmware(package, RemotePackageDataTypeRFU.RecoveryFirmware),
-            });
+            };
         }
 
-        public Task UpdateRfuStatusAsync(RemoteFirmwareUpdateDataModel model, bool notify = true)
+        public async Task UpdateRfuStatusAsync(RemoteFirmwareUpdateDataModel model, bool notify = true)
         {
             if (model == null)
             {
                 throw new ArgumentNullException(nameof(model));
             }
 
-            if (!Connection.Backend.SetRemoteUpdateStatus(model.RFUID, model.HearingInstrument?.HIID, model.Status.ToString()))
+            if (!await Connection.Call(backend => backend.SetRemoteUpdateStatus(model.RFUID, model.HearingInstrument?.HIID, model.Status.ToString())))
             {
                 throw new KeyNotFoundException($"The cloud holds no firmware update {model.RFUID}.");
             }
-
-            return Task.CompletedTask;
         }
 
-        public Task<List<RFUReleaseNotesDataModel>> GetRFUReleaseNotesAsync(string firmwareVersion)
+        public async Task<List<RFUReleaseNotesDataModel>> GetRFUReleaseNotesAsync(string firmwareVersion)
         {
-            var updates = Connection.Backend.GetRemoteUpdates(Kind, Connection.RegisteredInstrumentIds())
-                .Where(u => u.FirmwareVersion == firmwareVersion && u.ReleaseNotes != null);
+            var updates = await Connection.Call(backend => backend.GetRemoteUpdates(Kind, Connection.RegisteredInstrumentIds())
+                .Where(u => u.FirmwareVersion == firmwareVersion && u.ReleaseNotes != null).ToList());
 
-            var notes = updates.Select((u, i) => new RFUReleaseNotesDataModel
+            return updates.Select((u, i) => new RFUReleaseNotesDataModel
             {
                 FirmwareVersion = u.FirmwareVersion,
                 MarketingInfoId = i + 1,
                 MarketingInfo = u.ReleaseNotes,
                 HearingInstrument = Instrument(u.HIID),
             }).ToList();
-
-            return Task.FromResult(notes);
         }
 
         /// <summary>

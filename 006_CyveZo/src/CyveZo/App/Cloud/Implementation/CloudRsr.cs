@@ -22,7 +22,7 @@ namespace CyveZo.App.Cloud.Implementation
         {
         }
 
-        public Task<RSRResponseInfo> SendRSRAsync(RSRQuestionnaireInfo questionnaire, Earside earSide, string title, string message)
+        public async Task<RSRResponseInfo> SendRSRAsync(RSRQuestionnaireInfo questionnaire, Earside earSide, string title, string message)
         {
             var info = Connection.RegistrationInfo;
             var instrument = earSide == Earside.Left ? info?.HILeftInfo
@@ -35,7 +35,7 @@ namespace CyveZo.App.Cloud.Implementation
 
             var model = instrument.ToHIDataModel();
 
-            var stored = Connection.Backend.AddServiceRequest(new ServiceRequestRecord
+            var record = new ServiceRequestRecord
             {
                 MobileDeviceId = Connection.RequireDevice(),
                 HIID = model.HIID,
@@ -44,28 +44,33 @@ namespace CyveZo.App.Cloud.Implementation
                 Title = title,
                 Message = message,
                 QuestionnaireJson = questionnaire == null ? null : JsonConvert.SerializeObject(questionnaire),
+            };
+
+            return ToResponse(await Connection.Call(backend => backend.AddServiceRequest(record)));
+        }
+
+        public async Task<List<RSRResponseInfo>> GetRSRStatusListAsync()
+        {
+            var device = Connection.RequireDevice();
+            var requests = await Connection.Call(backend => backend.GetServiceRequests(device));
+            return requests.Select(ToResponse).ToList();
+        }
+
+        public async Task<RSRDetailsInfo> GetRSRDetailsAsync(string rsrId, string hiId, string btAddress, bool includeQuestionnaire = false)
+        {
+            var request = await Connection.Call(backend =>
+            {
+                var held = backend.GetServiceRequest(rsrId);
+                if (held == null || held.MobileDeviceId != Connection.MobileDeviceId)
+                {
+                    throw new KeyNotFoundException($"The cloud holds no service request {rsrId}.");
+                }
+
+                backend.MarkServiceRequestRead(rsrId);
+                return held;
             });
 
-            return Task.FromResult(ToResponse(stored));
-        }
-
-        public Task<List<RSRResponseInfo>> GetRSRStatusListAsync()
-        {
-            var requests = Connection.Backend.GetServiceRequests(Connection.RequireDevice());
-            return Task.FromResult(requests.Select(ToResponse).ToList());
-        }
-
-        public Task<RSRDetailsInfo> GetRSRDetailsAsync(string rsrId, string hiId, string btAddress, bool includeQuestionnaire = false)
-        {
-            var request = Connection.Backend.GetServiceRequest(rsrId);
-            if (request == null || request.MobileDeviceId != Connection.MobileDeviceId)
-            {
-                throw new KeyNotFoundException($"The cloud holds no service request {rsrId}.");
-            }
-
-            Connection.Backend.MarkServiceRequestRead(rsrId);
-
-            return Task.FromResult(new RSRDetailsInfo
+            return new RSRDetailsInfo
             {
                 Date = request.ReceivedAt,
                 DispenserMsg = request.ReplyMessage,
@@ -73,7 +78,7 @@ namespace CyveZo.App.Cloud.Implementation
                 Questionnaire = includeQuestionnaire && request.QuestionnaireJson != null
                     ? JsonConvert.DeserializeObject<RSRQuestionnaireInfo>(request.QuestionnaireJson)
                     : null,
-            });
+            };
         }
 
         private static RSRResponseInfo ToResponse(ServiceRequestRecord request)

@@ -22,7 +22,7 @@ namespace CyveZo.App.Cloud.Implementation
         {
         }
 
-        public Task SendDeviceHistoryRecordsAsync(IHearingInstrument hearingInstrument)
+        public async Task SendDeviceHistoryRecordsAsync(IHearingInstrument hearingInstrument)
         {
             if (hearingInstrument == null)
             {
@@ -30,7 +30,7 @@ namespace CyveZo.App.Cloud.Implementation
             }
 
             var info = hearingInstrument.Info;
-            Upload("DHR", hearingInstrument.HIIDAsString, new
+            await Upload("DHR", hearingInstrument.HIIDAsString, new
             {
                 Instrument = hearingInstrument.ToHIDataModel(),
                 info?.SerialNumber,
@@ -40,11 +40,9 @@ namespace CyveZo.App.Cloud.Implementation
                 info?.ProductName,
                 info?.PrivateLabelId,
             });
-
-            return Task.CompletedTask;
         }
 
-        public Task SendADLInfoAsync(IHearingInstrument[] hearingInstruments, ADLInfo[] adlInfos)
+        public async Task SendADLInfoAsync(IHearingInstrument[] hearingInstruments, ADLInfo[] adlInfos)
         {
             if (hearingInstruments == null || adlInfos == null || hearingInstruments.Length != adlInfos.Length)
             {
@@ -53,25 +51,23 @@ namespace CyveZo.App.Cloud.Implementation
 
             for (var i = 0; i < hearingInstruments.Length; i++)
             {
-                Upload("ADL", hearingInstruments[i].HIIDAsString, new
+                await Upload("ADL", hearingInstruments[i].HIIDAsString, new
                 {
                     Instrument = hearingInstruments[i].ToHIDataModel(),
                     adlInfos[i]?.Timestamp,
                     adlInfos[i]?.ADLData,
                 });
             }
-
-            return Task.CompletedTask;
         }
 
-        public Task<bool> SaveTransducerDetailsAsync(ReceiverInEarParseResult receiverData, HearingInstrumentDataModel hearingInstrument)
+        public async Task<bool> SaveTransducerDetailsAsync(ReceiverInEarParseResult receiverData, HearingInstrumentDataModel hearingInstrument)
         {
             if (receiverData?.CurrentReceiverData == null || hearingInstrument == null)
             {
-                return Task.FromResult(false);
+                return false;
             }
 
-            Upload("Transducer", hearingInstrument.HIID, new
+            await Upload("Transducer", hearingInstrument.HIID, new
             {
                 Instrument = hearingInstrument,
                 receiverData.Status,
@@ -79,18 +75,19 @@ namespace CyveZo.App.Cloud.Implementation
                 receiverData.FittedReceiverData,
             });
 
-            return Task.FromResult(true);
+            return true;
         }
 
-        private void Upload(string kind, string hiid, object content)
+        private Task Upload(string kind, string hiid, object content)
         {
-            Connection.Backend.AddUpload(new UploadRecord
+            var upload = new UploadRecord
             {
                 Kind = kind,
                 MobileDeviceId = Connection.RequireDevice(),
                 HIID = hiid,
                 Json = JsonConvert.SerializeObject(content),
-            });
+            };
+            return Connection.Call(backend => backend.AddUpload(upload));
         }
     }
 }

@@ -1,0 +1,46 @@
+using System;
+using System.Linq;
+using Android.App;
+using CloudStandIn;
+using Gandalf.Droid.Areas.Personal.FittingRating;
+using Gandalf.ViewModels.FittingRating;
+using MvvmCross;
+using MvvmCross.Navigation;
+using MvvmCross.Platforms.Android.Views.Fragments;
+using Xunit;
+
+namespace Gandalf.Tests
+{
+    [Collection(nameof(RunningApp))]
+    public class FittingRatingTests
+    {
+        /// <summary>
+        /// Outside demo mode, the hearing care professional asks for a rating of the first fitting;
+        /// the user rates it happy, it is uploaded, and the flow ends on the thank-you page (and
+        /// stays there) with the rating held by the cloud.
+        /// </summary>
+        [Fact]
+        public void AFittingRatedHappyIsUploadedAndEndsOnThankYou()
+        {
+            using var paired = new PairedDemoInstruments();
+            Cloud.Backend.SaveFittingRating(new FittingRatingRecord { MobileDeviceId = Cloud.Manager.MobileDeviceId, Status = "Open", IsFirstFit = true });
+
+            _ = Mvx.IoCProvider.Resolve<IMvxNavigationService>().Navigate<FittingRatingParentViewModel, FittingRatingParentViewModel.Source>(new FittingRatingParentViewModel.Source { Caller = "Personal" });
+            FittingRatingSatisfactionViewModel satisfaction = null;
+            Assert.True(RunningApp.PumpUntil(() => (satisfaction = Shown()?.ViewModel as FittingRatingSatisfactionViewModel)?.IsLoading == false));
+            satisfaction.HappyChoice.ClickCommand.Execute(null);
+            Assert.True(RunningApp.PumpUntil(() => Shown() is FittingRatingSuccessFragment));
+            Android.OS.Looper.PumpMainLoop(TimeSpan.FromSeconds(1));
+            Assert.IsType<FittingRatingSuccessFragment>(Shown());
+
+            var rating = Cloud.Backend.GetFittingRating(Cloud.Manager.MobileDeviceId);
+            Assert.Equal(("Submitted", "Happy"), (rating.Status, rating.Value));
+            var parent = (FittingRatingParentViewModel)((MvvmCross.Views.IMvxView)ActivityThread.Activities.Last()).ViewModel;
+            parent.FooterViewModel.ButtonList.Single().Click.Execute(null);
+            Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.MainActivity));
+        }
+
+        private static MvxFragment Shown() =>
+            (ActivityThread.Activities.LastOrDefault() as FittingRatingActivity)?.SupportFragmentManager.Fragments.OfType<MvxFragment>().LastOrDefault();
+    }
+}
