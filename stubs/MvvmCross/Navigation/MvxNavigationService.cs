@@ -128,6 +128,7 @@ namespace MvvmCross.Navigation
             var request = new MvxViewModelInstanceRequest(viewModel) { PresentationValues = presentationBundle?.Data };
             viewModel.Init(new MvxBundle(request.ParameterValues));
             viewModel.Start();
+            viewModel.Prepare();
             viewModel.Prepare(param);
             viewModel.InitializeTask = viewModel.Initialize() ?? Task.CompletedTask;
             return Navigate(request, viewModel, cancellationToken);

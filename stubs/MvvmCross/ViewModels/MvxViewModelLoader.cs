@@ -19,8 +19,8 @@ namespace MvvmCross.ViewModels
 
     /// <summary>
     /// The lifecycle run on a new view model, in this order: Init(parameter bundle),
-    /// ReloadState(saved state, when there is one), Start(), Prepare() or Prepare(parameter),
-    /// then Initialize() is started and kept in InitializeTask.
+    /// ReloadState(saved state, when there is one), Start(), Prepare(), then Prepare(parameter)
+    /// when one is given, then Initialize() is started and kept in InitializeTask.
     /// </summary>
     public class MvxViewModelLoader : IMvxViewModelLoader
     {
@@ -90,11 +90,12 @@ namespace MvvmCross.ViewModels
         }
 
         /// <summary>
-        /// Hands the parameter to Prepare(TParameter) of the IMvxViewModel&lt;T&gt; the view model
-        /// implements whose T accepts it; without such an interface Prepare() runs.
+        /// Runs Prepare(), then hands the parameter to Prepare(TParameter) of the
+        /// IMvxViewModel&lt;T&gt; the view model implements whose T accepts it.
         /// </summary>
         internal static void Prepare<TParameter>(IMvxViewModel viewModel, TParameter param)
         {
+            viewModel.Prepare();
             if (viewModel is IMvxViewModel<TParameter> typed)
             {
                 typed.Prepare(param);
@@ -107,7 +108,6 @@ namespace MvvmCross.ViewModels
                                      || (param == null && !i.GetGenericArguments()[0].IsValueType));
             if (target == null)
             {
-                viewModel.Prepare();
                 return;
             }
             try

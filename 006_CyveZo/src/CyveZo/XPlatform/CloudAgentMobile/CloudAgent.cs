@@ -69,7 +69,7 @@ namespace CyveZo.XPlatform.CloudAgentMobile
 
                 var answer = Backend.GetConsentAnswers(deviceId).LastOrDefault(a => a.DocumentId == document.DocumentId && a.Version == document.Version);
                 var status = answer == null ? ConsentStatus.ConsentRequired
-                    : answer.IsWithdrawn || answer.Result == nameof(ConsentResult.Missing_Rejected) ? ConsentStatus.Declined
+                    : answer.IsWithdrawn || (Enum.TryParse(answer.Result, out ConsentResult result) && result == ConsentResult.Missing_Rejected) ? ConsentStatus.Declined
                     : ConsentStatus.Accepted;
 
                 return new ConsentModel

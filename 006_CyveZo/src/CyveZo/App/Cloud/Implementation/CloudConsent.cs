@@ -19,10 +19,7 @@ namespace CyveZo.App.Cloud.Implementation
         private static readonly ConsentResult[] GivingResults =
         {
             ConsentResult.Accepted, ConsentResult.Renewed, ConsentResult.Updated, ConsentResult.Missing_Updated,
-            ConsentResult.Missing_Result_WasProvidedByUser, ConsentResult.PrivacyFlowEverythingUserAgreesTo,
-            ConsentResult.PrivacyFlowOnlyMandatoryAccepted, ConsentResult.PrivacyConsentDialogFlowUserAgreesWithExistingServices,
-            ConsentResult.PrivacyExistingConsentFlowUserAgreesWithNewlyAddedServices,
-            ConsentResult.PrivacyExistingConsentFlowUserDeclinesNewlyAddedServices,
+            ConsentResult.PrivacyFlowEverythingUserAgreesTo, ConsentResult.PrivacyFlowOnlyMandatoryAccepted,
         };
 
         /// <summary>

@@ -23,11 +23,13 @@ namespace CyveZo.App.Model.Consent
         CloudNoAgreementTimeOut,
         NetworkError,
         UnknownGeneralError,
-        PrivacyConsentDialogFlowUserAgreesWithExistingServices,
-        PrivacyExistingConsentFlowUserAgreesWithNewlyAddedServices,
-        PrivacyExistingConsentFlowUserDeclinesNewlyAddedServices,
-        PrivacyFlowCanceledByUser,
-        PrivacyFlowEverythingUserAgreesTo,
-        PrivacyFlowOnlyMandatoryAccepted,
+
+        // The names the consent handlers give the results above.
+        PrivacyFlowEverythingUserAgreesTo = Missing_Result_WasProvidedByUser,
+        PrivacyFlowOnlyMandatoryAccepted = Missing_Rejected,
+        PrivacyConsentDialogFlowUserAgreesWithExistingServices = Renewed,
+        PrivacyExistingConsentFlowUserAgreesWithNewlyAddedServices = Updated,
+        PrivacyExistingConsentFlowUserDeclinesNewlyAddedServices = Withdrawn,
+        PrivacyFlowCanceledByUser = Deferred,
     }
 }

@@ -1,0 +1,96 @@
+using System.Collections.Generic;
+using System.Linq;
+using Android.App;
+using Gandalf.Consent.ViewModels;
+using Gandalf.Droid.Areas.Consent;
+using Gandalf.Droid.Areas.More.Consent;
+using Gandalf.Managers.NPSManager;
+using Gandalf.ViewModels;
+using Gandalf.ViewModels.Common.Pages;
+using Gandalf.ViewModels.OpenTok;
+using MvvmCross;
+using MvvmCross.Navigation;
+using MvvmCross.ViewModels;
+using MvvmCross.Views;
+using Xunit;
+
+namespace Gandalf.Tests
+{
+    [Collection(nameof(RunningApp))]
+    public class ConsentTests
+    {
+        /// <summary>
+        /// Outside demo mode without consent, the Personal tab offers "Activate" and shows no live
+        /// assistance, and the NPS survey is not offered. The user activates and goes through the
+        /// wizard (start, the declaration, one step per item agreed, the thank-you dialog): the
+        /// cloud holds the answers, live assistance shows, and the overview lists each item as given.
+        /// </summary>
+        [Fact]
+        public void ConsentGivenThroughItsWizardReachesTheCloudAndShowsInTheOverview()
+        {
+            using var paired = new PairedDemoInstruments();
+            Cloud.Consent(false);
+            var settings = Cloud.Backend.Settings;
+            settings.TeleAudiologyEnabled = true;
+            Cloud.Backend.Settings = settings;
+            var shown = new List<IMvxViewModel>();
+            var navigation = Mvx.IoCProvider.Resolve<IMvxNavigationService>();
+            AfterNavigateEventHandler record = (sender, e) => shown.Add(e.ViewModel);
+            navigation.DidNavigate += record;
+            try
+            {
+                // The survey was never answered, and a month has passed since it was first due.
+                Mvx.IoCProvider.Resolve<INPSManager>().ResetNPSValues();
+                Mvx.IoCProvider.Resolve<Persistence.IPersistenceManager>().SetUserSetting("settings.npsscore.timestamp", System.DateTime.UtcNow.AddDays(-31).ToString(System.Globalization.CultureInfo.InvariantCulture));
+                var personal = ((MainViewModel)((IMvxView)ActivityThread.Activities.Last()).ViewModel).Personal;
+                personal.UpdateMenu();
+                Assert.DoesNotContain(personal.Menu.Groups.SelectMany(g => g.Items), i => i.DestinationViewModelType == typeof(LiveAssistanceChecklistViewModel));
+                Assert.False(Mvx.IoCProvider.Resolve<INPSManager>().CanStartNPSFlow());
+
+                personal.Menu.Groups.SelectMany(g => g.Items).OfType<CommandMenuItemViewModel>().Single(i => i.Text.UITestID == "MyCyveZoActivateCyveZoAssist").Command.Execute(null);
+                Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is LaunchConsentActivity));
+                var launch = (PageViewModelBase)((IMvxView)ActivityThread.Activities.Last()).ViewModel;
+                launch.Footer.ButtonList.Single(b => b.Label?.Text?.UITestID == "ConsentPopupToolbarItemStart").Click.Execute(launch);
+                var declaration = Page<ConsentDeclarationViewModel>();
+                declaration.Footer.ButtonList.Single(b => b.Label?.Text?.UITestID == "ConsentPopupToolbarItemNext").Click.Execute(declaration);
+                var step = Page<ConsentStepViewModel>();
+                var agree = step.Footer.ButtonList.Single(b => b.Label?.Text?.UITestID == "ConsentPopupToolbarItemAgree");
+                agree.Click.Execute(step);
+                agree.Click.Execute(step);
+                ConsentDialogViewModel thanks = null;
+                Assert.True(RunningApp.PumpUntil(() => (thanks = Shown<ConsentDialogFragment>()?.ViewModel)?.TitleViewModel.Text.UITestID == "ConsentPopupTitleThankYou"));
+                thanks.Buttons.Single().Click.Execute(null);
+                Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.MainActivity));
+
+                var answer = Cloud.Backend.GetLatestConsentAnswer(Cloud.Manager.MobileDeviceId);
+                Assert.Equal(new[] { "terms", "services" }, answer.AcceptedCheckboxIds);
+                Assert.True(Cloud.Manager.Consent.IsRFUConsentGiven);
+                personal.UpdateMenu();
+                Assert.Contains(personal.Menu.Groups.SelectMany(g => g.Items), i => i.DestinationViewModelType == typeof(LiveAssistanceChecklistViewModel));
+                Assert.True(Mvx.IoCProvider.Resolve<INPSManager>().CanStartNPSFlow());
+
+                _ = navigation.Navigate<ConsentOverviewViewModel>();
+                var overview = (ConsentOverviewViewModel)null;
+                Assert.True(RunningApp.PumpUntil(() => (overview = Shown<ConsentOverviewFragment>()?.ViewModel)?.Menu != null));
+                var items = overview.Menu.Groups.SelectMany(g => g.Items).OfType<MenuItemCheckboxViewModel>().Skip(1).ToList();
+                Assert.Equal(new[] { "Terms", "Services" }, items.Select(i => i.Text.Text));
+                Assert.All(items, i => Assert.Same(ConsentOverviewViewModel.SelectedIcon, i.Icon));
+                Cloud.Await(navigation.Close(overview));
+            }
+            finally
+            {
+                navigation.DidNavigate -= record;
+                Mvx.IoCProvider.Resolve<INPSManager>().ResetNPSValues();
+                settings.TeleAudiologyEnabled = false;
+                Cloud.Backend.Settings = settings;
+            }
+
+            T Page<T>() where T : PageViewModelBase =>
+                RunningApp.PumpUntil(() => shown.LastOrDefault() is T page && Shown<MvvmCross.Platforms.Android.Views.Fragments.MvxFragment>()?.ViewModel == page)
+                    ? (T)shown.Last() : throw new Xunit.Sdk.XunitException($"no {typeof(T).Name} shown after {string.Join(", ", shown)}");
+        }
+
+        private static T Shown<T>() where T : AndroidX.Fragment.App.Fragment =>
+            (ActivityThread.Activities.Last() as AndroidX.Fragment.App.FragmentActivity)?.SupportFragmentManager.Fragments.OfType<T>().LastOrDefault();
+    }
+}
