@@ -115,7 +115,7 @@ namespace CloudStandIn
     /// <summary>One fitting package of a remote fine tuning.</summary>
     public class FittingPackageRecord
     {
-        /// <summary>"Aggregated" (the new fitting), "RFTDispenser" or "RFTRestore".</summary>
+        /// <summary>"NewFitting", "RFTDispenser" (the store fitting) or "RFTRestore" (the fitting before it).</summary>
         public string Type { get; set; }
         public byte[] AuthenticationData { get; set; }
         public byte[] PayloadData { get; set; }

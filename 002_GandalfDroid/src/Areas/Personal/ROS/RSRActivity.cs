@@ -158,7 +158,10 @@ namespace Gandalf.Droid.Areas.Personal.ROS
 
         protected override View GetFirstContentViewToInject()
         {
-            return new FrameLayout(this) { Id = CyveZo.Gandalf.Droid.Shared.Resource.Id.body };
+            var frame = new FrameLayout(this);
+            frame.AddView(new FrameLayout(this) { Id = CyveZo.Gandalf.Droid.Shared.Resource.Id.body });
+            frame.AddView(new FrameLayout(this) { Id = Resource.Id.content_frame });
+            return frame;
         }
 
         private void ConfigureBindingAndEvents(ObservableCollection<ToolbarButtonViewModel> buttonList)

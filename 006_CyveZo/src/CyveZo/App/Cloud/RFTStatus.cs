@@ -5,27 +5,18 @@ namespace CyveZo.App.Cloud
     /// </summary>
     public enum RFTStatus
     {
-        Undefined,
         Unknown,
         Invalid,
         New,
-        NewRootConfiguration,
-        NewUserConfiguration,
         SavedInCloud,
-        SentToApp,
-        DowloadedByApp,
-        AcceptedAndAppliedByApp,
-        AppliedSuccessfullyEntAck,
-        AppliedSuccessfullyWithAnrReset,
-        AppliedSuccessfullyWithUnappliedReason,
+        NotInstalledOnBoth,
         InstalledOnBoth,
         InstalledOnlyLeft,
         InstalledOnlyRight,
-        NotInstalledOnBoth,
-        RejectedByApp,
-        DeleteByDispenser,
+        AppliedSuccessfullyEntAck,
+        AppliedSuccessfullyWithAnrReset,
+        AppliedSuccessfullyWithUnappliedReason,
         Delivered_303,
-        Failed,
         Failed_305,
         Rollback_306,
         FailureAncRestore,
@@ -34,6 +25,20 @@ namespace CyveZo.App.Cloud
         FailureFittingFailed,
         FailureUserRestore,
         ErrorOrunknown,
+
+        // The names the update list and its status texts give the states above: a new update is
+        // one sent to the app, and one whose details the app downloaded is installed on neither
+        // side (both can be installed); an applied one was delivered, a rolled back one rejected,
+        // an invalid one deleted by the hearing care professional, an unknown one undefined.
+        Undefined = Unknown,
+        DeleteByDispenser = Invalid,
+        SentToApp = New,
+        NewRootConfiguration = New,
+        DowloadedByApp = NotInstalledOnBoth,
+        NewUserConfiguration = NotInstalledOnBoth,
+        AcceptedAndAppliedByApp = Delivered_303,
+        Failed = Failed_305,
+        RejectedByApp = Rollback_306,
         RFTReady = SentToApp,
     }
 }

@@ -21,7 +21,7 @@ namespace CyveZo.App.Cloud
         /// <summary>
         /// The newest new fitting for the instrument, or null.
         /// </summary>
-        public RFXPackageInfo GetLatestPackageForHi(byte[] hiid) => Latest(hiid, RfxPackageInfoType.Aggregated);
+        public RFXPackageInfo GetLatestPackageForHi(byte[] hiid) => Latest(hiid, RfxPackageInfoType.NewFitting);
 
         /// <summary>
         /// The newest fitting the hearing care professional made in the store, or null.

@@ -23,7 +23,6 @@ namespace CyveZo.App.Model
 		FittingConnected,
 		Connected_HaveUserAccess,
 		Streaming,
-		StreamingWithoutError,
 		Carried,
 		Worn,
 		Idle,
@@ -37,5 +36,6 @@ namespace CyveZo.App.Model
 		ON = Connected,
 		Online = Connected,
 		Ok = Connected,
+		StreamingWithoutError = Connected,
 	}
 }

@@ -94,7 +94,7 @@ namespace CyveZo.App.Cloud.Implementation
                 RFTStatus = CloudConnection.Parse(first.Status, RFTStatus.Unknown),
                 IsNew = CloudConnection.Parse(first.Status, RFTStatus.Unknown) == RFTStatus.New,
                 RemoteFineTuningData = first.Packages
-                    .Where(p => CloudConnection.Parse(p.Type, RfxPackageInfoType.Unknown) == RfxPackageInfoType.Aggregated)
+                    .Where(p => CloudConnection.Parse(p.Type, RfxPackageInfoType.Unknown) == RfxPackageInfoType.NewFitting)
                     .OrderBy(p => p.CreatedAt)
                     .Select(p => ToPackage(first.HIID, p))
                     .LastOrDefault(),

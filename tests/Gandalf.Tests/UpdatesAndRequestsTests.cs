@@ -1,0 +1,90 @@
+using System;
+using System.Linq;
+using Android.App;
+using CloudStandIn;
+using CyveZo.App.Cloud;
+using Gandalf.Droid.Areas.Personal.RFT.Fragments;
+using Gandalf.Droid.Areas.Personal.ROS;
+using Gandalf.ROS.InstallRfx;
+using Gandalf.ROS.UpdatesAndRequests;
+using Gandalf.ViewModels.Common;
+using Gandalf.ViewModels.Common.Pages;
+using MvvmCross;
+using MvvmCross.Navigation;
+using MvvmCross.Platforms.Android.Views.Fragments;
+using Xunit;
+
+namespace Gandalf.Tests
+{
+    [Collection(nameof(RunningApp))]
+    public class UpdatesAndRequestsTests
+    {
+        private readonly IMvxNavigationService navigation = Mvx.IoCProvider.Resolve<IMvxNavigationService>();
+
+        /// <summary>In demo mode the list shows the demo update, ready to install, and the offer to restore the fitting before it.</summary>
+        [Fact]
+        public void InDemoModeTheListShowsTheDemoUpdateAndItsRestoreOffer()
+        {
+            var list = OpenList();
+            var cards = list.PageElements.OfType<UpdateAndRequestPageElementViewModel>().ToList();
+            Assert.Contains(cards, c => c.StatusText.Text.UITestID == "RemoteOptimizationRFTStatusSentToApp" && c.IsHot && c.Action.Label.Text.UITestID == "ROSGeneralInstallActionButtonTitle");
+            Assert.Contains(cards, c => c.Title.Text.UITestID == "ROSRollbackRestore");
+            Cloud.Await(navigation.Close(list));
+            Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.MainActivity));
+        }
+
+        /// <summary>
+        /// Outside demo mode, an update the hearing care professional sent is listed, ready to
+        /// install; the user installs it from its details through the install pages to success: both
+        /// instruments hold its fitting, and the cloud knows it is applied.
+        /// </summary>
+        [Fact]
+        public void AnUpdateFromTheCloudIsInstalledFromItsDetailsToSuccess()
+        {
+            using var paired = new PairedDemoInstruments();
+            Cloud.Consent(true);
+            var fitting = new byte[700];
+            new Random().NextBytes(fitting);
+            var update = Guid.NewGuid().ToString();
+            foreach (var hi in paired.HearingModel.LiveHearingSystem.Instruments)
+            {
+                Cloud.Backend.PublishRemoteUpdate(new RemoteUpdateRecord
+                {
+                    Id = update, Kind = "RFT", HIID = hi.HIIDAsString, EarSide = hi.Side.ToString(), Description = "Softer voices", Status = "NewUserConfiguration",
+                    Packages = { new FittingPackageRecord { Type = "NewFitting", AuthenticationData = new byte[] { 7 }, PayloadData = fitting, CreatedAt = DateTimeOffset.UtcNow } },
+                });
+            }
+
+            var card = OpenList().PageElements.OfType<UpdateAndRequestPageElementViewModel>().Single(c => c.Title.Text.Text == "Softer voices");
+            Assert.True(card.IsHot);
+            card.Action.Click.Execute(null);
+            Assert.True(RunningApp.PumpUntil(() => Page() is Gandalf.ROS.RFTDetailsViewModel details && details.Footer.ButtonList.Any()));
+            // Each page's way on is taken; the checks and the installation go on by themselves.
+            while (Page() is PageViewModelBase page && !(page is RftSuccessViewModel))
+            {
+                page.Footer.ButtonList.SingleOrDefault(b => b.ButtonType == ToolbarButtonType.Navigation || b.Label?.Text?.UITestID == "ROSRftDetailsContinueButton")?.Click.Execute(page);
+                Assert.True(RunningApp.PumpUntil(() => Page() != page), $"stuck on {page}");
+            }
+
+            var success = (RftSuccessViewModel)Page();
+            Assert.IsType<RftSuccessFragment>(Fragment());
+            Assert.All(paired.HearingModel.LiveHearingSystem.Instruments, hi => Assert.Equal(fitting, hi.FittingData));
+            Assert.All(Cloud.Backend.GetRemoteUpdatesById(update), u => Assert.Equal(RFTStatus.Delivered_303, Enum.Parse<RFTStatus>(u.Status)));
+            success.Footer.ButtonList.Single().Click.Execute(success);
+            Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.MainActivity));
+        }
+
+        private UpdatesAndRequestsViewModel OpenList()
+        {
+            _ = navigation.Navigate<UpdatesAndRequestsViewModel>();
+            Assert.True(RunningApp.PumpUntil(() => Page() is UpdatesAndRequestsViewModel list && list.PageElements.OfType<UpdateAndRequestPageElementViewModel>().Any()));
+            Assert.IsType<UpdatesAndRequestsFragment>(Fragment());
+            return (UpdatesAndRequestsViewModel)Page();
+        }
+
+        private static MvxFragment Fragment() =>
+            (ActivityThread.Activities.LastOrDefault() as RSRActivity)?.SupportFragmentManager.Fragments.OfType<MvxFragment>().LastOrDefault();
+
+        private static object Page() => Fragment()?.ViewModel;
+    }
+}
