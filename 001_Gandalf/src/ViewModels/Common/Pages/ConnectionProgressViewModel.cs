@@ -82,7 +82,8 @@ namespace Gandalf.ViewModels.Common.Pages
                 deviceViewModel.ResetTintColor();
             }
 
-            // Disconnected is shown as Connecting. Any other state throws NotSupportedException.
+            // Disconnected is shown as Connecting, Paired as connected. Any other state throws
+            // NotSupportedException.
             switch (state)
             {
                 case HearingInstrumentState.Undefined:
@@ -94,6 +95,7 @@ namespace Gandalf.ViewModels.Common.Pages
                 case HearingInstrumentState.Disconnected:
                     deviceViewModel.Status = Gandalf.ConnectionProgress.ConnectionStatus.Connecting;
                     break;
+                case HearingInstrumentState.Paired:
                 case HearingInstrumentState.Connected:
                     deviceViewModel.Status = Gandalf.ConnectionProgress.ConnectionStatus.ConnectionSucceeded;
                     break;

@@ -42,6 +42,16 @@ public class RfuResumeActivity : RosActivity<RfuResumeViewModel>
     private IAppStateManager _appStateManager;
     private IDroidMobilePlatformHelper _mobilePlatformHelper;
 
+    protected override Android.Views.View GetFirstContentViewToInject()
+    {
+        var frame = new Android.Widget.FrameLayout(this);
+        frame.AddView(base.GetFirstContentViewToInject());
+        frame.AddView(new Android.Widget.FrameLayout(this) { Id = Resource.Id.fragment_personal_host });
+        frame.AddView(new Android.Widget.FrameLayout(this) { Id = Resource.Id.contentFrame });
+        frame.AddView(new Android.Widget.FrameLayout(this) { Id = Resource.Id.body });
+        return frame;
+    }
+
     protected override Dictionary<Type, Type> GetViewModelToViewMapper()
     {
         return new Dictionary<Type, Type>

@@ -17,7 +17,6 @@ namespace CyveZo.App.Model
 		Faulty,
 		Initializing,
 		Connecting,
-		Processing,
 		Connected,
 		SteadyConnection,
 		FittingConnected,
@@ -37,5 +36,6 @@ namespace CyveZo.App.Model
 		Online = Connected,
 		Ok = Connected,
 		StreamingWithoutError = Connected,
+		Processing = Connected,
 	}
 }

@@ -9,7 +9,7 @@ namespace CyveZo.App.Model.FirmwareUpdate
 {
 	/// <summary>
 	/// Updates the firmware of the instruments of the current hearing system: the data is
-	/// transferred in blocks, written and handed to the other side, then the instrument restarts
+	/// transferred in blocks, handed to the other side and written, then the instrument restarts
 	/// with the new version.
 	/// </summary>
 	public class FirmwareUpdateManager : IFirmwareUpdateManager
@@ -106,8 +106,8 @@ namespace CyveZo.App.Model.FirmwareUpdate
 				var blocks = Math.Max(1, (data.Length + BlockSize - 1) / BlockSize);
 
 				await RunPhaseAsync(FirmwareUpdateManagerFirmwareUpdatePhase.TransferringData, blocks, 0.0, 0.7, progress).ConfigureAwait(false);
-				await RunPhaseAsync(FirmwareUpdateManagerFirmwareUpdatePhase.WritingData, Math.Max(1, blocks / 4), 0.7, 0.9, progress).ConfigureAwait(false);
-				await RunPhaseAsync(FirmwareUpdateManagerFirmwareUpdatePhase.DistributingData, 1, 0.9, 0.95, progress).ConfigureAwait(false);
+				await RunPhaseAsync(FirmwareUpdateManagerFirmwareUpdatePhase.DistributingData, 1, 0.7, 0.75, progress).ConfigureAwait(false);
+				await RunPhaseAsync(FirmwareUpdateManagerFirmwareUpdatePhase.WritingData, Math.Max(1, blocks / 4), 0.75, 0.95, progress).ConfigureAwait(false);
 				await RunPhaseAsync(FirmwareUpdateManagerFirmwareUpdatePhase.RebootingAttached, 1, 0.95, 1.0, progress).ConfigureAwait(false);
 
 				if (!string.IsNullOrEmpty(firmwareUpdateData.FirmwareVersion))

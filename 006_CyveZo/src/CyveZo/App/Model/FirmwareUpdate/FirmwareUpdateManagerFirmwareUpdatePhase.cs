@@ -4,8 +4,8 @@ namespace CyveZo.App.Model.FirmwareUpdate
 	{
 		Unkown = 0,
 		TransferringData,
-		WritingData,
 		DistributingData,
+		WritingData,
 		RebootingAttached,
 		Completed,
 	}

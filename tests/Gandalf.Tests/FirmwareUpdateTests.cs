@@ -1,0 +1,155 @@
+using System;
+using System.Linq;
+using System.Text;
+using Android.App;
+using CloudStandIn;
+using CyveZo.App.Cloud;
+using CyveZo.App.Model;
+using CyveZo.XPlatform.CloudCommonData.Models;
+using CyveZo.XPlatform.CommonDataFormatAPI;
+using CyveZo.XPlatform.CommonDataFormatAPI.Models;
+using Gandalf.Droid.Areas.Personal.RFT.Fragments;
+using Gandalf.Managers;
+using Gandalf.ROS.RFU;
+using Gandalf.ROS.RFU.States;
+using Gandalf.ViewModels.Common;
+using Gandalf.ViewModels.Common.Pages;
+using MvvmCross;
+using MvvmCross.Navigation;
+using MvvmCross.Platforms.Android.Views.Fragments;
+using MvvmCross.Views;
+using Xunit;
+
+namespace Gandalf.Tests
+{
+    [Collection(nameof(RunningApp))]
+    public class FirmwareUpdateTests
+    {
+        /// <summary>The buttons that take the update on: continue, accept, install, resume.</summary>
+        private static readonly string[] WaysOn = { "RFUContinueButtonText", "RFUInstructionButtonAcceptAndContinue", "RemoteOptimizationRFXInstallationButtonInstall", "RemoteOptimizationRFXInstallationRetryButtonText" };
+
+        private readonly IMvxNavigationService navigation = Mvx.IoCProvider.Resolve<IMvxNavigationService>();
+
+        /// <summary>In demo mode the aids' firmware update runs with its simulated package from the launch page to success.</summary>
+        [Fact]
+        public void InDemoModeTheFirmwareUpdateRunsToSuccess()
+        {
+            OpenLaunchAndStart();
+            GoOnUntilSuccess();
+            CloseSuccess();
+        }
+
+        /// <summary>
+        /// Outside demo mode, the cloud offers a firmware package for both aids. The install stops as
+        /// it begins because the left aid is switched off; the app is closed. When the app starts
+        /// again, with the aid back on, its startup rules offer the update again; the user resumes
+        /// it and it runs to success: both aids have the new firmware and the cloud knows.
+        /// </summary>
+        [Fact]
+        public void AnAbortedFirmwareUpdateIsOfferedAgainAndResumesToSuccess()
+        {
+            using var paired = new PairedDemoInstruments();
+            var update = PublishFirmware(paired.HearingModel.LiveHearingSystem, "1.1.0");
+            var left = (HearingInstrument)paired.HearingModel.LiveHearingSystem.Left;
+            try
+            {
+                OpenLaunchAndStart();
+                GoOnUntil(page => page is RfuInstallViewModel && WayOn(page) != null);
+                left.SetState(HearingInstrumentState.Disconnected);
+                WayOn(Page()).Click.Execute(Page());
+                Assert.True(RunningApp.PumpUntil(() => ROSCacheHelperStartedFlows() == 1));
+                Android.OS.Looper.PumpMainLoop(TimeSpan.FromSeconds(2));
+                Assert.NotEqual("1.1.0", left.Info.FirmwareRevision);
+
+                // The app is closed; a new start has no installation running, and the aid is on again.
+                ActivityThread.Activities.Last().Finish();
+                Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.MainActivity));
+                InstallationStateMachine.ResetHasRunningInstances();
+                left.SetState(HearingInstrumentState.Connected);
+                var startup = Mvx.IoCProvider.Resolve<IStartupManager>();
+                _ = startup.Start();
+                Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.Areas.Personal.RFU.RfuResumeActivity));
+                GoOnUntilSuccess();
+                Assert.All(paired.HearingModel.LiveHearingSystem.Instruments, hi => Assert.Equal("1.1.0", hi.Info.FirmwareRevision));
+                Assert.All(Cloud.Backend.GetRemoteUpdatesById(update), u => Assert.Equal(RFUStatus.RFUCode504, Enum.Parse<RFUStatus>(u.Status)));
+                CloseSuccess();
+                Assert.True(RunningApp.PumpUntil(() => !startup.IsRunning));
+            }
+            finally
+            {
+                left.SetState(HearingInstrumentState.Connected);
+            }
+        }
+
+        private static int ROSCacheHelperStartedFlows() => Gandalf.ROS.Common.ROSCacheHelper.RfuCache.StartedFlows.Count();
+
+        /// <summary>The hearing care professional publishes a firmware package for the instruments.</summary>
+        private static string PublishFirmware(IHearingSystem system, string version)
+        {
+            var package = new RemoteFirmwareUpdatePackage();
+            package.PackageContents.Add(new RemoteFirmwareUpdatePackageData
+            {
+                RfuType = RemotePackageDataTypeRFU.FirmwareUpdate,
+                PayLoadContent = Serializer.Serialize(new FirmwareUpdatePackageData
+                {
+                    Certificate = Convert.ToBase64String(new byte[] { 1, 2, 3 }),
+                    FirmwareData = new FirmwareUpdateData { FirmwareVersion = version, Data = Convert.ToBase64String(new byte[600]) },
+                }),
+            });
+            var id = Guid.NewGuid().ToString();
+            foreach (var hi in system.Instruments)
+            {
+                Cloud.Backend.PublishRemoteUpdate(new RemoteUpdateRecord
+                {
+                    Id = id, Kind = "RFU", HIID = hi.HIIDAsString, EarSide = hi.Side.ToString(), FirmwareVersion = version,
+                    ReleaseNotes = "Clearer speech", PayloadData = Encoding.UTF8.GetBytes(package.SerializeData()),
+                });
+            }
+
+            return id;
+        }
+
+        private void OpenLaunchAndStart()
+        {
+            _ = navigation.Navigate<RfuLaunchViewModel>();
+            RfuDetailsHeaderViewModel offer = null;
+            Assert.True(RunningApp.PumpUntil(() => (offer = Page()?.PageElements.OfType<RfuDetailsHeaderViewModel>().FirstOrDefault(h => h.InstallButton != null)) != null));
+            offer.InstallButton.Click.Execute(null);
+        }
+
+        /// <summary>Takes each page's way on until the condition holds; the checks and the installation go on by themselves.</summary>
+        private static void GoOnUntil(Func<PageViewModelBase, bool> reached)
+        {
+            while (!reached(Page()))
+            {
+                var page = Page();
+                var wayOn = WayOn(page);
+                wayOn?.Click.Execute(page);
+                Assert.True(RunningApp.PumpUntil(() => Page() != page || WayOn(page) != wayOn || reached(page)), $"stuck on {page}");
+            }
+        }
+
+        private static ToolbarButtonViewModel WayOn(PageViewModelBase page) =>
+            page?.Footer.ButtonList.FirstOrDefault(b => WaysOn.Contains(b.Label?.Text?.UITestID));
+
+        private static void GoOnUntilSuccess()
+        {
+            GoOnUntil(page => page is RfuSuccessViewModel);
+            Assert.IsType<RfuSuccessFragment>(Fragment());
+        }
+
+        private static void CloseSuccess()
+        {
+            var success = Page();
+            success.Footer.ButtonList.Single().Click.Execute(success);
+            Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.MainActivity));
+        }
+
+        private static MvxFragment Fragment() =>
+            (ActivityThread.Activities.LastOrDefault() as AndroidX.Fragment.App.FragmentActivity)?.SupportFragmentManager.Fragments.OfType<MvxFragment>().LastOrDefault();
+
+        /// <summary>The page shown: the last page fragment of the update's activity, or the activity's own page.</summary>
+        private static PageViewModelBase Page() =>
+            (Fragment()?.ViewModel ?? (ActivityThread.Activities.LastOrDefault() as IMvxView)?.ViewModel) as PageViewModelBase;
+    }
+}
