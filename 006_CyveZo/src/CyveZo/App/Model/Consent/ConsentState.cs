@@ -19,7 +19,7 @@ namespace CyveZo.App.Model.Consent
         CloudStatusRefused,
         CloudStatusDefault,
 
-        // The names the requesters of a consent flow give the states above.
+        // The other names the requesters and handlers of a consent flow give the states above.
         Updated = LatestConsentNotAccepted,
         ConsentRequired = LatestConsentNotAccepted,
         ProvisionNeeded = DoesNotExistInCloud,
