@@ -130,6 +130,7 @@ namespace MvvmCross.Navigation
             viewModel.Init(parameters);
             MvxViewModelLoader.CallCustomInitMethods(viewModel, parameters);
             viewModel.Start();
+            viewModel.Prepare();
             viewModel.Prepare(param);
             viewModel.InitializeTask = viewModel.Initialize() ?? Task.CompletedTask;
             return Navigate(request, viewModel, cancellationToken);

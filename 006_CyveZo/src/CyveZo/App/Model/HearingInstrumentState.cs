@@ -20,10 +20,8 @@ namespace CyveZo.App.Model
 		Faulty,
 		Initializing,
 		Connecting,
-		Processing,
 		Connected,
 		FittingConnected,
-		StreamingWithoutError,
 		Worn,
 		Idle,
 		Ready,
@@ -40,5 +38,7 @@ namespace CyveZo.App.Model
 		Connected_HaveUserAccess = Connected,
 		Carried = Connected,
 		Streaming = Connected,
+		StreamingWithoutError = Connected,
+		Processing = Connected,
 	}
 }
