@@ -9,15 +9,19 @@ using CyveZo.XPlatform.CloudCommonData.Models;
 namespace CyveZo.App.Cloud
 {
     /// <summary>
-    /// What the app registers with the cloud: the phone and the user's hearing instruments.
+    /// What the app registers with the cloud: the phone and the user's hearing instruments, the
+    /// paired ones of the current hearing system whenever they are read (the app keeps and sends
+    /// again the registration it made at its start, after a pairing too).
     /// </summary>
     public class AppRegistrationInfo
     {
+        private IHearingModel _hearingModel;
+
         public IDeviceInfo DeviceInfo { get; set; }
 
-        public IHearingInstrument HILeft { get; set; }
+        public IHearingInstrument HILeft => Paired(HearingInstrumentSide.Left);
 
-        public IHearingInstrument HIRight { get; set; }
+        public IHearingInstrument HIRight => Paired(HearingInstrumentSide.Right);
 
         public HearingInstrumentInfo HILeftInfo => HILeft?.ToInfo();
 
@@ -35,17 +39,10 @@ namespace CyveZo.App.Cloud
         /// The registration of this phone with the paired instruments of the current hearing
         /// system.
         /// </summary>
-        public static async Task<AppRegistrationInfo> CreateAsync(IDeviceInfo deviceInfo)
-        {
-            var hearingSystem = (await Singleton.Get<IHearingModel>()).CurrentHearingSystem;
-            var paired = hearingSystem?.GetPairedHearingInstruments() ?? new List<IHearingInstrument>();
+        public static async Task<AppRegistrationInfo> CreateAsync(IDeviceInfo deviceInfo) =>
+            new AppRegistrationInfo { DeviceInfo = deviceInfo, _hearingModel = await Singleton.Get<IHearingModel>() };
 
-            return new AppRegistrationInfo
-            {
-                DeviceInfo = deviceInfo,
-                HILeft = paired.FirstOrDefault(i => i.Side == HearingInstrumentSide.Left),
-                HIRight = paired.FirstOrDefault(i => i.Side == HearingInstrumentSide.Right),
-            };
-        }
+        private IHearingInstrument Paired(HearingInstrumentSide side) =>
+            (_hearingModel?.CurrentHearingSystem?.GetPairedHearingInstruments() ?? new List<IHearingInstrument>()).FirstOrDefault(i => i.Side == side);
     }
 }
