@@ -87,11 +87,11 @@ namespace Gandalf.Tests
                     DocumentId = "consent", Version = 1, Title = "Consent", BodyHtml = "<p>Consent</p>",
                     Checkboxes = { new ConsentCheckboxRecord { Id = "services", Type = "Services", IsRequired = true }, new ConsentCheckboxRecord { Id = "analytics", Type = "Analytics" } },
                 });
-            var document = consent.GetLatestConsentAsync(null, null).Result;
+            var document = Cloud.Await(consent.GetLatestConsentAsync(null, null));
             var response = new ConsentResponse { ConsentInfo = document, ConsentResult = result };
             foreach (var checkbox in document.Checkboxes)
                 response.StepStates[checkbox] = CyveZo.App.Model.ConsentStepState.Accepted;
-            consent.SubmitConsent(response).Wait();
+            Cloud.Await(consent.SubmitConsent(response));
         }
 
         private static T Shown<T>() where T : AndroidX.Fragment.App.Fragment
