@@ -292,6 +292,7 @@ namespace Android.Widget
         public int OldScrollY { get; }
     }
 
+    [Register("android/widget/Scroller")]
     public class Scroller : Java.Lang.Object
     {
         public Scroller(Context context) { }
