@@ -57,7 +57,7 @@ namespace Gandalf.Droid.Areas.Home.TopCarousel
 
         private void RecyclerViewHolderOnClick(object sender, EventArgs e)
         {
-            ItemClick?.Execute(null);
+            ItemClick?.Execute(((MvxRecyclerViewHolder)sender).DataContext);
         }
 
         protected override View InflateViewForHolder(ViewGroup parent, int viewType, IMvxAndroidBindingContext bindingContext)
