@@ -3,7 +3,6 @@ using Android.Views;
 using Android.Widget;
 using CyveZo.App.Model;
 using Gandalf.Droid.Areas.Home.Favorite;
-using Gandalf.Droid.Areas.Home.ProgramOverview;
 using Gandalf.Droid.Shared.ViewControls;
 using Gandalf.Favorites;
 using Gandalf.Managers;
@@ -41,26 +40,26 @@ namespace Gandalf.Tests
                 Assert.True(fineTuning.View<View>("footer").Shows("FavoriteDetailsButtonSave"));
                 fineTuning.View<HeaderControl>("navigation").ButtonViews[0].PerformClick();
 
-                var overview = OpenOverview();
+                var overview = HomeScreen.OpenOverview();
                 Assert.True(overview.Shows("Kitchen"));
 
-                Footer(overview).ButtonViews[0].PerformClick(); // edit
-                Item(overview, "Kitchen").PerformClick();
+                HomeScreen.Footer(overview).ButtonViews[0].PerformClick(); // edit
+                HomeScreen.Item(overview, "Kitchen").PerformClick();
                 var details = HomeScreen.Opens<FavoriteDetailsActivity>();
                 Assert.Equal("Kitchen", details.View<EditText>("featureNameEditText").Text);
                 Save(Named("Cellar", details));
                 Assert.True(RunningApp.PumpUntil(() => overview.Shows("Cellar")));
                 Assert.Equal("Cellar", favorites.GetFavorite(saved.Id).FriendlyName);
-                Footer(overview).ButtonViews[0].PerformClick(); // done
+                HomeScreen.Footer(overview).ButtonViews[0].PerformClick(); // done
 
-                Item(overview, "ProgramNameMusic").PerformClick();
+                HomeScreen.Item(overview, "ProgramNameMusic").PerformClick();
                 Assert.True(RunningApp.PumpUntil(() => !programs.IsInFavorite));
-                Item(overview, "Cellar").PerformClick();
+                HomeScreen.Item(overview, "Cellar").PerformClick();
                 Assert.True(RunningApp.PumpUntil(() => programs.Favorite?.Id == saved.Id));
                 Assert.All(system.Instruments, hi => Assert.Equal(ProgramIndex.P2, hi.SelectedProgram.Index));
 
-                Footer(overview).ButtonViews[0].PerformClick(); // edit
-                Item(overview, "Cellar").PerformClick();
+                HomeScreen.Footer(overview).ButtonViews[0].PerformClick(); // edit
+                HomeScreen.Item(overview, "Cellar").PerformClick();
                 details = HomeScreen.Opens<FavoriteDetailsActivity>();
                 details.View<FooterControl>("footer").ButtonViews[0].PerformClick(); // delete
                 HomeScreen.DialogShown().Buttons[1].Click.Execute(null); // yes
@@ -68,7 +67,7 @@ namespace Gandalf.Tests
                 Assert.Null(favorites.GetFavorite(saved.Id));
                 Assert.False(CrossGeofence.Current.Regions.ContainsKey(saved.Id.ToString()));
                 Assert.True(RunningApp.PumpUntil(() => !overview.Shows("Cellar")));
-                Footer(overview).ButtonViews[0].PerformClick(); // done
+                HomeScreen.Footer(overview).ButtonViews[0].PerformClick(); // done
             }
             finally
             {
@@ -84,11 +83,11 @@ namespace Gandalf.Tests
             try
             {
                 HomeScreen.PressInstrumentsButton(ProgramIndex.P3);
-                Footer(OpenOverview()).ButtonViews[1].PerformClick(); // add
+                HomeScreen.Footer(HomeScreen.OpenOverview()).ButtonViews[1].PerformClick(); // add
                 Save(Named("Garden", WithPlace(HomeScreen.Opens<FavoriteDetailsActivity>())));
                 HomeScreen.Opens<Droid.MainActivity>();
                 var saved = favorites.Favorites.Single(f => f.FriendlyName == "Garden");
-                CloseOverview();
+                HomeScreen.CloseOverview();
 
                 // The user walks off, changes program, and comes back.
                 CrossGeofence.ReportLocation(48.80, 2.30);
@@ -136,29 +135,10 @@ namespace Gandalf.Tests
             Assert.True(RunningApp.PumpUntil(() => HomeScreen.Shown != details));
         }
 
-        private static ProgramOverviewLayout OpenOverview()
-        {
-            var main = HomeScreen.Opens<Droid.MainActivity>();
-            HomeScreen.Touch(main.View<View>("dragbutton"), 0, 0);
-            var overview = main.Window.DecorView.Views<ProgramOverviewLayout>().Single();
-            Assert.Equal(ViewStates.Visible, overview.Visibility);
-            return overview;
-        }
-
-        private static void CloseOverview()
-        {
-            var overview = HomeScreen.Shown.Window.DecorView.Views<ProgramOverviewLayout>().Single();
-            overview.Views<HeaderControl>().Single().ButtonViews[0].PerformClick();
-        }
-
-        private static FooterControl Footer(View overview) => overview.Views<FooterControl>().Single();
-
-        private static View Item(View overview, string name) => overview.Views<PresetItemControl>().Single(item => item.Shows(name));
-
         private void CleanUp(ProgramIndex found, params string[] names)
         {
             HomeScreen.BackToMain();
-            CloseOverview();
+            HomeScreen.CloseOverview();
             foreach (var favorite in favorites.Favorites.Where(f => names.Contains(f.FriendlyName)).ToList())
                 favorites.DeleteFavorite(favorite);
             HomeScreen.PressInstrumentsButton(found);

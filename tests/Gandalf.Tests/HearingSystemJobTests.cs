@@ -1,77 +1,134 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
+using Android.Views;
+using Android.Widget;
 using CyveZo.App.Model;
+using Gandalf.Droid.Areas.Home;
+using Gandalf.Droid.Areas.Home.Cards;
+using Gandalf.Droid.Areas.Home.Cards.SmartButtons;
+using Gandalf.Droid.Areas.Home.ProgramOverview;
+using Gandalf.Droid.Areas.Home.TopCarousel;
+using Gandalf.Droid.Shared.ViewControls;
 using Gandalf.Favorites;
+using Gandalf.Home;
+using Gandalf.Home.Program;
 using Gandalf.Managers;
 using MvvmCross;
 using Xunit;
 
 namespace Gandalf.Tests
 {
-    /// <summary>Program and favourite jobs of the running app, on the demo instruments.</summary>
+    /// <summary>Program, smart button and favourite jobs on Home, on the demo instruments.</summary>
     [Collection(nameof(RunningApp))]
     public class HearingSystemJobTests
     {
-        private readonly IHearingModel model = Mvx.IoCProvider.Resolve<IHearingModel>();
+        private readonly IHearingSystem system = Mvx.IoCProvider.Resolve<IHearingModel>().CurrentHearingSystem;
         private readonly IProgramManager programs = Mvx.IoCProvider.Resolve<IProgramManager>();
         private readonly IFavoriteManager favorites = Mvx.IoCProvider.Resolve<IFavoriteManager>();
+        private readonly ProgramIndex found = HomeScreen.ProgramOnInstruments;
 
-        public HearingSystemJobTests()
+        private static View Home => Screen.Fragment<HomeFragment>().View;
+
+        private static CardsViewPager Cards => Home.Views<CardsViewPager>().Single();
+
+        private static string NameOf(ProgramIndex index) =>
+            Home.Views<TopCarouselLayout>().Single().Views<PresetItemControl>()
+                .Select(item => (ProgramItemViewModel)item.DataContext).First(item => item.ProgramInformation.Index == (ushort)index).Name.InnerText;
+
+        /// <summary>Both instruments run the program; the carousel, the card shown and the overview mark it.</summary>
+        private void Runs(ProgramIndex index)
         {
-            model.DemoMode = true; // as the pairing flow does when the user goes to demo mode
-            Assert.True(RunningApp.PumpUntil(() => programs.AvailableProgramDefinitions?.Any(programs.IsManualProgram) == true));
+            Assert.True(RunningApp.PumpUntil(() => system.Instruments.All(hi => hi.SelectedProgram.Index == index)));
+            Android.OS.Looper.PumpMainLoop(System.TimeSpan.FromMilliseconds(300)); // the views' own handlers of the switch
+            bool Marked(View root) => ((ProgramItemViewModel)HomeScreen.Item(root, NameOf(index)).DataContext).Selected;
+            Assert.True(Marked(Home.Views<TopCarouselLayout>().Single()));
+            Assert.True(Marked(Home.Views<ProgramOverviewLayout>().Single()));
+            Assert.Equal((ushort)index, ((CardViewModel)((CardView)Cards.Adapter.SelectedView).DataContext).ProgramInformation.Index);
         }
-
-        /// <summary>The instruments switch program on their own, as with their push button.</summary>
-        private void InstrumentsSwitchTo(ProgramIndex index)
-        {
-            // Each test starts here: it drives the app from its main thread, so the app's async handlers run on the main loop.
-            Android.OS.Looper.PrepareMainLooper();
-            model.CurrentHearingSystem.SelectedProgramIndex(index, false);
-            Assert.True(RunningApp.PumpUntil(() => programs.GetCurrentSelectedProgramIndex() == index));
-        }
-
-        private ProgramInformation ManualProgramOtherThanCurrent() =>
-            programs.AvailableProgramDefinitions.First(p => programs.IsManualProgram(p) && (ProgramIndex)p.Index != model.CurrentHearingSystem.Left.SelectedProgram.Index);
 
         [Fact]
-        public void SelectingAProgramMakesItActiveOnBothInstrumentsAndTellsTheViews()
+        public void ACarouselItemACardSideTapAndAnOverviewItemEachSwitchBothInstruments()
         {
-            InstrumentsSwitchTo(ProgramIndex.P2);
-            var target = ManualProgramOtherThanCurrent();
-            var raised = 0;
-            EventHandler onChange = (s, e) => raised++;
-            programs.ProgramSelectionChanged += onChange;
+            // Each test drives the app from its main thread, so the app's async handlers run on the main loop.
+            Android.OS.Looper.PrepareMainLooper();
             try
             {
-                programs.TopCollectionViewItemClickCommand.Execute(target);
+                HomeScreen.PressInstrumentsButton(ProgramIndex.P1);
+                HomeScreen.Item(Home.Views<TopCarouselLayout>().Single(), NameOf(ProgramIndex.P3)).PerformClick();
+                Runs(ProgramIndex.P3);
+
+                var cards = Home.Views<CardsContainer>().Single();
+                HomeScreen.Touch(cards, cards.Width - 1, Cards.Top + Cards.Height / 2f); // right of the card shown
+                Runs(ProgramIndex.P4);
+
+                HomeScreen.Item(HomeScreen.OpenOverview(), NameOf(ProgramIndex.P2)).PerformClick();
+                Runs(ProgramIndex.P2);
             }
             finally
             {
-                programs.ProgramSelectionChanged -= onChange;
+                HomeScreen.CloseOverview();
+                HomeScreen.PressInstrumentsButton(found);
             }
-
-            var system = model.CurrentHearingSystem;
-            Assert.Equal(target.Index, (ushort)system.Left.SelectedProgram.Index);
-            Assert.Equal(target.Index, (ushort)system.Right.SelectedProgram.Index);
-            Assert.True(programs.IsProgramInformationSelected(target));
-            Assert.True(raised > 0);
         }
 
         [Fact]
-        public void ATapOnAProgramIsIgnoredWhileTheInstrumentsRunTheirAutoProgram()
+        public void AProgramRenamedFromTheOverviewShowsItsNameOnHome()
         {
-            InstrumentsSwitchTo(ProgramIndex.Auto);
-            programs.TopCollectionViewItemClickCommand.Execute(ManualProgramOtherThanCurrent());
-            Assert.Equal(ProgramIndex.Auto, model.CurrentHearingSystem.Left.SelectedProgram.Index);
-            Assert.Equal(ProgramIndex.Auto, model.CurrentHearingSystem.Right.SelectedProgram.Index);
+            Android.OS.Looper.PrepareMainLooper();
+            var name = NameOf(ProgramIndex.P2);
+            var overview = HomeScreen.OpenOverview();
+            try
+            {
+                HomeScreen.Footer(overview).ButtonViews[0].PerformClick(); // edit
+                HomeScreen.Item(overview, name).PerformClick();
+                var edit = HomeScreen.Opens<EditProgramActivity>();
+                var text = edit.View<EditText>("txtEdit");
+                var save = edit.View<HeaderControl>("editProgramHC").ButtonViews[1];
+                text.Text = "";
+                Assert.False(save.Enabled);
+                text.Text = "Kitchen";
+                save.PerformClick();
+                HomeScreen.Opens<Droid.MainActivity>();
+
+                Assert.All(system.Instruments, hi => Assert.Equal("Kitchen", hi.GetProgramForIndex(ProgramIndex.P2).Name));
+                Assert.True(RunningApp.PumpUntil(() => overview.Shows("Kitchen") && Home.Views<TopCarouselLayout>().Single().Shows("Kitchen")));
+                HomeScreen.Footer(overview).ButtonViews[0].PerformClick(); // done
+            }
+            finally
+            {
+                HomeScreen.BackToMain();
+                HomeScreen.CloseOverview();
+                foreach (var hi in system.Instruments)
+                    hi.GetProgramForIndex(ProgramIndex.P2).Name = name;
+            }
+        }
+
+        [Fact]
+        public void ASmartButtonOnTheCardAppliesItsPresetToBothInstruments()
+        {
+            Android.OS.Looper.PrepareMainLooper();
+            try
+            {
+                HomeScreen.PressInstrumentsButton(ProgramIndex.P3);
+                var buttons = Cards.Adapter.SelectedView.Views<SmartButtonItemView>().ToList();
+                Assert.Equal(2, buttons.Count(b => b.Visibility == ViewStates.Visible));
+                buttons[0].PerformClick(); // bass boost
+                Assert.True(RunningApp.PumpUntil(() => system.Instruments.All(hi => hi.GainInfo.Bass == 4)));
+                Assert.True(buttons[0].Selected);
+                buttons[0].PerformClick(); // undone
+                Assert.True(RunningApp.PumpUntil(() => system.Instruments.All(hi => hi.GainInfo.Bass == 0)));
+            }
+            finally
+            {
+                HomeScreen.PressInstrumentsButton(found);
+            }
         }
 
         [Fact]
         public void NoFavoriteIsAddedBeyondTheMaximum()
         {
-            InstrumentsSwitchTo(ProgramIndex.P2);
+            Android.OS.Looper.PrepareMainLooper();
+            HomeScreen.PressInstrumentsButton(ProgramIndex.P2);
             var added = new List<Favorite>();
             try
             {

@@ -49,16 +49,36 @@ namespace Gandalf.Tests
 
         public static ProgramIndex ProgramOnInstruments => HearingSystem.Left.SelectedProgram.Index;
 
-        /// <summary>
-        /// The user switches program with the instruments' own button (the app leaves no way out of their auto
-        /// program, and its carousel's items do not select yet).
-        /// </summary>
+        /// <summary>The user switches program with the instruments' own button.</summary>
         public static void PressInstrumentsButton(ProgramIndex index)
         {
             HearingSystem.SelectedProgramIndex(index, false);
             Assert.True(RunningApp.PumpUntil(() => Mvx.IoCProvider.Resolve<IProgramManager>().GetCurrentSelectedProgramIndex() == index));
             Android.OS.Looper.PumpMainLoop(System.TimeSpan.FromMilliseconds(300)); // the screens' own handlers of the switch
         }
+
+        /// <summary>The program overview, opened with a tap on the main screen's drag button.</summary>
+        public static Droid.Areas.Home.ProgramOverview.ProgramOverviewLayout OpenOverview()
+        {
+            var main = Opens<Droid.MainActivity>();
+            Touch(main.View<View>("dragbutton"), 0, 0);
+            var overview = main.Window.DecorView.Views<Droid.Areas.Home.ProgramOverview.ProgramOverviewLayout>().Single();
+            Assert.Equal(ViewStates.Visible, overview.Visibility);
+            return overview;
+        }
+
+        public static void CloseOverview()
+        {
+            var overview = Shown.Window.DecorView.Views<Droid.Areas.Home.ProgramOverview.ProgramOverviewLayout>().Single();
+            overview.Views<Droid.Shared.ViewControls.HeaderControl>().Single().ButtonViews[0].PerformClick();
+        }
+
+        /// <summary>The overview's footer: edit (or done) and add.</summary>
+        public static Droid.Shared.ViewControls.FooterControl Footer(View overview) => overview.Views<Droid.Shared.ViewControls.FooterControl>().Single();
+
+        /// <summary>The program item (in the carousel or the overview) that shows the name.</summary>
+        public static Droid.Shared.ViewControls.PresetItemControl Item(View root, string name) =>
+            root.Views<Droid.Shared.ViewControls.PresetItemControl>().Single(item => item.Shows(name));
 
         public static Droid.Areas.Finetune.FineTuneActivity OpenFineTuning()
         {
