@@ -81,7 +81,7 @@ namespace Gandalf.Accessory.Settings.FlowPages
 	            new FlowNavigationParameters<AccessorySettingsFlowParameter>(
 		            typeof(AccessoryEditDialogViewModel), 
 		            backButtonIsEnabled: false, 
-		            viewModelParameter: Parameter));
+		            viewModelParameter: Parameter), isModal: true);
 		}
 
 		/// <summary>

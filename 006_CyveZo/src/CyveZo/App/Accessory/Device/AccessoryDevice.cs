@@ -42,6 +42,17 @@ namespace CyveZo.App.Accessory.Device
             Name = name;
             AdvertisementPackage = advertisementPackage;
             IsDemoDevice = isDemoDevice;
+
+            // A demo accessory has no Bluetooth to read settings from: it holds those of a new
+            // accessory (stereo and encryption on, volume 6, no delay, its name).
+            if (isDemoDevice)
+            {
+                ConfigurationCache = new byte[AccessorySettingsConfiguration.SettingsLength];
+                AccessoryDeviceHelper.UpdateByteArray(ConfigurationCache, AccessorySettingsConfiguration.StreamModeReadStart, AccessorySettingsConfiguration.StreamModeReadLength, true);
+                AccessoryDeviceHelper.UpdateByteArray(ConfigurationCache, AccessorySettingsConfiguration.BigEncryptionEnabledReadStart, AccessorySettingsConfiguration.BigEncryptionEnabledReadLength, true);
+                AccessoryDeviceHelper.UpdateByteArray(ConfigurationCache, AccessorySettingsConfiguration.VolumeReadStart, AccessorySettingsConfiguration.VolumeReadLength, (sbyte)6);
+                AccessoryDeviceHelper.UpdateByteArray(ConfigurationCache, AccessorySettingsConfiguration.DeviceNameReadStart, AccessorySettingsConfiguration.DeviceNameReadLength, name);
+            }
         }
 
         internal IAccessoryManager Owner { get; set; }

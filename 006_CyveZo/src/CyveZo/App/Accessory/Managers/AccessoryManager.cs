@@ -77,7 +77,7 @@ namespace CyveZo.App.Accessory.Managers
 
         /// <summary>
         /// Takes the name, advertisement and settings of the device into the stored accessory with
-        /// its id, and raises DeviceRenamed when the name changed.
+        /// its id, and raises DeviceRenamed with the device given when the name changed.
         /// </summary>
         public void UpdateDevice(IAccessoryDevice accessoryDevice)
         {
@@ -121,7 +121,7 @@ namespace CyveZo.App.Accessory.Managers
 
             if (renamed)
             {
-                DeviceRenamed?.Invoke(this, stored);
+                DeviceRenamed?.Invoke(this, accessoryDevice);
             }
         }
 
