@@ -8,7 +8,6 @@ namespace CyveZo.App.Accessory.Enums
         RemoteControl,
         Remote,
         TV,
-        Tvstreamer,
         TvStreamer2,
         TVStreamer3,
         TVConnector,
@@ -17,7 +16,10 @@ namespace CyveZo.App.Accessory.Enums
         Mic,
         Mic4,
         MultiMic,
-        Multimic,
         Sas,
+
+        // The firmware packages name the accessories the app pairs as these.
+        Tvstreamer = TVStreamer3,
+        Multimic = MultiMic,
     }
 }

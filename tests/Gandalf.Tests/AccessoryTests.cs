@@ -1,0 +1,142 @@
+using System.Linq;
+using Android.Views;
+using Android.Widget;
+using CyveZo.App.Accessory.Enums;
+using CyveZo.App.Accessory.Managers;
+using CyveZo.App.Model;
+using Gandalf.Accessory.Demo;
+using Gandalf.Droid.Areas.Accessory.Dialogs;
+using Gandalf.Droid.Areas.Accessory.Settings.Page;
+using Gandalf.Droid.Areas.Personal;
+using Gandalf.Droid.Shared.ViewControls.MenuList;
+using Gandalf.ViewModels;
+using MvvmCross;
+using MvvmCross.Views;
+using Xunit;
+
+namespace Gandalf.Tests
+{
+    [Collection(nameof(RunningApp))]
+    public class AccessoryTests
+    {
+        private static IAccessoryManager Accessories => Mvx.IoCProvider.Resolve<IAccessoryManager>();
+
+        /// <summary>The paired demo accessories again, as the demo configuration has them.</summary>
+        private static void RestoreDemoAccessories()
+        {
+            var demo = Mvx.IoCProvider.Resolve<IDemoAccessoryManager>();
+            foreach (var device in Accessories.StoredDevices())
+                demo.RemoveHiStreamSource(device);
+            demo.InitDemoDevices();
+        }
+
+        private static T Fragment<T>() where T : AndroidX.Fragment.App.Fragment =>
+            RunningApp.PumpUntil(() => Top<T>() != null) ? Top<T>() : throw new Xunit.Sdk.XunitException($"no {typeof(T).Name}");
+
+        private static T Top<T>() => ((AndroidX.Fragment.App.FragmentActivity)ShownScreen.Top).SupportFragmentManager.Fragments.OfType<T>().LastOrDefault();
+
+        private static string[] PersonalAccessories()
+        {
+            Screen.Main.ViewModel.SelectedIndex = (int)LandingPageTabEnum.PersonalTab;
+            return Screen.Fragment<PersonalFragment>().ViewModel.Menu.Groups.SelectMany(g => g.Items).Where(i => i.Text?.UITestID == null).Select(i => i.Text.Text).ToArray();
+        }
+
+        private static AccessorySettingsFragment OpenSettings(string name)
+        {
+            PersonalAccessories();
+            var personal = Screen.Fragment<PersonalFragment>();
+            personal.View.FindViewById<MenuListLayout>(Droid.Resource.Id.menu).ItemClick.Execute(personal.ViewModel.Menu.Groups.SelectMany(g => g.Items).Single(i => i.Text?.Text == name));
+            return Fragment<AccessorySettingsFragment>();
+        }
+
+        /// <summary>
+        /// In demo mode, More's "pair new accessory" pairs the TV streamer the search finds (the
+        /// demo configuration's unpaired one): it is stored, streams on the instruments' next free
+        /// program slot and is listed on the Personal tab.
+        /// </summary>
+        [Fact]
+        public void PairingATvStreamerFromMoreStoresItAndPutsItOnTheInstruments()
+        {
+            Android.OS.Looper.PrepareMainLooper();
+            try
+            {
+                var more = ((MainViewModel)((IMvxView)ShownScreen.Top).ViewModel).More;
+                more.Menu.MenuItemClick.Execute(more.Menu.Groups.SelectMany(g => g.Items).Single(i => i.Text?.UITestID == "MorePairNewACC"));
+                Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("AccPairTVStreamer3Txt")));
+                View row = Views.Find<TextView>(ShownScreen.Top.Window.DecorView).Single(t => t.Text == "AccPairTVStreamer3");
+                while (!(row.Parent is MvvmCross.DroidX.RecyclerView.MvxRecyclerView))
+                    row = (View)row.Parent;
+                row.PerformClick();
+                Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("CompatibilityButtonSearch")));
+                ShownScreen.Tap("CompatibilityButtonSearch");
+                Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("PairAccHeader")));
+                ShownScreen.Tap("ConnectivityButtonOK");
+                Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("AccPairedSuccess")));
+                ShownScreen.Tap("ConnectivityButtonOK");
+                Assert.True(RunningApp.PumpUntil(() => ShownScreen.Top is Droid.MainActivity));
+
+                var streamer = Accessories.StoredDevices().Single(d => d.Name == "AccDemoBedroomStreamerBar");
+                Assert.Equal(AccessoryType.TVStreamer3, streamer.AccessoryType);
+                Assert.All(Mvx.IoCProvider.Resolve<IHearingModel>().CurrentHearingSystem.Instruments,
+                    hi => Assert.Contains(hi.StreamSources, s => s.Name == streamer.Name && s.BondedSerialNumber.SequenceEqual(streamer.AdvertisementPackage.Serialnumber)));
+                Assert.Contains("AccDemoBedroomStreamerBar", PersonalAccessories());
+            }
+            finally
+            {
+                HomeScreen.BackToMain();
+                RestoreDemoAccessories();
+            }
+        }
+
+        /// <summary>
+        /// An accessory's settings page (Personal, the demo TV streamer) shows its rows, and its
+        /// stereo switch changes the accessory; the edit dialog's Cancel closes it; a rename
+        /// closes its dialogs, names the page and the Personal row, and the page can be left; a
+        /// removal closes the page and the accessory is gone.
+        /// </summary>
+        [Fact]
+        public void AccessorySettingsChangeRenameAndRemoveTheAccessory()
+        {
+            Android.OS.Looper.PrepareMainLooper();
+            try
+            {
+                var page = OpenSettings("AccDemoLivingRoomTV");
+                Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("ACCSettingsStereoTitle")));
+                var stereo = page.ViewModel.Parameter.Device.SettingsCache.StereoEnabled;
+                var stereoRow = Views.Find<Droid.Shared.ViewControls.SettingsItemControl>(page.View).Single(r => Views.Texts(r).Contains("ACCSettingsStereoTitle"));
+                Views.Find<Droid.Shared.ViewControls.SwitchControl.SwitchControl>(stereoRow).Single().PerformClick();
+                Assert.True(RunningApp.PumpUntil(() => Accessories.StoredDevices().Single(d => d.Name == "AccDemoLivingRoomTV").SettingsCache.StereoEnabled == !stereo));
+
+                Screen.Tap(page.View, page.ViewModel.RightNavigationBarAction);
+                Fragment<AccessoryEditDialogFragment>();
+                ShownScreen.Tap("CompatibilityButtonCancel");
+                Assert.True(RunningApp.PumpUntil(() => Top<AccessoryEditDialogFragment>() == null));
+
+                Screen.Tap(page.View, page.ViewModel.RightNavigationBarAction);
+                Fragment<AccessoryEditDialogFragment>();
+                ShownScreen.Tap("EditProgramLabelRename");
+                Views.Find<EditText>(Fragment<AccessoryRenameDialogFragment>().View).Single().Text = "Kitchen TV";
+                ShownScreen.Tap("EditProgramLabelRename");
+                Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("Kitchen TV") && Top<AccessoryRenameDialogFragment>() == null && Top<AccessoryEditDialogFragment>() == null));
+                Screen.Tap(page.View, page.ViewModel.LeftNavigationBarAction);
+                Assert.True(RunningApp.PumpUntil(() => ShownScreen.Top is Droid.MainActivity));
+                Assert.Contains("Kitchen TV", PersonalAccessories());
+
+                page = OpenSettings("Kitchen TV");
+                Screen.Tap(page.View, page.ViewModel.RightNavigationBarAction);
+                Fragment<AccessoryEditDialogFragment>();
+                ShownScreen.Tap("ACCButtonRemoveACC");
+                Fragment<AccessoryDeleteDialogFragment>();
+                ShownScreen.Tap("ACCPopupDeleteAction");
+                Assert.True(RunningApp.PumpUntil(() => ShownScreen.Top is Droid.MainActivity));
+                Assert.DoesNotContain(Accessories.StoredDevices(), d => d.Name == "Kitchen TV");
+                Assert.Equal(new[] { "AccDemoPartnerMic" }, PersonalAccessories());
+            }
+            finally
+            {
+                HomeScreen.BackToMain();
+                RestoreDemoAccessories();
+            }
+        }
+    }
+}
