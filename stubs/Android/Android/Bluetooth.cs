@@ -1,4 +1,4 @@
-// Stand-in for Android: Android.Bluetooth (the adapter reports on; no remote device ever answers, a scan finds nothing).
+// Stand-in for Android: Android.Bluetooth (the adapter reports on; no remote device ever answers; a scan hears only what the host put on the air).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -132,7 +132,8 @@ namespace Android.Bluetooth
 
         internal BluetoothDevice(string address) { Address = address; }
         public string Address { get; }
-        public string Name => null;
+        /// <summary>The local name heard in the device's last advertisement, as Android caches it.</summary>
+        public string Name { get; internal set; }
         public string Alias => null;
         public Bond BondState { get; private set; } = Bond.None;
         public BluetoothDeviceType Type => BluetoothDeviceType.Le;
@@ -272,12 +273,72 @@ namespace Android.Bluetooth.LE
     public sealed class BluetoothLeScanner : Java.Lang.Object
     {
         internal static readonly BluetoothLeScanner Instance = new BluetoothLeScanner();
-        readonly HashSet<ScanCallback> running = new HashSet<ScanCallback>();
-        /// <summary>The scans running now (no advertisement ever reaches them).</summary>
+        readonly Dictionary<ScanCallback, IList<ScanFilter>> running = new Dictionary<ScanCallback, IList<ScanFilter>>();
+        static readonly Dictionary<string, byte[]> air = new Dictionary<string, byte[]>(StringComparer.OrdinalIgnoreCase);
+        /// <summary>The scans running now.</summary>
         public int ActiveScans { get { lock (running) return running.Count; } }
-        public void StartScan(ScanCallback callback) { lock (running) running.Add(callback); }
-        public void StartScan(IList<ScanFilter> filters, ScanSettings settings, ScanCallback callback) { lock (running) running.Add(callback); }
+        public void StartScan(ScanCallback callback) => StartScan(null, null, callback);
+        public void StartScan(IList<ScanFilter> filters, ScanSettings settings, ScanCallback callback)
+        {
+            lock (running) running[callback] = filters;
+            lock (air) foreach (var heard in air) Hear(callback, filters, heard.Key, heard.Value);
+        }
         public void StopScan(ScanCallback callback) { lock (running) running.Remove(callback); }
+
+        /// <summary>
+        /// The host puts a device near the phone that advertises the given record (AD structures: length, type,
+        /// data), until <see cref="TakeOffAir"/>: running scans and scans started later hear it when one of their
+        /// filters matches it, on the main loop.
+        /// </summary>
+        public static void PutOnAir(string address, byte[] advertisement)
+        {
+            lock (air) air[address] = advertisement;
+            lock (Instance.running) foreach (var scan in Instance.running) Hear(scan.Key, scan.Value, address, advertisement);
+        }
+
+        public static void TakeOffAir(string address) { lock (air) air.Remove(address); }
+
+        /// <summary>
+        /// The host puts an Auracast broadcast source near the phone: it advertises its name, a new Broadcast_ID
+        /// and the public broadcast features (encrypted when it has a code) and, folded in from its periodic train,
+        /// its BIGInfo; an encrypted one ends that with a session key diversifier and the first eight bytes of its
+        /// HMAC-SHA256 keyed with the code (16 bytes, zero padded), which only the right code reproduces.
+        /// </summary>
+        public static void PutBroadcastOnAir(string address, string name, string code = null)
+        {
+            var bigInfo = new byte[33];
+            if (code != null)
+            {
+                var key = new byte[16];
+                System.Text.Encoding.UTF8.GetBytes(code, 0, code.Length, key, 0);
+                var diversifier = System.Security.Cryptography.RandomNumberGenerator.GetBytes(16);
+                bigInfo = bigInfo.Concat(diversifier).Concat(System.Security.Cryptography.HMACSHA256.HashData(key, diversifier).Take(8)).ToArray();
+            }
+            byte[] Structure(byte type, params byte[] data) => new[] { (byte)(data.Length + 1), type }.Concat(data).ToArray();
+            PutOnAir(address, Structure(0x09, System.Text.Encoding.UTF8.GetBytes(name))
+                .Concat(Structure(0x16, new byte[] { 0x52, 0x18 }.Concat(System.Security.Cryptography.RandomNumberGenerator.GetBytes(3)).ToArray()))
+                .Concat(Structure(0x16, 0x56, 0x18, (byte)(code != null ? 0x03 : 0x02), 0x00))
+                .Concat(Structure(0x2C, bigInfo)).ToArray());
+        }
+
+        static void Hear(ScanCallback callback, IList<ScanFilter> filters, string address, byte[] advertisement)
+        {
+            var structures = ScanRecord.Structures(advertisement).ToList();
+            var serviceData = structures.Where(s => s.Type == 0x16 && s.Data.Length >= 2).Select(s => s.Data[0] | s.Data[1] << 8);
+            var services = structures.Where(s => s.Type == 0x02 || s.Type == 0x03).SelectMany(s => Enumerable.Range(0, s.Data.Length / 2).Select(i => s.Data[2 * i] | s.Data[2 * i + 1] << 8));
+            bool Has(ParcelUuid uuid, IEnumerable<int> shortUuids) => shortUuids.Any(u => ParcelUuid.FromString($"0000{u:x4}-0000-1000-8000-00805f9b34fb").Equals(uuid));
+            if (filters != null && filters.Count > 0 && !filters.Any(f => (f.ServiceDataUuid == null || Has(f.ServiceDataUuid, serviceData))
+                    && (f.ServiceUuid == null || Has(f.ServiceUuid, services)) && (f.DeviceAddress == null || string.Equals(f.DeviceAddress, address, StringComparison.OrdinalIgnoreCase))))
+                return;
+            var device = BluetoothAdapter.DefaultAdapter.GetRemoteDevice(address);
+            var name = structures.LastOrDefault(s => s.Type == 0x08 || s.Type == 0x09).Data;
+            var flags = structures.FirstOrDefault(s => s.Type == 0x01).Data;
+            new Handler(Looper.MainLooper).Post(() =>
+            {
+                if (name != null) device.Name = System.Text.Encoding.UTF8.GetString(name);
+                callback.OnScanResult(ScanCallbackType.AllMatches, new ScanResult(device, new ScanRecord(advertisement, flags?.Length > 0 ? flags[0] : -1), -50));
+            });
+        }
         public void FlushPendingScanResults(ScanCallback callback) { }
     }
 
@@ -297,6 +358,13 @@ namespace Android.Bluetooth.LE
         public int AdvertiseFlags { get; }
         public string DeviceName => null;
         public byte[] GetBytes() => bytes;
+
+        /// <summary>The record's AD structures (length, type, data), up to the first empty one.</summary>
+        internal static IEnumerable<(byte Type, byte[] Data)> Structures(byte[] record)
+        {
+            for (var i = 0; i + 1 < record.Length && record[i] > 0 && i + record[i] < record.Length; i += record[i] + 1)
+                yield return (record[i + 1], record.Skip(i + 2).Take(record[i] - 1).ToArray());
+        }
     }
 
     public sealed class ScanResult : Java.Lang.Object

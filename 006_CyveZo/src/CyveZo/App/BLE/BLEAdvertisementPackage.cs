@@ -18,6 +18,7 @@ namespace CyveZo.App.BLE
         private const byte TypeCompleteName = 0x09;
         private const byte TypeTxPower = 0x0A;
         private const byte TypeServiceData16 = 0x16;
+        private const byte TypeBigInfo = 0x2C;
         private const byte TypeManufacturerData = 0xFF;
 
         public byte[] RawData { get; private set; } = new byte[0];
@@ -33,6 +34,12 @@ namespace CyveZo.App.BLE
         public List<Guid> ServiceUUIDs { get; } = new List<Guid>();
 
         public Dictionary<Guid, byte[]> ServiceData { get; } = new Dictionary<Guid, byte[]>();
+
+        /// <summary>
+        /// What a broadcast's isochronous group announces (BIGInfo) for receivers to sync to it and,
+        /// when it is encrypted, to check a broadcast code against.
+        /// </summary>
+        public byte[] BigInfo { get; private set; }
 
         /// <summary>
         /// The manufacturer specific data with its two-byte company identifier first.
@@ -96,6 +103,9 @@ namespace CyveZo.App.BLE
                     break;
                 case TypeManufacturerData:
                     ManufacturerSpecificData = data;
+                    break;
+                case TypeBigInfo:
+                    BigInfo = data;
                     break;
             }
         }

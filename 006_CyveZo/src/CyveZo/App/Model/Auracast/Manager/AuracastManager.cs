@@ -22,11 +22,15 @@ namespace CyveZo.App.Model.Auracast.Manager
 		/// <summary>The Bluetooth broadcast audio announcement service.</summary>
 		public static readonly Guid BroadcastAudioAnnouncementService = new Guid("00001852-0000-1000-8000-00805f9b34fb");
 
+		/// <summary>The public broadcast announcement service: its data starts with the features (bit 0: encrypted).</summary>
+		public static readonly Guid PublicBroadcastAnnouncementService = new Guid("00001856-0000-1000-8000-00805f9b34fb");
+
 		private static readonly ILogger Logger = LogProvider.LogManager.GetLogger<AuracastManager>();
 
 		private readonly IHearingModel _hearingModel;
 		private readonly IBLEManager _bleManager;
 		private readonly Dictionary<Guid, AuracastStream> _found = new Dictionary<Guid, AuracastStream>();
+		private readonly Dictionary<AuracastStream, byte[]> _bigInfos = new Dictionary<AuracastStream, byte[]>();
 		private AuracastManagerConfiguration _configuration = new AuracastManagerConfiguration();
 		private CancellationTokenSource _scanTimeout;
 		private bool _scanning;
@@ -99,7 +103,7 @@ namespace CyveZo.App.Model.Auracast.Manager
 				return Task.CompletedTask;
 			}
 
-			if (stream.IsEncrypted && (stream.BroadcastCode == null || stream.BroadcastCode.Length == 0))
+			if (stream.IsEncrypted && (stream.BroadcastCode == null || stream.BroadcastCode.Length == 0 || !Opens(stream)))
 			{
 				OnStreamStatusChanged?.Invoke(this, new AuracastStreamStatusEventArgs(StreamStatusCodes.InvalidBroadcastCode, stream));
 				return Task.CompletedTask;
@@ -155,6 +159,12 @@ namespace CyveZo.App.Model.Auracast.Manager
 				return;
 			}
 
+			// A broadcast announces its Broadcast_ID; one that does not is not a broadcast.
+			if (advertisementPackage == null || !advertisementPackage.ServiceData.TryGetValue(BroadcastAudioAnnouncementService, out var broadcastId) || broadcastId.Length < 3)
+			{
+				return;
+			}
+
 			AuracastStream stream;
 			lock (_found)
 			{
@@ -163,15 +173,52 @@ namespace CyveZo.App.Model.Auracast.Manager
 					return;
 				}
 
+				var address = device.UUID.ToByteArray().Take(6).ToArray();
+				advertisementPackage.ServiceData.TryGetValue(PublicBroadcastAnnouncementService, out var features);
 				stream = new AuracastStream
 				{
 					Name = device.Name,
-					BluetoothAddress = device.UUID.ToByteArray().Take(6).ToArray(),
+					BluetoothAddress = address,
+					IsEncrypted = features?.Length > 0 && (features[0] & 0x01) != 0,
+					Left = new AuracastStreamSide { BleData = AddSourceRequest(address, broadcastId, 0x01) },
+					Right = new AuracastStreamSide { BleData = AddSourceRequest(address, broadcastId, 0x02) },
 				};
 				_found[device.UUID] = stream;
+				_bigInfos[stream] = advertisementPackage.BigInfo;
 			}
 
 			OnAuracastStreamFound?.Invoke(this, stream);
+		}
+
+		/// <summary>
+		/// What one instrument needs to join the broadcast: the broadcast audio scan service's Add Source operation
+		/// (opcode, public address type, address least significant byte first, advertising set 0, Broadcast_ID: the
+		/// first 12 bytes name the broadcast), then periodic advertising sync, its interval unknown, and one
+		/// subgroup whose isochronous stream for the side (bit 0 left, bit 1 right) is synced, without metadata.
+		/// </summary>
+		private static byte[] AddSourceRequest(byte[] address, byte[] broadcastId, uint sideStream) =>
+			new byte[] { 0x02, 0x00 }.Concat(address.Reverse()).Append((byte)0x00).Concat(broadcastId.Take(3))
+				.Concat(new byte[] { 0x01, 0xFF, 0xFF, 0x01 }).Concat(BitConverter.GetBytes(sideStream)).Append((byte)0x00).ToArray();
+
+		/// <summary>
+		/// Whether the stream's code opens its encrypted group: its BIGInfo ends with the group's session key
+		/// diversifier and the first eight bytes of the HMAC-SHA256 of it keyed with the broadcast code.
+		/// </summary>
+		private bool Opens(AuracastStream stream)
+		{
+			byte[] bigInfo;
+			lock (_found)
+			{
+				_bigInfos.TryGetValue(stream, out bigInfo);
+			}
+
+			if (bigInfo == null || bigInfo.Length < 24)
+			{
+				return false;
+			}
+
+			var diversifier = bigInfo.AsSpan(bigInfo.Length - 24, 16);
+			return System.Security.Cryptography.HMACSHA256.HashData(stream.BroadcastCode, diversifier).AsSpan(0, 8).SequenceEqual(bigInfo.AsSpan(bigInfo.Length - 8));
 		}
 	}
 }
