@@ -59,13 +59,14 @@ namespace Gandalf.Classes
 
 
         /// <summary>
-        /// Looks the text up by key, as the key-only constructor does, and formats it with args.
+        /// Looks the text up by key, as the key-only constructor does, and formats it with args; a
+        /// key with no text (the app's "TODO UX", text not localized yet) shows the args themselves.
         /// </summary>
         public StringsIds(string key, params object[] args) : this(key)
         {
-            if(args != null && args.Length > 0 && !string.IsNullOrEmpty(Text))
+            if(args != null && args.Length > 0)
             {
-                Text = string.Format(Text, args);
+                Text = string.IsNullOrEmpty(Text) ? string.Join(" ", args) : string.Format(Text, args);
             }
         }
 

@@ -25,6 +25,9 @@ namespace CyveZo.App.Model.Auracast.Manager
 		/// <summary>The public broadcast announcement service: its data starts with the features (bit 0: encrypted).</summary>
 		public static readonly Guid PublicBroadcastAnnouncementService = new Guid("00001856-0000-1000-8000-00805f9b34fb");
 
+		/// <summary>How long the instruments take to join a broadcast after the command.</summary>
+		private static readonly TimeSpan JoinDelay = TimeSpan.FromMilliseconds(300);
+
 		private static readonly ILogger Logger = LogProvider.LogManager.GetLogger<AuracastManager>();
 
 		private readonly IHearingModel _hearingModel;
@@ -109,14 +112,18 @@ namespace CyveZo.App.Model.Auracast.Manager
 				return Task.CompletedTask;
 			}
 
+			// The command is sent; the instruments join the broadcast and report it a moment later.
 			ActiveStream = stream;
-			foreach (var instrument in instruments)
+			Task.Delay(JoinDelay).ContinueWith(_ =>
 			{
-				instrument.SetExternalStream(AuracastSlotIndex, HIMixInState.StreamMixIn);
-			}
+				foreach (var instrument in instruments)
+				{
+					instrument.SetExternalStream(AuracastSlotIndex, HIMixInState.StreamMixIn);
+				}
 
-			Logger.Info("Streaming Auracast broadcast {0}", stream.Name);
-			OnStreamStatusChanged?.Invoke(this, new AuracastStreamStatusEventArgs(StreamStatusCodes.Started, stream));
+				Logger.Info("Streaming Auracast broadcast {0}", stream.Name);
+				OnStreamStatusChanged?.Invoke(this, new AuracastStreamStatusEventArgs(StreamStatusCodes.Started, stream));
+			}, SynchronizationContext.Current != null ? TaskScheduler.FromCurrentSynchronizationContext() : TaskScheduler.Default);
 			return Task.CompletedTask;
 		}
 
