@@ -49,6 +49,7 @@ namespace Gandalf.Tests
                 {
                     new ConsentCheckboxRecord { Id = "terms", Title = "Terms", ContentHtml = "<p>Terms</p>", Type = "Mandatory", IsRequired = true },
                     new ConsentCheckboxRecord { Id = "services", Title = "Services", ContentHtml = "<p>Remote services</p>", Type = "Services" },
+                    new ConsentCheckboxRecord { Id = "analytics", Title = "Analytics", ContentHtml = "<p>Usage data</p>", Type = "Analytics" },
                 },
             };
             Backend.PublishConsentDocument(document);

@@ -57,13 +57,14 @@ namespace Gandalf.Tests
                 var agree = step.Footer.ButtonList.Single(b => b.Label?.Text?.UITestID == "ConsentPopupToolbarItemAgree");
                 agree.Click.Execute(step);
                 agree.Click.Execute(step);
+                agree.Click.Execute(step);
                 ConsentDialogViewModel thanks = null;
                 Assert.True(RunningApp.PumpUntil(() => (thanks = Shown<ConsentDialogFragment>()?.ViewModel)?.TitleViewModel.Text.UITestID == "ConsentPopupTitleThankYou"));
                 thanks.Buttons.Single().Click.Execute(null);
                 Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.MainActivity));
 
                 var answer = Cloud.Backend.GetLatestConsentAnswer(Cloud.Manager.MobileDeviceId);
-                Assert.Equal(new[] { "terms", "services" }, answer.AcceptedCheckboxIds);
+                Assert.Equal(new[] { "terms", "services", "analytics" }, answer.AcceptedCheckboxIds);
                 Assert.True(Cloud.Manager.Consent.IsRFUConsentGiven);
                 personal.UpdateMenu();
                 Assert.Contains(personal.Menu.Groups.SelectMany(g => g.Items), i => i.DestinationViewModelType == typeof(LiveAssistanceChecklistViewModel));
@@ -73,7 +74,7 @@ namespace Gandalf.Tests
                 var overview = (ConsentOverviewViewModel)null;
                 Assert.True(RunningApp.PumpUntil(() => (overview = Shown<ConsentOverviewFragment>()?.ViewModel)?.Menu != null));
                 var items = overview.Menu.Groups.SelectMany(g => g.Items).OfType<MenuItemCheckboxViewModel>().Skip(1).ToList();
-                Assert.Equal(new[] { "Terms", "Services" }, items.Select(i => i.Text.Text));
+                Assert.Equal(new[] { "Terms", "Services", "Analytics" }, items.Select(i => i.Text.Text));
                 Assert.All(items, i => Assert.Same(ConsentOverviewViewModel.SelectedIcon, i.Icon));
                 Cloud.Await(navigation.Close(overview));
             }

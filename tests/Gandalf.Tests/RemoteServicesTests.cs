@@ -77,16 +77,10 @@ namespace Gandalf.Tests
             }
         }
 
-        /// <summary>The user's answer to the dispenser's consent document (services and analytics).</summary>
+        /// <summary>The user's answer to every item of the professional's consent document (the analytics among them).</summary>
         private static void Answer(ICloudConsent consent, ConsentResult result)
         {
-            var backend = CloudBackend.Connect(new Uri("https://localhost/"));
-            if (backend.GetLatestConsentDocument(null, null) == null)
-                backend.PublishConsentDocument(new ConsentDocumentRecord
-                {
-                    DocumentId = "consent", Version = 1, Title = "Consent", BodyHtml = "<p>Consent</p>",
-                    Checkboxes = { new ConsentCheckboxRecord { Id = "services", Type = "Services", IsRequired = true }, new ConsentCheckboxRecord { Id = "analytics", Type = "Analytics" } },
-                });
+            Cloud.ConsentDocument();
             var document = Cloud.Await(consent.GetLatestConsentAsync(null, null));
             var response = new ConsentResponse { ConsentInfo = document, ConsentResult = result };
             foreach (var checkbox in document.Checkboxes)
