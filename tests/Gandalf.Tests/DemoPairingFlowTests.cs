@@ -104,6 +104,7 @@ namespace Gandalf.Tests
         {
             navigation.DidNavigate -= record;
             HearingModel.DemoMode = true;
+            Mvx.IoCProvider.Resolve<Gandalf.Accessory.Demo.IDemoAccessoryManager>().InitDemoDevices(); // the start outside demo mode removed them
             Mvx.IoCProvider.Resolve<ITermsManager>().DeclineTerms();
         }
     }
