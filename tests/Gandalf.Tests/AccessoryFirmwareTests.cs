@@ -9,6 +9,7 @@ namespace Gandalf.Tests
         [Fact]
         public void BundledPackagesLoadForTheAccessoriesThatHaveOne()
         {
+            Android.OS.Looper.PrepareMainLooper();
             var package = FirmwareHelper.GetFirmwarePackage(AccessoryType.Multimic);
             Assert.NotNull(package);
             Assert.True(package.IsRFUPackageDataValid());
@@ -19,6 +20,7 @@ namespace Gandalf.Tests
         [Fact]
         public void OtherAccessoriesHaveNoPackage()
         {
+            Android.OS.Looper.PrepareMainLooper();
             Assert.Null(FirmwareHelper.GetFirmwarePackage(AccessoryType.TVConnector));
             Assert.Null(FirmwareHelper.GetFirmwareVersion(null));
         }

@@ -23,6 +23,7 @@ namespace Gandalf.Tests
         [Fact]
         public void TheDeprecationNoticesDownloadOpensTheSuccessorsStoreLink()
         {
+            Android.OS.Looper.PrepareMainLooper();
             var brand = CommonCheckerJSON.CommonBrandData;
             var (deprecated, specialization) = (brand.IsAppDeprecated, brand.OptionalAppIsDeprecatedSpecializationName);
             var hearingModel = Mvx.IoCProvider.Resolve<IHearingModel>();

@@ -23,6 +23,7 @@ namespace Gandalf.Tests
         [Fact]
         public void TheMoreSwitchesChangeTheSettingsTheAppReadsAtItsNextStart()
         {
+            Android.OS.Looper.PrepareMainLooper();
             // Outside demo mode the guiding tips switch is enabled and the Auracast one is shown.
             // The demo instruments left demo mode on the hearing model itself, and the More menu was
             // rebuilt before the More view model took the change; leaving it through the demo mode

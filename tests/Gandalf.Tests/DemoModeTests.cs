@@ -20,6 +20,7 @@ namespace Gandalf.Tests
         [Fact]
         public void LeavingDemoModeFromMoreShowsTheWelcomeScreenWhoseDemoModeLinkEntersItAgain()
         {
+            Android.OS.Looper.PrepareMainLooper();
             var hearingModel = Mvx.IoCProvider.Resolve<IHearingModel>();
             Mvx.IoCProvider.Resolve<ITermsManager>().AcceptTerms();
             try

@@ -24,6 +24,7 @@ namespace Gandalf.Tests
         [Fact]
         public void SharedDiagnosticsHoldTheLogTheAppWrote()
         {
+            Android.OS.Looper.PrepareMainLooper();
             var main = (Gandalf.Droid.MainActivity)ActivityThread.Activities.Last();
             var logging = Mvx.IoCProvider.Resolve<ILoggingManager>();
             Configure("{\"LogToFile\":true,\"LogLevel\":\"Trace\"}");

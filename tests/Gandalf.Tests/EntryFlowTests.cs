@@ -14,6 +14,7 @@ namespace Gandalf.Tests
         [Fact]
         public void AcceptedTermsAreKeptAndDecliningWithdrawsThem()
         {
+            Android.OS.Looper.PrepareMainLooper();
             var terms = Mvx.IoCProvider.Resolve<ITermsManager>();
             var persistence = Mvx.IoCProvider.Resolve<IPersistenceManager>();
             try
@@ -38,6 +39,7 @@ namespace Gandalf.Tests
         [Fact]
         public void TermsAcceptedInAnOlderVersionAskForTheUpdates()
         {
+            Android.OS.Looper.PrepareMainLooper();
             var terms = Mvx.IoCProvider.Resolve<ITermsManager>();
             var persistence = Mvx.IoCProvider.Resolve<IPersistenceManager>();
             try

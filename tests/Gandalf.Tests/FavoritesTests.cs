@@ -26,6 +26,7 @@ namespace Gandalf.Tests
         [Fact]
         public void AFavoriteSavedFromFineTuningWithANameAndAPlaceIsListedRenamedAppliedAndDeleted()
         {
+            Android.OS.Looper.PrepareMainLooper();
             var found = HomeScreen.ProgramOnInstruments;
             Geolocation.Report(new Position(55.6761, 12.5683)); // where the phone is
             try
@@ -78,6 +79,7 @@ namespace Gandalf.Tests
         [Fact]
         public void EnteringTheFavoritesPlaceAppliesIt()
         {
+            Android.OS.Looper.PrepareMainLooper();
             var found = HomeScreen.ProgramOnInstruments;
             Geolocation.Report(new Position(48.8566, 2.3522));
             try

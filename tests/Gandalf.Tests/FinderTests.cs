@@ -19,6 +19,7 @@ namespace Gandalf.Tests
         [Fact]
         public void GrantingLocationFromTheFindersPermissionScreenOpensTheFinderWhoseDemoMeterMoves()
         {
+            Android.OS.Looper.PrepareMainLooper();
             const string background = "android.permission.ACCESS_BACKGROUND_LOCATION";
             Permissions.SetStatus(background, PermissionStatus.Denied);
             try

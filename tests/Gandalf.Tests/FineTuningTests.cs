@@ -18,6 +18,7 @@ namespace Gandalf.Tests
         [Fact]
         public void AGainSliderAndASoundEnhancerSliderChangeBothInstrumentsAndResetBringsBackTheFittedProgram()
         {
+            Android.OS.Looper.PrepareMainLooper();
             var found = HomeScreen.ProgramOnInstruments;
             try
             {
@@ -56,6 +57,7 @@ namespace Gandalf.Tests
         [Fact]
         public void ATinnitusControlChangesTheInstrumentsOfTheTinnitusProgram()
         {
+            Android.OS.Looper.PrepareMainLooper();
             var found = HomeScreen.ProgramOnInstruments;
             try
             {

@@ -34,6 +34,7 @@ namespace Gandalf.Tests
         [Fact]
         public void InDemoModeTheFirmwareUpdateRunsToSuccess()
         {
+            Android.OS.Looper.PrepareMainLooper();
             OpenLaunchAndStart();
             GoOnUntilSuccess();
             CloseSuccess();

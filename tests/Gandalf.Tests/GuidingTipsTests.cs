@@ -23,6 +23,7 @@ namespace Gandalf.Tests
         [Fact]
         public void TwoDaysAfterTheFirstStartTheIntroLetsTheUserChooseTheTipsLevel()
         {
+            Android.OS.Looper.PrepareMainLooper();
             var persistence = Mvx.IoCProvider.Resolve<IPersistenceManager>();
             var before = persistence.GetUserSettingsForStringWildCard("settings.nudging.");
             try

@@ -23,6 +23,7 @@ namespace Gandalf.Tests
         [Fact]
         public void AHelpChapterShowsItsPagesAndPlaysTheirVideos()
         {
+            Android.OS.Looper.PrepareMainLooper();
             var main = (Gandalf.Droid.MainActivity)ActivityThread.Activities.Last();
             main.BottomMenu.PersonalTab.PerformClick();
             var menu = main.SupportFragmentManager.Fragments.OfType<PersonalFragment>().Single().View.FindViewById<MenuListLayout>(Resource.Id.menu);

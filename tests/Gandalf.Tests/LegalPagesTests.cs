@@ -27,6 +27,7 @@ namespace Gandalf.Tests
         [Fact]
         public void TheAboutSupportManufacturerAndPrivacyPagesOpenWithTheirTexts()
         {
+            Android.OS.Looper.PrepareMainLooper();
             var main = (Gandalf.Droid.MainActivity)ActivityThread.Activities.Last();
             main.BottomMenu.MoreTab.PerformClick();
             try

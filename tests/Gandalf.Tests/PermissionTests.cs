@@ -57,6 +57,7 @@ namespace Gandalf.Tests
         [Fact]
         public void TheLocationRuleShowsTheLocationPageUntilTheUserAllowsLocationAllTheTime()
         {
+            Android.OS.Looper.PrepareMainLooper();
             const string background = "android.permission.ACCESS_BACKGROUND_LOCATION";
             Permissions.SetStatus(background, PermissionStatus.Denied);
             try

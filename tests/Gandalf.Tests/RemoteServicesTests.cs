@@ -30,6 +30,7 @@ namespace Gandalf.Tests
         [Fact]
         public void TheSurveyComesByItsRuleAndAHighScoreBringsTheStoreRating()
         {
+            Android.OS.Looper.PrepareMainLooper();
             var persistence = Mvx.IoCProvider.Resolve<IPersistenceManager>();
             var rating = Mvx.IoCProvider.Resolve<IAppRatingManager>();
             var consent = Mvx.IoCProvider.Resolve<ICloudManager>().Consent;

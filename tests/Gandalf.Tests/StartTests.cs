@@ -11,6 +11,9 @@ namespace Gandalf.Tests
     /// <summary>
     /// Starts the app once for the tests of its collection, as Android launches it: the application
     /// class, its OnCreate, the launcher activity; then pumps the main loop until the first screen shows.
+    /// Each test first makes its thread the main loop's (<c>Looper.PrepareMainLooper</c>), so the app's
+    /// async work it starts resumes on the main loop, not on the test runner's context, which would
+    /// wait for it after the test.
     /// </summary>
     public sealed class RunningApp
     {
@@ -63,6 +66,7 @@ namespace Gandalf.Tests
         [Fact]
         public void AFreshStartWithoutADeviceShowsTheMainScreenOfTheDemoInstruments()
         {
+            Android.OS.Looper.PrepareMainLooper();
             var main = Assert.IsType<Gandalf.Droid.MainActivity>(ActivityThread.Activities.Last());
             Assert.IsType<Gandalf.ViewModels.MainViewModel>(((IMvxView)main).ViewModel);
             Assert.True(MvvmCross.Mvx.IoCProvider.Resolve<CyveZo.App.Model.IHearingModel>().DemoMode);

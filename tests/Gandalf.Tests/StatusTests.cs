@@ -28,6 +28,7 @@ namespace Gandalf.Tests
         [Fact]
         public void HomeIsUsableWhileConnectedAndCoveredWhileCharging()
         {
+            Android.OS.Looper.PrepareMainLooper();
             var instruments = model.CurrentHearingSystem.Instruments.Cast<HearingInstrument>().ToList();
             var outOfCharger = instruments.Select(hi => hi.BatteryChargingState).ToList();
             var overlay = Screen.Find<HomeDisableStateView>(Screen.Fragment<HomeFragment>().View);
@@ -59,6 +60,7 @@ namespace Gandalf.Tests
         [Fact]
         public void TheStatusTabShowsEachSidesBatteryAndConnectionAndHowToTurnOnBluetooth()
         {
+            Android.OS.Looper.PrepareMainLooper();
             var left = (HearingInstrument)model.CurrentHearingSystem.Left;
             var right = (HearingInstrument)model.CurrentHearingSystem.Right;
             Screen.Main.ViewModel.SelectedIndex = (int)LandingPageTabEnum.ConnectivityTab;

@@ -21,6 +21,7 @@ namespace Gandalf.Tests
         [Fact]
         public void TapControlsPhoneCallsSwitchTurnsAnsweringByTapOnAndOff()
         {
+            Android.OS.Looper.PrepareMainLooper();
             var right = Mvx.IoCProvider.Resolve<IHearingModel>().CurrentHearingSystem.Right;
             var before = right.AnswerCallsTapFeatureEnabled;
             Screen.TapPersonalMenuItem("TapControlFeature");

@@ -20,6 +20,7 @@ namespace Gandalf.Tests
         [Fact]
         public void TheTermsRuleShowsTheTermsInTheirRootActivityAndDecliningClosesThem()
         {
+            Android.OS.Looper.PrepareMainLooper();
             var execution = Mvx.IoCProvider.Resolve<IStartupManager>().GetRule<TermsRule>().ExecuteAsync();
 
             Assert.True(RunningApp.PumpUntil(() => ShownTerms() != null));

@@ -25,6 +25,7 @@ namespace Gandalf.Tests
         [Fact]
         public void InDemoModeTheListShowsTheDemoUpdateAndItsRestoreOffer()
         {
+            Android.OS.Looper.PrepareMainLooper();
             var list = OpenList();
             var cards = list.PageElements.OfType<UpdateAndRequestPageElementViewModel>().ToList();
             Assert.Contains(cards, c => c.StatusText.Text.UITestID == "RemoteOptimizationRFTStatusSentToApp" && c.IsHot && c.Action.Label.Text.UITestID == "ROSGeneralInstallActionButtonTitle");

@@ -26,6 +26,7 @@ namespace Gandalf.Tests
         [Fact]
         public void AfterAnUpdateWhatsNewAndTheQuickTourShowTheirPagesOnce()
         {
+            Android.OS.Looper.PrepareMainLooper();
             var persistence = Mvx.IoCProvider.Resolve<IPersistenceManager>();
             var startup = Mvx.IoCProvider.Resolve<IStartupManager>();
             var current = $"{ShownVersionKey}.{Mvx.IoCProvider.Resolve<IAppInfo>().AppVersion}";
