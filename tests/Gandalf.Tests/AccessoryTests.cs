@@ -38,6 +38,7 @@ namespace Gandalf.Tests
         private static string[] PersonalAccessories()
         {
             Screen.Main.ViewModel.SelectedIndex = (int)LandingPageTabEnum.PersonalTab;
+            Screen.Main.ViewModel.Personal.UpdateMenu(); // demo accessories given back after a test outside demo mode
             return Screen.Fragment<PersonalFragment>().ViewModel.Menu.Groups.SelectMany(g => g.Items).Where(i => i.Text?.UITestID == null).Select(i => i.Text.Text).ToArray();
         }
 
