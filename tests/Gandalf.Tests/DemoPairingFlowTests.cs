@@ -102,6 +102,7 @@ namespace Gandalf.Tests
 
         public void Dispose()
         {
+            HomeScreen.BackToMain(); // what a failed test left open
             navigation.DidNavigate -= record;
             HearingModel.DemoMode = true;
             Mvx.IoCProvider.Resolve<Gandalf.Accessory.Demo.IDemoAccessoryManager>().InitDemoDevices(); // the start outside demo mode removed them

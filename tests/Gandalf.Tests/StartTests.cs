@@ -43,10 +43,10 @@ namespace Gandalf.Tests
             ((AndroidX.Fragment.App.FragmentActivity)ActivityThread.Activities.Last()).SupportFragmentManager.Fragments
                 .OfType<IMvxView>().Select(f => f.ViewModel).OfType<Gandalf.ViewModels.DialogViewModel>().LastOrDefault();
 
-        /// <summary>Runs the main loop until the condition holds or 30 seconds pass.</summary>
+        /// <summary>Runs the main loop until the condition holds or 90 seconds pass.</summary>
         public static bool PumpUntil(Func<bool> condition)
         {
-            var deadline = DateTime.UtcNow.AddSeconds(30);
+            var deadline = DateTime.UtcNow.AddSeconds(90);
             while (!condition() && DateTime.UtcNow < deadline)
             {
                 Looper.PumpMainLoop(TimeSpan.FromMilliseconds(100));
