@@ -44,12 +44,12 @@ namespace Gandalf.Tests
                     left.SetReceiverInEarState(ReceiverData(attached: false));
                     Assert.True(RunningApp.PumpUntil(() => Screen.DialogTitle() == "RieNotificationTitleCriticalError"), $"no dialog for fault {fault}");
                     Assert.Equal("RieNotificationBodyCriticalErrorLeft", Screen.Dialog().ViewModel.MessageViewModel.Text.Text);
-                    Assert.Equal(ViewStates.Visible, status.View.FindViewById(Resource.Id.connectivityRechargeCapsuleErrorImageLeft).Visibility);
+                    Assert.True(RunningApp.PumpUntil(() => status.View.FindViewById(Resource.Id.connectivityRechargeCapsuleErrorImageLeft).Visibility == ViewStates.Visible));
                     Screen.CloseDialog();
 
                     left.SetReceiverInEarState(ReceiverData(attached: true));
                     Assert.True(RunningApp.PumpUntil(() => rie.CurrentRieStatus.ErrorState == RieErrorState.Ok));
-                    Assert.NotEqual(ViewStates.Visible, status.View.FindViewById(Resource.Id.connectivityRechargeCapsuleErrorImageLeft).Visibility);
+                    Assert.True(RunningApp.PumpUntil(() => status.View.FindViewById(Resource.Id.connectivityRechargeCapsuleErrorImageLeft).Visibility != ViewStates.Visible));
                 }
             }
             finally
