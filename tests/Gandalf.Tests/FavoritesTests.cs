@@ -76,6 +76,36 @@ namespace Gandalf.Tests
             }
         }
 
+        [Fact]
+        public void EnteringTheFavoritesPlaceAppliesIt()
+        {
+            Android.OS.Looper.PrepareMainLooper();
+            var found = HomeScreen.ProgramOnInstruments;
+            Geolocation.Report(new Position(48.8566, 2.3522));
+            try
+            {
+                HomeScreen.PressInstrumentsButton(ProgramIndex.P3);
+                HomeScreen.Footer(HomeScreen.OpenOverview()).ButtonViews[1].PerformClick(); // add
+                Save(Named("Garden", WithPlace(HomeScreen.Opens<FavoriteDetailsActivity>())));
+                HomeScreen.Opens<Droid.MainActivity>();
+                var saved = favorites.Favorites.Single(f => f.FriendlyName == "Garden");
+                HomeScreen.CloseOverview();
+
+                // The user walks off, changes program, and comes back.
+                CrossGeofence.ReportLocation(48.80, 2.30);
+                HomeScreen.PressInstrumentsButton(ProgramIndex.P2);
+                CrossGeofence.ReportLocation(48.8566, 2.3522);
+
+                Assert.True(RunningApp.PumpUntil(() => programs.Favorite?.Id == saved.Id));
+                Assert.All(system.Instruments, hi => Assert.Equal(ProgramIndex.P3, hi.SelectedProgram.Index));
+                Assert.True(HomeScreen.OpenFineTuning().View<View>("navigation").Shows("Garden"));
+            }
+            finally
+            {
+                CleanUp(found, "Garden");
+            }
+        }
+
         /// <summary>
         /// Opens the details' location section and turns its place on; the first time, the app asks whether
         /// favourites switch by themselves at their place, and the user keeps that on.

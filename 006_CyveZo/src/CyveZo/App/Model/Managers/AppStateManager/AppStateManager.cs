@@ -7,7 +7,8 @@ namespace CyveZo.App.Model.Managers.AppStateManager
 	/// <summary>
 	/// Keeps the app's active and focused state. Platforms call the lifecycle methods; every
 	/// change raises <see cref="AppStateChanged"/> at once and <see cref="AppStateConfirmed"/>
-	/// when it still holds after <see cref="ConfirmationDelay"/>.
+	/// when it still holds after <see cref="ConfirmationDelay"/>, on the context the change came
+	/// from (the main thread, where the startup rules it starts show their screens).
 	/// </summary>
 	public class AppStateManager : IAppStateManager
 	{
@@ -104,7 +105,7 @@ namespace CyveZo.App.Model.Managers.AppStateManager
 
 		private async Task ConfirmAsync(int changeNumber, AppStateChangedEventArgs args)
 		{
-			await Task.Delay(ConfirmationDelay).ConfigureAwait(false);
+			await Task.Delay(ConfirmationDelay);
 
 			// A later change replaces this one; only the last state is confirmed.
 			if (Volatile.Read(ref _changeCount) == changeNumber)
