@@ -1,28 +1,78 @@
+using System;
+using System.Linq;
+using Android.Bluetooth.LE;
+using Android.Views;
+using Android.Widget;
 using CyveZo.App.Accessory.Enums;
-using Gandalf.Accessory.FirmwareUpdate.Helpers;
+using CyveZo.App.Accessory.Managers;
+using CyveZo.App.Model;
+using Gandalf.Droid.Areas.Personal;
+using Gandalf.Droid.Shared.ViewControls.MenuList;
+using Gandalf.ViewModels;
+using MvvmCross;
 using Xunit;
 
 namespace Gandalf.Tests
 {
+    [Collection(nameof(RunningApp))]
     public class AccessoryFirmwareTests
     {
+        /// <summary>
+        /// Outside demo mode, More's "pair new accessory" pairs the TV streamer on the air (firmware 1.0.0)
+        /// and, once it has bonded with the instruments, the Personal tab badges it; its settings page
+        /// offers the package's firmware 1.1.0, and the update runs intro, steps and progress to success:
+        /// the accessory then runs 1.1.0.
+        /// </summary>
         [Fact]
-        public void BundledPackagesLoadForTheAccessoriesThatHaveOne()
+        public void AnAccessoryPairedOutsideDemoModeIsUpdatedToItsPackagesFirmware()
         {
-            Android.OS.Looper.PrepareMainLooper();
-            var package = FirmwareHelper.GetFirmwarePackage(AccessoryType.Multimic);
-            Assert.NotNull(package);
-            Assert.True(package.IsRFUPackageDataValid());
-            Assert.Equal(new System.Version(1, 1, 0), FirmwareHelper.GetFirmwareVersion(package));
-            Assert.NotNull(FirmwareHelper.GetFirmwarePackage(AccessoryType.Tvstreamer));
-        }
+            const string address = "C0:FF:EE:00:00:07";
+            var serial = new byte[] { 7, 6, 5, 4, 3 };
+            using var paired = new PairedDemoInstruments();
+            try
+            {
+                BluetoothLeScanner.PutAccessoryOnAir(address, "Den TV", (int)AccessoryType.TVStreamer3, serial, new Version(1, 0, 0), 80);
+                var more = Screen.Main.ViewModel.More;
+                more.Menu.MenuItemClick.Execute(more.Menu.Groups.SelectMany(g => g.Items).Single(i => i.Text?.UITestID == "MorePairNewACC"));
+                Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("AccPairTVStreamer3Txt")));
+                View row = Views.Find<TextView>(ShownScreen.Top.Window.DecorView).Single(t => t.Text == "AccPairTVStreamer3");
+                while (!(row.Parent is MvvmCross.DroidX.RecyclerView.MvxRecyclerView))
+                    row = (View)row.Parent;
+                row.PerformClick();
+                Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("CompatibilityButtonSearch")));
+                ShownScreen.Tap("CompatibilityButtonSearch");
+                Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("PairAccHeader")));
+                ShownScreen.Tap("ConnectivityButtonOK");
+                Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("ProgOverviewButtonDone")));
+                // The user presses the accessory's button: it bonds with the instruments.
+                foreach (var instrument in paired.HearingModel.CurrentHearingSystem.GetConnectedHearingInstruments())
+                    instrument.StreamSources.Add(new StreamSource { Name = "Den TV", ProgramSlot = 7, BondedSerialNumber = serial, IsAvailable = true, Category = ProgramCategory.AccTip });
+                ShownScreen.Tap("ProgOverviewButtonDone");
+                Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("AccPairedSuccess")));
+                ShownScreen.Tap("ConnectivityButtonOK");
+                Assert.True(RunningApp.PumpUntil(() => ShownScreen.Top is Droid.MainActivity));
 
-        [Fact]
-        public void OtherAccessoriesHaveNoPackage()
-        {
-            Android.OS.Looper.PrepareMainLooper();
-            Assert.Null(FirmwareHelper.GetFirmwarePackage(AccessoryType.TVConnector));
-            Assert.Null(FirmwareHelper.GetFirmwareVersion(null));
+                Screen.Main.ViewModel.SelectedIndex = (int)LandingPageTabEnum.PersonalTab;
+                var personal = Screen.Fragment<PersonalFragment>();
+                var item = (CommandMenuItemViewModel)personal.ViewModel.Menu.Groups.SelectMany(g => g.Items).Single(i => i.Text?.Text == "Den TV");
+                Assert.True(RunningApp.PumpUntil(() => item.ShowBadge));
+                personal.View.FindViewById<MenuListLayout>(Droid.Resource.Id.menu).ItemClick.Execute(item);
+                Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("RemoteOptimizationRFUUpdateButtonInstall")));
+                ShownScreen.Tap("RemoteOptimizationRFUUpdateButtonInstall");
+                Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("EntryflowButtonContinue")));
+                ShownScreen.Tap("EntryflowButtonContinue");
+                Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("RFUInstructionButtonAcceptAndContinue")));
+                ShownScreen.Tap("RFUInstructionButtonAcceptAndContinue");
+                Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("RFUMessageInstallSuccessful")));
+                var accessory = Mvx.IoCProvider.Resolve<IAccessoryManager>().StoredDevices().Single(d => d.Name == "Den TV");
+                Assert.Equal(new Version(1, 1, 0), accessory.AdvertisementPackage.AccessoryFirmwareVersion);
+                ShownScreen.Tap("DialogClose");
+                Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("ACCSettingsStereoTitle") && !ShownScreen.Shows("RemoteOptimizationRFUUpdateButtonInstall")));
+            }
+            finally
+            {
+                BluetoothLeScanner.TakeOffAir(address);
+            }
         }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Android: Android.Bluetooth (the adapter reports on; no remote device ever answers; a scan hears only what the host put on the air).
+// Stand-in for Android: Android.Bluetooth (the adapter reports on; a scan hears only what the host put on the air; only an accessory the host put on the air answers a connection).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -60,7 +60,7 @@ namespace Android.Bluetooth
         public BluetoothAdapter Adapter => BluetoothAdapter.DefaultAdapter;
         public IList<BluetoothDevice> GetConnectedDevices(ProfileType profile) => new List<BluetoothDevice>();
         public IList<BluetoothDevice> GetDevicesMatchingConnectionStates(ProfileType profile, int[] states) => new List<BluetoothDevice>();
-        public ProfileState GetConnectionState(BluetoothDevice device, ProfileType profile) => ProfileState.Disconnected;
+        public ProfileState GetConnectionState(BluetoothDevice device, ProfileType profile) => profile == ProfileType.Gatt && device.GattConnected ? ProfileState.Connected : ProfileState.Disconnected;
     }
 
     public sealed class BluetoothAdapter : Java.Lang.Object
@@ -137,13 +137,16 @@ namespace Android.Bluetooth
         public string Alias => null;
         public Bond BondState { get; private set; } = Bond.None;
         public BluetoothDeviceType Type => BluetoothDeviceType.Le;
+        /// <summary>The accessory at this address that answers, once the host put it on the air.</summary>
+        internal LE.Accessory Accessory { get; set; }
+        internal bool GattConnected { get; set; }
         public ParcelUuid[] GetUuids() => null;
-        /// <summary>Bonding needs the remote device to answer: it never does here, so the bond falls back to none.</summary>
+        /// <summary>Bonding needs the remote device to answer: only an accessory does, and bonds; otherwise the bond falls back to none.</summary>
         public bool CreateBond()
         {
             BondState = Bond.Bonding;
             Broadcast(Bond.None);
-            new Handler(Looper.MainLooper).PostDelayed(() => { BondState = Bond.None; Broadcast(Bond.Bonding); }, 1000);
+            new Handler(Looper.MainLooper).PostDelayed(() => { BondState = Accessory != null ? Bond.Bonded : Bond.None; Broadcast(Bond.Bonding); }, 1000);
             return true;
         }
         void Broadcast(Bond previous) => Android.App.Application.Context.SendBroadcast(new Intent(ActionBondStateChanged).PutExtra(ExtraDevice, this).PutExtra(ExtraBondState, (int)BondState).PutExtra(ExtraPreviousBondState, (int)previous));
@@ -173,20 +176,30 @@ namespace Android.Bluetooth
         public virtual void OnServicesDiscovered(BluetoothGatt gatt, [GeneratedEnum] GattStatus status) { }
     }
 
-    /// <summary>A GATT client to a device that never answers: requests are accepted and no callback follows.</summary>
+    /// <summary>
+    /// A GATT client. An accessory the host put on the air answers it (connection, discovery, reads and writes,
+    /// through the callback on the main loop); to any other device requests are accepted and no callback follows.
+    /// </summary>
     public sealed class BluetoothGatt : Java.Lang.Object
     {
-        internal BluetoothGatt(BluetoothDevice device, BluetoothGattCallback callback) { Device = device; Callback = callback; }
+        internal BluetoothGatt(BluetoothDevice device, BluetoothGattCallback callback) { Device = device; Callback = callback; Connect(); }
         internal BluetoothGattCallback Callback { get; }
         public BluetoothDevice Device { get; }
         public IList<BluetoothGattService> Services { get; } = new List<BluetoothGattService>();
         public BluetoothGattService GetService(UUID uuid) => Services.FirstOrDefault(s => s.Uuid.Equals(uuid));
-        public bool Connect() => true;
-        public void Disconnect() { }
+        bool Answer(Action<LE.Accessory> answer)
+        {
+            new Handler(Looper.MainLooper).Post(() => { if (Device.Accessory != null) answer(Device.Accessory); });
+            return true;
+        }
+        public bool Connect() => Answer(a => { Device.GattConnected = true; Callback.OnConnectionStateChange(this, GattStatus.Success, ProfileState.Connected); });
+        public void Disconnect() => Answer(a => { Device.GattConnected = false; Callback.OnConnectionStateChange(this, GattStatus.Success, ProfileState.Disconnected); });
         public void Close() { }
-        public bool DiscoverServices() => true;
-        public bool ReadCharacteristic(BluetoothGattCharacteristic characteristic) => true;
-        public bool WriteCharacteristic(BluetoothGattCharacteristic characteristic) => true;
+        public bool DiscoverServices() => Answer(a => { Services.Clear(); Services.Add(a.Service()); Callback.OnServicesDiscovered(this, GattStatus.Success); });
+        public bool ReadCharacteristic(BluetoothGattCharacteristic characteristic) =>
+            Answer(a => { characteristic.SetValue(a.Read(characteristic.Uuid)); Callback.OnCharacteristicRead(this, characteristic, GattStatus.Success); });
+        public bool WriteCharacteristic(BluetoothGattCharacteristic characteristic) =>
+            Answer(a => { a.Write(characteristic.Uuid, characteristic.GetValue()); Callback.OnCharacteristicWrite(this, characteristic, GattStatus.Success); });
         public bool ReadDescriptor(BluetoothGattDescriptor descriptor) => true;
         public bool WriteDescriptor(BluetoothGattDescriptor descriptor) => true;
         public bool SetCharacteristicNotification(BluetoothGattCharacteristic characteristic, bool enable) => true;
@@ -296,7 +309,15 @@ namespace Android.Bluetooth.LE
             lock (Instance.running) foreach (var scan in Instance.running) Hear(scan.Key, scan.Value, address, advertisement);
         }
 
-        public static void TakeOffAir(string address) { lock (air) air.Remove(address); }
+        public static void TakeOffAir(string address)
+        {
+            lock (air) air.Remove(address);
+            BluetoothAdapter.DefaultAdapter.GetRemoteDevice(address).Accessory = null;
+        }
+
+        /// <summary>The host puts an accessory near the phone, in pairing mode, until <see cref="TakeOffAir"/> (see <see cref="Accessory"/>).</summary>
+        public static void PutAccessoryOnAir(string address, string name, int type, byte[] serialNumber, Version firmware, int batteryLevel) =>
+            new Accessory(address, name, (byte)type, serialNumber, firmware, batteryLevel).Advertise();
 
         /// <summary>
         /// The host puts an Auracast broadcast source near the phone: it advertises its name, a new Broadcast_ID
@@ -324,9 +345,10 @@ namespace Android.Bluetooth.LE
         static void Hear(ScanCallback callback, IList<ScanFilter> filters, string address, byte[] advertisement)
         {
             var structures = ScanRecord.Structures(advertisement).ToList();
-            var serviceData = structures.Where(s => s.Type == 0x16 && s.Data.Length >= 2).Select(s => s.Data[0] | s.Data[1] << 8);
-            var services = structures.Where(s => s.Type == 0x02 || s.Type == 0x03).SelectMany(s => Enumerable.Range(0, s.Data.Length / 2).Select(i => s.Data[2 * i] | s.Data[2 * i + 1] << 8));
-            bool Has(ParcelUuid uuid, IEnumerable<int> shortUuids) => shortUuids.Any(u => ParcelUuid.FromString($"0000{u:x4}-0000-1000-8000-00805f9b34fb").Equals(uuid));
+            var serviceData = structures.Where(s => s.Type == 0x16 && s.Data.Length >= 2).Select(s => $"0000{s.Data[0] | s.Data[1] << 8:x4}-0000-1000-8000-00805f9b34fb")
+                .Concat(structures.Where(s => s.Type == 0x21 && s.Data.Length >= 16).Select(s => new Guid(Convert.ToHexString(s.Data.Take(16).Reverse().ToArray())).ToString()));
+            var services = structures.Where(s => s.Type == 0x02 || s.Type == 0x03).SelectMany(s => Enumerable.Range(0, s.Data.Length / 2).Select(i => $"0000{s.Data[2 * i] | s.Data[2 * i + 1] << 8:x4}-0000-1000-8000-00805f9b34fb"));
+            bool Has(ParcelUuid uuid, IEnumerable<string> uuids) => uuids.Any(u => ParcelUuid.FromString(u).Equals(uuid));
             if (filters != null && filters.Count > 0 && !filters.Any(f => (f.ServiceDataUuid == null || Has(f.ServiceDataUuid, serviceData))
                     && (f.ServiceUuid == null || Has(f.ServiceUuid, services)) && (f.DeviceAddress == null || string.Equals(f.DeviceAddress, address, StringComparison.OrdinalIgnoreCase))))
                 return;
@@ -340,6 +362,76 @@ namespace Android.Bluetooth.LE
             });
         }
         public void FlushPendingScanResults(ScanCallback callback) { }
+    }
+
+    /// <summary>
+    /// An accessory near the phone (<see cref="BluetoothLeScanner.PutAccessoryOnAir"/>). About once a second it advertises its
+    /// name, data for the accessory service and its manufacturer data (company 0x0089, type, flags: 1 bondable, serial number
+    /// (5 bytes), firmware version (major, minor, build as 2 bytes little endian), battery level). It bonds, and answers a
+    /// connection with the accessory service, whose characteristics keep what is written to them: settings (stereo and
+    /// encryption on, volume 6, no delay, its name, no code), firmware version, automatic streaming (off), firmware
+    /// certificate, control point and image. The firmware image written in parts to the image characteristic begins with its version, which the control
+    /// point's apply command (1) installs and advertises; abort (2) drops the image.
+    /// </summary>
+    internal sealed class Accessory
+    {
+        static UUID Uuid(int last) => UUID.FromString($"7d74f4bd-c74a-4431-862c-cce8843715{last:x2}");
+        static readonly UUID Settings = Uuid(0x93), FirmwareVersion = Uuid(0x94), ControlPoint = Uuid(0x97), ImageData = Uuid(0x9b);
+        readonly string address, name;
+        readonly byte[] manufacturerData;
+        readonly Dictionary<UUID, byte[]> values = new Dictionary<UUID, byte[]>();
+        readonly List<byte> image = new List<byte>();
+
+        internal Accessory(string address, string name, byte type, byte[] serialNumber, Version firmware, int batteryLevel)
+        {
+            this.address = address;
+            this.name = name;
+            manufacturerData = new byte[] { 0x89, 0x00, type, 1 }.Concat(serialNumber).Concat(new byte[] { (byte)firmware.Major, (byte)firmware.Minor, (byte)firmware.Build, (byte)(firmware.Build >> 8), (byte)batteryLevel }).ToArray();
+            var settings = new byte[53];
+            settings[0] = settings[1] = 1;
+            settings[2] = 6;
+            System.Text.Encoding.UTF8.GetBytes(name).Take(32).ToArray().CopyTo(settings, 5);
+            values[Settings] = settings;
+            values[FirmwareVersion] = manufacturerData.Skip(9).Take(4).ToArray();
+            values[Uuid(0x96)] = new byte[1];
+            foreach (var other in new[] { ControlPoint, Uuid(0x9a), ImageData })
+                values[other] = Array.Empty<byte>();
+            BluetoothAdapter.DefaultAdapter.GetRemoteDevice(address).Accessory = this;
+        }
+
+        internal void Advertise()
+        {
+            byte[] Structure(byte type, byte[] data) => new[] { (byte)(data.Length + 1), type }.Concat(data).ToArray();
+            var service = Convert.FromHexString(Uuid(0x92).ToString().Replace("-", "")).Reverse().ToArray();
+            BluetoothLeScanner.PutOnAir(address, Structure(0x09, System.Text.Encoding.UTF8.GetBytes(name)).Concat(Structure(0x21, service)).Concat(Structure(0xFF, manufacturerData)).ToArray());
+            new Handler(Looper.MainLooper).PostDelayed(() => { if (BluetoothAdapter.DefaultAdapter.GetRemoteDevice(address).Accessory == this) Advertise(); }, 1000);
+        }
+
+        internal BluetoothGattService Service()
+        {
+            var service = new BluetoothGattService(Uuid(0x92), GattServiceType.Primary);
+            foreach (var uuid in values.Keys)
+                service.AddCharacteristic(new BluetoothGattCharacteristic(uuid, GattProperty.Read | GattProperty.Write, GattPermission.Read | GattPermission.Write));
+            return service;
+        }
+
+        internal byte[] Read(UUID characteristic) => (byte[])values[characteristic].Clone();
+
+        internal void Write(UUID characteristic, byte[] data)
+        {
+            if (characteristic.Equals(ImageData))
+                image.AddRange(data);
+            else if (characteristic.Equals(ControlPoint) && data[0] == 1 && image.Count >= 4)
+            {
+                values[FirmwareVersion] = image.Take(4).ToArray();
+                values[FirmwareVersion].CopyTo(manufacturerData, 9);
+                image.Clear();
+            }
+            else if (characteristic.Equals(ControlPoint))
+                image.Clear();
+            else
+                values[characteristic] = data;
+        }
     }
 
     public abstract class ScanCallback : Java.Lang.Object

@@ -13,7 +13,8 @@ namespace CyveZo.App.Accessory.Scanning
 {
     /// <summary>
     /// Scans for accessories over Bluetooth. An advertisement that carries accessory data adds
-    /// the accessory to <see cref="FoundDevices"/> (or refreshes it); an accessory not heard for
+    /// the accessory to <see cref="FoundDevices"/> (or refreshes it) and raises
+    /// <see cref="OnDeviceFound"/>; an accessory not heard for
     /// <see cref="LostAfter"/> is removed again. A stored accessory that is heard gets its fresh
     /// advertisement (battery level, firmware version).
     /// </summary>
@@ -107,12 +108,10 @@ namespace CyveZo.App.Accessory.Scanning
             }
 
             AccessoryScanItem item;
-            bool isNew;
             lock (_lock)
             {
                 item = FoundDevices.FirstOrDefault(i => i.Uuid == device.UUID);
-                isNew = item == null;
-                if (isNew)
+                if (item == null)
                 {
                     item = new AccessoryScanItem { Device = device };
                     FoundDevices.Add(item);
@@ -125,10 +124,7 @@ namespace CyveZo.App.Accessory.Scanning
 
             _accessoryManager.GetDevice(device.UUID)?.UpdateAdvertisementPackageData(accessoryAdvertisement);
 
-            if (isNew)
-            {
-                OnDeviceFound?.Invoke(this, new ScanningDeviceEventArgs(item));
-            }
+            OnDeviceFound?.Invoke(this, new ScanningDeviceEventArgs(item));
         }
 
         private void RemoveLostDevices()
