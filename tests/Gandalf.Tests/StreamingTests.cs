@@ -1,10 +1,16 @@
 using System;
 using System.Linq;
+using Android.App;
+using Android.Bluetooth.LE;
+using Android.Widget;
 using CyveZo.App.Model;
+using CyveZo.App.Model.Auracast.Manager;
+using Gandalf.Droid.Areas.Accessory.Dialogs;
 using Gandalf.Droid.Areas.Home;
 using Gandalf.Droid.Areas.Home.AudioStreamOverAir;
 using Gandalf.Droid.Areas.Home.Sliders;
 using Gandalf.Droid.Shared.HorizontalSlider;
+using Gandalf.Droid.Shared.ViewControls;
 using Gandalf.Home;
 using Gandalf.ViewModels.Home.AudioStreamOverAir;
 using MvvmCross;
@@ -12,7 +18,7 @@ using Xunit;
 
 namespace Gandalf.Tests
 {
-    /// <summary>Home's streamer bar: a demo accessory streams, with its volume, and stops.</summary>
+    /// <summary>Home's streamer bar: a demo accessory streams, with its volume, and stops; outside demo mode a broadcast found on the air streams, an encrypted one with its password.</summary>
     [Collection(nameof(RunningApp))]
     public class StreamingTests
     {
@@ -55,6 +61,67 @@ namespace Gandalf.Tests
             {
                 if (bar.MainStreamer?.IsPlaying == true) Tap(bar.MainStreamer);
                 HomeScreen.BackToMain();
+            }
+        }
+
+        /// <summary>The user closes the main screen and opens the app again from the launcher: a main screen built for the hearing system in use.</summary>
+        private static void Reopen()
+        {
+            var closed = Screen.Main;
+            closed.Finish();
+            ActivityThread.StartLauncherActivity(typeof(Gandalf.Droid.GandalfApplication).Assembly);
+            Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.LastOrDefault() is Gandalf.Droid.MainActivity main && main != closed));
+            RunningApp.AnswerStartNotices();
+        }
+
+        [Fact]
+        public void ABroadcastOnTheAirIsFoundAndStreamsAnEncryptedOneOnlyWithItsPassword()
+        {
+            var paired = new PairedDemoInstruments();
+            var auracast = Mvx.IoCProvider.Resolve<IAuracastManager>();
+            BluetoothLeScanner.PutBroadcastOnAir("12:34:56:78:9A:01", "Gate 12");
+            BluetoothLeScanner.PutBroadcastOnAir("12:34:56:78:9A:02", "Cinema", "secret12");
+            try
+            {
+                Reopen(); // the main screen of the start was built in demo mode
+                var bar = (AudioStreamsViewModel)Streams.DataContext;
+                StreamerBarViewModel Listed(string name) => RunningApp.PumpUntil(() => bar.StreamerList.Any(s => s.Title.Text.Text == name))
+                    ? bar.StreamerList.First(s => s.Title.Text.Text == name) : throw new Xunit.Sdk.XunitException($"{name} not listed");
+
+                // The main bar offers to find broadcasts; the first time it explains them, and its Search button scans.
+                Assert.True(RunningApp.PumpUntil(() => bar.MainStreamer?.Title.Text.Text == "StreamingBarFindBroadcast"));
+                Tap(bar.MainStreamer);
+                Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("AuracastInfoDialogBody")));
+                ShownScreen.Tap("CompatibilityButtonSearch");
+                Tap(Listed("Gate 12"));
+                Assert.True(RunningApp.PumpUntil(() => bar.MainStreamer?.Title?.Text.Text == "Gate 12" && bar.MainStreamer.IsPlaying));
+                Assert.Equal("Gate 12", auracast.ActiveStream.Name);
+                Assert.All(System.Instruments, hi => Assert.Equal(AuracastManager.AuracastSlotIndex, hi.CurrentStreamSourceSlotIndex));
+
+                // Stopped, and searched again from the header: the encrypted one asks for its password, refuses a wrong one and streams with the right one.
+                Tap(bar.MainStreamer);
+                Assert.True(RunningApp.PumpUntil(() => !bar.MainStreamer.IsPlaying && auracast.ActiveStream == null));
+                Screen.All<LabelControl>(Streams).Single(l => l.Text == "CompatibilityButtonSearch").PerformClick();
+                var cinema = Listed("Cinema");
+                Tap(cinema);
+                foreach (var (password, asked) in new[] { ("wrong123", "ACCSettingsAuracastEnterPW"), ("secret12", "ACCSettingsAuracastWrongPW") })
+                {
+                    Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows(asked)), $"{asked} not shown");
+                    Assert.Null(auracast.ActiveStream);
+                    Views.Find<EditText>(Screen.Shown<EnterAuracastPasswordFragment>().View).Single().Text = password;
+                    Android.OS.Looper.PumpMainLoop(TimeSpan.FromSeconds(1.1)); // the user types it
+                    ShownScreen.Tap("ConsentPopupButtonOK");
+                }
+                Assert.True(RunningApp.PumpUntil(() => bar.MainStreamer == cinema && cinema.IsPlaying));
+                Assert.Equal("Cinema", auracast.ActiveStream.Name);
+            }
+            finally
+            {
+                BluetoothLeScanner.TakeOffAir("12:34:56:78:9A:01");
+                BluetoothLeScanner.TakeOffAir("12:34:56:78:9A:02");
+                auracast.StopStreaming().Wait();
+                paired.Dispose();
+                Reopen();
             }
         }
     }

@@ -106,19 +106,22 @@ namespace CyveZo.App.Model.Auracast.Manager
 				return Task.CompletedTask;
 			}
 
-			if (stream.IsEncrypted && (stream.BroadcastCode == null || stream.BroadcastCode.Length == 0 || !Opens(stream)))
-			{
-				OnStreamStatusChanged?.Invoke(this, new AuracastStreamStatusEventArgs(StreamStatusCodes.InvalidBroadcastCode, stream));
-				return Task.CompletedTask;
-			}
-
 			// The command is sent; the instruments join the broadcast and report it a moment later.
 			ActiveStream = stream;
 			Task.Delay(JoinDelay).ContinueWith(_ =>
 			{
+				// A code that does not open the encrypted group: the instruments leave the broadcast and report the bad code.
+				if (stream.IsEncrypted && (stream.BroadcastCode == null || stream.BroadcastCode.Length == 0 || !Opens(stream)))
+				{
+					ActiveStream = null;
+					OnStreamStatusChanged?.Invoke(this, new AuracastStreamStatusEventArgs(StreamStatusCodes.Stopped, stream));
+					OnStreamStatusChanged?.Invoke(this, new AuracastStreamStatusEventArgs(StreamStatusCodes.InvalidBroadcastCode, stream));
+					return;
+				}
+
 				foreach (var instrument in instruments)
 				{
-					instrument.SetExternalStream(AuracastSlotIndex, HIMixInState.StreamMixIn);
+					instrument.SetExternalStream(AuracastSlotIndex, HIMixInState.StreamerMixIn);
 				}
 
 				Logger.Info("Streaming Auracast broadcast {0}", stream.Name);
