@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using Android.Bluetooth.LE;
-using Android.Views;
-using Android.Widget;
 using CyveZo.App.Accessory.Enums;
 using CyveZo.App.Accessory.Managers;
 using CyveZo.App.Model;
@@ -32,17 +30,7 @@ namespace Gandalf.Tests
             try
             {
                 BluetoothLeScanner.PutAccessoryOnAir(address, "Den TV", (int)AccessoryType.TVStreamer3, serial, new Version(1, 0, 0), 80);
-                var more = Screen.Main.ViewModel.More;
-                more.Menu.MenuItemClick.Execute(more.Menu.Groups.SelectMany(g => g.Items).Single(i => i.Text?.UITestID == "MorePairNewACC"));
-                Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("AccPairTVStreamer3Txt")));
-                View row = Views.Find<TextView>(ShownScreen.Top.Window.DecorView).Single(t => t.Text == "AccPairTVStreamer3");
-                while (!(row.Parent is MvvmCross.DroidX.RecyclerView.MvxRecyclerView))
-                    row = (View)row.Parent;
-                row.PerformClick();
-                Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("CompatibilityButtonSearch")));
-                ShownScreen.Tap("CompatibilityButtonSearch");
-                Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("PairAccHeader")));
-                ShownScreen.Tap("ConnectivityButtonOK");
+                AccessoryTests.PairATvStreamerFromMore();
                 Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("ProgOverviewButtonDone")));
                 // The user presses the accessory's button: it bonds with the instruments.
                 foreach (var instrument in paired.HearingModel.CurrentHearingSystem.GetConnectedHearingInstruments())

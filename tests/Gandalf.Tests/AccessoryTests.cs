@@ -61,17 +61,7 @@ namespace Gandalf.Tests
             Android.OS.Looper.PrepareMainLooper();
             try
             {
-                var more = ((MainViewModel)((IMvxView)ShownScreen.Top).ViewModel).More;
-                more.Menu.MenuItemClick.Execute(more.Menu.Groups.SelectMany(g => g.Items).Single(i => i.Text?.UITestID == "MorePairNewACC"));
-                Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("AccPairTVStreamer3Txt")));
-                View row = Views.Find<TextView>(ShownScreen.Top.Window.DecorView).Single(t => t.Text == "AccPairTVStreamer3");
-                while (!(row.Parent is MvvmCross.DroidX.RecyclerView.MvxRecyclerView))
-                    row = (View)row.Parent;
-                row.PerformClick();
-                Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("CompatibilityButtonSearch")));
-                ShownScreen.Tap("CompatibilityButtonSearch");
-                Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("PairAccHeader")));
-                ShownScreen.Tap("ConnectivityButtonOK");
+                PairATvStreamerFromMore();
                 Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("AccPairedSuccess")));
                 ShownScreen.Tap("ConnectivityButtonOK");
                 Assert.True(RunningApp.PumpUntil(() => ShownScreen.Top is Droid.MainActivity));
@@ -87,6 +77,22 @@ namespace Gandalf.Tests
                 HomeScreen.BackToMain();
                 RestoreDemoAccessories();
             }
+        }
+
+        /// <summary>More, "pair new accessory": the user picks the TV streamer, searches, and pairs the one found.</summary>
+        internal static void PairATvStreamerFromMore()
+        {
+            var more = Screen.Main.ViewModel.More;
+            more.Menu.MenuItemClick.Execute(more.Menu.Groups.SelectMany(g => g.Items).Single(i => i.Text?.UITestID == "MorePairNewACC"));
+            Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("AccPairTVStreamer3Txt")));
+            View row = Views.Find<TextView>(ShownScreen.Top.Window.DecorView).Single(t => t.Text == "AccPairTVStreamer3");
+            while (!(row.Parent is MvvmCross.DroidX.RecyclerView.MvxRecyclerView))
+                row = (View)row.Parent;
+            row.PerformClick();
+            Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("CompatibilityButtonSearch")));
+            ShownScreen.Tap("CompatibilityButtonSearch");
+            Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("PairAccHeader")));
+            ShownScreen.Tap("ConnectivityButtonOK");
         }
 
         /// <summary>
