@@ -345,9 +345,10 @@ namespace Android.Bluetooth.LE
         static void Hear(ScanCallback callback, IList<ScanFilter> filters, string address, byte[] advertisement)
         {
             var structures = ScanRecord.Structures(advertisement).ToList();
-            var serviceData = structures.Where(s => s.Type == 0x16 && s.Data.Length >= 2).Select(s => $"0000{s.Data[0] | s.Data[1] << 8:x4}-0000-1000-8000-00805f9b34fb")
+            string Short(byte[] data, int at) => $"0000{data[at] | data[at + 1] << 8:x4}-0000-1000-8000-00805f9b34fb";
+            var serviceData = structures.Where(s => s.Type == 0x16 && s.Data.Length >= 2).Select(s => Short(s.Data, 0))
                 .Concat(structures.Where(s => s.Type == 0x21 && s.Data.Length >= 16).Select(s => new Guid(Convert.ToHexString(s.Data.Take(16).Reverse().ToArray())).ToString()));
-            var services = structures.Where(s => s.Type == 0x02 || s.Type == 0x03).SelectMany(s => Enumerable.Range(0, s.Data.Length / 2).Select(i => $"0000{s.Data[2 * i] | s.Data[2 * i + 1] << 8:x4}-0000-1000-8000-00805f9b34fb"));
+            var services = structures.Where(s => s.Type == 0x02 || s.Type == 0x03).SelectMany(s => Enumerable.Range(0, s.Data.Length / 2).Select(i => Short(s.Data, 2 * i)));
             bool Has(ParcelUuid uuid, IEnumerable<string> uuids) => uuids.Any(u => ParcelUuid.FromString(u).Equals(uuid));
             if (filters != null && filters.Count > 0 && !filters.Any(f => (f.ServiceDataUuid == null || Has(f.ServiceDataUuid, serviceData))
                     && (f.ServiceUuid == null || Has(f.ServiceUuid, services)) && (f.DeviceAddress == null || string.Equals(f.DeviceAddress, address, StringComparison.OrdinalIgnoreCase))))
@@ -371,7 +372,7 @@ namespace Android.Bluetooth.LE
     /// connection with the accessory service, whose characteristics keep what is written to them: settings (stereo and
     /// encryption on, volume 6, no delay, its name, no code), firmware version, automatic streaming (off), firmware
     /// certificate, control point and image. The firmware image written in parts to the image characteristic begins with its version, which the control
-    /// point's apply command (1) installs and advertises; abort (2) drops the image.
+    /// point's apply command (1) installs and advertises; any other command (abort is 2) drops the image.
     /// </summary>
     internal sealed class Accessory
     {
