@@ -2,9 +2,11 @@ using System;
 using System.Linq;
 using Android.App;
 using Android.Bluetooth.LE;
+using Android.Views;
 using Android.Widget;
 using CyveZo.App.Model;
 using CyveZo.App.Model.Auracast.Manager;
+using Gandalf.Droid;
 using Gandalf.Droid.Areas.Accessory.Dialogs;
 using Gandalf.Droid.Areas.Home;
 using Gandalf.Droid.Areas.Home.AudioStreamOverAir;
@@ -18,7 +20,7 @@ using Xunit;
 
 namespace Gandalf.Tests
 {
-    /// <summary>Home's streamer bar: a demo accessory streams, with its volume, and stops; outside demo mode a broadcast found on the air streams, an encrypted one with its password.</summary>
+    /// <summary>Home's streamer bar: a demo accessory streams, with its volume (joined and split) and mute, and stops; outside demo mode a broadcast found on the air streams, an encrypted one with its password.</summary>
     [Collection(nameof(RunningApp))]
     public class StreamingTests
     {
@@ -51,7 +53,24 @@ namespace Gandalf.Tests
                 foreach (var slider in Screen.All<HorizontalAnimSlider>(pair).Where(s => s.IsShown))
                     HomeScreen.Touch(slider, slider.Width * 0.8f, slider.Height / 2f);
                 Assert.True(RunningApp.PumpUntil(() => System.Instruments.All(hi => hi.DeviceVolume.CurrentVolume > 200)));
-                Assert.True(((DeviceSliderPairViewModel)pair.DataContext).BottomSlider.Slider.Value > 0.75f);
+                var model = (DeviceSliderPairViewModel)pair.DataContext;
+                Assert.True(model.BottomSlider.Slider.Value > 0.75f);
+
+                // Its mute button mutes both and unmutes them at their level; split, each side's slider sets its instrument (left below).
+                var level = System.Left.DeviceVolume.CurrentVolume;
+                foreach (var muted in new[] { true, false })
+                {
+                    pair.FindViewById<View>(Resource.Id.merge_streamer_two__muted_Bottom_ImageView).PerformClick();
+                    Assert.All(System.Instruments, hi => Assert.Equal(new Volume(level, muted), hi.DeviceVolume));
+                    Assert.Equal(muted, pair.IsMutedBottom);
+                }
+                pair.FindViewById<View>(Resource.Id.merge_streamer_sliders_two__splitButton).PerformClick();
+                var sides = new[] { Resource.Id.merge_streamer_sliders_two__streamer_bottom, Resource.Id.merge_streamer_sliders_two__streamer_top }.Select(pair.FindViewById<View>).ToList();
+                HomeScreen.Touch(sides[0], sides[0].Width * 0.3f, sides[0].Height / 2f);
+                HomeScreen.Touch(sides[1], sides[1].Width * 0.9f, sides[1].Height / 2f);
+                Android.OS.Looper.PumpMainLoop(TimeSpan.FromSeconds(2));
+                Assert.True(model.IsSplit);
+                Assert.True(System.Left.DeviceVolume.CurrentVolume < 100 && System.Right.DeviceVolume.CurrentVolume > 200);
 
                 Tap(accessory);
                 Assert.True(RunningApp.PumpUntil(() => !accessory.IsPlaying));

@@ -448,7 +448,7 @@ namespace CyveZo.App.Model
 			get => _deviceVolume;
 			set
 			{
-				if (SetProperty(ref _deviceVolume, value) && SelectedProgram != null)
+				if (value != _deviceVolume && SelectedProgram != null)
 				{
 					if (!value.Muted)
 					{
@@ -457,6 +457,8 @@ namespace CyveZo.App.Model
 
 					SelectedProgram.LastKnownDeviceVolume = value;
 				}
+
+				SetProperty(ref _deviceVolume, value);
 			}
 		}
 
@@ -465,10 +467,12 @@ namespace CyveZo.App.Model
 			get => _microphoneVolume;
 			set
 			{
-				if (SetProperty(ref _microphoneVolume, value) && SelectedProgram != null)
+				if (value != _microphoneVolume && SelectedProgram != null)
 				{
 					SelectedProgram.LastKnownMicrophoneVolume = value;
 				}
+
+				SetProperty(ref _microphoneVolume, value);
 			}
 		}
 
