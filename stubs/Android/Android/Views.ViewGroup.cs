@@ -146,15 +146,35 @@ namespace Android.Views
                 if (c is ViewGroup g) g.DispatchGlobalLayout(); else c.ObserverIfAny?.DispatchOnGlobalLayout();
         }
         protected override void DispatchDraw(Canvas canvas) { foreach (var c in children) if (c.Visibility == ViewStates.Visible) c.Draw(canvas); }
+        /// <summary>A down goes to the topmost child under it that takes it, in the child's coordinates; the rest of the gesture
+        /// goes to that child (cancelled there once this view intercepts), or to this view when no child took the down.</summary>
         public override bool DispatchTouchEvent(MotionEvent e)
         {
-            if (!OnInterceptTouchEvent(e))
-                for (int i = children.Count - 1; i >= 0; i--)
+            var action = e.ActionMasked;
+            if (action == MotionEventActions.Down) touchTarget = null;
+            bool intercepted = (action == MotionEventActions.Down || touchTarget != null) && OnInterceptTouchEvent(e);
+            if (action == MotionEventActions.Down && !intercepted)
+                for (int i = children.Count - 1; i >= 0 && touchTarget == null; i--)
                 {
                     var c = children[i];
-                    if (c.Visibility == ViewStates.Visible && e.GetX() >= c.Left && e.GetX() < c.Right && e.GetY() >= c.Top && e.GetY() < c.Bottom && c.DispatchTouchEvent(e)) return true;
+                    if (c.Visibility == ViewStates.Visible && e.GetX() >= c.Left && e.GetX() < c.Right && e.GetY() >= c.Top && e.GetY() < c.Bottom && DispatchToChild(c, e)) touchTarget = c;
                 }
-            return base.DispatchTouchEvent(e);
+            if (touchTarget == null) return base.DispatchTouchEvent(e);
+            if (action == MotionEventActions.Down) return true;
+            var target = touchTarget;
+            if (intercepted || action == MotionEventActions.Up || action == MotionEventActions.Cancel) touchTarget = null;
+            if (intercepted) e.Action = MotionEventActions.Cancel;
+            var handled = DispatchToChild(target, e);
+            if (intercepted) e.Action = action;
+            return handled;
+        }
+        View touchTarget;
+        static bool DispatchToChild(View child, MotionEvent e)
+        {
+            e.OffsetLocation(-child.Left, -child.Top);
+            var handled = child.DispatchTouchEvent(e);
+            e.OffsetLocation(child.Left, child.Top);
+            return handled;
         }
         public virtual bool OnInterceptTouchEvent(MotionEvent ev) => false;
         protected void MeasureChildren(int widthMeasureSpec, int heightMeasureSpec) { foreach (var c in children) c.Measure(widthMeasureSpec, heightMeasureSpec); }

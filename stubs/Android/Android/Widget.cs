@@ -28,6 +28,32 @@ namespace Android.Widget
         public GravityFlags ForegroundGravity { get; private set; }
         public void SetForegroundGravity(GravityFlags foregroundGravity) => ForegroundGravity = foregroundGravity;
 
+        /// <summary>Each child placed by its gravity (top start by default) within the padding, less its margins.</summary>
+        protected override void OnLayout(bool changed, int l, int t, int r, int b)
+        {
+            int right = r - l - PaddingRight, bottom = b - t - PaddingBottom;
+            for (int i = 0; i < ChildCount; i++)
+            {
+                var c = GetChildAt(i);
+                if (c.Visibility == ViewStates.Gone) continue;
+                var m = c.LayoutParameters as MarginLayoutParams;
+                int gravity = (int)((c.LayoutParameters as LayoutParams)?.Gravity ?? 0), w = c.MeasuredWidth, h = c.MeasuredHeight;
+                int x = (gravity & 0x07) switch
+                {
+                    1 => PaddingLeft + (right - PaddingLeft - w) / 2 + (m?.LeftMargin ?? 0) - (m?.RightMargin ?? 0),
+                    5 => right - w - (m?.RightMargin ?? 0),
+                    _ => PaddingLeft + (m?.LeftMargin ?? 0),
+                };
+                int y = (gravity & 0x70) switch
+                {
+                    0x10 => PaddingTop + (bottom - PaddingTop - h) / 2 + (m?.TopMargin ?? 0) - (m?.BottomMargin ?? 0),
+                    0x50 => bottom - h - (m?.BottomMargin ?? 0),
+                    _ => PaddingTop + (m?.TopMargin ?? 0),
+                };
+                c.Layout(x, y, x + w, y + h);
+            }
+        }
+
         public new class LayoutParams : MarginLayoutParams
         {
             public GravityFlags Gravity;

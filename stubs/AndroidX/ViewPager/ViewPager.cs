@@ -30,12 +30,18 @@ namespace AndroidX.ViewPager.Widget
         int offscreenPageLimit = DefaultOffscreenPages;
         IPageTransformer pageTransformer;
         int scrollState;
+        float initialMotionX, lastMotionX, velocity;
+        long lastMotionTime;
+        bool isBeingDragged;
+        int dragX;
 
         public ViewPager(Context context) : base(context) { }
         public ViewPager(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
-        /// <summary>Horizontal scroll: the current page's offset, one client width a page.</summary>
-        public int ScrollX => currentItem * (MeasuredWidth - PaddingLeft - PaddingRight);
+        /// <summary>Horizontal scroll: the current page's offset, one client width a page, plus a drag's.</summary>
+        public int ScrollX => currentItem * ClientWidth + dragX;
+
+        int ClientWidth => MeasuredWidth - PaddingLeft - PaddingRight;
 
         public new class LayoutParams : ViewGroup.LayoutParams
         {
@@ -137,6 +143,86 @@ namespace AndroidX.ViewPager.Widget
             {
                 SetScrollState(ScrollStateIdle);
             }
+        }
+
+        /// <summary>A horizontal move past the touch slop starts a drag, which the pager then takes.</summary>
+        public override bool OnInterceptTouchEvent(MotionEvent ev)
+        {
+            if (ev.ActionMasked == MotionEventActions.Down)
+            {
+                Press(ev);
+            }
+            else if (ev.ActionMasked == MotionEventActions.Move)
+            {
+                Drag(ev);
+            }
+            return isBeingDragged;
+        }
+
+        /// <summary>The pages follow the finger; on release they settle on the page most shown, or the next one the way of a fling.</summary>
+        public override bool OnTouchEvent(MotionEvent ev)
+        {
+            if (adapter == null || adapter.Count == 0)
+            {
+                return false;
+            }
+            switch (ev.ActionMasked)
+            {
+                case MotionEventActions.Down:
+                    Press(ev);
+                    break;
+                case MotionEventActions.Move:
+                    Drag(ev);
+                    break;
+                case MotionEventActions.Up:
+                case MotionEventActions.Cancel:
+                    if (isBeingDragged)
+                    {
+                        var density = Resources.DisplayMetrics.Density;
+                        var scroll = ScrollX / (float)ClientWidth;
+                        var page = (int)Math.Floor(scroll);
+                        var target = ev.ActionMasked == MotionEventActions.Cancel ? currentItem
+                            : Math.Abs(ev.GetX() - initialMotionX) > 25 * density && Math.Abs(velocity) > 400 * density ? (velocity > 0 ? page : page + 1)
+                            : page + (int)(scroll - page + (page >= currentItem ? 0.4f : 0.6f));
+                        isBeingDragged = false;
+                        dragX = 0;
+                        SetScrollState(ScrollStateSettling);
+                        SetCurrentItem(target, true);
+                        SetScrollState(ScrollStateIdle);
+                    }
+                    break;
+            }
+            return true;
+        }
+
+        void Press(MotionEvent ev)
+        {
+            initialMotionX = lastMotionX = ev.GetX();
+            lastMotionTime = ev.EventTime;
+            isBeingDragged = false;
+        }
+
+        void Drag(MotionEvent ev)
+        {
+            var x = ev.GetX();
+            var slop = ViewConfiguration.Get(Context).ScaledTouchSlop;
+            if (!isBeingDragged && Math.Abs(x - initialMotionX) > slop)
+            {
+                isBeingDragged = true;
+                lastMotionX = initialMotionX + (x > initialMotionX ? slop : -slop);
+                SetScrollState(ScrollStateDragging);
+            }
+            if (!isBeingDragged || adapter == null)
+            {
+                return;
+            }
+            velocity = ev.EventTime > lastMotionTime ? (x - lastMotionX) * 1000 / (ev.EventTime - lastMotionTime) : 0;
+            var width = ClientWidth;
+            dragX = Math.Max(-currentItem * width, Math.Min((adapter.Count - 1 - currentItem) * width, dragX + (int)(lastMotionX - x)));
+            lastMotionX = x;
+            lastMotionTime = ev.EventTime;
+            var page = (int)Math.Floor(ScrollX / (float)width);
+            DispatchScrolled(page, ScrollX / (float)width - page, ScrollX - page * width);
         }
 
         void SetScrollState(int newState)
