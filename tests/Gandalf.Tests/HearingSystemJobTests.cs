@@ -47,7 +47,7 @@ namespace Gandalf.Tests
         }
 
         [Fact]
-        public void ACarouselItemACardSideTapAndAnOverviewItemEachSwitchBothInstruments()
+        public void ACarouselItemCardSideTapsACardSwipeAndAnOverviewItemEachSwitchBothInstruments()
         {
             // Each test drives the app from its main thread, so the app's async handlers run on the main loop.
             Android.OS.Looper.PrepareMainLooper();
@@ -59,6 +59,10 @@ namespace Gandalf.Tests
 
                 var cards = Home.Views<CardsContainer>().Single();
                 HomeScreen.Touch(cards, cards.Width - 1, Cards.Top + Cards.Height / 2f); // right of the card shown
+                Runs(ProgramIndex.P4);
+                HomeScreen.Touch(cards, 1, Cards.Top + Cards.Height / 2f); // left of it
+                Runs(ProgramIndex.P3);
+                HomeScreen.Swipe(cards, cards.Width / 2f, Cards.Top + Cards.Height / 2f, -0.7f * Cards.Width); // the next card in
                 Runs(ProgramIndex.P4);
 
                 HomeScreen.Item(HomeScreen.OpenOverview(), NameOf(ProgramIndex.P2)).PerformClick();

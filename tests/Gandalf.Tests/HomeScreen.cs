@@ -34,6 +34,15 @@ namespace Gandalf.Tests
             view.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Up, x, y, 0));
         }
 
+        /// <summary>A finger put down at x, y of the view, slid dx across in a second and lifted.</summary>
+        public static void Swipe(View view, float x, float y, float dx)
+        {
+            view.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, x, y, 0));
+            for (var step = 1; step <= 10; step++)
+                view.DispatchTouchEvent(MotionEvent.Obtain(0, step * 100, MotionEventActions.Move, x + dx * step / 10, y, 0));
+            view.DispatchTouchEvent(MotionEvent.Obtain(0, 1000, MotionEventActions.Up, x + dx, y, 0));
+        }
+
         public static T Opens<T>() where T : Activity
         {
             Assert.True(RunningApp.PumpUntil(() => Shown is T), $"{typeof(T).Name} not shown");
