@@ -173,6 +173,7 @@ namespace Android.App
             if (activity.state == Activity.State.Resumed) activity.PerformPause();
             if (activity.state == Activity.State.Paused || activity.state == Activity.State.Started) activity.PerformStop();
             if (activity.state != Activity.State.Destroyed) activity.PerformDestroy();
+            activity.Window.DecorView.DispatchAttached(false); // the window manager removes the window's views
             lock (stack) stack.Remove(activity);
         }
 

@@ -54,14 +54,16 @@ namespace Android.Views
             OnViewAdded(child);
             ChildViewAdded?.Invoke(this, new ChildViewAddedEventArgs(this, child));
             if (IsAttachedToWindow) child.DispatchAttached(true);
+            RequestLayout();
         }
         protected bool AddViewInLayout(View child, int index, LayoutParams @params) { AddView(child, index, @params); return true; }
         public virtual void RemoveView(View view)
         {
             if (!children.Remove(view)) return;
             Detach(view);
+            RequestLayout();
         }
-        public virtual void RemoveViewAt(int index) { var v = children[index]; children.RemoveAt(index); Detach(v); }
+        public virtual void RemoveViewAt(int index) { var v = children[index]; children.RemoveAt(index); Detach(v); RequestLayout(); }
         public void RemoveViewInLayout(View view) => RemoveView(view);
         public virtual void RemoveAllViews() { foreach (var v in children.ToArray()) RemoveView(v); }
         public void RemoveAllViewsInLayout() => RemoveAllViews();

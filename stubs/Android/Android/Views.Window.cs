@@ -88,7 +88,7 @@ namespace Android.Views
             public Window Owner { get; }
         }
 
-        /// <summary>Measures and lays out the views to the screen on the next main-loop turn, then tells the global-layout listeners.</summary>
+        /// <summary>Measures and lays out the views to the screen on the next main-loop turn (unless the window's views were removed by then), then tells the global-layout listeners.</summary>
         internal void ScheduleTraversal()
         {
             if (traversalScheduled) return;
@@ -96,6 +96,7 @@ namespace Android.Views
             new Android.OS.Handler(Android.OS.Looper.MainLooper).Post(() =>
             {
                 traversalScheduled = false;
+                if (!decor.IsAttachedToWindow) return;
                 var m = Android.Content.Res.Resources.Instance.DisplayMetrics;
                 decor.Measure(View.MeasureSpec.MakeMeasureSpec(m.WidthPixels, MeasureSpecMode.Exactly), View.MeasureSpec.MakeMeasureSpec(m.HeightPixels, MeasureSpecMode.Exactly));
                 decor.Layout(0, 0, decor.MeasuredWidth, decor.MeasuredHeight);
