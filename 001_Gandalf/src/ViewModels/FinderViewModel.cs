@@ -131,8 +131,8 @@ namespace Gandalf.ViewModels
       Header = HeaderViewModelFactory.CreateHeader(ScreenTitle, ColorStyles.Light);
       Header.ButtonList.Add(cancelButtonCommand);
 
-      // Fire-and-forget: the constructor does not await this. _hearingSystem is still null here,
-      // so this first run clears the list and returns.
+      // Fire-and-forget: the constructor does not await this. _hearingSystem is still null here;
+      // it is read once the phone's position has come, by when the view has attached it.
       AnnotationForHearingInstrumentAsync();
       _tracker.NavigationEvent().NavigatedTo(ViewType.Finder);
     }

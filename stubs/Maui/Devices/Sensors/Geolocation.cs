@@ -1,4 +1,4 @@
-// Stand-in for Microsoft.Maui Essentials: Microsoft.Maui.Devices.Sensors.Geolocation and Location, answering with the position the host last reported (none until then).
+// Stand-in for Microsoft.Maui Essentials: Microsoft.Maui.Devices.Sensors.Geolocation and Location, answering with the position the host last reported (none until then); a location request is answered a moment later on Android's main loop, as a phone's fix comes.
 using System;
 using System.Threading;
 using System.Threading.Tasks;
@@ -71,6 +71,7 @@ namespace Microsoft.Maui.Devices.Sensors
 
         sealed class DeviceGeolocation : IGeolocation
         {
+            const int FixMillis = 300;
             volatile Location current;
 
             public Location Current { get => current; set => current = value; }
@@ -82,7 +83,9 @@ namespace Microsoft.Maui.Devices.Sensors
             public Task<Location> GetLocationAsync(GeolocationRequest request, CancellationToken cancelToken)
             {
                 cancelToken.ThrowIfCancellationRequested();
-                return Task.FromResult(current);
+                var answer = new TaskCompletionSource<Location>();
+                new Android.OS.Handler(Android.OS.Looper.MainLooper).PostDelayed(() => answer.SetResult(current), FixMillis);
+                return answer.Task;
             }
         }
     }
