@@ -24,12 +24,9 @@ namespace Gandalf.Tests
         public void TheMoreSwitchesChangeTheSettingsTheAppReadsAtItsNextStart()
         {
             Android.OS.Looper.PrepareMainLooper();
-            // Outside demo mode the guiding tips switch is enabled and the Auracast one is shown.
-            // The demo instruments left demo mode on the hearing model itself, and the More menu was
-            // rebuilt before the More view model took the change; leaving it through the demo mode
-            // helper, as the app's pages do, rebuilds the menu for the live instruments.
+            // Outside demo mode the guiding tips switch is enabled and the Auracast one is shown
+            // on the main screen that pairing shows.
             using var paired = new PairedDemoInstruments();
-            Gandalf.Classes.DemoModeHelper.SetDemoMode(false);
             var main = (MainActivity)ActivityThread.Activities.Last();
             main.BottomMenu.MoreTab.PerformClick();
             MoreFragment more = null;
@@ -44,6 +41,7 @@ namespace Gandalf.Tests
             var tips = SwitchOfRow(menu, "MoreApplicationEnableTipsText");
             var autoActivate = SwitchOfRow(menu, "MoreApplicationAutoActiveFavoriteLocationsText");
             var auracast = SwitchOfRow(menu, "ACCSettingsAuracastToggle");
+            Assert.Contains("MorePairNewACC", Views.Texts(menu));
             var before = new[] { tips.Checked, autoActivate.Checked, auracast.Checked };
 
             tips.PerformClick();

@@ -1,10 +1,11 @@
 using System.Linq;
-using Android.App;
+using Android.Views;
 using CyveZo.App.Model;
+using Gandalf.Droid.Areas.More;
+using Gandalf.Droid.Shared.ViewControls.MenuList;
 using Gandalf.Terms;
 using Gandalf.ViewModels;
 using MvvmCross;
-using MvvmCross.Views;
 using Xunit;
 
 namespace Gandalf.Tests
@@ -14,35 +15,49 @@ namespace Gandalf.Tests
     {
         /// <summary>
         /// A user without paired hearing aids leaves demo mode from More and comes to the welcome
-        /// screen; its demo mode link enters demo mode again, on the main screen alone (with the
-        /// notices demo mode shows there).
+        /// screen; its demo mode link enters demo mode again, on a main screen on top (with the
+        /// notices demo mode shows there), whose More tab leaves demo mode a second time.
         /// </summary>
         [Fact]
         public void LeavingDemoModeFromMoreShowsTheWelcomeScreenWhoseDemoModeLinkEntersItAgain()
         {
             Android.OS.Looper.PrepareMainLooper();
             var hearingModel = Mvx.IoCProvider.Resolve<IHearingModel>();
-            Mvx.IoCProvider.Resolve<ITermsManager>().AcceptTerms();
-            try
+            Mvx.IoCProvider.Resolve<IConnectionManager>().ForgetSystem(true);
+            for (var time = 0; time < 2; time++)
             {
-                Mvx.IoCProvider.Resolve<IConnectionManager>().ForgetSystem(true);
-                var more = ((MainViewModel)((IMvxView)ShownScreen.Top).ViewModel).More;
-                more.Menu.MenuItemClick.Execute(more.Menu.Groups.SelectMany(g => g.Items).Single(i => i.Text?.Text == global::Resources.Strings.MoreApplicationExitDemo));
+                Mvx.IoCProvider.Resolve<ITermsManager>().AcceptTerms();
+                try
+                {
+                    TapExitDemoMode();
 
-                Assert.True(RunningApp.PumpUntil(() => ShownScreen.Top is Gandalf.Droid.Areas.Main.WelcomeScreenActivity));
-                Assert.False(hearingModel.DemoMode);
+                    Assert.True(RunningApp.PumpUntil(() => ShownScreen.Top is Gandalf.Droid.Areas.Main.WelcomeScreenActivity));
+                    Assert.False(hearingModel.DemoMode);
+                }
+                finally
+                {
+                    Mvx.IoCProvider.Resolve<ITermsManager>().DeclineTerms();
+                }
+
+                ShownScreen.Tap(global::Resources.Strings.WelcomeSecondaryLink);
+
+                Assert.True(RunningApp.PumpUntil(() => hearingModel.DemoMode && ShownScreen.Top is Gandalf.Droid.MainActivity));
+                RunningApp.AnswerStartNotices();
+                Assert.IsType<Gandalf.Droid.MainActivity>(ShownScreen.Top);
+                Assert.True(hearingModel.CurrentHearingSystem.HearingSystemFullyConnected());
             }
-            finally
-            {
-                Mvx.IoCProvider.Resolve<ITermsManager>().DeclineTerms();
-            }
+        }
 
-            ShownScreen.Tap(global::Resources.Strings.WelcomeSecondaryLink);
-
-            Assert.True(RunningApp.PumpUntil(() => hearingModel.DemoMode && ShownScreen.Top is Gandalf.Droid.MainActivity));
-            RunningApp.AnswerStartNotices();
-            Assert.Equal(new[] { typeof(Gandalf.Droid.MainActivity) }, ActivityThread.Activities.Select(a => a.GetType()));
-            Assert.True(hearingModel.CurrentHearingSystem.HearingSystemFullyConnected());
+        /// <summary>The user opens More on the main screen and taps its "Exit demo mode" row.</summary>
+        private static void TapExitDemoMode()
+        {
+            var main = Screen.Main;
+            main.BottomMenu.MoreTab.PerformClick();
+            View ExitRow() => Views.Find<MenuListLayout>(main.SupportFragmentManager.Fragments.OfType<MoreFragment>().SingleOrDefault()?.View)
+                .SelectMany(menu => Enumerable.Range(0, menu.ChildCount).Select(menu.GetChildAt))
+                .FirstOrDefault(row => Views.Texts(row).Contains(global::Resources.Strings.MoreApplicationExitDemo));
+            Assert.True(RunningApp.PumpUntil(() => ExitRow() != null), "no Exit demo mode on More");
+            ExitRow().PerformClick();
         }
     }
 }

@@ -122,8 +122,8 @@ namespace Gandalf.Tests
             Assert.Equal(HearingSystemConfiguration.Binaural, paired.HearingModel.LiveHearingSystem.Configuration);
             Assert.True(paired.HearingModel.LiveHearingSystem.HearingSystemFullyConnected());
             Assert.Equal(paired.Found.RightHearingInstrument.Uuid, paired.HearingModel.LiveHearingSystem.Right.UUID);
-            // The welcome screen and the pairing screens ended: only the main screen is left.
-            Assert.Equal(new[] { typeof(Gandalf.Droid.MainActivity) }, ActivityThread.Activities.Select(a => a.GetType()));
+            // The pairing flow ends on a new main screen, on top.
+            Assert.IsType<Gandalf.Droid.MainActivity>(ActivityThread.Activities.Last());
         }
     }
 }

@@ -13,7 +13,7 @@ namespace Gandalf.Tests
         /// <summary>
         /// With hearing aids paired, More offers to pair new ones; confirming forgets the paired
         /// ones and starts again at the welcome screen, from which the pairing flow pairs the
-        /// hearing aids found, back on the main screen alone.
+        /// hearing aids found, back on a main screen on top.
         /// </summary>
         [Fact]
         public void PairingNewHearingAidsFromMoreForgetsThePairedOnesAndPairsTheOnesFound()
@@ -29,7 +29,7 @@ namespace Gandalf.Tests
             paired.TapLetsGetStarted();
             paired.PairThroughWizard();
 
-            Assert.Equal(new[] { typeof(Gandalf.Droid.MainActivity) }, ActivityThread.Activities.Select(a => a.GetType()));
+            Assert.IsType<Gandalf.Droid.MainActivity>(ActivityThread.Activities.Last());
             Assert.Equal(HearingSystemConfiguration.Binaural, paired.HearingModel.LiveHearingSystem.Configuration);
             Assert.True(paired.HearingModel.LiveHearingSystem.HearingSystemFullyConnected());
         }

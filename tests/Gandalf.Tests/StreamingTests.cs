@@ -64,13 +64,13 @@ namespace Gandalf.Tests
             }
         }
 
-        /// <summary>The user closes the main screen and opens the app again from the launcher: a main screen built for the hearing system in use.</summary>
+        /// <summary>The user closes the app's screens and opens it again from the launcher: a main screen built for the hearing system in use.</summary>
         private static void Reopen()
         {
-            var closed = Screen.Main;
-            closed.Finish();
+            var closed = ActivityThread.Activities;
+            foreach (var screen in closed) screen.Finish();
             ActivityThread.StartLauncherActivity(typeof(Gandalf.Droid.GandalfApplication).Assembly);
-            Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.LastOrDefault() is Gandalf.Droid.MainActivity main && main != closed));
+            Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.LastOrDefault() is Gandalf.Droid.MainActivity main && !closed.Contains(main)));
             RunningApp.AnswerStartNotices();
         }
 
@@ -83,7 +83,6 @@ namespace Gandalf.Tests
             BluetoothLeScanner.PutBroadcastOnAir("12:34:56:78:9A:02", "Cinema", "secret12");
             try
             {
-                Reopen(); // the main screen of the start was built in demo mode
                 var bar = (AudioStreamsViewModel)Streams.DataContext;
                 StreamerBarViewModel Listed(string name) => RunningApp.PumpUntil(() => bar.StreamerList.Any(s => s.Title.Text.Text == name))
                     ? bar.StreamerList.First(s => s.Title.Text.Text == name) : throw new Xunit.Sdk.XunitException($"{name} not listed");
@@ -121,7 +120,7 @@ namespace Gandalf.Tests
                 BluetoothLeScanner.TakeOffAir("12:34:56:78:9A:02");
                 auracast.StopStreaming().Wait();
                 paired.Dispose();
-                Reopen();
+                Reopen(); // a main screen built in demo mode again, for the demo streamer job
             }
         }
     }
