@@ -6,6 +6,7 @@ using Gandalf.Droid.Areas.Consent;
 using Gandalf.Droid.Areas.More.Consent;
 using Gandalf.Managers.NPSManager;
 using Gandalf.ViewModels;
+using Gandalf.ViewModels.Common;
 using Gandalf.ViewModels.Common.Pages;
 using Gandalf.ViewModels.OpenTok;
 using MvvmCross;
@@ -47,9 +48,14 @@ namespace Gandalf.Tests
                 Assert.DoesNotContain(personal.Menu.Groups.SelectMany(g => g.Items), i => i.DestinationViewModelType == typeof(LiveAssistanceChecklistViewModel));
                 Assert.False(Mvx.IoCProvider.Resolve<INPSManager>().CanStartNPSFlow());
 
-                personal.Menu.Groups.SelectMany(g => g.Items).OfType<CommandMenuItemViewModel>().Single(i => i.Text.UITestID == "MyCyveZoActivateCyveZoAssist").Command.Execute(null);
-                Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is LaunchConsentActivity));
-                var launch = (PageViewModelBase)((IMvxView)ActivityThread.Activities.Last()).ViewModel;
+                // The launch page's Cancel leaves the wizard with nothing given.
+                var answers = Cloud.Backend.GetConsentAnswers(Cloud.Manager.MobileDeviceId).Count;
+                var launch = Activate();
+                Screen.Tap(ActivityThread.Activities.Last().Window.DecorView, launch.Header.ButtonList.Single(b => b.ButtonType == ToolbarButtonType.Cancel));
+                Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.MainActivity));
+                Assert.Equal(answers, Cloud.Backend.GetConsentAnswers(Cloud.Manager.MobileDeviceId).Count);
+
+                launch = Activate();
                 launch.Footer.ButtonList.Single(b => b.Label?.Text?.UITestID == "ConsentPopupToolbarItemStart").Click.Execute(launch);
                 var declaration = Page<ConsentDeclarationViewModel>();
                 declaration.Footer.ButtonList.Single(b => b.Label?.Text?.UITestID == "ConsentPopupToolbarItemNext").Click.Execute(declaration);
@@ -77,6 +83,13 @@ namespace Gandalf.Tests
                 Assert.Equal(new[] { "Terms", "Services", "Analytics" }, items.Select(i => i.Text.Text));
                 Assert.All(items, i => Assert.Same(ConsentOverviewViewModel.SelectedIcon, i.Icon));
                 Cloud.Await(navigation.Close(overview));
+
+                PageViewModelBase Activate()
+                {
+                    personal.Menu.Groups.SelectMany(g => g.Items).OfType<CommandMenuItemViewModel>().Single(i => i.Text.UITestID == "MyCyveZoActivateCyveZoAssist").Command.Execute(null);
+                    Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is LaunchConsentActivity));
+                    return (PageViewModelBase)((IMvxView)ActivityThread.Activities.Last()).ViewModel;
+                }
             }
             finally
             {

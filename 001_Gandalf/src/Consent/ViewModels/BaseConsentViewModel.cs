@@ -52,8 +52,10 @@ namespace Gandalf.Consent.ViewModels
             base.Prepare(parameter);
 
             // The header is rebuilt after base.Prepare(parameter) because StateData, and with it
-            // the step count, is only loaded there.
+            // the step count, is only loaded there; the buttons Prepare() gave it are kept.
+            var buttons = Header.ButtonList;
             Header = CreateHeader();
+            foreach (var button in buttons) Header.ButtonList.Add(button);
             WizardStatusViewModel = Header;
         }
 
