@@ -1,4 +1,5 @@
 using System.Linq;
+using Android.App;
 using Android.Views;
 using CyveZo.App.Model;
 using CyveZo.XPlatform.HardwareExtensions;
@@ -55,6 +56,33 @@ namespace Gandalf.Tests
             finally
             {
                 left.SetReceiverInEarState(ReceiverData(attached: true));
+            }
+        }
+
+        /// <summary>
+        /// With the instruments paired and the app in the background, the left battery running low
+        /// posts a notification with its title and body, and tapping it opens the main screen.
+        /// </summary>
+        [Fact]
+        public void ALowBatteryInTheBackgroundPostsANotificationThatOpensTheMainScreen()
+        {
+            using var paired = new PairedDemoInstruments();
+            var left = (HearingInstrument)paired.HearingModel.LiveHearingSystem.Left;
+            Notification posted = null;
+            try
+            {
+                ActivityThread.CurrentActivity.MoveTaskToBack(true); // the user leaves the app
+                left.SetBatteryLevel(1);
+                Assert.True(RunningApp.PumpUntil(() => (posted = NotificationManager.FromContext(Application.Context).ActiveNotifications
+                    .FirstOrDefault(n => n.Title == "WatchSystemBatteryLowNotificationTitle")) != null));
+                Assert.Equal("WatchSystemBatteryLowNotificationBodyLeft", posted.Text);
+
+                posted.ContentIntent.Send(); // the user taps it
+                Assert.True(RunningApp.PumpUntil(() => ActivityThread.CurrentActivity is MainActivity main && main.HasWindowFocus));
+            }
+            finally
+            {
+                left.SetBatteryLevel(10);
             }
         }
 

@@ -49,9 +49,23 @@ namespace Gandalf.Droid.Platform.Notifications
         public bool CreateSimpleNotification(string title, string body, string notificationId)
         {
             // If using platform notifications and local notifications, local notifications should be used if within foreground.
-            if (!string.IsNullOrEmpty(title) && !string.IsNullOrEmpty(body) && string.IsNullOrEmpty(notificationId) && IsAppInBackground)
+            if (!string.IsNullOrEmpty(title) && !string.IsNullOrEmpty(body) && !string.IsNullOrEmpty(notificationId) && IsAppInBackground)
             {
-
+                // The tap opens MainActivity with the id as an extra.
+                Intent resultIntent = new Intent(_context, typeof(MainActivity));
+                resultIntent.AddFlags(ActivityFlags.ClearTop | ActivityFlags.SingleTop);
+                resultIntent.PutExtra(notificationId, notificationId);
+                var builder = new NotificationCompat.Builder(_context, NotificationChannelHelper.DefaultChanelId)
+                    .SetAutoCancel(true)
+                    .SetSmallIcon(Resource.Mipmap.ic_launcher_50)
+                    .SetContentTitle(title)
+                    .SetContentText(body)
+                    .SetContentIntent(PendingIntent.GetActivity(_context, 0, resultIntent, PendingIntentFlags.Immutable));
+                var notificationManager = (NotificationManager)_context.GetSystemService(Context.NotificationService);
+                notificationManager.CreateGnChannel(_context);
+                // The id is the notification's tag, so each id keeps one notification.
+                notificationManager.Notify(notificationId, NotificationId, builder.Build());
+                return true;
             }
             return false;
         }
