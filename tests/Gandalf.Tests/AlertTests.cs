@@ -60,8 +60,9 @@ namespace Gandalf.Tests
         }
 
         /// <summary>
-        /// With the instruments paired and the app in the background, the left battery running low
-        /// posts a notification with its title and body, and tapping it opens the main screen.
+        /// With the instruments paired and the app out of focus under a system dialog, the left battery
+        /// running low posts a notification with its title and body, and tapping it opens the main
+        /// screen (a stopped main screen hears no battery: it drops its hearing-system handlers).
         /// </summary>
         [Fact]
         public void ALowBatteryInTheBackgroundPostsANotificationThatOpensTheMainScreen()
@@ -71,7 +72,7 @@ namespace Gandalf.Tests
             Notification posted = null;
             try
             {
-                ActivityThread.CurrentActivity.MoveTaskToBack(true); // the user leaves the app
+                ActivityThread.ShowSystemDialog();
                 left.SetBatteryLevel(1);
                 Assert.True(RunningApp.PumpUntil(() => (posted = NotificationManager.FromContext(Application.Context).ActiveNotifications
                     .FirstOrDefault(n => n.Title == "WatchSystemBatteryLowNotificationTitle")) != null));

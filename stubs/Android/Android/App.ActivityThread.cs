@@ -26,6 +26,9 @@ namespace Android.App
         /// <summary>Permissions the user refuses; every other one is granted.</summary>
         public static ISet<string> DeniedPermissions { get; } = new HashSet<string>();
 
+        /// <summary>Host: a window of another app (a system dialog) comes over the top activity, which is paused, not stopped, until an activity is resumed again.</summary>
+        public static void ShowSystemDialog() { var top = CurrentActivity; if (top?.state == Activity.State.Resumed) top.PerformPause(); }
+
         /// <summary>The class marked <c>[Activity(MainLauncher = true)]</c> in the assembly.</summary>
         public static Type FindLauncherActivity(Assembly assembly) =>
             assembly.GetTypes().FirstOrDefault(t => t.GetCustomAttribute<ActivityAttribute>()?.MainLauncher == true);
