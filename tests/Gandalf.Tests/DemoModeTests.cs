@@ -1,8 +1,6 @@
 using System.Linq;
-using Android.Views;
 using CyveZo.App.Model;
 using Gandalf.Droid.Areas.More;
-using Gandalf.Droid.Shared.ViewControls.MenuList;
 using Gandalf.Terms;
 using Gandalf.ViewModels;
 using MvvmCross;
@@ -29,7 +27,9 @@ namespace Gandalf.Tests
                 Mvx.IoCProvider.Resolve<ITermsManager>().AcceptTerms();
                 try
                 {
-                    TapExitDemoMode();
+                    var main = Screen.Main;
+                    main.BottomMenu.MoreTab.PerformClick();
+                    Screen.TapMenuItem<MoreFragment>(main, global::Resources.Strings.MoreApplicationExitDemo);
 
                     Assert.True(RunningApp.PumpUntil(() => ShownScreen.Top is Gandalf.Droid.Areas.Main.WelcomeScreenActivity));
                     Assert.False(hearingModel.DemoMode);
@@ -46,18 +46,6 @@ namespace Gandalf.Tests
                 Assert.IsType<Gandalf.Droid.MainActivity>(ShownScreen.Top);
                 Assert.True(hearingModel.CurrentHearingSystem.HearingSystemFullyConnected());
             }
-        }
-
-        /// <summary>The user opens More on the main screen and taps its "Exit demo mode" row.</summary>
-        private static void TapExitDemoMode()
-        {
-            var main = Screen.Main;
-            main.BottomMenu.MoreTab.PerformClick();
-            View ExitRow() => Views.Find<MenuListLayout>(main.SupportFragmentManager.Fragments.OfType<MoreFragment>().SingleOrDefault()?.View)
-                .SelectMany(menu => Enumerable.Range(0, menu.ChildCount).Select(menu.GetChildAt))
-                .FirstOrDefault(row => Views.Texts(row).Contains(global::Resources.Strings.MoreApplicationExitDemo));
-            Assert.True(RunningApp.PumpUntil(() => ExitRow() != null), "no Exit demo mode on More");
-            ExitRow().PerformClick();
         }
     }
 }

@@ -6,7 +6,6 @@ using Android.App;
 using Android.Views;
 using CyveZo.App.Model;
 using Gandalf.Droid.Shared.ViewControls;
-using Gandalf.Droid.Shared.ViewControls.MenuList;
 using Gandalf.FitPic;
 using Gandalf.FitPic.Interfaces;
 using Gandalf.FitPic.Models;
@@ -15,7 +14,6 @@ using Gandalf.FitPic.ViewModels.FaceDetection;
 using Gandalf.ViewModels;
 using Gandalf.ViewModels.Common;
 using MvvmCross;
-using MvvmCross.DroidX.RecyclerView;
 using MvvmCross.Views;
 using Xunit;
 
@@ -40,7 +38,7 @@ namespace Gandalf.Tests
             main.BottomMenu.MoreTab.PerformClick();
             try
             {
-                TapMenuItem<Gandalf.Droid.Areas.More.MoreFragment>(main, "FitPicMoreActivateFitPicMenuItemTitle");
+                Screen.TapMenuItem<Gandalf.Droid.Areas.More.MoreFragment>(main, "FitPicMoreActivateFitPicMenuItemTitle");
                 Tap(Page<FitPicHCPLegalInfoViewModel>().PrimaryAction);
                 Tap(Page<FitPicHCPIntroViewModel>().PrimaryAction);
                 var detection = Page<FitPicHCPFaceDetectionViewModel>();
@@ -57,7 +55,7 @@ namespace Gandalf.Tests
                 Assert.Equal(Photo(HearingInstrumentSide.Right), fitPic.LoadFitInfo(HearingInstrumentSide.Right, FitType.ReferenceFit).ImageData);
 
                 // Reviewed from More: the review shows each ear's reference.
-                TapMenuItem<Gandalf.Droid.Areas.More.MoreFragment>(main, "FitPicMoreFitPicMenuItemTitle");
+                Screen.TapMenuItem<Gandalf.Droid.Areas.More.MoreFragment>(main, "FitPicMoreFitPicMenuItemTitle");
                 Dialog(main, "FitPicMoreReviewPhotosButtonTitle").Click.Execute(null);
                 var review = Loaded(Page<FitPicReferenceViewModel>());
                 Assert.Equal(Photo(HearingInstrumentSide.Left), review.Items.Single(i => i.HearingSide == HearingSide.Left).FitInfo.ImageData);
@@ -66,11 +64,11 @@ namespace Gandalf.Tests
                 Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() == main));
 
                 // Deactivated from More: no reference is left and the guide can be activated again.
-                TapMenuItem<Gandalf.Droid.Areas.More.MoreFragment>(main, "FitPicMoreFitPicMenuItemTitle");
+                Screen.TapMenuItem<Gandalf.Droid.Areas.More.MoreFragment>(main, "FitPicMoreFitPicMenuItemTitle");
                 Dialog(main, "FitPicMoreDeactivateFitGuideButtonTitle").Click.Execute(null);
                 Assert.True(RunningApp.PumpUntil(() => Dialog(main) == null));
                 Assert.False(fitPic.HasReferencePhoto(HearingInstrumentSide.Left) || fitPic.HasReferencePhoto(HearingInstrumentSide.Right));
-                Assert.NotNull(MenuItem<Gandalf.Droid.Areas.More.MoreFragment>(main, "FitPicMoreActivateFitPicMenuItemTitle"));
+                Assert.NotNull(Screen.MenuItem<Gandalf.Droid.Areas.More.MoreFragment>(main, "FitPicMoreActivateFitPicMenuItemTitle"));
             }
             finally
             {
@@ -95,7 +93,7 @@ namespace Gandalf.Tests
             try
             {
                 main.BottomMenu.PersonalTab.PerformClick();
-                TapMenuItem<Gandalf.Droid.Areas.Personal.PersonalFragment>(main, "FitPicPersonalFitPicMenuItemTitle");
+                Screen.TapMenuItem<Gandalf.Droid.Areas.Personal.PersonalFragment>(main, "FitPicPersonalFitPicMenuItemTitle");
                 Tap(Page<FitPicPatientIntroViewModel>().PrimaryAction);
                 Tap(Page<FitPicVideoGuideViewModel>().PrimaryAction);
                 var detection = Page<FitPicPatientFaceDetectionViewModel>();
@@ -200,21 +198,6 @@ namespace Gandalf.Tests
                     return found;
             }
             return null;
-        }
-
-        private static View MenuItem<TFragment>(Gandalf.Droid.MainActivity main, string uiTestId)
-        {
-            var list = (MenuListLayout)Find(main.SupportFragmentManager.Fragments.OfType<TFragment>().OfType<AndroidX.Fragment.App.Fragment>().Single().View, v => v is MenuListLayout);
-            var adapter = (MvxRecyclerAdapter)list.Adapter;
-            var index = Enumerable.Range(0, list.ChildCount).FirstOrDefault(i => (adapter.GetItem(i) as Gandalf.MenuSimpleItemViewModel)?.Text?.UITestID == uiTestId, -1);
-            return index < 0 ? null : list.GetChildAt(index);
-        }
-
-        private static void TapMenuItem<TFragment>(Gandalf.Droid.MainActivity main, string uiTestId)
-        {
-            View item = null;
-            Assert.True(RunningApp.PumpUntil(() => (item = MenuItem<TFragment>(main, uiTestId)) != null), $"no {uiTestId}");
-            item.PerformClick();
         }
     }
 }

@@ -10,6 +10,7 @@ using Gandalf.Droid.Shared.ViewControls;
 using Gandalf.Droid.Shared.ViewControls.MenuList;
 using Gandalf.ViewModels;
 using Gandalf.ViewModels.Common;
+using MvvmCross.DroidX.RecyclerView;
 using Xunit;
 
 namespace Gandalf.Tests
@@ -40,6 +41,23 @@ namespace Gandalf.Tests
             var item = items.SingleOrDefault(i => i.Text?.UITestID == text)
                 ?? throw new Xunit.Sdk.XunitException($"no {text} among {string.Join(", ", items.Select(i => i.Text?.UITestID))}");
             menu.ItemClick.Execute(item);
+        }
+
+        /// <summary>The row of the given fragment's menu that shows the item of the given UI test id, if shown.</summary>
+        public static View MenuItem<TFragment>(MainActivity main, string uiTestId)
+        {
+            var list = Find<MenuListLayout>(main.SupportFragmentManager.Fragments.OfType<TFragment>().OfType<AndroidX.Fragment.App.Fragment>().Single().View);
+            var adapter = (MvxRecyclerAdapter)list.Adapter;
+            var index = Enumerable.Range(0, list.ChildCount).FirstOrDefault(i => (adapter.GetItem(i) as Gandalf.MenuSimpleItemViewModel)?.Text?.UITestID == uiTestId, -1);
+            return index < 0 ? null : list.GetChildAt(index);
+        }
+
+        /// <summary>The user taps, once it shows, the row of the given fragment's menu of the given UI test id.</summary>
+        public static void TapMenuItem<TFragment>(MainActivity main, string uiTestId)
+        {
+            View item = null;
+            Assert.True(RunningApp.PumpUntil(() => (item = MenuItem<TFragment>(main, uiTestId)) != null), $"no {uiTestId}");
+            item.PerformClick();
         }
 
         /// <summary>The user taps the button that shows the given button model.</summary>
