@@ -45,12 +45,13 @@ namespace Gandalf.Tests
                 var pages = Views.Find<LearningCardView>(chapter.FindViewById<BindableViewPager>(Resource.Id.viewPager)).ToList();
                 var items = chapter.ViewModel.Group.HelpItems;
                 Assert.Equal(items.Count, pages.Count);
+                // Each video plays once its player is prepared, a few main-loop turns after the page is shown.
+                Assert.True(RunningApp.PumpUntil(() => pages.Zip(items).All(p => (p.Second.HelpVideo?.VideoName != null) == (PlayerOf(p.First.FindViewById<VideoViewTexture>(Resource.Id.video_view))?.IsPlaying == true))));
                 foreach (var (page, item) in pages.Zip(items))
                 {
                     Assert.Equal(item.Title.Text.Text, page.FindViewById<LabelControl>(Resource.Id.title).Text);
                     var video = item.HelpVideo?.VideoName;
                     var player = PlayerOf(page.FindViewById<VideoViewTexture>(Resource.Id.video_view));
-                    Assert.Equal(video != null, player?.IsPlaying == true);
                     if (video != null)
                         Assert.EndsWith(video + ".mp4", player.DataSource);
                 }

@@ -39,6 +39,8 @@ namespace Gandalf.Tests
             var call = ActivityThread.Activities.Last();
             Assert.Equal(first.SessionId, voip.ActiveCall.Payload.SessionId);
             Assert.DoesNotContain(NotificationManager.FromContext(call).ActiveNotifications, n => n.Actions.Count == 2);
+            // Connected: the user's own camera picture shows.
+            Assert.True(RunningApp.PumpUntil(() => View<FrameLayout>(call, "LiveSupport_LocalVideo").ChildCount == 1));
 
             // Muted: the button shows it and the microphone is off.
             var mic = View<ImageButton>(call, "LiveSupport_MicBtn");
