@@ -12,6 +12,8 @@ using Gandalf.ViewModels;
 using Gandalf.ViewModels.Common;
 using MvvmCross.DroidX.RecyclerView;
 using Xunit;
+using System;
+using AndroidX.RecyclerView.Widget;
 
 namespace Gandalf.Tests
 {
@@ -59,6 +61,56 @@ namespace Gandalf.Tests
             Assert.True(RunningApp.PumpUntil(() => (item = MenuItem<TFragment>(main, uiTestId)) != null), $"no {uiTestId}");
             item.PerformClick();
         }
+
+        /// <summary>The user touches the view: its scroll view or list scrolled to it first, then a down and an up at its
+        /// centre sent through the window it is in (activity or dialog). Fails when the view has no size, lies outside its
+        /// window, or (when clickable) another view over it takes the touch.</summary>
+        public static void Tap(View view)
+        {
+            ScrollTo(view);
+            var (window, x, y) = InWindow(view);
+            Assert.True(view.Width > 0 && view.Height > 0, $"{Name(view)} has no size ({view.Width}x{view.Height})");
+            float cx = x + view.Width / 2f, cy = y + view.Height / 2f;
+            Assert.True(cx >= 0 && cy >= 0 && cx < window.Width && cy < window.Height, $"{Name(view)} at {x},{y} is outside its window ({window.Width}x{window.Height})");
+            window.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, cx, cy, 0));
+            var reached = !view.Clickable || !view.Enabled || view.Pressed;
+            window.DispatchTouchEvent(MotionEvent.Obtain(0, 100, MotionEventActions.Up, cx, cy, 0));
+            Assert.True(reached, $"a touch at {Name(view)}'s centre does not reach it");
+        }
+
+        /// <summary>The window's root view the view is in, and the view's place in it.</summary>
+        private static (View Window, float X, float Y) InWindow(View view)
+        {
+            float x = 0, y = 0;
+            var v = view;
+            for (; v.Parent is View parent; v = parent)
+            {
+                x += v.Left + v.TranslationX - parent.ScrollX;
+                y += v.Top + v.TranslationY - parent.ScrollY;
+            }
+            Assert.True(v.IsAttachedToWindow, $"{Name(view)} is not in a window");
+            return (v, x, y);
+        }
+
+        /// <summary>Scrolls each scroll view or list the view is in, as a user would, until the view shows in it.</summary>
+        private static void ScrollTo(View view)
+        {
+            for (var v = view; v.Parent is View parent; v = parent)
+            {
+                if (parent is RecyclerView list && (v.Bottom > list.Height || v.Top < 0))
+                    list.ScrollToPosition(list.GetChildAdapterPosition(v));
+                else if (parent is ScrollView || parent is AndroidX.Core.Widget.NestedScrollView)
+                {
+                    var top = (int)(InWindow(view).Y - InWindow(parent).Y) + parent.ScrollY;
+                    if (top < parent.ScrollY || top + view.Height > parent.ScrollY + parent.Height)
+                        parent.ScrollTo(0, top - Math.Max(0, parent.Height - view.Height) / 2);
+                }
+            }
+            Android.OS.Looper.PumpMainLoop(TimeSpan.FromMilliseconds(50));
+        }
+
+        private static string Name(View view) =>
+            view.Id > 0 ? $"{view.GetType().Name} {view.Resources.GetResourceEntryName(view.Id)}" : view.GetType().Name;
 
         /// <summary>The user taps the button that shows the given button model.</summary>
         public static void Tap(View screen, ButtonViewModel button) =>

@@ -159,7 +159,8 @@ namespace Android.Views
                 for (int i = children.Count - 1; i >= 0 && touchTarget == null; i--)
                 {
                     var c = children[i];
-                    if (c.Visibility == ViewStates.Visible && e.GetX() >= c.Left && e.GetX() < c.Right && e.GetY() >= c.Top && e.GetY() < c.Bottom && DispatchToChild(c, e)) touchTarget = c;
+                    float x = e.GetX() + ScrollX - c.TranslationX, y = e.GetY() + ScrollY - c.TranslationY;
+                    if (c.Visibility == ViewStates.Visible && x >= c.Left && x < c.Right && y >= c.Top && y < c.Bottom && DispatchToChild(c, e)) touchTarget = c;
                 }
             if (touchTarget == null) return base.DispatchTouchEvent(e);
             if (action == MotionEventActions.Down) return true;
@@ -171,11 +172,12 @@ namespace Android.Views
             return handled;
         }
         View touchTarget;
-        static bool DispatchToChild(View child, MotionEvent e)
+        bool DispatchToChild(View child, MotionEvent e)
         {
-            e.OffsetLocation(-child.Left, -child.Top);
+            float dx = ScrollX - child.Left - child.TranslationX, dy = ScrollY - child.Top - child.TranslationY;
+            e.OffsetLocation(dx, dy);
             var handled = child.DispatchTouchEvent(e);
-            e.OffsetLocation(child.Left, child.Top);
+            e.OffsetLocation(-dx, -dy);
             return handled;
         }
         public virtual bool OnInterceptTouchEvent(MotionEvent ev) => false;

@@ -265,18 +265,12 @@ namespace Android.Widget
         public ScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
         public ScrollView(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { }
         protected ScrollView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-        public int ScrollX { get; private set; }
-        public int ScrollY { get; private set; }
         public bool FillViewport { get; set; }
         public bool SmoothScrollingEnabled { get; set; } = true;
         public event EventHandler<ScrollChangeEventArgs> ScrollChange;
-        public void ScrollTo(int x, int y)
-        {
-            int ox = ScrollX, oy = ScrollY;
-            ScrollX = x; ScrollY = Math.Max(0, y);
-            if (ox != ScrollX || oy != ScrollY) ScrollChange?.Invoke(this, new ScrollChangeEventArgs(this, ScrollX, ScrollY, ox, oy));
-        }
-        public void ScrollBy(int x, int y) => ScrollTo(ScrollX + x, ScrollY + y);
+        /// <summary>Scrolls no further than its child's end.</summary>
+        public override void ScrollTo(int x, int y) => base.ScrollTo(x, Math.Max(0, Math.Min(y, (GetChildAt(0)?.Height ?? 0) - Height)));
+        protected override void OnScrollChanged(int l, int t, int oldl, int oldt) => ScrollChange?.Invoke(this, new ScrollChangeEventArgs(this, l, t, oldl, oldt));
         public void SmoothScrollTo(int x, int y) => ScrollTo(x, y);
         public void SmoothScrollBy(int dx, int dy) => ScrollBy(dx, dy);
         public bool FullScroll(FocusSearchDirection direction) { ScrollTo(0, direction == FocusSearchDirection.Down ? Math.Max(0, (GetChildAt(0)?.Height ?? 0) - Height) : 0); return true; }
