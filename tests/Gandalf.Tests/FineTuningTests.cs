@@ -38,13 +38,13 @@ namespace Gandalf.Tests
 
                 var reset = fineTuning.View<FooterControl>("footer").ButtonViews[0];
                 Assert.True(reset.Enabled);
-                reset.PerformClick();
+                Screen.Tap(reset);
                 Assert.True(RunningApp.PumpUntil(() => system.Instruments.All(hi => hi.IsSelectedProgramAtFittedValues())));
                 Assert.True(fineTuning.Window.DecorView.Shows("FineTuneToastReset"));
                 Assert.False(reset.Enabled);
                 RunningApp.PumpUntil(() => string.IsNullOrEmpty(fineTuning.ViewModel.Toast.Text)); // the toast's own time
 
-                fineTuning.View<HeaderControl>("navigation").ButtonViews[0].PerformClick();
+                Screen.Tap(fineTuning.View<HeaderControl>("navigation").ButtonViews[0]);
                 HomeScreen.Opens<Droid.MainActivity>();
             }
             finally
@@ -63,16 +63,16 @@ namespace Gandalf.Tests
             {
                 HomeScreen.PressInstrumentsButton(ProgramIndex.P4);
                 var fineTuning = HomeScreen.OpenFineTuning();
-                ((ViewGroup)fineTuning.View<ViewGroup>("tabPane").GetChildAt(0)).GetChildAt(1).PerformClick();
+                Screen.Tap(((ViewGroup)fineTuning.View<ViewGroup>("tabPane").GetChildAt(0)).GetChildAt(1));
                 Assert.True(RunningApp.PumpUntil(() => fineTuning.View<ViewGroup>("amplitude_modulation")?.Visibility == ViewStates.Visible));
 
                 // The sound variations: none, mild, moderate, strong.
                 var variations = (ViewGroup)fineTuning.View<ViewGroup>("amplitude_modulation").GetChildAt(0);
-                variations.GetChildAt(1).PerformClick();
+                Screen.Tap(variations.GetChildAt(1));
                 Assert.All(system.Instruments, hi => Assert.Equal("Mild", hi.SelectedProgram.GetCurrentFeatureValueNameForFeatureWithName("Tsg.AmplitudeModulationAttenuation")));
                 Assert.True(fineTuning.View<View>("noise").Shows("TsgWhiteNoiseVariationsSlight"));
 
-                variations.GetChildAt(0).PerformClick(); // back to none, as fitted
+                Screen.Tap(variations.GetChildAt(0)); // back to none, as fitted
             }
             finally
             {

@@ -25,24 +25,24 @@ namespace Gandalf.Tests
         {
             Android.OS.Looper.PrepareMainLooper();
             var main = (Gandalf.Droid.MainActivity)ActivityThread.Activities.Last();
-            main.BottomMenu.PersonalTab.PerformClick();
+            Screen.Tap(main.BottomMenu.PersonalTab);
             var menu = main.SupportFragmentManager.Fragments.OfType<PersonalFragment>().Single().View.FindViewById<MenuListLayout>(Resource.Id.menu);
-            Enumerable.Range(0, menu.ChildCount).Select(menu.GetChildAt)
-                .Single(row => (menu.GetChildViewHolder(row) as MvxRecyclerViewHolder)?.DataContext is MenuItemViewModel item && item.DestinationViewModelType == typeof(HelpViewModel))
-                .PerformClick();
+            Screen.Tap(Enumerable.Range(0, menu.ChildCount).Select(menu.GetChildAt)
+                .Single(row => (menu.GetChildViewHolder(row) as MvxRecyclerViewHolder)?.DataContext is MenuItemViewModel item && item.DestinationViewModelType == typeof(HelpViewModel)));
             Assert.True(RunningApp.PumpUntil(() => main.SupportFragmentManager.Fragments.OfType<LearningFragment>().Any()));
             var help = main.SupportFragmentManager.Fragments.OfType<LearningFragment>().Single();
 
             var chapters = help.View.FindViewById<MvxListView>(Resource.Id.listView1);
             var programs = Enumerable.Range(0, chapters.Adapter.Count)
                 .Single(i => ((HelpGroupsViewModel)((MvxAdapter)chapters.Adapter).GetRawItem(i)).Header.Text.UITestID == "HelpChapterTitlePrograms");
-            chapters.PerformItemClick(chapters.GetChildAt(programs), programs, programs);
+            Screen.Tap(chapters.GetChildAt(programs));
             Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is HelpViewPagerActivity));
             var chapter = (HelpViewPagerActivity)ActivityThread.Activities.Last();
 
             try
             {
-                var pages = Views.Find<LearningCardView>(chapter.FindViewById<BindableViewPager>(Resource.Id.viewPager)).ToList();
+                var pager = chapter.FindViewById<BindableViewPager>(Resource.Id.viewPager);
+                var pages = Views.Find<LearningCardView>(pager).ToList();
                 var items = chapter.ViewModel.Group.HelpItems;
                 Assert.Equal(items.Count, pages.Count);
                 // Each video plays once its player is prepared, a few main-loop turns after the page is shown.
@@ -55,14 +55,18 @@ namespace Gandalf.Tests
                     if (video != null)
                         Assert.EndsWith(video + ".mp4", player.DataSource);
                 }
+
+                // A swipe to the left across the page shows the next one.
+                HomeScreen.Swipe(chapter.Window.DecorView, pager.Width * 0.9f, pager.Top + pager.Height / 2f, -pager.Width * 0.8f);
+                Assert.Equal(1, pager.CurrentItem);
             }
             finally
             {
-                chapter.ViewModel.CloseViewCommand.Execute(null);
+                Screen.Tap(Views.Find<HeaderControl>(chapter.Window.DecorView).Single().ButtonViews[0]);
                 Assert.True(RunningApp.PumpUntil(() => chapter.IsDestroyed));
-                help.ViewModel.HeaderControl.ButtonList.First().Click.Execute(null);
+                Screen.Tap(Views.Find<HeaderControl>(help.View).Single().ButtonViews[0]);
                 Assert.True(RunningApp.PumpUntil(() => !main.SupportFragmentManager.Fragments.OfType<LearningFragment>().Any()));
-                main.BottomMenu.HomeTab.PerformClick();
+                Screen.Tap(main.BottomMenu.HomeTab);
             }
         }
 

@@ -36,7 +36,7 @@ namespace Gandalf.Tests
         /// <summary>The user taps, on the Personal tab, the menu item of the given text.</summary>
         public static void TapPersonalMenuItem(string text)
         {
-            Main.ViewModel.SelectedIndex = (int)LandingPageTabEnum.PersonalTab;
+            Tap(Main.BottomMenu.PersonalTab);
             var personal = Fragment<PersonalFragment>();
             var menu = personal.View.FindViewById<MenuListLayout>(Resource.Id.menu);
             var items = personal.ViewModel.Menu.Groups.SelectMany(g => g.Items).ToList();
@@ -64,13 +64,13 @@ namespace Gandalf.Tests
 
         /// <summary>The user touches the view: its scroll view or list scrolled to it first, then a down and an up at its
         /// centre sent through the window it is in (activity or dialog). Fails when the view has no size, lies outside its
-        /// window, or (when clickable) another view over it takes the touch.</summary>
-        public static void Tap(View view)
+        /// window, or (when clickable) another view over it takes the touch. A slider is touched at the given fraction of its width.</summary>
+        public static void Tap(View view, float at = 0.5f)
         {
             ScrollTo(view);
             var (window, x, y) = InWindow(view);
             Assert.True(view.Width > 0 && view.Height > 0, $"{Name(view)} has no size ({view.Width}x{view.Height})");
-            float cx = x + view.Width / 2f, cy = y + view.Height / 2f;
+            float cx = x + view.Width * at, cy = y + view.Height / 2f;
             Assert.True(cx >= 0 && cy >= 0 && cx < window.Width && cy < window.Height, $"{Name(view)} at {x},{y} is outside its window ({window.Width}x{window.Height})");
             window.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, cx, cy, 0));
             var reached = !view.Clickable || !view.Enabled || view.Pressed;
@@ -110,7 +110,7 @@ namespace Gandalf.Tests
         }
 
         private static string Name(View view) =>
-            view.Id > 0 ? $"{view.GetType().Name} {view.Resources.GetResourceEntryName(view.Id)}" : view.GetType().Name;
+            view.Id >> 24 == 0x7f ? $"{view.GetType().Name} {view.Resources.GetResourceEntryName(view.Id)}" : view.GetType().Name;
 
         /// <summary>The user taps the button that shows the given button model.</summary>
         public static void Tap(View screen, ButtonViewModel button) =>

@@ -11,7 +11,6 @@ using Gandalf.Droid.Areas.Accessory.Dialogs;
 using Gandalf.Droid.Areas.Home;
 using Gandalf.Droid.Areas.Home.AudioStreamOverAir;
 using Gandalf.Droid.Areas.Home.Sliders;
-using Gandalf.Droid.Shared.HorizontalSlider;
 using Gandalf.Droid.Shared.ViewControls;
 using Gandalf.Home;
 using Gandalf.ViewModels.Home.AudioStreamOverAir;
@@ -32,7 +31,7 @@ namespace Gandalf.Tests
         private static void Tap(StreamerBarViewModel streamer)
         {
             Android.OS.Looper.PumpMainLoop(TimeSpan.FromSeconds(1.1)); // taps closer than a second apart are dropped
-            Screen.All<StreamerBarDroidControl>(Streams).Last(b => b.DataContext == streamer).PerformClick();
+            Screen.Tap(Screen.All<StreamerBarDroidControl>(Streams).Last(b => b.DataContext == streamer));
         }
 
         [Fact]
@@ -48,10 +47,11 @@ namespace Gandalf.Tests
                 Assert.True(RunningApp.PumpUntil(() => bar.MainStreamer == accessory && accessory.IsPlaying));
                 Assert.All(System.Instruments, hi => Assert.Equal(accessory.SlotIndex, hi.CurrentStreamSourceSlotIndex));
 
-                // The streamed audio's sliders set the instruments' streamed volume.
+                // Joined, the streamed audio's one slider shown sets both instruments' streamed volume.
                 var pair = Screen.Find<StreamerSliderPairView>(Screen.Fragment<HomeFragment>().View);
-                foreach (var slider in Screen.All<HorizontalAnimSlider>(pair).Where(s => s.IsShown))
-                    HomeScreen.Touch(slider, slider.Width * 0.8f, slider.Height / 2f);
+                var sides = new[] { Resource.Id.merge_streamer_sliders_two__streamer_bottom, Resource.Id.merge_streamer_sliders_two__streamer_top }.Select(pair.FindViewById<View>).ToList();
+                Assert.Equal(0, pair.FindViewById<View>(Resource.Id.merge_streamer_sliders_two__InformativeFirstSlider).Alpha); // the top one is faded out
+                Screen.Tap(sides[0], 0.8f);
                 Assert.True(RunningApp.PumpUntil(() => System.Instruments.All(hi => hi.DeviceVolume.CurrentVolume > 200)));
                 var model = (DeviceSliderPairViewModel)pair.DataContext;
                 Assert.True(model.BottomSlider.Slider.Value > 0.75f);
@@ -60,14 +60,14 @@ namespace Gandalf.Tests
                 var level = System.Left.DeviceVolume.CurrentVolume;
                 foreach (var muted in new[] { true, false })
                 {
-                    pair.FindViewById<View>(Resource.Id.merge_streamer_two__muted_Bottom_ImageView).PerformClick();
+                    Screen.Tap(pair.FindViewById<View>(Resource.Id.merge_streamer_two__muted_Bottom_ImageView));
                     Assert.All(System.Instruments, hi => Assert.Equal(new Volume(level, muted), hi.DeviceVolume));
                     Assert.Equal(muted, pair.IsMutedBottom);
                 }
-                pair.FindViewById<View>(Resource.Id.merge_streamer_sliders_two__splitButton).PerformClick();
-                var sides = new[] { Resource.Id.merge_streamer_sliders_two__streamer_bottom, Resource.Id.merge_streamer_sliders_two__streamer_top }.Select(pair.FindViewById<View>).ToList();
-                HomeScreen.Touch(sides[0], sides[0].Width * 0.3f, sides[0].Height / 2f);
-                HomeScreen.Touch(sides[1], sides[1].Width * 0.9f, sides[1].Height / 2f);
+                Screen.Tap(pair.FindViewById<View>(Resource.Id.merge_streamer_sliders_two__splitButton));
+                Android.OS.Looper.PumpMainLoop(TimeSpan.FromSeconds(1)); // the split's animation
+                Screen.Tap(sides[0], 0.3f);
+                Screen.Tap(sides[1], 0.9f);
                 Android.OS.Looper.PumpMainLoop(TimeSpan.FromSeconds(2));
                 Assert.True(model.IsSplit);
                 Assert.True(System.Left.DeviceVolume.CurrentVolume < 100 && System.Right.DeviceVolume.CurrentVolume > 200);
@@ -119,7 +119,7 @@ namespace Gandalf.Tests
                 // Stopped, and searched again from the header: the encrypted one asks for its password, refuses a wrong one and streams with the right one.
                 Tap(bar.MainStreamer);
                 Assert.True(RunningApp.PumpUntil(() => !bar.MainStreamer.IsPlaying && auracast.ActiveStream == null));
-                Screen.All<LabelControl>(Streams).Single(l => l.Text == "CompatibilityButtonSearch").PerformClick();
+                Screen.Tap(Screen.All<LabelControl>(Streams).Single(l => l.Text == "CompatibilityButtonSearch"));
                 var cinema = Listed("Cinema");
                 Tap(cinema);
                 foreach (var (password, asked) in new[] { ("wrong123", "ACCSettingsAuracastEnterPW"), ("secret12", "ACCSettingsAuracastWrongPW") })

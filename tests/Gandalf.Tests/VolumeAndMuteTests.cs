@@ -25,13 +25,6 @@ namespace Gandalf.Tests
                     foreach (var child in Views<T>(group.GetChildAt(i))) yield return child;
         }
 
-        /// <summary>A tap on the slider's track, at the given fraction of its width.</summary>
-        private static void Tap(View slider, float at)
-        {
-            slider.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, slider.Width * at, slider.Height / 2f, 0));
-            slider.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Up, slider.Width * at, slider.Height / 2f, 0));
-        }
-
         [Fact]
         public void HomesVolumeSlidersAndMuteButtonsSetAndMuteBothDemoInstruments()
         {
@@ -52,19 +45,21 @@ namespace Gandalf.Tests
             var card = programs.AvailableProgramDefinitions.Single(programs.IsProgramInformationSelected);
             try
             {
-                foreach (var side in shown) Tap(side.Slider, 0.8f);
+                // The home screen's loader over it while the instruments connect fades out first.
+                Assert.True(RunningApp.PumpUntil(() => Views<HomeDisableStateView>(home.View).Single().Visibility == ViewStates.Gone));
+                foreach (var side in shown) Screen.Tap(side.Slider, 0.8f);
                 Assert.True(RunningApp.PumpUntil(() => system.Instruments.All(hi => hi.MicrophoneVolume.CurrentVolume > 200)));
                 var level = system.Left.MicrophoneVolume.CurrentVolume;
                 Assert.Equal(level, system.Right.MicrophoneVolume.CurrentVolume);
                 Assert.True(pairModel.BottomSlider.Slider.Value > 0.75f);
 
                 // Muting keeps the level; the program's card counts as muted (it offers to unmute).
-                foreach (var side in shown) side.Mute.PerformClick();
+                foreach (var side in shown) Screen.Tap(side.Mute);
                 Assert.All(system.Instruments, hi => Assert.Equal(new Volume(level, true), hi.MicrophoneVolume));
                 Assert.True(pair.IsMutedBottom);
                 Assert.True(programs.IsMuted(card));
 
-                foreach (var side in shown) side.Mute.PerformClick();
+                foreach (var side in shown) Screen.Tap(side.Mute);
                 Assert.All(system.Instruments, hi => Assert.Equal(new Volume(level), hi.MicrophoneVolume));
                 Assert.False(pair.IsMutedBottom);
                 Assert.False(programs.IsMuted(card));

@@ -5,6 +5,7 @@ using Gandalf.Classes;
 using Gandalf.Droid.Areas.Personal.Learning;
 using Gandalf.Droid.Areas.WhatsNew;
 using Gandalf.Droid.Shared.Dialogs;
+using Gandalf.Droid.Shared.GNBindableLayouts.ViewPager;
 using Gandalf.Droid.Shared.ViewControls;
 using Gandalf.Managers;
 using MvvmCross;
@@ -39,7 +40,7 @@ namespace Gandalf.Tests
             {
                 _ = startup.Start();
                 Answer("WhatsNewDialogHeader", "NudgingIntro1YesButton");
-                PageThrough<WhatsNewActivity>(new[] { "WhatsNewHeader1", "WhatsNewHeader2" });
+                PageThrough<WhatsNewActivity>(new[] { "WhatsNewHeader1", "WhatsNewHeader2" }, swipe: false);
                 Assert.True(RunningApp.PumpUntil(() => !startup.IsRunning));
                 Assert.True(persistence.GetUserSettingAsBool(current));
                 Assert.False(Mvx.IoCProvider.Resolve<IGetWhatsNewUseCase>().Execute().ShowWhatsNew);
@@ -47,7 +48,7 @@ namespace Gandalf.Tests
                 persistence.SetUserSetting("settings.oboarding.prompt.shown", false);
                 _ = startup.Start();
                 Answer("WelcomeTitle", "NudgingIntro1YesButton");
-                PageThrough<OnBoardingActivity>(new[] { "MoreHelpSubmenuChangingProgramsLabel", "ProgOverviewHeaderTitle", "HelpQuickButtonsQBTitle", "HomeButtonLabelFineTune", "HelpChapterTitleVolumeControls" });
+                PageThrough<OnBoardingActivity>(new[] { "MoreHelpSubmenuChangingProgramsLabel", "ProgOverviewHeaderTitle", "HelpQuickButtonsQBTitle", "HomeButtonLabelFineTune", "HelpChapterTitleVolumeControls" }, swipe: true);
                 Assert.True(RunningApp.PumpUntil(() => !startup.IsRunning));
                 Assert.False(persistence.GetUserSettingAsBool("settings.oboarding.isallowed"));
 
@@ -73,7 +74,7 @@ namespace Gandalf.Tests
         private static void Answer(string title, string button)
         {
             Assert.True(RunningApp.PumpUntil(() => ShownDialog(title) != null), title);
-            Views.Find<ButtonControl>(ShownDialog(title).View).Single(b => Views.Texts(b).Contains(button)).PerformClick();
+            Screen.Tap(Views.Find<ButtonControl>(ShownDialog(title).View).Single(b => Views.Texts(b).Contains(button)));
         }
 
         private static GNDialogFragment ShownDialog(string title) =>
@@ -81,8 +82,8 @@ namespace Gandalf.Tests
                 .SelectMany(a => a.SupportFragmentManager.Fragments.OfType<GNDialogFragment>())
                 .LastOrDefault(d => d.IsAdded && !d.IsRemoving && d.View != null && Views.Texts(d.View).Contains(title));
 
-        /// <summary>Goes to each page with "next", then closes with "got it"; each page shows its title.</summary>
-        private static void PageThrough<TActivity>(string[] titles) where TActivity : Activity
+        /// <summary>Goes to each page with "next" or a swipe to the left, then closes with "got it"; each page shows its title.</summary>
+        private static void PageThrough<TActivity>(string[] titles, bool swipe) where TActivity : Activity
         {
             Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is TActivity), typeof(TActivity).Name);
             var activity = ActivityThread.Activities.Last();
@@ -91,7 +92,11 @@ namespace Gandalf.Tests
             {
                 shown.AddRange(Views.Find<LearningCardView>(activity.Window.DecorView).Select(page => page.FindViewById<LabelControl>(Gandalf.Droid.Resource.Id.title).Text));
                 var next = title == titles.Last() ? "NudgingTipConfirmButton" : "HelpButtonNextLabel";
-                Views.Find<ButtonControl>(activity.Window.DecorView).Single(b => Views.Texts(b).Contains(next)).PerformClick();
+                var pager = Views.Find<BindableViewPager>(activity.Window.DecorView).Single();
+                if (swipe && title != titles.Last())
+                    HomeScreen.Swipe(activity.Window.DecorView, pager.Width * 0.9f, pager.Top + pager.Height / 2f, -pager.Width * 0.8f);
+                else
+                    Screen.Tap(Views.Find<ButtonControl>(activity.Window.DecorView).Single(b => Views.Texts(b).Contains(next)));
             }
             Assert.Equal(titles.OrderBy(t => t), shown.Distinct().OrderBy(t => t));
             Assert.True(RunningApp.PumpUntil(() => activity.IsFinishing || activity.IsDestroyed));

@@ -60,7 +60,12 @@ namespace Android.Widget
             public LayoutParams(int width, int height) : base(width, height) { }
             public LayoutParams(int width, int height, GravityFlags gravity) : base(width, height) { Gravity = gravity; }
             public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
-            public LayoutParams(Context c, IAttributeSet attrs) : base(c, attrs) { }
+            public LayoutParams(Context c, IAttributeSet attrs) : base(c, attrs)
+            {
+                // layout_gravity="bottom|center_horizontal": the flags of the names given
+                foreach (var name in attrs?.GetAttributeValue(null, "layout_gravity")?.Split('|') ?? new string[0])
+                    Gravity |= Enum.Parse<GravityFlags>(name.Replace("_", ""), true);
+            }
         }
     }
 
