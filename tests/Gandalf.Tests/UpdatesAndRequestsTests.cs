@@ -5,6 +5,7 @@ using CloudStandIn;
 using CyveZo.App.Cloud;
 using Gandalf.Droid.Areas.Personal.RFT.Fragments;
 using Gandalf.Droid.Areas.Personal.ROS;
+using Gandalf.Droid.Shared.ViewControls;
 using Gandalf.ROS.InstallRfx;
 using Gandalf.ROS.UpdatesAndRequests;
 using Gandalf.ViewModels.Common;
@@ -72,6 +73,33 @@ namespace Gandalf.Tests
             Assert.All(paired.HearingModel.LiveHearingSystem.Instruments, hi => Assert.Equal(fitting, hi.FittingData));
             Assert.All(Cloud.Backend.GetRemoteUpdatesById(update), u => Assert.Equal(RFTStatus.Delivered_303, Enum.Parse<RFTStatus>(u.Status)));
             success.Footer.ButtonList.Single().Click.Execute(success);
+            Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.MainActivity));
+        }
+
+        /// <summary>
+        /// Outside demo mode, the request the hearing care professional answered is read from the
+        /// Closed list, and Back from it returns to the list.
+        /// </summary>
+        [Fact]
+        public void BackFromAnAnsweredRequestReturnsToTheList()
+        {
+            using var paired = new PairedDemoInstruments();
+            Cloud.Consent(true);
+            var request = Cloud.Await(Cloud.Manager.RSR.SendRSRAsync(null, Earside.Left, "Echo", "My voice echoes"));
+            Cloud.Backend.ReplyToServiceRequest(request.Id, "Try the quieter program", "Closed");
+            _ = navigation.Navigate<UpdatesAndRequestsViewModel>();
+            Assert.True(RunningApp.PumpUntil(() => Fragment()?.View?.IsAttachedToWindow == true));
+            var segments = Fragment().View.FindViewById(Gandalf.Droid.Resource.Id.segmentedControl);
+            segments.DispatchTouchEvent(Android.Views.MotionEvent.Obtain(0, 0, Android.Views.MotionEventActions.Down, segments.Width * 0.75f, segments.Height / 2f, 0));
+            var list = (UpdatesAndRequestsViewModel)Page();
+            UpdateAndRequestPageElementViewModel card = null;
+            Assert.True(RunningApp.PumpUntil(() => (card = list.PageElements.OfType<UpdateAndRequestPageElementViewModel>().FirstOrDefault()) != null));
+            Screen.Tap(Screen.All<DialogButtonControl>(Fragment().View).Single(b => b.DataContext == card.Action));
+            Assert.True(RunningApp.PumpUntil(() => Page() is Gandalf.ROS.RSRDetailsViewModel));
+
+            ActivityThread.Activities.Last().OnBackPressed();
+            Assert.True(RunningApp.PumpUntil(() => Page() == list && Fragment().View.IsAttachedToWindow));
+            Cloud.Await(navigation.Close(list));
             Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.MainActivity));
         }
 

@@ -2021,7 +2021,7 @@ namespace Gandalf.ViewModels
                 }
             };
 
-            helpGroup.FooterViewModel = helpGroup.CreateFooter();
+            helpGroup.FooterViewModel = helpGroup.CreateFooter(false);
             initArguments.HelpGroup = helpGroup;
 
             await _navigationService.Navigate<HelpViewPagerViewModel, HelpViewModelInitArguments>(

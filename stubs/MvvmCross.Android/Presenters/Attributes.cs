@@ -6,10 +6,10 @@ namespace MvvmCross.Platforms.Android.Presenters.Attributes
 {
     /// <summary>
     /// How the back stack is handled when a fragment is shown: Inclusive pops up to and including
-    /// the named entry (see PopBackStackImmediateName); DirectlyParentView pops the top entry
-    /// first, so the new fragment takes its place and back returns straight to the view below;
-    /// To_Parent pops the whole back stack of the host first, so back returns to the host's first
-    /// view.
+    /// the named entry (see PopBackStackImmediateName); DirectlyParentView pops nothing: the
+    /// fragment goes over the view it was shown from, so popping it returns directly to that
+    /// parent view; To_Parent pops the whole back stack of the host first, so back returns to the
+    /// host's first view.
     /// </summary>
     public enum MvxPopBackStack
     {

@@ -273,10 +273,6 @@ namespace MvvmCross.Platforms.Android.Presenters
                 manager.PopBackStackImmediate(attribute.PopBackStackImmediateName, attribute.PopBackStackImmediateFlag == MvxPopBackStack.Inclusive ? FragmentManager.PopBackStackInclusive : 0);
             switch (attribute.PopBackStackType)
             {
-                case MvxPopBackStack.DirectlyParentView:
-                    if (manager.BackStackEntryCount > 0)
-                        manager.PopBackStackImmediate();
-                    break;
                 case MvxPopBackStack.To_Parent:
                     while (manager.BackStackEntryCount > 0 && manager.PopBackStackImmediate())
                     {

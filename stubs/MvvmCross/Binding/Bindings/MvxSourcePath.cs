@@ -82,7 +82,15 @@ namespace MvvmCross.Binding.Bindings.SourceSteps
             var property = FindProperty(current.GetType(), name);
             if (property != null)
             {
-                next = property.GetValue(current);
+                try
+                {
+                    next = property.GetValue(current);
+                }
+                catch (TargetInvocationException)
+                {
+                    // A getter that throws gives the binding no value, as MvvmCross's source binding does.
+                    return false;
+                }
             }
             else
             {
@@ -123,7 +131,7 @@ namespace MvvmCross.Binding.Bindings.SourceSteps
             }
         }
 
-        /// <summary>The value at the end of the path; false when a step is missing or null on the way.</summary>
+        /// <summary>The value at the end of the path; false when a step is missing, null on the way or its getter throws.</summary>
         public bool TryGetValue(out object value)
         {
             value = _root;
