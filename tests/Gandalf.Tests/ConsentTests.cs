@@ -51,22 +51,21 @@ namespace Gandalf.Tests
                 // The launch page's Cancel leaves the wizard with nothing given.
                 var answers = Cloud.Backend.GetConsentAnswers(Cloud.Manager.MobileDeviceId).Count;
                 var launch = Activate();
-                Screen.Tap(ActivityThread.Activities.Last().Window.DecorView, launch.Header.ButtonList.Single(b => b.ButtonType == ToolbarButtonType.Cancel));
+                Tap(launch.Header.ButtonList.Single(b => b.ButtonType == ToolbarButtonType.Cancel));
                 Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.MainActivity));
                 Assert.Equal(answers, Cloud.Backend.GetConsentAnswers(Cloud.Manager.MobileDeviceId).Count);
 
                 launch = Activate();
-                launch.Footer.ButtonList.Single(b => b.Label?.Text?.UITestID == "ConsentPopupToolbarItemStart").Click.Execute(launch);
+                Tap(launch.Footer.ButtonList.Single(b => b.Label?.Text?.UITestID == "ConsentPopupToolbarItemStart"));
                 var declaration = Page<ConsentDeclarationViewModel>();
-                declaration.Footer.ButtonList.Single(b => b.Label?.Text?.UITestID == "ConsentPopupToolbarItemNext").Click.Execute(declaration);
+                Tap(declaration.Footer.ButtonList.Single(b => b.Label?.Text?.UITestID == "ConsentPopupToolbarItemNext"));
                 var step = Page<ConsentStepViewModel>();
                 var agree = step.Footer.ButtonList.Single(b => b.Label?.Text?.UITestID == "ConsentPopupToolbarItemAgree");
-                agree.Click.Execute(step);
-                agree.Click.Execute(step);
-                agree.Click.Execute(step);
+                for (var i = 0; i < 3; i++)
+                    Tap(agree);
                 ConsentDialogViewModel thanks = null;
                 Assert.True(RunningApp.PumpUntil(() => (thanks = Shown<ConsentDialogFragment>()?.ViewModel)?.TitleViewModel.Text.UITestID == "ConsentPopupTitleThankYou"));
-                thanks.Buttons.Single().Click.Execute(null);
+                Tap(thanks.Buttons.Single());
                 Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.MainActivity));
 
                 var answer = Cloud.Backend.GetLatestConsentAnswer(Cloud.Manager.MobileDeviceId);
@@ -74,6 +73,7 @@ namespace Gandalf.Tests
                 Assert.True(Cloud.Manager.Consent.IsRFUConsentGiven);
                 personal.UpdateMenu();
                 Assert.Contains(personal.Menu.Groups.SelectMany(g => g.Items), i => i.DestinationViewModelType == typeof(LiveAssistanceChecklistViewModel));
+                Screen.Main.ViewModel.SelectedIndex = (int)LandingPageTabEnum.HomeTab; // the survey is offered on Home
                 Assert.True(Mvx.IoCProvider.Resolve<INPSManager>().CanStartNPSFlow());
 
                 _ = navigation.Navigate<ConsentOverviewViewModel>();
@@ -86,7 +86,10 @@ namespace Gandalf.Tests
 
                 PageViewModelBase Activate()
                 {
-                    personal.Menu.Groups.SelectMany(g => g.Items).OfType<CommandMenuItemViewModel>().Single(i => i.Text.UITestID == "MyCyveZoActivateCyveZoAssist").Command.Execute(null);
+                    Screen.Main.ViewModel.SelectedIndex = (int)LandingPageTabEnum.PersonalTab;
+                    var list = Screen.Find<Gandalf.Droid.Shared.ViewControls.MenuList.MenuListLayout>(Screen.Fragment<Gandalf.Droid.Areas.Personal.PersonalFragment>().View);
+                    var item = personal.Menu.Groups.SelectMany(g => g.Items).OfType<CommandMenuItemViewModel>().Single(i => i.Text.UITestID == "MyCyveZoActivateCyveZoAssist");
+                    Screen.Tap(list.GetChildAt(Enumerable.Range(0, list.ChildCount).Single(i => ((MvvmCross.DroidX.RecyclerView.MvxRecyclerAdapter)list.Adapter).GetItem(i) == item)));
                     Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is LaunchConsentActivity));
                     return (PageViewModelBase)((IMvxView)ActivityThread.Activities.Last()).ViewModel;
                 }
@@ -103,6 +106,12 @@ namespace Gandalf.Tests
                 RunningApp.PumpUntil(() => shown.LastOrDefault() is T page && Shown<MvvmCross.Platforms.Android.Views.Fragments.MvxFragment>()?.ViewModel == page)
                     ? (T)shown.Last() : throw new Xunit.Sdk.XunitException($"no {typeof(T).Name} shown after {string.Join(", ", shown)}");
         }
+
+        /// <summary>The user taps the button that shows the button model on the top screen or its dialog.</summary>
+        private static void Tap(ButtonViewModel button) =>
+            Screen.Tap(((AndroidX.Fragment.App.FragmentActivity)ActivityThread.Activities.Last()).SupportFragmentManager.Fragments.OfType<AndroidX.Fragment.App.Fragment>()
+                .Select(f => f.View).Prepend(ActivityThread.Activities.Last().Window.DecorView).Where(v => v != null)
+                .SelectMany(Screen.All<Gandalf.Droid.Shared.ViewControls.ButtonControl>).Last(b => b.DataContext == button && b.IsShown));
 
         private static T Shown<T>() where T : AndroidX.Fragment.App.Fragment =>
             (ActivityThread.Activities.Last() as AndroidX.Fragment.App.FragmentActivity)?.SupportFragmentManager.Fragments.OfType<T>().LastOrDefault();

@@ -38,7 +38,7 @@ namespace Gandalf.Tests
 
                 var reset = fineTuning.View<FooterControl>("footer").ButtonViews[0];
                 Assert.True(reset.Enabled);
-                reset.PerformClick();
+                Screen.Tap(reset);
                 Assert.True(RunningApp.PumpUntil(() => system.Instruments.All(hi => hi.IsSelectedProgramAtFittedValues())));
                 Assert.True(fineTuning.Window.DecorView.Shows("FineTuneToastReset"));
                 Assert.False(reset.Enabled);

@@ -22,7 +22,7 @@ namespace Gandalf.Tests
     [Collection(nameof(RunningApp))]
     public class HearingSystemJobTests
     {
-        private readonly IHearingSystem system = Mvx.IoCProvider.Resolve<IHearingModel>().CurrentHearingSystem;
+        private static IHearingSystem system => Mvx.IoCProvider.Resolve<IHearingModel>().CurrentHearingSystem;
         private readonly IProgramManager programs = Mvx.IoCProvider.Resolve<IProgramManager>();
         private readonly IFavoriteManager favorites = Mvx.IoCProvider.Resolve<IFavoriteManager>();
         private readonly ProgramIndex found = HomeScreen.ProgramOnInstruments;
@@ -46,6 +46,10 @@ namespace Gandalf.Tests
             Assert.Equal((ushort)index, ((CardViewModel)((CardView)Cards.Adapter.SelectedView).DataContext).ProgramInformation.Index);
         }
 
+        /// <summary>The user waits for Home's disabled state to fade out once the instruments are connected.</summary>
+        private static void HomeEnabled() =>
+            Assert.True(RunningApp.PumpUntil(() => Home.Views<HomeDisableStateView>().Single().Visibility == ViewStates.Gone), "home stays disabled");
+
         [Fact]
         public void ACarouselItemCardSideTapsACardSwipeAndAnOverviewItemEachSwitchBothInstruments()
         {
@@ -54,7 +58,8 @@ namespace Gandalf.Tests
             try
             {
                 HomeScreen.PressInstrumentsButton(ProgramIndex.P1);
-                HomeScreen.Item(Home.Views<TopCarouselLayout>().Single(), NameOf(ProgramIndex.P3)).PerformClick();
+                HomeEnabled();
+                Screen.Tap(HomeScreen.Item(Home.Views<TopCarouselLayout>().Single(), NameOf(ProgramIndex.P3)));
                 Runs(ProgramIndex.P3);
 
                 var cards = Home.Views<CardsContainer>().Single();
@@ -73,6 +78,20 @@ namespace Gandalf.Tests
                 HomeScreen.CloseOverview();
                 HomeScreen.PressInstrumentsButton(found);
             }
+        }
+
+        /// <summary>Outside demo mode, once the instruments have gone through every program and back, a swipe on the cards still switches both.</summary>
+        [Fact]
+        public void OutsideDemoModeACardSwipeSwitchesBothInstrumentsAfterEveryProgram()
+        {
+            using var paired = new PairedDemoInstruments();
+            var shown = Home.Views<TopCarouselLayout>().Single().Views<PresetItemControl>().Select(item => (ProgramIndex)((ProgramItemViewModel)item.DataContext).ProgramInformation.Index).ToList();
+            foreach (var index in shown.Append(shown[0]))
+                HomeScreen.PressInstrumentsButton(index);
+            var cards = Home.Views<CardsContainer>().Single();
+            Assert.True(Cards.Height > 0, $"the cards are {Cards.Height} px high");
+            HomeScreen.Swipe(cards, cards.Width / 2f, Cards.Top + Cards.Height / 2f, -0.7f * Cards.Width);
+            Runs(shown[1]);
         }
 
         [Fact]
@@ -114,12 +133,13 @@ namespace Gandalf.Tests
             try
             {
                 HomeScreen.PressInstrumentsButton(ProgramIndex.P3);
+                HomeEnabled();
                 var buttons = Cards.Adapter.SelectedView.Views<SmartButtonItemView>().ToList();
                 Assert.Equal(2, buttons.Count(b => b.Visibility == ViewStates.Visible));
-                buttons[0].PerformClick(); // bass boost
+                Screen.Tap(buttons[0]); // bass boost
                 Assert.True(RunningApp.PumpUntil(() => system.Instruments.All(hi => hi.GainInfo.Bass == 4)));
                 Assert.True(buttons[0].Selected);
-                buttons[0].PerformClick(); // undone
+                Screen.Tap(buttons[0]); // undone
                 Assert.True(RunningApp.PumpUntil(() => system.Instruments.All(hi => hi.GainInfo.Bass == 0)));
             }
             finally

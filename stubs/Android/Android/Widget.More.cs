@@ -1,6 +1,7 @@
 // Stand-in for Android: Android.Widget compound buttons, progress, scrolling, lists, relative layout, stubs and toasts.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Android.Content;
 using Android.Content.Res;
 using Android.Graphics;
@@ -268,6 +269,13 @@ namespace Android.Widget
         public bool FillViewport { get; set; }
         public bool SmoothScrollingEnabled { get; set; } = true;
         public event EventHandler<ScrollChangeEventArgs> ScrollChange;
+        /// <summary>Its child takes the height it needs, so it may be taller than this view and scrolled.</summary>
+        protected override void MeasureChildWithMargins(View child, int parentWidthMeasureSpec, int widthUsed, int parentHeightMeasureSpec, int heightUsed)
+        {
+            var m = child.LayoutParameters as MarginLayoutParams;
+            child.Measure(GetChildMeasureSpec(parentWidthMeasureSpec, PaddingLeft + PaddingRight + (m?.LeftMargin ?? 0) + (m?.RightMargin ?? 0) + widthUsed, child.LayoutParameters?.Width ?? LayoutParams.MatchParent),
+                MeasureSpec.MakeMeasureSpec(Math.Max(0, MeasureSpec.GetSize(parentHeightMeasureSpec) - (m?.TopMargin ?? 0) - (m?.BottomMargin ?? 0) - heightUsed), MeasureSpecMode.Unspecified));
+        }
         /// <summary>Scrolls no further than its child's end.</summary>
         public override void ScrollTo(int x, int y) => base.ScrollTo(x, Math.Max(0, Math.Min(y, (GetChildAt(0)?.Height ?? 0) - Height)));
         protected override void OnScrollChanged(int l, int t, int oldl, int oldt) => ScrollChange?.Invoke(this, new ScrollChangeEventArgs(this, l, t, oldl, oldt));
@@ -359,9 +367,154 @@ namespace Android.Widget
         public GravityFlags Gravity { get; set; }
         public void SetGravity(GravityFlags gravity) => Gravity = gravity;
         public override ViewGroup.LayoutParams GenerateLayoutParams(IAttributeSet attrs) => new LayoutParams(Context, attrs);
+        protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() => new LayoutParams(LayoutParams.WrapContent, LayoutParams.WrapContent);
+
+        const int NotSet = int.MinValue;
+
+        /// <summary>Each child measured and placed by its rules, children after the siblings they name (a gone sibling passes on its own
+        /// rule); a size the rules leave open is its own, from the start edge, or centred; this view wraps its children unless its size is exact.</summary>
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            int myWidth = MeasureSpec.GetMode(widthMeasureSpec) == MeasureSpecMode.Unspecified ? -1 : MeasureSpec.GetSize(widthMeasureSpec);
+            int myHeight = MeasureSpec.GetMode(heightMeasureSpec) == MeasureSpecMode.Unspecified ? -1 : MeasureSpec.GetSize(heightMeasureSpec);
+            bool wrapWidth = MeasureSpec.GetMode(widthMeasureSpec) != MeasureSpecMode.Exactly, wrapHeight = MeasureSpec.GetMode(heightMeasureSpec) != MeasureSpecMode.Exactly;
+            int width = wrapWidth ? 0 : myWidth, height = wrapHeight ? 0 : myHeight;
+            var sorted = Sorted();
+            foreach (var c in sorted)
+            {
+                var p = Params(c);
+                p.left = p.right = NotSet;
+                var a = Anchor(p, LayoutRules.LeftOf); if (a != null) p.right = a.left - (a.LeftMargin + p.RightMargin);
+                a = Anchor(p, LayoutRules.RightOf); if (a != null) p.left = a.right + a.RightMargin + p.LeftMargin;
+                a = Anchor(p, LayoutRules.AlignLeft); if (a != null) p.left = a.left + p.LeftMargin;
+                a = Anchor(p, LayoutRules.AlignRight); if (a != null) p.right = a.right - p.RightMargin;
+                if (p.Rule(LayoutRules.AlignParentLeft) != 0) p.left = PaddingLeft + p.LeftMargin;
+                if (p.Rule(LayoutRules.AlignParentRight) != 0 && myWidth >= 0) p.right = myWidth - PaddingRight - p.RightMargin;
+                int heightSpec = myHeight < 0 ? (p.Height >= 0 ? MeasureSpec.MakeMeasureSpec(p.Height, MeasureSpecMode.Exactly) : 0)
+                    : MeasureSpec.MakeMeasureSpec(Math.Max(0, myHeight - PaddingTop - PaddingBottom - p.TopMargin - p.BottomMargin), p.Height == LayoutParams.MatchParent ? MeasureSpecMode.Exactly : MeasureSpecMode.AtMost);
+                c.Measure(ChildSpec(p.left, p.right, p.Width, p.LeftMargin, p.RightMargin, PaddingLeft, PaddingRight, myWidth), heightSpec);
+                Position(c, p, true, myWidth, wrapWidth);
+            }
+            foreach (var c in sorted)
+            {
+                var p = Params(c);
+                p.top = p.bottom = NotSet;
+                var a = Anchor(p, LayoutRules.Above); if (a != null) p.bottom = a.top - (a.TopMargin + p.BottomMargin);
+                a = Anchor(p, LayoutRules.Below); if (a != null) p.top = a.bottom + a.BottomMargin + p.TopMargin;
+                a = Anchor(p, LayoutRules.AlignTop); if (a != null) p.top = a.top + p.TopMargin;
+                a = Anchor(p, LayoutRules.AlignBottom); if (a != null) p.bottom = a.bottom - p.BottomMargin;
+                if (p.Rule(LayoutRules.AlignParentTop) != 0) p.top = PaddingTop + p.TopMargin;
+                if (p.Rule(LayoutRules.AlignParentBottom) != 0 && myHeight >= 0) p.bottom = myHeight - PaddingBottom - p.BottomMargin;
+                c.Measure(ChildSpec(p.left, p.right, p.Width, p.LeftMargin, p.RightMargin, PaddingLeft, PaddingRight, myWidth),
+                    ChildSpec(p.top, p.bottom, p.Height, p.TopMargin, p.BottomMargin, PaddingTop, PaddingBottom, myHeight));
+                Position(c, p, false, myHeight, wrapHeight);
+                if (wrapWidth) width = Math.Max(width, p.right + p.RightMargin);
+                if (wrapHeight) height = Math.Max(height, p.bottom + p.BottomMargin);
+            }
+            if (wrapWidth)
+            {
+                width = ResolveSize(Math.Max(width + PaddingRight, MinimumWidth), widthMeasureSpec);
+                foreach (var c in sorted) Offset(c, Params(c), true, width);
+            }
+            if (wrapHeight)
+            {
+                height = ResolveSize(Math.Max(height + PaddingBottom, MinimumHeight), heightMeasureSpec);
+                foreach (var c in sorted) Offset(c, Params(c), false, height);
+            }
+            SetMeasuredDimension(width, height);
+        }
+
+        protected override void OnLayout(bool changed, int l, int t, int r, int b)
+        {
+            for (int i = 0; i < ChildCount; i++)
+            {
+                var c = GetChildAt(i);
+                if (c.Visibility != ViewStates.Gone && c.LayoutParameters is LayoutParams p) c.Layout(p.left, p.top, p.right, p.bottom);
+            }
+        }
+
+        LayoutParams Params(View c) => c.LayoutParameters as LayoutParams ?? (LayoutParams)(c.LayoutParameters = c.LayoutParameters == null ? GenerateDefaultLayoutParams() : new LayoutParams(c.LayoutParameters));
+
+        /// <summary>The shown children, each after the siblings its rules name.</summary>
+        List<View> Sorted()
+        {
+            var left = new List<View>();
+            for (int i = 0; i < ChildCount; i++) if (GetChildAt(i).Visibility != ViewStates.Gone) left.Add(GetChildAt(i));
+            var sorted = new List<View>();
+            while (left.Count > 0)
+            {
+                var next = left.FirstOrDefault(c => !Params(c).GetRules().Any(id => id > 0 && left.Any(o => o != c && o.Id == id))) ?? left[0];
+                left.Remove(next);
+                sorted.Add(next);
+            }
+            return sorted;
+        }
+
+        /// <summary>The sibling a rule names (past gone siblings, by their own rule), if any.</summary>
+        LayoutParams Anchor(LayoutParams p, LayoutRules verb)
+        {
+            var id = p.Rule(verb);
+            View v = null;
+            for (int i = 0; i < ChildCount && id > 0 && v == null; i++) if (GetChildAt(i).Id == id) v = GetChildAt(i);
+            while (v != null && v.Visibility == ViewStates.Gone)
+            {
+                var next = v.LayoutParameters is LayoutParams gp ? FindViewById(gp.Rule(verb)) : null;
+                v = next == v || next?.Parent != this ? null : next;
+            }
+            return v?.LayoutParameters as LayoutParams;
+        }
+
+        static int ChildSpec(int start, int end, int size, int startMargin, int endMargin, int startPadding, int endPadding, int mySize)
+        {
+            if (mySize < 0)
+                return start != NotSet && end != NotSet ? MeasureSpec.MakeMeasureSpec(Math.Max(0, end - start), MeasureSpecMode.Exactly)
+                    : size >= 0 ? MeasureSpec.MakeMeasureSpec(size, MeasureSpecMode.Exactly) : 0;
+            int available = (end != NotSet ? end : mySize - endPadding - endMargin) - (start != NotSet ? start : startPadding + startMargin);
+            if (start != NotSet && end != NotSet) return MeasureSpec.MakeMeasureSpec(Math.Max(0, available), MeasureSpecMode.Exactly);
+            if (size >= 0) return MeasureSpec.MakeMeasureSpec(available >= 0 ? Math.Min(available, size) : size, MeasureSpecMode.Exactly);
+            if (size == LayoutParams.MatchParent) return MeasureSpec.MakeMeasureSpec(Math.Max(0, available), MeasureSpecMode.Exactly);
+            return available >= 0 ? MeasureSpec.MakeMeasureSpec(available, MeasureSpecMode.AtMost) : 0;
+        }
+
+        /// <summary>The open edge from the child's size; with neither edge set, centred when asked (from the start while this view wraps), else at the start.</summary>
+        void Position(View c, LayoutParams p, bool horizontal, int mySize, bool wrap)
+        {
+            int size = horizontal ? c.MeasuredWidth : c.MeasuredHeight, start = horizontal ? p.left : p.top, end = horizontal ? p.right : p.bottom;
+            if (start == NotSet && end != NotSet) start = end - size;
+            else if (start == NotSet || end == NotSet)
+            {
+                if (start == NotSet) start = Centred(p, horizontal) && !wrap ? (mySize - size) / 2 : (horizontal ? PaddingLeft + p.LeftMargin : PaddingTop + p.TopMargin);
+                end = start + size;
+            }
+            if (horizontal) { p.left = start; p.right = end; } else { p.top = start; p.bottom = end; }
+        }
+
+        static bool Centred(LayoutParams p, bool horizontal) => p.Rule(LayoutRules.CenterInParent) != 0 || p.Rule(horizontal ? LayoutRules.CenterHorizontal : LayoutRules.CenterVertical) != 0;
+
+        /// <summary>Once a wrapping size is known: centred children centred in it, children on its far edge moved there.</summary>
+        void Offset(View c, LayoutParams p, bool horizontal, int mySize)
+        {
+            int size = horizontal ? c.MeasuredWidth : c.MeasuredHeight, start;
+            if (Centred(p, horizontal)) start = (mySize - size) / 2;
+            else if (p.Rule(horizontal ? LayoutRules.AlignParentRight : LayoutRules.AlignParentBottom) != 0) start = mySize - (horizontal ? PaddingRight : PaddingBottom) - size;
+            else return;
+            if (horizontal) { p.left = start; p.right = start + size; } else { p.top = start; p.bottom = start + size; }
+        }
 
         public new class LayoutParams : MarginLayoutParams
         {
+            internal int left, top, right, bottom;
+            /// <summary>A rule as a left-to-right layout reads it: a start or end rule stands for its left or right one.</summary>
+            internal int Rule(LayoutRules verb) => verb switch
+            {
+                LayoutRules.LeftOf => rules[16] != 0 ? rules[16] : rules[0],
+                LayoutRules.RightOf => rules[17] != 0 ? rules[17] : rules[1],
+                LayoutRules.AlignLeft => rules[18] != 0 ? rules[18] : rules[5],
+                LayoutRules.AlignRight => rules[19] != 0 ? rules[19] : rules[7],
+                LayoutRules.AlignParentLeft => rules[20] != 0 ? rules[20] : rules[9],
+                LayoutRules.AlignParentRight => rules[21] != 0 ? rules[21] : rules[11],
+                _ => rules[(int)verb],
+            };
             readonly int[] rules = new int[22];
             public LayoutParams(int width, int height) : base(width, height) { }
             public LayoutParams(ViewGroup.LayoutParams source) : base(source) { if (source is LayoutParams r) Array.Copy(r.rules, rules, rules.Length); }

@@ -310,9 +310,23 @@ namespace Android.Widget
         public void SetScaleType(ScaleType value) => scaleType = value;
         ScaleType scaleType = ScaleType.FitCenter;
         public bool AdjustViewBounds { get; set; }
-        public virtual void SetImageDrawable(Drawable drawable) { Drawable = drawable; Bitmap = null; ImageResource = drawable?.ResourceId ?? 0; }
-        public virtual void SetImageResource(int resId) { ImageResource = resId; Drawable = Drawable.FromResource(resId); Bitmap = null; }
-        public virtual void SetImageBitmap(Bitmap bm) { Bitmap = bm; Drawable = bm == null ? null : new BitmapDrawable(Resources, bm); }
+        public virtual void SetImageDrawable(Drawable drawable) { UpdateDrawable(drawable); Bitmap = null; ImageResource = drawable?.ResourceId ?? 0; }
+        public virtual void SetImageResource(int resId) { ImageResource = resId; UpdateDrawable(Drawable.FromResource(resId)); Bitmap = null; }
+        public virtual void SetImageBitmap(Bitmap bm) { Bitmap = bm; UpdateDrawable(bm == null ? null : new BitmapDrawable(Resources, bm)); }
+        /// <summary>A new drawable of another size asks for a new layout.</summary>
+        void UpdateDrawable(Drawable drawable)
+        {
+            int oldWidth = Drawable?.IntrinsicWidth ?? -1, oldHeight = Drawable?.IntrinsicHeight ?? -1;
+            Drawable = drawable;
+            if (oldWidth != (drawable?.IntrinsicWidth ?? -1) || oldHeight != (drawable?.IntrinsicHeight ?? -1)) RequestLayout();
+        }
+
+        /// <summary>Its drawable's own size (at least 1 px when the drawable has none, 0 without a drawable) plus padding, within what is offered.</summary>
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            int w = Drawable == null ? 0 : Math.Max(1, Drawable.IntrinsicWidth), h = Drawable == null ? 0 : Math.Max(1, Drawable.IntrinsicHeight);
+            SetMeasuredDimension(ResolveSize(Math.Max(w + PaddingLeft + PaddingRight, MinimumWidth), widthMeasureSpec), ResolveSize(Math.Max(h + PaddingTop + PaddingBottom, MinimumHeight), heightMeasureSpec));
+        }
         public void SetImageURI(Android.Net.Uri uri) => ImageUri = uri;
         public Android.Net.Uri ImageUri { get; private set; }
         public ColorStateList ImageTintList { get; set; }

@@ -158,6 +158,7 @@ namespace AndroidX.RecyclerView.Widget
             public LayoutParams(LayoutParams source) : base((ViewGroup.LayoutParams)source) { }
 
             internal ViewHolder Holder { get; set; }
+            internal Rect DecorInsets { get; } = new Rect();
 
             public int ViewAdapterPosition => Holder?.AdapterPosition ?? NoPosition;
             public int ViewLayoutPosition => Holder?.LayoutPosition ?? NoPosition;

@@ -182,6 +182,7 @@ namespace AndroidX.RecyclerView.Widget
             }
             var delta = target - FirstPosition;
             FirstPosition = target;
+            RequestLayout();
             var vertical = layoutManager?.CanScrollVertically() ?? true;
             DispatchScrolled(vertical ? 0 : delta, vertical ? delta : 0);
         }
@@ -442,8 +443,82 @@ namespace AndroidX.RecyclerView.Widget
             Renumber(Math.Min(from, to));
         }
 
+        /// <summary>Each row measured as the layout manager does (along the list a row wrapping its content takes the size it needs; a
+        /// grid's cells share the width in its span count), within its decorations' offsets; a list wrapping its rows is as big as they are.</summary>
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            bool vertical = !(layoutManager?.CanScrollHorizontally() ?? false);
+            int spans = Math.Max(1, (layoutManager as GridLayoutManager)?.SpanCount ?? 1);
+            int acrossSpec = vertical ? widthMeasureSpec : heightMeasureSpec, alongSpec = vertical ? heightMeasureSpec : widthMeasureSpec;
+            int acrossPadding = vertical ? PaddingLeft + PaddingRight : PaddingTop + PaddingBottom, alongPadding = vertical ? PaddingTop + PaddingBottom : PaddingLeft + PaddingRight;
+            if (spans > 1)
+            {
+                acrossSpec = MeasureSpec.MakeMeasureSpec(Math.Max(0, MeasureSpec.GetSize(acrossSpec) - acrossPadding) / spans, MeasureSpecMode.Exactly);
+                acrossPadding = 0;
+            }
+            int along = 0, across = 0, line = 0;
+            for (var i = 0; i < holders.Count && layoutManager != null; i++)
+            {
+                var child = holders[i].ItemView;
+                var lp = (LayoutParams)child.LayoutParameters;
+                var insets = lp.DecorInsets;
+                insets.Set(0, 0, 0, 0);
+                foreach (var decoration in decorations)
+                {
+                    var rect = new Rect();
+                    decoration.GetItemOffsets(rect, child, this, state);
+                    insets.Set(insets.Left + rect.Left, insets.Top + rect.Top, insets.Right + rect.Right, insets.Bottom + rect.Bottom);
+                }
+                int acrossUsed = vertical ? lp.LeftMargin + lp.RightMargin + insets.Left + insets.Right : lp.TopMargin + lp.BottomMargin + insets.Top + insets.Bottom;
+                int alongUsed = vertical ? lp.TopMargin + lp.BottomMargin + insets.Top + insets.Bottom : lp.LeftMargin + lp.RightMargin + insets.Left + insets.Right;
+                int acrossChild = GetChildMeasureSpec(acrossSpec, acrossPadding + acrossUsed, vertical ? lp.Width : lp.Height);
+                int alongSize = vertical ? lp.Height : lp.Width;
+                int alongChild = alongSize >= 0 ? MeasureSpec.MakeMeasureSpec(alongSize, MeasureSpecMode.Exactly)
+                    : alongSize == LayoutParams.MatchParent && MeasureSpec.GetMode(alongSpec) != MeasureSpecMode.Unspecified
+                        ? MeasureSpec.MakeMeasureSpec(Math.Max(0, MeasureSpec.GetSize(alongSpec) - alongPadding - alongUsed), MeasureSpec.GetMode(alongSpec))
+                        : MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified);
+                child.Measure(vertical ? acrossChild : alongChild, vertical ? alongChild : acrossChild);
+                line = Math.Max(line, (vertical ? child.MeasuredHeight : child.MeasuredWidth) + alongUsed);
+                across = Math.Max(across, (vertical ? child.MeasuredWidth : child.MeasuredHeight) + acrossUsed);
+                if (i % spans == spans - 1 || i == holders.Count - 1)
+                {
+                    along += line;
+                    line = 0;
+                }
+            }
+            int width = (vertical ? across * spans : along) + PaddingLeft + PaddingRight, height = (vertical ? along : across * spans) + PaddingTop + PaddingBottom;
+            SetMeasuredDimension(ResolveSize(Math.Max(width, MinimumWidth), widthMeasureSpec), ResolveSize(Math.Max(height, MinimumHeight), heightMeasureSpec));
+        }
+
+        /// <summary>The rows one after another along the list (a grid's lines of span count cells), from the first shown position,
+        /// leaving no space after the last row when the rows are longer than the list.</summary>
         protected override void OnLayout(bool changed, int l, int t, int r, int b)
         {
+            if (layoutManager == null)
+            {
+                return;
+            }
+            bool vertical = !layoutManager.CanScrollHorizontally();
+            int spans = Math.Max(1, (layoutManager as GridLayoutManager)?.SpanCount ?? 1);
+            int cell = (vertical ? Width - PaddingLeft - PaddingRight : Height - PaddingTop - PaddingBottom) / spans;
+            var starts = new int[(holders.Count + spans - 1) / spans + 1];
+            for (var i = 0; i < holders.Count; i++)
+            {
+                var child = holders[i].ItemView;
+                var lp = (LayoutParams)child.LayoutParameters;
+                starts[i / spans + 1] = Math.Max(starts[i / spans + 1], starts[i / spans] + (vertical ? child.MeasuredHeight + lp.TopMargin + lp.BottomMargin + lp.DecorInsets.Top + lp.DecorInsets.Bottom
+                    : child.MeasuredWidth + lp.LeftMargin + lp.RightMargin + lp.DecorInsets.Left + lp.DecorInsets.Right));
+            }
+            var offset = Math.Max(0, Math.Min(starts[Math.Min(FirstPosition / spans, starts.Length - 1)], starts[starts.Length - 1] - (vertical ? Height - PaddingTop - PaddingBottom : Width - PaddingLeft - PaddingRight)));
+            for (var i = 0; i < holders.Count; i++)
+            {
+                var child = holders[i].ItemView;
+                var lp = (LayoutParams)child.LayoutParameters;
+                int along = starts[i / spans] - offset, across = i % spans * cell;
+                int x = PaddingLeft + lp.LeftMargin + lp.DecorInsets.Left + (vertical ? across : along);
+                int y = PaddingTop + lp.TopMargin + lp.DecorInsets.Top + (vertical ? along : across);
+                child.Layout(x, y, x + child.MeasuredWidth, y + child.MeasuredHeight);
+            }
         }
 
         protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() =>

@@ -39,7 +39,7 @@ namespace AndroidX.ViewPager.Widget
         public ViewPager(Context context, IAttributeSet attrs) : base(context, attrs) { }
 
         /// <summary>Horizontal scroll: the current page's offset, one client width a page, plus a drag's.</summary>
-        public int ScrollX => currentItem * ClientWidth + dragX;
+        void ScrollToCurrent() => ScrollTo(currentItem * ClientWidth + dragX, 0);
 
         int ClientWidth => MeasuredWidth - PaddingLeft - PaddingRight;
 
@@ -75,6 +75,7 @@ namespace AndroidX.ViewPager.Widget
                 }
                 adapter = value;
                 currentItem = 0;
+                ScrollToCurrent();
                 if (adapter != null)
                 {
                     adapter.Attach(this);
@@ -133,6 +134,7 @@ namespace AndroidX.ViewPager.Widget
                 SetScrollState(ScrollStateSettling);
             }
             currentItem = item;
+            ScrollToCurrent();
             Populate();
             DispatchScrolled(item, 0f, 0);
             if (changed)
@@ -219,6 +221,7 @@ namespace AndroidX.ViewPager.Widget
             velocity = ev.EventTime > lastMotionTime ? (x - lastMotionX) * 1000 / (ev.EventTime - lastMotionTime) : 0;
             var width = ClientWidth;
             dragX = Math.Max(-currentItem * width, Math.Min((adapter.Count - 1 - currentItem) * width, dragX + (int)(lastMotionX - x)));
+            ScrollToCurrent();
             lastMotionX = x;
             lastMotionTime = ev.EventTime;
             var page = (int)Math.Floor(ScrollX / (float)width);
@@ -341,6 +344,7 @@ namespace AndroidX.ViewPager.Widget
             }
             var selectionChanged = newCurrent != currentItem;
             currentItem = count == 0 ? 0 : Math.Max(0, Math.Min(newCurrent, count - 1));
+            ScrollToCurrent();
             Populate();
             RequestLayout();
             if (selectionChanged && count > 0)
@@ -377,6 +381,7 @@ namespace AndroidX.ViewPager.Widget
                 var x = PaddingLeft + (info?.Position ?? 0) * width;
                 child.Layout(x, PaddingTop, x + child.MeasuredWidth, PaddingTop + child.MeasuredHeight);
             }
+            ScrollToCurrent();
         }
 
         public interface IPageTransformer : IJavaObject

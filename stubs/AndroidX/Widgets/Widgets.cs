@@ -116,5 +116,12 @@ namespace AndroidX.Core.Widget
         public NestedScrollView(Context context) : base(context) { }
         public NestedScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
         protected NestedScrollView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
+        /// <summary>Its child takes the height it needs, as in a ScrollView.</summary>
+        protected override void MeasureChildWithMargins(Android.Views.View child, int parentWidthMeasureSpec, int widthUsed, int parentHeightMeasureSpec, int heightUsed)
+        {
+            var m = child.LayoutParameters as MarginLayoutParams;
+            child.Measure(GetChildMeasureSpec(parentWidthMeasureSpec, PaddingLeft + PaddingRight + (m?.LeftMargin ?? 0) + (m?.RightMargin ?? 0) + widthUsed, child.LayoutParameters?.Width ?? LayoutParams.MatchParent),
+                MeasureSpec.MakeMeasureSpec(Math.Max(0, MeasureSpec.GetSize(parentHeightMeasureSpec) - (m?.TopMargin ?? 0) - (m?.BottomMargin ?? 0) - heightUsed), MeasureSpecMode.Unspecified));
+        }
     }
 }
