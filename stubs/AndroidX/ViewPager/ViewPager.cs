@@ -371,6 +371,15 @@ namespace AndroidX.ViewPager.Widget
         }
 
         /// <summary>Each page side by side at its position, one page width apart (the pager scrolls by <see cref="ScrollX"/>).</summary>
+        /// <summary>Takes the size offered and gives each page all of it, as Android's pager does.</summary>
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            SetMeasuredDimension(GetDefaultSize(0, widthMeasureSpec), GetDefaultSize(0, heightMeasureSpec));
+            int width = MeasuredWidth - PaddingLeft - PaddingRight, height = MeasuredHeight - PaddingTop - PaddingBottom;
+            for (var i = 0; i < ChildCount; i++)
+                GetChildAt(i).Measure(MeasureSpec.MakeMeasureSpec(width, MeasureSpecMode.Exactly), MeasureSpec.MakeMeasureSpec(height, MeasureSpecMode.Exactly));
+        }
+
         protected override void OnLayout(bool changed, int l, int t, int r, int b)
         {
             var width = r - l - PaddingLeft - PaddingRight;
