@@ -67,8 +67,10 @@ namespace Gandalf.Droid
             SubscribeToEvents(Session, false);
             // The publisher and subscriber must be the OpenTok implementations; any other
             // ISubscriber or IPublisher throws InvalidCastException.
-            Session.Unpublish(((OpenTokPublisher)publisher).Publisher);
-            Session.Unsubscribe(((OpenTokSubscriber)subscriber).Subscriber);
+            if (publisher != null)
+                Session.Unpublish(((OpenTokPublisher)publisher).Publisher);
+            if (subscriber != null)
+                Session.Unsubscribe(((OpenTokSubscriber)subscriber).Subscriber);
             Session.Disconnect();
             logger.Debug("Calling EndCallAsync from OpenTokSession.cs Disconnect() method");
             // The phone is asked to end the call whenever this session disconnects, whoever called

@@ -1,9 +1,18 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Android.App;
+using Android.Bluetooth.LE;
+using Android.Views;
 using Android.Media;
 using Android.Widget;
 using CloudStandIn;
+using Com.Opentok.Android;
+using CyveZo.App.BLE.Droid;
+using CyveZo.App.Model;
+using CyveZo.XPlatform.RemoteCommunication.Domain;
+using CyveZo.XPlatform.RemoteCommunication.GNR;
+using Gandalf.OpenTok.SignalProtocol;
 using Gandalf.Managers.VoipManager;
 using Gandalf.ViewModels;
 using Gandalf.ViewModels.OpenTok;
@@ -77,6 +86,159 @@ namespace Gandalf.Tests
             Assert.DoesNotContain(NotificationManager.FromContext(call).ActiveNotifications, n => n.Actions.Count == 2);
             Assert.False(voip.IsInCall());
             Assert.IsType<Gandalf.Droid.MainActivity>(ActivityThread.Activities.Last());
+        }
+
+        /// <summary>
+        /// A call answered and hung up before the professional's picture came, then a second call answered in the same run:
+        /// it connects and shows the user's own picture.
+        /// </summary>
+        [Fact]
+        public void ASecondAnsweredCallShowsTheOwnPicture()
+        {
+            using var paired = new PairedDemoInstruments();
+            var (cloud, phone) = Registered();
+            for (var i = 0; i < 2; i++)
+                HangUp(Answer(cloud, cloud.StartLiveSession(phone, "Dr. Ada")));
+        }
+
+        /// <summary>
+        /// The professional joins the answered call: their picture shows, they chat with the user, shake hands, take over
+        /// the Bluetooth of both instruments (scan, connect, discover, write), save, give it back after the user restarts
+        /// the instruments, and the user hangs up with the instruments connected again.
+        /// </summary>
+        [Fact]
+        public void TheProfessionalSeesChatsAndFitsBothInstrumentsOverTheCall()
+        {
+            using var paired = new PairedDemoInstruments();
+            var (cloud, phone) = Registered();
+            var live = Mvx.IoCProvider.Resolve<IHearingModel>().LiveHearingSystem;
+            var instruments = live.GetPairedHearingInstruments().OfType<HearingInstrument>().ToList();
+            var addresses = instruments.Select(hi => BLEDroidDeviceAddressConverter.GuidToAddress(Guid.Parse(hi.UUID))).ToList();
+            const string service = "6e400001-b5a3-f393-e0a9-e50e24dcca9e";
+            addresses.ForEach(a => BluetoothLeScanner.PutInstrumentOnAir(a, service, "6e400002-b5a3-f393-e0a9-e50e24dcca9e"));
+            var record = cloud.StartLiveSession(phone, "Dr. Ada");
+            var call = Answer(cloud, record);
+            var pro = Participant.Join(record.ApiKey, record.SessionId, "Dr. Ada");
+            Assert.True(RunningApp.PumpUntil(() => View<FrameLayout>(call, "LiveSupport_RemoteVideo").ChildCount == 1
+                && View<Android.Views.View>(call, "LiveSupport_CenterView").Visibility != ViewStates.Visible));
+            Assert.Equal(1, View<FrameLayout>(call, "LiveSupport_LocalVideo").ChildCount);
+
+            // Chat: the professional's message shows as the banner and in the chat; the user's reply reaches them.
+            Send(pro, DataChannel.ChatMessage, new ChatMessage("fsw", "Hello, Ada here").ToJson());
+            Assert.True(RunningApp.PumpUntil(() => Views.Texts(View<Android.Views.View>(call, "LiveSupport_InfoLabel")).Contains("Hello, Ada here")));
+            Screen.Tap(View<ImageButton>(call, "LiveSupport_ChatMsgBtn"));
+            Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.Areas.Personal.LiveSupport.LiveSupportChatActivity));
+            var chat = ActivityThread.Activities.Last();
+            Assert.True(RunningApp.PumpUntil(() => View<Android.Views.ViewGroup>(chat, "chatMessagesRecyclerView").ChildCount == 1));
+            View<EditText>(chat, "et_messageInput").Text = "Hello";
+            Screen.Tap(View<Android.Views.View>(chat, "btn_sendMessage"));
+            Assert.Equal(2, View<Android.Views.ViewGroup>(chat, "chatMessagesRecyclerView").ChildCount);
+            Assert.True(RunningApp.PumpUntil(() => Received(pro, DataChannel.ChatMessage).Any(m => m.Contains("\"Hello\""))));
+            chat.OnBackPressed();
+            Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() == call));
+
+            // The handshake is answered; the Bluetooth is handed over.
+            Send(pro, DataChannel.HandShakeInfo, new HandShakeInfo("fsw", "1.0", null, null, false, false, null, true, true).ToJson());
+            Assert.True(RunningApp.PumpUntil(() => Received(pro, DataChannel.HandShakeInfo).Any()));
+            Assert.Equal(CommandStatusCode.OK, Command(pro, CommandType.HandoverBLE));
+
+            // A scan finds both instruments and stops; each connects, lists its service and keeps what is written.
+            Ask(pro, new RemoteMessage { Operation = RemoteOperation.Scan, DurationMs = 500, Uuids = new List<string> { service } });
+            Assert.True(RunningApp.PumpUntil(() => Remote(pro).Any(m => m.Event == RemoteEvent.ScanStopped)));
+            var found = Remote(pro).Where(m => m.Event == RemoteEvent.DeviceFound).Select(m => m.DeviceId).ToList();
+            Assert.Equal(2, found.Count);
+            foreach (var id in found)
+            {
+                Ask(pro, new RemoteMessage { Operation = RemoteOperation.Connect, DeviceId = id });
+                var listed = Ask(pro, new RemoteMessage { Operation = RemoteOperation.Discover, DeviceId = id }).Services.Single();
+                var at = new RemoteMessage { DeviceId = id, Service = listed.Uuid, Characteristic = listed.Characteristics.Single().Uuid };
+                Ask(pro, new RemoteMessage { Operation = RemoteOperation.Write, DeviceId = id, Service = at.Service, Characteristic = at.Characteristic, Data = new byte[] { 1, 2, 3 } });
+                at.Operation = RemoteOperation.Read;
+                Assert.Equal(new byte[] { 1, 2, 3 }, Ask(pro, at).Data);
+            }
+
+            // The save's progress shows and ends completed.
+            var ui = ((LiveAssistanceViewModel)((IMvxView)call).ViewModel).LiveAssistanceUI;
+            Send(pro, DataChannel.ActionInfoMessage, new ActionInfoMessage("fsw", "SaveStarted").ToJson());
+            Assert.True(RunningApp.PumpUntil(() => View<ProgressBar>(call, "LiveSupport_InstallingProgressBar").Visibility == ViewStates.Visible));
+            Send(pro, DataChannel.ActionInfoMessage, new ActionInfoMessage("fsw", "SaveSucceeded").ToJson());
+            Assert.True(RunningApp.PumpUntil(() => !ui.InstallInProgress && ui.InstallResult));
+
+            // Taken back: the instruments connect again.
+            Send(pro, DataChannel.CommandRq, new CommandRq("fsw", CommandType.TakeBackBLEConnection).ToJson());
+            Assert.True(RunningApp.PumpUntil(() => live.GetPairedHearingInstruments().All(hi => hi.IsDeviceConnected)));
+            HangUp(call);
+            Assert.True(live.HearingSystemFullyConnected());
+            pro.Leave();
+            addresses.ForEach(BluetoothLeScanner.TakeOffAir);
+        }
+
+        private static (CloudBackend, string) Registered()
+        {
+            var cloud = CloudBackend.Connect(new Uri("https://localhost/"));
+            var persistence = Mvx.IoCProvider.Resolve<Persistence.IPersistenceManager>();
+            string phone = null;
+            Assert.True(RunningApp.PumpUntil(() => (phone = persistence.GetUserSettingAsString("settings.cloud.mobileDeviceId")) != null && cloud.FindDevice(phone)?.PNSHandle != null));
+            return (cloud, phone);
+        }
+
+        /// <summary>The call is answered from its notification; it connects and shows the user's own picture.</summary>
+        private static Activity Answer(CloudBackend cloud, LiveSessionRecord record)
+        {
+            Ringing().Actions.First(a => a.Title == Resources.Strings.AssistLiveCallNotificationActionAccept).ActionIntent.Send();
+            Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.LiveSupportActivity && cloud.GetLiveSession(record.SessionId).PatientStatus == "AcceptedAudioVideo"));
+            var call = ActivityThread.Activities.Last();
+            Assert.True(RunningApp.PumpUntil(() => View<FrameLayout>(call, "LiveSupport_LocalVideo").ChildCount == 1));
+            return call;
+        }
+
+        /// <summary>The user hangs up and confirms: the session-ended page, then the main screen.</summary>
+        private static void HangUp(Activity call)
+        {
+            Screen.Tap(View<ImageButton>(call, "LiveSupport_CallEndBtnSupport"));
+            Assert.True(RunningApp.PumpUntil(() => Shown<DialogViewModel>(call) != null));
+            Tap(call, Shown<DialogViewModel>(call).Buttons.Single(b => b.Label.Text.UITestID == "LiveAssistanceMessageHangUp"));
+            Assert.True(RunningApp.PumpUntil(() => Shown<SessionEndedViewModel>(call) != null));
+            Tap(call, Shown<SessionEndedViewModel>(call).FooterViewModel.ButtonList.Single());
+            Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.MainActivity));
+        }
+
+        /// <summary>The user taps the button shown for the given model in the activity's fragments or dialogs.</summary>
+        private static void Tap(Activity activity, object button) =>
+            Screen.Tap(((AndroidX.Fragment.App.FragmentActivity)activity).SupportFragmentManager.Fragments.Where(f => f.View != null)
+                .SelectMany(f => Screen.All<Gandalf.Droid.Shared.ViewControls.ButtonControl>(f.View)).First(b => b.DataContext == button));
+
+        private static readonly RemoteCommunicationGnrSerializer Proxy = new RemoteCommunicationGnrSerializer();
+        private static int requests;
+
+        /// <summary>The professional sends a signal on the channel, base64 encoded as the app expects.</summary>
+        private static void Send(Participant pro, DataChannel channel, string json) => pro.SendSignal(channel.ToString(), MessageCentral.StringToBase64(json));
+
+        /// <summary>What the professional received from the app on the channel, decoded.</summary>
+        private static List<string> Received(Participant pro, DataChannel channel) =>
+            pro.Signals.Where(s => s.Type == channel.ToString() && s.From.ConnectionId != pro.Connection.ConnectionId).Select(s => MessageCentral.Base64ToString(s.Data)).ToList();
+
+        /// <summary>The professional's command, answered by the app.</summary>
+        private static CommandStatusCode Command(Participant pro, CommandType type)
+        {
+            var rq = new CommandRq("fsw", type);
+            Send(pro, DataChannel.CommandRq, rq.ToJson());
+            CommandRs rs = null;
+            Assert.True(RunningApp.PumpUntil(() => (rs = Received(pro, DataChannel.CommandRs).Select(j => BaseSignalDeserializer.DeserializeSignal<CommandRs>(DataChannel.CommandRs, j)).FirstOrDefault(r => r.RqId == rq.RqId)) != null));
+            return rs.StatusCode;
+        }
+
+        private static IEnumerable<RemoteMessage> Remote(Participant pro) => Received(pro, DataChannel.RemoteFittingData).Select(Proxy.Deserialize);
+
+        /// <summary>A request to the app's Bluetooth proxy, and its successful answer.</summary>
+        private static RemoteMessage Ask(Participant pro, RemoteMessage request)
+        {
+            request.Id = ++requests;
+            Send(pro, DataChannel.RemoteFittingData, Proxy.Serialize(request));
+            RemoteMessage answer = null;
+            Assert.True(RunningApp.PumpUntil(() => (answer = Remote(pro).FirstOrDefault(m => m.Event == null && m.Id == request.Id)) != null));
+            Assert.True(answer.Success, answer.Error);
+            return answer;
         }
 
         /// <summary>The incoming-call notification, with its answer and decline actions.</summary>

@@ -1,4 +1,4 @@
-// Stand-in for Android: Android.Bluetooth (the adapter reports on; a scan hears only what the host put on the air; only an accessory the host put on the air answers a connection).
+// Stand-in for Android: Android.Bluetooth (the adapter reports on; a scan hears only what the host put on the air; only an accessory or a hearing instrument the host put on the air answers a connection).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -137,16 +137,17 @@ namespace Android.Bluetooth
         public string Alias => null;
         public Bond BondState { get; private set; } = Bond.None;
         public BluetoothDeviceType Type => BluetoothDeviceType.Le;
-        /// <summary>The accessory at this address that answers, once the host put it on the air.</summary>
-        internal LE.Accessory Accessory { get; set; }
+        /// <summary>The accessory or instrument at this address that answers, once the host put it on the air.</summary>
+        internal LE.Remote Remote { get; set; }
         internal bool GattConnected { get; set; }
+        internal BluetoothGatt Gatt { get; set; }
         public ParcelUuid[] GetUuids() => null;
         /// <summary>Bonding needs the remote device to answer: only an accessory does, and bonds; otherwise the bond falls back to none.</summary>
         public bool CreateBond()
         {
             BondState = Bond.Bonding;
             Broadcast(Bond.None);
-            new Handler(Looper.MainLooper).PostDelayed(() => { BondState = Accessory != null ? Bond.Bonded : Bond.None; Broadcast(Bond.Bonding); }, 1000);
+            new Handler(Looper.MainLooper).PostDelayed(() => { BondState = Remote is LE.Accessory ? Bond.Bonded : Bond.None; Broadcast(Bond.Bonding); }, 1000);
             return true;
         }
         void Broadcast(Bond previous) => Android.App.Application.Context.SendBroadcast(new Intent(ActionBondStateChanged).PutExtra(ExtraDevice, this).PutExtra(ExtraBondState, (int)BondState).PutExtra(ExtraPreviousBondState, (int)previous));
@@ -177,19 +178,21 @@ namespace Android.Bluetooth
     }
 
     /// <summary>
-    /// A GATT client. An accessory the host put on the air answers it (connection, discovery, reads and writes,
-    /// through the callback on the main loop); to any other device requests are accepted and no callback follows.
+    /// A GATT client. An accessory or instrument the host put on the air answers it (connection, discovery, reads and
+    /// writes, descriptor writes, and a notification of a written value while notifications of it are on, through the
+    /// callback on the main loop); to any other device requests are accepted and no callback follows.
     /// </summary>
     public sealed class BluetoothGatt : Java.Lang.Object
     {
-        internal BluetoothGatt(BluetoothDevice device, BluetoothGattCallback callback) { Device = device; Callback = callback; Connect(); }
+        readonly HashSet<UUID> notifying = new HashSet<UUID>();
+        internal BluetoothGatt(BluetoothDevice device, BluetoothGattCallback callback) { Device = device; Callback = callback; device.Gatt = this; Connect(); }
         internal BluetoothGattCallback Callback { get; }
         public BluetoothDevice Device { get; }
         public IList<BluetoothGattService> Services { get; } = new List<BluetoothGattService>();
         public BluetoothGattService GetService(UUID uuid) => Services.FirstOrDefault(s => s.Uuid.Equals(uuid));
-        bool Answer(Action<LE.Accessory> answer)
+        bool Answer(Action<LE.Remote> answer)
         {
-            new Handler(Looper.MainLooper).Post(() => { if (Device.Accessory != null) answer(Device.Accessory); });
+            new Handler(Looper.MainLooper).Post(() => { if (Device.Remote != null) answer(Device.Remote); });
             return true;
         }
         public bool Connect() => Answer(a => { Device.GattConnected = true; Callback.OnConnectionStateChange(this, GattStatus.Success, ProfileState.Connected); });
@@ -199,10 +202,19 @@ namespace Android.Bluetooth
         public bool ReadCharacteristic(BluetoothGattCharacteristic characteristic) =>
             Answer(a => { characteristic.SetValue(a.Read(characteristic.Uuid)); Callback.OnCharacteristicRead(this, characteristic, GattStatus.Success); });
         public bool WriteCharacteristic(BluetoothGattCharacteristic characteristic) =>
-            Answer(a => { a.Write(characteristic.Uuid, characteristic.GetValue()); Callback.OnCharacteristicWrite(this, characteristic, GattStatus.Success); });
+            Answer(a =>
+            {
+                a.Write(characteristic.Uuid, characteristic.GetValue());
+                Callback.OnCharacteristicWrite(this, characteristic, GattStatus.Success);
+                if (notifying.Contains(characteristic.Uuid)) { characteristic.SetValue(a.Read(characteristic.Uuid)); Callback.OnCharacteristicChanged(this, characteristic); }
+            });
         public bool ReadDescriptor(BluetoothGattDescriptor descriptor) => true;
-        public bool WriteDescriptor(BluetoothGattDescriptor descriptor) => true;
-        public bool SetCharacteristicNotification(BluetoothGattCharacteristic characteristic, bool enable) => true;
+        public bool WriteDescriptor(BluetoothGattDescriptor descriptor) => Answer(a => Callback.OnDescriptorWrite(this, descriptor, GattStatus.Success));
+        public bool SetCharacteristicNotification(BluetoothGattCharacteristic characteristic, bool enable)
+        {
+            if (enable) notifying.Add(characteristic.Uuid); else notifying.Remove(characteristic.Uuid);
+            return true;
+        }
         public bool RequestMtu(int mtu) => true;
         public bool ReadRemoteRssi() => true;
         public bool RequestConnectionPriority(GattConnectionPriority connectionPriority) => true;
@@ -309,11 +321,22 @@ namespace Android.Bluetooth.LE
             lock (Instance.running) foreach (var scan in Instance.running) Hear(scan.Key, scan.Value, address, advertisement);
         }
 
+        /// <summary>Takes the device off the air: its connection, if any, drops (connection timeout).</summary>
         public static void TakeOffAir(string address)
         {
             lock (air) air.Remove(address);
-            BluetoothAdapter.DefaultAdapter.GetRemoteDevice(address).Accessory = null;
+            var device = BluetoothAdapter.DefaultAdapter.GetRemoteDevice(address);
+            device.Remote = null;
+            if (device.GattConnected)
+            {
+                device.GattConnected = false;
+                new Handler(Looper.MainLooper).Post(() => device.Gatt.Callback.OnConnectionStateChange(device.Gatt, (GattStatus)8, ProfileState.Disconnected));
+            }
         }
+
+        /// <summary>The host puts a hearing instrument near the phone, until <see cref="TakeOffAir"/> (see <see cref="Instrument"/>).</summary>
+        public static void PutInstrumentOnAir(string address, string service, string characteristic) =>
+            BluetoothAdapter.DefaultAdapter.GetRemoteDevice(address).Remote = new Instrument(UUID.FromString(service), UUID.FromString(characteristic));
 
         /// <summary>The host puts an accessory near the phone, in pairing mode, until <see cref="TakeOffAir"/> (see <see cref="Accessory"/>).</summary>
         public static void PutAccessoryOnAir(string address, string name, int type, byte[] serialNumber, Version firmware, int batteryLevel) =>
@@ -374,7 +397,7 @@ namespace Android.Bluetooth.LE
     /// certificate, control point and image. The firmware image written in parts to the image characteristic begins with its version, which the control
     /// point's apply command (1) installs and advertises; any other command (abort is 2) drops the image.
     /// </summary>
-    internal sealed class Accessory
+    internal sealed class Accessory : Remote
     {
         static UUID Uuid(int last) => UUID.FromString($"7d74f4bd-c74a-4431-862c-cce8843715{last:x2}");
         static readonly UUID Settings = Uuid(0x93), FirmwareVersion = Uuid(0x94), ControlPoint = Uuid(0x97), ImageData = Uuid(0x9b);
@@ -397,7 +420,7 @@ namespace Android.Bluetooth.LE
             values[Uuid(0x96)] = new byte[1];
             foreach (var other in new[] { ControlPoint, Uuid(0x9a), ImageData })
                 values[other] = Array.Empty<byte>();
-            BluetoothAdapter.DefaultAdapter.GetRemoteDevice(address).Accessory = this;
+            BluetoothAdapter.DefaultAdapter.GetRemoteDevice(address).Remote = this;
         }
 
         internal void Advertise()
@@ -405,10 +428,10 @@ namespace Android.Bluetooth.LE
             byte[] Structure(byte type, byte[] data) => new[] { (byte)(data.Length + 1), type }.Concat(data).ToArray();
             var service = Convert.FromHexString(Uuid(0x92).ToString().Replace("-", "")).Reverse().ToArray();
             BluetoothLeScanner.PutOnAir(address, Structure(0x09, System.Text.Encoding.UTF8.GetBytes(name)).Concat(Structure(0x21, service)).Concat(Structure(0xFF, manufacturerData)).ToArray());
-            new Handler(Looper.MainLooper).PostDelayed(() => { if (BluetoothAdapter.DefaultAdapter.GetRemoteDevice(address).Accessory == this) Advertise(); }, 1000);
+            new Handler(Looper.MainLooper).PostDelayed(() => { if (BluetoothAdapter.DefaultAdapter.GetRemoteDevice(address).Remote == this) Advertise(); }, 1000);
         }
 
-        internal BluetoothGattService Service()
+        internal override BluetoothGattService Service()
         {
             var service = new BluetoothGattService(Uuid(0x92), GattServiceType.Primary);
             foreach (var uuid in values.Keys)
@@ -416,9 +439,9 @@ namespace Android.Bluetooth.LE
             return service;
         }
 
-        internal byte[] Read(UUID characteristic) => (byte[])values[characteristic].Clone();
+        internal override byte[] Read(UUID characteristic) => (byte[])values[characteristic].Clone();
 
-        internal void Write(UUID characteristic, byte[] data)
+        internal override void Write(UUID characteristic, byte[] data)
         {
             if (characteristic.Equals(ImageData))
                 image.AddRange(data);
@@ -433,6 +456,41 @@ namespace Android.Bluetooth.LE
             else
                 values[characteristic] = data;
         }
+    }
+
+    /// <summary>A device on the air that answers a GATT client with its service.</summary>
+    internal abstract class Remote
+    {
+        internal abstract BluetoothGattService Service();
+        internal abstract byte[] Read(UUID characteristic);
+        internal abstract void Write(UUID characteristic, byte[] data);
+    }
+
+    /// <summary>
+    /// A hearing instrument near the phone (<see cref="BluetoothLeScanner.PutInstrumentOnAir"/>): it answers a connection with
+    /// the service the host named, holding one characteristic (read, write, write without response, notify, with its client
+    /// configuration descriptor) that keeps the bytes last written to it and answers reads with them. Its own protocol is not
+    /// known here: the bytes have no meaning to it.
+    /// </summary>
+    internal sealed class Instrument : Remote
+    {
+        readonly UUID service, characteristic;
+        byte[] value = Array.Empty<byte>();
+
+        internal Instrument(UUID service, UUID characteristic) { this.service = service; this.characteristic = characteristic; }
+
+        internal override BluetoothGattService Service()
+        {
+            var gattService = new BluetoothGattService(service, GattServiceType.Primary);
+            var gattCharacteristic = new BluetoothGattCharacteristic(characteristic, GattProperty.Read | GattProperty.Write | GattProperty.WriteNoResponse | GattProperty.Notify, GattPermission.Read | GattPermission.Write);
+            gattCharacteristic.AddDescriptor(new BluetoothGattDescriptor(UUID.FromString("00002902-0000-1000-8000-00805f9b34fb"), GattDescriptorPermission.Read | GattDescriptorPermission.Write));
+            gattService.AddCharacteristic(gattCharacteristic);
+            return gattService;
+        }
+
+        internal override byte[] Read(UUID uuid) => (byte[])value.Clone();
+
+        internal override void Write(UUID uuid, byte[] data) => value = (byte[])data.Clone();
     }
 
     public abstract class ScanCallback : Java.Lang.Object

@@ -1,4 +1,4 @@
-// Stand-in for the OpenTok Android SDK (Com.Opentok.Android): a session on this device only; it holds the local connection and streams and delivers signals, with no video server behind it.
+// Stand-in for the OpenTok Android SDK (Com.Opentok.Android): sessions of one id meet in an in-process room, as on the service (connections, streams and signals reach the others); the host drives another participant (Participant); no video or audio flows.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -91,7 +91,11 @@ namespace Com.Opentok.Android
         public override string ToString() => ErrorDomain + " " + code + ": " + Message;
     }
 
-    /// <summary>A session: connects this device under the token it is given, keeps the streams published into it and delivers signals to every connection in it.</summary>
+    /// <summary>
+    /// A session: connects under the token it is given into the room of its session id, where the service announces each
+    /// connection created or destroyed and each stream published or unpublished to the other connections, and delivers a
+    /// signal to every connection in the room (or the one it is sent to) with its sender's connection.
+    /// </summary>
     [Register("com/opentok/android/Session")]
     public class Session : Java.Lang.Object
     {
@@ -101,6 +105,7 @@ namespace Com.Opentok.Android
         readonly Context context;
         readonly List<PublisherKit> publishers = new List<PublisherKit>();
         readonly List<SubscriberKit> subscribers = new List<SubscriberKit>();
+        static readonly Dictionary<string, List<Session>> rooms = new Dictionary<string, List<Session>>();
         ISignalListener signalListener;
 
         public Session(Context context, string apiKey, string sessionId)
@@ -124,7 +129,22 @@ namespace Com.Opentok.Android
         public event EventHandler<ConnectionCreatedEventArgs> ConnectionCreated;
         public event EventHandler<ConnectionDestroyedEventArgs> ConnectionDestroyed;
 
+        /// <summary>The connection's data, as the token carries it.</summary>
+        internal string ConnectionData { get; set; }
+
         static void Post(Action action) => new Handler(Looper.MainLooper).Post(action);
+
+        /// <summary>The connected sessions in this session's room, this one included.</summary>
+        List<Session> Room()
+        {
+            lock (rooms)
+            {
+                if (!rooms.TryGetValue(SessionId, out var room)) rooms[SessionId] = room = new List<Session>();
+                return room;
+            }
+        }
+
+        List<Session> Others() { lock (rooms) return Room().Where(s => s != this).ToList(); }
 
         /// <summary>Connects with the token; a session without an id or token is refused, as the service would.</summary>
         public virtual void Connect(string token)
@@ -142,8 +162,17 @@ namespace Com.Opentok.Android
                     return;
                 }
                 Token = token;
-                Connection = new Connection(null);
+                Connection = new Connection(ConnectionData);
+                var others = Others();
+                lock (rooms) Room().Add(this);
                 Connected?.Invoke(this, new ConnectedEventArgs(this));
+                foreach (var other in others)
+                {
+                    other.ConnectionCreated?.Invoke(other, new ConnectionCreatedEventArgs(other, Connection));
+                    ConnectionCreated?.Invoke(this, new ConnectionCreatedEventArgs(this, other.Connection));
+                    foreach (var stream in other.publishers.Select(p => p.Stream).Where(s => s != null).ToList())
+                        StreamReceived?.Invoke(this, new StreamReceivedEventArgs(this, stream));
+                }
             });
         }
 
@@ -164,6 +193,10 @@ namespace Com.Opentok.Android
             {
                 Unsubscribe(subscriber);
             }
+            var connection = Connection;
+            lock (rooms) Room().Remove(this);
+            foreach (var other in Others())
+                Post(() => other.ConnectionDestroyed?.Invoke(other, new ConnectionDestroyedEventArgs(other, connection)));
             Connection = null;
         }
 
@@ -182,6 +215,8 @@ namespace Com.Opentok.Android
             var stream = new Stream(this, Connection, publisher.Name, publisher.PublishAudio, publisher.PublishVideo);
             publisher.Attach(this, stream);
             Post(() => publisher.RaiseStreamCreated(stream));
+            foreach (var other in Others())
+                Post(() => other.StreamReceived?.Invoke(other, new StreamReceivedEventArgs(other, stream)));
         }
 
         public virtual void Unpublish(PublisherKit publisher)
@@ -193,6 +228,16 @@ namespace Com.Opentok.Android
             var stream = publisher.Stream;
             publisher.Attach(null, null);
             Post(() => publisher.RaiseStreamDestroyed(stream));
+            foreach (var other in Others())
+                Post(() => other.StreamDropped?.Invoke(other, new StreamDroppedEventArgs(other, stream)));
+        }
+
+        /// <summary>The publisher of the stream turned its video off or on: the subscribers to it in the room hear it.</summary>
+        internal void VideoChanged(Stream stream, bool hasVideo)
+        {
+            foreach (var other in Others())
+                foreach (var subscriber in other.subscribers.Where(s => s.Stream == stream).ToList())
+                    Post(() => subscriber.RaiseVideoChanged(hasVideo, "publishVideo"));
         }
 
         public virtual void Subscribe(SubscriberKit subscriber)
@@ -219,7 +264,7 @@ namespace Com.Opentok.Android
 
         public virtual void SendSignal(string type, string data) => SendSignal(type, data, null);
 
-        /// <summary>Sends a signal to every connection of the session; this device's own connection is the only one here.</summary>
+        /// <summary>Sends a signal to every connection of the session, this one included, or to the one given.</summary>
         public virtual void SendSignal(string type, string data, Connection connection)
         {
             if (Connection == null)
@@ -237,15 +282,11 @@ namespace Com.Opentok.Android
                 Post(() => RaiseError(OpentokError.ErrorCode.SessionSignalDataTooLong, "Signal data too long"));
                 return;
             }
-            if (connection != null && connection != Connection)
-            {
-                return;
-            }
             var from = Connection;
-            Post(() =>
-            {
-                signalListener?.OnSignalReceived(this, type, data, from);
-            });
+            List<Session> room;
+            lock (rooms) room = Room().Where(s => connection == null || s.Connection == connection).ToList();
+            foreach (var to in room)
+                Post(() => to.signalListener?.OnSignalReceived(to, type, data, from));
         }
 
         public virtual void OnPause() { }
@@ -338,7 +379,9 @@ namespace Com.Opentok.Android
             set
             {
                 publishVideo = value;
-                if (Stream != null) Stream.HasVideo = value;
+                if (Stream == null || Stream.HasVideo == value) return;
+                Stream.HasVideo = value;
+                Session.VideoChanged(Stream, value);
             }
         }
 
@@ -467,6 +510,13 @@ namespace Com.Opentok.Android
         public string GetStyle(string key) => styles.TryGetValue(key, out var value) ? value : null;
 
         internal void RaiseConnected() => Connected?.Invoke(this, new ConnectedEventArgs(this));
+
+        internal void RaiseVideoChanged(bool hasVideo, string reason)
+        {
+            if (!subscribeToVideo) return;
+            if (hasVideo) VideoEnabled?.Invoke(this, new VideoEnabledEventArgs(this, reason));
+            else VideoDisabled?.Invoke(this, new VideoDisabledEventArgs(this, reason));
+        }
         internal void RaiseError(OpentokError.ErrorCode code, string message) =>
             Error?.Invoke(this, new ErrorEventArgs(this, new OpentokError(OpentokError.Domain.SubscriberErrorDomain, (int)code, message)));
 
@@ -504,6 +554,52 @@ namespace Com.Opentok.Android
             public ErrorEventArgs(SubscriberKit p0, OpentokError p1) { P0 = p0; P1 = p1; }
             public SubscriberKit P0 { get; }
             public OpentokError P1 { get; }
+        }
+    }
+
+    /// <summary>
+    /// Not part of the SDK: another participant of a session, driven by the host (the professional's side of a call). It
+    /// joins the room of a session id under a name and, once connected, publishes its camera and microphone; it sends
+    /// signals (to everyone, or to one connection), keeps the signals it receives, turns its camera off and on, and leaves.
+    /// </summary>
+    public sealed class Participant : Java.Lang.Object, Session.ISignalListener
+    {
+        readonly Session session;
+        readonly PublisherKit publisher;
+        readonly List<(string Type, string Data, Connection From)> signals = new List<(string, string, Connection)>();
+
+        Participant(string apiKey, string sessionId, string name)
+        {
+            var context = global::Android.App.Application.Context;
+            session = new Session(context, apiKey, sessionId) { ConnectionData = name };
+            publisher = new PublisherKit(context, name);
+            session.SetSignalListener(this);
+            session.Connected += (s, e) => session.Publish(publisher);
+        }
+
+        /// <summary>Joins the session (on the main loop) under the name; once connected it publishes.</summary>
+        public static Participant Join(string apiKey, string sessionId, string name)
+        {
+            var participant = new Participant(apiKey, sessionId, name);
+            participant.session.Connect(name);
+            return participant;
+        }
+
+        public Connection Connection => session.Connection;
+        public bool IsPublishing => publisher.Stream != null;
+
+        /// <summary>The signals received, in order, with the connection each came from (its own too, as the service sends them).</summary>
+        public IReadOnlyList<(string Type, string Data, Connection From)> Signals { get { lock (signals) return signals.ToList(); } }
+
+        public void SendSignal(string type, string data, Connection to = null) => session.SendSignal(type, data, to);
+
+        public bool Camera { get => publisher.PublishVideo; set => publisher.PublishVideo = value; }
+
+        public void Leave() => session.Disconnect();
+
+        void Session.ISignalListener.OnSignalReceived(Session s, string type, string data, Connection connection)
+        {
+            lock (signals) signals.Add((type, data, connection));
         }
     }
 
@@ -557,7 +653,7 @@ namespace Com.Opentok.Android
 
         public AudioBus GetAudioBus() => audioBus;
 
-        /// <summary>Carries the samples: the captured ones are taken in; with no other participant in the session, what is rendered is silence.</summary>
+        /// <summary>Carries the samples: the captured ones are taken in; no audio flows between the participants, so what is rendered is silence.</summary>
         [Register("com/opentok/android/BaseAudioDevice$AudioBus")]
         public class AudioBus : Java.Lang.Object
         {

@@ -893,7 +893,15 @@ namespace Gandalf.OpenTok.RemoteDevice
 
 		private void ShowPleaseRebootAlert()
 		{
-			logger.Trace("Cancelled ShowPleaseRebootAlert - reboot alert is already visible");
+			if (this.rebootAlertIsVisible)
+			{
+				logger.Trace("Cancelled ShowPleaseRebootAlert - reboot alert is already visible");
+				return;
+			}
+			this.rebootAlertIsVisible = true;
+			var single = this._hearingModel.LiveHearingSystem.GetPairedHearingInstruments().Count < 2;
+			DialogViewModel.ShowDialog(new StringsIds(single ? "RFUInstallationResumeLabelRestartHaSingle" : "RFUInstallationResumeLabelRestartHA"),
+				new StringsIds(single ? "RFUInstallationResumeRestartHearingAidSingle" : "RFUInstallationResumeRestartHearingAids"), completionHandler: _ => this.RebootAlertDismissed());
 		}
 
 		private void ClosePleaseRebootAlert()

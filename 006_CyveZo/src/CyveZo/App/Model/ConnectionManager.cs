@@ -133,6 +133,7 @@ namespace CyveZo.App.Model
 		public void ResumeConnectionManager(bool triggerDiscovery)
 		{
 			_suspended = false;
+			_discoverySuspended = false;
 			if (triggerDiscovery && HasStoredInstruments())
 			{
 				TriggerDiscoveryAttempt(true, null, null);
@@ -199,14 +200,13 @@ namespace CyveZo.App.Model
 			&& configuration != PairingConfiguration.None;
 
 		/// <summary>
-		/// The platform binding of a connected instrument of the live hearing system, with the
+		/// The platform binding of a paired instrument of the live hearing system, with the
 		/// advertisement it is known by; null for other instruments (demo mode's and instruments
-		/// not connected).
+		/// not paired).
 		/// </summary>
 		public HIPlatformBinding GetHIPlatformBindingForHI(IHearingInstrument hearingInstrument)
 		{
-			if (hearingInstrument is not HearingInstrument instrument || !_hearingModel.LiveHearingSystem.Instruments.Contains(instrument)
-				|| instrument.State != HearingInstrumentState.Connected)
+			if (hearingInstrument is not HearingInstrument instrument || !_hearingModel.LiveHearingSystem.GetPairedHearingInstruments().Contains(instrument))
 			{
 				return null;
 			}
