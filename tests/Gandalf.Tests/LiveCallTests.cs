@@ -103,8 +103,8 @@ namespace Gandalf.Tests
 
         /// <summary>
         /// The professional joins the answered call: their picture shows, they chat with the user, shake hands, take over
-        /// the Bluetooth of both instruments (scan, connect, discover, write), save, give it back after the user restarts
-        /// the instruments, and the user hangs up with the instruments connected again.
+        /// the Bluetooth of both instruments (scan, connect, discover, write), save, take it back (the user is asked to restart
+        /// the instruments), and the user hangs up with the instruments connected again.
         /// </summary>
         [Fact]
         public void TheProfessionalSeesChatsAndFitsBothInstrumentsOverTheCall()
@@ -164,9 +164,12 @@ namespace Gandalf.Tests
             Send(pro, DataChannel.ActionInfoMessage, new ActionInfoMessage("fsw", "SaveSucceeded").ToJson());
             Assert.True(RunningApp.PumpUntil(() => !ui.InstallInProgress && ui.InstallResult));
 
-            // Taken back: the instruments connect again.
-            Send(pro, DataChannel.CommandRq, new CommandRq("fsw", CommandType.TakeBackBLEConnection).ToJson());
-            Assert.True(RunningApp.PumpUntil(() => live.GetPairedHearingInstruments().All(hi => hi.IsDeviceConnected)));
+            // Taken back: the instruments connect again, the user is asked to restart them and taps OK; the take-back is answered.
+            Assert.Equal(CommandStatusCode.OK, Command(pro, CommandType.TakeBackBLEConnection));
+            Assert.True(RunningApp.PumpUntil(() => Shown<DialogViewModel>(call)?.TitleViewModel.Text.UITestID == "RFUInstallationResumeLabelRestartHA"));
+            Assert.True(live.GetPairedHearingInstruments().All(hi => hi.IsDeviceConnected));
+            Tap(call, Shown<DialogViewModel>(call).Buttons.Single());
+            Assert.True(RunningApp.PumpUntil(() => Shown<DialogViewModel>(call) == null));
             HangUp(call);
             Assert.True(live.HearingSystemFullyConnected());
             pro.Leave();

@@ -237,7 +237,10 @@ namespace CyveZo.App.Model
 			{
 				RaisePropertyChanged(nameof(InUse));
 				RaisePropertyChanged(nameof(HasDevice));
-				SetIsDeviceConnected(state == HearingInstrumentState.Connected);
+				// Each move of the connection state is told as a change of the device link, read
+				// with the new state: a drop shows while not connected, a reconnect once connected.
+				_isDeviceConnected = state == HearingInstrumentState.Connected;
+				RaisePropertyChanged(nameof(IsDeviceConnected));
 				if (state == HearingInstrumentState.Connected)
 				{
 					SetConnectingProgress(1.0);
