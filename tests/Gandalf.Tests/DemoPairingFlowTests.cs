@@ -66,25 +66,29 @@ namespace Gandalf.Tests
         {
             Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.LastOrDefault() is Gandalf.Droid.Areas.Main.WelcomeScreenActivity));
             var welcome = ActivityThread.Activities.Last();
-            welcome.FindViewById<Gandalf.Droid.Areas.Main.WelcomeSplash>(welcome.Resources.GetIdentifier("welcome_splash", "id", welcome.PackageName)).LetsGetStartedButton.PerformClick();
+            Screen.Tap(welcome.FindViewById<Gandalf.Droid.Areas.Main.WelcomeSplash>(welcome.Resources.GetIdentifier("welcome_splash", "id", welcome.PackageName)).LetsGetStartedButton);
         }
 
         /// <summary>From the pairing wizard's first page: picks the type, restarts the instruments, pairs the hearing system the scan found and starts after the download.</summary>
         public void PairThroughWizard()
         {
-            Shown<PairingFlowSelectHearingInstrumentTypeViewModel>().Items.Last().Command.Execute(null);
-            Shown<PairingFlowRestartHearingInstrumentsStep1ViewModel>().PrimaryAction.Click.Execute(null);
-            Shown<PairingFlowRestartHearingInstrumentsStep2ViewModel>().PrimaryAction.Click.Execute(null);
+            Shown<PairingFlowSelectHearingInstrumentTypeViewModel>();
+            var types = Screen.Find<MvvmCross.DroidX.RecyclerView.MvxRecyclerView>(ActivityThread.Activities.Last().Window.DecorView);
+            Screen.Tap(types.GetChildAt(types.ChildCount - 1)); // the last type
+            Tap(Shown<PairingFlowRestartHearingInstrumentsStep1ViewModel>().PrimaryAction);
+            Tap(Shown<PairingFlowRestartHearingInstrumentsStep2ViewModel>().PrimaryAction);
 
             // The scan found one hearing system; the user pairs it and starts after the download.
-            Shown<DialogViewModel>().Buttons.Last().Click.Execute(null);
+            Screen.Tap(Screen.Dialog().View, Shown<DialogViewModel>().Buttons.Last());
             var pair = Mvx.IoCProvider.Resolve<IPairingFlowManager>().PairingFlowUserData.SelectedBleScanPair;
             var download = Shown<PairingFlowDownloadHearingInstrumentViewModel>();
             Assert.True(RunningApp.PumpUntil(() => download.PrimaryActionVisible));
-            download.PrimaryAction.Click.Execute(null);
+            Tap(download.PrimaryAction);
             found = pair;
             Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.LastOrDefault() is Gandalf.Droid.MainActivity));
         }
+
+        private static void Tap(Gandalf.ViewModels.Common.ButtonViewModel button) => Screen.Tap(ActivityThread.Activities.Last().Window.DecorView, button);
 
         public IHearingModel HearingModel { get; } = Mvx.IoCProvider.Resolve<IHearingModel>();
 

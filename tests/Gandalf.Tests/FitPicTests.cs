@@ -35,7 +35,7 @@ namespace Gandalf.Tests
         {
             using var paired = new PairedDemoInstruments();
             var main = (Gandalf.Droid.MainActivity)ActivityThread.Activities.Last();
-            main.BottomMenu.MoreTab.PerformClick();
+            Screen.Tap(main.BottomMenu.MoreTab);
             try
             {
                 Screen.TapMenuItem<Gandalf.Droid.Areas.More.MoreFragment>(main, "FitPicMoreActivateFitPicMenuItemTitle");
@@ -56,7 +56,7 @@ namespace Gandalf.Tests
 
                 // Reviewed from More: the review shows each ear's reference.
                 Screen.TapMenuItem<Gandalf.Droid.Areas.More.MoreFragment>(main, "FitPicMoreFitPicMenuItemTitle");
-                Dialog(main, "FitPicMoreReviewPhotosButtonTitle").Click.Execute(null);
+                Screen.Tap(Screen.Dialog().View, Dialog(main, "FitPicMoreReviewPhotosButtonTitle"));
                 var review = Loaded(Page<FitPicReferenceViewModel>());
                 Assert.Equal(Photo(HearingInstrumentSide.Left), review.Items.Single(i => i.HearingSide == HearingSide.Left).FitInfo.ImageData);
                 Tap(review.PrimaryAction);
@@ -65,7 +65,7 @@ namespace Gandalf.Tests
 
                 // Deactivated from More: no reference is left and the guide can be activated again.
                 Screen.TapMenuItem<Gandalf.Droid.Areas.More.MoreFragment>(main, "FitPicMoreFitPicMenuItemTitle");
-                Dialog(main, "FitPicMoreDeactivateFitGuideButtonTitle").Click.Execute(null);
+                Screen.Tap(Screen.Dialog().View, Dialog(main, "FitPicMoreDeactivateFitGuideButtonTitle"));
                 Assert.True(RunningApp.PumpUntil(() => Dialog(main) == null));
                 Assert.False(fitPic.HasReferencePhoto(HearingInstrumentSide.Left) || fitPic.HasReferencePhoto(HearingInstrumentSide.Right));
                 Assert.NotNull(Screen.MenuItem<Gandalf.Droid.Areas.More.MoreFragment>(main, "FitPicMoreActivateFitPicMenuItemTitle"));
@@ -73,7 +73,7 @@ namespace Gandalf.Tests
             finally
             {
                 fitPic.DeactivateFitGuide();
-                main.BottomMenu.HomeTab.PerformClick();
+                Screen.Tap(main.BottomMenu.HomeTab);
             }
         }
 
@@ -92,7 +92,7 @@ namespace Gandalf.Tests
                 fitPic.SaveFitInfo(side, FitType.ReferenceFit, Fit(side));
             try
             {
-                main.BottomMenu.PersonalTab.PerformClick();
+                Screen.Tap(main.BottomMenu.PersonalTab);
                 Screen.TapMenuItem<Gandalf.Droid.Areas.Personal.PersonalFragment>(main, "FitPicPersonalFitPicMenuItemTitle");
                 Tap(Page<FitPicPatientIntroViewModel>().PrimaryAction);
                 Tap(Page<FitPicVideoGuideViewModel>().PrimaryAction);
@@ -121,7 +121,7 @@ namespace Gandalf.Tests
             finally
             {
                 fitPic.DeactivateFitGuide();
-                main.BottomMenu.HomeTab.PerformClick();
+                Screen.Tap(main.BottomMenu.HomeTab);
             }
         }
 
@@ -185,7 +185,7 @@ namespace Gandalf.Tests
         private static void Tap(ButtonViewModel button)
         {
             var page = ((AndroidX.Fragment.App.FragmentActivity)ActivityThread.Activities.Last()).SupportFragmentManager.Fragments.Last();
-            Find(page.View, v => v is ButtonControl control && control.DataContext == button).PerformClick();
+            Screen.Tap(Find(page.View, v => v is ButtonControl control && control.DataContext == button));
         }
 
         private static View Find(View view, Func<View, bool> match)

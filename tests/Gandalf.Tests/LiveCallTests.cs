@@ -44,29 +44,29 @@ namespace Gandalf.Tests
 
             // Muted: the button shows it and the microphone is off.
             var mic = View<ImageButton>(call, "LiveSupport_MicBtn");
-            mic.PerformClick();
+            Screen.Tap(mic);
             Assert.True(mic.Selected);
             Assert.True(((AudioManager)call.GetSystemService(Android.Content.Context.AudioService)).MicrophoneMute);
 
             // A chat message typed and sent shows in the chat and is held in the call's history.
-            View<ImageButton>(call, "LiveSupport_ChatMsgBtn").PerformClick();
+            Screen.Tap(View<ImageButton>(call, "LiveSupport_ChatMsgBtn"));
             Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.Areas.Personal.LiveSupport.LiveSupportChatActivity));
             var chat = ActivityThread.Activities.Last();
             View<EditText>(chat, "et_messageInput").Text = "My left one whistles";
-            View<Android.Views.View>(chat, "btn_sendMessage").PerformClick();
+            Screen.Tap(View<Android.Views.View>(chat, "btn_sendMessage"));
             Assert.Equal(1, View<Android.Views.ViewGroup>(chat, "chatMessagesRecyclerView").ChildCount);
             Assert.Equal("My left one whistles", ((ChatViewModel)((IMvxView)chat).ViewModel).ChatMessages.Single().Message);
             chat.OnBackPressed();
             Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() == call));
 
             // Hung up after the confirmation: the session-ended page, then the main screen.
-            View<ImageButton>(call, "LiveSupport_CallEndBtnSupport").PerformClick();
+            Screen.Tap(View<ImageButton>(call, "LiveSupport_CallEndBtnSupport"));
             Assert.True(RunningApp.PumpUntil(() => Shown<DialogViewModel>(call) != null));
-            Shown<DialogViewModel>(call).Buttons.Single(b => b.Label.Text.UITestID == "LiveAssistanceMessageHangUp").Click.Execute(null);
+            Screen.Tap(Screen.Dialog().View, Shown<DialogViewModel>(call).Buttons.Single(b => b.Label.Text.UITestID == "LiveAssistanceMessageHangUp"));
             Assert.True(RunningApp.PumpUntil(() => Shown<SessionEndedViewModel>(call) != null));
             Assert.False(voip.IsInCall());
             Assert.False(((AudioManager)call.GetSystemService(Android.Content.Context.AudioService)).MicrophoneMute);
-            Shown<SessionEndedViewModel>(call).FooterViewModel.ButtonList.Single().Click.Execute(null);
+            Screen.Tap(call.Window.DecorView, Shown<SessionEndedViewModel>(call).FooterViewModel.ButtonList.Single());
             Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.MainActivity));
 
             // The second call is declined: it stops ringing and the cloud holds the refusal.

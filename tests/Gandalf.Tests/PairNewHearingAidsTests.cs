@@ -19,9 +19,10 @@ namespace Gandalf.Tests
         public void PairingNewHearingAidsFromMoreForgetsThePairedOnesAndPairsTheOnesFound()
         {
             using var paired = new PairedDemoInstruments();
-            var more = ((MainViewModel)((IMvxView)ShownScreen.Top).ViewModel).More;
-            more.Menu.MenuItemClick.Execute(more.Menu.Groups.SelectMany(g => g.Items).Single(i => i.Text?.Text == global::Resources.Strings.ConnectingNewHiButtonLabel));
-            paired.Shown<DialogViewModel>().Buttons.Last().Click.Execute(null);
+            var main = (Gandalf.Droid.MainActivity)ShownScreen.Top;
+            Screen.Tap(main.BottomMenu.MoreTab);
+            Screen.TapMenuItem<Gandalf.Droid.Areas.More.MoreFragment>(main, "ConnectingNewHiButtonLabel");
+            Screen.Tap(Screen.Dialog().View, paired.Shown<DialogViewModel>().Buttons.Last());
 
             Assert.True(RunningApp.PumpUntil(() => ShownScreen.Top is Gandalf.Droid.Areas.Main.WelcomeScreenActivity));
             Assert.Equal(HearingSystemConfiguration.Undefined, paired.HearingModel.LiveHearingSystem.Configuration);

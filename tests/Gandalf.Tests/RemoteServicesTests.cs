@@ -47,7 +47,7 @@ namespace Gandalf.Tests
                 Views.Find<SeekBar>(score.View).Single().PerformUserSeek(9);
                 Click(score.View, "EntryflowButtonContinue");
                 var reasons = Shown<NPSRatingDetailsDialogFragment>();
-                Views.Find<GNCheckbox>(reasons.View).First().PerformClick();
+                Screen.Tap(Views.Find<GNCheckbox>(reasons.View).First());
                 Click(reasons.View, "EntryflowButtonContinue");
                 var text = Shown<NPSFreeTextDialogFragment>();
                 Views.Find<EditText>(text.View).Single().Text = "Clear sound";
@@ -101,7 +101,7 @@ namespace Gandalf.Tests
                 .Where(f => f.IsAdded && !f.IsRemoving).OfType<MvvmCross.Views.IMvxView>().Select(f => f.ViewModel).OfType<Gandalf.ViewModels.NPS.NPSBaseDialogViewModel>().LastOrDefault();
 
         private static void Click(Android.Views.View dialog, string label) =>
-            Views.Find<ButtonControl>(dialog).Single(b => Views.Texts(b).Contains(label)).PerformClick();
+            Screen.Tap(Views.Find<ButtonControl>(dialog).Single(b => Views.Texts(b).Contains(label)));
 
         /// <summary>The analytics service the app's tracker sends to.</summary>
         private static DroidFirebaseTracker Analytics()

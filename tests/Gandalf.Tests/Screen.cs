@@ -59,7 +59,7 @@ namespace Gandalf.Tests
         {
             View item = null;
             Assert.True(RunningApp.PumpUntil(() => (item = MenuItem<TFragment>(main, uiTestId)) != null), $"no {uiTestId}");
-            item.PerformClick();
+            Tap(item);
         }
 
         /// <summary>The user touches the view: its scroll view or list scrolled to it first, then a down and an up at its
@@ -110,11 +110,11 @@ namespace Gandalf.Tests
         }
 
         private static string Name(View view) =>
-            view.Id > 0 ? $"{view.GetType().Name} {view.Resources.GetResourceEntryName(view.Id)}" : view.GetType().Name;
+            view.Id >= 0x7f000000 ? $"{view.GetType().Name} {view.Resources.GetResourceEntryName(view.Id)}" : view.GetType().Name;
 
         /// <summary>The user taps the button that shows the given button model.</summary>
         public static void Tap(View screen, ButtonViewModel button) =>
-            All<ButtonControl>(screen).Single(b => b.DataContext == button).PerformClick();
+            Tap(All<ButtonControl>(screen).Single(b => b.DataContext == button));
 
         /// <summary>The fragment of the given type in the top activity, once shown.</summary>
         public static T Shown<T>() where T : class =>
@@ -135,7 +135,7 @@ namespace Gandalf.Tests
         public static void CloseDialog()
         {
             var dialog = Dialog();
-            Find<ButtonControl>(dialog.View.FindViewById(Resource.Id.ButtonsContainer)).PerformClick();
+            Tap(Find<ButtonControl>(dialog.View.FindViewById(Resource.Id.ButtonsContainer)));
             Assert.True(RunningApp.PumpUntil(() => Dialog() != dialog));
         }
     }

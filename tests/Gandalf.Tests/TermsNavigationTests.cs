@@ -24,7 +24,7 @@ namespace Gandalf.Tests
             var execution = Mvx.IoCProvider.Resolve<IStartupManager>().GetRule<TermsRule>().ExecuteAsync();
 
             Assert.True(RunningApp.PumpUntil(() => ShownTerms() != null));
-            ShownTerms().LeftNavigationBarAction.Click.Execute(null);
+            Screen.Tap(ActivityThread.Activities.Last().Window.DecorView, ShownTerms().LeftNavigationBarAction);
 
             Assert.True(RunningApp.PumpUntil(() => execution.IsCompleted && ActivityThread.Activities.Last() is Gandalf.Droid.MainActivity));
             Assert.True(execution.Result);

@@ -22,8 +22,271 @@ namespace AndroidX.ConstraintLayout.Widget
         protected override ViewGroup.LayoutParams GenerateLayoutParams(ViewGroup.LayoutParams p) => new LayoutParams(p);
         protected override bool CheckLayoutParams(ViewGroup.LayoutParams p) => p is LayoutParams;
 
+        readonly Dictionary<View, (int X, int Y)> places = new Dictionary<View, (int X, int Y)>();
+
+        /// <summary>Each child measured, then sized and placed by its constraints across, then down (its height measured at
+        /// its width); a wrap_content side of this layout takes the longest run of ties and sizes from one side to the other.</summary>
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            var views = Enumerable.Range(0, ChildCount).Select(GetChildAt).ToArray();
+            int padW = PaddingLeft + PaddingRight, padH = PaddingTop + PaddingBottom;
+            var x = new Axis(views, false);
+            var y = new Axis(views, true);
+            for (int i = 0; i < views.Length; i++)
+            {
+                var c = views[i];
+                if (c.Visibility == ViewStates.Gone) continue;
+                c.Measure(Spec(widthMeasureSpec, padW, x, i), Spec(heightMeasureSpec, padH, y, i));
+                (x.Len[i], y.Len[i]) = (c.MeasuredWidth, c.MeasuredHeight);
+                var ratio = Ratio(c);
+                if (ratio > 0 && x.Dim(i) == MatchConstraint && (y.Dim(i) != MatchConstraint || y.Percent(i)))
+                {
+                    var h = y.Percent(i) ? (int)(y.Lp(i).MatchConstraintPercentHeight * (MeasureSpec.GetSize(heightMeasureSpec) - padH)) : y.Dim(i) > 0 ? y.Dim(i) : y.Len[i];
+                    (x.Len[i], x.Fixed[i]) = ((int)(h * ratio), true);
+                }
+            }
+            int width = ResolveSize(Math.Max(x.Need() + padW, MinimumWidth), widthMeasureSpec);
+            x.Solve(width - padW);
+            for (int i = 0; i < views.Length; i++)
+            {
+                var c = views[i];
+                if (c.Visibility == ViewStates.Gone) continue;
+                c.Measure(MeasureSpec.MakeMeasureSpec(x.Len[i], MeasureSpecMode.Exactly), Spec(heightMeasureSpec, padH, y, i));
+                y.Len[i] = c.MeasuredHeight;
+                var ratio = Ratio(c);
+                if (ratio > 0 && y.Dim(i) == MatchConstraint && !x.Fixed[i] && !y.Percent(i))
+                {
+                    (y.Len[i], y.Fixed[i]) = ((int)(x.Len[i] / ratio), true);
+                }
+            }
+            int height = ResolveSize(Math.Max(y.Need() + padH, MinimumHeight), heightMeasureSpec);
+            y.Solve(height - padH);
+            places.Clear();
+            for (int i = 0; i < views.Length; i++)
+            {
+                if (views[i].Visibility == ViewStates.Gone) continue;
+                views[i].Measure(MeasureSpec.MakeMeasureSpec(x.Len[i], MeasureSpecMode.Exactly), MeasureSpec.MakeMeasureSpec(y.Len[i], MeasureSpecMode.Exactly));
+                places[views[i]] = (PaddingLeft + x.Pos[i], PaddingTop + y.Pos[i]);
+            }
+            SetMeasuredDimension(width, height);
+        }
+
+        /// <summary>A child's first measure: its own size, the layout's (less margins) for match_parent, at most the layout's otherwise.</summary>
+        static int Spec(int spec, int padding, Axis axis, int i) =>
+            GetChildMeasureSpec(spec, padding + axis.Margins(i), axis.Dim(i) == MatchConstraint ? ViewGroup.LayoutParams.WrapContent : axis.Dim(i));
+
+        /// <summary>The width to height ratio of "16:9", "W,16:9" or "1.5"; 0 with none.</summary>
+        static float Ratio(View c)
+        {
+            var text = (c.LayoutParameters as LayoutParams)?.DimensionRatio;
+            if (string.IsNullOrEmpty(text)) return 0;
+            var parts = text.Substring(text.IndexOf(',') + 1).Split(':');
+            float.TryParse(parts[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out var w);
+            float h = 1;
+            if (parts.Length > 1) float.TryParse(parts[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out h);
+            return w > 0 && h > 0 ? w / h : 0;
+        }
+
+        const int MatchConstraint = LayoutParams.MatchConstraint;
+
         protected override void OnLayout(bool changed, int left, int top, int right, int bottom)
         {
+            for (int i = 0; i < ChildCount; i++)
+            {
+                var c = GetChildAt(i);
+                if (c.Visibility == ViewStates.Gone) continue;
+                var (x, y) = places.TryGetValue(c, out var place) ? place : (PaddingLeft, PaddingTop);
+                c.Layout(x, y, x + c.MeasuredWidth, y + c.MeasuredHeight);
+            }
+        }
+
+        /// <summary>The children's places and sizes along one axis (across or down), as ConstraintLayout solves their ties:
+        /// tied on both sides, a child lies between its anchors by its bias, or spans them when 0dp; tied on one side, at that
+        /// anchor; free, at the start. Children tied to each other in turn are a chain, spread, spread inside or packed.</summary>
+        sealed class Axis
+        {
+            const int None = -1, Parent = -2;
+            readonly View[] views;
+            readonly bool vertical;
+            readonly (int Target, bool Far, int Margin)[] starts, ends;
+            readonly int[] state;
+            public readonly int[] Pos, Len;
+            public readonly bool[] Fixed;
+            int size;
+
+            public Axis(View[] views, bool vertical)
+            {
+                this.views = views;
+                this.vertical = vertical;
+                Pos = new int[views.Length];
+                Len = new int[views.Length];
+                Fixed = new bool[views.Length];
+                state = new int[views.Length];
+                starts = new (int, bool, int)[views.Length];
+                ends = new (int, bool, int)[views.Length];
+                for (int i = 0; i < views.Length; i++)
+                {
+                    var lp = Lp(i);
+                    var m = views[i].LayoutParameters as MarginLayoutParams;
+                    var gone = views[i].Visibility == ViewStates.Gone;
+                    if (lp == null)
+                    {
+                        starts[i] = ends[i] = (None, false, 0);
+                    }
+                    else if (vertical)
+                    {
+                        var top = lp.TopToTop == Unset && lp.TopToBottom == Unset ? lp.BaselineToBaseline : lp.TopToTop;
+                        starts[i] = Side(top, lp.TopToBottom, gone ? 0 : lp.TopMargin);
+                        ends[i] = Side(lp.BottomToBottom, lp.BottomToTop, gone ? 0 : lp.BottomMargin);
+                    }
+                    else
+                    {
+                        var relative = lp.StartToStart != Unset || lp.StartToEnd != Unset;
+                        starts[i] = Side(relative ? lp.StartToStart : lp.LeftToLeft, relative ? lp.StartToEnd : lp.LeftToRight, gone ? 0 : lp.LeftMargin);
+                        relative = lp.EndToEnd != Unset || lp.EndToStart != Unset;
+                        ends[i] = Side(relative ? lp.EndToEnd : lp.RightToRight, relative ? lp.EndToStart : lp.RightToLeft, gone ? 0 : lp.RightMargin);
+                    }
+                }
+            }
+
+            const int Unset = LayoutParams.Unset;
+
+            /// <summary>A side tied to the same side (near) or the other side (far) of a sibling or of the layout.</summary>
+            (int, bool, int) Side(int near, int far, int margin)
+            {
+                var id = near != Unset ? near : far;
+                var target = id == Unset ? None : id == LayoutParams.ParentId ? Parent : Array.FindIndex(views, v => v.Id == id);
+                return (target < 0 && target != Parent ? None : target, near == Unset, margin);
+            }
+
+            public LayoutParams Lp(int i) => views[i].LayoutParameters as LayoutParams;
+            public int Dim(int i) => vertical ? views[i].LayoutParameters?.Height ?? ViewGroup.LayoutParams.WrapContent : views[i].LayoutParameters?.Width ?? ViewGroup.LayoutParams.WrapContent;
+            public int Margins(int i) => views[i].LayoutParameters is MarginLayoutParams m ? vertical ? m.TopMargin + m.BottomMargin : m.LeftMargin + m.RightMargin : 0;
+            public bool Percent(int i) => Dim(i) == MatchConstraint && Lp(i) != null && (vertical ? Lp(i).MatchConstraintDefaultHeight : Lp(i).MatchConstraintDefaultWidth) == LayoutParams.MatchConstraintPercent;
+            bool Gone(int i) => views[i].Visibility == ViewStates.Gone;
+            float Bias(int i) => Lp(i) == null ? 0.5f : vertical ? Lp(i).VerticalBias : Lp(i).HorizontalBias;
+            bool Spans(int i) => !Fixed[i] && !Percent(i) && Dim(i) == MatchConstraint && starts[i].Target != None && ends[i].Target != None;
+
+            /// <summary>The length the children need: the most any one takes with what ties it to the layout's two sides.</summary>
+            public int Need()
+            {
+                int need = 0;
+                for (int i = 0; i < views.Length; i++)
+                {
+                    if (!Gone(i)) need = Math.Max(need, From(i, false, 0) + Len[i] + From(i, true, 0));
+                }
+                return need;
+            }
+
+            int From(int i, bool end, int depth)
+            {
+                var (target, far, margin) = end ? ends[i] : starts[i];
+                if (target == None || depth > views.Length) return 0;
+                if (target == Parent) return far ? 0 : margin;
+                return From(target, end, depth + 1) + (far ? Len[target] : 0) + margin;
+            }
+
+            public void Solve(int size)
+            {
+                this.size = size;
+                for (int i = 0; i < views.Length; i++) Resolve(i);
+            }
+
+            /// <summary>Where a side's anchor lies: the layout's start or end, or the near or far side of its sibling.</summary>
+            int Edge((int Target, bool Far, int Margin) side, bool end)
+            {
+                var atEnd = end != side.Far;
+                if (side.Target == Parent) return atEnd ? size : 0;
+                Resolve(side.Target);
+                return atEnd ? Pos[side.Target] + Len[side.Target] : Pos[side.Target];
+            }
+
+            void Resolve(int i)
+            {
+                if (state[i] != 0) return;
+                var chain = new List<int> { i };
+                for (int p; (p = Previous(chain[0])) >= 0 && !chain.Contains(p);) chain.Insert(0, p);
+                for (int n; (n = Next(chain[chain.Count - 1])) >= 0 && !chain.Contains(n);) chain.Add(n);
+                foreach (var c in chain) state[c] = 1;
+                if (chain.Count > 1) PlaceChain(chain); else Place(i);
+                foreach (var c in chain) state[c] = 2;
+            }
+
+            int Previous(int i) => starts[i].Target >= 0 && starts[i].Far && ends[starts[i].Target].Target == i && ends[starts[i].Target].Far ? starts[i].Target : -1;
+            int Next(int i) => ends[i].Target >= 0 && ends[i].Far && starts[ends[i].Target].Target == i && starts[ends[i].Target].Far ? ends[i].Target : -1;
+
+            void Place(int i)
+            {
+                var lp = Lp(i);
+                if (views[i] is Guideline && lp != null && lp.Orientation == (vertical ? LayoutParams.Horizontal : LayoutParams.Vertical))
+                {
+                    Pos[i] = lp.GuideBegin >= 0 ? lp.GuideBegin : lp.GuideEnd >= 0 ? size - lp.GuideEnd : (int)(lp.GuidePercent * size);
+                    Len[i] = 0;
+                    return;
+                }
+                var (s, e) = (starts[i], ends[i]);
+                if (Gone(i))
+                {
+                    Len[i] = 0;
+                }
+                else if (Dim(i) == ViewGroup.LayoutParams.MatchParent)
+                {
+                    (Pos[i], Len[i]) = (s.Margin, Math.Max(0, size - s.Margin - e.Margin));
+                    return;
+                }
+                else if (Percent(i))
+                {
+                    Len[i] = (int)((vertical ? lp.MatchConstraintPercentHeight : lp.MatchConstraintPercentWidth) * size);
+                }
+                int a = s.Target != None ? Edge(s, false) + s.Margin : 0, b = e.Target != None ? Edge(e, true) - e.Margin : size;
+                if (Spans(i) && !Gone(i))
+                {
+                    var max = vertical ? 0 : lp.MatchConstraintMaxWidth;
+                    Len[i] = Math.Max(0, max > 0 ? Math.Min(max, b - a) : b - a);
+                    Pos[i] = a + (int)((b - a - Len[i]) * Bias(i) + 0.5f);
+                }
+                else if (s.Target != None && e.Target != None) Pos[i] = a + (int)((b - a - Len[i]) * Bias(i) + 0.5f);
+                else Pos[i] = s.Target == None && e.Target != None ? b - Len[i] : a;
+            }
+
+            /// <summary>A chain between the head's start anchor and the tail's end anchor: 0dp members share what the others
+            /// leave (by their weights); otherwise the head's style spreads the members, or packs them by the head's bias.</summary>
+            void PlaceChain(List<int> chain)
+            {
+                int head = chain[0], tail = chain[chain.Count - 1];
+                int a = starts[head].Target != None ? Edge(starts[head], false) + starts[head].Margin : 0;
+                int b = ends[tail].Target != None ? Edge(ends[tail], true) - ends[tail].Margin : size;
+                int used = 0, shown = 0;
+                float weights = 0;
+                for (int k = 0; k < chain.Count; k++)
+                {
+                    var m = chain[k];
+                    if (Gone(m)) { Len[m] = 0; continue; }
+                    shown++;
+                    if (Percent(m)) Len[m] = (int)((vertical ? Lp(m).MatchConstraintPercentHeight : Lp(m).MatchConstraintPercentWidth) * size);
+                    if (Dim(m) == MatchConstraint && !Fixed[m] && !Percent(m)) weights += Weight(m); else used += Len[m];
+                    if (k > 0) used += ends[chain[k - 1]].Margin + starts[m].Margin;
+                }
+                int free = b - a - used, gap = 0, x = a;
+                var style = vertical && Lp(head) != null ? Lp(head).VerticalChainStyle : LayoutParams.ChainSpread;
+                if (weights > 0)
+                {
+                    foreach (var m in chain)
+                        if (!Gone(m) && Dim(m) == MatchConstraint && !Fixed[m] && !Percent(m)) Len[m] = Math.Max(0, (int)(free * Weight(m) / weights));
+                }
+                else if (style == LayoutParams.ChainPacked) x = a + (int)(free * Bias(head) + 0.5f);
+                else if (style == LayoutParams.ChainSpreadInside) gap = shown > 1 ? free / (shown - 1) : 0;
+                else x = a + (gap = free / (shown + 1));
+                for (int k = 0; k < chain.Count; k++)
+                {
+                    var m = chain[k];
+                    if (k > 0) x += ends[chain[k - 1]].Margin + starts[m].Margin + (Gone(m) ? 0 : gap);
+                    Pos[m] = x;
+                    x += Len[m];
+                }
+            }
+
+            float Weight(int i) => vertical && Lp(i) != null && Lp(i).VerticalWeight > 0 ? Lp(i).VerticalWeight : 1;
         }
 
         /// <summary>The constraints of one child.</summary>
@@ -84,6 +347,8 @@ namespace AndroidX.ConstraintLayout.Widget
                 VerticalBias = Number("layout_constraintVertical_bias", VerticalBias);
                 MatchConstraintPercentWidth = Number("layout_constraintWidth_percent", MatchConstraintPercentWidth);
                 MatchConstraintPercentHeight = Number("layout_constraintHeight_percent", MatchConstraintPercentHeight);
+                MatchConstraintDefaultWidth = attrs.GetAttributeValue(AppNamespace, "layout_constraintWidth_percent") == null ? MatchConstraintDefaultWidth : MatchConstraintPercent;
+                MatchConstraintDefaultHeight = attrs.GetAttributeValue(AppNamespace, "layout_constraintHeight_percent") == null ? MatchConstraintDefaultHeight : MatchConstraintPercent;
                 GuidePercent = Number("layout_constraintGuide_percent", GuidePercent);
                 DimensionRatio = attrs.GetAttributeValue(AppNamespace, "layout_constraintDimensionRatio") ?? DimensionRatio;
                 var orientation = attrs.GetAttributeValue("http://schemas.android.com/apk/res/android", "orientation");
