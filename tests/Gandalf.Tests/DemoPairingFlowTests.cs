@@ -79,7 +79,8 @@ namespace Gandalf.Tests
             Tap(Shown<PairingFlowRestartHearingInstrumentsStep2ViewModel>().PrimaryAction);
 
             // The scan found one hearing system; the user pairs it and starts after the download.
-            Screen.Tap(Screen.Dialog().View, Shown<DialogViewModel>().Buttons.Last());
+            var scan = Shown<DialogViewModel>();
+            Screen.Tap(Screen.Dialog().View, scan.Buttons.Last());
             var pair = Mvx.IoCProvider.Resolve<IPairingFlowManager>().PairingFlowUserData.SelectedBleScanPair;
             var download = Shown<PairingFlowDownloadHearingInstrumentViewModel>();
             Assert.True(RunningApp.PumpUntil(() => download.PrimaryActionVisible));

@@ -56,7 +56,7 @@ namespace Gandalf.Tests
 
                 // Reviewed from More: the review shows each ear's reference.
                 Screen.TapMenuItem<Gandalf.Droid.Areas.More.MoreFragment>(main, "FitPicMoreFitPicMenuItemTitle");
-                Screen.Tap(Screen.Dialog().View, Dialog(main, "FitPicMoreReviewPhotosButtonTitle"));
+                Tap(Dialog(main, "FitPicMoreReviewPhotosButtonTitle"));
                 var review = Loaded(Page<FitPicReferenceViewModel>());
                 Assert.Equal(Photo(HearingInstrumentSide.Left), review.Items.Single(i => i.HearingSide == HearingSide.Left).FitInfo.ImageData);
                 Tap(review.PrimaryAction);
@@ -65,7 +65,7 @@ namespace Gandalf.Tests
 
                 // Deactivated from More: no reference is left and the guide can be activated again.
                 Screen.TapMenuItem<Gandalf.Droid.Areas.More.MoreFragment>(main, "FitPicMoreFitPicMenuItemTitle");
-                Screen.Tap(Screen.Dialog().View, Dialog(main, "FitPicMoreDeactivateFitGuideButtonTitle"));
+                Tap(Dialog(main, "FitPicMoreDeactivateFitGuideButtonTitle"));
                 Assert.True(RunningApp.PumpUntil(() => Dialog(main) == null));
                 Assert.False(fitPic.HasReferencePhoto(HearingInstrumentSide.Left) || fitPic.HasReferencePhoto(HearingInstrumentSide.Right));
                 Assert.NotNull(Screen.MenuItem<Gandalf.Droid.Areas.More.MoreFragment>(main, "FitPicMoreActivateFitPicMenuItemTitle"));

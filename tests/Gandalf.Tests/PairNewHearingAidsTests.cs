@@ -22,7 +22,8 @@ namespace Gandalf.Tests
             var main = (Gandalf.Droid.MainActivity)ShownScreen.Top;
             Screen.Tap(main.BottomMenu.MoreTab);
             Screen.TapMenuItem<Gandalf.Droid.Areas.More.MoreFragment>(main, "ConnectingNewHiButtonLabel");
-            Screen.Tap(Screen.Dialog().View, paired.Shown<DialogViewModel>().Buttons.Last());
+            var forget = paired.Shown<DialogViewModel>();
+            Screen.Tap(Screen.Dialog().View, forget.Buttons.Last());
 
             Assert.True(RunningApp.PumpUntil(() => ShownScreen.Top is Gandalf.Droid.Areas.Main.WelcomeScreenActivity));
             Assert.Equal(HearingSystemConfiguration.Undefined, paired.HearingModel.LiveHearingSystem.Configuration);
