@@ -28,7 +28,7 @@ namespace Gandalf.Tests
             // on the main screen that pairing shows.
             using var paired = new PairedDemoInstruments();
             var main = (MainActivity)ActivityThread.Activities.Last();
-            main.BottomMenu.MoreTab.PerformClick();
+            Screen.Tap(main.BottomMenu.MoreTab);
             MoreFragment more = null;
             Assert.True(RunningApp.PumpUntil(() => (more = main.SupportFragmentManager.Fragments
                 .SelectMany(f => f.ChildFragmentManager.Fragments.Prepend(f)).OfType<MoreFragment>().FirstOrDefault())?.View != null));
@@ -37,32 +37,30 @@ namespace Gandalf.Tests
             var settings = Mvx.IoCProvider.Resolve<IPersistenceManager>();
             var tipsLevel = settings.GetUserSettingAsInt("settings.nudging.level");
 
-            // The rows are found by the text they show (the string tables hold keys as texts).
-            var tips = SwitchOfRow(menu, "MoreApplicationEnableTipsText");
-            var autoActivate = SwitchOfRow(menu, "MoreApplicationAutoActiveFavoriteLocationsText");
-            var auracast = SwitchOfRow(menu, "ACCSettingsAuracastToggle");
-            Assert.Contains("MorePairNewACC", Views.Texts(menu));
-            var before = new[] { tips.Checked, autoActivate.Checked, auracast.Checked };
+            // The rows are found by the text they show (the string tables hold keys as texts), each time, as the list rebinds its rows.
+            var rows = new[] { "MoreApplicationAutoActiveFavoriteLocationsText", "ACCSettingsAuracastToggle", "MoreApplicationEnableTipsText" };
+            Assert.True(RunningApp.PumpUntil(() => Views.Texts(menu).Contains("MorePairNewACC")));
+            var before = rows.Select(row => SwitchOfRow(menu, row).Checked).ToArray();
 
-            tips.PerformClick();
-            autoActivate.PerformClick();
-            auracast.PerformClick();
+            foreach (var row in rows) Screen.Tap(SwitchOfRow(menu, row));
+            // Turned on, the tips ask for their level on a screen of their own; the user goes back from it.
+            Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is not MainActivity));
+            ActivityThread.Activities.Last().OnBackPressed();
+            Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() == main));
 
             var nextStart = (IPersistenceManager)new EncryptedPersistenceDroidManagerFactory(Application.Context).CreateInstance().Result;
-            Assert.Equal(before.Select(b => !b), new[] { tips.Checked, autoActivate.Checked, auracast.Checked });
-            Assert.Equal(before.Select(b => !b), new[] { viewModel.GuidingTipsSwitch.SwitchViewModel.SelectedValue, viewModel.FavoritesAutoUpdate, viewModel.AuracastIntroductory });
-            Assert.Equal(!before[0], Mvx.IoCProvider.Resolve<INudgingManager>().NudgingEnabled);
-            Assert.Equal(before.Select(b => !b), new[] { nextStart.GetUserSettingAsBool("settings.nudging.status"), nextStart.GetFavoritesAutoUpdate(false), nextStart.GetAuracastIntroductory() });
+            Assert.Equal(before.Select(b => !b), rows.Select(row => SwitchOfRow(menu, row).Checked));
+            Assert.Equal(before.Select(b => !b), new[] { viewModel.FavoritesAutoUpdate, viewModel.AuracastIntroductory, viewModel.GuidingTipsSwitch.SwitchViewModel.SelectedValue });
+            Assert.Equal(!before[2], Mvx.IoCProvider.Resolve<INudgingManager>().NudgingEnabled);
+            Assert.Equal(before.Select(b => !b), new[] { nextStart.GetFavoritesAutoUpdate(false), nextStart.GetAuracastIntroductory(), nextStart.GetUserSettingAsBool("settings.nudging.status") });
 
             // Turning the tips off forgets their level (turning them on again would ask for it):
-            // the level is put back, then the switches are tapped back.
+            // the level is put back, then the switches are tapped back (the tips, now on, turn off first).
             settings.SetUserSetting("settings.nudging.level", tipsLevel);
-            tips.PerformClick();
-            autoActivate.PerformClick();
-            auracast.PerformClick();
+            foreach (var row in rows.Reverse()) Screen.Tap(SwitchOfRow(menu, row));
             nextStart = (IPersistenceManager)new EncryptedPersistenceDroidManagerFactory(Application.Context).CreateInstance().Result;
-            Assert.Equal(before, new[] { nextStart.GetUserSettingAsBool("settings.nudging.status"), nextStart.GetFavoritesAutoUpdate(false), nextStart.GetAuracastIntroductory() });
-            main.BottomMenu.HomeTab.PerformClick();
+            Assert.Equal(before, new[] { nextStart.GetFavoritesAutoUpdate(false), nextStart.GetAuracastIntroductory(), nextStart.GetUserSettingAsBool("settings.nudging.status") });
+            Screen.Tap(main.BottomMenu.HomeTab);
             Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() == main));
         }
 

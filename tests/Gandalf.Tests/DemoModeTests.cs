@@ -28,7 +28,7 @@ namespace Gandalf.Tests
                 try
                 {
                     var main = Screen.Main;
-                    main.BottomMenu.MoreTab.PerformClick();
+                    Screen.Tap(main.BottomMenu.MoreTab);
                     Screen.TapMenuItem<MoreFragment>(main, global::Resources.Strings.MoreApplicationExitDemo);
 
                     Assert.True(RunningApp.PumpUntil(() => ShownScreen.Top is Gandalf.Droid.Areas.Main.WelcomeScreenActivity));

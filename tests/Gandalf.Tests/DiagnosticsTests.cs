@@ -30,15 +30,14 @@ namespace Gandalf.Tests
             Configure("{\"LogToFile\":true,\"LogLevel\":\"Trace\"}");
             try
             {
-                main.BottomMenu.PersonalTab.PerformClick();
-                main.BottomMenu.MoreTab.PerformClick();
+                Screen.Tap(main.BottomMenu.PersonalTab);
+                Screen.Tap(main.BottomMenu.MoreTab);
                 var log = Path.Combine(Application.Context.FilesDir.AbsolutePath, LogType.Logs.ToString(), logging.GetLogFiles(LogType.Logs).Single());
                 Assert.True(RunningApp.PumpUntil(() => new FileInfo(log).Length > 0));
 
                 var menu = Views.Find<MenuListLayout>(main.SupportFragmentManager.Fragments.OfType<MoreFragment>().Single().View).Single();
-                Enumerable.Range(0, menu.ChildCount).Select(menu.GetChildAt)
-                    .Single(row => ((menu.GetChildViewHolder(row) as MvxRecyclerViewHolder)?.DataContext as Gandalf.MenuSimpleItemViewModel)?.Text?.Text == "Share App Diagnostics")
-                    .PerformClick();
+                Screen.Tap(Enumerable.Range(0, menu.ChildCount).Select(menu.GetChildAt)
+                    .Single(row => ((menu.GetChildViewHolder(row) as MvxRecyclerViewHolder)?.DataContext as Gandalf.MenuSimpleItemViewModel)?.Text?.Text == "Share App Diagnostics"));
 
                 var chooser = ActivityThread.ExternalIntents.Last();
                 Assert.Equal(Intent.ActionChooser, chooser.Action);
@@ -54,7 +53,7 @@ namespace Gandalf.Tests
             {
                 Configure("{\"LogToFile\":false,\"LogLevel\":\"Off\"}");
                 logging.ClearAllLogFiles(LogType.Logs);
-                main.BottomMenu.HomeTab.PerformClick();
+                Screen.Tap(main.BottomMenu.HomeTab);
             }
         }
 

@@ -35,14 +35,14 @@ namespace Gandalf.Tests
                 persistence.SetUserSetting("settings.nudging.time.stamp", DateTime.Parse(stamp, CultureInfo.InvariantCulture).AddDays(-3).ToString(CultureInfo.InvariantCulture));
 
                 var main = (Gandalf.Droid.MainActivity)ActivityThread.Activities.Last();
-                main.BottomMenu.PersonalTab.PerformClick();
-                main.BottomMenu.HomeTab.PerformClick();
+                Screen.Tap(main.BottomMenu.PersonalTab);
+                Screen.Tap(main.BottomMenu.HomeTab);
                 Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is NudgingIntroActivity));
                 var intro = ActivityThread.Activities.Last();
-                Button(intro, "ROSNewRSRButtonNext").PerformClick();
+                Screen.Tap(Button(intro, "ROSNewRSRButtonNext"));
                 Assert.True(RunningApp.PumpUntil(() => Views.Find<ChoiceView>(intro.Window.DecorView).Any()));
-                Views.Find<ChoiceView>(intro.Window.DecorView).Single(c => Views.Texts(c).Contains("NudgingIntro2Option2")).PerformClick();
-                Button(intro, "NudgingIntroGoButton").PerformClick();
+                Screen.Tap(Views.Find<ChoiceView>(intro.Window.DecorView).Single(c => Views.Texts(c).Contains("NudgingIntro2Option2")));
+                Screen.Tap(Button(intro, "NudgingIntroGoButton"));
 
                 Assert.True(RunningApp.PumpUntil(() => intro.IsDestroyed));
                 Assert.IsType<Gandalf.Droid.MainActivity>(ActivityThread.Activities.Last());

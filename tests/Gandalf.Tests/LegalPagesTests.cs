@@ -29,7 +29,7 @@ namespace Gandalf.Tests
         {
             Android.OS.Looper.PrepareMainLooper();
             var main = (Gandalf.Droid.MainActivity)ActivityThread.Activities.Last();
-            main.BottomMenu.MoreTab.PerformClick();
+            Screen.Tap(main.BottomMenu.MoreTab);
             try
             {
                 Assert.Contains("AboutBody", Read(main, typeof(AboutViewModel)));
@@ -43,7 +43,7 @@ namespace Gandalf.Tests
             }
             finally
             {
-                main.BottomMenu.HomeTab.PerformClick();
+                Screen.Tap(main.BottomMenu.HomeTab);
             }
         }
 
@@ -61,9 +61,10 @@ namespace Gandalf.Tests
         {
             var list = main.SupportFragmentManager.Fragments.Where(f => f.IsAdded && !f.IsRemoving && f.View != null)
                 .SelectMany(f => Views.Find<MenuListLayout>(f.View)).Last();
-            Enumerable.Range(0, list.ChildCount).Select(list.GetChildAt)
-                .Single(row => (list.GetChildViewHolder(row) as MvxRecyclerViewHolder)?.DataContext is Gandalf.MenuItemViewModel item && item.DestinationViewModelType == page)
-                .PerformClick();
+            Android.Views.View Row() => Enumerable.Range(0, list.ChildCount).Select(list.GetChildAt)
+                .SingleOrDefault(row => (list.GetChildViewHolder(row) as MvxRecyclerViewHolder)?.DataContext is Gandalf.MenuItemViewModel item && item.DestinationViewModelType == page);
+            Assert.True(RunningApp.PumpUntil(() => Row() != null), page.Name);
+            Screen.Tap(Row());
             Assert.True(RunningApp.PumpUntil(() => Shown(main, page) != null), page.Name);
             return Shown(main, page);
         }
@@ -74,7 +75,7 @@ namespace Gandalf.Tests
         /// <summary>Goes back with the page header's back button.</summary>
         private static void Back(FragmentActivity main, Fragment page)
         {
-            Views.Find<ButtonControl>(Views.Find<HeaderControl>(page.View).First()).First().PerformClick();
+            Screen.Tap(Views.Find<ButtonControl>(Views.Find<HeaderControl>(page.View).First()).First());
             Assert.True(RunningApp.PumpUntil(() => !main.SupportFragmentManager.Fragments.Contains(page)));
         }
     }

@@ -37,12 +37,7 @@ namespace Gandalf.Tests
         public static void TapPersonalMenuItem(string text)
         {
             Tap(Main.BottomMenu.PersonalTab);
-            var personal = Fragment<PersonalFragment>();
-            var menu = personal.View.FindViewById<MenuListLayout>(Resource.Id.menu);
-            var items = personal.ViewModel.Menu.Groups.SelectMany(g => g.Items).ToList();
-            var item = items.SingleOrDefault(i => i.Text?.UITestID == text)
-                ?? throw new Xunit.Sdk.XunitException($"no {text} among {string.Join(", ", items.Select(i => i.Text?.UITestID))}");
-            menu.ItemClick.Execute(item);
+            TapMenuItem<PersonalFragment>(Main, text);
         }
 
         /// <summary>The row of the given fragment's menu that shows the item of the given UI test id, if shown.</summary>
@@ -59,7 +54,7 @@ namespace Gandalf.Tests
         {
             View item = null;
             Assert.True(RunningApp.PumpUntil(() => (item = MenuItem<TFragment>(main, uiTestId)) != null), $"no {uiTestId}");
-            item.PerformClick();
+            Tap(item);
         }
 
         /// <summary>The user touches the view: its scroll view or list scrolled to it first, then a down and an up at its
@@ -114,7 +109,7 @@ namespace Gandalf.Tests
 
         /// <summary>The user taps the button that shows the given button model.</summary>
         public static void Tap(View screen, ButtonViewModel button) =>
-            All<ButtonControl>(screen).Single(b => b.DataContext == button).PerformClick();
+            Tap(All<ButtonControl>(screen).Single(b => b.DataContext == button));
 
         /// <summary>The fragment of the given type in the top activity, once shown.</summary>
         public static T Shown<T>() where T : class =>
@@ -135,7 +130,7 @@ namespace Gandalf.Tests
         public static void CloseDialog()
         {
             var dialog = Dialog();
-            Find<ButtonControl>(dialog.View.FindViewById(Resource.Id.ButtonsContainer)).PerformClick();
+            Tap(Find<ButtonControl>(dialog.View.FindViewById(Resource.Id.ButtonsContainer)));
             Assert.True(RunningApp.PumpUntil(() => Dialog() != dialog));
         }
     }

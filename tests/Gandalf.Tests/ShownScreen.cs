@@ -18,7 +18,7 @@ namespace Gandalf.Tests
 
         /// <summary>Taps the shown button labelled with this text (in an open dialog first).</summary>
         public static void Tap(string label) =>
-            Views().Reverse().First(v => v.IsShown && (v is ButtonControl control ? control.Label.Text == label : v is Button button && button.Text == label)).PerformClick();
+            Screen.Tap(Views().Reverse().First(v => v.IsShown && (v is ButtonControl control ? control.Label.Text == label : v is Button button && button.Text == label)));
 
         private static IEnumerable<View> Views() =>
             ((AndroidX.Fragment.App.FragmentActivity)Top).SupportFragmentManager.Fragments.OfType<AndroidX.Fragment.App.DialogFragment>()

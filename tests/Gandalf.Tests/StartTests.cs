@@ -31,17 +31,17 @@ namespace Gandalf.Tests
         public static void AnswerStartNotices()
         {
             var startup = MvvmCross.Mvx.IoCProvider.Resolve<Gandalf.Managers.IStartupManager>();
-            Gandalf.ViewModels.DialogViewModel answered = null;
+            Gandalf.Droid.Shared.Dialogs.GNDialogFragment answered = null;
             while (PumpUntil(() => !startup.IsRunning || (ShownDialog() ?? answered) != answered) && startup.IsRunning)
             {
                 answered = ShownDialog();
-                answered.Buttons[0].Click.Execute(null);
+                Screen.Tap(answered.View, answered.ViewModel.Buttons[0]);
             }
         }
 
-        private static Gandalf.ViewModels.DialogViewModel ShownDialog() =>
+        private static Gandalf.Droid.Shared.Dialogs.GNDialogFragment ShownDialog() =>
             ((AndroidX.Fragment.App.FragmentActivity)ActivityThread.Activities.Last()).SupportFragmentManager.Fragments
-                .OfType<IMvxView>().Select(f => f.ViewModel).OfType<Gandalf.ViewModels.DialogViewModel>().LastOrDefault();
+                .OfType<Gandalf.Droid.Shared.Dialogs.GNDialogFragment>().LastOrDefault(d => d.ViewModel != null);
 
         /// <summary>Runs the main loop until the condition holds or 90 seconds pass.</summary>
         public static bool PumpUntil(Func<bool> condition)

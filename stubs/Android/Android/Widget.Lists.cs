@@ -153,7 +153,8 @@ namespace Android.Widget
         IListAdapter adapter;
         Observer observer;
         IOnScrollListener scrollListener;
-        int scrollY;
+        internal int scrollY;
+        View pressedRow;
 
         protected AbsListView(Context context) : base(context) { }
         protected AbsListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
@@ -198,6 +199,7 @@ namespace Android.Widget
         public void ScrollListBy(int y)
         {
             scrollY = Math.Max(0, Math.Min(Math.Max(0, ContentHeight - Height), scrollY + y));
+            RequestLayout();
             scrollListener?.OnScrollStateChanged(this, ScrollState.Fling);
             scrollListener?.OnScroll(this, FirstVisiblePosition, ChildCount, adapter?.Count ?? 0);
             Scroll?.Invoke(this, new ScrollEventArgs(this, FirstVisiblePosition, ChildCount, adapter?.Count ?? 0));
@@ -205,6 +207,33 @@ namespace Android.Widget
             ScrollStateChanged?.Invoke(this, new ScrollStateChangedEventArgs(this, ScrollState.Idle));
         }
         public void SmoothScrollToPosition(int position) { }
+
+        /// <summary>A tap on a row that takes no touch itself raises ItemClick for it (the row shows pressed meanwhile); a disabled list takes the touch and does nothing.</summary>
+        public override bool OnTouchEvent(MotionEvent e)
+        {
+            if (!Enabled) return Clickable || LongClickable;
+            if (e.Action == MotionEventActions.Down)
+            {
+                pressedRow = null;
+                for (int i = 0; i < ChildCount && pressedRow == null; i++)
+                {
+                    var row = GetChildAt(i);
+                    if (row.Visibility == ViewStates.Visible && e.GetY() >= row.Top && e.GetY() < row.Bottom) pressedRow = row;
+                }
+                if (pressedRow != null) pressedRow.Pressed = true;
+            }
+            else if (e.Action == MotionEventActions.Up || e.Action == MotionEventActions.Cancel)
+            {
+                var row = pressedRow;
+                pressedRow = null;
+                if (row == null) return true;
+                row.Pressed = false;
+                var position = IndexOfChild(row);
+                if (e.Action == MotionEventActions.Up && (adapter == null || position >= adapter.Count || adapter.IsEnabled(position)))
+                    PerformItemClick(row, position, adapter != null && position < adapter.Count ? adapter.GetItemId(position) : position);
+            }
+            return true;
+        }
         public ChoiceMode ChoiceMode { get; set; }
         public Drawable Selector { get; set; }
         public void SetSelector(int resID) => Selector = Drawable.FromResource(resID);
@@ -240,5 +269,37 @@ namespace Android.Widget
         public Drawable OverscrollFooter { get; set; }
         public void AddHeaderView(View v) => AddView(v, 0);
         public void AddFooterView(View v) => AddView(v);
+
+        /// <summary>The rows as wide as the list gives them and as high as their content (measured with no height limit unless
+        /// theirs is exact), with the dividers between them; a list wrapping its rows is as high as they are, as far as it may be.</summary>
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            int width = 0, height = PaddingTop + PaddingBottom, rows = 0;
+            for (int i = 0; i < ChildCount; i++)
+            {
+                var row = GetChildAt(i);
+                if (row.Visibility == ViewStates.Gone) continue;
+                var lp = row.LayoutParameters ?? GenerateDefaultLayoutParams();
+                row.Measure(GetChildMeasureSpec(widthMeasureSpec, PaddingLeft + PaddingRight, lp.Width),
+                    lp.Height > 0 ? MeasureSpec.MakeMeasureSpec(lp.Height, MeasureSpecMode.Exactly) : MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
+                width = Math.Max(width, row.MeasuredWidth);
+                height += row.MeasuredHeight + (rows++ > 0 ? DividerHeight : 0);
+            }
+            SetMeasuredDimension(MeasureSpec.GetMode(widthMeasureSpec) == MeasureSpecMode.Unspecified ? width + PaddingLeft + PaddingRight : MeasureSpec.GetSize(widthMeasureSpec),
+                ResolveSize(height, heightMeasureSpec));
+        }
+
+        /// <summary>The rows one under the other, from the list's scroll position.</summary>
+        protected override void OnLayout(bool changed, int l, int t, int r, int b)
+        {
+            int y = PaddingTop - scrollY;
+            for (int i = 0; i < ChildCount; i++)
+            {
+                var row = GetChildAt(i);
+                if (row.Visibility == ViewStates.Gone) continue;
+                row.Layout(PaddingLeft, y, PaddingLeft + row.MeasuredWidth, y + row.MeasuredHeight);
+                y += row.MeasuredHeight + DividerHeight;
+            }
+        }
     }
 }

@@ -85,12 +85,29 @@ namespace Android.Widget
         public string TextOn { get; set; }
         public string TextOff { get; set; }
         public bool ShowText { get; set; }
-        public Drawable ThumbDrawable { get; set; } = new Drawable(); // the platform theme's thumb and track
-        public Drawable TrackDrawable { get; set; } = new Drawable();
+        public Drawable ThumbDrawable { get; set; } = ThemeDrawable(20, 20); // the platform theme's thumb and track
+        public Drawable TrackDrawable { get; set; } = ThemeDrawable(36, 14);
         public ColorStateList ThumbTintList { get; set; }
         public ColorStateList TrackTintList { get; set; }
         public void SetThumbResource(int resId) => ThumbDrawable = Drawable.FromResource(resId);
         public void SetTrackResource(int resId) => TrackDrawable = Drawable.FromResource(resId);
+
+        static Drawable ThemeDrawable(int widthDp, int heightDp)
+        {
+            var density = Resources.Instance.DisplayMetrics.Density;
+            var drawable = new GradientDrawable();
+            drawable.SetSize((int)(widthDp * density), (int)(heightDp * density));
+            return drawable;
+        }
+
+        /// <summary>Its text and, after it, the switch: two thumbs wide, as high as its thumb or track when they are higher than the text.</summary>
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            base.OnMeasure(widthMeasureSpec, heightMeasureSpec);
+            int switchWidth = 2 * Math.Max(0, ThumbDrawable?.IntrinsicWidth ?? 0);
+            int switchHeight = Math.Max(ThumbDrawable?.IntrinsicHeight ?? 0, TrackDrawable?.IntrinsicHeight ?? 0);
+            SetMeasuredDimension(ResolveSize(MeasuredWidth + switchWidth, widthMeasureSpec), Math.Max(MeasuredHeight, switchHeight));
+        }
     }
 
     public class CheckedTextView : TextView, ICheckable
