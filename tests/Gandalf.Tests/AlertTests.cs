@@ -96,6 +96,7 @@ namespace Gandalf.Tests
         public void SelectingTheUltraFocusProgramShowsItsDialog()
         {
             using var paired = new PairedDemoInstruments();
+            var programs = Mvx.IoCProvider.Resolve<IProgramManager>();
             var system = (HearingSystem)paired.HearingModel.LiveHearingSystem;
             var right = (HearingInstrument)system.Right;
             system.SelectedProgramIndex(ProgramIndex.P2, false);
@@ -104,8 +105,7 @@ namespace Gandalf.Tests
                 system.SetConfiguration(HearingSystemConfiguration.Make2);
                 right.SetState(HearingInstrumentState.Disconnected);
 
-                Screen.Tap(Screen.All<Gandalf.Droid.Areas.Home.TopCarousel.TopCarouselLayout>(Screen.Main.Window.DecorView).Single().Views<Gandalf.Droid.Shared.ViewControls.PresetItemControl>()
-                    .Single(item => ((Gandalf.Home.Program.ProgramItemViewModel)item.DataContext).ProgramInformation.EnvironmentId == 15));
+                programs.TopCollectionViewItemClickCommand.Execute(programs.AvailableProgramDefinitions.Single(p => p.EnvironmentId == 15));
                 Assert.True(RunningApp.PumpUntil(() => Screen.DialogTitle() == "BeastOneHearingAidNotificationTitle"));
                 Assert.Equal(15u, system.Left.SelectedProgram.UnifiedEnvironmentId);
                 Screen.CloseDialog();

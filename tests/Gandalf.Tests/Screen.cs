@@ -92,7 +92,7 @@ namespace Gandalf.Tests
         {
             for (var v = view; v.Parent is View parent; v = parent)
             {
-                if (parent is RecyclerView list && (v.Bottom > list.Height || v.Top < 0))
+                if (parent is RecyclerView list && (v.Bottom > list.Height || v.Top < 0 || v.Right > list.Width || v.Left < 0))
                     list.ScrollToPosition(list.GetChildAdapterPosition(v));
                 else if (parent is ScrollView || parent is AndroidX.Core.Widget.NestedScrollView)
                 {

@@ -267,7 +267,7 @@ namespace AndroidX.RecyclerView.Widget
         // The items: one holder per adapter position, each bound and added as a child.
         internal void Populate()
         {
-            if (adapter == null || layoutManager == null || !measured)
+            if (adapter == null || layoutManager == null)
             {
                 return;
             }
@@ -399,7 +399,7 @@ namespace AndroidX.RecyclerView.Widget
 
         void ItemsInserted(int start, int count)
         {
-            if (adapter == null || layoutManager == null || !measured)
+            if (adapter == null || layoutManager == null)
             {
                 return;
             }
@@ -447,13 +447,6 @@ namespace AndroidX.RecyclerView.Widget
         /// grid's cells share the width in its span count), within its decorations' offsets; a list wrapping its rows is as big as they are.</summary>
         protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
-            // The first rows are made once the list has the size it is offered, as the layout manager's measure does before it fills the list.
-            if (!measured)
-            {
-                SetMeasuredDimension(OfferedSize(widthMeasureSpec, PaddingLeft + PaddingRight), OfferedSize(heightMeasureSpec, PaddingTop + PaddingBottom));
-                measured = true;
-                Populate();
-            }
             bool vertical = !(layoutManager?.CanScrollHorizontally() ?? false);
             int spans = Math.Max(1, (layoutManager as GridLayoutManager)?.SpanCount ?? 1);
             int acrossSpec = vertical ? widthMeasureSpec : heightMeasureSpec, alongSpec = vertical ? heightMeasureSpec : widthMeasureSpec;
@@ -496,11 +489,6 @@ namespace AndroidX.RecyclerView.Widget
             int width = (vertical ? across * spans : along) + PaddingLeft + PaddingRight, height = (vertical ? along : across * spans) + PaddingTop + PaddingBottom;
             SetMeasuredDimension(ResolveSize(Math.Max(width, MinimumWidth), widthMeasureSpec), ResolveSize(Math.Max(height, MinimumHeight), heightMeasureSpec));
         }
-
-        bool measured;
-
-        static int OfferedSize(int spec, int padding) =>
-            MeasureSpec.GetMode(spec) == MeasureSpecMode.Unspecified ? padding : MeasureSpec.GetSize(spec);
 
         /// <summary>The rows one after another along the list (a grid's lines of span count cells), from the first shown position,
         /// leaving no space after the last row when the rows are longer than the list.</summary>
