@@ -37,12 +37,7 @@ namespace Gandalf.Tests
         public static void TapPersonalMenuItem(string text)
         {
             Tap(Main.BottomMenu.PersonalTab);
-            var personal = Fragment<PersonalFragment>();
-            var menu = personal.View.FindViewById<MenuListLayout>(Resource.Id.menu);
-            var items = personal.ViewModel.Menu.Groups.SelectMany(g => g.Items).ToList();
-            var item = items.SingleOrDefault(i => i.Text?.UITestID == text)
-                ?? throw new Xunit.Sdk.XunitException($"no {text} among {string.Join(", ", items.Select(i => i.Text?.UITestID))}");
-            menu.ItemClick.Execute(item);
+            TapMenuItem<PersonalFragment>(Main, text);
         }
 
         /// <summary>The row of the given fragment's menu that shows the item of the given UI test id, if shown.</summary>
@@ -97,7 +92,7 @@ namespace Gandalf.Tests
         {
             for (var v = view; v.Parent is View parent; v = parent)
             {
-                if (parent is RecyclerView list && (v.Bottom > list.Height || v.Top < 0))
+                if (parent is RecyclerView list && (v.Bottom > list.Height || v.Top < 0 || v.Right > list.Width || v.Left < 0))
                     list.ScrollToPosition(list.GetChildAdapterPosition(v));
                 else if (parent is ScrollView || parent is AndroidX.Core.Widget.NestedScrollView)
                 {
