@@ -63,18 +63,18 @@ namespace Gandalf.Tests
         public static void Tap(View view, float at = 0.5f)
         {
             ScrollTo(view);
-            var (window, x, y) = InWindow(view);
             Assert.True(view.Width > 0 && view.Height > 0, $"{Name(view)} has no size ({view.Width}x{view.Height})");
+            var (window, x, y) = InWindow(view, view.Width * at, view.Height / 2f);
             float cx = x + view.Width * at, cy = y + view.Height / 2f;
-            Assert.True(cx >= 0 && cy >= 0 && cx < window.Width && cy < window.Height, $"{Name(view)} at {x},{y} is outside its window ({window.Width}x{window.Height})");
             window.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, cx, cy, 0));
             var reached = !view.Clickable || !view.Enabled || view.Pressed;
             window.DispatchTouchEvent(MotionEvent.Obtain(0, 100, MotionEventActions.Up, cx, cy, 0));
             Assert.True(reached, $"a touch at {Name(view)}'s centre does not reach it");
         }
 
-        /// <summary>The window's root view the view is in, and the view's place in it.</summary>
-        private static (View Window, float X, float Y) InWindow(View view)
+        /// <summary>The window's root view the view is in, and the view's place in it; given a point of the view, fails
+        /// when the point lies outside one of the views it is in (up to the window), where no touch reaches it.</summary>
+        private static (View Window, float X, float Y) InWindow(View view, float px = float.NaN, float py = 0)
         {
             float x = 0, y = 0;
             var v = view;
@@ -82,6 +82,8 @@ namespace Gandalf.Tests
             {
                 x += v.Left + v.TranslationX - parent.ScrollX;
                 y += v.Top + v.TranslationY - parent.ScrollY;
+                Assert.True(float.IsNaN(px) || (x + px >= 0 && y + py >= 0 && x + px < parent.Width && y + py < parent.Height),
+                    $"{Name(view)} at {x},{y} in {Name(parent)} ({parent.Width}x{parent.Height}) lies outside it");
             }
             Assert.True(v.IsAttachedToWindow, $"{Name(view)} is not in a window");
             return (v, x, y);

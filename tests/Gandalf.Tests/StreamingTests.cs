@@ -27,10 +27,18 @@ namespace Gandalf.Tests
 
         private static AudioStreamsDroidView Streams => Screen.Find<AudioStreamsDroidView>(Screen.Fragment<HomeFragment>().View);
 
-        /// <summary>The bar showing the streamer (the list's rows come before the main bar).</summary>
+        /// <summary>The bar showing the streamer (the list's rows come before the main bar); a listed one is tapped once the
+        /// header's left label has opened the list.</summary>
         private static void Tap(StreamerBarViewModel streamer)
         {
-            Android.OS.Looper.PumpMainLoop(TimeSpan.FromSeconds(1.1)); // taps closer than a second apart are dropped
+            var bars = (AudioStreamsViewModel)Streams.DataContext;
+            Assert.True(RunningApp.PumpUntil(() => Screen.Find<HomeDisableStateView>(Screen.Fragment<HomeFragment>().View).Visibility == ViewStates.Gone)); // home's loader fades out after the start
+            if (bars.MainStreamer != streamer && !bars.StreamerListOpen)
+            {
+                Screen.Tap(Screen.All<LabelControl>(Streams).First(l => l.DataContext == bars.HeaderLeftLabel));
+                Assert.True(RunningApp.PumpUntil(() => bars.StreamerListOpen));
+            }
+            Android.OS.Looper.PumpMainLoop(TimeSpan.FromSeconds(1.1)); // taps closer than a second apart are dropped; the list opens
             Screen.Tap(Screen.All<StreamerBarDroidControl>(Streams).Last(b => b.DataContext == streamer));
         }
 
