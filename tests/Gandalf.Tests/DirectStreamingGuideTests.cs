@@ -1,4 +1,5 @@
 using System.Linq;
+using Gandalf.Droid.Shared.ViewControls;
 using Gandalf.ViewModels;
 using Gandalf.ViewModels.Help;
 using MvvmCross.Platforms.Android.Views.Fragments;
@@ -22,7 +23,7 @@ namespace Gandalf.Tests
             {
                 Screen.TapPersonalMenuItem("MyCyvezoLearningMenuTitleDirectStreaming");
                 Assert.True(RunningApp.PumpUntil(() => Guide() != null));
-                Guide().HeaderControl.ButtonList.Single().Click.Execute(null);
+                Screen.Tap(Screen.All<HeaderControl>(Screen.Main.Window.DecorView).Single(h => h.DataContext == Guide().HeaderControl).ButtonViews.Single());
                 Assert.True(RunningApp.PumpUntil(() => Guide() == null));
             }
             finally

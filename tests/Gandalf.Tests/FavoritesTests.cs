@@ -33,42 +33,42 @@ namespace Gandalf.Tests
             {
                 HomeScreen.PressInstrumentsButton(ProgramIndex.P2);
                 var fineTuning = HomeScreen.OpenFineTuning();
-                fineTuning.View<FooterControl>("footer").ButtonViews[1].PerformClick();
+                Screen.Tap(fineTuning.View<FooterControl>("footer").ButtonViews[1]);
                 Save(Named("Kitchen", WithPlace(HomeScreen.Opens<FavoriteDetailsActivity>())));
                 HomeScreen.Opens<Droid.Areas.Finetune.FineTuneActivity>();
                 var saved = favorites.Favorites.Single(f => f.FriendlyName == "Kitchen");
                 Assert.Equal(((uint)ProgramIndex.P2, 55.6761, 12.5683), (saved.ProgramIndex, saved.Latitude, saved.Longitude));
                 Assert.True(fineTuning.View<View>("footer").Shows("FavoriteDetailsButtonSave"));
-                fineTuning.View<HeaderControl>("navigation").ButtonViews[0].PerformClick();
+                Screen.Tap(fineTuning.View<HeaderControl>("navigation").ButtonViews[0]);
 
                 var overview = HomeScreen.OpenOverview();
                 Assert.True(overview.Shows("Kitchen"));
 
-                HomeScreen.Footer(overview).ButtonViews[0].PerformClick(); // edit
-                HomeScreen.Item(overview, "Kitchen").PerformClick();
+                Screen.Tap(HomeScreen.Footer(overview).ButtonViews[0]); // edit
+                Screen.Tap(HomeScreen.Item(overview, "Kitchen"));
                 var details = HomeScreen.Opens<FavoriteDetailsActivity>();
                 Assert.Equal("Kitchen", details.View<EditText>("featureNameEditText").Text);
                 Save(Named("Cellar", details));
                 Assert.True(RunningApp.PumpUntil(() => overview.Shows("Cellar")));
                 Assert.Equal("Cellar", favorites.GetFavorite(saved.Id).FriendlyName);
-                HomeScreen.Footer(overview).ButtonViews[0].PerformClick(); // done
+                Screen.Tap(HomeScreen.Footer(overview).ButtonViews[0]); // done
 
-                HomeScreen.Item(overview, "ProgramNameMusic").PerformClick();
+                Screen.Tap(HomeScreen.Item(overview, "ProgramNameMusic"));
                 Assert.True(RunningApp.PumpUntil(() => !programs.IsInFavorite));
-                HomeScreen.Item(overview, "Cellar").PerformClick();
+                Screen.Tap(HomeScreen.Item(overview, "Cellar"));
                 Assert.True(RunningApp.PumpUntil(() => programs.Favorite?.Id == saved.Id));
                 Assert.All(system.Instruments, hi => Assert.Equal(ProgramIndex.P2, hi.SelectedProgram.Index));
 
-                HomeScreen.Footer(overview).ButtonViews[0].PerformClick(); // edit
-                HomeScreen.Item(overview, "Cellar").PerformClick();
+                Screen.Tap(HomeScreen.Footer(overview).ButtonViews[0]); // edit
+                Screen.Tap(HomeScreen.Item(overview, "Cellar"));
                 details = HomeScreen.Opens<FavoriteDetailsActivity>();
-                details.View<FooterControl>("footer").ButtonViews[0].PerformClick(); // delete
-                HomeScreen.DialogShown().Buttons[1].Click.Execute(null); // yes
+                Screen.Tap(details.View<FooterControl>("footer").ButtonViews[0]); // delete
+                HomeScreen.TapDialogButton(1); // yes
                 HomeScreen.Opens<Droid.MainActivity>();
                 Assert.Null(favorites.GetFavorite(saved.Id));
                 Assert.False(CrossGeofence.Current.Regions.ContainsKey(saved.Id.ToString()));
                 Assert.True(RunningApp.PumpUntil(() => !overview.Shows("Cellar")));
-                HomeScreen.Footer(overview).ButtonViews[0].PerformClick(); // done
+                Screen.Tap(HomeScreen.Footer(overview).ButtonViews[0]); // done
             }
             finally
             {
@@ -85,7 +85,7 @@ namespace Gandalf.Tests
             try
             {
                 HomeScreen.PressInstrumentsButton(ProgramIndex.P3);
-                HomeScreen.Footer(HomeScreen.OpenOverview()).ButtonViews[1].PerformClick(); // add
+                Screen.Tap(HomeScreen.Footer(HomeScreen.OpenOverview()).ButtonViews[1]); // add
                 Save(Named("Garden", WithPlace(HomeScreen.Opens<FavoriteDetailsActivity>())));
                 HomeScreen.Opens<Droid.MainActivity>();
                 var saved = favorites.Favorites.Single(f => f.FriendlyName == "Garden");
@@ -112,13 +112,13 @@ namespace Gandalf.Tests
         /// </summary>
         private static FavoriteDetailsActivity WithPlace(FavoriteDetailsActivity details)
         {
-            details.View<View>("expandable").Views<SectionHeaderView>().ElementAt(1).PerformClick();
+            Screen.Tap(details.View<View>("expandable").Views<SectionHeaderView>().ElementAt(1));
             var place = details.View<Switch>("locationSwitch");
             Assert.True(RunningApp.PumpUntil(() => place.Enabled));
             var asked = !Mvx.IoCProvider.Resolve<IPersistenceManager>().GetUserSettingAsBool("settings.auto.program.change.dialog.shown");
-            place.PerformClick();
+            Screen.Tap(place);
             if (asked)
-                HomeScreen.DialogShown().Buttons[1].Click.Execute(null); // OK
+                HomeScreen.TapDialogButton(1); // OK
             Assert.True(place.Checked);
             // The phone's position comes a moment later.
             Assert.True(RunningApp.PumpUntil(() => details.ViewModel.Sections.Select(s => s.SectionContentViewModel).OfType<ViewModels.Favorites.SectionLocationViewModel>().Single().FavoriteMapLocationViewModel.CurrentRegion != null));
@@ -135,7 +135,7 @@ namespace Gandalf.Tests
         {
             var save = details.View<HeaderControl>("header").ButtonViews[1];
             Assert.True(save.Enabled);
-            save.PerformClick();
+            Screen.Tap(save);
             Assert.True(RunningApp.PumpUntil(() => HomeScreen.Shown != details));
         }
 

@@ -70,7 +70,7 @@ namespace Gandalf.Tests
                 HomeScreen.Swipe(cards, cards.Width / 2f, Cards.Top + Cards.Height / 2f, -0.7f * Cards.Width); // the next card in
                 Runs(ProgramIndex.P4);
 
-                HomeScreen.Item(HomeScreen.OpenOverview(), NameOf(ProgramIndex.P2)).PerformClick();
+                Screen.Tap(HomeScreen.Item(HomeScreen.OpenOverview(), NameOf(ProgramIndex.P2)));
                 Runs(ProgramIndex.P2);
             }
             finally
@@ -102,20 +102,20 @@ namespace Gandalf.Tests
             var overview = HomeScreen.OpenOverview();
             try
             {
-                HomeScreen.Footer(overview).ButtonViews[0].PerformClick(); // edit
-                HomeScreen.Item(overview, name).PerformClick();
+                Screen.Tap(HomeScreen.Footer(overview).ButtonViews[0]); // edit
+                Screen.Tap(HomeScreen.Item(overview, name));
                 var edit = HomeScreen.Opens<EditProgramActivity>();
                 var text = edit.View<EditText>("txtEdit");
                 var save = edit.View<HeaderControl>("editProgramHC").ButtonViews[1];
                 text.Text = "";
                 Assert.False(save.Enabled);
                 text.Text = "Kitchen";
-                save.PerformClick();
+                Screen.Tap(save);
                 HomeScreen.Opens<Droid.MainActivity>();
 
                 Assert.All(system.Instruments, hi => Assert.Equal("Kitchen", hi.GetProgramForIndex(ProgramIndex.P2).Name));
                 Assert.True(RunningApp.PumpUntil(() => overview.Shows("Kitchen") && Home.Views<TopCarouselLayout>().Single().Shows("Kitchen")));
-                HomeScreen.Footer(overview).ButtonViews[0].PerformClick(); // done
+                Screen.Tap(HomeScreen.Footer(overview).ButtonViews[0]); // done
             }
             finally
             {

@@ -27,20 +27,20 @@ namespace Gandalf.Tests
 
         public static bool Shows(this View root, string text) => root.Views<Android.Widget.TextView>().Any(t => t.Text == text);
 
-        /// <summary>A finger put down and lifted at x, y of the view.</summary>
-        public static void Touch(View view, float x, float y)
-        {
-            view.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, x, y, 0));
-            view.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Up, x, y, 0));
-        }
+        /// <summary>A finger put down and lifted at x, y of the view, through the window it is in.</summary>
+        public static void Touch(View view, float x, float y) => Swipe(view, x, y, 0);
 
-        /// <summary>A finger put down at x, y of the view, slid dx across in a second and lifted.</summary>
+        /// <summary>A finger put down at x, y of the view, slid dx across in a second and lifted, through the window it is in.</summary>
         public static void Swipe(View view, float x, float y, float dx)
         {
-            view.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, x, y, 0));
-            for (var step = 1; step <= 10; step++)
-                view.DispatchTouchEvent(MotionEvent.Obtain(0, step * 100, MotionEventActions.Move, x + dx * step / 10, y, 0));
-            view.DispatchTouchEvent(MotionEvent.Obtain(0, 1000, MotionEventActions.Up, x + dx, y, 0));
+            var (window, left, top) = Screen.InWindow(view);
+            x += left;
+            y += top;
+            Assert.True(x >= 0 && y >= 0 && x < window.Width && y < window.Height, $"{x},{y} is outside the window ({window.Width}x{window.Height})");
+            window.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, x, y, 0));
+            for (var step = 1; dx != 0 && step <= 10; step++)
+                window.DispatchTouchEvent(MotionEvent.Obtain(0, step * 100, MotionEventActions.Move, x + dx * step / 10, y, 0));
+            window.DispatchTouchEvent(MotionEvent.Obtain(0, dx != 0 ? 1000 : 100, MotionEventActions.Up, x + dx, y, 0));
         }
 
         public static T Opens<T>() where T : Activity
@@ -51,6 +51,14 @@ namespace Gandalf.Tests
 
         public static ViewModels.DialogViewModel DialogShown() =>
             RunningApp.PumpUntil(() => Dialog() != null) ? Dialog() : throw new Xunit.Sdk.XunitException($"no dialog on {Shown}");
+
+        /// <summary>The user taps the button of the dialog shown that shows its button model of the given index.</summary>
+        public static void TapDialogButton(int index)
+        {
+            var dialog = DialogShown();
+            var view = ((AndroidX.Fragment.App.FragmentActivity)Shown).SupportFragmentManager.Fragments.OfType<AndroidX.Fragment.App.Fragment>().Last(f => (f as IMvxView)?.ViewModel == dialog).View;
+            Screen.Tap(view.Views<Droid.Shared.ViewControls.ButtonControl>().Single(b => b.DataContext == dialog.Buttons[index]));
+        }
 
         public static ViewModels.DialogViewModel Dialog() =>
             ((AndroidX.Fragment.App.FragmentActivity)Shown).SupportFragmentManager.Fragments
@@ -66,20 +74,32 @@ namespace Gandalf.Tests
             Android.OS.Looper.PumpMainLoop(System.TimeSpan.FromMilliseconds(300)); // the screens' own handlers of the switch
         }
 
+        /// <summary>The main screen, once Home's disabled state has faded out with the instruments connected.</summary>
+        private static Droid.MainActivity Enabled()
+        {
+            var main = Opens<Droid.MainActivity>();
+            Assert.True(RunningApp.PumpUntil(() => main.Window.DecorView.Views<Droid.Areas.Home.HomeDisableStateView>().Single().Visibility == ViewStates.Gone), "home stays disabled");
+            return main;
+        }
+
         /// <summary>The program overview, opened with a tap on the main screen's drag button.</summary>
         public static Droid.Areas.Home.ProgramOverview.ProgramOverviewLayout OpenOverview()
         {
-            var main = Opens<Droid.MainActivity>();
-            Touch(main.View<View>("dragbutton"), 0, 0);
+            var main = Enabled();
+            Screen.Tap(main.View<View>("dragbutton"));
             var overview = main.Window.DecorView.Views<Droid.Areas.Home.ProgramOverview.ProgramOverviewLayout>().Single();
             Assert.Equal(ViewStates.Visible, overview.Visibility);
+            Android.OS.Looper.PumpMainLoop(System.TimeSpan.FromMilliseconds(500)); // it slides down
             return overview;
         }
 
         public static void CloseOverview()
         {
             var overview = Shown.Window.DecorView.Views<Droid.Areas.Home.ProgramOverview.ProgramOverviewLayout>().Single();
-            overview.Views<Droid.Shared.ViewControls.HeaderControl>().Single().ButtonViews[0].PerformClick();
+            if (overview.Visibility != ViewStates.Visible)
+                return;
+            Screen.Tap(overview.Views<Droid.Shared.ViewControls.HeaderControl>().Single().ButtonViews[0]);
+            Assert.True(RunningApp.PumpUntil(() => overview.Visibility == ViewStates.Gone), "the overview stays open");
         }
 
         /// <summary>The overview's footer: edit (or done) and add.</summary>
@@ -91,7 +111,7 @@ namespace Gandalf.Tests
 
         public static Droid.Areas.Finetune.FineTuneActivity OpenFineTuning()
         {
-            Opens<Droid.MainActivity>().View<View>("fine_tune_button").PerformClick();
+            Screen.Tap(Enabled().View<View>("fine_tune_button"));
             return Opens<Droid.Areas.Finetune.FineTuneActivity>();
         }
 
@@ -105,7 +125,7 @@ namespace Gandalf.Tests
             }
             for (var dialog = Dialog(); dialog != null; dialog = Dialog())
             {
-                dialog.Buttons[0].Click?.Execute(null);
+                TapDialogButton(0);
                 if (!RunningApp.PumpUntil(() => Dialog() != dialog))
                     break;
             }

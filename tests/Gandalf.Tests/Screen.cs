@@ -79,7 +79,7 @@ namespace Gandalf.Tests
         }
 
         /// <summary>The window's root view the view is in, and the view's place in it.</summary>
-        private static (View Window, float X, float Y) InWindow(View view)
+        internal static (View Window, float X, float Y) InWindow(View view)
         {
             float x = 0, y = 0;
             var v = view;

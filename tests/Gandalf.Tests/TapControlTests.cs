@@ -33,11 +33,11 @@ namespace Gandalf.Tests
                 Assert.Equal(ViewStates.Visible, phoneCalls.Visibility);
                 Assert.Equal(before, toggle.Checked);
 
-                toggle.PerformClick();
+                Screen.Tap(toggle);
                 Assert.True(RunningApp.PumpUntil(() => right.AnswerCallsTapFeatureEnabled != before));
                 Assert.Equal(!before, toggle.Checked);
 
-                toggle.PerformClick();
+                Screen.Tap(toggle);
                 Assert.True(RunningApp.PumpUntil(() => right.AnswerCallsTapFeatureEnabled == before));
             }
             finally

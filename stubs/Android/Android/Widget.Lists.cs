@@ -153,7 +153,7 @@ namespace Android.Widget
         IListAdapter adapter;
         Observer observer;
         IOnScrollListener scrollListener;
-        int scrollY;
+        private protected int scrollY;
 
         protected AbsListView(Context context) : base(context) { }
         protected AbsListView(Context context, IAttributeSet attrs) : base(context, attrs) { }
@@ -198,6 +198,7 @@ namespace Android.Widget
         public void ScrollListBy(int y)
         {
             scrollY = Math.Max(0, Math.Min(Math.Max(0, ContentHeight - Height), scrollY + y));
+            RequestLayout();
             scrollListener?.OnScrollStateChanged(this, ScrollState.Fling);
             scrollListener?.OnScroll(this, FirstVisiblePosition, ChildCount, adapter?.Count ?? 0);
             Scroll?.Invoke(this, new ScrollEventArgs(this, FirstVisiblePosition, ChildCount, adapter?.Count ?? 0));
@@ -240,5 +241,38 @@ namespace Android.Widget
         public Drawable OverscrollFooter { get; set; }
         public void AddHeaderView(View v) => AddView(v, 0);
         public void AddFooterView(View v) => AddView(v);
+
+        /// <summary>Each row as wide as the list and as high as it needs; the list as high as its rows and dividers within
+        /// what is offered (one row's height when nothing is).</summary>
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            int h = 0, first = 0, n = 0;
+            for (int i = 0; i < ChildCount; i++)
+            {
+                var c = GetChildAt(i);
+                if (c.Visibility == ViewStates.Gone) continue;
+                var lp = c.LayoutParameters;
+                c.Measure(GetChildMeasureSpec(widthMeasureSpec, PaddingLeft + PaddingRight, LayoutParams.MatchParent),
+                    lp != null && lp.Height > 0 ? MeasureSpec.MakeMeasureSpec(lp.Height, MeasureSpecMode.Exactly) : MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
+                if (n++ == 0) first = c.MeasuredHeight;
+                h += c.MeasuredHeight + (n > 1 ? DividerHeight : 0);
+            }
+            if (MeasureSpec.GetMode(heightMeasureSpec) == MeasureSpecMode.Unspecified) h = first;
+            var w = MeasureSpec.GetMode(widthMeasureSpec) == MeasureSpecMode.Unspecified ? PaddingLeft + PaddingRight + (ChildCount > 0 ? GetChildAt(0).MeasuredWidth : 0) : MeasureSpec.GetSize(widthMeasureSpec);
+            SetMeasuredDimension(w, ResolveSize(h + PaddingTop + PaddingBottom, heightMeasureSpec));
+        }
+
+        /// <summary>The rows stacked from the top, a divider between each two, moved up by the list's scroll.</summary>
+        protected override void OnLayout(bool changed, int l, int t, int r, int b)
+        {
+            int y = PaddingTop - scrollY;
+            for (int i = 0; i < ChildCount; i++)
+            {
+                var c = GetChildAt(i);
+                if (c.Visibility == ViewStates.Gone) continue;
+                c.Layout(PaddingLeft, y, PaddingLeft + c.MeasuredWidth, y + c.MeasuredHeight);
+                y += c.MeasuredHeight + DividerHeight;
+            }
+        }
     }
 }
