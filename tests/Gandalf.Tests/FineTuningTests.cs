@@ -25,10 +25,10 @@ namespace Gandalf.Tests
                 HomeScreen.PressInstrumentsButton(ProgramIndex.P2);
                 var fineTuning = HomeScreen.OpenFineTuning();
 
-                // The bass slider's top is the most bass.
+                // The bass slider's top is the most bass (its thumb's half reaches above its row; the finger touches what shows).
                 var bass = fineTuning.View<View>("gain_control").Views<GainSliderControl>().First();
                 Assert.True(RunningApp.PumpUntil(() => bass.Height > 0));
-                HomeScreen.Touch(bass, 0, 0);
+                HomeScreen.Touch(bass, 0, System.Math.Max(0, -bass.Top));
                 Assert.All(system.Instruments, hi => Assert.Equal(ViewModels.FineTuningViewModel.MaxGain, hi.GainInfo.Bass));
 
                 // The first sound enhancer slider is noise; its far end reduces noise most.

@@ -57,7 +57,7 @@ namespace Gandalf.Tests
         {
             var dialog = DialogShown();
             var view = ((AndroidX.Fragment.App.FragmentActivity)Shown).SupportFragmentManager.Fragments.OfType<AndroidX.Fragment.App.Fragment>().Last(f => (f as IMvxView)?.ViewModel == dialog).View;
-            Screen.Tap(view.Views<Droid.Shared.ViewControls.ButtonControl>().Single(b => b.DataContext == dialog.Buttons[index]));
+            Screen.Tap(view, dialog.Buttons[index]);
         }
 
         public static ViewModels.DialogViewModel Dialog() =>
