@@ -74,7 +74,7 @@ namespace Gandalf.Tests
 
         /// <summary>The window's root view the view is in, and the view's place in it; given a point of the view, fails
         /// when the point lies outside one of the views it is in (up to the window), where no touch reaches it.</summary>
-        private static (View Window, float X, float Y) InWindow(View view, float px = float.NaN, float py = 0)
+        internal static (View Window, float X, float Y) InWindow(View view, float px = float.NaN, float py = 0)
         {
             float x = 0, y = 0;
             var v = view;
