@@ -14,6 +14,7 @@ namespace Android.Graphics.Drawables
 
         /// <summary>The resource this drawable was loaded from (0 when built in code).</summary>
         public int ResourceId { get; internal set; }
+        static int Dimension(XAttribute value) => value == null ? -1 : (int)ResourceTable.ParseDimension((string)value, Resources.Instance.DisplayMetrics);
         internal static Drawable FromResource(int id)
         {
             if (id == 0) return null;
@@ -39,6 +40,9 @@ namespace Android.Graphics.Drawables
                     shape.SetShape((string)root.Attribute(android + "shape") switch { "oval" => ShapeType.Oval, "line" => ShapeType.Line, "ring" => ShapeType.Ring, _ => ShapeType.Rectangle });
                     var solid = (string)root.Element("solid")?.Attribute(android + "color");
                     if (solid != null && solid.StartsWith("#")) shape.SetColor(ResourceTable.ParseColor(solid));
+                    // <size> gives the shape its own size.
+                    var size = root.Element("size");
+                    if (size != null) shape.SetSize(Dimension(size.Attribute(android + "width")), Dimension(size.Attribute(android + "height")));
                     return shape;
                 }
                 // An animation list becomes an AnimationDrawable with its frames and their durations.
