@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
 using Android.App;
+using Android.Views;
+using Gandalf.Droid.Areas.Personal;
 using CloudStandIn;
 using CyveZo.App.Cloud;
 using Gandalf.Droid.Areas.Personal.RFT.Fragments;
@@ -10,8 +12,6 @@ using Gandalf.ROS.InstallRfx;
 using Gandalf.ROS.UpdatesAndRequests;
 using Gandalf.ViewModels.Common;
 using Gandalf.ViewModels.Common.Pages;
-using MvvmCross;
-using MvvmCross.Navigation;
 using MvvmCross.Platforms.Android.Views.Fragments;
 using Xunit;
 
@@ -20,8 +20,6 @@ namespace Gandalf.Tests
     [Collection(nameof(RunningApp))]
     public class UpdatesAndRequestsTests
     {
-        private readonly IMvxNavigationService navigation = Mvx.IoCProvider.Resolve<IMvxNavigationService>();
-
         /// <summary>In demo mode the list shows the demo update, ready to install, and the offer to restore the fitting before it.</summary>
         [Fact]
         public void InDemoModeTheListShowsTheDemoUpdateAndItsRestoreOffer()
@@ -31,7 +29,7 @@ namespace Gandalf.Tests
             var cards = list.PageElements.OfType<UpdateAndRequestPageElementViewModel>().ToList();
             Assert.Contains(cards, c => c.StatusText.Text.UITestID == "RemoteOptimizationRFTStatusSentToApp" && c.IsHot && c.Action.Label.Text.UITestID == "ROSGeneralInstallActionButtonTitle");
             Assert.Contains(cards, c => c.Title.Text.UITestID == "ROSRollbackRestore");
-            Cloud.Await(navigation.Close(list));
+            ShownButtons.Tap(list.Footer.ButtonList.Single());
             Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.MainActivity));
         }
 
@@ -59,12 +57,14 @@ namespace Gandalf.Tests
 
             var card = OpenList().PageElements.OfType<UpdateAndRequestPageElementViewModel>().Single(c => c.Title.Text.Text == "Softer voices");
             Assert.True(card.IsHot);
-            card.Action.Click.Execute(null);
+            ShownButtons.Tap(card.Action);
             Assert.True(RunningApp.PumpUntil(() => Page() is Gandalf.ROS.RFTDetailsViewModel details && details.Footer.ButtonList.Any()));
             // Each page's way on is taken; the checks and the installation go on by themselves.
             while (Page() is PageViewModelBase page && !(page is RftSuccessViewModel))
             {
-                page.Footer.ButtonList.SingleOrDefault(b => b.ButtonType == ToolbarButtonType.Navigation || b.Label?.Text?.UITestID == "ROSRftDetailsContinueButton")?.Click.Execute(page);
+                var wayOn = page.Footer.ButtonList.SingleOrDefault(b => b.ButtonType == ToolbarButtonType.Navigation || b.Label?.Text?.UITestID == "ROSRftDetailsContinueButton");
+                if (wayOn != null)
+                    ShownButtons.Tap(wayOn);
                 Assert.True(RunningApp.PumpUntil(() => Page() != page), $"stuck on {page}");
             }
 
@@ -72,7 +72,7 @@ namespace Gandalf.Tests
             Assert.IsType<RftSuccessFragment>(Fragment());
             Assert.All(paired.HearingModel.LiveHearingSystem.Instruments, hi => Assert.Equal(fitting, hi.FittingData));
             Assert.All(Cloud.Backend.GetRemoteUpdatesById(update), u => Assert.Equal(RFTStatus.Delivered_303, Enum.Parse<RFTStatus>(u.Status)));
-            success.Footer.ButtonList.Single().Click.Execute(success);
+            ShownButtons.Tap(success.Footer.ButtonList.Single());
             Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.MainActivity));
         }
 
@@ -87,26 +87,28 @@ namespace Gandalf.Tests
             Cloud.Consent(true);
             var request = Cloud.Await(Cloud.Manager.RSR.SendRSRAsync(null, Earside.Left, "Echo", "My voice echoes"));
             Cloud.Backend.ReplyToServiceRequest(request.Id, "Try the quieter program", "Closed");
-            _ = navigation.Navigate<UpdatesAndRequestsViewModel>();
-            Assert.True(RunningApp.PumpUntil(() => Fragment()?.View?.IsAttachedToWindow == true));
-            var segments = Fragment().View.FindViewById(Gandalf.Droid.Resource.Id.segmentedControl);
-            segments.DispatchTouchEvent(Android.Views.MotionEvent.Obtain(0, 0, Android.Views.MotionEventActions.Down, segments.Width * 0.75f, segments.Height / 2f, 0));
-            var list = (UpdatesAndRequestsViewModel)Page();
+            var list = OpenList(l => true);
+            Screen.Tap(Fragment().View.FindViewById(Gandalf.Droid.Resource.Id.segmentedControl), 0.75f);
             UpdateAndRequestPageElementViewModel card = null;
-            Assert.True(RunningApp.PumpUntil(() => (card = list.PageElements.OfType<UpdateAndRequestPageElementViewModel>().FirstOrDefault()) != null));
-            Screen.Tap(Screen.All<DialogButtonControl>(Fragment().View).Single(b => b.DataContext == card.Action));
+            Assert.True(RunningApp.PumpUntil(() => (card = list.PageElements.OfType<UpdateAndRequestPageElementViewModel>().FirstOrDefault(c => c.Title.Text.Text == "Echo")) != null));
+            ShownButtons.Tap(card.Action);
             Assert.True(RunningApp.PumpUntil(() => Page() is Gandalf.ROS.RSRDetailsViewModel));
 
             ActivityThread.Activities.Last().OnBackPressed();
             Assert.True(RunningApp.PumpUntil(() => Page() == list && Fragment().View.IsAttachedToWindow));
-            Cloud.Await(navigation.Close(list));
+            ShownButtons.Tap(list.Footer.ButtonList.Single());
             Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.MainActivity));
         }
 
-        private UpdatesAndRequestsViewModel OpenList()
+        /// <summary>The user opens updates and requests from the Personal tab; the list shows (with its cards, unless told otherwise).</summary>
+        private static UpdatesAndRequestsViewModel OpenList(Func<UpdatesAndRequestsViewModel, bool> shown = null)
         {
-            _ = navigation.Navigate<UpdatesAndRequestsViewModel>();
-            Assert.True(RunningApp.PumpUntil(() => Page() is UpdatesAndRequestsViewModel list && list.PageElements.OfType<UpdateAndRequestPageElementViewModel>().Any()));
+            Screen.Tap(Screen.Main.BottomMenu.PersonalTab);
+            View row = null;
+            Assert.True(RunningApp.PumpUntil(() => (row = Screen.MenuItem<PersonalFragment>(Screen.Main, "MyCyvezoAssistMenuTitleSettingsAndRequests")) != null));
+            Screen.Tap(row);
+            shown ??= list => list.PageElements.OfType<UpdateAndRequestPageElementViewModel>().Any();
+            Assert.True(RunningApp.PumpUntil(() => Page() is UpdatesAndRequestsViewModel list && shown(list) && Fragment().View?.IsAttachedToWindow == true));
             Assert.IsType<UpdatesAndRequestsFragment>(Fragment());
             return (UpdatesAndRequestsViewModel)Page();
         }
