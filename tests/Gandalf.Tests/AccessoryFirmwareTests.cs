@@ -40,11 +40,11 @@ namespace Gandalf.Tests
                 ShownScreen.Tap("ConnectivityButtonOK");
                 Assert.True(RunningApp.PumpUntil(() => ShownScreen.Top is Droid.MainActivity));
 
-                Screen.Main.ViewModel.SelectedIndex = (int)LandingPageTabEnum.PersonalTab;
+                Screen.Tap(Screen.Main.BottomMenu.PersonalTab);
                 var personal = Screen.Fragment<PersonalFragment>();
                 var item = (CommandMenuItemViewModel)personal.ViewModel.Menu.Groups.SelectMany(g => g.Items).Single(i => i.Text?.Text == "Den TV");
                 Assert.True(RunningApp.PumpUntil(() => item.ShowBadge));
-                personal.View.FindViewById<MenuListLayout>(Droid.Resource.Id.menu).ItemClick.Execute(item);
+                AccessoryTests.TapRow(personal.View, "Den TV");
                 Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("RemoteOptimizationRFUUpdateButtonInstall")));
                 ShownScreen.Tap("RemoteOptimizationRFUUpdateButtonInstall");
                 Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("EntryflowButtonContinue")));

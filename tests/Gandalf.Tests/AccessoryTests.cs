@@ -37,7 +37,7 @@ namespace Gandalf.Tests
 
         private static string[] PersonalAccessories()
         {
-            Screen.Main.ViewModel.SelectedIndex = (int)LandingPageTabEnum.PersonalTab;
+            Screen.Tap(Screen.Main.BottomMenu.PersonalTab);
             Screen.Main.ViewModel.Personal.UpdateMenu(); // demo accessories given back after a test outside demo mode
             return Screen.Fragment<PersonalFragment>().ViewModel.Menu.Groups.SelectMany(g => g.Items).Where(i => i.Text?.UITestID == null).Select(i => i.Text.Text).ToArray();
         }
@@ -45,9 +45,18 @@ namespace Gandalf.Tests
         private static AccessorySettingsFragment OpenSettings(string name)
         {
             PersonalAccessories();
-            var personal = Screen.Fragment<PersonalFragment>();
-            personal.View.FindViewById<MenuListLayout>(Droid.Resource.Id.menu).ItemClick.Execute(personal.ViewModel.Menu.Groups.SelectMany(g => g.Items).Single(i => i.Text?.Text == name));
+            TapRow(Screen.Fragment<PersonalFragment>().View, name);
             return Fragment<AccessorySettingsFragment>();
+        }
+
+        /// <summary>The user taps the list row that shows the text.</summary>
+        internal static void TapRow(View screen, string text)
+        {
+            View row = null;
+            Assert.True(RunningApp.PumpUntil(() => (row = Views.Find<TextView>(screen).FirstOrDefault(t => t.Text == text)) != null), $"no row {text}");
+            while (!(row.Parent is AndroidX.RecyclerView.Widget.RecyclerView))
+                row = (View)row.Parent;
+            Screen.Tap(row);
         }
 
         /// <summary>
@@ -82,13 +91,10 @@ namespace Gandalf.Tests
         /// <summary>More, "pair new accessory": the user picks the TV streamer, searches, and pairs the one found.</summary>
         internal static void PairATvStreamerFromMore()
         {
-            var more = Screen.Main.ViewModel.More;
-            more.Menu.MenuItemClick.Execute(more.Menu.Groups.SelectMany(g => g.Items).Single(i => i.Text?.UITestID == "MorePairNewACC"));
+            Screen.Tap(Screen.Main.BottomMenu.MoreTab);
+            Screen.TapMenuItem<Droid.Areas.More.MoreFragment>(Screen.Main, "MorePairNewACC");
             Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("AccPairTVStreamer3Txt")));
-            View row = Views.Find<TextView>(ShownScreen.Top.Window.DecorView).Single(t => t.Text == "AccPairTVStreamer3");
-            while (!(row.Parent is MvvmCross.DroidX.RecyclerView.MvxRecyclerView))
-                row = (View)row.Parent;
-            row.PerformClick();
+            TapRow(ShownScreen.Top.Window.DecorView, "AccPairTVStreamer3");
             Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("CompatibilityButtonSearch")));
             ShownScreen.Tap("CompatibilityButtonSearch");
             Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("PairAccHeader")));
@@ -111,7 +117,7 @@ namespace Gandalf.Tests
                 Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("ACCSettingsStereoTitle")));
                 var stereo = page.ViewModel.Parameter.Device.SettingsCache.StereoEnabled;
                 var stereoRow = Views.Find<Droid.Shared.ViewControls.SettingsItemControl>(page.View).Single(r => Views.Texts(r).Contains("ACCSettingsStereoTitle"));
-                Views.Find<Droid.Shared.ViewControls.SwitchControl.SwitchControl>(stereoRow).Single().PerformClick();
+                Screen.Tap(Views.Find<Droid.Shared.ViewControls.SwitchControl.SwitchControl>(stereoRow).Single());
                 Assert.True(RunningApp.PumpUntil(() => Accessories.StoredDevices().Single(d => d.Name == "AccDemoLivingRoomTV").SettingsCache.StereoEnabled == !stereo));
 
                 Screen.Tap(page.View, page.ViewModel.RightNavigationBarAction);

@@ -57,7 +57,7 @@ namespace Gandalf.Tests
                 OpenLaunchAndStart();
                 GoOnUntil(page => page is RfuInstallViewModel && WayOn(page) != null);
                 left.SetState(HearingInstrumentState.Disconnected);
-                WayOn(Page()).Click.Execute(Page());
+                ShownButtons.Tap(WayOn(Page()));
                 Assert.True(RunningApp.PumpUntil(() => ROSCacheHelperStartedFlows() == 1));
                 Android.OS.Looper.PumpMainLoop(TimeSpan.FromSeconds(2));
                 Assert.NotEqual("1.1.0", left.Info.FirmwareRevision);
@@ -115,7 +115,7 @@ namespace Gandalf.Tests
             _ = navigation.Navigate<RfuLaunchViewModel>();
             RfuDetailsHeaderViewModel offer = null;
             Assert.True(RunningApp.PumpUntil(() => (offer = Page()?.PageElements.OfType<RfuDetailsHeaderViewModel>().FirstOrDefault(h => h.InstallButton != null)) != null));
-            offer.InstallButton.Click.Execute(null);
+            ShownButtons.Tap(offer.InstallButton);
         }
 
         /// <summary>Takes each page's way on until the condition holds; the checks and the installation go on by themselves.</summary>
@@ -125,7 +125,8 @@ namespace Gandalf.Tests
             {
                 var page = Page();
                 var wayOn = WayOn(page);
-                wayOn?.Click.Execute(page);
+                if (wayOn != null)
+                    ShownButtons.Tap(wayOn);
                 Assert.True(RunningApp.PumpUntil(() => Page() != page || WayOn(page) != wayOn || reached(page)), $"stuck on {page}");
             }
         }
@@ -142,7 +143,7 @@ namespace Gandalf.Tests
         private static void CloseSuccess()
         {
             var success = Page();
-            success.Footer.ButtonList.Single().Click.Execute(success);
+            ShownButtons.Tap(success.Footer.ButtonList.Single());
             Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.MainActivity));
         }
 

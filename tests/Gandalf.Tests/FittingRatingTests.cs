@@ -26,9 +26,8 @@ namespace Gandalf.Tests
             Cloud.Backend.SaveFittingRating(new FittingRatingRecord { MobileDeviceId = Cloud.Manager.MobileDeviceId, Status = "Open", IsFirstFit = true });
 
             _ = Mvx.IoCProvider.Resolve<IMvxNavigationService>().Navigate<FittingRatingParentViewModel, FittingRatingParentViewModel.Source>(new FittingRatingParentViewModel.Source { Caller = "Personal" });
-            FittingRatingSatisfactionViewModel satisfaction = null;
-            Assert.True(RunningApp.PumpUntil(() => (satisfaction = Shown()?.ViewModel as FittingRatingSatisfactionViewModel)?.IsLoading == false));
-            satisfaction.HappyChoice.ClickCommand.Execute(null);
+            Assert.True(RunningApp.PumpUntil(() => (Shown()?.ViewModel as FittingRatingSatisfactionViewModel)?.IsLoading == false));
+            Screen.Tap(Shown().View.FindViewById(Droid.Resource.Id.happyChoice).FindViewById(Droid.Resource.Id.clickController));
             Assert.True(RunningApp.PumpUntil(() => Shown() is FittingRatingSuccessFragment));
             Android.OS.Looper.PumpMainLoop(TimeSpan.FromSeconds(1));
             Assert.IsType<FittingRatingSuccessFragment>(Shown());
@@ -36,7 +35,7 @@ namespace Gandalf.Tests
             var rating = Cloud.Backend.GetFittingRating(Cloud.Manager.MobileDeviceId);
             Assert.Equal(("Submitted", "Happy"), (rating.Status, rating.Value));
             var parent = (FittingRatingParentViewModel)((MvvmCross.Views.IMvxView)ActivityThread.Activities.Last()).ViewModel;
-            parent.FooterViewModel.ButtonList.Single().Click.Execute(null);
+            ShownButtons.Tap(parent.FooterViewModel.ButtonList.Single());
             Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.MainActivity));
         }
 

@@ -45,14 +45,14 @@ namespace Gandalf.Tests
             var before = main.MyBrandNameBadge ?? 0;
             PublishUpdate(paired, "Less wind noise", "New");
             Push("RFT");
-            Dialog("ROSAlertTitleNewFittingAvailable").Buttons.First().Click.Execute(null);
+            ShownButtons.Tap(Dialog("ROSAlertTitleNewFittingAvailable").Buttons.First());
             Assert.True(RunningApp.PumpUntil(() => main.MyBrandNameBadge > before));
             Assert.NotNull(UpdatesItemBadge(main));
 
             _ = navigation.Navigate<UpdatesAndRequestsViewModel>();
             UpdateAndRequestPageElementViewModel card = null;
             Assert.True(RunningApp.PumpUntil(() => (card = (Page() as UpdatesAndRequestsViewModel)?.PageElements.OfType<UpdateAndRequestPageElementViewModel>().FirstOrDefault(c => c.Title.Text.Text == "Less wind noise")) != null));
-            card.Action.Click.Execute(null);
+            ShownButtons.Tap(card.Action);
             Assert.True(RunningApp.PumpUntil(() => Page() is Gandalf.ROS.RFTDetailsViewModel details && details.Footer.ButtonList.Any()));
             Assert.True(RunningApp.PumpUntil(() => (main.MyBrandNameBadge ?? 0) == before && UpdatesItemBadge(main) == null));
             Cloud.Await(navigation.Close((UpdatesAndRequestsViewModel)Fragments().OfType<UpdatesAndRequestsFragment>().Single().ViewModel));
@@ -74,23 +74,23 @@ namespace Gandalf.Tests
             Cloud.Await(Gandalf.ROS.Common.ROSCacheHelper.SynchronizeRsrCount());
             Cloud.Backend.ReplyToServiceRequest(request.Id, "Try the quieter program", "Closed");
             Push("CloseRSR", request.Id);
-            Dialog("ROSAlertNewFittingRequestTitle").Buttons.Last().Click.Execute(null);
+            ShownButtons.Tap(Dialog("ROSAlertNewFittingRequestTitle").Buttons.Last());
             Assert.True(RunningApp.PumpUntil(() => (Page() as Gandalf.ROS.RSRDetailsViewModel)?.Items.OfType<MessagePageElementViewModel>().Any(m => m.Message.Text.Text == "Try the quieter program") == true));
             Leave();
 
             PublishUpdate(paired, "Brighter music", "NewUserConfiguration");
             Push("RFT");
-            Dialog("ROSAlertTitleNewFittingAvailable").Buttons.Last().Click.Execute(null);
+            ShownButtons.Tap(Dialog("ROSAlertTitleNewFittingAvailable").Buttons.Last());
             Assert.True(RunningApp.PumpUntil(() => (Page() as UpdatesAndRequestsViewModel)?.PageElements.OfType<UpdateAndRequestPageElementViewModel>().Any(c => c.Title.Text.Text == "Brighter music") == true));
             Leave();
 
             Cloud.Backend.SaveFittingRating(new FittingRatingRecord { MobileDeviceId = Cloud.Manager.MobileDeviceId, Status = "Open", IsFirstFit = true });
             Push("RFTRating");
-            Dialog("FPRTitle").Buttons.First().Click.Execute(null);
+            ShownButtons.Tap(Dialog("FPRTitle").Buttons.First());
             Assert.True(RunningApp.PumpUntil(() => Fragments().LastOrDefault() is FittingRatingSatisfactionFragment));
             var rating = (FittingRatingParentViewModel)((IMvxView)ActivityThread.Activities.Last()).ViewModel;
-            rating.HeaderViewModel.ButtonList.First().Click.Execute(null);
-            Dialog("FPRAbortAlertHeader").Buttons.First().Click.Execute(null);
+            ShownButtons.Tap(rating.HeaderViewModel.ButtonList.First());
+            ShownButtons.Tap(Dialog("FPRAbortAlertHeader").Buttons.First());
             Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.MainActivity));
         }
 

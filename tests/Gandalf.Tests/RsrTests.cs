@@ -42,21 +42,21 @@ namespace Gandalf.Tests
                     foreach (var first in picks?.OfType<SelectableItemPageElementBase>().Take(1) ?? Enumerable.Empty<SelectableItemPageElementBase>())
                         first.IsSelected = true;
                 }
-                next.Click.Execute(page);
+                ShownButtons.Tap(next);
                 Assert.True(RunningApp.PumpUntil(() => Page() != page), $"stuck on {page}");
             }
 
             // On the summary the user types a title and sends the request to the dispenser.
             var summary = Assert.IsType<SummaryPageViewModel>(Page());
             summary.PageElements.OfType<TextEntryPageElementViewModel>().Single().TextViewModel.Text = new StringsIds(null, "Wind outdoors");
-            summary.Footer.ButtonList.Single(b => b.Label?.Text?.UITestID == "ROSNewRSRButtonSendToDispenser").Click.Execute(summary);
+            ShownButtons.Tap(summary.Footer.ButtonList.Single(b => b.Label?.Text?.UITestID == "ROSNewRSRButtonSendToDispenser"));
             Assert.True(RunningApp.PumpUntil(() => Page() is ResultsPageViewModel));
 
             var held = Cloud.Await(Mvx.IoCProvider.Resolve<ICloudManager>().RSR.GetRSRStatusListAsync()).Single(r => r.Description == "Wind outdoors");
             Assert.Contains(held.HiId, paired.HearingModel.LiveHearingSystem.Instruments.Select(hi => hi.HIIDAsString));
 
             var results = (ResultsPageViewModel)Page();
-            results.Footer.ButtonList.Single().Click.Execute(results);
+            ShownButtons.Tap(results.Footer.ButtonList.Single());
             Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.MainActivity));
             Assert.DoesNotContain(ActivityThread.Activities, a => a is RSRActivity && !a.IsDestroyed);
         }

@@ -8,7 +8,7 @@ using Xunit;
 namespace Gandalf.Tests
 {
     /// <summary>The user taps, on the top activity or its open dialog, the shown view of a button model (footer, header,
-    /// dialog or card button) or the shown button of a label.</summary>
+    /// dialog or card button).</summary>
     internal static class ShownButtons
     {
         public static void Tap(object model)
@@ -17,9 +17,6 @@ namespace Gandalf.Tests
             Assert.True(RunningApp.PumpUntil(() => (view = Shown().LastOrDefault(v => (v as IMvxBindingContextOwner)?.BindingContext?.DataContext == model)) != null), $"no view shows {model}");
             Screen.Tap(view);
         }
-
-        public static void Tap(string label) =>
-            Screen.Tap(Shown().Last(v => v is Droid.Shared.ViewControls.ButtonControl control ? control.Label.Text == label : v is Android.Widget.Button button && button.Text == label));
 
         private static IEnumerable<View> Shown()
         {

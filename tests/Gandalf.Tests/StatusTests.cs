@@ -63,7 +63,7 @@ namespace Gandalf.Tests
             Android.OS.Looper.PrepareMainLooper();
             var left = (HearingInstrument)model.CurrentHearingSystem.Left;
             var right = (HearingInstrument)model.CurrentHearingSystem.Right;
-            Screen.Main.ViewModel.SelectedIndex = (int)LandingPageTabEnum.ConnectivityTab;
+            Screen.Tap(Screen.Main.BottomMenu.ConnectivityTab);
             var status = Screen.Fragment<ConnectivityFragment>().View;
             try
             {
@@ -97,10 +97,10 @@ namespace Gandalf.Tests
             showMeHow.PerformClick();
             Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is HelpViewPagerActivity));
             var help = (HelpViewPagerViewModel)((IMvxView)ActivityThread.Activities.Last()).ViewModel;
-            help.CloseViewCommand.Execute(null);
+            ShownButtons.Tap(help.HeaderVM.ButtonList.Single());
             Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is MainActivity));
             Assert.Equal("HelpBluetoothTurnOnTitle", help.Group.HelpItems.Single().Title.Text.Text);
-            Screen.Main.ViewModel.SelectedIndex = (int)LandingPageTabEnum.HomeTab;
+            Screen.Tap(Screen.Main.BottomMenu.HomeTab);
         }
     }
 }

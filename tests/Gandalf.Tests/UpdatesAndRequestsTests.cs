@@ -1,8 +1,6 @@
 using System;
 using System.Linq;
 using Android.App;
-using Android.Views;
-using Gandalf.Droid.Areas.Personal;
 using CloudStandIn;
 using CyveZo.App.Cloud;
 using Gandalf.Droid.Areas.Personal.RFT.Fragments;
@@ -103,10 +101,7 @@ namespace Gandalf.Tests
         /// <summary>The user opens updates and requests from the Personal tab; the list shows (with its cards, unless told otherwise).</summary>
         private static UpdatesAndRequestsViewModel OpenList(Func<UpdatesAndRequestsViewModel, bool> shown = null)
         {
-            Screen.Tap(Screen.Main.BottomMenu.PersonalTab);
-            View row = null;
-            Assert.True(RunningApp.PumpUntil(() => (row = Screen.MenuItem<PersonalFragment>(Screen.Main, "MyCyvezoAssistMenuTitleSettingsAndRequests")) != null));
-            Screen.Tap(row);
+            Screen.TapPersonalMenuItem("MyCyvezoAssistMenuTitleSettingsAndRequests");
             shown ??= list => list.PageElements.OfType<UpdateAndRequestPageElementViewModel>().Any();
             Assert.True(RunningApp.PumpUntil(() => Page() is UpdatesAndRequestsViewModel list && shown(list) && Fragment().View?.IsAttachedToWindow == true));
             Assert.IsType<UpdatesAndRequestsFragment>(Fragment());

@@ -535,7 +535,17 @@ namespace Android.Widget
             readonly int[] rules = new int[22];
             public LayoutParams(int width, int height) : base(width, height) { }
             public LayoutParams(ViewGroup.LayoutParams source) : base(source) { if (source is LayoutParams r) Array.Copy(r.rules, rules, rules.Length); }
-            public LayoutParams(Context c, IAttributeSet attrs) : base(c, attrs) { }
+            /// <summary>The rules the layout gives as layout_ attributes: a sibling's id, or true for a rule of the parent.</summary>
+            public LayoutParams(Context c, IAttributeSet attrs) : base(c, attrs)
+            {
+                for (int i = 0; i < rules.Length && attrs != null; i++)
+                    rules[i] = i >= 9 && i <= 15 || i >= 20
+                        ? attrs.GetAttributeBooleanValue(null, "layout_" + RuleNames[i], false) ? (int)LayoutRules.True : 0
+                        : attrs.GetAttributeResourceValue(null, "layout_" + RuleNames[i], 0);
+            }
+            static readonly string[] RuleNames = { "toLeftOf", "toRightOf", "above", "below", "alignBaseline", "alignLeft", "alignTop", "alignRight", "alignBottom",
+                "alignParentLeft", "alignParentTop", "alignParentRight", "alignParentBottom", "centerInParent", "centerHorizontal", "centerVertical",
+                "toStartOf", "toEndOf", "alignStart", "alignEnd", "alignParentStart", "alignParentEnd" };
             public void AddRule(LayoutRules verb) => rules[(int)verb] = (int)LayoutRules.True;
             public void AddRule(LayoutRules verb, int subject) => rules[(int)verb] = subject;
             public void RemoveRule(LayoutRules verb) => rules[(int)verb] = 0;
