@@ -80,7 +80,7 @@ namespace Gandalf.Tests
 
                 right.SetState(HearingInstrumentState.Disconnected);
                 Assert.True(RunningApp.PumpUntil(() => status.FindViewById(Resource.Id.alertButtonHiRight).Visibility == ViewStates.Visible));
-                status.FindViewById(Resource.Id.alertButtonHiRight).PerformClick();
+                Screen.Tap(status.FindViewById(Resource.Id.alertButtonHiRight));
                 Assert.True(RunningApp.PumpUntil(() => Screen.DialogTitle() == "ConnectivityInfoTitle"));
                 Assert.Equal("ConnectivityInfoRightHILost", Screen.Dialog().ViewModel.MessageViewModel.Text.Text);
                 Screen.CloseDialog();
@@ -91,10 +91,11 @@ namespace Gandalf.Tests
                 right.SetState(HearingInstrumentState.Connected);
             }
 
-            // "Show me how" sits in the box shown while Bluetooth is off, which this host never is.
+            // "Show me how" shows only while Bluetooth is off on a physical device; this host is a virtual one.
             var showMeHow = status.FindViewById<TextView>(Resource.Id.connectivityShowMeHowButton);
             Assert.Equal("BluetoothShowHowToEnableButtonText", showMeHow.Text);
-            showMeHow.PerformClick();
+            Assert.Equal(ViewStates.Gone, status.FindViewById(Resource.Id.connectivityTurnOnBluetoothBox).Visibility);
+            Screen.Fragment<ConnectivityFragment>().ViewModel.ShowMeHowCommand.Execute(null);
             Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is HelpViewPagerActivity));
             var help = (HelpViewPagerViewModel)((IMvxView)ActivityThread.Activities.Last()).ViewModel;
             ShownButtons.Tap(help.HeaderVM.ButtonList.Single());
