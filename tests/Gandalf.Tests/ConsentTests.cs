@@ -76,7 +76,9 @@ namespace Gandalf.Tests
                 Screen.Main.ViewModel.SelectedIndex = (int)LandingPageTabEnum.HomeTab; // the survey is offered on Home
                 Assert.True(Mvx.IoCProvider.Resolve<INPSManager>().CanStartNPSFlow());
 
-                _ = navigation.Navigate<ConsentOverviewViewModel>();
+                Screen.Tap(Screen.Main.BottomMenu.MoreTab);
+                Screen.TapMenuItem<Gandalf.Droid.Areas.More.MoreFragment>(Screen.Main, "MoreGeneralLegalInformationText");
+                Screen.TapMenuItem<ConsentLegalFragment>(Screen.Main, "MoreGeneralLegalSubmenuConsentText");
                 var overview = (ConsentOverviewViewModel)null;
                 Assert.True(RunningApp.PumpUntil(() => (overview = Shown<ConsentOverviewFragment>()?.ViewModel)?.Menu != null));
                 var items = overview.Menu.Groups.SelectMany(g => g.Items).OfType<MenuItemCheckboxViewModel>().Skip(1).ToList();

@@ -15,7 +15,6 @@ using Gandalf.ROS.RFU.States;
 using Gandalf.ViewModels.Common;
 using Gandalf.ViewModels.Common.Pages;
 using MvvmCross;
-using MvvmCross.Navigation;
 using MvvmCross.Platforms.Android.Views.Fragments;
 using MvvmCross.Views;
 using Xunit;
@@ -28,7 +27,6 @@ namespace Gandalf.Tests
         /// <summary>The buttons that take the update on: continue, accept, install, resume.</summary>
         private static readonly string[] WaysOn = { "RFUContinueButtonText", "RFUInstructionButtonAcceptAndContinue", "RemoteOptimizationRFXInstallationButtonInstall", "RemoteOptimizationRFXInstallationRetryButtonText" };
 
-        private readonly IMvxNavigationService navigation = Mvx.IoCProvider.Resolve<IMvxNavigationService>();
 
         /// <summary>In demo mode the aids' firmware update runs with its simulated package from the launch page to success.</summary>
         [Fact]
@@ -51,6 +49,7 @@ namespace Gandalf.Tests
         {
             using var paired = new PairedDemoInstruments();
             var update = PublishFirmware(paired.HearingModel.LiveHearingSystem, "1.1.0");
+            Cloud.Consent(true);
             var left = (HearingInstrument)paired.HearingModel.LiveHearingSystem.Left;
             try
             {
@@ -84,9 +83,12 @@ namespace Gandalf.Tests
 
         private static int ROSCacheHelperStartedFlows() => Gandalf.ROS.Common.ROSCacheHelper.RfuCache.StartedFlows.Count();
 
-        /// <summary>The hearing care professional publishes a firmware package for the instruments.</summary>
+        /// <summary>The hearing care professional enables firmware updates and publishes a package for the instruments.</summary>
         private static string PublishFirmware(IHearingSystem system, string version)
         {
+            var settings = Cloud.Backend.Settings;
+            settings.RfuEnabled = true;
+            Cloud.Backend.Settings = settings;
             var package = new RemoteFirmwareUpdatePackage();
             package.PackageContents.Add(new RemoteFirmwareUpdatePackageData
             {
@@ -112,7 +114,7 @@ namespace Gandalf.Tests
 
         private void OpenLaunchAndStart()
         {
-            _ = navigation.Navigate<RfuLaunchViewModel>();
+            Screen.TapPersonalMenuItem("MyCyvezoAssistMenuTitleFirmwareUpdates");
             RfuDetailsHeaderViewModel offer = null;
             Assert.True(RunningApp.PumpUntil(() => (offer = Page()?.PageElements.OfType<RfuDetailsHeaderViewModel>().FirstOrDefault(h => h.InstallButton != null)) != null));
             ShownButtons.Tap(offer.InstallButton);

@@ -4,8 +4,6 @@ using Android.App;
 using CloudStandIn;
 using Gandalf.Droid.Areas.Personal.FittingRating;
 using Gandalf.ViewModels.FittingRating;
-using MvvmCross;
-using MvvmCross.Navigation;
 using MvvmCross.Platforms.Android.Views.Fragments;
 using Xunit;
 
@@ -16,16 +14,19 @@ namespace Gandalf.Tests
     {
         /// <summary>
         /// Outside demo mode, the hearing care professional asks for a rating of the first fitting;
-        /// the user rates it happy, it is uploaded, and the flow ends on the thank-you page (and
-        /// stays there) with the rating held by the cloud.
+        /// the user answers later, opens it from the Personal tab and rates it happy: it is uploaded,
+        /// and the flow ends on the thank-you page (and stays there) with the rating held by the cloud.
         /// </summary>
         [Fact]
         public void AFittingRatedHappyIsUploadedAndEndsOnThankYou()
         {
             using var paired = new PairedDemoInstruments();
+            Cloud.Consent(true);
             Cloud.Backend.SaveFittingRating(new FittingRatingRecord { MobileDeviceId = Cloud.Manager.MobileDeviceId, Status = "Open", IsFirstFit = true });
 
-            _ = Mvx.IoCProvider.Resolve<IMvxNavigationService>().Navigate<FittingRatingParentViewModel, FittingRatingParentViewModel.Source>(new FittingRatingParentViewModel.Source { Caller = "Personal" });
+            RemoteNotificationTests.Push("RFTRating");
+            ShownButtons.Tap(RemoteNotificationTests.Dialog("FPRTitle").Buttons[1]); // later: the rating waits on the Personal tab
+            Screen.TapPersonalMenuItem("FPRHeader");
             Assert.True(RunningApp.PumpUntil(() => (Shown()?.ViewModel as FittingRatingSatisfactionViewModel)?.IsLoading == false));
             Screen.Tap(Shown().View.FindViewById(Droid.Resource.Id.happyChoice).FindViewById(Droid.Resource.Id.clickController));
             Assert.True(RunningApp.PumpUntil(() => Shown() is FittingRatingSuccessFragment));

@@ -49,7 +49,7 @@ namespace Gandalf.Tests
             Assert.True(RunningApp.PumpUntil(() => main.MyBrandNameBadge > before));
             Assert.NotNull(UpdatesItemBadge(main));
 
-            _ = navigation.Navigate<UpdatesAndRequestsViewModel>();
+            Screen.TapPersonalMenuItem("MyCyvezoAssistMenuTitleSettingsAndRequests");
             UpdateAndRequestPageElementViewModel card = null;
             Assert.True(RunningApp.PumpUntil(() => (card = (Page() as UpdatesAndRequestsViewModel)?.PageElements.OfType<UpdateAndRequestPageElementViewModel>().FirstOrDefault(c => c.Title.Text.Text == "Less wind noise")) != null));
             ShownButtons.Tap(card.Action);
@@ -108,7 +108,7 @@ namespace Gandalf.Tests
         }
 
         /// <summary>A push from the cloud reaches the app's messaging service.</summary>
-        private static void Push(string type, string rsrId = null)
+        internal static void Push(string type, string rsrId = null)
         {
             var data = new Dictionary<string, string> { ["gn-type"] = type, ["message"] = type };
             if (rsrId != null)
@@ -119,7 +119,7 @@ namespace Gandalf.Tests
             new PushNotificationReceiver().OnMessageReceived(new RemoteMessage("cloud", data));
         }
 
-        private static DialogViewModel Dialog(string title)
+        internal static DialogViewModel Dialog(string title)
         {
             DialogViewModel shown = null;
             Assert.True(RunningApp.PumpUntil(() => (shown = Fragments().OfType<IMvxView>().Select(f => f.ViewModel).OfType<DialogViewModel>().LastOrDefault())?.TitleViewModel?.Text?.UITestID == title),

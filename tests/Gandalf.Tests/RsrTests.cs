@@ -7,7 +7,6 @@ using Gandalf.ROS.RSR;
 using Gandalf.ViewModels.Common;
 using Gandalf.ViewModels.Common.Pages;
 using MvvmCross;
-using MvvmCross.Navigation;
 using MvvmCross.Platforms.Android.Views.Fragments;
 using Xunit;
 
@@ -25,9 +24,10 @@ namespace Gandalf.Tests
         public void AServiceRequestSentThroughTheRsrFlowIsHeldByTheCloud()
         {
             using var paired = new PairedDemoInstruments();
+            Cloud.Consent(true);
 
             // Each request page is answered until its way on (start, next) opens, then taken.
-            _ = Mvx.IoCProvider.Resolve<IMvxNavigationService>().Navigate<LaunchViewModel>();
+            Screen.TapPersonalMenuItem("MyCyvezoAssistMenuTitleRequestNewFitting");
             Assert.True(RunningApp.PumpUntil(() => Page() is LaunchViewModel launch && launch.Footer.ButtonList.Count > 1));
             while (Page() is PageViewModelBase page && !(page is SummaryPageViewModel))
             {

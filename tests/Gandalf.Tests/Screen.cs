@@ -43,7 +43,10 @@ namespace Gandalf.Tests
         /// <summary>The row of the given fragment's menu that shows the item of the given UI test id, if shown.</summary>
         public static View MenuItem<TFragment>(MainActivity main, string uiTestId)
         {
-            var list = Find<MenuListLayout>(main.SupportFragmentManager.Fragments.OfType<TFragment>().OfType<AndroidX.Fragment.App.Fragment>().Single().View);
+            var shown = main.SupportFragmentManager.Fragments.OfType<TFragment>().OfType<AndroidX.Fragment.App.Fragment>().SingleOrDefault()?.View;
+            if (shown == null)
+                return null;
+            var list = Find<MenuListLayout>(shown);
             var adapter = (MvxRecyclerAdapter)list.Adapter;
             var index = Enumerable.Range(0, list.ChildCount).FirstOrDefault(i => (adapter.GetItem(i) as Gandalf.MenuSimpleItemViewModel)?.Text?.UITestID == uiTestId, -1);
             return index < 0 ? null : list.GetChildAt(index);
