@@ -96,7 +96,6 @@ namespace Gandalf.Tests
         public void SelectingTheUltraFocusProgramShowsItsDialog()
         {
             using var paired = new PairedDemoInstruments();
-            var programs = Mvx.IoCProvider.Resolve<IProgramManager>();
             var system = (HearingSystem)paired.HearingModel.LiveHearingSystem;
             var right = (HearingInstrument)system.Right;
             system.SelectedProgramIndex(ProgramIndex.P2, false);
@@ -105,7 +104,8 @@ namespace Gandalf.Tests
                 system.SetConfiguration(HearingSystemConfiguration.Make2);
                 right.SetState(HearingInstrumentState.Disconnected);
 
-                programs.TopCollectionViewItemClickCommand.Execute(programs.AvailableProgramDefinitions.Single(p => p.EnvironmentId == 15));
+                var carousel = Screen.Fragment<Gandalf.Droid.Areas.Home.HomeFragment>().View.Views<Gandalf.Droid.Areas.Home.TopCarousel.TopCarouselLayout>().Single();
+                Screen.Tap(carousel.Views<Gandalf.Droid.Shared.ViewControls.PresetItemControl>().Single(i => ((Gandalf.Home.Program.ProgramItemViewModel)i.DataContext).EnvironmentId == 15));
                 Assert.True(RunningApp.PumpUntil(() => Screen.DialogTitle() == "BeastOneHearingAidNotificationTitle"));
                 Assert.Equal(15u, system.Left.SelectedProgram.UnifiedEnvironmentId);
                 Screen.CloseDialog();

@@ -106,8 +106,12 @@ namespace Gandalf.Tests
         public static Droid.Shared.ViewControls.FooterControl Footer(View overview) => overview.Views<Droid.Shared.ViewControls.FooterControl>().Single();
 
         /// <summary>The program item (in the carousel or the overview) that shows the name.</summary>
-        public static Droid.Shared.ViewControls.PresetItemControl Item(View root, string name) =>
-            root.Views<Droid.Shared.ViewControls.PresetItemControl>().Single(item => item.Shows(name));
+        public static Droid.Shared.ViewControls.PresetItemControl Item(View root, string name)
+        {
+            Droid.Shared.ViewControls.PresetItemControl shown = null;
+            Assert.True(RunningApp.PumpUntil(() => (shown = root.Views<Droid.Shared.ViewControls.PresetItemControl>().SingleOrDefault(item => item.Shows(name))) != null), $"no {name}");
+            return shown;
+        }
 
         public static Droid.Areas.Finetune.FineTuneActivity OpenFineTuning()
         {

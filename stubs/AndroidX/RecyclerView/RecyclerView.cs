@@ -264,13 +264,29 @@ namespace AndroidX.RecyclerView.Widget
         internal IReadOnlyList<ViewHolder> Holders => holders;
         internal State CurrentState => state;
 
-        // The items: one holder per adapter position, each bound and added as a child.
+        /// <summary>A new adapter, layout manager or data set: the rows are made again; before the list's first measure, as on
+        /// Android, at its first layout, once the list has its size.</summary>
         internal void Populate()
         {
             if (adapter == null || layoutManager == null)
             {
                 return;
             }
+            if (MeasuredWidth == 0 && MeasuredHeight == 0)
+            {
+                rowsDue = true;
+                RequestLayout();
+                return;
+            }
+            MakeRows();
+        }
+
+        bool rowsDue;
+
+        // The items: one holder per adapter position, each bound and added as a child.
+        void MakeRows()
+        {
+            rowsDue = false;
             var count = adapter.ItemCount;
             state.ItemCount = count;
             for (var position = 0; position < count; position++)
@@ -378,7 +394,7 @@ namespace AndroidX.RecyclerView.Widget
 
         void ItemsChanged(int start, int count, Java.Lang.Object payload)
         {
-            if (adapter == null || layoutManager == null)
+            if (adapter == null || layoutManager == null || rowsDue)
             {
                 return;
             }
@@ -399,7 +415,7 @@ namespace AndroidX.RecyclerView.Widget
 
         void ItemsInserted(int start, int count)
         {
-            if (adapter == null || layoutManager == null)
+            if (adapter == null || layoutManager == null || rowsDue)
             {
                 return;
             }
@@ -417,7 +433,7 @@ namespace AndroidX.RecyclerView.Widget
 
         void ItemsRemoved(int start, int count)
         {
-            if (adapter == null || layoutManager == null)
+            if (adapter == null || layoutManager == null || rowsDue)
             {
                 return;
             }
@@ -430,7 +446,7 @@ namespace AndroidX.RecyclerView.Widget
 
         void ItemMoved(int from, int to)
         {
-            if (adapter == null || layoutManager == null || from >= holders.Count || to >= holders.Count)
+            if (adapter == null || layoutManager == null || rowsDue || from >= holders.Count || to >= holders.Count)
             {
                 Populate();
                 return;
@@ -449,6 +465,12 @@ namespace AndroidX.RecyclerView.Widget
         {
             bool vertical = !(layoutManager?.CanScrollHorizontally() ?? false);
             int spans = Math.Max(1, (layoutManager as GridLayoutManager)?.SpanCount ?? 1);
+            if (rowsDue)
+            {
+                SetMeasuredDimension(MeasureSpec.GetMode(widthMeasureSpec) == MeasureSpecMode.Unspecified ? PaddingLeft + PaddingRight : MeasureSpec.GetSize(widthMeasureSpec),
+                    MeasureSpec.GetMode(heightMeasureSpec) == MeasureSpecMode.Unspecified ? PaddingTop + PaddingBottom : MeasureSpec.GetSize(heightMeasureSpec));
+                MakeRows();
+            }
             int acrossSpec = vertical ? widthMeasureSpec : heightMeasureSpec, alongSpec = vertical ? heightMeasureSpec : widthMeasureSpec;
             int acrossPadding = vertical ? PaddingLeft + PaddingRight : PaddingTop + PaddingBottom, alongPadding = vertical ? PaddingTop + PaddingBottom : PaddingLeft + PaddingRight;
             if (spans > 1)
