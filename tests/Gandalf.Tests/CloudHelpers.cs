@@ -55,20 +55,5 @@ namespace Gandalf.Tests
             Backend.PublishConsentDocument(document);
             return document;
         }
-
-        /// <summary>The user's consent given to every item of the document, or withdrawn, as the app's cloud manager sends it.</summary>
-        public static void Consent(bool given)
-        {
-            ConsentDocument();
-            var info = Await(Manager.Consent.GetLatestConsentAsync(null, null));
-            var response = new ConsentResponse { ConsentInfo = info, ConsentResult = given ? ConsentResult.Accepted : ConsentResult.Withdrawn };
-            foreach (var checkbox in info.Checkboxes)
-            {
-                response.StepStates[checkbox] = given ? ConsentStepState.Accepted : ConsentStepState.Declined;
-            }
-
-            Await(Manager.Consent.SubmitConsent(response));
-            Assert.Equal(given, Manager.Consent.CloudAvailability.IsRosAvailable);
-        }
     }
 }

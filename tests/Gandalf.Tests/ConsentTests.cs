@@ -30,7 +30,7 @@ namespace Gandalf.Tests
         public void ConsentGivenThroughItsWizardReachesTheCloudAndShowsInTheOverview()
         {
             using var paired = new PairedDemoInstruments();
-            Cloud.Consent(false);
+            Cloud.ConsentDocument();
             var settings = Cloud.Backend.Settings;
             settings.TeleAudiologyEnabled = true;
             Cloud.Backend.Settings = settings;
@@ -73,7 +73,7 @@ namespace Gandalf.Tests
                 Assert.True(Cloud.Manager.Consent.IsRFUConsentGiven);
                 personal.UpdateMenu();
                 Assert.Contains(personal.Menu.Groups.SelectMany(g => g.Items), i => i.DestinationViewModelType == typeof(LiveAssistanceChecklistViewModel));
-                Screen.Main.ViewModel.SelectedIndex = (int)LandingPageTabEnum.HomeTab; // the survey is offered on Home
+                Screen.Tap(Screen.Main.BottomMenu.HomeTab); // the survey is offered on Home
                 Assert.True(Mvx.IoCProvider.Resolve<INPSManager>().CanStartNPSFlow());
 
                 Screen.Tap(Screen.Main.BottomMenu.MoreTab);
@@ -88,7 +88,7 @@ namespace Gandalf.Tests
 
                 PageViewModelBase Activate()
                 {
-                    Screen.Main.ViewModel.SelectedIndex = (int)LandingPageTabEnum.PersonalTab;
+                    Screen.Tap(Screen.Main.BottomMenu.PersonalTab);
                     var list = Screen.Find<Gandalf.Droid.Shared.ViewControls.MenuList.MenuListLayout>(Screen.Fragment<Gandalf.Droid.Areas.Personal.PersonalFragment>().View);
                     var item = personal.Menu.Groups.SelectMany(g => g.Items).OfType<CommandMenuItemViewModel>().Single(i => i.Text.UITestID == "MyCyveZoActivateCyveZoAssist");
                     Screen.Tap(list.GetChildAt(Enumerable.Range(0, list.ChildCount).Single(i => ((MvvmCross.DroidX.RecyclerView.MvxRecyclerAdapter)list.Adapter).GetItem(i) == item)));
@@ -109,11 +109,34 @@ namespace Gandalf.Tests
                     ? (T)shown.Last() : throw new Xunit.Sdk.XunitException($"no {typeof(T).Name} shown after {string.Join(", ", shown)}");
         }
 
+        /// <summary>The user gives consent by touch: Personal's Activate row, Start, Next, Agree to each item, then the
+        /// thank-you dialog's button (the cloud holds the consent document, as the professional's side); once given in a
+        /// run, it stays given.</summary>
+        internal static void GiveConsent()
+        {
+            if (Cloud.Manager.Consent.CloudAvailability.IsRosAvailable == true)
+                return;
+            Cloud.ConsentDocument();
+            Screen.TapPersonalMenuItem("MyCyveZoActivateCyveZoAssist");
+            foreach (var label in new[] { "ConsentPopupToolbarItemStart", "ConsentPopupToolbarItemNext", "ConsentPopupToolbarItemAgree", "ConsentPopupToolbarItemAgree", "ConsentPopupToolbarItemAgree" })
+            {
+                ButtonViewModel button = null;
+                Assert.True(RunningApp.PumpUntil(() => (button = ShownButtons().Select(b => b.DataContext).OfType<ButtonViewModel>().LastOrDefault(b => b.Label?.Text?.UITestID == label)) != null), $"no {label}");
+                Tap(button);
+            }
+            ConsentDialogViewModel thanks = null;
+            Assert.True(RunningApp.PumpUntil(() => (thanks = Shown<ConsentDialogFragment>()?.ViewModel)?.TitleViewModel.Text.UITestID == "ConsentPopupTitleThankYou"));
+            Tap(thanks.Buttons.Single());
+            Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.MainActivity && Cloud.Manager.Consent.CloudAvailability.IsRosAvailable == true));
+        }
+
         /// <summary>The user taps the button that shows the button model on the top screen or its dialog.</summary>
-        private static void Tap(ButtonViewModel button) =>
-            Screen.Tap(((AndroidX.Fragment.App.FragmentActivity)ActivityThread.Activities.Last()).SupportFragmentManager.Fragments.OfType<AndroidX.Fragment.App.Fragment>()
+        private static void Tap(ButtonViewModel button) => Screen.Tap(ShownButtons().Last(b => b.DataContext == button));
+
+        private static IEnumerable<Gandalf.Droid.Shared.ViewControls.ButtonControl> ShownButtons() =>
+            ((AndroidX.Fragment.App.FragmentActivity)ActivityThread.Activities.Last()).SupportFragmentManager.Fragments.OfType<AndroidX.Fragment.App.Fragment>()
                 .Select(f => f.View).Prepend(ActivityThread.Activities.Last().Window.DecorView).Where(v => v != null)
-                .SelectMany(Screen.All<Gandalf.Droid.Shared.ViewControls.ButtonControl>).Last(b => b.DataContext == button && b.IsShown));
+                .SelectMany(Screen.All<Gandalf.Droid.Shared.ViewControls.ButtonControl>).Where(b => b.IsShown);
 
         private static T Shown<T>() where T : AndroidX.Fragment.App.Fragment =>
             (ActivityThread.Activities.Last() as AndroidX.Fragment.App.FragmentActivity)?.SupportFragmentManager.Fragments.OfType<T>().LastOrDefault();

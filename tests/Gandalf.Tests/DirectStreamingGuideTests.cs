@@ -28,7 +28,7 @@ namespace Gandalf.Tests
             }
             finally
             {
-                Screen.Main.ViewModel.SelectedIndex = (int)LandingPageTabEnum.HomeTab;
+                Screen.Tap(Screen.Main.BottomMenu.HomeTab);
             }
         }
 

@@ -42,7 +42,7 @@ namespace Gandalf.Tests
                 Permissions.Reset();
                 (ActivityThread.Activities.Last() as FinderActivity)?.OnBackPressed();
                 Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.MainActivity));
-                Screen.Main.ViewModel.SelectedIndex = (int)LandingPageTabEnum.HomeTab;
+                Screen.Tap(Screen.Main.BottomMenu.HomeTab);
             }
         }
     }

@@ -49,7 +49,7 @@ namespace Gandalf.Tests
         {
             using var paired = new PairedDemoInstruments();
             var update = PublishFirmware(paired.HearingModel.LiveHearingSystem, "1.1.0");
-            Cloud.Consent(true);
+            ConsentTests.GiveConsent();
             var left = (HearingInstrument)paired.HearingModel.LiveHearingSystem.Left;
             try
             {

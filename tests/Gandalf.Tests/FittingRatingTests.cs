@@ -21,7 +21,7 @@ namespace Gandalf.Tests
         public void AFittingRatedHappyIsUploadedAndEndsOnThankYou()
         {
             using var paired = new PairedDemoInstruments();
-            Cloud.Consent(true);
+            ConsentTests.GiveConsent();
             Cloud.Backend.SaveFittingRating(new FittingRatingRecord { MobileDeviceId = Cloud.Manager.MobileDeviceId, Status = "Open", IsFirstFit = true });
 
             RemoteNotificationTests.Push("RFTRating");

@@ -35,7 +35,7 @@ namespace Gandalf.Tests
         public void TheRegistrationHoldsTheInstrumentsAndNewSettingsAreBadgedUntilOpened()
         {
             using var paired = new PairedDemoInstruments();
-            Cloud.Consent(true);
+            ConsentTests.GiveConsent();
             var device = Cloud.Backend.FindDevice(Cloud.Manager.MobileDeviceId);
             Assert.Equal(paired.HearingModel.LiveHearingSystem.Instruments.Select(hi => (hi.HIIDAsString, hi.Side.ToString())).OrderBy(i => i.Item1),
                 device.Instruments.Select(i => (i.HIID, i.EarSide)).OrderBy(i => i.Item1));
@@ -68,7 +68,7 @@ namespace Gandalf.Tests
         public void EachRemoteNotificationTakesTheUserToWhatItAnnounces()
         {
             using var paired = new PairedDemoInstruments();
-            Cloud.Consent(true);
+            ConsentTests.GiveConsent();
             // A request sent and synced, as the request flow's summary page does.
             var request = Cloud.Await(Cloud.Manager.RSR.SendRSRAsync(null, Earside.Left, "Echo", "My voice echoes"));
             Cloud.Await(Gandalf.ROS.Common.ROSCacheHelper.SynchronizeRsrCount());

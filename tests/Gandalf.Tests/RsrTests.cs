@@ -24,7 +24,7 @@ namespace Gandalf.Tests
         public void AServiceRequestSentThroughTheRsrFlowIsHeldByTheCloud()
         {
             using var paired = new PairedDemoInstruments();
-            Cloud.Consent(true);
+            ConsentTests.GiveConsent();
 
             // Each request page is answered until its way on (start, next) opens, then taken.
             Screen.TapPersonalMenuItem("MyCyvezoAssistMenuTitleRequestNewFitting");

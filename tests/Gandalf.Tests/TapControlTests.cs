@@ -44,7 +44,7 @@ namespace Gandalf.Tests
             {
                 Screen.Tap(page.View, page.ViewModel.LeftNavigationBarAction);
                 Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.MainActivity));
-                Screen.Main.ViewModel.SelectedIndex = (int)LandingPageTabEnum.HomeTab;
+                Screen.Tap(Screen.Main.BottomMenu.HomeTab);
             }
         }
     }

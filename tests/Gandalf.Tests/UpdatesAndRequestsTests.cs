@@ -40,7 +40,7 @@ namespace Gandalf.Tests
         public void AnUpdateFromTheCloudIsInstalledFromItsDetailsToSuccess()
         {
             using var paired = new PairedDemoInstruments();
-            Cloud.Consent(true);
+            ConsentTests.GiveConsent();
             var fitting = new byte[700];
             new Random().NextBytes(fitting);
             var update = Guid.NewGuid().ToString();
@@ -82,7 +82,7 @@ namespace Gandalf.Tests
         public void BackFromAnAnsweredRequestReturnsToTheList()
         {
             using var paired = new PairedDemoInstruments();
-            Cloud.Consent(true);
+            ConsentTests.GiveConsent();
             var request = Cloud.Await(Cloud.Manager.RSR.SendRSRAsync(null, Earside.Left, "Echo", "My voice echoes"));
             Cloud.Backend.ReplyToServiceRequest(request.Id, "Try the quieter program", "Closed");
             var list = OpenList(l => true);
