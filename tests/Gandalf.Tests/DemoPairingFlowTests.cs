@@ -74,6 +74,7 @@ namespace Gandalf.Tests
         {
             Shown<PairingFlowSelectHearingInstrumentTypeViewModel>();
             var types = Screen.Find<MvvmCross.DroidX.RecyclerView.MvxRecyclerView>(ActivityThread.Activities.Last().Window.DecorView);
+            Assert.True(RunningApp.PumpUntil(() => types.ChildCount > 0)); // its rows are made once it is laid out
             Screen.Tap(types.GetChildAt(types.ChildCount - 1)); // the last type
             Tap(Shown<PairingFlowRestartHearingInstrumentsStep1ViewModel>().PrimaryAction);
             Tap(Shown<PairingFlowRestartHearingInstrumentsStep2ViewModel>().PrimaryAction);
