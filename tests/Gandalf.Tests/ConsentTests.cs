@@ -121,7 +121,7 @@ namespace Gandalf.Tests
             foreach (var label in new[] { "ConsentPopupToolbarItemStart", "ConsentPopupToolbarItemNext", "ConsentPopupToolbarItemAgree", "ConsentPopupToolbarItemAgree", "ConsentPopupToolbarItemAgree" })
             {
                 ButtonViewModel button = null;
-                Assert.True(RunningApp.PumpUntil(() => (button = ShownButtons().Select(b => b.DataContext).OfType<ButtonViewModel>().LastOrDefault(b => b.Label?.Text?.UITestID == label)) != null), $"no {label}");
+                Assert.True(RunningApp.PumpUntil(() => (button = ShownButtons.Shown().OfType<Gandalf.Droid.Shared.ViewControls.ButtonControl>().Select(b => b.DataContext).OfType<ButtonViewModel>().LastOrDefault(b => b.Label?.Text?.UITestID == label)) != null), $"no {label}");
                 Tap(button);
             }
             ConsentDialogViewModel thanks = null;
@@ -131,12 +131,7 @@ namespace Gandalf.Tests
         }
 
         /// <summary>The user taps the button that shows the button model on the top screen or its dialog.</summary>
-        private static void Tap(ButtonViewModel button) => Screen.Tap(ShownButtons().Last(b => b.DataContext == button));
-
-        private static IEnumerable<Gandalf.Droid.Shared.ViewControls.ButtonControl> ShownButtons() =>
-            ((AndroidX.Fragment.App.FragmentActivity)ActivityThread.Activities.Last()).SupportFragmentManager.Fragments.OfType<AndroidX.Fragment.App.Fragment>()
-                .Select(f => f.View).Prepend(ActivityThread.Activities.Last().Window.DecorView).Where(v => v != null)
-                .SelectMany(Screen.All<Gandalf.Droid.Shared.ViewControls.ButtonControl>).Where(b => b.IsShown);
+        private static void Tap(ButtonViewModel button) => ShownButtons.Tap(button);
 
         private static T Shown<T>() where T : AndroidX.Fragment.App.Fragment =>
             (ActivityThread.Activities.Last() as AndroidX.Fragment.App.FragmentActivity)?.SupportFragmentManager.Fragments.OfType<T>().LastOrDefault();

@@ -168,7 +168,7 @@ namespace Gandalf.Tests
             Assert.Equal(CommandStatusCode.OK, Command(pro, CommandType.TakeBackBLEConnection));
             Assert.True(RunningApp.PumpUntil(() => Shown<DialogViewModel>(call)?.TitleViewModel.Text.UITestID == "RFUInstallationResumeLabelRestartHA"));
             Assert.True(live.GetPairedHearingInstruments().All(hi => hi.IsDeviceConnected));
-            Tap(call, Shown<DialogViewModel>(call).Buttons.Single());
+            ShownButtons.Tap(Shown<DialogViewModel>(call).Buttons.Single());
             Assert.True(RunningApp.PumpUntil(() => Shown<DialogViewModel>(call) == null));
             HangUp(call);
             Assert.True(live.HearingSystemFullyConnected());
@@ -200,16 +200,11 @@ namespace Gandalf.Tests
         {
             Screen.Tap(View<ImageButton>(call, "LiveSupport_CallEndBtnSupport"));
             Assert.True(RunningApp.PumpUntil(() => Shown<DialogViewModel>(call) != null));
-            Tap(call, Shown<DialogViewModel>(call).Buttons.Single(b => b.Label.Text.UITestID == "LiveAssistanceMessageHangUp"));
+            ShownButtons.Tap(Shown<DialogViewModel>(call).Buttons.Single(b => b.Label.Text.UITestID == "LiveAssistanceMessageHangUp"));
             Assert.True(RunningApp.PumpUntil(() => Shown<SessionEndedViewModel>(call) != null));
-            Tap(call, Shown<SessionEndedViewModel>(call).FooterViewModel.ButtonList.Single());
+            ShownButtons.Tap(Shown<SessionEndedViewModel>(call).FooterViewModel.ButtonList.Single());
             Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.MainActivity));
         }
-
-        /// <summary>The user taps the button shown for the given model in the activity's fragments or dialogs.</summary>
-        private static void Tap(Activity activity, object button) =>
-            Screen.Tap(((AndroidX.Fragment.App.FragmentActivity)activity).SupportFragmentManager.Fragments.Where(f => f.View != null)
-                .SelectMany(f => Screen.All<Gandalf.Droid.Shared.ViewControls.ButtonControl>(f.View)).First(b => b.DataContext == button));
 
         private static readonly RemoteCommunicationGnrSerializer Proxy = new RemoteCommunicationGnrSerializer();
         private static int requests;

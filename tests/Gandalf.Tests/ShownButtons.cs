@@ -18,7 +18,8 @@ namespace Gandalf.Tests
             Screen.Tap(view);
         }
 
-        private static IEnumerable<View> Shown()
+        /// <summary>The views shown on the top activity and its open dialogs.</summary>
+        public static IEnumerable<View> Shown()
         {
             var top = (AndroidX.Fragment.App.FragmentActivity)ActivityThread.Activities.Last();
             return top.SupportFragmentManager.Fragments.OfType<AndroidX.Fragment.App.DialogFragment>().Where(d => d.Dialog?.IsShowing == true)
