@@ -42,7 +42,7 @@ namespace Gandalf.Tests
                 Screen.Tap(fineTuning.View<HeaderControl>("navigation").ButtonViews[0]);
 
                 var overview = HomeScreen.OpenOverview();
-                Assert.True(overview.Shows("Kitchen"));
+                Assert.True(RunningApp.PumpUntil(() => overview.Shows("Kitchen")));
 
                 Screen.Tap(HomeScreen.Footer(overview).ButtonViews[0]); // edit
                 Screen.Tap(HomeScreen.Item(overview, "Kitchen"));
