@@ -39,11 +39,10 @@ namespace Gandalf.Tests
         private void Runs(ProgramIndex index)
         {
             Assert.True(RunningApp.PumpUntil(() => system.Instruments.All(hi => hi.SelectedProgram.Index == index)));
-            Android.OS.Looper.PumpMainLoop(System.TimeSpan.FromMilliseconds(300)); // the views' own handlers of the switch
             bool Marked(View root) => ((ProgramItemViewModel)HomeScreen.Item(root, NameOf(index)).DataContext).Selected;
-            Assert.True(Marked(Home.Views<TopCarouselLayout>().Single()));
-            Assert.True(Marked(Home.Views<ProgramOverviewLayout>().Single()));
-            Assert.Equal((ushort)index, ((CardViewModel)((CardView)Cards.Adapter.SelectedView).DataContext).ProgramInformation.Index);
+            // the views follow through their own handlers of the switch
+            Assert.True(RunningApp.PumpUntil(() => Marked(Home.Views<TopCarouselLayout>().Single()) && Marked(Home.Views<ProgramOverviewLayout>().Single())));
+            Assert.True(RunningApp.PumpUntil(() => ((CardViewModel)((CardView)Cards.Adapter.SelectedView).DataContext).ProgramInformation.Index == (ushort)index));
         }
 
         /// <summary>The user waits for Home's disabled state to fade out once the instruments are connected.</summary>

@@ -89,7 +89,7 @@ namespace Gandalf.Tests
             Screen.Tap(main.View<View>("dragbutton"));
             var overview = main.Window.DecorView.Views<Droid.Areas.Home.ProgramOverview.ProgramOverviewLayout>().Single();
             Assert.Equal(ViewStates.Visible, overview.Visibility);
-            Android.OS.Looper.PumpMainLoop(System.TimeSpan.FromMilliseconds(500)); // it slides down
+            Assert.True(RunningApp.PumpUntil(() => overview.TranslationY > 0), "the overview does not slide down");
             return overview;
         }
 
