@@ -66,7 +66,7 @@ namespace Gandalf.Tests
         public static void Tap(View view, float at = 0.5f)
         {
             var shown = DateTime.UtcNow.AddSeconds(2); // a view just shown is laid out on the next pass
-            while ((view.Width == 0 || view.Height == 0) && DateTime.UtcNow < shown)
+            while (!Sized(view) && DateTime.UtcNow < shown)
                 Android.OS.Looper.PumpMainLoop(TimeSpan.FromMilliseconds(50));
             ScrollTo(view);
             Assert.True(view.Width > 0 && view.Height > 0, $"{Name(view)} has no size ({view.Width}x{view.Height})");
@@ -77,6 +77,9 @@ namespace Gandalf.Tests
             window.DispatchTouchEvent(MotionEvent.Obtain(0, 100, MotionEventActions.Up, cx, cy, 0));
             Assert.True(reached, $"a touch at {Name(view)}'s centre does not reach it");
         }
+
+        /// <summary>Whether the view and each view it is in have their size.</summary>
+        private static bool Sized(View view) => view == null || (view.Width > 0 && view.Height > 0 && Sized(view.Parent as View));
 
         /// <summary>The window's root view the view is in, and the view's place in it; given a point of the view, fails
         /// when the point lies outside one of the views it is in (up to the window), where no touch reaches it.</summary>
@@ -98,18 +101,26 @@ namespace Gandalf.Tests
         /// <summary>Scrolls each scroll view or list the view is in, as a user would, until the view shows in it.</summary>
         private static void ScrollTo(View view)
         {
+            var scrolled = false;
             for (var v = view; v.Parent is View parent; v = parent)
             {
                 if (parent is RecyclerView list && (v.Bottom > list.Height || v.Top < 0 || v.Right > list.Width || v.Left < 0))
+                {
                     list.ScrollToPosition(list.GetChildAdapterPosition(v));
+                    scrolled = true;
+                }
                 else if (parent is ScrollView || parent is AndroidX.Core.Widget.NestedScrollView)
                 {
                     var top = (int)(InWindow(view).Y - InWindow(parent).Y) + parent.ScrollY;
                     if (top < parent.ScrollY || top + view.Height > parent.ScrollY + parent.Height)
+                    {
                         parent.ScrollTo(0, top - Math.Max(0, parent.Height - view.Height) / 2);
+                        scrolled = true;
+                    }
                 }
             }
-            Android.OS.Looper.PumpMainLoop(TimeSpan.FromMilliseconds(50));
+            if (scrolled) // laid out again where it scrolled to; otherwise nothing runs between finding the view and touching it
+                Android.OS.Looper.PumpMainLoop(TimeSpan.FromMilliseconds(50));
         }
 
         private static string Name(View view) =>
