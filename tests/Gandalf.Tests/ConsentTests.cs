@@ -84,7 +84,8 @@ namespace Gandalf.Tests
                 var items = overview.Menu.Groups.SelectMany(g => g.Items).OfType<MenuItemCheckboxViewModel>().Skip(1).ToList();
                 Assert.Equal(new[] { "Terms", "Services", "Analytics" }, items.Select(i => i.Text.Text));
                 Assert.All(items, i => Assert.Same(ConsentOverviewViewModel.SelectedIcon, i.Icon));
-                Cloud.Await(navigation.Close(overview));
+                Tap(overview.Header.ButtonList.Single(b => b.ButtonType == ToolbarButtonType.Navigation)); // back
+                Assert.True(RunningApp.PumpUntil(() => Shown<ConsentOverviewFragment>() == null));
 
                 PageViewModelBase Activate()
                 {

@@ -39,12 +39,13 @@ namespace Gandalf.Tests
             {
                 var startup = Mvx.IoCProvider.Resolve<IStartupManager>();
                 Assert.True(RunningApp.PumpUntil(() => !startup.IsRunning));
-                Answer(consent, ConsentResult.Accepted);
+                ConsentTests.GiveConsent();
+                Screen.Tap(Screen.Main.BottomMenu.HomeTab); // the survey is offered on Home
                 persistence.SetUserSetting("settings.npsscore.timestamp", DateTime.UtcNow.AddDays(-31).ToString(CultureInfo.InvariantCulture));
                 _ = startup.Start();
 
                 var score = Shown<NPSRatingDialogFragment>();
-                Views.Find<SeekBar>(score.View).Single().PerformUserSeek(9);
+                Screen.Tap(Views.Find<SeekBar>(score.View).Single(), 0.9f);
                 Click(score.View, "EntryflowButtonContinue");
                 var reasons = Shown<NPSRatingDetailsDialogFragment>();
                 Screen.Tap(Views.Find<GNCheckbox>(reasons.View).First());

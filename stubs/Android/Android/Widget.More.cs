@@ -224,15 +224,28 @@ namespace Android.Widget
             ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, value, fromUser));
         }
 
-        /// <summary>What a user's drag does: start tracking, move to the value, stop tracking.</summary>
-        public void PerformUserSeek(int value)
+        /// <summary>A finger on the bar: tracking starts at the down and stops at the up, and the bar takes the value
+        /// under the finger (its place between the paddings, from Min to Max); a disabled bar takes no touch.</summary>
+        public override bool OnTouchEvent(MotionEvent e)
         {
-            listener?.OnStartTrackingTouch(this);
-            StartTrackingTouch?.Invoke(this, new StartTrackingTouchEventArgs(this));
+            if (!Enabled) return false;
+            if (e.Action == MotionEventActions.Down)
+            {
+                Pressed = true;
+                listener?.OnStartTrackingTouch(this);
+                StartTrackingTouch?.Invoke(this, new StartTrackingTouchEventArgs(this));
+            }
+            var span = Width - PaddingLeft - PaddingRight;
+            var scale = span <= 0 ? 0 : Math.Max(0f, Math.Min(1f, (e.GetX() - PaddingLeft) / span));
             fromUser = true;
-            try { Progress = value; } finally { fromUser = false; }
-            listener?.OnStopTrackingTouch(this);
-            StopTrackingTouch?.Invoke(this, new StopTrackingTouchEventArgs(this));
+            try { Progress = Min + (int)Math.Round(scale * (Max - Min)); } finally { fromUser = false; }
+            if (e.Action == MotionEventActions.Up || e.Action == MotionEventActions.Cancel)
+            {
+                listener?.OnStopTrackingTouch(this);
+                StopTrackingTouch?.Invoke(this, new StopTrackingTouchEventArgs(this));
+                Pressed = false;
+            }
+            return true;
         }
 
         public class ProgressChangedEventArgs : EventArgs
