@@ -78,8 +78,8 @@ namespace Gandalf.Tests
             Assert.True(reached, $"a touch at {Name(view)}'s centre does not reach it");
         }
 
-        /// <summary>Whether the view and each view it is in have their size.</summary>
-        private static bool Sized(View view) => view == null || (view.Width > 0 && view.Height > 0 && Sized(view.Parent as View));
+        /// <summary>Whether the view and each view it is in have their size and wait for no layout pass.</summary>
+        private static bool Sized(View view) => view == null || (view.Width > 0 && view.Height > 0 && !view.IsLayoutRequested && Sized(view.Parent as View));
 
         /// <summary>The window's root view the view is in, and the view's place in it; given a point of the view, fails
         /// when the point lies outside one of the views it is in (up to the window), where no touch reaches it.</summary>
