@@ -60,13 +60,14 @@ namespace Gandalf.Tests
             Tap(item);
         }
 
-        /// <summary>The user touches the view: its scroll view or list scrolled to it first, then a down and an up at its
+        /// <summary>The user touches the view once it shows (visible, with its size and laid out; a binding or a layout
+        /// pass may still be on its way): its scroll view or list scrolled to it first, then a down and an up at its
         /// centre sent through the window it is in (activity or dialog). Fails when the view has no size, lies outside its
         /// window, or (when clickable) another view over it takes the touch. A slider is touched at the given fraction of its width.</summary>
         public static void Tap(View view, float at = 0.5f)
         {
-            var shown = DateTime.UtcNow.AddSeconds(2); // a view just shown is laid out on the next pass
-            while (!Sized(view) && DateTime.UtcNow < shown)
+            var shown = DateTime.UtcNow.AddSeconds(2);
+            while (!Shown(view) && DateTime.UtcNow < shown)
                 Android.OS.Looper.PumpMainLoop(TimeSpan.FromMilliseconds(50));
             ScrollTo(view);
             Assert.True(view.Width > 0 && view.Height > 0, $"{Name(view)} has no size ({view.Width}x{view.Height})");
@@ -78,8 +79,8 @@ namespace Gandalf.Tests
             Assert.True(reached, $"a touch at {Name(view)}'s centre does not reach it");
         }
 
-        /// <summary>Whether the view and each view it is in have their size and wait for no layout pass.</summary>
-        private static bool Sized(View view) => view == null || (view.Width > 0 && view.Height > 0 && !view.IsLayoutRequested && Sized(view.Parent as View));
+        /// <summary>Whether the view and each view it is in are visible, have their size and wait for no layout pass.</summary>
+        private static bool Shown(View view) => view == null || (view.Visibility == ViewStates.Visible && view.Width > 0 && view.Height > 0 && !view.IsLayoutRequested && Shown(view.Parent as View));
 
         /// <summary>The window's root view the view is in, and the view's place in it; given a point of the view, fails
         /// when the point lies outside one of the views it is in (up to the window), where no touch reaches it.</summary>
