@@ -225,7 +225,7 @@ namespace Android.Widget
         }
 
         /// <summary>A finger on the bar: tracking starts at the down and stops at the up, and the bar takes the value
-        /// under the finger (its place between the paddings, from Min to Max); a disabled bar takes no touch.</summary>
+        /// under the finger (its place between the paddings, from Min to Max) until a cancel; a disabled bar takes no touch.</summary>
         public override bool OnTouchEvent(MotionEvent e)
         {
             if (!Enabled) return false;
@@ -235,10 +235,13 @@ namespace Android.Widget
                 listener?.OnStartTrackingTouch(this);
                 StartTrackingTouch?.Invoke(this, new StartTrackingTouchEventArgs(this));
             }
-            var span = Width - PaddingLeft - PaddingRight;
-            var scale = span <= 0 ? 0 : Math.Max(0f, Math.Min(1f, (e.GetX() - PaddingLeft) / span));
-            fromUser = true;
-            try { Progress = Min + (int)Math.Round(scale * (Max - Min)); } finally { fromUser = false; }
+            if (e.Action != MotionEventActions.Cancel)
+            {
+                var span = Width - PaddingLeft - PaddingRight;
+                var scale = span <= 0 ? 0 : Math.Max(0f, Math.Min(1f, (e.GetX() - PaddingLeft) / span));
+                fromUser = true;
+                try { Progress = Min + (int)Math.Round(scale * (Max - Min)); } finally { fromUser = false; }
+            }
             if (e.Action == MotionEventActions.Up || e.Action == MotionEventActions.Cancel)
             {
                 listener?.OnStopTrackingTouch(this);
