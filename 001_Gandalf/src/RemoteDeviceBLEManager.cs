@@ -34,9 +34,9 @@ namespace Gandalf
 		public override async Task StartScanning(TimeSpan duration, ScanType scanType, params Uuid[] uuids)
 		{
 			logger.Trace("RemoteDeviceBLEManager::StartScanning");
-			// The base scan clears old results and ends after the duration; the fixed list is
-			// reported through the invoker.
-			await base.StartScanning(duration, scanType, uuids);
+			ClearDiscoveredDevices();
+			// The scan duration, type and UUID filter are ignored. The scan clears old results,
+			// then reports the fixed list through the invoker.
 			await RunLater(); 
 		}
 

@@ -142,12 +142,18 @@ namespace Gandalf.Tests
             Assert.True(RunningApp.PumpUntil(() => Received(pro, DataChannel.HandShakeInfo).Any()));
             Assert.Equal(CommandStatusCode.OK, Command(pro, CommandType.HandoverBLE));
 
-            // A scan finds both instruments and stops; each connects, lists its service and keeps what is written.
-            Ask(pro, new RemoteMessage { Operation = RemoteOperation.Scan, DurationMs = 500, Uuids = new List<string> { service } });
-            Assert.True(RunningApp.PumpUntil(() => Remote(pro).Any(m => m.Event == RemoteEvent.ScanStopped)));
-            var found = Remote(pro).Where(m => m.Event == RemoteEvent.DeviceFound).Select(m => m.DeviceId).ToList();
-            Assert.Equal(2, found.Count);
-            foreach (var id in found)
+            // A scan with the app's service filter and one without list both instruments with their identity (side, serial);
+            // each connects, lists its service and keeps what is written.
+            List<RemoteMessage> found = null;
+            foreach (var uuids in new[] { new List<string> { service }, null })
+            {
+                var heard = Remote(pro).Count();
+                Ask(pro, new RemoteMessage { Operation = RemoteOperation.Scan, Uuids = uuids });
+                Assert.True(RunningApp.PumpUntil(() => (found = Remote(pro).Skip(heard).Where(m => m.Event == RemoteEvent.DeviceFound).ToList()).Count == 2));
+                Assert.Equal(instruments.Select(hi => ((int?)(hi.Side == HearingInstrumentSide.Left ? 1 : 0), hi.Info.SerialNumber)).OrderBy(i => i),
+                    found.Select(m => (Newtonsoft.Json.Linq.JObject)m.Description).Select(d => ((int?)d?["side"], (string)d?["serialNumber"])).OrderBy(i => i));
+            }
+            foreach (var id in found.Select(m => m.DeviceId))
             {
                 Ask(pro, new RemoteMessage { Operation = RemoteOperation.Connect, DeviceId = id });
                 var listed = Ask(pro, new RemoteMessage { Operation = RemoteOperation.Discover, DeviceId = id }).Services.Single();

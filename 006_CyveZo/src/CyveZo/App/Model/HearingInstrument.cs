@@ -731,13 +731,17 @@ namespace CyveZo.App.Model
 
 		#endregion
 
+		/// <summary>
+		/// An id in the form the Bluetooth layer makes from a device address (six address bytes, then its fixed
+		/// tail), so the device created from it has this same id.
+		/// </summary>
 		private static Guid DeriveUuid(HearingInstrumentInfo info)
 		{
-			var bytes = new byte[16];
+			var bytes = new byte[] { 0, 0, 0, 0, 0, 0, 0x4E, 0x25, 0x8B, 0x93, 0x6A, 0x9D, 0xA9, 0x77, 0x3E, 0xF9 };
 			var source = System.Text.Encoding.UTF8.GetBytes($"{info.Side}:{info.SerialNumber}:{info.HIIDAsString}");
 			for (var i = 0; i < source.Length; i++)
 			{
-				bytes[i % 16] ^= source[i];
+				bytes[i % 6] ^= source[i];
 			}
 
 			return new Guid(bytes);
