@@ -61,7 +61,7 @@ namespace Gandalf.Tests
 
         /// <summary>
         /// Pushes announce what the hearing care professional did, and the user's tap takes them
-        /// there: an answered request opens its details with the answer, new settings open the
+        /// there: an answered request opens its details with the answer (their close X leads back), new settings open the
         /// updates list, and a rating request opens the fitting rating.
         /// </summary>
         [Fact]
@@ -76,7 +76,9 @@ namespace Gandalf.Tests
             Push("CloseRSR", request.Id);
             ShownButtons.Tap(Dialog("ROSAlertNewFittingRequestTitle").Buttons.Last());
             Assert.True(RunningApp.PumpUntil(() => (Page() as Gandalf.ROS.RSRDetailsViewModel)?.Items.OfType<MessagePageElementViewModel>().Any(m => m.Message.Text.Text == "Try the quieter program") == true));
-            Leave();
+            // The details are the first page: their close X returns to the main screen.
+            ShownButtons.Tap(((Gandalf.ROS.RSRDetailsViewModel)Page()).Footer.ButtonList.Single());
+            Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.MainActivity));
 
             PublishUpdate(paired, "Brighter music", "NewUserConfiguration");
             Push("RFT");

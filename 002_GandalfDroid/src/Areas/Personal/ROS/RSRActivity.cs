@@ -56,6 +56,8 @@ namespace Gandalf.Droid.Areas.Personal.ROS
             if(fragment == null) return;
             // Records only the first page type shown. Back navigation then closes the activity
             // from that page instead of popping it.
+            // Details shown as the first page get their close X, the way out of the activity.
+            if (_firstShownViewModel == null) (fragment.ViewModel as Gandalf.ROS.RSRDetailsViewModel)?.ShowCloseButton();
             _firstShownViewModel ??= fragment?.ViewModel.GetType();
             base.OnFragmentChanging(sender, fragment);
         }
