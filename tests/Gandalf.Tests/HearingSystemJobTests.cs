@@ -58,7 +58,15 @@ namespace Gandalf.Tests
             {
                 HomeScreen.PressInstrumentsButton(ProgramIndex.P1);
                 HomeEnabled();
-                Screen.Tap(HomeScreen.Item(Home.Views<TopCarouselLayout>().Single(), NameOf(ProgramIndex.P3)));
+                var carousel = Home.Views<TopCarouselLayout>().Single();
+                HomeScreen.Swipe(carousel, 0.1f * carousel.Width, carousel.Height / 2f, 0.8f * carousel.Width); // the programs left of the window in
+                Assert.Equal(ProgramIndex.P1, HomeScreen.ProgramOnInstruments); // a swipe switches none
+                var beastMode = HomeScreen.Item(carousel, NameOf(ProgramIndex.BTB));
+                Assert.InRange(Screen.InWindow(beastMode).X, 0, carousel.Width - beastMode.Width); // on screen by the drag alone
+                Screen.Tap(beastMode);
+                Runs(ProgramIndex.BTB);
+                HomeScreen.Swipe(carousel, 0.9f * carousel.Width, carousel.Height / 2f, -0.8f * carousel.Width); // and back
+                Screen.Tap(HomeScreen.Item(carousel, NameOf(ProgramIndex.P3)));
                 Runs(ProgramIndex.P3);
 
                 var cards = Home.Views<CardsContainer>().Single();

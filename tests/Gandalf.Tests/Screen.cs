@@ -60,8 +60,8 @@ namespace Gandalf.Tests
             Tap(item);
         }
 
-        /// <summary>The user touches the view once it shows (visible, with its size and laid out; a binding or a layout
-        /// pass may still be on its way): its scroll view or list scrolled to it first, then a down and an up at its
+        /// <summary>The user touches the view once it shows (visible, with its size and laid out, its list at rest; a binding,
+        /// a layout pass or a fling may still be on its way): its scroll view or list scrolled to it first, then a down and an up at its
         /// centre sent through the window it is in (activity or dialog). Fails when the view has no size, lies outside its
         /// window, or (when clickable) another view over it takes the touch. A slider is touched at the given fraction of its width.</summary>
         public static void Tap(View view, float at = 0.5f)
@@ -79,8 +79,9 @@ namespace Gandalf.Tests
             Assert.True(reached, $"a touch at {Name(view)}'s centre does not reach it");
         }
 
-        /// <summary>Whether the view and each view it is in are visible, have their size and wait for no layout pass.</summary>
-        private static bool Shown(View view) => view == null || (view.Visibility == ViewStates.Visible && view.Width > 0 && view.Height > 0 && !view.IsLayoutRequested && Shown(view.Parent as View));
+        /// <summary>Whether the view and each view it is in are visible, have their size, wait for no layout pass and (lists) have come to rest.</summary>
+        private static bool Shown(View view) => view == null || (view.Visibility == ViewStates.Visible && view.Width > 0 && view.Height > 0 && !view.IsLayoutRequested
+            && (view as RecyclerView)?.ScrollState is null or RecyclerView.ScrollStateIdle && Shown(view.Parent as View));
 
         /// <summary>The window's root view the view is in, and the view's place in it; given a point of the view, fails
         /// when the point lies outside one of the views it is in (up to the window), where no touch reaches it.</summary>

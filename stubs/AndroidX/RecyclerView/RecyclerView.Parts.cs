@@ -382,10 +382,31 @@ namespace AndroidX.RecyclerView.Widget
             StartSmoothScroll(scroller);
         }
 
-        public virtual int FindFirstVisibleItemPosition() => ItemCount == 0 ? RecyclerView.NoPosition : RecyclerView?.FirstPosition ?? RecyclerView.NoPosition;
-        public virtual int FindFirstCompletelyVisibleItemPosition() => FindFirstVisibleItemPosition();
-        public virtual int FindLastVisibleItemPosition() => ItemCount == 0 ? RecyclerView.NoPosition : ItemCount - 1;
-        public virtual int FindLastCompletelyVisibleItemPosition() => FindLastVisibleItemPosition();
+        public virtual int FindFirstVisibleItemPosition() => FindVisible(false, true);
+        public virtual int FindFirstCompletelyVisibleItemPosition() => FindVisible(true, true);
+        public virtual int FindLastVisibleItemPosition() => FindVisible(false, false);
+        public virtual int FindLastCompletelyVisibleItemPosition() => FindVisible(true, false);
+
+        /// <summary>The position of the first (or last) row that lies between the list's paddings in part (or wholly), from
+        /// where the rows are, with their margins and decorations.</summary>
+        int FindVisible(bool completely, bool first)
+        {
+            var found = RecyclerView.NoPosition;
+            bool vertical = Orientation == Vertical;
+            int start = vertical ? PaddingTop : PaddingLeft, end = vertical ? Height - PaddingBottom : Width - PaddingRight;
+            for (var i = 0; i < ChildCount && (found == RecyclerView.NoPosition || !first); i++)
+            {
+                var child = GetChildAt(i);
+                var lp = (RecyclerView.LayoutParams)child.LayoutParameters;
+                int childStart = vertical ? child.Top - lp.TopMargin - lp.DecorInsets.Top : child.Left - lp.LeftMargin - lp.DecorInsets.Left;
+                int childEnd = vertical ? child.Bottom + lp.BottomMargin + lp.DecorInsets.Bottom : child.Right + lp.RightMargin + lp.DecorInsets.Right;
+                if (completely ? childStart >= start && childEnd <= end : childStart < end && childEnd > start)
+                {
+                    found = GetPosition(child);
+                }
+            }
+            return found;
+        }
     }
 
     [Register("androidx/recyclerview/widget/GridLayoutManager")]

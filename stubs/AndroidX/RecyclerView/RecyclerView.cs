@@ -56,6 +56,11 @@ namespace AndroidX.RecyclerView.Widget
         /// <summary>The first shown position, moved by the scroll calls.</summary>
         internal int FirstPosition { get; private set; }
 
+        // How far the first shown row starts before the list's start; with it, the next layout puts the rows where they were.
+        int firstOffset;
+        // How far the rows are scrolled along the list at the last layout, and the most they can be.
+        int scrolled, scrollRange;
+
         public virtual Adapter GetAdapter() => adapter;
 
         public virtual void SetAdapter(Adapter newAdapter)
@@ -73,7 +78,7 @@ namespace AndroidX.RecyclerView.Widget
                 old.OnDetachedFromRecyclerView(this);
             }
             adapter = newAdapter;
-            FirstPosition = 0;
+            FirstPosition = firstOffset = 0;
             if (adapter != null)
             {
                 adapter.RegisterAdapterDataObserver(observer);
@@ -144,6 +149,11 @@ namespace AndroidX.RecyclerView.Widget
                 return;
             }
             ScrollState = newState;
+            if (newState != ScrollStateSettling)
+            {
+                settling++;
+                layoutManager?.StopSmoothScroller();
+            }
             layoutManager?.OnScrollStateChanged(newState);
             OnScrollStateChanged(newState);
             foreach (var listener in scrollListeners.ToList())
@@ -176,12 +186,13 @@ namespace AndroidX.RecyclerView.Widget
         {
             var count = adapter?.ItemCount ?? 0;
             var target = Math.Max(0, Math.Min(position, count - 1));
-            if (target == FirstPosition)
+            if (target == FirstPosition && firstOffset == 0)
             {
                 return;
             }
             var delta = target - FirstPosition;
             FirstPosition = target;
+            firstOffset = 0;
             RequestLayout();
             var vertical = layoutManager?.CanScrollVertically() ?? true;
             DispatchScrolled(vertical ? 0 : delta, vertical ? delta : 0);
@@ -198,26 +209,65 @@ namespace AndroidX.RecyclerView.Widget
 
         public virtual void SmoothScrollBy(int dx, int dy)
         {
+            if (layoutManager == null)
+            {
+                return;
+            }
+            Settle(layoutManager.CanScrollHorizontally() ? dx : 0, layoutManager.CanScrollVertically() ? dy : 0);
+        }
+
+        /// <summary>The list settles by dx, dy on the next main-loop turn, unless a touch or another scroll stops it first.</summary>
+        void Settle(int dx, int dy)
+        {
             if (dx == 0 && dy == 0)
             {
                 return;
             }
             SetScrollState(ScrollStateSettling);
+            var settle = ++settling;
             new Handler(Looper.MainLooper).Post(() =>
             {
-                DispatchScrolled(dx, dy);
+                if (settle != settling)
+                {
+                    return;
+                }
+                ScrollByInternal(dx, dy);
                 SetScrollState(ScrollStateIdle);
             });
         }
 
+        int settling;
+
         public virtual void ScrollBy(int x, int y)
         {
-            if (x != 0 || y != 0)
+            if (layoutManager != null)
             {
-                DispatchScrolled(x, y);
+                ScrollByInternal(layoutManager.CanScrollHorizontally() ? x : 0, layoutManager.CanScrollVertically() ? y : 0);
             }
         }
 
+        /// <summary>The rows move along the list by as much of dx, dy as it can scroll (none past its first or last row), and
+        /// the scroll listeners hear of what was scrolled.</summary>
+        void ScrollByInternal(int dx, int dy)
+        {
+            bool vertical = !(layoutManager?.CanScrollHorizontally() ?? false);
+            var consumed = Math.Max(0, Math.Min(scrolled + (vertical ? dy : dx), scrollRange)) - scrolled;
+            if (consumed == 0)
+            {
+                return;
+            }
+            scrolled += consumed;
+            foreach (var holder in holders)
+            {
+                var child = holder.ItemView;
+                int x = vertical ? child.Left : child.Left - consumed, y = vertical ? child.Top - consumed : child.Top;
+                child.Layout(x, y, x + child.Width, y + child.Height);
+            }
+            Anchor();
+            DispatchScrolled(vertical ? 0 : consumed, vertical ? consumed : 0);
+        }
+
+        /// <summary>A fast enough fling along the list scrolls it as far as Android's friction lets it run.</summary>
         public virtual bool Fling(int velocityX, int velocityY)
         {
             if (layoutManager == null)
@@ -226,19 +276,150 @@ namespace AndroidX.RecyclerView.Widget
             }
             var canH = layoutManager.CanScrollHorizontally();
             var canV = layoutManager.CanScrollVertically();
-            if ((!canH || velocityX == 0) && (!canV || velocityY == 0))
+            var configuration = ViewConfiguration.Get(Context);
+            if (!canH || Math.Abs(velocityX) < configuration.ScaledMinimumFlingVelocity)
+            {
+                velocityX = 0;
+            }
+            if (!canV || Math.Abs(velocityY) < configuration.ScaledMinimumFlingVelocity)
+            {
+                velocityY = 0;
+            }
+            if (velocityX == 0 && velocityY == 0)
             {
                 return false;
             }
-            SetScrollState(ScrollStateSettling);
-            new Handler(Looper.MainLooper).Post(() => SetScrollState(ScrollStateIdle));
+            var max = configuration.ScaledMaximumFlingVelocity;
+            Settle(FlingDistance(Math.Max(-max, Math.Min(velocityX, max))), FlingDistance(Math.Max(-max, Math.Min(velocityY, max))));
             return true;
+        }
+
+        /// <summary>How far a fling at this velocity runs (Android's OverScroller spline, scroll friction 0.015).</summary>
+        int FlingDistance(int velocity)
+        {
+            if (velocity == 0)
+            {
+                return 0;
+            }
+            double decelerationRate = Math.Log(0.78) / Math.Log(0.9), physical = 0.015 * 9.80665 * 39.37 * Resources.DisplayMetrics.Density * 160 * 0.84;
+            var deceleration = Math.Log(0.35 * Math.Abs(velocity) / physical);
+            return Math.Sign(velocity) * (int)Math.Round(physical * Math.Exp(decelerationRate / (decelerationRate - 1) * deceleration));
         }
 
         public virtual void StopScroll()
         {
             layoutManager?.StopSmoothScroller();
             SetScrollState(ScrollStateIdle);
+        }
+
+        // The finger: where it went down, where the drag last took it, and its speed along the list.
+        float initialTouchX, initialTouchY, lastTouchX, lastTouchY, trackedX, trackedY, velocityX, velocityY;
+        long trackedTime;
+
+        /// <summary>A move past the touch slop along the list starts a drag, which the list then takes from the row that had the
+        /// down; a down while the list settles stops it and drags it.</summary>
+        public override bool OnInterceptTouchEvent(MotionEvent e)
+        {
+            if (layoutManager == null)
+            {
+                return false;
+            }
+            switch (e.ActionMasked)
+            {
+                case MotionEventActions.Down:
+                    Press(e);
+                    if (ScrollState == ScrollStateSettling)
+                    {
+                        SetScrollState(ScrollStateDragging);
+                    }
+                    break;
+                case MotionEventActions.Move:
+                    Track(e);
+                    var slop = ViewConfiguration.Get(Context).ScaledTouchSlop;
+                    if (ScrollState != ScrollStateDragging && ((layoutManager.CanScrollHorizontally() && Math.Abs(e.GetX() - initialTouchX) > slop)
+                        || (layoutManager.CanScrollVertically() && Math.Abs(e.GetY() - initialTouchY) > slop)))
+                    {
+                        lastTouchX = e.GetX();
+                        lastTouchY = e.GetY();
+                        SetScrollState(ScrollStateDragging);
+                    }
+                    break;
+                case MotionEventActions.Cancel:
+                    StopScroll();
+                    break;
+            }
+            return ScrollState == ScrollStateDragging;
+        }
+
+        /// <summary>The rows follow the finger along the list, once it has moved past the touch slop; on release the list flings
+        /// the way the finger went, or stops.</summary>
+        public override bool OnTouchEvent(MotionEvent e)
+        {
+            if (layoutManager == null)
+            {
+                return false;
+            }
+            bool canH = layoutManager.CanScrollHorizontally(), canV = layoutManager.CanScrollVertically();
+            switch (e.ActionMasked)
+            {
+                case MotionEventActions.Down:
+                    Press(e);
+                    break;
+                case MotionEventActions.Move:
+                    Track(e);
+                    int dx = (int)(lastTouchX - e.GetX()), dy = (int)(lastTouchY - e.GetY());
+                    if (ScrollState != ScrollStateDragging)
+                    {
+                        var slop = ViewConfiguration.Get(Context).ScaledTouchSlop;
+                        dx = dx > 0 ? Math.Max(0, dx - slop) : Math.Min(0, dx + slop);
+                        dy = dy > 0 ? Math.Max(0, dy - slop) : Math.Min(0, dy + slop);
+                        if ((canH && dx != 0) || (canV && dy != 0))
+                        {
+                            SetScrollState(ScrollStateDragging);
+                        }
+                    }
+                    if (ScrollState == ScrollStateDragging)
+                    {
+                        lastTouchX = e.GetX();
+                        lastTouchY = e.GetY();
+                        ScrollByInternal(canH ? dx : 0, canV ? dy : 0);
+                    }
+                    break;
+                case MotionEventActions.Up:
+                    Track(e);
+                    var max = ViewConfiguration.Get(Context).ScaledMaximumFlingVelocity;
+                    int flingX = canH ? (int)-Math.Max(-max, Math.Min(velocityX, max)) : 0, flingY = canV ? (int)-Math.Max(-max, Math.Min(velocityY, max)) : 0;
+                    if (!((flingX != 0 || flingY != 0) && Fling(flingX, flingY)))
+                    {
+                        SetScrollState(ScrollStateIdle);
+                    }
+                    break;
+                case MotionEventActions.Cancel:
+                    StopScroll();
+                    break;
+            }
+            return true;
+        }
+
+        void Press(MotionEvent e)
+        {
+            initialTouchX = lastTouchX = trackedX = e.GetX();
+            initialTouchY = lastTouchY = trackedY = e.GetY();
+            trackedTime = e.EventTime;
+            velocityX = velocityY = 0;
+        }
+
+        // The finger's speed in pixels a second, from its last two places at different times.
+        void Track(MotionEvent e)
+        {
+            if (e.EventTime > trackedTime)
+            {
+                velocityX = (e.GetX() - trackedX) * 1000f / (e.EventTime - trackedTime);
+                velocityY = (e.GetY() - trackedY) * 1000f / (e.EventTime - trackedTime);
+                trackedX = e.GetX();
+                trackedY = e.GetY();
+                trackedTime = e.EventTime;
+            }
         }
 
         public ViewHolder GetChildViewHolder(View child) => child == null ? null : holders.FirstOrDefault(h => h.ItemView == child);
@@ -317,6 +498,7 @@ namespace AndroidX.RecyclerView.Widget
             if (FirstPosition >= count)
             {
                 FirstPosition = Math.Max(0, count - 1);
+                firstOffset = 0;
             }
             layoutManager.OnLayoutCompleted(state);
         }
@@ -512,8 +694,8 @@ namespace AndroidX.RecyclerView.Widget
             SetMeasuredDimension(ResolveSize(Math.Max(width, MinimumWidth), widthMeasureSpec), ResolveSize(Math.Max(height, MinimumHeight), heightMeasureSpec));
         }
 
-        /// <summary>The rows one after another along the list (a grid's lines of span count cells), from the first shown position,
-        /// leaving no space after the last row when the rows are longer than the list.</summary>
+        /// <summary>The rows one after another along the list (a grid's lines of span count cells), from where the first shown row
+        /// was, leaving no space after the last row when the rows are longer than the list.</summary>
         protected override void OnLayout(bool changed, int l, int t, int r, int b)
         {
             if (layoutManager == null)
@@ -531,7 +713,8 @@ namespace AndroidX.RecyclerView.Widget
                 starts[i / spans + 1] = Math.Max(starts[i / spans + 1], starts[i / spans] + (vertical ? child.MeasuredHeight + lp.TopMargin + lp.BottomMargin + lp.DecorInsets.Top + lp.DecorInsets.Bottom
                     : child.MeasuredWidth + lp.LeftMargin + lp.RightMargin + lp.DecorInsets.Left + lp.DecorInsets.Right));
             }
-            var offset = Math.Max(0, Math.Min(starts[Math.Min(FirstPosition / spans, starts.Length - 1)], starts[starts.Length - 1] - (vertical ? Height - PaddingTop - PaddingBottom : Width - PaddingLeft - PaddingRight)));
+            scrollRange = Math.Max(0, starts[starts.Length - 1] - (vertical ? Height - PaddingTop - PaddingBottom : Width - PaddingLeft - PaddingRight));
+            var offset = scrolled = Math.Max(0, Math.Min(starts[Math.Min(FirstPosition / spans, starts.Length - 1)] + firstOffset, scrollRange));
             for (var i = 0; i < holders.Count; i++)
             {
                 var child = holders[i].ItemView;
@@ -540,6 +723,27 @@ namespace AndroidX.RecyclerView.Widget
                 int x = PaddingLeft + lp.LeftMargin + lp.DecorInsets.Left + (vertical ? across : along);
                 int y = PaddingTop + lp.TopMargin + lp.DecorInsets.Top + (vertical ? along : across);
                 child.Layout(x, y, x + child.MeasuredWidth, y + child.MeasuredHeight);
+            }
+            Anchor();
+        }
+
+        /// <summary>The first row shown, in whole or in part, and how far it starts before the list's start.</summary>
+        void Anchor()
+        {
+            bool vertical = !(layoutManager?.CanScrollHorizontally() ?? false);
+            int spans = Math.Max(1, (layoutManager as GridLayoutManager)?.SpanCount ?? 1);
+            for (var i = 0; i < holders.Count; i++)
+            {
+                var child = holders[i].ItemView;
+                var lp = (LayoutParams)child.LayoutParameters;
+                if ((vertical ? child.Bottom + lp.BottomMargin + lp.DecorInsets.Bottom - PaddingTop : child.Right + lp.RightMargin + lp.DecorInsets.Right - PaddingLeft) > 0)
+                {
+                    var first = holders[i - i % spans].ItemView;
+                    var firstParams = (LayoutParams)first.LayoutParameters;
+                    FirstPosition = i - i % spans;
+                    firstOffset = vertical ? PaddingTop - (first.Top - firstParams.TopMargin - firstParams.DecorInsets.Top) : PaddingLeft - (first.Left - firstParams.LeftMargin - firstParams.DecorInsets.Left);
+                    return;
+                }
             }
         }
 
