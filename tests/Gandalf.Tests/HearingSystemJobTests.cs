@@ -114,6 +114,8 @@ namespace Gandalf.Tests
                 var edit = HomeScreen.Opens<EditProgramActivity>();
                 var text = edit.View<EditText>("txtEdit");
                 var save = edit.View<HeaderControl>("editProgramHC").ButtonViews[1];
+                Screen.Tap(text);
+                Assert.True(text.IsFocused, "a touch does not focus the name field");
                 text.Text = "";
                 Assert.False(save.Enabled);
                 text.Text = "Kitchen";

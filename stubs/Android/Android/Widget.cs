@@ -281,10 +281,16 @@ namespace Android.Widget
 
     public class EditText : TextView
     {
-        public EditText(Context context) : base(context) { Focusable = true; }
-        public EditText(Context context, IAttributeSet attrs) : base(context, attrs) { Focusable = true; }
-        public EditText(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { Focusable = true; }
-        public EditText(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { Focusable = true; }
+        public EditText(Context context) : base(context) { Editable(null); }
+        public EditText(Context context, IAttributeSet attrs) : base(context, attrs) { Editable(attrs); }
+        public EditText(Context context, IAttributeSet attrs, int defStyleAttr) : base(context, attrs, defStyleAttr) { Editable(attrs); }
+        public EditText(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : base(context, attrs, defStyleAttr, defStyleRes) { Editable(attrs); }
+        /// <summary>Editable text is focusable, in touch mode too, and takes touches (clickable unless the layout says not).</summary>
+        void Editable(IAttributeSet attrs)
+        {
+            Focusable = FocusableInTouchMode = LongClickable = true;
+            if ((attrs as XmlAttributeSet)?["clickable"] == null) Clickable = true;
+        }
         protected EditText(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
         public int SelectionStart { get; private set; }
         public int SelectionEnd { get; private set; }
