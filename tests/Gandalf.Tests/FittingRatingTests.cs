@@ -13,28 +13,31 @@ namespace Gandalf.Tests
     public class FittingRatingTests
     {
         /// <summary>
-        /// Outside demo mode, the hearing care professional asks for a rating of the first fitting;
-        /// the user answers later, opens it from the Personal tab and rates it happy: it is uploaded,
-        /// and the flow ends on the thank-you page (and stays there) with the rating held by the cloud.
+        /// Outside demo mode, the hearing care professional asks for a rating of a new fitting;
+        /// the user answers later, opens it from the Personal tab, rates it happy and better than the
+        /// last one: it is uploaded, and the flow ends on the thank-you page (and stays there) with the
+        /// rating held by the cloud.
         /// </summary>
         [Fact]
-        public void AFittingRatedHappyIsUploadedAndEndsOnThankYou()
+        public void AFittingRatedHappyAndBetterIsUploadedAndEndsOnThankYou()
         {
             using var paired = new PairedDemoInstruments();
             ConsentTests.GiveConsent();
-            Cloud.Backend.SaveFittingRating(new FittingRatingRecord { MobileDeviceId = Cloud.Manager.MobileDeviceId, Status = "Open", IsFirstFit = true });
+            Cloud.Backend.SaveFittingRating(new FittingRatingRecord { MobileDeviceId = Cloud.Manager.MobileDeviceId, Status = "Open", IsFirstFit = false });
 
             RemoteNotificationTests.Push("RFTRating");
             ShownButtons.Tap(RemoteNotificationTests.Dialog("FPRTitle").Buttons[1]); // later: the rating waits on the Personal tab
             Screen.TapPersonalMenuItem("FPRHeader");
             Assert.True(RunningApp.PumpUntil(() => (Shown()?.ViewModel as FittingRatingSatisfactionViewModel)?.IsLoading == false));
             Screen.Tap(Shown().View.FindViewById(Droid.Resource.Id.happyChoice).FindViewById(Droid.Resource.Id.clickController));
+            Assert.True(RunningApp.PumpUntil(() => Shown() is FittingRatingCompareFragment));
+            Screen.Tap(Shown().View.FindViewById(Droid.Resource.Id.layoutChoice3).FindViewById(Droid.Resource.Id.layoutChoiceRow));
             Assert.True(RunningApp.PumpUntil(() => Shown() is FittingRatingSuccessFragment));
             Android.OS.Looper.PumpMainLoop(TimeSpan.FromSeconds(1));
             Assert.IsType<FittingRatingSuccessFragment>(Shown());
 
             var rating = Cloud.Backend.GetFittingRating(Cloud.Manager.MobileDeviceId);
-            Assert.Equal(("Submitted", "Happy"), (rating.Status, rating.Value));
+            Assert.Equal(("Submitted", "Happy", "NewFittingSuperior"), (rating.Status, rating.Value, rating.FittingComparison));
             var parent = (FittingRatingParentViewModel)((MvvmCross.Views.IMvxView)ActivityThread.Activities.Last()).ViewModel;
             ShownButtons.Tap(parent.FooterViewModel.ButtonList.Single());
             Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.MainActivity));

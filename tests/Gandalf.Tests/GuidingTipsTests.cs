@@ -18,7 +18,8 @@ namespace Gandalf.Tests
     {
         /// <summary>
         /// Outside demo mode the start stamps the guiding tips' start; when the user comes back to the
-        /// home tab more than two days later, the intro asks for a level, which turns the tips on.
+        /// home tab more than two days later, the intro asks for a level, which turns the tips on; days later the
+        /// first tip shows there and the user confirms it by its button.
         /// </summary>
         [Fact]
         public void TwoDaysAfterTheFirstStartTheIntroLetsTheUserChooseTheTipsLevel()
@@ -48,6 +49,14 @@ namespace Gandalf.Tests
                 Assert.IsType<Gandalf.Droid.MainActivity>(ActivityThread.Activities.Last());
                 Assert.Equal((int)NudgingLevel.LearnMoreLevel, persistence.GetUserSettingAsInt("settings.nudging.level"));
                 Assert.True(Mvx.IoCProvider.Resolve<INudgingManager>().NudgingEnabled);
+
+                persistence.SetUserSetting("settings.nudging.time.stamp", DateTime.UtcNow.AddDays(-4).ToString(CultureInfo.InvariantCulture));
+                Screen.Tap(main.BottomMenu.PersonalTab);
+                Screen.Tap(main.BottomMenu.HomeTab);
+                var tip = Screen.Shown<NudgingMotivationDialogFragment>();
+                Screen.Tap(Views.Find<ButtonControl>(tip.View).Single(b => Views.Texts(b).Contains("NudgingTipConfirmButton")));
+                Assert.True(RunningApp.PumpUntil(() => !tip.IsAdded));
+                Assert.True(Mvx.IoCProvider.Resolve<INudgingManager>().NudgeMotivationallInfo.First().Shown);
             }
             finally
             {

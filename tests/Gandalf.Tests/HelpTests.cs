@@ -18,7 +18,7 @@ namespace Gandalf.Tests
     {
         /// <summary>
         /// Help opens from the personal tab; its programs chapter opens in its pager, each page with its
-        /// title and its video playing; closing the pager and help goes back to the main screen.
+        /// title and text above its video playing; closing the pager and help goes back to the main screen.
         /// </summary>
         [Fact]
         public void AHelpChapterShowsItsPagesAndPlaysTheirVideos()
@@ -50,6 +50,7 @@ namespace Gandalf.Tests
                 foreach (var (page, item) in pages.Zip(items))
                 {
                     Assert.Equal(item.Title.Text.Text, page.FindViewById<LabelControl>(Resource.Id.title).Text);
+                    Assert.True(Views.Above(page.FindViewById(Resource.Id.textBox), page.FindViewById(Resource.Id.imageVideoBox)));
                     var video = item.HelpVideo?.VideoName;
                     var player = PlayerOf(page.FindViewById<VideoViewTexture>(Resource.Id.video_view));
                     if (video != null)

@@ -28,8 +28,8 @@ namespace Gandalf.Tests
         /// <summary>
         /// Outside demo mode, with the instruments paired and the phone registered with the cloud, a
         /// hearing care professional calls through the cloud: the call notification rings, the user
-        /// answers it, mutes the microphone, chats and hangs up, back on the main screen; a second
-        /// call is declined from its notification and the cloud records the refusal.
+        /// answers on the call screen, mutes the microphone, chats and hangs up, back on the main screen;
+        /// a second call is declined on the call screen and the cloud records the refusal.
         /// </summary>
         [Fact]
         public void ACallFromTheCloudIsAnsweredMutedChattedInAndHungUpAndASecondIsDeclined()
@@ -41,9 +41,9 @@ namespace Gandalf.Tests
             string phone = null;
             Assert.True(RunningApp.PumpUntil(() => (phone = persistence.GetUserSettingAsString("settings.cloud.mobileDeviceId")) != null && cloud.FindDevice(phone)?.PNSHandle != null));
 
-            // The first call rings and is answered from its notification.
+            // The first call rings and is answered on the call screen.
             var first = cloud.StartLiveSession(phone, "Dr. Ada");
-            Ringing().Actions.First(a => a.Title == Resources.Strings.AssistLiveCallNotificationActionAccept).ActionIntent.Send();
+            TapOnCallScreen(Droid.Resource.Id.answerButton);
             Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.LiveSupportActivity && cloud.GetLiveSession(first.SessionId).PatientStatus == "AcceptedAudioVideo"));
             var call = ActivityThread.Activities.Last();
             Assert.Equal(first.SessionId, voip.ActiveCall.Payload.SessionId);
@@ -80,12 +80,12 @@ namespace Gandalf.Tests
 
             // The second call is declined: it stops ringing and the cloud holds the refusal.
             var second = cloud.StartLiveSession(phone, "Dr. Ada");
-            Ringing().Actions.First(a => a.Title == Resources.Strings.AssistLiveCallNotificationActionDecline).ActionIntent.Send();
+            TapOnCallScreen(Droid.Resource.Id.endCallButton);
             Assert.True(RunningApp.PumpUntil(() => cloud.GetLiveSession(second.SessionId).IsEnded));
-            Assert.Equal(("Rejected", "TAAppRejectedReasonCodeDeclined"), (cloud.GetLiveSession(second.SessionId).PatientStatus, cloud.GetLiveSession(second.SessionId).RejectedReason));
+            Assert.Equal(("Rejected", "userFailed"), (cloud.GetLiveSession(second.SessionId).PatientStatus, cloud.GetLiveSession(second.SessionId).RejectedReason));
             Assert.DoesNotContain(NotificationManager.FromContext(call).ActiveNotifications, n => n.Actions.Count == 2);
             Assert.False(voip.IsInCall());
-            Assert.IsType<Gandalf.Droid.MainActivity>(ActivityThread.Activities.Last());
+            Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.MainActivity), ActivityThread.Activities.Last().ToString());
         }
 
         /// <summary>
@@ -185,10 +185,10 @@ namespace Gandalf.Tests
             return (cloud, phone);
         }
 
-        /// <summary>The call is answered from its notification; it connects and shows the user's own picture.</summary>
+        /// <summary>The call is answered on the call screen; it connects and shows the user's own picture.</summary>
         private static Activity Answer(CloudBackend cloud, LiveSessionRecord record)
         {
-            Ringing().Actions.First(a => a.Title == Resources.Strings.AssistLiveCallNotificationActionAccept).ActionIntent.Send();
+            TapOnCallScreen(Droid.Resource.Id.answerButton);
             Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.LiveSupportActivity && cloud.GetLiveSession(record.SessionId).PatientStatus == "AcceptedAudioVideo"));
             var call = ActivityThread.Activities.Last();
             Assert.True(RunningApp.PumpUntil(() => View<FrameLayout>(call, "LiveSupport_LocalVideo").ChildCount == 1));
@@ -237,6 +237,15 @@ namespace Gandalf.Tests
             Assert.True(RunningApp.PumpUntil(() => (answer = Remote(pro).FirstOrDefault(m => m.Event == null && m.Id == request.Id)) != null));
             Assert.True(answer.Success, answer.Error);
             return answer;
+        }
+
+        /// <summary>The ringing call's screen (the notification's full-screen intent, as the system starts it), and the user
+        /// touches its answer or decline button.</summary>
+        private static void TapOnCallScreen(int button)
+        {
+            Ringing().FullScreenIntent.Send();
+            Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.Areas.Personal.LiveSupport.LiveSupportCallActivity));
+            Screen.Tap(ActivityThread.Activities.Last().FindViewById(button));
         }
 
         /// <summary>The incoming-call notification, with its answer and decline actions.</summary>

@@ -17,6 +17,9 @@ namespace Gandalf.Tests
                         yield return child;
         }
 
+        /// <summary>Whether the first view ends, on the screen, above where the second begins.</summary>
+        public static bool Above(View upper, View lower) => Screen.InWindow(upper).Y + upper.Height <= Screen.InWindow(lower).Y;
+
         /// <summary>The texts shown in the view and its children.</summary>
         public static IEnumerable<string> Texts(View view)
         {

@@ -82,7 +82,8 @@ namespace Gandalf.Tests
                 .SelectMany(a => a.SupportFragmentManager.Fragments.OfType<GNDialogFragment>())
                 .LastOrDefault(d => d.IsAdded && !d.IsRemoving && d.View != null && Views.Texts(d.View).Contains(title));
 
-        /// <summary>Goes to each page with "next" or a swipe to the left, then closes with "got it"; each page shows its title.</summary>
+        /// <summary>Goes to each page with "next" or a swipe to the left, then closes with "got it"; each page shows its title, and
+        /// its text above its picture.</summary>
         private static void PageThrough<TActivity>(string[] titles, bool swipe) where TActivity : Activity
         {
             Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is TActivity), typeof(TActivity).Name);
@@ -91,6 +92,8 @@ namespace Gandalf.Tests
             foreach (var title in titles)
             {
                 shown.AddRange(Views.Find<LearningCardView>(activity.Window.DecorView).Select(page => page.FindViewById<LabelControl>(Gandalf.Droid.Resource.Id.title).Text));
+                Assert.All(Views.Find<LearningCardView>(activity.Window.DecorView), page =>
+                    Assert.True(Views.Above(page.FindViewById(Gandalf.Droid.Resource.Id.textBox), page.FindViewById(Gandalf.Droid.Resource.Id.imageVideoBox))));
                 var next = title == titles.Last() ? "NudgingTipConfirmButton" : "HelpButtonNextLabel";
                 var pager = Views.Find<BindableViewPager>(activity.Window.DecorView).Single();
                 if (swipe && title != titles.Last())
