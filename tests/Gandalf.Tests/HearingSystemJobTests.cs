@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Android.Util;
 using Android.Views;
 using Android.Widget;
 using CyveZo.App.Model;
@@ -45,6 +46,15 @@ namespace Gandalf.Tests
             Assert.True(RunningApp.PumpUntil(() => ((CardViewModel)((CardView)Cards.Adapter.SelectedView).DataContext).ProgramInformation.Index == (ushort)index));
         }
 
+        /// <summary>Each program item, UltraFocus's among them, and its icon are at least a finger's size (48 dp) high.</summary>
+        private static void FingerSized(View root)
+        {
+            var finger = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, 48, root.Resources.DisplayMetrics);
+            HomeScreen.Item(root, Resources.Strings.ProgramNameBeastMode);
+            Assert.All(root.Views<PresetItemControl>(), item =>
+                Assert.True(item.Height >= finger && item.FindViewById(Droid.Resource.Id.gn_control_main_iconview).Height >= finger, $"{((ProgramItemViewModel)item.DataContext).Name.InnerText} is {item.Width}x{item.Height}"));
+        }
+
         /// <summary>The user waits for Home's disabled state to fade out once the instruments are connected.</summary>
         private static void HomeEnabled() =>
             Assert.True(RunningApp.PumpUntil(() => Home.Views<HomeDisableStateView>().Single().Visibility == ViewStates.Gone), "home stays disabled");
@@ -69,7 +79,10 @@ namespace Gandalf.Tests
                 HomeScreen.Swipe(cards, cards.Width / 2f, Cards.Top + Cards.Height / 2f, -0.7f * Cards.Width); // the next card in
                 Runs(ProgramIndex.P4);
 
-                Screen.Tap(HomeScreen.Item(HomeScreen.OpenOverview(), NameOf(ProgramIndex.P2)));
+                var overview = HomeScreen.OpenOverview();
+                FingerSized(overview);
+                FingerSized(Home.Views<TopCarouselLayout>().Single());
+                Screen.Tap(HomeScreen.Item(overview, NameOf(ProgramIndex.P2)));
                 Runs(ProgramIndex.P2);
             }
             finally
