@@ -8,6 +8,7 @@ using Gandalf.EntryFlow;
 using Gandalf.Managers;
 using Gandalf.PairingFlow.Interfaces;
 using Gandalf.PairingFlow.ViewModels;
+using Gandalf.PairingFlow.ViewModels.Errors;
 using Gandalf.Terms;
 using Gandalf.ViewModels;
 using MvvmCross;
@@ -69,8 +70,9 @@ namespace Gandalf.Tests
             Screen.Tap(welcome.FindViewById<Gandalf.Droid.Areas.Main.WelcomeSplash>(welcome.Resources.GetIdentifier("welcome_splash", "id", welcome.PackageName)).LetsGetStartedButton);
         }
 
-        /// <summary>From the pairing wizard's first page: picks the type, restarts the instruments, pairs the hearing system the scan found and starts after the download.</summary>
-        public void PairThroughWizard()
+        /// <summary>From the pairing wizard's first page: picks the type, restarts the instruments, pairs the hearing system the scan found and starts after the download.
+        /// Declining the one found first shows the no-hearing-aids page, whose tips show and whose try-again button starts over.</summary>
+        public void PairThroughWizard(bool declineFirst = false)
         {
             Shown<PairingFlowSelectHearingInstrumentTypeViewModel>();
             var types = Screen.Find<MvvmCross.DroidX.RecyclerView.MvxRecyclerView>(ActivityThread.Activities.Last().Window.DecorView);
@@ -81,10 +83,29 @@ namespace Gandalf.Tests
 
             // The scan found one hearing system; the user pairs it and starts after the download.
             var scan = Shown<DialogViewModel>();
+            if (declineFirst)
+            {
+                Screen.Tap(Screen.Dialog().View, scan.Buttons.First());
+                var notFound = Shown<PairingFlowNoHearingAidsFoundViewModel>();
+                var tips = Screen.Find<MvvmCross.DroidX.RecyclerView.MvxRecyclerView>(ActivityThread.Activities.Last().Window.DecorView);
+                Assert.True(RunningApp.PumpUntil(() => tips.ChildCount == notFound.Steps.Count && tips.Height > 0), $"the tips list is {tips.Height} px high");
+                for (var i = 0; i < tips.ChildCount; i++)
+                    Screen.InWindow(tips.GetChildAt(i), 1, 1); // on the page
+                Tap(notFound.PrimaryAction); // try again
+                PairThroughWizard();
+                return;
+            }
             Screen.Tap(Screen.Dialog().View, scan.Buttons.Last());
             var pair = Mvx.IoCProvider.Resolve<IPairingFlowManager>().PairingFlowUserData.SelectedBleScanPair;
             var download = Shown<PairingFlowDownloadHearingInstrumentViewModel>();
             Assert.True(RunningApp.PumpUntil(() => download.PrimaryActionVisible));
+            var page = ActivityThread.Activities.Last().Window.DecorView;
+            var start = Screen.All<Gandalf.Droid.Shared.ViewControls.ButtonControl>(page).Single(b => b.DataContext == download.PrimaryAction);
+            foreach (var text in new[] { download.Title, download.Description }) // "well done", "all set"
+            {
+                var label = Screen.All<Gandalf.Droid.Shared.ViewControls.LabelControl>(page).Single(l => l.DataContext == text);
+                Assert.True(Screen.InWindow(label).Y + label.Height <= Screen.InWindow(start).Y, $"{label.Text} lies under Start");
+            }
             Tap(download.PrimaryAction);
             found = pair;
             Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.LastOrDefault() is Gandalf.Droid.MainActivity));

@@ -13,7 +13,7 @@ namespace Gandalf.Tests
         /// <summary>
         /// With hearing aids paired, More offers to pair new ones; confirming forgets the paired
         /// ones and starts again at the welcome screen, from which the pairing flow pairs the
-        /// hearing aids found, back on a main screen on top.
+        /// hearing aids found (declined once: no hearing aids found, try again), back on a main screen on top.
         /// </summary>
         [Fact]
         public void PairingNewHearingAidsFromMoreForgetsThePairedOnesAndPairsTheOnesFound()
@@ -29,7 +29,7 @@ namespace Gandalf.Tests
             Assert.Equal(HearingSystemConfiguration.Undefined, paired.HearingModel.LiveHearingSystem.Configuration);
 
             paired.TapLetsGetStarted();
-            paired.PairThroughWizard();
+            paired.PairThroughWizard(declineFirst: true);
 
             Assert.IsType<Gandalf.Droid.MainActivity>(ActivityThread.Activities.Last());
             Assert.Equal(HearingSystemConfiguration.Binaural, paired.HearingModel.LiveHearingSystem.Configuration);

@@ -25,7 +25,8 @@ namespace AndroidX.ConstraintLayout.Widget
         readonly Dictionary<View, (int X, int Y)> places = new Dictionary<View, (int X, int Y)>();
 
         /// <summary>Each child measured, then sized and placed by its constraints across, then down (its height measured at
-        /// its width); a wrap_content side of this layout takes the longest run of ties and sizes from one side to the other.</summary>
+        /// its width); a wrap_content side of this layout takes the longest run of ties and sizes from one side to the other, its percent
+        /// lengths and guidelines included.</summary>
         protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
             var views = Enumerable.Range(0, ChildCount).Select(GetChildAt).ToArray();
@@ -167,23 +168,41 @@ namespace AndroidX.ConstraintLayout.Widget
             float Bias(int i) => Lp(i) == null ? 0.5f : vertical ? Lp(i).VerticalBias : Lp(i).HorizontalBias;
             bool Spans(int i) => !Fixed[i] && !Percent(i) && Dim(i) == MatchConstraint && starts[i].Target != None && ends[i].Target != None;
 
-            /// <summary>The length the children need: the most any one takes with what ties it to the layout's two sides.</summary>
+            /// <summary>The length the children need: the most any one takes with what ties it to the layout's two sides, where
+            /// a percent length or guideline is that part of the layout's length (a run of f pixels and part p needs f / (1 - p)).</summary>
             public int Need()
             {
                 int need = 0;
                 for (int i = 0; i < views.Length; i++)
                 {
-                    if (!Gone(i)) need = Math.Max(need, From(i, false, 0) + Len[i] + From(i, true, 0));
+                    if (Gone(i)) continue;
+                    var (start, end, own) = (From(i, false, 0), From(i, true, 0), Length(i));
+                    int run = start.Fixed + own.Fixed + end.Fixed;
+                    float part = start.Part + own.Part + end.Part;
+                    if (part < 1) need = Math.Max(need, (int)Math.Ceiling(run / (1 - part)));
                 }
                 return need;
             }
 
-            int From(int i, bool end, int depth)
+            /// <summary>A child's length: its measured one, or its part of the layout's when a percent.</summary>
+            (int Fixed, float Part) Length(int i) => Percent(i) ? (0, vertical ? Lp(i).MatchConstraintPercentHeight : Lp(i).MatchConstraintPercentWidth) : (Len[i], 0);
+
+            bool Guide(int i) => views[i] is Guideline && Lp(i) != null && Lp(i).Orientation == (vertical ? LayoutParams.Horizontal : LayoutParams.Vertical);
+
+            /// <summary>How far a side lies from the layout's own side: pixels and a part of the layout's length.</summary>
+            (int Fixed, float Part) From(int i, bool end, int depth)
             {
                 var (target, far, margin) = end ? ends[i] : starts[i];
-                if (target == None || depth > views.Length) return 0;
-                if (target == Parent) return far ? 0 : margin;
-                return From(target, end, depth + 1) + (far ? Len[target] : 0) + margin;
+                if (target == None || depth > views.Length) return (0, 0);
+                if (target == Parent) return (far ? 0 : margin, 0);
+                if (Guide(target))
+                {
+                    var lp = Lp(target);
+                    (int Fixed, float Part) at = lp.GuideBegin >= 0 ? (lp.GuideBegin, 0) : lp.GuideEnd >= 0 ? (-lp.GuideEnd, 1) : (0, lp.GuidePercent);
+                    return end ? (margin - at.Fixed, 1 - at.Part) : (margin + at.Fixed, at.Part);
+                }
+                var (from, length) = (From(target, end, depth + 1), far ? Length(target) : (0, 0));
+                return (from.Fixed + length.Fixed + margin, from.Part + length.Part);
             }
 
             public void Solve(int size)
@@ -218,7 +237,7 @@ namespace AndroidX.ConstraintLayout.Widget
             void Place(int i)
             {
                 var lp = Lp(i);
-                if (views[i] is Guideline && lp != null && lp.Orientation == (vertical ? LayoutParams.Horizontal : LayoutParams.Vertical))
+                if (Guide(i))
                 {
                     Pos[i] = lp.GuideBegin >= 0 ? lp.GuideBegin : lp.GuideEnd >= 0 ? size - lp.GuideEnd : (int)(lp.GuidePercent * size);
                     Len[i] = 0;
@@ -250,7 +269,8 @@ namespace AndroidX.ConstraintLayout.Widget
             }
 
             /// <summary>A chain between the head's start anchor and the tail's end anchor: 0dp members share what the others
-            /// leave (by their weights); otherwise the head's style spreads the members, or packs them by the head's bias.</summary>
+            /// leave (by their weights); otherwise the head's style spreads the members, or packs them by the head's bias.
+            /// Tied on one end only, it lies packed at that end.</summary>
             void PlaceChain(List<int> chain)
             {
                 int head = chain[0], tail = chain[chain.Count - 1];
@@ -267,6 +287,9 @@ namespace AndroidX.ConstraintLayout.Widget
                     if (Dim(m) == MatchConstraint && !Fixed[m] && !Percent(m)) weights += Weight(m); else used += Len[m];
                     if (k > 0) used += ends[chain[k - 1]].Margin + starts[m].Margin;
                 }
+                // A chain tied on one end only lies packed at that end, as its length is measured.
+                if (ends[tail].Target == None) b = a + used;
+                else if (starts[head].Target == None) a = b - used;
                 int free = b - a - used, gap = 0, x = a;
                 var style = vertical && Lp(head) != null ? Lp(head).VerticalChainStyle : LayoutParams.ChainSpread;
                 if (weights > 0)
