@@ -266,6 +266,9 @@ namespace Android.Speech
 
 namespace Android.Webkit
 {
+    using System.Linq;
+    using System.Text.RegularExpressions;
+
     public class WebSettings : Java.Lang.Object
     {
         public bool JavaScriptEnabled { get; set; }
@@ -314,7 +317,24 @@ namespace Android.Webkit
         public void LoadUrl(string url) { Url = url; Loaded(); }
         public void LoadData(string data, string mimeType, string encoding) { Data = data; Url = "about:blank"; Loaded(); }
         public void LoadDataWithBaseURL(string baseUrl, string data, string mimeType, string encoding, string historyUrl) { Data = data; Url = baseUrl; Loaded(); }
-        void Loaded() { var url = Url; Post(() => { client?.OnPageStarted(this, url, null); client?.OnPageFinished(this, url); }); }
+        void Loaded() { var url = Url; RequestLayout(); Post(() => { client?.OnPageStarted(this, url, null); client?.OnPageFinished(this, url); }); }
+
+        /// <summary>As wide as it is given (its text's width when unlimited) and as high as the page's text, capped by an
+        /// at-most height: the text of the loaded data, a line per break or block, each wrapped at the width; a line is the
+        /// font size (16 dp, by the text zoom) and a fifth high, a character about half the font size wide, as a TextView measures.</summary>
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            var html = Regex.Replace(Data ?? "", @"<(style|script|head)\b.*?</\1\s*>", "", RegexOptions.Singleline | RegexOptions.IgnoreCase);
+            html = Regex.Replace(html, @"<br\b[^>]*>|</?(p|div|h[1-6]|li|ul|ol|tr|table|blockquote)\b[^>]*>", "\n", RegexOptions.IgnoreCase);
+            var lines = System.Net.WebUtility.HtmlDecode(Regex.Replace(html, "<[^>]*>", "")).Split('\n')
+                .Select(l => Regex.Replace(l, @"\s+", " ").Trim()).Where(l => l.Length > 0).ToList();
+            float size = 16f * Resources.DisplayMetrics.Density * Settings.TextZoom / 100f, charWidth = size * 0.55f;
+            int textWidth = (int)(lines.Select(l => l.Length).DefaultIfEmpty(0).Max() * charWidth);
+            int width = MeasureSpec.GetMode(widthMeasureSpec) == MeasureSpecMode.Unspecified ? textWidth + PaddingLeft + PaddingRight : MeasureSpec.GetSize(widthMeasureSpec);
+            int perLine = Math.Max(1, (int)((width - PaddingLeft - PaddingRight) / charWidth));
+            int height = (int)(lines.Sum(l => (l.Length + perLine - 1) / perLine) * size * 1.2f) + PaddingTop + PaddingBottom;
+            SetMeasuredDimension(width, ResolveSize(height, heightMeasureSpec));
+        }
         /// <summary>What following a link in the page does: the client decides, else the view loads it.</summary>
         public void FollowLink(string url) { if (client == null || !client.ShouldOverrideUrlLoading(this, url)) LoadUrl(url); }
         public void Reload() => Loaded();

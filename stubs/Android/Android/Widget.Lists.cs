@@ -190,6 +190,9 @@ namespace Android.Widget
             scrollListener?.OnScroll(this, 0, ChildCount, adapter.Count);
         }
 
+        /// <summary>A row given no parameters is as wide as the list and as high as its content.</summary>
+        protected override ViewGroup.LayoutParams GenerateDefaultLayoutParams() => new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
+
         public void SetOnScrollListener(IOnScrollListener l) => scrollListener = l;
         public event EventHandler<ScrollEventArgs> Scroll;
         public event EventHandler<ScrollStateChangedEventArgs> ScrollStateChanged;

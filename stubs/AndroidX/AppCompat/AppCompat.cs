@@ -19,7 +19,7 @@ namespace AndroidX.AppCompat.App
 
 namespace AndroidX.AppCompat.Widget
 {
-    /// <summary>A search field: a text box with a search icon and a clear button, found under their library ids.</summary>
+    /// <summary>A search field: a text box between a search icon and a clear button, found under their library ids.</summary>
     [Register("androidx/appcompat/widget/SearchView")]
     public class SearchView : LinearLayoutCompat
     {
@@ -36,7 +36,7 @@ namespace AndroidX.AppCompat.Widget
             searchText = new EditText(context) { Id = global::AndroidX.LibraryIds.Find("search_src_text") };
             closeButton = new ImageView(context) { Id = global::AndroidX.LibraryIds.Find("search_close_btn") };
             AddView(searchIcon);
-            AddView(searchText);
+            AddView(searchText, new LinearLayout.LayoutParams(0, ViewGroup.LayoutParams.WrapContent, 1f)); // the field takes the width between the icons
             AddView(closeButton);
             searchText.TextChanged += (s, e) =>
             {
