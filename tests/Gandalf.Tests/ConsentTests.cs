@@ -24,7 +24,8 @@ namespace Gandalf.Tests
         /// Outside demo mode without consent, the Personal tab offers "Activate" and shows no live
         /// assistance, and the NPS survey is not offered. The user activates and goes through the
         /// wizard (start, the declaration, one step per item agreed, the thank-you dialog): the
-        /// cloud holds the answers, live assistance shows, and the overview lists each item as given.
+        /// cloud holds the answers, live assistance shows, and the overview lists each item as given. There the user
+        /// changes the country: found by typing in the search field, picked from its row.
         /// </summary>
         [Fact]
         public void ConsentGivenThroughItsWizardReachesTheCloudAndShowsInTheOverview()
@@ -84,7 +85,23 @@ namespace Gandalf.Tests
                 var items = overview.Menu.Groups.SelectMany(g => g.Items).OfType<MenuItemCheckboxViewModel>().Skip(1).ToList();
                 Assert.Equal(new[] { "Terms", "Services", "Analytics" }, items.Select(i => i.Text.Text));
                 Assert.All(items, i => Assert.Same(ConsentOverviewViewModel.SelectedIcon, i.Icon));
-                Tap(overview.Header.ButtonList.Single(b => b.ButtonType == ToolbarButtonType.Navigation)); // back
+
+                // The country: its row, Continue, a country found by typing in the search field and picked by its row, Yes.
+                Screen.TapMenuItem<ConsentOverviewFragment>(Screen.Main, "MoreAdvancedListItemCountry");
+                HomeScreen.TapDialogButton(1);
+                var countries = Screen.Shown<Gandalf.Droid.Areas.More.CountrySelectionFragment>().View;
+                var search = Screen.Find<Android.Widget.EditText>(countries);
+                var locale = Mvx.IoCProvider.Resolve<CyveZo.App.Model.Managers.IDeviceLocaleManager>();
+                var name = locale.GetCountryList().Single(c => c.CountryCode == "DE").Name;
+                Screen.Tap(search);
+                search.Text = name.Substring(0, 4); // typed
+                Android.Widget.TextView row = null;
+                Assert.True(RunningApp.PumpUntil(() => (row = Screen.All<Android.Widget.TextView>(countries).SingleOrDefault(t => t.Text == name)) != null));
+                Screen.Tap(row);
+                HomeScreen.TapDialogButton(1);
+                Assert.True(RunningApp.PumpUntil(() => Shown<Gandalf.Droid.Areas.More.CountrySelectionFragment>() == null));
+                Assert.Equal("DE", locale.CountryCodeUser);
+                Tap(overview.Header.ButtonList.Last(b => b.ButtonType == ToolbarButtonType.Navigation)); // back (the overview's view, made again, added another on top)
                 Assert.True(RunningApp.PumpUntil(() => Shown<ConsentOverviewFragment>() == null));
 
                 PageViewModelBase Activate()

@@ -22,7 +22,7 @@ namespace Gandalf.Tests
     {
         /// <summary>
         /// From the More tab the about, support, manufacturer (with this app's version) and privacy
-        /// pages open with their texts, and each goes back where it was opened.
+        /// pages open showing their texts, and each goes back where it was opened.
         /// </summary>
         [Fact]
         public void TheAboutSupportManufacturerAndPrivacyPagesOpenWithTheirTexts()
@@ -51,7 +51,9 @@ namespace Gandalf.Tests
         private static string Read(FragmentActivity main, Type page)
         {
             var shown = Open(main, page);
-            var html = string.Concat(Views.Find<WebView>(shown.View).Select(web => web.Data));
+            var pages = Views.Find<WebView>(shown.View).ToList();
+            Assert.All(pages, web => Assert.True(web.Height > web.PaddingTop + web.PaddingBottom, $"{page.Name}'s text has no height"));
+            var html = string.Concat(pages.Select(web => web.Data));
             Back(main, shown);
             return html;
         }

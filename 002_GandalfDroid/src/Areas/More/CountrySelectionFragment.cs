@@ -27,7 +27,7 @@ namespace Gandalf.Droid.Areas.More
     using Shared.Base;
     using Shared.ViewControls;
 
-    [MvxFragmentPresentation(typeof(MainViewModel), Resource.Id.MainViewContentContainer, true)]
+    [MvxFragmentPresentation(typeof(MainViewModel), Resource.Id.content_fragment, true)]
     [Register("gandalf.droid.areas.more.CountrySelectionFragment")]
     public class CountrySelectionFragment : BaseSlideInOutFragment<CountrySelectionViewModel>
     {
