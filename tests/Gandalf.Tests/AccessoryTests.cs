@@ -96,6 +96,7 @@ namespace Gandalf.Tests
             Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("AccPairTVStreamer3Txt")));
             TapRow(ShownScreen.Top.Window.DecorView, "AccPairTVStreamer3");
             Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("CompatibilityButtonSearch")));
+            Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("AccTurnOnTV4") && Views.Find<TextView>(ShownScreen.Top.Window.DecorView).Single(t => t.Text == "AccTurnOnTV4").Height > 0)); // its steps
             ShownScreen.Tap("CompatibilityButtonSearch");
             Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("PairAccHeader")));
             ShownScreen.Tap("ConnectivityButtonOK");

@@ -29,6 +29,7 @@ namespace Gandalf.Tests
             ShownButtons.Tap(RemoteNotificationTests.Dialog("FPRTitle").Buttons[1]); // later: the rating waits on the Personal tab
             Screen.TapPersonalMenuItem("FPRHeader");
             Assert.True(RunningApp.PumpUntil(() => (Shown()?.ViewModel as FittingRatingSatisfactionViewModel)?.IsLoading == false));
+            Assert.True(RunningApp.PumpUntil(() => Shown().View.FindViewById(Droid.Resource.Id.happyChoice).FindViewById(Droid.Resource.Id.satisfactionChoiceImage).Height > 1)); // its icon
             Screen.Tap(Shown().View.FindViewById(Droid.Resource.Id.happyChoice).FindViewById(Droid.Resource.Id.clickController));
             Assert.True(RunningApp.PumpUntil(() => Shown() is FittingRatingCompareFragment));
             Screen.Tap(Shown().View.FindViewById(Droid.Resource.Id.layoutChoice3).FindViewById(Droid.Resource.Id.layoutChoiceRow));

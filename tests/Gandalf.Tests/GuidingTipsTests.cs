@@ -43,7 +43,7 @@ namespace Gandalf.Tests
                 Screen.Tap(Button(intro, "ROSNewRSRButtonNext"));
                 Assert.True(RunningApp.PumpUntil(() => Views.Find<ChoiceView>(intro.Window.DecorView).Any()));
                 Screen.Tap(Views.Find<ChoiceView>(intro.Window.DecorView).Single(c => Views.Texts(c).Contains("NudgingIntro2Option2")));
-                Screen.Tap(Button(intro, "NudgingIntroGoButton"));
+                Screen.Tap(Button(intro, "NudgingIntroGoButton"), 0.2f); // on its text: the footer pins its close X at the same edge
 
                 Assert.True(RunningApp.PumpUntil(() => intro.IsDestroyed));
                 Assert.IsType<Gandalf.Droid.MainActivity>(ActivityThread.Activities.Last());

@@ -35,9 +35,11 @@ namespace Gandalf.Tests
             var chapters = help.View.FindViewById<MvxListView>(Resource.Id.listView1);
             var programs = Enumerable.Range(0, chapters.Adapter.Count)
                 .Single(i => ((HelpGroupsViewModel)((MvxAdapter)chapters.Adapter).GetRawItem(i)).Header.Text.UITestID == "HelpChapterTitlePrograms");
+            Assert.True(RunningApp.PumpUntil(() => chapters.GetChildAt(programs).FindViewById(Resource.Id.ImageIconForScreen).Height > 1)); // the chapter's icon
             Screen.Tap(chapters.GetChildAt(programs));
             Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is HelpViewPagerActivity));
             var chapter = (HelpViewPagerActivity)ActivityThread.Activities.Last();
+            Assert.True(RunningApp.PumpUntil(() => Views.Find<HeaderControl>(chapter.Window.DecorView).Single().ButtonViews[0].Icon.Height > 1)); // its back arrow
 
             try
             {
