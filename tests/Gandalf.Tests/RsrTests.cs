@@ -31,6 +31,8 @@ namespace Gandalf.Tests
             Assert.True(RunningApp.PumpUntil(() => Page() is LaunchViewModel launch && launch.Footer.ButtonList.Count > 1));
             while (Page() is PageViewModelBase page && !(page is SummaryPageViewModel))
             {
+                if (page is DefineSeverityViewModel) // the program picker's names have their width
+                    Assert.True(RunningApp.PumpUntil(() => Screen.All<Gandalf.Droid.Shared.ViewControls.LabelControl>(Fragment().View).Any(l => l.Text == "ProgramNameAllAround" && l.Width > 0)));
                 var next = page.Footer.ButtonList.First(b => b.ButtonType == ToolbarButtonType.Navigation
                     || b.Label?.Text?.UITestID == "RemoteOptimizationRFXInstallationButtonStart");
                 foreach (var choice in page.PageElements.OfType<SelectableItemPageElementBase>().ToList())
@@ -61,7 +63,9 @@ namespace Gandalf.Tests
             Assert.DoesNotContain(ActivityThread.Activities, a => a is RSRActivity && !a.IsDestroyed);
         }
 
-        private static object Page() =>
-            (ActivityThread.Activities.LastOrDefault() as RSRActivity)?.SupportFragmentManager.Fragments.OfType<MvxFragment>().LastOrDefault()?.ViewModel;
+        private static object Page() => Fragment()?.ViewModel;
+
+        private static MvxFragment Fragment() =>
+            (ActivityThread.Activities.LastOrDefault() as RSRActivity)?.SupportFragmentManager.Fragments.OfType<MvxFragment>().LastOrDefault();
     }
 }
