@@ -39,7 +39,10 @@ namespace Gandalf.Tests
             try
             {
                 Screen.TapMenuItem<Gandalf.Droid.Areas.More.MoreFragment>(main, "FitPicMoreActivateFitPicMenuItemTitle");
-                Tap(Page<FitPicHCPLegalInfoViewModel>().PrimaryAction);
+                var legal = Page<FitPicHCPLegalInfoViewModel>();
+                Assert.True(RunningApp.PumpUntil(() => ((AndroidX.Fragment.App.FragmentActivity)ActivityThread.Activities.Last()).SupportFragmentManager.Fragments.Last().View is View page
+                    && page.Height == page.RootView.Height), "the legal page does not fill the screen");
+                Tap(legal.PrimaryAction);
                 Tap(Page<FitPicHCPIntroViewModel>().PrimaryAction);
                 var detection = Page<FitPicHCPFaceDetectionViewModel>();
                 Assert.Contains("FitPicFaceDetectionDialogNoFace", Texts());
