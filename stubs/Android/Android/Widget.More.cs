@@ -196,6 +196,14 @@ namespace Android.Widget
         public int ThumbOffset { get; set; }
         public ColorStateList ThumbTintList { get; set; }
         public int KeyProgressIncrement { get; set; } = 1;
+
+        /// <summary>As Android's: as high as its track (the seek bar style's 20dp) or its thumb, if taller, and as wide as
+        /// a progress bar's least width (24 px), with its padding; it does not fill the height it is offered.</summary>
+        protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
+        {
+            int dh = Math.Max((int)(20 * Resources.DisplayMetrics.Density), Thumb?.IntrinsicHeight ?? 0);
+            SetMeasuredDimension(ResolveSize(24 + PaddingLeft + PaddingRight, widthMeasureSpec), ResolveSize(dh + PaddingTop + PaddingBottom, heightMeasureSpec));
+        }
     }
 
     public class SeekBar : AbsSeekBar
