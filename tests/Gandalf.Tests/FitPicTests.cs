@@ -43,7 +43,10 @@ namespace Gandalf.Tests
                 Assert.True(RunningApp.PumpUntil(() => ((AndroidX.Fragment.App.FragmentActivity)ActivityThread.Activities.Last()).SupportFragmentManager.Fragments.Last().View is View page
                     && page.Height == page.RootView.Height), "the legal page does not fill the screen");
                 Tap(legal.PrimaryAction);
-                Tap(Page<FitPicHCPIntroViewModel>().PrimaryAction);
+                var intro = Page<FitPicHCPIntroViewModel>();
+                var introPage = ((AndroidX.Fragment.App.FragmentActivity)ActivityThread.Activities.Last()).SupportFragmentManager.Fragments.Last().View;
+                Assert.All(intro.Steps, step => Assert.True(Find(introPage, v => v is LabelControl text && text.DataContext == step.Text)?.Height > 0, "an intro step's text has no height"));
+                Tap(intro.PrimaryAction);
                 var detection = Page<FitPicHCPFaceDetectionViewModel>();
                 Assert.Contains("FitPicFaceDetectionDialogNoFace", Texts());
                 Assert.Equal(CaptureState.Framing, detection.CaptureState);
