@@ -116,7 +116,7 @@ namespace Gandalf.Tests
             {
                 var page = OpenSettings("AccDemoLivingRoomTV");
                 Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("ACCSettingsStereoTitle")));
-                Assert.Equal(4, Views.Find<TextView>(page.View).Count(t => t.Text.Contains("Delay") && t.Height > 0)); // the delay row's title, slider labels and text
+                Assert.True(RunningApp.PumpUntil(() => Views.Find<TextView>(page.View).Count(t => t.Text.Contains("Delay") && t.Height > 0) == 4)); // the delay row's title, slider labels and text, once laid out
                 var stereo = page.ViewModel.Parameter.Device.SettingsCache.StereoEnabled;
                 var stereoRow = Views.Find<Droid.Shared.ViewControls.SettingsItemControl>(page.View).Single(r => Views.Texts(r).Contains("ACCSettingsStereoTitle"));
                 Screen.Tap(Views.Find<Droid.Shared.ViewControls.SwitchControl.SwitchControl>(stereoRow).Single());

@@ -45,7 +45,7 @@ namespace Gandalf.Tests
                 Tap(legal.PrimaryAction);
                 var intro = Page<FitPicHCPIntroViewModel>();
                 var introPage = ((AndroidX.Fragment.App.FragmentActivity)ActivityThread.Activities.Last()).SupportFragmentManager.Fragments.Last().View;
-                Assert.All(intro.Steps, step => Assert.True(Find(introPage, v => v is LabelControl text && text.DataContext == step.Text)?.Height > 0, "an intro step's text has no height"));
+                Assert.True(RunningApp.PumpUntil(() => intro.Steps.All(step => Find(introPage, v => v is LabelControl text && text.DataContext == step.Text)?.Height > 0)), "an intro step's text has no height");
                 Tap(intro.PrimaryAction);
                 var detection = Page<FitPicHCPFaceDetectionViewModel>();
                 Assert.Contains("FitPicFaceDetectionDialogNoFace", Texts());

@@ -52,7 +52,7 @@ namespace Gandalf.Tests
         {
             var shown = Open(main, page);
             var pages = Views.Find<WebView>(shown.View).ToList();
-            Assert.All(pages, web => Assert.True(web.Height > web.PaddingTop + web.PaddingBottom, $"{page.Name}'s text has no height"));
+            Assert.True(RunningApp.PumpUntil(() => pages.All(web => web.Height > web.PaddingTop + web.PaddingBottom)), $"{page.Name}'s text has no height");
             var html = string.Concat(pages.Select(web => web.Data));
             Back(main, shown);
             return html;
