@@ -47,7 +47,11 @@ namespace Gandalf.Tests
                 Screen.Tap(HomeScreen.Footer(overview).ButtonViews[0]); // edit
                 Screen.Tap(HomeScreen.Item(overview, "Kitchen"));
                 var details = HomeScreen.Opens<FavoriteDetailsActivity>();
-                Assert.Equal("Kitchen", details.View<EditText>("featureNameEditText").Text);
+                var name = details.View<EditText>("featureNameEditText");
+                Screen.Tap(name);
+                Assert.Equal("Kitchen", name.Text);
+                Assert.True(name.IsFocused);
+                Assert.True(Views.Above(name, details.View<View>("errorLabelControl")));
                 Save(Named("Cellar", details));
                 Assert.True(RunningApp.PumpUntil(() => overview.Shows("Cellar")));
                 Assert.Equal("Cellar", favorites.GetFavorite(saved.Id).FriendlyName);
