@@ -4,6 +4,7 @@ using Android.Widget;
 using CyveZo.App.Model;
 using Gandalf.Droid.Areas.Home.Favorite;
 using Gandalf.Droid.Shared.ViewControls;
+using Gandalf.Droid.Shared.ViewControls.GainControl;
 using Gandalf.Favorites;
 using Gandalf.Managers;
 using Position = Microsoft.Maui.Devices.Sensors.Location;
@@ -91,13 +92,21 @@ namespace Gandalf.Tests
                 var saved = favorites.Favorites.Single(f => f.FriendlyName == "Garden");
                 HomeScreen.CloseOverview();
 
-                // The user walks off, changes program, and comes back.
+                // The user walks off, changes program, turns the treble down, and comes back.
                 CrossGeofence.ReportLocation(48.80, 2.30);
                 HomeScreen.PressInstrumentsButton(ProgramIndex.P2);
+                var fineTuning = HomeScreen.OpenFineTuning();
+                var treble = fineTuning.View<View>("gain_control").Views<GainSliderControl>().Last();
+                Assert.True(RunningApp.PumpUntil(() => treble.Height > 0));
+                HomeScreen.Touch(treble, 0, treble.Height * 3 / 4);
+                Assert.All(system.Instruments, hi => Assert.True(hi.GainInfo.Treble < saved.GainInfoLeft.Treble));
+                Screen.Tap(fineTuning.View<HeaderControl>("navigation").ButtonViews[0]);
+                HomeScreen.Opens<Droid.MainActivity>();
                 CrossGeofence.ReportLocation(48.8566, 2.3522);
 
                 Assert.True(RunningApp.PumpUntil(() => programs.Favorite?.Id == saved.Id));
                 Assert.All(system.Instruments, hi => Assert.Equal(ProgramIndex.P3, hi.SelectedProgram.Index));
+                Assert.All(system.Instruments, hi => Assert.Equal(hi.Side == HearingInstrumentSide.Left ? saved.GainInfoLeft : saved.GainInfoRight, hi.GainInfo));
                 Assert.True(HomeScreen.OpenFineTuning().View<View>("navigation").Shows("Garden"));
             }
             finally

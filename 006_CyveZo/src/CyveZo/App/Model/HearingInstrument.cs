@@ -398,7 +398,13 @@ namespace CyveZo.App.Model
 					program.LastKnownMicrophoneVolume.IsUndefined() ? DefaultMicrophoneVolume : program.LastKnownMicrophoneVolume);
 				UpdateStreamingState();
 
-				SetProperty(ref _ongoingProgramChange, false, nameof(OngoingProgramChange));
+				// The instrument ends its program change after the write: on the next turn of the
+				// main loop, once the caller has gone on (a favourite applies its gains first).
+				var context = System.Threading.SynchronizationContext.Current;
+				if (context != null)
+					context.Post(_ => SetProperty(ref _ongoingProgramChange, false, nameof(OngoingProgramChange)), null);
+				else
+					SetProperty(ref _ongoingProgramChange, false, nameof(OngoingProgramChange));
 			}
 		}
 
