@@ -86,17 +86,24 @@ namespace Gandalf.Tests
                 Assert.Equal(new[] { "Terms", "Services", "Analytics" }, items.Select(i => i.Text.Text));
                 Assert.All(items, i => Assert.Same(ConsentOverviewViewModel.SelectedIcon, i.Icon));
 
-                // The country: its row, Continue, a country found by typing in the search field and picked by its row, Yes.
+                // The country: its row, Continue, a drag on the list (it scrolls, no country picked), a country found by typing
+                // its first letters in the search field and picked by its row, Yes.
                 Screen.TapMenuItem<ConsentOverviewFragment>(Screen.Main, "MoreAdvancedListItemCountry");
                 HomeScreen.TapDialogButton(1);
                 var countries = Screen.Shown<Gandalf.Droid.Areas.More.CountrySelectionFragment>().View;
+                var list = Screen.Find<Android.Widget.ListView>(countries);
+                Assert.True(RunningApp.PumpUntil(() => list.Height > 0 && list.ChildCount > 0 && !list.IsLayoutRequested && HomeScreen.Dialog() == null));
+                var first = list.GetChildAt(0);
+                HomeScreen.Swipe(list, list.Width / 2f, 0.75f * list.Height, 0, -0.5f * list.Height);
+                RunningApp.PumpUntil(() => first.Top < 0 || HomeScreen.Dialog() != null);
+                Assert.Null(HomeScreen.Dialog());
+                Assert.True(first.Top < -0.4f * list.Height, $"the first row at {first.Top} after a drag of {0.5f * list.Height}");
                 var search = Screen.Find<Android.Widget.EditText>(countries);
                 var locale = Mvx.IoCProvider.Resolve<CyveZo.App.Model.Managers.IDeviceLocaleManager>();
-                var name = locale.GetCountryList().Single(c => c.CountryCode == "DE").Name;
                 Screen.Tap(search);
-                search.Text = name.Substring(0, 4); // typed
+                search.Text = "Ger"; // typed
                 Android.Widget.TextView row = null;
-                Assert.True(RunningApp.PumpUntil(() => (row = Screen.All<Android.Widget.TextView>(countries).SingleOrDefault(t => t.Text == name)) != null));
+                Assert.True(RunningApp.PumpUntil(() => (row = Screen.All<Android.Widget.TextView>(countries).SingleOrDefault(t => t.Text == "Germany")) != null));
                 Screen.Tap(row);
                 HomeScreen.TapDialogButton(1);
                 Assert.True(RunningApp.PumpUntil(() => Shown<Gandalf.Droid.Areas.More.CountrySelectionFragment>() == null));

@@ -30,17 +30,18 @@ namespace Gandalf.Tests
         /// <summary>A finger put down and lifted at x, y of the view, through the window it is in.</summary>
         public static void Touch(View view, float x, float y) => Swipe(view, x, y, 0);
 
-        /// <summary>A finger put down at x, y of the view, slid dx across in a second and lifted, through the window it is in.</summary>
-        public static void Swipe(View view, float x, float y, float dx)
+        /// <summary>A finger put down at x, y of the view, slid dx across and dy down in a second and lifted, through the window it is in.</summary>
+        public static void Swipe(View view, float x, float y, float dx, float dy = 0)
         {
             var (window, left, top) = Screen.InWindow(view);
             x += left;
             y += top;
             Assert.True(x >= 0 && y >= 0 && x < window.Width && y < window.Height, $"{x},{y} is outside the window ({window.Width}x{window.Height})");
             window.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, x, y, 0));
-            for (var step = 1; dx != 0 && step <= 10; step++)
-                window.DispatchTouchEvent(MotionEvent.Obtain(0, step * 100, MotionEventActions.Move, x + dx * step / 10, y, 0));
-            window.DispatchTouchEvent(MotionEvent.Obtain(0, dx != 0 ? 1000 : 100, MotionEventActions.Up, x + dx, y, 0));
+            var moves = dx != 0 || dy != 0;
+            for (var step = 1; moves && step <= 10; step++)
+                window.DispatchTouchEvent(MotionEvent.Obtain(0, step * 100, MotionEventActions.Move, x + dx * step / 10, y + dy * step / 10, 0));
+            window.DispatchTouchEvent(MotionEvent.Obtain(0, moves ? 1000 : 100, MotionEventActions.Up, x + dx, y + dy, 0));
         }
 
         public static T Opens<T>() where T : Activity

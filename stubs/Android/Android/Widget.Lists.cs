@@ -197,7 +197,7 @@ namespace Android.Widget
         public event EventHandler<ScrollEventArgs> Scroll;
         public event EventHandler<ScrollStateChangedEventArgs> ScrollStateChanged;
         public bool CanScrollList(int direction) => direction > 0 ? scrollY < ContentHeight - Height : scrollY > 0;
-        int ContentHeight { get { int h = 0; for (int i = 0; i < ChildCount; i++) h += GetChildAt(i).MeasuredHeight; return h; } }
+        internal int ContentHeight { get { int h = 0; for (int i = 0; i < ChildCount; i++) h += GetChildAt(i).MeasuredHeight; return h; } }
         public void SmoothScrollBy(int distance, int duration) => ScrollListBy(distance);
         public void ScrollListBy(int y)
         {
@@ -211,11 +211,36 @@ namespace Android.Widget
         }
         public void SmoothScrollToPosition(int position) { }
 
-        /// <summary>A tap on a row that takes no touch itself raises ItemClick for it (the row shows pressed meanwhile); a disabled list takes the touch and does nothing.</summary>
+        // Where the finger went down, where the drag last took it, and whether the list follows it.
+        float downY, lastY;
+        bool dragging;
+
+        /// <summary>A move past the touch slop along the list starts a drag, which the list takes from the row that had the down.</summary>
+        public override bool OnInterceptTouchEvent(MotionEvent e)
+        {
+            if (e.Action == MotionEventActions.Down) { downY = e.GetY(); dragging = false; }
+            return Enabled && e.Action == MotionEventActions.Move && Math.Abs(e.GetY() - downY) > ViewConfiguration.Get(Context).ScaledTouchSlop;
+        }
+
+        /// <summary>A tap on a row that takes no touch itself raises ItemClick for it (the row shows pressed meanwhile); past the
+        /// touch slop the rows follow the finger instead, and none is pressed or clicked. A disabled list takes the touch and does nothing.</summary>
         public override bool OnTouchEvent(MotionEvent e)
         {
             if (!Enabled) return Clickable || LongClickable;
-            if (e.Action == MotionEventActions.Down)
+            if (e.Action == MotionEventActions.Move && (dragging || OnInterceptTouchEvent(e)))
+            {
+                if (!dragging)
+                {
+                    dragging = true;
+                    lastY = downY + Math.Sign(e.GetY() - downY) * ViewConfiguration.Get(Context).ScaledTouchSlop;
+                    if (pressedRow != null) pressedRow.Pressed = false;
+                    pressedRow = null;
+                }
+                var dy = (int)(lastY - e.GetY());
+                lastY -= dy;
+                ScrollListBy(dy);
+            }
+            else if (e.Action == MotionEventActions.Down)
             {
                 pressedRow = null;
                 for (int i = 0; i < ChildCount && pressedRow == null; i++)
@@ -292,9 +317,10 @@ namespace Android.Widget
                 ResolveSize(height, heightMeasureSpec));
         }
 
-        /// <summary>The rows one under the other, from the list's scroll position.</summary>
+        /// <summary>The rows one under the other, from the list's scroll position (no further than its last row, as after fewer items).</summary>
         protected override void OnLayout(bool changed, int l, int t, int r, int b)
         {
+            scrollY = Math.Min(scrollY, Math.Max(0, ContentHeight - (b - t)));
             int y = PaddingTop - scrollY;
             for (int i = 0; i < ChildCount; i++)
             {

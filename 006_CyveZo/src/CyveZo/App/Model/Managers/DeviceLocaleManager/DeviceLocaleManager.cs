@@ -40,7 +40,7 @@ namespace CyveZo.App.Model.Managers.DeviceLocaleManager
 			set => Store(CountryCodeCloudKey, value);
 		}
 
-		/// <summary>Every country .NET knows a region for, sorted by its shown name.</summary>
+		/// <summary>Every country .NET knows a region for, named in the app's language (English), sorted by that name.</summary>
 		public IEnumerable<CountryInfo> GetCountryList() =>
 			CultureInfo.GetCultures(CultureTypes.SpecificCultures)
 				.Select(c =>
@@ -56,7 +56,7 @@ namespace CyveZo.App.Model.Managers.DeviceLocaleManager
 				})
 				.Where(r => r != null && r.TwoLetterISORegionName.Length == 2 && char.IsLetter(r.TwoLetterISORegionName[0]))
 				.GroupBy(r => r.TwoLetterISORegionName)
-				.Select(g => new CountryInfo(g.Key, g.First().DisplayName))
+				.Select(g => new CountryInfo(g.Key, g.First().EnglishName))
 				.OrderBy(c => c.Name, StringComparer.CurrentCulture)
 				.ToList();
 
