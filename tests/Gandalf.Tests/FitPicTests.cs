@@ -100,7 +100,11 @@ namespace Gandalf.Tests
             {
                 Screen.Tap(main.BottomMenu.PersonalTab);
                 Screen.TapMenuItem<Gandalf.Droid.Areas.Personal.PersonalFragment>(main, "FitPicPersonalFitPicMenuItemTitle");
-                Tap(Page<FitPicPatientIntroViewModel>().PrimaryAction);
+                var intro = Page<FitPicPatientIntroViewModel>();
+                var introPage = ((AndroidX.Fragment.App.FragmentActivity)ActivityThread.Activities.Last()).SupportFragmentManager.Fragments.Last().View;
+                Assert.True(RunningApp.PumpUntil(() => intro.Steps.All(step => Find(introPage, v => v is LabelControl text && text.DataContext == step.Text)?.Parent is ViewGroup row
+                    && row.GetChildAt(0) is Android.Widget.ImageView icon && icon.Width > 0 && icon.Height > 0)), "an intro step shows no icon");
+                Tap(intro.PrimaryAction);
                 Tap(Page<FitPicVideoGuideViewModel>().PrimaryAction);
                 var detection = Page<FitPicPatientFaceDetectionViewModel>();
                 Assert.Contains("FitPicFaceDetectionDialogNoFace", Texts());
