@@ -1,5 +1,8 @@
 using System.Linq;
+using Android.Widget;
 using CyveZo.App.Model;
+using Gandalf.Droid.Areas.Home;
+using Gandalf.Droid.Areas.Home.Cards;
 using Gandalf.Droid.Areas.More;
 using Gandalf.Terms;
 using Gandalf.ViewModels;
@@ -14,7 +17,7 @@ namespace Gandalf.Tests
         /// <summary>
         /// A user without paired hearing aids leaves demo mode from More and comes to the welcome
         /// screen; its demo mode link enters demo mode again, on a main screen on top (with the
-        /// notices demo mode shows there), whose More tab leaves demo mode a second time.
+        /// notices demo mode shows there, and its cards' pictures in place), whose More tab leaves demo mode a second time.
         /// </summary>
         [Fact]
         public void LeavingDemoModeFromMoreShowsTheWelcomeScreenWhoseDemoModeLinkEntersItAgain()
@@ -45,6 +48,14 @@ namespace Gandalf.Tests
                 RunningApp.AnswerStartNotices();
                 Assert.IsType<Gandalf.Droid.MainActivity>(ShownScreen.Top);
                 Assert.True(hearingModel.CurrentHearingSystem.HearingSystemFullyConnected());
+
+                // Home's cards show their pictures: each at a place, the shown card's on the screen.
+                var cards = Screen.Fragment<HomeFragment>().View.Views<CardsViewPager>().Single();
+                Assert.True(RunningApp.PumpUntil(() => cards.Width > 0 && !cards.IsLayoutRequested));
+                Assert.All(cards.Views<ImageView>().Where(image => image.Id == Droid.Resource.Id.cardBgImage), picture => Assert.True(float.IsFinite(Screen.InWindow(picture).X), "a card's picture lies at x NaN"));
+                var shown = ((CardView)cards.Adapter.SelectedView).CardBackgroundView;
+                var (window, x, _) = Screen.InWindow(shown);
+                Assert.InRange(x, 0, window.Width - shown.Width);
             }
         }
     }

@@ -34,6 +34,8 @@ namespace AndroidX.ViewPager.Widget
         long lastMotionTime;
         bool isBeingDragged;
         int dragX;
+        /// <summary>Until laid out the pager has no width and reports no page scroll; its first layout scrolls to the current item.</summary>
+        bool firstLayout = true;
 
         public ViewPager(Context context) : base(context) { }
         public ViewPager(Context context, IAttributeSet attrs) : base(context, attrs) { }
@@ -136,7 +138,7 @@ namespace AndroidX.ViewPager.Widget
             currentItem = item;
             ScrollToCurrent();
             Populate();
-            DispatchScrolled(item, 0f, 0);
+            if (!firstLayout) DispatchScrolled(item, 0f, 0);
             if (changed)
             {
                 DispatchSelected(item);
@@ -391,6 +393,8 @@ namespace AndroidX.ViewPager.Widget
                 child.Layout(x, PaddingTop, x + child.MeasuredWidth, PaddingTop + child.MeasuredHeight);
             }
             ScrollToCurrent();
+            if (firstLayout) DispatchScrolled(currentItem, 0f, 0);
+            firstLayout = false;
         }
 
         public interface IPageTransformer : IJavaObject
