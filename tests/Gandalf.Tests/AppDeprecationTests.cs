@@ -1,8 +1,10 @@
 using System.Linq;
 using Android.App;
 using Android.Content;
+using Android.Widget;
 using CyveZo.App.Model;
 using Gandalf.Brands;
+using Gandalf.Droid;
 using Gandalf.Managers;
 using Gandalf.Terms;
 using MvvmCross;
@@ -33,6 +35,14 @@ namespace Gandalf.Tests
 
                 _ = Mvx.IoCProvider.Resolve<IStartupManager>().Start();
                 Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("New App Available")));
+                // Read as on a phone: the title a text's height (14sp at least), the long message wrapped on lines within the screen.
+                var notice = Screen.Dialog().View;
+                var (title, message) = (notice.FindViewById<TextView>(Resource.Id.TitleTextView), notice.FindViewById<TextView>(Resource.Id.MessageTextView));
+                Assert.True(RunningApp.PumpUntil(() => !notice.IsLayoutRequested && message.Height > 0));
+                var screen = notice.Resources.DisplayMetrics;
+                Assert.True(title.Height >= 14 * screen.ScaledDensity, $"title {title.Height} px high");
+                Assert.True(message.Height >= 2 * message.TextSize && Screen.InWindow(message).X + message.Width <= screen.WidthPixels,
+                    $"message {message.Width}x{message.Height} at {Screen.InWindow(message).X}, text size {message.TextSize}");
                 ShownScreen.Tap("Download");
 
                 var store = Assert.Single(ActivityThread.ExternalIntents.Skip(started));

@@ -116,8 +116,17 @@ namespace Android.Widget
                 if (c.Visibility == ViewStates.Gone || !(c.LayoutParameters is LayoutParams lp) || lp.Weight <= 0) continue;
                 int share = (int)(available * lp.Weight / totalWeight);
                 if (vertical) c.Measure(MeasureSpec.MakeMeasureSpec(c.MeasuredWidth, MeasureSpecMode.Exactly), MeasureSpec.MakeMeasureSpec(c.MeasuredHeight + share, MeasureSpecMode.Exactly));
-                else c.Measure(MeasureSpec.MakeMeasureSpec(c.MeasuredWidth + share, MeasureSpecMode.Exactly), MeasureSpec.MakeMeasureSpec(c.MeasuredHeight, MeasureSpecMode.Exactly));
+                else c.Measure(MeasureSpec.MakeMeasureSpec(c.MeasuredWidth + share, MeasureSpecMode.Exactly), GetChildMeasureSpec(heightMeasureSpec, PaddingTop + PaddingBottom + lp.TopMargin + lp.BottomMargin, lp.Height));
             }
+            if (vertical) return;
+            across = 0; // a row is as high as its children at their final widths (a text given its share wraps on fewer lines)
+            for (int i = 0; i < ChildCount; i++)
+            {
+                var c = GetChildAt(i);
+                var m = c.LayoutParameters as MarginLayoutParams;
+                if (c.Visibility != ViewStates.Gone) across = Math.Max(across, c.MeasuredHeight + (m?.TopMargin ?? 0) + (m?.BottomMargin ?? 0));
+            }
+            SetMeasuredDimension(MeasuredWidth, ResolveSize(Math.Max(across + PaddingTop + PaddingBottom, MinimumHeight), heightMeasureSpec));
         }
 
         protected override void OnLayout(bool changed, int l, int t, int r, int b)
@@ -164,7 +173,9 @@ namespace Android.Widget
             var c = attrs.GetAttributeValue(null, "textColor");
             if (c != null && ResourceTable.Resolve(c).StartsWith("#")) TextColors = ColorStateList.ValueOf(new Color(ResourceTable.ParseColor(c)));
             var s = attrs.GetAttributeValue(null, "textSize");
-            if (s != null) TextSize = ResourceTable.ParseDimension(s, Resources.DisplayMetrics);
+            if (s != null) textSize = ResourceTable.ParseDimension(s, Resources.DisplayMetrics);
+            var lines = attrs.GetAttributeValue(null, "maxLines");
+            if (lines != null) MaxLines = int.Parse(lines);
         }
         protected TextView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
@@ -209,8 +220,10 @@ namespace Android.Widget
         public void SetTextColor(ColorStateList colors) => TextColors = colors;
         public void SetHintTextColor(Color color) => HintTextColor = color;
         public Color HintTextColor { get; private set; }
-        public float TextSize { get; set; } = 14f * 3f;
-        public void SetTextSize(ComplexUnitType unit, float size) => TextSize = TypedValue.ApplyDimension(unit, size, Resources.DisplayMetrics);
+        float textSize = 14f * 3f;
+        /// <summary>Read in pixels, set in sp (as setTextSize(float)).</summary>
+        public float TextSize { get => textSize; set => SetTextSize(ComplexUnitType.Sp, value); }
+        public void SetTextSize(ComplexUnitType unit, float size) => textSize = TypedValue.ApplyDimension(unit, size, Resources.DisplayMetrics);
         public Typeface Typeface { get; set; }
         public void SetTypeface(Typeface tf, TypefaceStyle style) => Typeface = Typeface.Create(tf, style);
         public void SetTypeface(Typeface tf) => Typeface = tf;
@@ -248,14 +261,28 @@ namespace Android.Widget
         public bool OnEditorAction(Android.Views.InputMethods.ImeAction action) { var a = new EditorActionEventArgs(false, action, null); EditorActionEvent?.Invoke(this, a); return a.Handled; }
         public Paint Paint { get; } = new Paint();
 
-        /// <summary>Wraps its text unless the size is exact: a line is the text size and a fifth high, a character about half the text size wide.</summary>
+        /// <summary>Wraps its text unless the size is exact: a line is the text size and a fifth high, a character about half the text size wide;
+        /// offered an at-most or exact width, a line breaks at the last space that fits (within a word where none does), up to MaxLines.</summary>
         protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
             var shown = string.IsNullOrEmpty(text) ? Hint ?? "" : text;
-            var lines = Math.Max(MinLines, Math.Min(MaxLines, Math.Max(1, shown.Split('\n').Length)));
+            var perLine = MeasureSpec.GetMode(widthMeasureSpec) == MeasureSpecMode.Unspecified ? int.MaxValue
+                : Math.Max(1, (int)((MeasureSpec.GetSize(widthMeasureSpec) - PaddingLeft - PaddingRight) / (TextSize * 0.55f)));
+            var lines = Math.Max(MinLines, Math.Min(MaxLines, shown.Split('\n').Sum(l => Lines(l, perLine))));
             int width = (int)(shown.Split('\n').Max(l => l.Length) * TextSize * 0.55f) + PaddingLeft + PaddingRight;
             int height = (int)(lines * TextSize * 1.2f) + PaddingTop + PaddingBottom;
             SetMeasuredDimension(ResolveSize(Math.Max(width, MinimumWidth), widthMeasureSpec), ResolveSize(Math.Max(height, MinimumHeight), heightMeasureSpec));
+        }
+
+        static int Lines(string line, int perLine)
+        {
+            var lines = 1;
+            for (; line.Length > perLine; lines++)
+            {
+                var at = line.LastIndexOf(' ', perLine);
+                line = line.Substring(at > 0 ? at + 1 : perLine);
+            }
+            return lines;
         }
 
         public class EditorActionEventArgs : EventArgs
