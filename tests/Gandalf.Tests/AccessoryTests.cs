@@ -1,10 +1,13 @@
+using System;
 using System.Linq;
+using Android.Bluetooth.LE;
 using Android.Views;
 using Android.Widget;
 using CyveZo.App.Accessory.Enums;
 using CyveZo.App.Accessory.Managers;
 using CyveZo.App.Model;
 using Gandalf.Accessory.Demo;
+using Gandalf.Accessory.Settings.Interfaces;
 using Gandalf.Droid.Areas.Accessory.Dialogs;
 using Gandalf.Droid.Areas.Accessory.Settings.Page;
 using Gandalf.Droid.Areas.Personal;
@@ -21,12 +24,16 @@ namespace Gandalf.Tests
     {
         private static IAccessoryManager Accessories => Mvx.IoCProvider.Resolve<IAccessoryManager>();
 
-        /// <summary>The paired demo accessories again, as the demo configuration has them.</summary>
+        /// <summary>The paired demo accessories again, as the demo configuration has them (one paired outside demo mode is forgotten).</summary>
         private static void RestoreDemoAccessories()
         {
             var demo = Mvx.IoCProvider.Resolve<IDemoAccessoryManager>();
-            foreach (var device in Accessories.StoredDevices())
+            foreach (var device in Accessories.StoredDevices().ToList())
+            {
                 demo.RemoveHiStreamSource(device);
+                if (!device.IsDemoDevice)
+                    Accessories.DeleteDevice(device.UUID, false);
+            }
             demo.InitDemoDevices();
         }
 
@@ -47,6 +54,16 @@ namespace Gandalf.Tests
             PersonalAccessories();
             TapRow(Screen.Fragment<PersonalFragment>().View, name);
             return Fragment<AccessorySettingsFragment>();
+        }
+
+        /// <summary>
+        /// The user leaves the settings page by its back arrow, and goes on once its flow has ended (the flow's
+        /// stop ends on the next look at the shown screen, up to 100 ms after the page closed).
+        /// </summary>
+        private static void LeaveSettings(AccessorySettingsFragment page)
+        {
+            Screen.Tap(page.View, page.ViewModel.LeftNavigationBarAction);
+            Assert.True(RunningApp.PumpUntil(() => ShownScreen.Top is Droid.MainActivity && Mvx.IoCProvider.Resolve<IAccessorySettingsManager>().FlowNavigationManager == null));
         }
 
         /// <summary>The user taps the list row that shows the text.</summary>
@@ -103,6 +120,78 @@ namespace Gandalf.Tests
         }
 
         /// <summary>
+        /// Outside demo mode, a paired TV streamer's settings page shows its broadcast-code row (header and code): the user
+        /// taps the row's edit icon, enters a new code in the dialog and saves it; the accessory holds the new code, pairs
+        /// again with the instruments, and its row then shows the new code.
+        /// </summary>
+        [Fact]
+        public void TheBroadcastCodeIsChangedOnItsSettingsRow()
+        {
+            const string address = "C0:FF:EE:00:00:08";
+            var serial = new byte[] { 8, 6, 5, 4, 3 };
+            try
+            {
+                using var paired = new PairedDemoInstruments();
+                try
+                {
+                    BluetoothLeScanner.PutAccessoryOnAir(address, "Den TV", (int)AccessoryType.TVStreamer3, serial, new Version(1, 1, 0), 80);
+                    PairATvStreamerFromMore();
+                    BondAndFinishPairing(paired, serial);
+
+                    var page = OpenSettings("Den TV");
+                    Assert.True(RunningApp.PumpUntil(() => Shows(PasswordRow(page), "ACCSettingsAuracastPW")));
+                    var row = PasswordRow(page);
+                    Screen.Tap(row.FindViewById(Droid.Resource.Id.changeAurPasswordButton));
+                    Views.Find<EditText>(Fragment<AccessoryAuracastPasswordEditFragment>().View).Single().Text = "Den1234";
+                    ShownScreen.Tap("ConsentPopupButtonOK");
+                    Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("ACCPopupSavePasswordBody")));
+                    ShownScreen.Tap("FavoriteDetailsButtonSave");
+                    Assert.True(RunningApp.PumpUntil(() => Accessories.StoredDevices().Single(d => d.Name == "Den TV").SettingsCache.BroadcastCode == "Den1234"));
+
+                    // The accessory's bond with the instruments was removed: it is paired again.
+                    BondAndFinishPairing(paired, serial);
+                    page = OpenSettings("Den TV");
+                    Assert.True(RunningApp.PumpUntil(() => Shows(PasswordRow(page), "ACCSettingsAuracastPW") && Shows(PasswordRow(page), "Den1234")));
+                    LeaveSettings(page);
+                }
+                finally
+                {
+                    HomeScreen.BackToMain();
+                    BluetoothLeScanner.TakeOffAir(address);
+                }
+            }
+            finally
+            {
+                RestoreDemoAccessories();
+            }
+        }
+
+        /// <summary>The settings page's broadcast-code row, once laid out.</summary>
+        private static View PasswordRow(AccessorySettingsFragment page)
+        {
+            View row = null;
+            Assert.True(RunningApp.PumpUntil(() => (row = page.View.FindViewById(Droid.Resource.Id.changeAurPasswordButton)?.Parent as View) != null));
+            while (!(row.Parent is ListView))
+                row = (View)row.Parent;
+            return row;
+        }
+
+        /// <summary>Whether the view shows the text, with a height.</summary>
+        private static bool Shows(View view, string text) => Views.Find<TextView>(view).Any(t => t.Text == text && t.Height > 0);
+
+        /// <summary>The user presses the accessory's button (it bonds with the instruments), then Done and OK on the pairing pages.</summary>
+        private static void BondAndFinishPairing(PairedDemoInstruments paired, byte[] serial)
+        {
+            Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("ProgOverviewButtonDone")));
+            foreach (var instrument in paired.HearingModel.CurrentHearingSystem.GetConnectedHearingInstruments())
+                instrument.StreamSources.Add(new StreamSource { Name = "Den TV", ProgramSlot = 7, BondedSerialNumber = serial, IsAvailable = true, Category = ProgramCategory.AccTip });
+            ShownScreen.Tap("ProgOverviewButtonDone");
+            Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("AccPairedSuccess")));
+            ShownScreen.Tap("ConnectivityButtonOK");
+            Assert.True(RunningApp.PumpUntil(() => ShownScreen.Top is Droid.MainActivity));
+        }
+
+        /// <summary>
         /// An accessory's settings page (Personal, the demo TV streamer) shows its rows, and its
         /// stereo switch changes the accessory; the edit dialog's Cancel closes it; a rename
         /// closes its dialogs, names the page and the Personal row, and the page can be left; a
@@ -133,8 +222,7 @@ namespace Gandalf.Tests
                 Views.Find<EditText>(Fragment<AccessoryRenameDialogFragment>().View).Single().Text = "Kitchen TV";
                 ShownScreen.Tap("EditProgramLabelRename");
                 Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("Kitchen TV") && Top<AccessoryRenameDialogFragment>() == null && Top<AccessoryEditDialogFragment>() == null));
-                Screen.Tap(page.View, page.ViewModel.LeftNavigationBarAction);
-                Assert.True(RunningApp.PumpUntil(() => ShownScreen.Top is Droid.MainActivity));
+                LeaveSettings(page);
                 Assert.Contains("Kitchen TV", PersonalAccessories());
 
                 page = OpenSettings("Kitchen TV");

@@ -222,8 +222,7 @@ namespace Android.OS
 
     public static class SystemClock
     {
-        static readonly System.Diagnostics.Stopwatch boot = System.Diagnostics.Stopwatch.StartNew();
-        public static long ElapsedRealtime() => boot.ElapsedMilliseconds;
+        public static long ElapsedRealtime() => Environment.TickCount64;
         public static long UptimeMillis() => Looper.UptimeMillis;
         public static void Sleep(long ms) => System.Threading.Thread.Sleep((int)ms);
     }
