@@ -31,14 +31,7 @@ namespace Gandalf.Tests
             {
                 BluetoothLeScanner.PutAccessoryOnAir(address, "Den TV", (int)AccessoryType.TVStreamer3, serial, new Version(1, 0, 0), 80);
                 AccessoryTests.PairATvStreamerFromMore();
-                Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("ProgOverviewButtonDone")));
-                // The user presses the accessory's button: it bonds with the instruments.
-                foreach (var instrument in paired.HearingModel.CurrentHearingSystem.GetConnectedHearingInstruments())
-                    instrument.StreamSources.Add(new StreamSource { Name = "Den TV", ProgramSlot = 7, BondedSerialNumber = serial, IsAvailable = true, Category = ProgramCategory.AccTip });
-                ShownScreen.Tap("ProgOverviewButtonDone");
-                Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("AccPairedSuccess")));
-                ShownScreen.Tap("ConnectivityButtonOK");
-                Assert.True(RunningApp.PumpUntil(() => ShownScreen.Top is Droid.MainActivity));
+                AccessoryTests.BondAndFinishPairing(paired, serial);
 
                 Screen.Tap(Screen.Main.BottomMenu.PersonalTab);
                 var personal = Screen.Fragment<PersonalFragment>();

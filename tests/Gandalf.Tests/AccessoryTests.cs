@@ -180,7 +180,7 @@ namespace Gandalf.Tests
         private static bool Shows(View view, string text) => Views.Find<TextView>(view).Any(t => t.Text == text && t.Height > 0);
 
         /// <summary>The user presses the accessory's button (it bonds with the instruments), then Done and OK on the pairing pages.</summary>
-        private static void BondAndFinishPairing(PairedDemoInstruments paired, byte[] serial)
+        internal static void BondAndFinishPairing(PairedDemoInstruments paired, byte[] serial)
         {
             Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("ProgOverviewButtonDone")));
             foreach (var instrument in paired.HearingModel.CurrentHearingSystem.GetConnectedHearingInstruments())
