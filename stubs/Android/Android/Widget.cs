@@ -268,8 +268,9 @@ namespace Android.Widget
             var shown = string.IsNullOrEmpty(text) ? Hint ?? "" : text;
             var perLine = MeasureSpec.GetMode(widthMeasureSpec) == MeasureSpecMode.Unspecified ? int.MaxValue
                 : Math.Max(1, (int)((MeasureSpec.GetSize(widthMeasureSpec) - PaddingLeft - PaddingRight) / (TextSize * 0.55f)));
-            var lines = Math.Max(MinLines, Math.Min(MaxLines, shown.Split('\n').Sum(l => Lines(l, perLine))));
-            int width = (int)(shown.Split('\n').Max(l => l.Length) * TextSize * 0.55f) + PaddingLeft + PaddingRight;
+            var rows = shown.Split('\n');
+            var lines = Math.Max(MinLines, Math.Min(MaxLines, rows.Sum(l => Lines(l, perLine))));
+            int width = (int)(rows.Max(l => l.Length) * TextSize * 0.55f) + PaddingLeft + PaddingRight;
             int height = (int)(lines * TextSize * 1.2f) + PaddingTop + PaddingBottom;
             SetMeasuredDimension(ResolveSize(Math.Max(width, MinimumWidth), widthMeasureSpec), ResolveSize(Math.Max(height, MinimumHeight), heightMeasureSpec));
         }
