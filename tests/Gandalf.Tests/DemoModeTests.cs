@@ -15,8 +15,8 @@ namespace Gandalf.Tests
     public class DemoModeTests
     {
         /// <summary>
-        /// A user without paired hearing aids leaves demo mode from More and comes to the welcome
-        /// screen; its demo mode link enters demo mode again, on a main screen on top (with the
+        /// A user without paired hearing aids leaves demo mode from More (its short rows one line high) and
+        /// comes to the welcome screen; its demo mode link enters demo mode again, on a main screen on top (with the
         /// notices demo mode shows there, and its cards' pictures in place), whose More tab leaves demo mode a second time.
         /// </summary>
         [Fact]
@@ -32,6 +32,8 @@ namespace Gandalf.Tests
                 {
                     var main = Screen.Main;
                     Screen.Tap(main.BottomMenu.MoreTab);
+                    Assert.True(RunningApp.PumpUntil(() => Screen.MenuItem<MoreFragment>(main, "MoreGeneralSupportText")?.IsLayoutRequested == false));
+                    Assert.Equal(Screen.MenuItem<MoreFragment>(main, "MoreGeneralAboutText").Height, Screen.MenuItem<MoreFragment>(main, "MoreGeneralSupportText").Height); // one line each
                     Screen.TapMenuItem<MoreFragment>(main, global::Resources.Strings.MoreApplicationExitDemo);
 
                     Assert.True(RunningApp.PumpUntil(() => ShownScreen.Top is Gandalf.Droid.Areas.Main.WelcomeScreenActivity));

@@ -98,8 +98,12 @@ namespace Gandalf.Tests
             Screen.Tap(Screen.Dialog().View, scan.Buttons.Last());
             var pair = Mvx.IoCProvider.Resolve<IPairingFlowManager>().PairingFlowUserData.SelectedBleScanPair;
             var download = Shown<PairingFlowDownloadHearingInstrumentViewModel>();
-            Assert.True(RunningApp.PumpUntil(() => download.PrimaryActionVisible));
             var page = ActivityThread.Activities.Last().Window.DecorView;
+            var percent = Screen.All<Gandalf.Droid.Shared.ViewControls.LabelControl>(page).Single(l => l.DataContext == download.DownloadProgressText);
+            Assert.True(RunningApp.PumpUntil(() => percent.Text.Length == 3 && !percent.IsLayoutRequested)); // "10%".."90%", laid out
+            percent.Measure(Android.Views.View.MeasureSpec.MakeMeasureSpec(percent.Width, Android.Views.MeasureSpecMode.Exactly), 0); // at its own width
+            Assert.Equal(percent.Height, percent.MeasuredHeight); // the grown percentage keeps one line in its box
+            Assert.True(RunningApp.PumpUntil(() => download.PrimaryActionVisible));
             var start = Screen.All<Gandalf.Droid.Shared.ViewControls.ButtonControl>(page).Single(b => b.DataContext == download.PrimaryAction);
             foreach (var text in new[] { download.Title, download.Description }) // "well done", "all set"
             {

@@ -17,8 +17,8 @@ namespace Gandalf.Tests
     public class HelpTests
     {
         /// <summary>
-        /// Help opens from the personal tab; its programs chapter opens in its pager, each page with its
-        /// title and text above its video playing; closing the pager and help goes back to the main screen.
+        /// Help opens from the personal tab (its last row above the tab bar); its programs chapter opens in its pager,
+        /// each page with its title and text above its video playing; closing the pager and help goes back to the main screen.
         /// </summary>
         [Fact]
         public void AHelpChapterShowsItsPagesAndPlaysTheirVideos()
@@ -27,6 +27,7 @@ namespace Gandalf.Tests
             var main = (Gandalf.Droid.MainActivity)ActivityThread.Activities.Last();
             Screen.Tap(main.BottomMenu.PersonalTab);
             var menu = main.SupportFragmentManager.Fragments.OfType<PersonalFragment>().Single().View.FindViewById<MenuListLayout>(Resource.Id.menu);
+            Assert.True(RunningApp.PumpUntil(() => menu.ChildCount > 0 && !menu.IsLayoutRequested) && Views.Above(menu.GetChildAt(menu.ChildCount - 1), main.BottomMenu), "Personal's last row lies under the tab bar");
             Screen.Tap(Enumerable.Range(0, menu.ChildCount).Select(menu.GetChildAt)
                 .Single(row => (menu.GetChildViewHolder(row) as MvxRecyclerViewHolder)?.DataContext is MenuItemViewModel item && item.DestinationViewModelType == typeof(HelpViewModel)));
             Assert.True(RunningApp.PumpUntil(() => main.SupportFragmentManager.Fragments.OfType<LearningFragment>().Any()));

@@ -179,6 +179,7 @@ namespace Android.Widget
         }
         protected TextView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
+        /// <summary>A changed text asks for a new layout, as Android's setText does.</summary>
         public virtual string Text
         {
             get => text;
@@ -194,6 +195,7 @@ namespace Android.Widget
                 if (old == value) return;
                 BeforeTextChanged?.Invoke(this, new TextChangedEventArgs(new Java.Lang.String(old), 0, old.Length, value.Length));
                 text = value;
+                RequestLayout();
                 OnTextChanged(new Java.Lang.String(value), 0, old.Length, value.Length);
                 TextChanged?.Invoke(this, new TextChangedEventArgs(new Java.Lang.String(value), 0, old.Length, value.Length));
                 AfterTextChanged?.Invoke(this, new AfterTextChangedEventArgs(new SpannableStringBuilder(value)));
@@ -262,15 +264,17 @@ namespace Android.Widget
         public Paint Paint { get; } = new Paint();
 
         /// <summary>Wraps its text unless the size is exact: a line is the text size and a fifth high, a character about half the text size wide;
-        /// offered an at-most or exact width, a line breaks at the last space that fits (within a word where none does), up to MaxLines.</summary>
+        /// offered an at-most or exact width, a line breaks at the last space that fits (within a word where none does), up to MaxLines.
+        /// The width asked for is rounded up, as Android's, so a text offered its own width keeps its lines.</summary>
         protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
             var shown = string.IsNullOrEmpty(text) ? Hint ?? "" : text;
+            double charWidth = TextSize * 0.55f; // in double: the width n characters ask for holds n again
             var perLine = MeasureSpec.GetMode(widthMeasureSpec) == MeasureSpecMode.Unspecified ? int.MaxValue
-                : Math.Max(1, (int)((MeasureSpec.GetSize(widthMeasureSpec) - PaddingLeft - PaddingRight) / (TextSize * 0.55f)));
+                : Math.Max(1, (int)((MeasureSpec.GetSize(widthMeasureSpec) - PaddingLeft - PaddingRight) / charWidth));
             var rows = shown.Split('\n');
             var lines = Math.Max(MinLines, Math.Min(MaxLines, rows.Sum(l => Lines(l, perLine))));
-            int width = (int)(rows.Max(l => l.Length) * TextSize * 0.55f) + PaddingLeft + PaddingRight;
+            int width = (int)Math.Ceiling(rows.Max(l => l.Length) * charWidth) + PaddingLeft + PaddingRight;
             int height = (int)(lines * TextSize * 1.2f) + PaddingTop + PaddingBottom;
             SetMeasuredDimension(ResolveSize(Math.Max(width, MinimumWidth), widthMeasureSpec), ResolveSize(Math.Max(height, MinimumHeight), heightMeasureSpec));
         }
