@@ -28,7 +28,13 @@ namespace Gandalf.Tests
                 // The bass slider's top is the most bass (its thumb's half reaches above its row; the finger touches what shows).
                 var bass = fineTuning.View<View>("gain_control").Views<GainSliderControl>().First();
                 Assert.True(RunningApp.PumpUntil(() => bass.Height > 0));
-                HomeScreen.Touch(bass, 0, System.Math.Max(0, -bass.Top));
+                // Held, the thumb shows its dB number above it, with a text size.
+                var (window, x, y) = Screen.InWindow(bass);
+                y += System.Math.Max(0, -bass.Top);
+                window.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, x, y, 0));
+                var level = (Android.Widget.TextView)((ViewGroup)bass.Parent).GetChildAt(0);
+                Assert.True(RunningApp.PumpUntil(() => level.ScaleY == 1 && level.TextSize > 0 && level.Height > 0), $"'{level.Text}' {level.TextSize} px, {level.Height} px high");
+                window.DispatchTouchEvent(MotionEvent.Obtain(0, 100, MotionEventActions.Up, x, y, 0));
                 Assert.All(system.Instruments, hi => Assert.Equal(ViewModels.FineTuningViewModel.MaxGain, hi.GainInfo.Bass));
 
                 // The first sound enhancer slider is noise; its far end reduces noise most.

@@ -223,7 +223,12 @@ namespace Android.Widget
         float textSize = 14f * 3f;
         /// <summary>Read in pixels, set in sp (as setTextSize(float)).</summary>
         public float TextSize { get => textSize; set => SetTextSize(ComplexUnitType.Sp, value); }
-        public void SetTextSize(ComplexUnitType unit, float size) => textSize = TypedValue.ApplyDimension(unit, size, Resources.DisplayMetrics);
+        /// <summary>A new size asks for a layout, as Android's setTextSize does.</summary>
+        public void SetTextSize(ComplexUnitType unit, float size)
+        {
+            var px = TypedValue.ApplyDimension(unit, size, Resources.DisplayMetrics);
+            if (px != textSize) { textSize = px; RequestLayout(); }
+        }
         public Typeface Typeface { get; set; }
         public void SetTypeface(Typeface tf, TypefaceStyle style) => Typeface = Typeface.Create(tf, style);
         public void SetTypeface(Typeface tf) => Typeface = tf;
