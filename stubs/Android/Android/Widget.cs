@@ -94,7 +94,12 @@ namespace Android.Widget
             {
                 var c = GetChildAt(i);
                 if (c.Visibility == ViewStates.Gone) continue;
+                // A child of size 0 with a weight is measured at its own size where this layout's size is not fixed, as Android does.
+                var ex = c.LayoutParameters is LayoutParams el && el.Weight > 0 && (vertical ? el.Height : el.Width) == 0
+                    && MeasureSpec.GetMode(vertical ? heightMeasureSpec : widthMeasureSpec) != MeasureSpecMode.Exactly ? el : null;
+                if (ex != null) { if (vertical) ex.Height = LayoutParams.WrapContent; else ex.Width = LayoutParams.WrapContent; }
                 MeasureChildWithMargins(c, widthMeasureSpec, vertical ? 0 : along, heightMeasureSpec, vertical ? along : 0);
+                if (ex != null) { if (vertical) ex.Height = 0; else ex.Width = 0; }
                 var m = c.LayoutParameters as MarginLayoutParams;
                 int w = c.MeasuredWidth + (m?.LeftMargin ?? 0) + (m?.RightMargin ?? 0), h = c.MeasuredHeight + (m?.TopMargin ?? 0) + (m?.BottomMargin ?? 0);
                 along += vertical ? h : w;
