@@ -18,6 +18,7 @@ using Gandalf.ViewModels;
 using Gandalf.ViewModels.OpenTok;
 using MvvmCross;
 using MvvmCross.Views;
+using Microsoft.Maui.ApplicationModel;
 using Xunit;
 
 namespace Gandalf.Tests
@@ -40,6 +41,29 @@ namespace Gandalf.Tests
             var persistence = Mvx.IoCProvider.Resolve<Persistence.IPersistenceManager>();
             string phone = null;
             Assert.True(RunningApp.PumpUntil(() => (phone = persistence.GetUserSettingAsString("settings.cloud.mobileDeviceId")) != null && cloud.FindDevice(phone)?.PNSHandle != null));
+
+            // With tele-audiology on, consent given and the microphone refused, the checklist asks on opening and again once the
+            // app has its focus back; declined, a touch on its microphone row asks again, the dialog's icon shown.
+            var settings = cloud.Settings;
+            settings.TeleAudiologyEnabled = true;
+            cloud.Settings = settings;
+            ConsentTests.GiveConsent();
+            Permissions.SetStatus<Permissions.Microphone>(PermissionStatus.Denied);
+            Screen.TapPersonalMenuItem("LiveAssistanceFeatureNameHeader");
+            var checklist = HomeScreen.Opens<Gandalf.Droid.Areas.Personal.LiveSupport.LiveSupportCheckListActivity>();
+            for (var asked = true; asked; asked = Screen.Dialog() != null)
+            {
+                HomeScreen.TapDialogButton(0);
+                Android.OS.Looper.PumpMainLoop(TimeSpan.FromSeconds(2));
+            }
+            Screen.Tap(View<Android.Views.View>(checklist, "microphone_header"));
+            HomeScreen.DialogShown();
+            Assert.True(Screen.Dialog().View.FindViewById(Droid.Resource.Id.Icon).Height > 0);
+            Permissions.SetStatus<Permissions.Microphone>(PermissionStatus.Granted);
+            HomeScreen.TapDialogButton(0);
+            settings.TeleAudiologyEnabled = false;
+            cloud.Settings = settings;
+            checklist.OnBackPressed();
 
             // The first call rings and is answered on the call screen.
             var first = cloud.StartLiveSession(phone, "Dr. Ada");
@@ -74,6 +98,13 @@ namespace Gandalf.Tests
             Screen.Tap(Screen.Dialog().View, Shown<DialogViewModel>(call).Buttons.Single(b => b.Label.Text.UITestID == "LiveAssistanceMessageHangUp"));
             Assert.True(RunningApp.PumpUntil(() => Shown<SessionEndedViewModel>(call) != null));
             Assert.False(voip.IsInCall());
+            // The page covers the ended call: touches where its microphone and hang-up buttons lay reach neither.
+            var muted = mic.Selected;
+            foreach (var under in new[] { mic, View<ImageButton>(call, "LiveSupport_CallEndBtnSupport") })
+                HomeScreen.Touch(under, under.Width / 2f, under.Height / 2f);
+            Android.OS.Looper.PumpMainLoop(TimeSpan.FromSeconds(1));
+            Assert.Equal(muted, mic.Selected);
+            Assert.Null(Shown<DialogViewModel>(call));
             Assert.False(((AudioManager)call.GetSystemService(Android.Content.Context.AudioService)).MicrophoneMute);
             Screen.Tap(call.Window.DecorView, Shown<SessionEndedViewModel>(call).FooterViewModel.ButtonList.Single());
             Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.MainActivity));
