@@ -60,6 +60,12 @@ namespace Gandalf.Tests
             // Each page's way on is taken; the checks and the installation go on by themselves.
             while (Page() is PageViewModelBase page && !(page is RftSuccessViewModel))
             {
+                if (page is InstallGuideViewModel guide) // its billboard: header, instructions and picture, each with a size
+                {
+                    var b = guide.BillboardViewModel;
+                    Assert.True(RunningApp.PumpUntil(() => new object[] { b.HeaderLabel, b.InstructionLabel1, b.Image, b.InstructionLabel2 }.All(m => Views.Find<Android.Views.View>(Fragment().View)
+                        .Any(v => ((v as LabelControl)?.DataContext ?? (v as ImageControl)?.DataContext) == m && v.Width > 0 && v.Height > 0 && Screen.InWindow(v, 0).Window != null))), "the install guide shows no billboard");
+                }
                 var wayOn = page.Footer.ButtonList.SingleOrDefault(b => b.ButtonType == ToolbarButtonType.Navigation || b.Label?.Text?.UITestID == "ROSRftDetailsContinueButton");
                 if (wayOn != null)
                     ShownButtons.Tap(wayOn);
