@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Android.Bluetooth.LE;
+using Android.Graphics;
 using Android.Views;
 using Android.Widget;
 using CyveZo.App.Accessory.Enums;
@@ -11,8 +12,10 @@ using Gandalf.Accessory.Settings.Interfaces;
 using Gandalf.Droid.Areas.Accessory.Dialogs;
 using Gandalf.Droid.Areas.Accessory.Settings.Page;
 using Gandalf.Droid.Areas.Personal;
+using Gandalf.Droid.Shared.Extensions;
 using Gandalf.Droid.Shared.ViewControls.MenuList;
 using Gandalf.ViewModels;
+using Gandalf.ViewModels.SettingsItem;
 using MvvmCross;
 using MvvmCross.Views;
 using Xunit;
@@ -141,7 +144,10 @@ namespace Gandalf.Tests
                     var page = OpenSettings("Den TV");
                     Assert.True(RunningApp.PumpUntil(() => Shows(PasswordRow(page), "ACCSettingsAuracastPW")));
                     var row = PasswordRow(page);
-                    Screen.Tap(row.FindViewById(Droid.Resource.Id.changeAurPasswordButton));
+                    var edit = row.FindViewById<ImageView>(Droid.Resource.Id.changeAurPasswordButton);
+                    Assert.Equal(((View)edit.Parent).Height, edit.Top + edit.Bottom); // centred in its row
+                    Assert.Equal(page.ViewModel.Items.OfType<AuracastPasswordSettingsItemViewModel>().Single().CurrentEditIconTintColor.ToAndroidColor(), ((PorterDuffColorFilter)edit.ColorFilter).Color);
+                    Screen.Tap(edit);
                     Views.Find<EditText>(Fragment<AccessoryAuracastPasswordEditFragment>().View).Single().Text = "Den1234";
                     ShownScreen.Tap("ConsentPopupButtonOK");
                     Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("ACCPopupSavePasswordBody")));

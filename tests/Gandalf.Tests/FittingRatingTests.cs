@@ -36,6 +36,7 @@ namespace Gandalf.Tests
             Assert.True(RunningApp.PumpUntil(() => Shown() is FittingRatingSuccessFragment));
             Android.OS.Looper.PumpMainLoop(TimeSpan.FromSeconds(1));
             Assert.IsType<FittingRatingSuccessFragment>(Shown());
+            Assert.True(Shown().View.FindViewById(Droid.Resource.Id.checkMarkImage).Height > 1); // its check mark
 
             var rating = Cloud.Backend.GetFittingRating(Cloud.Manager.MobileDeviceId);
             Assert.Equal(("Submitted", "Happy", "NewFittingSuperior"), (rating.Status, rating.Value, rating.FittingComparison));

@@ -227,5 +227,8 @@ namespace Android.Graphics.Drawables
         }, Math.Max(16, frames[CurrentFrame].duration));
         public void Stop() { IsRunning = false; handler.RemoveCallbacksAndMessages(null); }
         public override void Draw(Canvas canvas) { if (frames.Count > 0) frames[CurrentFrame].frame?.Draw(canvas); }
+        /// <summary>The current frame's size, as a DrawableContainer's.</summary>
+        public override int IntrinsicWidth => frames.Count > 0 ? frames[CurrentFrame].frame.IntrinsicWidth : -1;
+        public override int IntrinsicHeight => frames.Count > 0 ? frames[CurrentFrame].frame.IntrinsicHeight : -1;
     }
 }

@@ -45,12 +45,12 @@ namespace Android.Graphics.Drawables
                     if (size != null) shape.SetSize(Dimension(size.Attribute(android + "width")), Dimension(size.Attribute(android + "height")));
                     return shape;
                 }
-                // An animation list becomes an AnimationDrawable with its frames and their durations.
+                // An animation list becomes an AnimationDrawable with its frames (their drawables) and their durations.
                 if (root?.Name.LocalName == "animation-list")
                 {
                     var animation = new AnimationDrawable { ResourceId = id, OneShot = (bool?)root.Attribute(android + "oneshot") ?? false };
                     foreach (var item in root.Elements("item"))
-                        animation.AddFrame(new Drawable(), (int?)item.Attribute(android + "duration") ?? 0);
+                        animation.AddFrame(FromResource(ResourceTable.IdOf((string)item.Attribute(android + "drawable"))) ?? new Drawable(), (int?)item.Attribute(android + "duration") ?? 0);
                     return animation;
                 }
             }

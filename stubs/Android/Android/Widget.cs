@@ -62,9 +62,16 @@ namespace Android.Widget
             public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
             public LayoutParams(Context c, IAttributeSet attrs) : base(c, attrs)
             {
-                // layout_gravity="bottom|center_horizontal": the flags of the names given
-                foreach (var name in attrs?.GetAttributeValue(null, "layout_gravity")?.Split('|') ?? new string[0])
-                    Gravity |= Enum.Parse<GravityFlags>(name.Replace("_", ""), true);
+                Gravity = ParseGravity(attrs?.GetAttributeValue(null, "layout_gravity"));
+            }
+
+            /// <summary>"bottom|center_horizontal": the flags of the names given.</summary>
+            internal static GravityFlags ParseGravity(string value)
+            {
+                GravityFlags gravity = 0;
+                foreach (var name in value?.Split('|') ?? new string[0])
+                    gravity |= Enum.Parse<GravityFlags>(name.Replace("_", ""), true);
+                return gravity;
             }
         }
     }
@@ -72,7 +79,11 @@ namespace Android.Widget
     public class LinearLayout : ViewGroup
     {
         public LinearLayout(Context context) : base(context) { }
-        public LinearLayout(Context context, IAttributeSet attrs) : base(context, attrs) { Orientation = attrs?.GetAttributeValue(null, "orientation") == "vertical" ? Orientation.Vertical : Orientation.Horizontal; }
+        public LinearLayout(Context context, IAttributeSet attrs) : base(context, attrs)
+        {
+            Orientation = attrs?.GetAttributeValue(null, "orientation") == "vertical" ? Orientation.Vertical : Orientation.Horizontal;
+            Gravity = FrameLayout.LayoutParams.ParseGravity(attrs?.GetAttributeValue(null, "gravity"));
+        }
         public LinearLayout(Context context, IAttributeSet attrs, int defStyleAttr) : this(context, attrs) { }
         public LinearLayout(Context context, IAttributeSet attrs, int defStyleAttr, int defStyleRes) : this(context, attrs) { }
         protected LinearLayout(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
@@ -129,16 +140,36 @@ namespace Android.Widget
             SetMeasuredDimension(MeasuredWidth, ResolveSize(Math.Max(across + PaddingTop + PaddingBottom, MinimumHeight), heightMeasureSpec));
         }
 
+        /// <summary>
+        /// Children one after another along the orientation; across it, each by its layout_gravity, else by the layout's
+        /// gravity (top in a row, start in a column, by default), as LinearLayout.layoutHorizontal / layoutVertical.
+        /// </summary>
         protected override void OnLayout(bool changed, int l, int t, int r, int b)
         {
             bool vertical = Orientation == Orientation.Vertical;
             int x = PaddingLeft, y = PaddingTop;
+            int minorGravity = vertical ? (int)Gravity & 0x07 : ((int)Gravity & 0x70) == 0 ? 0x30 : (int)Gravity & 0x70;
             for (int i = 0; i < ChildCount; i++)
             {
                 var c = GetChildAt(i);
                 if (c.Visibility == ViewStates.Gone) continue;
                 var m = c.LayoutParameters as MarginLayoutParams;
-                int cl = x + (m?.LeftMargin ?? 0), ct = y + (m?.TopMargin ?? 0);
+                int gravity = (int)((c.LayoutParameters as LayoutParams)?.Gravity ?? (GravityFlags)(-1));
+                if (gravity < 0) gravity = minorGravity;
+                int lm = m?.LeftMargin ?? 0, tm = m?.TopMargin ?? 0, rm = m?.RightMargin ?? 0, bm = m?.BottomMargin ?? 0;
+                int cl = !vertical ? x + lm : (gravity & 0x07) switch
+                {
+                    1 => PaddingLeft + (r - l - PaddingLeft - PaddingRight - c.MeasuredWidth) / 2 + lm - rm,
+                    5 => r - l - PaddingRight - c.MeasuredWidth - rm,
+                    _ => PaddingLeft + lm,
+                };
+                int ct = vertical ? y + tm : (gravity & 0x70) switch
+                {
+                    0x30 => PaddingTop + tm,
+                    0x10 => PaddingTop + (b - t - PaddingTop - PaddingBottom - c.MeasuredHeight) / 2 + tm - bm,
+                    0x50 => b - t - PaddingBottom - c.MeasuredHeight - bm,
+                    _ => PaddingTop,
+                };
                 c.Layout(cl, ct, cl + c.MeasuredWidth, ct + c.MeasuredHeight);
                 if (vertical) y = ct + c.MeasuredHeight + (m?.BottomMargin ?? 0);
                 else x = cl + c.MeasuredWidth + (m?.RightMargin ?? 0);
@@ -148,11 +179,15 @@ namespace Android.Widget
         public new class LayoutParams : MarginLayoutParams
         {
             public float Weight;
-            public GravityFlags Gravity;
+            public GravityFlags Gravity = (GravityFlags)(-1);
             public LayoutParams(int width, int height) : base(width, height) { }
             public LayoutParams(int width, int height, float weight) : base(width, height) { Weight = weight; }
             public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
-            public LayoutParams(Context c, IAttributeSet attrs) : base(c, attrs) { Weight = attrs?.GetAttributeFloatValue(null, "layout_weight", 0) ?? 0; }
+            public LayoutParams(Context c, IAttributeSet attrs) : base(c, attrs)
+            {
+                Weight = attrs?.GetAttributeFloatValue(null, "layout_weight", 0) ?? 0;
+                if (attrs?.GetAttributeValue(null, "layout_gravity") is string gravity) Gravity = FrameLayout.LayoutParams.ParseGravity(gravity);
+            }
         }
     }
 
