@@ -197,11 +197,12 @@ namespace Android.Widget
         public event EventHandler<ScrollEventArgs> Scroll;
         public event EventHandler<ScrollStateChangedEventArgs> ScrollStateChanged;
         public bool CanScrollList(int direction) => direction > 0 ? scrollY < ContentHeight - Height : scrollY > 0;
-        internal int ContentHeight { get { int h = 0; for (int i = 0; i < ChildCount; i++) h += GetChildAt(i).MeasuredHeight; return h; } }
+        int ContentHeight { get { int h = 0; for (int i = 0; i < ChildCount; i++) h += GetChildAt(i).MeasuredHeight; return h; } }
+        internal int MaxScroll => Math.Max(0, ContentHeight - Height);
         public void SmoothScrollBy(int distance, int duration) => ScrollListBy(distance);
         public void ScrollListBy(int y)
         {
-            scrollY = Math.Max(0, Math.Min(Math.Max(0, ContentHeight - Height), scrollY + y));
+            scrollY = Math.Max(0, Math.Min(MaxScroll, scrollY + y));
             RequestLayout();
             scrollListener?.OnScrollStateChanged(this, ScrollState.Fling);
             scrollListener?.OnScroll(this, FirstVisiblePosition, ChildCount, adapter?.Count ?? 0);
@@ -320,7 +321,7 @@ namespace Android.Widget
         /// <summary>The rows one under the other, from the list's scroll position (no further than its last row, as after fewer items).</summary>
         protected override void OnLayout(bool changed, int l, int t, int r, int b)
         {
-            scrollY = Math.Min(scrollY, Math.Max(0, ContentHeight - (b - t)));
+            scrollY = Math.Min(scrollY, MaxScroll);
             int y = PaddingTop - scrollY;
             for (int i = 0; i < ChildCount; i++)
             {
