@@ -53,6 +53,10 @@ namespace Gandalf.Tests
                 Assert.Equal("Kitchen", name.Text);
                 Assert.True(name.IsFocused);
                 Assert.True(Views.Above(name, details.View<View>("errorLabelControl")));
+                // A section header shows its icon, title and arrow side by side, each with a size, in the window.
+                var header = new[] { "sectionIcon", "sectionTitle", "arrowContainer" }.Select(details.View<View>).ToList();
+                Assert.All(header, v => Assert.True(v.Width > 0 && v.Height > 0 && Screen.InWindow(v, 0, 0) == Screen.InWindow(v, v.Width - 1, v.Height - 1)));
+                Assert.All(header.Zip(header.Skip(1)), h => Assert.True(Views.LeftOf(h.First, h.Second)));
                 // The summary shows what the favourite holds: its sections one below another, its sliders with a width.
                 Screen.Tap(details.View<View>("expandable").Views<SectionHeaderView>().ElementAt(2));
                 var summary = details.View<View>("expandable").Views<SummaryView>().Single();

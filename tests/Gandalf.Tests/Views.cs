@@ -20,6 +20,10 @@ namespace Gandalf.Tests
         /// <summary>Whether the first view ends, on the screen, above where the second begins.</summary>
         public static bool Above(View upper, View lower) => Screen.InWindow(upper).Y + upper.Height <= Screen.InWindow(lower).Y;
 
+        /// <summary>Whether the first view ends, on the screen, left of where the second begins, on the same row (their heights overlap).</summary>
+        public static bool LeftOf(View left, View right) => Screen.InWindow(left).X + left.Width <= Screen.InWindow(right).X
+            && Screen.InWindow(left).Y < Screen.InWindow(right).Y + right.Height && Screen.InWindow(right).Y < Screen.InWindow(left).Y + left.Height;
+
         /// <summary>The texts shown in the view and its children.</summary>
         public static IEnumerable<string> Texts(View view)
         {
