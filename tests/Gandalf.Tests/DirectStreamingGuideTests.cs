@@ -23,6 +23,10 @@ namespace Gandalf.Tests
             {
                 Screen.TapPersonalMenuItem("MyCyvezoLearningMenuTitleDirectStreaming");
                 Assert.True(RunningApp.PumpUntil(() => Guide() != null));
+                // The failure page: each number beside its point, the button after the text.
+                Assert.IsType<AshaGuideFailureViewModel>(Guide());
+                var page = new[] { "bulletNumber1", "bulletPoint1", "bulletNumber2", "bulletPoint2", "gotoBluetoothSettingsButton" }.Select(Screen.Main.View<Android.Views.View>).ToList();
+                Assert.True(RunningApp.PumpUntil(() => page.All(v => v.Width > 0) && Views.LeftOf(page[0], page[1]) && Views.LeftOf(page[2], page[3]) && Views.Above(page[1], page[3]) && Views.Above(page[3], page[4])));
                 Screen.Tap(Screen.All<HeaderControl>(Screen.Main.Window.DecorView).Single(h => h.DataContext == Guide().HeaderControl).ButtonViews.Single());
                 Assert.True(RunningApp.PumpUntil(() => Guide() == null));
             }
