@@ -61,6 +61,8 @@ namespace Gandalf.Tests
                 var declaration = Page<ConsentDeclarationViewModel>();
                 Tap(declaration.Footer.ButtonList.Single(b => b.Label?.Text?.UITestID == "ConsentPopupToolbarItemNext"));
                 var step = Page<ConsentStepViewModel>();
+                var dots = Screen.Find<Gandalf.Droid.Shared.ViewControls.WizardStatusControl>(ActivityThread.Activities.Last().Window.DecorView);
+                Assert.True(RunningApp.PumpUntil(() => dots.ChildCount > 1 && dots.GetChildAt(dots.ChildCount - 1).Height > 1)); // the wizard's step dots
                 var agree = step.Footer.ButtonList.Single(b => b.Label?.Text?.UITestID == "ConsentPopupToolbarItemAgree");
                 for (var i = 0; i < 3; i++)
                     Tap(agree);
