@@ -80,6 +80,20 @@ namespace Gandalf.Tests
                 Assert.True(model.IsSplit);
                 Assert.True(System.Left.DeviceVolume.CurrentVolume < 100 && System.Right.DeviceVolume.CurrentVolume > 200);
 
+                // The microphone pair, named while the stream plays: split, its right slider (above) sets the right instrument
+                // alone; joined again, its lower slider's row (slider and mute) is as high as before.
+                var mic = Screen.Find<VolumeSliderPairView>(Screen.Fragment<HomeFragment>().View);
+                var row = (View)mic.FindViewById<View>(Resource.Id.coneSliderControlBottom).Parent;
+                var (height, left, right) = (row.Height, System.Left.MicrophoneVolume.CurrentVolume, System.Right.MicrophoneVolume.CurrentVolume);
+                Screen.Tap(mic.FindViewById<View>(Resource.Id.imgSplitButton));
+                Android.OS.Looper.PumpMainLoop(TimeSpan.FromSeconds(1));
+                Screen.Tap(mic.FindViewById<View>(Resource.Id.coneSliderControlTop), 0.9f);
+                Assert.True(RunningApp.PumpUntil(() => System.Right.MicrophoneVolume.CurrentVolume != right));
+                Assert.Equal(left, System.Left.MicrophoneVolume.CurrentVolume);
+                Screen.Tap(mic.FindViewById<View>(Resource.Id.imgSplitButton));
+                Android.OS.Looper.PumpMainLoop(TimeSpan.FromSeconds(1));
+                Assert.Equal(height, row.Height);
+
                 Tap(accessory);
                 Assert.True(RunningApp.PumpUntil(() => !accessory.IsPlaying));
                 Assert.All(System.Instruments, hi => Assert.Equal(StreamStatusType.None, hi.StreamStatusType));
