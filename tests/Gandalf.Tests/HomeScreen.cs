@@ -83,11 +83,12 @@ namespace Gandalf.Tests
             return main;
         }
 
-        /// <summary>The program overview, opened with a tap on the main screen's drag button.</summary>
+        /// <summary>The program overview, opened with a tap on the main screen's drag button, 20 px beside its centre, as a finger lands.</summary>
         public static Droid.Areas.Home.ProgramOverview.ProgramOverviewLayout OpenOverview()
         {
             var main = Enabled();
-            Screen.Tap(main.View<View>("dragbutton"));
+            var handle = main.View<View>("dragbutton");
+            Screen.Tap(handle, 0.5f + 20f / handle.Width);
             var overview = main.Window.DecorView.Views<Droid.Areas.Home.ProgramOverview.ProgramOverviewLayout>().Single();
             Assert.Equal(ViewStates.Visible, overview.Visibility);
             Assert.True(RunningApp.PumpUntil(() => overview.TranslationY > 0), "the overview does not slide down");

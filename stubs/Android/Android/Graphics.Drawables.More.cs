@@ -145,6 +145,9 @@ namespace Android.Graphics.Drawables
             }
         }
         public override void Draw(Canvas canvas) => CurrentDrawable?.Draw(canvas);
+        /// <summary>The current drawable's size, as a DrawableContainer's.</summary>
+        public override int IntrinsicWidth => CurrentDrawable?.IntrinsicWidth ?? -1;
+        public override int IntrinsicHeight => CurrentDrawable?.IntrinsicHeight ?? -1;
     }
 
     public abstract class DrawableWrapper : Drawable
