@@ -124,6 +124,8 @@ namespace Gandalf.Tests
                 for (var page = 1; page < 4; page++)
                     Tap(guide.PrimaryAction);
                 Assert.Subset(Texts().ToHashSet(), new[] { "FitPicGuideScreen4", "ProgOverviewButtonDone" }.ToHashSet());
+                var guidePage = ((AndroidX.Fragment.App.FragmentActivity)ActivityThread.Activities.Last()).SupportFragmentManager.Fragments.Last().View;
+                Assert.True(RunningApp.PumpUntil(() => Find(guidePage, v => v is FFImageLoading.Cross.MvxCachedImageView dots && dots.ImagePath == "fit_pic_pagination_4" && dots.Drawable?.IntrinsicWidth > 0) != null), "the guide's page dots have no picture with a size");
                 Tap(guide.PrimaryAction);
                 Tap(Page<FitPicComparisonViewModel>().PrimaryAction);
                 Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() == main));
