@@ -53,7 +53,7 @@ namespace Gandalf.Tests
                 Assert.Equal("Kitchen", name.Text);
                 Assert.True(name.IsFocused);
                 Assert.True(Views.Above(name, details.View<View>("errorLabelControl")));
-                // The summary shows what the favourite holds: its sections one below another, its sliders with a width.
+                // The summary shows what the favourite holds: its sections one below another, its sliders with a width; a drag scrolls it.
                 Screen.Tap(details.View<View>("expandable").Views<SectionHeaderView>().ElementAt(2));
                 var summary = details.View<View>("expandable").Views<SummaryView>().Single();
                 Assert.True(RunningApp.PumpUntil(() => summary.Height > 0 && !summary.IsLayoutRequested));
@@ -61,6 +61,9 @@ namespace Gandalf.Tests
                 Assert.All(sections.Zip(sections.Skip(1)), s => Assert.True(Views.Above(s.First, s.Second)));
                 var sliders = new[] { sections[2], sections[4] }.SelectMany(s => s.Views<FavoriteDetailsSlider>()).ToList();
                 Assert.All(sliders.Zip(sliders.Skip(1)), s => Assert.True(s.First.Width > 0 && Views.Above(s.First, s.Second)));
+                var scroll = summary.Views<FavoriteDetailsSummaryScrollView>().Single();
+                HomeScreen.Swipe(scroll, scroll.Width / 2f, 0.9f * scroll.Height, 0, -0.5f * scroll.Height);
+                Assert.True(scroll.ScrollY > 0.4f * scroll.Height, $"{scroll.ScrollY}");
                 Save(Named("Cellar", details));
                 Assert.True(RunningApp.PumpUntil(() => overview.Shows("Cellar")));
                 Assert.Equal("Cellar", favorites.GetFavorite(saved.Id).FriendlyName);

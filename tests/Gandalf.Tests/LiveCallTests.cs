@@ -42,13 +42,14 @@ namespace Gandalf.Tests
             string phone = null;
             Assert.True(RunningApp.PumpUntil(() => (phone = persistence.GetUserSettingAsString("settings.cloud.mobileDeviceId")) != null && cloud.FindDevice(phone)?.PNSHandle != null));
 
-            // With tele-audiology on, consent given and the microphone refused, the checklist asks on opening and again once the
-            // app has its focus back; declined, a touch on its microphone row asks again, the dialog's icon shown.
+            // With tele-audiology on, consent given and the microphone and notifications refused, the checklist asks on opening and
+            // again once the app has its focus back; declined, a touch on its microphone row asks again, the dialog's icon shown.
             var settings = cloud.Settings;
             settings.TeleAudiologyEnabled = true;
             cloud.Settings = settings;
             ConsentTests.GiveConsent();
             Permissions.SetStatus<Permissions.Microphone>(PermissionStatus.Denied);
+            NotificationManager.Enabled = false;
             Screen.TapPersonalMenuItem("LiveAssistanceFeatureNameHeader");
             var checklist = HomeScreen.Opens<Gandalf.Droid.Areas.Personal.LiveSupport.LiveSupportCheckListActivity>();
             for (var asked = true; asked; asked = Screen.Dialog() != null)
@@ -61,6 +62,16 @@ namespace Gandalf.Tests
             Assert.True(Screen.Dialog().View.FindViewById(Droid.Resource.Id.Icon).Height > 0);
             Permissions.SetStatus<Permissions.Microphone>(PermissionStatus.Granted);
             HomeScreen.TapDialogButton(0);
+            // A drag up the checklist brings its last row, the full-screen alerts', on screen; a touch on it asks for them.
+            Assert.True(RunningApp.PumpUntil(() => Screen.Dialog() == null));
+            var tapArea = View<Android.Views.View>(checklist, "click_full_screen_intent_permission");
+            var list = (ScrollView)tapArea.Parent.Parent.Parent;
+            HomeScreen.Swipe(list, list.Width / 2f, 0.9f * list.Height, 0, -0.8f * list.Height);
+            Screen.InWindow(tapArea, tapArea.Width / 2f, tapArea.Height / 2f);
+            HomeScreen.Touch(tapArea, tapArea.Width / 2f, tapArea.Height / 2f);
+            Assert.True(RunningApp.PumpUntil(() => Screen.DialogTitle() == "LiveAssistanceNotificationTitle"), Screen.DialogTitle());
+            HomeScreen.TapDialogButton(0);
+            NotificationManager.Enabled = true;
             settings.TeleAudiologyEnabled = false;
             cloud.Settings = settings;
             checklist.OnBackPressed();

@@ -212,33 +212,20 @@ namespace Android.Widget
         }
         public void SmoothScrollToPosition(int position) { }
 
-        // Where the finger went down, where the drag last took it, and whether the list follows it.
-        float downY, lastY;
-        bool dragging;
+        readonly VerticalDrag drag = new VerticalDrag();
 
         /// <summary>A move past the touch slop along the list starts a drag, which the list takes from the row that had the down.</summary>
-        public override bool OnInterceptTouchEvent(MotionEvent e)
-        {
-            if (e.Action == MotionEventActions.Down) { downY = e.GetY(); dragging = false; }
-            return Enabled && e.Action == MotionEventActions.Move && Math.Abs(e.GetY() - downY) > ViewConfiguration.Get(Context).ScaledTouchSlop;
-        }
+        public override bool OnInterceptTouchEvent(MotionEvent e) => drag.Intercepts(this, e) && Enabled;
 
         /// <summary>A tap on a row that takes no touch itself raises ItemClick for it (the row shows pressed meanwhile); past the
         /// touch slop the rows follow the finger instead, and none is pressed or clicked. A disabled list takes the touch and does nothing.</summary>
         public override bool OnTouchEvent(MotionEvent e)
         {
             if (!Enabled) return Clickable || LongClickable;
-            if (e.Action == MotionEventActions.Move && (dragging || OnInterceptTouchEvent(e)))
+            if (drag.Follow(this, e) is int dy)
             {
-                if (!dragging)
-                {
-                    dragging = true;
-                    lastY = downY + Math.Sign(e.GetY() - downY) * ViewConfiguration.Get(Context).ScaledTouchSlop;
-                    if (pressedRow != null) pressedRow.Pressed = false;
-                    pressedRow = null;
-                }
-                var dy = (int)(lastY - e.GetY());
-                lastY -= dy;
+                if (pressedRow != null) pressedRow.Pressed = false;
+                pressedRow = null;
                 ScrollListBy(dy);
             }
             else if (e.Action == MotionEventActions.Down)

@@ -317,12 +317,52 @@ namespace Android.Widget
             child.Measure(GetChildMeasureSpec(parentWidthMeasureSpec, PaddingLeft + PaddingRight + (m?.LeftMargin ?? 0) + (m?.RightMargin ?? 0) + widthUsed, child.LayoutParameters?.Width ?? LayoutParams.MatchParent),
                 MeasureSpec.MakeMeasureSpec(Math.Max(0, MeasureSpec.GetSize(parentHeightMeasureSpec) - (m?.TopMargin ?? 0) - (m?.BottomMargin ?? 0) - heightUsed), MeasureSpecMode.Unspecified));
         }
+        /// <summary>How far its child (and its padding) reaches past its end.</summary>
+        int ScrollRange => Math.Max(0, (GetChildAt(0)?.Height ?? 0) + PaddingTop + PaddingBottom - Height);
         /// <summary>Scrolls no further than its child's end.</summary>
-        public override void ScrollTo(int x, int y) => base.ScrollTo(x, Math.Max(0, Math.Min(y, (GetChildAt(0)?.Height ?? 0) - Height)));
+        public override void ScrollTo(int x, int y) => base.ScrollTo(x, Math.Max(0, Math.Min(y, ScrollRange)));
+        readonly VerticalDrag drag = new VerticalDrag();
+        /// <summary>Where it can scroll, a move past the touch slop along it takes the gesture from the child that had the down.</summary>
+        public override bool OnInterceptTouchEvent(MotionEvent e) => drag.Intercepts(this, e) && ScrollRange > 0;
+        /// <summary>It takes a touch no child takes, and past the touch slop its content follows the finger.</summary>
+        public override bool OnTouchEvent(MotionEvent e)
+        {
+            if (drag.Follow(this, e) is int dy) ScrollBy(0, dy);
+            return ChildCount > 0;
+        }
         protected override void OnScrollChanged(int l, int t, int oldl, int oldt) => ScrollChange?.Invoke(this, new ScrollChangeEventArgs(this, l, t, oldl, oldt));
         public void SmoothScrollTo(int x, int y) => ScrollTo(x, y);
         public void SmoothScrollBy(int dx, int dy) => ScrollBy(dx, dy);
-        public bool FullScroll(FocusSearchDirection direction) { ScrollTo(0, direction == FocusSearchDirection.Down ? Math.Max(0, (GetChildAt(0)?.Height ?? 0) - Height) : 0); return true; }
+        public bool FullScroll(FocusSearchDirection direction) { ScrollTo(0, direction == FocusSearchDirection.Down ? ScrollRange : 0); return true; }
+    }
+
+    /// <summary>A finger's drag along a list or scroll view: once the finger has moved past the touch slop since its down, the view
+    /// takes the gesture from its children and its content follows the finger's further travel.</summary>
+    internal class VerticalDrag
+    {
+        float downY, lastY;
+        bool dragging;
+
+        /// <summary>Notes a down; whether a move has gone past the touch slop since it.</summary>
+        public bool Intercepts(View view, MotionEvent e)
+        {
+            if (e.Action == MotionEventActions.Down) { downY = e.GetY(); dragging = false; }
+            return e.Action == MotionEventActions.Move && Math.Abs(e.GetY() - downY) > ViewConfiguration.Get(view.Context).ScaledTouchSlop;
+        }
+
+        /// <summary>For a move past the touch slop, how far the content scrolls (the first such move counts from the slop on); else null.</summary>
+        public int? Follow(View view, MotionEvent e)
+        {
+            if (e.Action != MotionEventActions.Move || !(dragging || Intercepts(view, e))) return null;
+            if (!dragging)
+            {
+                dragging = true;
+                lastY = downY + Math.Sign(e.GetY() - downY) * ViewConfiguration.Get(view.Context).ScaledTouchSlop;
+            }
+            var dy = (int)(lastY - e.GetY());
+            lastY -= dy;
+            return dy;
+        }
     }
 
     public class ScrollChangeEventArgs : EventArgs

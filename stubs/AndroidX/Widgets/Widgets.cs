@@ -110,18 +110,12 @@ namespace AndroidX.DrawerLayout.Widget
 
 namespace AndroidX.Core.Widget
 {
+    /// <summary>Measures, scrolls and follows a drag as a ScrollView does.</summary>
     [Register("androidx/core/widget/NestedScrollView")]
-    public class NestedScrollView : FrameLayout
+    public class NestedScrollView : ScrollView
     {
         public NestedScrollView(Context context) : base(context) { }
         public NestedScrollView(Context context, IAttributeSet attrs) : base(context, attrs) { }
         protected NestedScrollView(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
-        /// <summary>Its child takes the height it needs, as in a ScrollView.</summary>
-        protected override void MeasureChildWithMargins(Android.Views.View child, int parentWidthMeasureSpec, int widthUsed, int parentHeightMeasureSpec, int heightUsed)
-        {
-            var m = child.LayoutParameters as MarginLayoutParams;
-            child.Measure(GetChildMeasureSpec(parentWidthMeasureSpec, PaddingLeft + PaddingRight + (m?.LeftMargin ?? 0) + (m?.RightMargin ?? 0) + widthUsed, child.LayoutParameters?.Width ?? LayoutParams.MatchParent),
-                MeasureSpec.MakeMeasureSpec(Math.Max(0, MeasureSpec.GetSize(parentHeightMeasureSpec) - (m?.TopMargin ?? 0) - (m?.BottomMargin ?? 0) - heightUsed), MeasureSpecMode.Unspecified));
-        }
     }
 }
