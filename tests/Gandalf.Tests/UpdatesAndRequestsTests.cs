@@ -66,10 +66,21 @@ namespace Gandalf.Tests
                     Assert.True(RunningApp.PumpUntil(() => new object[] { b.HeaderLabel, b.InstructionLabel1, b.Image, b.InstructionLabel2 }.All(m => Views.Find<Android.Views.View>(Fragment().View)
                         .Any(v => ((v as LabelControl)?.DataContext ?? (v as ImageControl)?.DataContext) == m && v.Width > 0 && v.Height > 0 && Screen.InWindow(v, 0).Window != null))), "the install guide shows no billboard");
                 }
+                if (page is InstallationViewModel) // the percentage under the bar reads with a text's height while the install runs (a few ms here)
+                {
+                    LabelControl percent = null;
+                    while (Page() == page && (percent = Views.Find<LabelControl>(Fragment().View).FirstOrDefault(l => l.Parent is Gandalf.Droid.Areas.Personal.RFT.CellViews.RfxConnectionProgressView && l.Text.Length > 0 && !l.IsLayoutRequested)) == null)
+                        Android.OS.Looper.PumpMainLoop(TimeSpan.FromMilliseconds(1));
+                    Assert.True(percent != null, "the install shows no percentage");
+                    Assert.True(percent.Height >= (int)(percent.TextSize * 1.2f), $"the percentage is {percent.Height} px high");
+                }
                 var wayOn = page.Footer.ButtonList.SingleOrDefault(b => b.ButtonType == ToolbarButtonType.Navigation || b.Label?.Text?.UITestID == "ROSRftDetailsContinueButton");
                 if (wayOn != null)
                     ShownButtons.Tap(wayOn);
-                Assert.True(RunningApp.PumpUntil(() => Page() != page), $"stuck on {page}");
+                var until = DateTime.UtcNow.AddSeconds(90); // finely, so the install's page is seen
+                while (Page() == page && DateTime.UtcNow < until)
+                    Android.OS.Looper.PumpMainLoop(TimeSpan.FromMilliseconds(1));
+                Assert.True(Page() != page, $"stuck on {page}");
             }
 
             var success = (RftSuccessViewModel)Page();
@@ -78,6 +89,12 @@ namespace Gandalf.Tests
             Assert.All(Cloud.Backend.GetRemoteUpdatesById(update), u => Assert.Equal(RFTStatus.Delivered_303, Enum.Parse<RFTStatus>(u.Status)));
             ShownButtons.Tap(success.Footer.ButtonList.Single());
             Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.MainActivity));
+            // Home tells the program is updated; its OK closes the notice.
+            Screen.Tap(Screen.Main.BottomMenu.HomeTab);
+            var notice = Screen.All<Gandalf.Droid.Areas.Home.Notification.NotificationView>(Screen.Main.Window.DecorView).Single();
+            Assert.True(RunningApp.PumpUntil(() => notice.IsShown && notice.Shows("ROSNewRSRNotificationProgramUpdatedHeader")));
+            Screen.Tap(Screen.All<ButtonControl>(notice).Single());
+            Assert.True(RunningApp.PumpUntil(() => notice.Visibility == Android.Views.ViewStates.Gone), "the notice stays");
         }
 
         /// <summary>
