@@ -48,7 +48,12 @@ namespace Gandalf.Tests
                 Screen.Tap(Views.Find<SeekBar>(score.View).Single(), 0.9f);
                 Click(score.View, "EntryflowButtonContinue");
                 var reasons = Shown<NPSRatingDetailsDialogFragment>();
-                Screen.Tap(Views.Find<GNCheckbox>(reasons.View).First());
+                var reason = Views.Find<GNCheckbox>(reasons.View).First();
+                Screen.Tap(reason);
+                var box = Views.Find<ImageView>(reason).Single(); // the reason's tick box shows ticked, with its size, on screen
+                Assert.True(RunningApp.PumpUntil(() => box.Drawable?.ResourceId == Droid.Resource.Drawable.icon_checkbox_checked), "the reason shows no tick");
+                Assert.True(box.Width > 0, $"the tick box is {box.Width}x{box.Height}");
+                Screen.InWindow(box, box.Width - 1, box.Height - 1);
                 Click(reasons.View, "EntryflowButtonContinue");
                 var text = Shown<NPSFreeTextDialogFragment>();
                 Views.Find<EditText>(text.View).Single().Text = "Clear sound";

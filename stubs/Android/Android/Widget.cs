@@ -101,15 +101,18 @@ namespace Android.Widget
         {
             bool vertical = Orientation == Orientation.Vertical;
             int along = 0, across = 0;
+            float weightSeen = 0; // from the first child with a weight on, each child is measured in the whole space, as Android does
             for (int i = 0; i < ChildCount; i++)
             {
                 var c = GetChildAt(i);
                 if (c.Visibility == ViewStates.Gone) continue;
+                weightSeen += (c.LayoutParameters as LayoutParams)?.Weight ?? 0;
                 // A child of size 0 with a weight is measured at its own size where this layout's size is not fixed, as Android does.
                 var ex = c.LayoutParameters is LayoutParams el && el.Weight > 0 && (vertical ? el.Height : el.Width) == 0
                     && MeasureSpec.GetMode(vertical ? heightMeasureSpec : widthMeasureSpec) != MeasureSpecMode.Exactly ? el : null;
                 if (ex != null) { if (vertical) ex.Height = LayoutParams.WrapContent; else ex.Width = LayoutParams.WrapContent; }
-                MeasureChildWithMargins(c, widthMeasureSpec, vertical ? 0 : along, heightMeasureSpec, vertical ? along : 0);
+                int used = weightSeen > 0 ? 0 : along;
+                MeasureChildWithMargins(c, widthMeasureSpec, vertical ? 0 : used, heightMeasureSpec, vertical ? used : 0);
                 if (ex != null) { if (vertical) ex.Height = 0; else ex.Width = 0; }
                 var m = c.LayoutParameters as MarginLayoutParams;
                 int w = c.MeasuredWidth + (m?.LeftMargin ?? 0) + (m?.RightMargin ?? 0), h = c.MeasuredHeight + (m?.TopMargin ?? 0) + (m?.BottomMargin ?? 0);
@@ -119,20 +122,20 @@ namespace Android.Widget
             int width = (vertical ? across : along) + PaddingLeft + PaddingRight, height = (vertical ? along : across) + PaddingTop + PaddingBottom;
             SetMeasuredDimension(ResolveSize(Math.Max(width, MinimumWidth), widthMeasureSpec), ResolveSize(Math.Max(height, MinimumHeight), heightMeasureSpec));
 
-            // Space left along the orientation goes to the children with a weight, in proportion.
+            // Space left (or missing) along the orientation goes to (or is taken from) the children with a weight, in proportion.
             float totalWeight = WeightSum;
             if (totalWeight <= 0)
                 for (int i = 0; i < ChildCount; i++)
                     if (GetChildAt(i).Visibility != ViewStates.Gone && GetChildAt(i).LayoutParameters is LayoutParams wp) totalWeight += wp.Weight;
             int available = (vertical ? MeasuredHeight - PaddingTop - PaddingBottom : MeasuredWidth - PaddingLeft - PaddingRight) - along;
-            if (totalWeight <= 0 || available <= 0) return;
+            if (totalWeight <= 0 || available == 0) return;
             for (int i = 0; i < ChildCount; i++)
             {
                 var c = GetChildAt(i);
                 if (c.Visibility == ViewStates.Gone || !(c.LayoutParameters is LayoutParams lp) || lp.Weight <= 0) continue;
                 int share = (int)(available * lp.Weight / totalWeight);
-                if (vertical) c.Measure(MeasureSpec.MakeMeasureSpec(c.MeasuredWidth, MeasureSpecMode.Exactly), MeasureSpec.MakeMeasureSpec(c.MeasuredHeight + share, MeasureSpecMode.Exactly));
-                else c.Measure(MeasureSpec.MakeMeasureSpec(c.MeasuredWidth + share, MeasureSpecMode.Exactly), GetChildMeasureSpec(heightMeasureSpec, PaddingTop + PaddingBottom + lp.TopMargin + lp.BottomMargin, lp.Height));
+                if (vertical) c.Measure(MeasureSpec.MakeMeasureSpec(c.MeasuredWidth, MeasureSpecMode.Exactly), MeasureSpec.MakeMeasureSpec(Math.Max(0, c.MeasuredHeight + share), MeasureSpecMode.Exactly));
+                else c.Measure(MeasureSpec.MakeMeasureSpec(Math.Max(0, c.MeasuredWidth + share), MeasureSpecMode.Exactly), GetChildMeasureSpec(heightMeasureSpec, PaddingTop + PaddingBottom + lp.TopMargin + lp.BottomMargin, lp.Height));
             }
             if (vertical) return;
             across = 0; // a row is as high as its children at their final widths (a text given its share wraps on fewer lines)
