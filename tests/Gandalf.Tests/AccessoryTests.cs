@@ -8,6 +8,7 @@ using CyveZo.App.Accessory.Enums;
 using CyveZo.App.Accessory.Managers;
 using CyveZo.App.Model;
 using Gandalf.Accessory.Demo;
+using Gandalf.Accessory.Pairing.Interfaces;
 using Gandalf.Accessory.Settings.Interfaces;
 using Gandalf.Droid.Areas.Accessory.Dialogs;
 using Gandalf.Droid.Areas.Accessory.Settings.Page;
@@ -82,7 +83,8 @@ namespace Gandalf.Tests
         /// <summary>
         /// In demo mode, More's "pair new accessory" pairs the TV streamer the search finds (the
         /// demo configuration's unpaired one): it is stored, streams on the instruments' next free
-        /// program slot and is listed on the Personal tab.
+        /// program slot and is listed on the Personal tab; with the unpaired microphone paired as well,
+        /// a drag on Personal's list brings its last row above the tab bar.
         /// </summary>
         [Fact]
         public void PairingATvStreamerFromMoreStoresItAndPutsItOnTheInstruments()
@@ -93,13 +95,23 @@ namespace Gandalf.Tests
                 PairATvStreamerFromMore();
                 Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("AccPairedSuccess")));
                 ShownScreen.Tap("ConnectivityButtonOK");
-                Assert.True(RunningApp.PumpUntil(() => ShownScreen.Top is Droid.MainActivity));
+                Assert.True(RunningApp.PumpUntil(() => ShownScreen.Top is Droid.MainActivity && Mvx.IoCProvider.Resolve<IAccessoryPairingManager>().FlowNavigationManager == null)); // its flow has ended
 
                 var streamer = Accessories.StoredDevices().Single(d => d.Name == "AccDemoBedroomStreamerBar");
                 Assert.Equal(AccessoryType.TVStreamer3, streamer.AccessoryType);
                 Assert.All(Mvx.IoCProvider.Resolve<IHearingModel>().CurrentHearingSystem.Instruments,
                     hi => Assert.Contains(hi.StreamSources, s => s.Name == streamer.Name && s.BondedSerialNumber.SequenceEqual(streamer.AdvertisementPackage.Serialnumber)));
                 Assert.Contains("AccDemoBedroomStreamerBar", PersonalAccessories());
+
+                PairFromMore("AccPairMic4", "AccTurnOnMic4");
+                Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("AccPairedSuccess")));
+                ShownScreen.Tap("ConnectivityButtonOK");
+                Assert.True(RunningApp.PumpUntil(() => ShownScreen.Top is Droid.MainActivity));
+                Assert.Contains("AccDemoTeacherMic", PersonalAccessories());
+                var menu = Screen.Fragment<PersonalFragment>().View.FindViewById<MenuListLayout>(Droid.Resource.Id.menu);
+                Assert.True(RunningApp.PumpUntil(() => menu.ChildCount > 0 && !menu.IsLayoutRequested));
+                HomeScreen.Swipe(menu, menu.Width / 2f, menu.Height * 0.8f, 0, -menu.Height / 2f); // four accessories: the rows run past the page
+                Assert.True(RunningApp.PumpUntil(() => Views.Above(menu.GetChildAt(menu.ChildCount - 1), Screen.Main.BottomMenu)), "Personal's last row lies under the tab bar");
             }
             finally
             {
@@ -109,14 +121,17 @@ namespace Gandalf.Tests
         }
 
         /// <summary>More, "pair new accessory": the user picks the TV streamer, searches, and pairs the one found.</summary>
-        internal static void PairATvStreamerFromMore()
+        internal static void PairATvStreamerFromMore() => PairFromMore("AccPairTVStreamer3", "AccTurnOnTV4");
+
+        /// <summary>More, "pair new accessory": the user picks the accessory type, sees its first step, searches, and pairs the one found.</summary>
+        private static void PairFromMore(string type, string step)
         {
             Screen.Tap(Screen.Main.BottomMenu.MoreTab);
             Screen.TapMenuItem<Droid.Areas.More.MoreFragment>(Screen.Main, "MorePairNewACC");
-            Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("AccPairTVStreamer3Txt")));
-            TapRow(ShownScreen.Top.Window.DecorView, "AccPairTVStreamer3");
+            Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows(type + "Txt")));
+            TapRow(ShownScreen.Top.Window.DecorView, type);
             Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("CompatibilityButtonSearch")));
-            Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("AccTurnOnTV4") && Views.Find<TextView>(ShownScreen.Top.Window.DecorView).Single(t => t.Text == "AccTurnOnTV4").Height > 0)); // its steps
+            Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows(step) && Views.Find<TextView>(ShownScreen.Top.Window.DecorView).Single(t => t.Text == step).Height > 0)); // its steps
             ShownScreen.Tap("CompatibilityButtonSearch");
             Assert.True(RunningApp.PumpUntil(() => ShownScreen.Shows("PairAccHeader")));
             ShownScreen.Tap("ConnectivityButtonOK");

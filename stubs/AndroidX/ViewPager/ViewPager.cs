@@ -81,7 +81,8 @@ namespace AndroidX.ViewPager.Widget
                 if (adapter != null)
                 {
                     adapter.Attach(this);
-                    Populate();
+                    // Before its first layout the pager makes its pages when it is measured, as Android's setAdapter asks for a layout.
+                    if (firstLayout) RequestLayout(); else Populate();
                 }
             }
         }
@@ -137,7 +138,7 @@ namespace AndroidX.ViewPager.Widget
             }
             currentItem = item;
             ScrollToCurrent();
-            Populate();
+            if (firstLayout) RequestLayout(); else Populate();
             if (!firstLayout) DispatchScrolled(item, 0f, 0);
             if (changed)
             {
@@ -373,10 +374,11 @@ namespace AndroidX.ViewPager.Widget
         }
 
         /// <summary>Each page side by side at its position, one page width apart (the pager scrolls by <see cref="ScrollX"/>).</summary>
-        /// <summary>Takes the size offered and gives each page all of it, as Android's pager does.</summary>
+        /// <summary>Takes the size offered, makes the pages it needs and gives each page all of it, as Android's pager does.</summary>
         protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
             SetMeasuredDimension(GetDefaultSize(0, widthMeasureSpec), GetDefaultSize(0, heightMeasureSpec));
+            Populate();
             int width = MeasuredWidth - PaddingLeft - PaddingRight, height = MeasuredHeight - PaddingTop - PaddingBottom;
             for (var i = 0; i < ChildCount; i++)
                 GetChildAt(i).Measure(MeasureSpec.MakeMeasureSpec(width, MeasureSpecMode.Exactly), MeasureSpec.MakeMeasureSpec(height, MeasureSpecMode.Exactly));
