@@ -101,17 +101,17 @@ namespace Android.Widget
         {
             bool vertical = Orientation == Orientation.Vertical;
             int along = 0, across = 0;
-            float weightSeen = 0; // from the first child with a weight on, each child is measured in the whole space, as Android does
+            bool weighted = false; // from the first child with a weight on, each child is measured in the whole space, as Android does
             for (int i = 0; i < ChildCount; i++)
             {
                 var c = GetChildAt(i);
                 if (c.Visibility == ViewStates.Gone) continue;
-                weightSeen += (c.LayoutParameters as LayoutParams)?.Weight ?? 0;
+                weighted |= (c.LayoutParameters as LayoutParams)?.Weight > 0;
                 // A child of size 0 with a weight is measured at its own size where this layout's size is not fixed, as Android does.
                 var ex = c.LayoutParameters is LayoutParams el && el.Weight > 0 && (vertical ? el.Height : el.Width) == 0
                     && MeasureSpec.GetMode(vertical ? heightMeasureSpec : widthMeasureSpec) != MeasureSpecMode.Exactly ? el : null;
                 if (ex != null) { if (vertical) ex.Height = LayoutParams.WrapContent; else ex.Width = LayoutParams.WrapContent; }
-                int used = weightSeen > 0 ? 0 : along;
+                int used = weighted ? 0 : along;
                 MeasureChildWithMargins(c, widthMeasureSpec, vertical ? 0 : used, heightMeasureSpec, vertical ? used : 0);
                 if (ex != null) { if (vertical) ex.Height = 0; else ex.Width = 0; }
                 var m = c.LayoutParameters as MarginLayoutParams;

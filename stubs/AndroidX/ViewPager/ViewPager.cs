@@ -138,8 +138,8 @@ namespace AndroidX.ViewPager.Widget
             }
             currentItem = item;
             ScrollToCurrent();
-            if (firstLayout) RequestLayout(); else Populate();
-            if (!firstLayout) DispatchScrolled(item, 0f, 0);
+            if (firstLayout) RequestLayout();
+            else { Populate(); DispatchScrolled(item, 0f, 0); }
             if (changed)
             {
                 DispatchSelected(item);
