@@ -66,13 +66,15 @@ namespace Gandalf.Tests
                     Assert.True(RunningApp.PumpUntil(() => new object[] { b.HeaderLabel, b.InstructionLabel1, b.Image, b.InstructionLabel2 }.All(m => Views.Find<Android.Views.View>(Fragment().View)
                         .Any(v => ((v as LabelControl)?.DataContext ?? (v as ImageControl)?.DataContext) == m && v.Width > 0 && v.Height > 0 && Screen.InWindow(v, 0).Window != null))), "the install guide shows no billboard");
                 }
-                if (page is InstallationViewModel) // the percentage under the bar reads with a text's height while the install runs (a few ms here)
+                if (page is InstallationViewModel) // the percentage under the bar reads with a text's height, and the phone above it with a size, while the install runs (a few ms here)
                 {
                     LabelControl percent = null;
                     while (Page() == page && (percent = Views.Find<LabelControl>(Fragment().View).FirstOrDefault(l => l.Parent is Gandalf.Droid.Areas.Personal.RFT.CellViews.RfxConnectionProgressView && l.Text.Length > 0 && !l.IsLayoutRequested)) == null)
                         Android.OS.Looper.PumpMainLoop(TimeSpan.FromMilliseconds(1));
                     Assert.True(percent != null, "the install shows no percentage");
                     Assert.True(percent.Height >= (int)(percent.TextSize * 1.2f), $"the percentage is {percent.Height} px high");
+                    var phone = Fragment().View.FindViewById<ImageControl>(Gandalf.Droid.Resource.Id.MobileImageControl);
+                    Assert.True(phone.IsShown && phone.Width > 0 && phone.Height > 0, $"the install's phone is {phone.Width}x{phone.Height}");
                 }
                 var wayOn = page.Footer.ButtonList.SingleOrDefault(b => b.ButtonType == ToolbarButtonType.Navigation || b.Label?.Text?.UITestID == "ROSRftDetailsContinueButton");
                 if (wayOn != null)
