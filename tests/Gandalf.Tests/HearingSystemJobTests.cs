@@ -55,6 +55,17 @@ namespace Gandalf.Tests
                 Assert.True(item.Height >= finger && item.FindViewById(Droid.Resource.Id.gn_control_main_iconview).Height >= finger, $"{((ProgramItemViewModel)item.DataContext).Name.InnerText} is {item.Width}x{item.Height}"));
         }
 
+        /// <summary>The Outdoor program's tinnitus mark has its size at its icon's bottom end, inside its item; the items are one height.</summary>
+        private static void TinnitusMarked(View root)
+        {
+            var item = HomeScreen.Item(root, NameOf(ProgramIndex.P4));
+            View mark = item.FindViewById(Droid.Resource.Id.gn_control_main_tsgiconview), icon = item.FindViewById(Droid.Resource.Id.gn_control_main_iconview);
+            float Right(View v) => Screen.InWindow(v).X + v.Width;
+            float Bottom(View v) => Screen.InWindow(v).Y + v.Height;
+            Assert.True(mark.Height > 0 && Right(mark) == Right(icon) && Bottom(mark) == Bottom(icon) && Bottom(mark) <= Bottom(item), $"the mark is {mark.Width}x{mark.Height} at {Screen.InWindow(mark).X},{Screen.InWindow(mark).Y} in {item.Width}x{item.Height}");
+            Assert.Single(root.Views<PresetItemControl>().Select(other => other.Height).Distinct());
+        }
+
         /// <summary>The user waits for Home's disabled state to fade out once the instruments are connected.</summary>
         private static void HomeEnabled() =>
             Assert.True(RunningApp.PumpUntil(() => Home.Views<HomeDisableStateView>().Single().Visibility == ViewStates.Gone), "home stays disabled");
@@ -90,6 +101,8 @@ namespace Gandalf.Tests
                 var overview = HomeScreen.OpenOverview();
                 FingerSized(overview);
                 FingerSized(Home.Views<TopCarouselLayout>().Single());
+                TinnitusMarked(overview);
+                TinnitusMarked(Home.Views<TopCarouselLayout>().Single());
                 Screen.Tap(HomeScreen.Item(overview, NameOf(ProgramIndex.P2)));
                 Runs(ProgramIndex.P2);
             }
