@@ -87,7 +87,14 @@ namespace Gandalf.Tests
                 HomeScreen.Swipe(cards, cards.Width / 2f, Cards.Top + Cards.Height / 2f, -0.7f * Cards.Width); // the next card in
                 Runs(ProgramIndex.P4);
 
-                var overview = HomeScreen.OpenOverview();
+                // a pull on the handle that ends above the middle slides the overview back; one below it leaves it open
+                var overview = Home.Views<ProgramOverviewLayout>().Single();
+                var handle = Home.FindViewById(Droid.Resource.Id.dragbutton);
+                HomeScreen.Swipe(handle, handle.Width / 2f, handle.Height / 2f, 0, 0.1f * Home.Height, held: true);
+                Assert.True(RunningApp.PumpUntil(() => overview.Visibility == ViewStates.Gone), "a short pull leaves the overview open");
+                HomeScreen.Swipe(handle, handle.Width / 2f, handle.Height / 2f, 0, 0.5f * Home.Height, held: true);
+                Android.OS.Looper.PumpMainLoop(System.TimeSpan.FromMilliseconds(500)); // its slide
+                Assert.True(overview.Visibility == ViewStates.Visible && overview.TranslationY > 0, $"a pull below the middle leaves the overview {overview.Visibility} at {overview.TranslationY}");
                 FingerSized(overview);
                 FingerSized(Home.Views<TopCarouselLayout>().Single());
                 Screen.Tap(HomeScreen.Item(overview, NameOf(ProgramIndex.P2)));

@@ -30,8 +30,9 @@ namespace Gandalf.Tests
         /// <summary>A finger put down and lifted at x, y of the view, through the window it is in.</summary>
         public static void Touch(View view, float x, float y) => Swipe(view, x, y, 0);
 
-        /// <summary>A finger put down at x, y of the view, slid dx across and dy down in a second and lifted, through the window it is in.</summary>
-        public static void Swipe(View view, float x, float y, float dx, float dy = 0)
+        /// <summary>A finger put down at x, y of the view, slid dx across and dy down in a second and lifted, through the window it is in;
+        /// held, the second passes on the main loop too.</summary>
+        public static void Swipe(View view, float x, float y, float dx, float dy = 0, bool held = false)
         {
             var (window, left, top) = Screen.InWindow(view);
             x += left;
@@ -40,7 +41,11 @@ namespace Gandalf.Tests
             window.DispatchTouchEvent(MotionEvent.Obtain(0, 0, MotionEventActions.Down, x, y, 0));
             var moves = dx != 0 || dy != 0;
             for (var step = 1; moves && step <= 10; step++)
+            {
+                if (held)
+                    Android.OS.Looper.PumpMainLoop(System.TimeSpan.FromMilliseconds(100));
                 window.DispatchTouchEvent(MotionEvent.Obtain(0, step * 100, MotionEventActions.Move, x + dx * step / 10, y + dy * step / 10, 0));
+            }
             window.DispatchTouchEvent(MotionEvent.Obtain(0, moves ? 1000 : 100, MotionEventActions.Up, x + dx, y + dy, 0));
         }
 

@@ -198,7 +198,7 @@ namespace Android.Views
     public sealed class MotionEvent : Java.Lang.Object
     {
         float x, y;
-        MotionEvent(MotionEventActions action, float x, float y, long time) { Action = action; this.x = x; this.y = y; EventTime = DownTime = time; }
+        MotionEvent(MotionEventActions action, float x, float y, long time) { Action = action; this.x = RawX = x; this.y = RawY = y; EventTime = DownTime = time; }
         public static MotionEvent Obtain(long downTime, long eventTime, MotionEventActions action, float x, float y, int metaState) => new MotionEvent(action, x, y, eventTime) { DownTime = downTime };
         public int ActionIndex => 0;
         public int GetPointerId(int pointerIndex) => 0;
@@ -213,8 +213,8 @@ namespace Android.Views
         public float GetY() => y;
         public float GetX(int pointerIndex) => x;
         public float GetY(int pointerIndex) => y;
-        public float RawX => x;
-        public float RawY => y;
+        public float RawX { get; }
+        public float RawY { get; }
         public void SetLocation(float x, float y) { this.x = x; this.y = y; }
         public void Recycle() { }
     }
