@@ -214,7 +214,8 @@ namespace Gandalf.Tests
 
         /// <summary>
         /// An accessory's settings page (Personal, the demo TV streamer) shows its rows, and its
-        /// stereo switch changes the accessory; the edit dialog's Cancel closes it; a rename
+        /// stereo switch changes the accessory; a drag on its delay slider whose finger drifts down
+        /// sets the delay where the finger ended; the edit dialog's Cancel closes it; a rename
         /// closes its dialogs, names the page and the Personal row, and the page can be left; a
         /// removal closes the page and the accessory is gone.
         /// </summary>
@@ -231,6 +232,12 @@ namespace Gandalf.Tests
                 var stereoRow = Views.Find<Droid.Shared.ViewControls.SettingsItemControl>(page.View).Single(r => Views.Texts(r).Contains("ACCSettingsStereoTitle"));
                 Screen.Tap(Views.Find<Droid.Shared.ViewControls.SwitchControl.SwitchControl>(stereoRow).Single());
                 Assert.True(RunningApp.PumpUntil(() => Accessories.StoredDevices().Single(d => d.Name == "AccDemoLivingRoomTV").SettingsCache.StereoEnabled == !stereo));
+
+                var delay = Views.Find<Droid.Shared.ViewControls.SettingsItemControl>(page.View).Single(r => Views.Texts(r).Contains("ACCSettingsDelayTitle"));
+                var slider = Views.Find<Droid.Shared.ViewControls.SliderControl.SeekBarControl>(delay).Single();
+                HomeScreen.Swipe(slider, 0.25f * slider.Width, slider.Height / 2f, 0.35f * slider.Width, 48); // the finger drifts down past the touch slop
+                var ended = 500 * (0.6f * slider.Width - slider.PaddingLeft) / (slider.Width - slider.PaddingLeft - slider.PaddingRight);
+                Assert.True(RunningApp.PumpUntil(() => Math.Abs(Accessories.StoredDevices().Single(d => d.Name == "AccDemoLivingRoomTV").SettingsCache.SoundDelay.Value - ended) <= 10), $"the delay is not {ended}");
 
                 Screen.Tap(page.View, page.ViewModel.RightNavigationBarAction);
                 Fragment<AccessoryEditDialogFragment>();

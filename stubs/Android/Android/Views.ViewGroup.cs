@@ -27,7 +27,13 @@ namespace Android.Views
         protected ViewGroup(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
 
         IViewParent IViewParent.Parent => Parent;
-        public virtual void RequestDisallowInterceptTouchEvent(bool disallowIntercept) { }
+        /// <summary>Kept until the gesture ends (or the next down) and passed on to its parent; meanwhile this view does not intercept.</summary>
+        public virtual void RequestDisallowInterceptTouchEvent(bool disallowIntercept)
+        {
+            this.disallowIntercept = disallowIntercept;
+            Parent?.RequestDisallowInterceptTouchEvent(disallowIntercept);
+        }
+        bool disallowIntercept;
 
         public int ChildCount => children.Count;
         public View GetChildAt(int index) => index >= 0 && index < children.Count ? children[index] : null;
@@ -149,12 +155,13 @@ namespace Android.Views
         }
         protected override void DispatchDraw(Canvas canvas) { foreach (var c in children) if (c.Visibility == ViewStates.Visible) c.Draw(canvas); }
         /// <summary>A down goes to the topmost child under it that takes it, in the child's coordinates; the rest of the gesture
-        /// goes to that child (cancelled there once this view intercepts), or to this view when no child took the down.</summary>
+        /// goes to that child (cancelled there once this view intercepts, unless a child asked it not to), or to this view when no child took the down.</summary>
         public override bool DispatchTouchEvent(MotionEvent e)
         {
             var action = e.ActionMasked;
-            if (action == MotionEventActions.Down) touchTarget = null;
-            bool intercepted = (action == MotionEventActions.Down || touchTarget != null) && OnInterceptTouchEvent(e);
+            if (action == MotionEventActions.Down) { touchTarget = null; disallowIntercept = false; }
+            bool intercepted = (action == MotionEventActions.Down || touchTarget != null) && !disallowIntercept && OnInterceptTouchEvent(e);
+            if (action == MotionEventActions.Up || action == MotionEventActions.Cancel) disallowIntercept = false;
             if (action == MotionEventActions.Down && !intercepted)
                 for (int i = children.Count - 1; i >= 0 && touchTarget == null; i--)
                 {

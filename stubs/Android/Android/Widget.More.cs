@@ -232,7 +232,7 @@ namespace Android.Widget
             ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, value, fromUser));
         }
 
-        /// <summary>A finger on the bar: tracking starts at the down and stops at the up, and the bar takes the value
+        /// <summary>A finger on the bar: tracking starts at the down (the bar claims the gesture from its parents) and stops at the up, and the bar takes the value
         /// under the finger (its place between the paddings, from Min to Max) until a cancel; a disabled bar takes no touch.</summary>
         public override bool OnTouchEvent(MotionEvent e)
         {
@@ -240,6 +240,7 @@ namespace Android.Widget
             if (e.Action == MotionEventActions.Down)
             {
                 Pressed = true;
+                Parent?.RequestDisallowInterceptTouchEvent(true);
                 listener?.OnStartTrackingTouch(this);
                 StartTrackingTouch?.Invoke(this, new StartTrackingTouchEventArgs(this));
             }
