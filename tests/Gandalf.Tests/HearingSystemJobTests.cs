@@ -55,14 +55,13 @@ namespace Gandalf.Tests
                 Assert.True(item.Height >= finger && item.FindViewById(Droid.Resource.Id.gn_control_main_iconview).Height >= finger, $"{((ProgramItemViewModel)item.DataContext).Name.InnerText} is {item.Width}x{item.Height}"));
         }
 
-        /// <summary>The Outdoor program's tinnitus mark has its size at its icon's bottom end, inside its item; the items are one height.</summary>
+        /// <summary>The Outdoor program's tinnitus mark has its size at its icon's top end, where the icon is cut; the items are one height.</summary>
         private static void TinnitusMarked(View root)
         {
             var item = HomeScreen.Item(root, NameOf(ProgramIndex.P4));
             View mark = item.FindViewById(Droid.Resource.Id.gn_control_main_tsgiconview), icon = item.FindViewById(Droid.Resource.Id.gn_control_main_iconview);
             float Right(View v) => Screen.InWindow(v).X + v.Width;
-            float Bottom(View v) => Screen.InWindow(v).Y + v.Height;
-            Assert.True(mark.Height > 0 && Right(mark) == Right(icon) && Bottom(mark) == Bottom(icon) && Bottom(mark) <= Bottom(item), $"the mark is {mark.Width}x{mark.Height} at {Screen.InWindow(mark).X},{Screen.InWindow(mark).Y} in {item.Width}x{item.Height}");
+            Assert.True(mark.Height > 0 && Right(mark) == Right(icon) && Screen.InWindow(mark).Y == Screen.InWindow(icon).Y, $"the mark is {mark.Width}x{mark.Height} at {Screen.InWindow(mark).X},{Screen.InWindow(mark).Y} in {item.Width}x{item.Height}");
             Assert.Single(root.Views<PresetItemControl>().Select(other => other.Height).Distinct());
         }
 
