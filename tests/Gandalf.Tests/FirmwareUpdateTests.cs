@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Text;
 using Android.App;
+using Android.Views;
 using CloudStandIn;
 using CyveZo.App.Cloud;
 using CyveZo.App.Model;
@@ -15,6 +16,7 @@ using Gandalf.ROS.RFU.States;
 using Gandalf.ViewModels.Common;
 using Gandalf.ViewModels.Common.Pages;
 using MvvmCross;
+using MvvmCross.Binding.BindingContext;
 using MvvmCross.Platforms.Android.Views.Fragments;
 using MvvmCross.Views;
 using Xunit;
@@ -81,6 +83,10 @@ namespace Gandalf.Tests
             }
         }
 
+        /// <summary>The shown rows of the expandable element's details.</summary>
+        private static View[] DetailRows(ExpandableInfoViewModel element) =>
+            ShownButtons.Shown().Where(v => element.DetailsElements.Contains((v as IMvxBindingContextOwner)?.BindingContext?.DataContext)).ToArray();
+
         private static int ROSCacheHelperStartedFlows() => Gandalf.ROS.Common.ROSCacheHelper.RfuCache.StartedFlows.Count();
 
         /// <summary>The hearing care professional enables firmware updates and publishes a package for the instruments.</summary>
@@ -117,6 +123,14 @@ namespace Gandalf.Tests
             Screen.TapPersonalMenuItem("MyCyvezoAssistMenuTitleFirmwareUpdates");
             RfuDetailsHeaderViewModel offer = null;
             Assert.True(RunningApp.PumpUntil(() => (offer = Page()?.PageElements.OfType<RfuDetailsHeaderViewModel>().FirstOrDefault(h => h.InstallButton != null)) != null));
+            // "more info" opens the release notes and their date below it, and closes them again.
+            var moreInfo = Page().PageElements.OfType<ExpandableInfoViewModel>().First();
+            ShownButtons.Tap(moreInfo);
+            View[] details = null;
+            Assert.True(RunningApp.PumpUntil(() => (details = DetailRows(moreInfo)).Length == 2 && details.All(v => v.Width > 0 && v.Height > 0)), "the details do not show");
+            Assert.All(details, v => Screen.InWindow(v, 0, 0));
+            ShownButtons.Tap(moreInfo);
+            Assert.True(RunningApp.PumpUntil(() => DetailRows(moreInfo).Length == 0), "the details stay");
             ShownButtons.Tap(offer.InstallButton);
         }
 

@@ -151,6 +151,7 @@ namespace Android.Widget
         }
 
         IListAdapter adapter;
+        readonly List<(View Row, int Type)> rows = new List<(View Row, int Type)>();
         Observer observer;
         IOnScrollListener scrollListener;
         internal int scrollY;
@@ -168,24 +169,29 @@ namespace Android.Widget
             {
                 if (adapter != null && observer != null) adapter.UnregisterDataSetObserver(observer);
                 adapter = value;
+                rows.Clear();
                 if (adapter != null) adapter.RegisterDataSetObserver(observer ??= new Observer(this));
                 Populate();
             }
         }
 
-        /// <summary>One child view per item, made by the adapter.</summary>
+        /// <summary>One child view per item, made by the adapter. As Android's recycle bin, an item is handed to reuse only an
+        /// unused old row made for its view type (none for a type below 0, which is not recycled).</summary>
         void Populate()
         {
-            var old = new List<View>();
-            for (int i = 0; i < ChildCount; i++) old.Add(GetChildAt(i));
+            var old = new List<(View Row, int Type)>(rows);
+            rows.Clear();
             RemoveAllViews();
             if (adapter == null) return;
             for (int i = 0; i < adapter.Count; i++)
             {
-                var child = adapter.GetView(i, i < old.Count ? old[i] : null, this);
+                int type = adapter.GetItemViewType(i), reuse = type < 0 ? -1 : old.FindIndex(o => o.Type == type);
+                var child = adapter.GetView(i, reuse < 0 ? null : old[reuse].Row, this);
+                if (reuse >= 0) old.RemoveAt(reuse);
                 if (child == null) continue;
                 if (child.Parent is ViewGroup p) p.RemoveView(child);
                 AddView(child);
+                rows.Add((child, type));
             }
             scrollListener?.OnScroll(this, 0, ChildCount, adapter.Count);
         }
