@@ -214,7 +214,8 @@ namespace Gandalf.Tests
 
         /// <summary>
         /// An accessory's settings page (Personal, the demo TV streamer) shows its rows, and its
-        /// stereo switch changes the accessory; a drag on its delay slider whose finger drifts down
+        /// stereo switch changes the accessory; a vertical drag begun on its delay slider leaves the
+        /// delay, a tap on it sets the delay there, and a drag along it whose finger drifts down
         /// sets the delay where the finger ended; the edit dialog's Cancel closes it; a rename
         /// closes its dialogs, names the page and the Personal row, and the page can be left; a
         /// removal closes the page and the accessory is gone.
@@ -235,9 +236,16 @@ namespace Gandalf.Tests
 
                 var delay = Views.Find<Droid.Shared.ViewControls.SettingsItemControl>(page.View).Single(r => Views.Texts(r).Contains("ACCSettingsDelayTitle"));
                 var slider = Views.Find<Droid.Shared.ViewControls.SliderControl.SeekBarControl>(delay).Single();
+                int Delay() => Accessories.StoredDevices().Single(d => d.Name == "AccDemoLivingRoomTV").SettingsCache.SoundDelay.Value;
+                var before = Delay();
+                HomeScreen.Swipe(slider, 0.88f * slider.Width, slider.Height / 2f, 0, 96); // a straight scroll begun on the slider is the list's
+                Android.OS.Looper.PumpMainLoop(System.TimeSpan.FromSeconds(1));
+                Assert.Equal(before, Delay());
+                HomeScreen.Touch(slider, 0.8f * slider.Width, slider.Height / 2f); // a tap sets the value under the finger
+                Assert.True(RunningApp.PumpUntil(() => Math.Abs(Delay() - 500 * (0.8f * slider.Width - slider.PaddingLeft) / (slider.Width - slider.PaddingLeft - slider.PaddingRight)) <= 10), $"the tap set {Delay()}");
                 HomeScreen.Swipe(slider, 0.25f * slider.Width, slider.Height / 2f, 0.35f * slider.Width, 48); // the finger drifts down past the touch slop
                 var ended = 500 * (0.6f * slider.Width - slider.PaddingLeft) / (slider.Width - slider.PaddingLeft - slider.PaddingRight);
-                Assert.True(RunningApp.PumpUntil(() => Math.Abs(Accessories.StoredDevices().Single(d => d.Name == "AccDemoLivingRoomTV").SettingsCache.SoundDelay.Value - ended) <= 10), $"the delay is not {ended}");
+                Assert.True(RunningApp.PumpUntil(() => Math.Abs(Delay() - ended) <= 10), $"the delay is not {ended}");
 
                 Screen.Tap(page.View, page.ViewModel.RightNavigationBarAction);
                 Fragment<AccessoryEditDialogFragment>();

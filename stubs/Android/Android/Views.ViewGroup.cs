@@ -188,6 +188,8 @@ namespace Android.Views
             return handled;
         }
         public virtual bool OnInterceptTouchEvent(MotionEvent ev) => false;
+        /// <summary>Whether it may scroll, so a child's press waits to see if a touch is a scroll: here only its scrolling views (lists, scroll views) say so.</summary>
+        public virtual bool ShouldDelayChildPressedState() => false;
         protected void MeasureChildren(int widthMeasureSpec, int heightMeasureSpec) { foreach (var c in children) c.Measure(widthMeasureSpec, heightMeasureSpec); }
         protected void MeasureChild(View child, int parentWidthMeasureSpec, int parentHeightMeasureSpec) => child.Measure(parentWidthMeasureSpec, parentHeightMeasureSpec);
         public static int GetChildMeasureSpec(int spec, int padding, int childDimension)

@@ -216,6 +216,7 @@ namespace Android.Widget
 
         /// <summary>A move past the touch slop along the list starts a drag, which the list takes from the row that had the down.</summary>
         public override bool OnInterceptTouchEvent(MotionEvent e) => drag.Intercepts(this, e) && Enabled;
+        public override bool ShouldDelayChildPressedState() => true;
 
         /// <summary>A tap on a row that takes no touch itself raises ItemClick for it (the row shows pressed meanwhile); past the
         /// touch slop the rows follow the finger instead, and none is pressed or clicked. A disabled list takes the touch and does nothing.</summary>

@@ -232,32 +232,64 @@ namespace Android.Widget
             ProgressChanged?.Invoke(this, new ProgressChangedEventArgs(this, value, fromUser));
         }
 
-        /// <summary>A finger on the bar: tracking starts at the down (the bar claims the gesture from its parents) and stops at the up, and the bar takes the value
-        /// under the finger (its place between the paddings, from Min to Max) until a cancel; a disabled bar takes no touch.</summary>
+        /// <summary>As Android's: a finger on the bar starts its drag (pressed, start tracking, the claim on its parents, the value under the finger) at the down,
+        /// or, inside a scrolling container, at the first move along the bar past the touch slop, so a scroll begun on it is the container's; the bar then takes
+        /// the value under the finger (its place between the paddings, from Min to Max) and the up stops the drag. An up with no drag started sets the value
+        /// there as a tap (start, value, stop); a cancel stops a drag started. A disabled bar takes no touch.</summary>
         public override bool OnTouchEvent(MotionEvent e)
         {
             if (!Enabled) return false;
-            if (e.Action == MotionEventActions.Down)
+            switch (e.Action)
             {
-                Pressed = true;
-                Parent?.RequestDisallowInterceptTouchEvent(true);
-                listener?.OnStartTrackingTouch(this);
-                StartTrackingTouch?.Invoke(this, new StartTrackingTouchEventArgs(this));
-            }
-            if (e.Action != MotionEventActions.Cancel)
-            {
-                var span = Width - PaddingLeft - PaddingRight;
-                var scale = span <= 0 ? 0 : Math.Max(0f, Math.Min(1f, (e.GetX() - PaddingLeft) / span));
-                fromUser = true;
-                try { Progress = Min + (int)Math.Round(scale * (Max - Min)); } finally { fromUser = false; }
-            }
-            if (e.Action == MotionEventActions.Up || e.Action == MotionEventActions.Cancel)
-            {
-                listener?.OnStopTrackingTouch(this);
-                StopTrackingTouch?.Invoke(this, new StopTrackingTouchEventArgs(this));
-                Pressed = false;
+                case MotionEventActions.Down:
+                    downX = e.GetX();
+                    dragging = false;
+                    if (!IsInScrollingContainer) StartDrag(e);
+                    break;
+                case MotionEventActions.Move:
+                    if (dragging) Track(e);
+                    else if (Math.Abs(e.GetX() - downX) > ViewConfiguration.Get(Context).ScaledTouchSlop) StartDrag(e);
+                    break;
+                case MotionEventActions.Up:
+                    if (!dragging) StartTracking();
+                    Track(e);
+                    StopTracking();
+                    break;
+                case MotionEventActions.Cancel:
+                    if (dragging) StopTracking();
+                    break;
             }
             return true;
+        }
+        float downX;
+        bool dragging;
+        bool IsInScrollingContainer { get { for (var p = Parent as ViewGroup; p != null; p = p.Parent as ViewGroup) if (p.ShouldDelayChildPressedState()) return true; return false; } }
+        void StartDrag(MotionEvent e)
+        {
+            Pressed = true;
+            StartTracking();
+            Track(e);
+            Parent?.RequestDisallowInterceptTouchEvent(true);
+        }
+        void StartTracking()
+        {
+            dragging = true;
+            listener?.OnStartTrackingTouch(this);
+            StartTrackingTouch?.Invoke(this, new StartTrackingTouchEventArgs(this));
+        }
+        void Track(MotionEvent e)
+        {
+            var span = Width - PaddingLeft - PaddingRight;
+            var scale = span <= 0 ? 0 : Math.Max(0f, Math.Min(1f, (e.GetX() - PaddingLeft) / span));
+            fromUser = true;
+            try { Progress = Min + (int)Math.Round(scale * (Max - Min)); } finally { fromUser = false; }
+        }
+        void StopTracking()
+        {
+            dragging = false;
+            listener?.OnStopTrackingTouch(this);
+            StopTrackingTouch?.Invoke(this, new StopTrackingTouchEventArgs(this));
+            Pressed = false;
         }
 
         public class ProgressChangedEventArgs : EventArgs
@@ -325,6 +357,7 @@ namespace Android.Widget
         readonly VerticalDrag drag = new VerticalDrag();
         /// <summary>Where it can scroll, a move past the touch slop along it takes the gesture from the child that had the down.</summary>
         public override bool OnInterceptTouchEvent(MotionEvent e) => drag.Intercepts(this, e) && ScrollRange > 0;
+        public override bool ShouldDelayChildPressedState() => true;
         /// <summary>It takes a touch no child takes, and past the touch slop its content follows the finger.</summary>
         public override bool OnTouchEvent(MotionEvent e)
         {

@@ -351,6 +351,8 @@ namespace AndroidX.RecyclerView.Widget
             return ScrollState == ScrollStateDragging;
         }
 
+        public override bool ShouldDelayChildPressedState() => true;
+
         /// <summary>The rows follow the finger along the list, once it has moved past the touch slop; on release the list flings
         /// the way the finger went, or stops.</summary>
         public override bool OnTouchEvent(MotionEvent e)
