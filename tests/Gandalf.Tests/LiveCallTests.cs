@@ -176,6 +176,16 @@ namespace Gandalf.Tests
             Screen.Tap(View<Android.Views.View>(chat, "btn_sendMessage"));
             Assert.Equal(2, View<Android.Views.ViewGroup>(chat, "chatMessagesRecyclerView").ChildCount);
             Assert.True(RunningApp.PumpUntil(() => Received(pro, DataChannel.ChatMessage).Any(m => m.Contains("\"Hello\""))));
+            // The professional's messages past the list's end come into view; then, left alone, the list does not lay itself out again.
+            var rows = View<AndroidX.RecyclerView.Widget.RecyclerView>(chat, "chatMessagesRecyclerView");
+            for (var i = 0; i < 48; i++)
+                Send(pro, DataChannel.ChatMessage, new ChatMessage("fsw", "Still whistling? " + i).ToJson());
+            Assert.True(RunningApp.PumpUntil(() => rows.ChildCount == 50 && rows.GetChildAt(49).Top >= 0 && rows.GetChildAt(49).Bottom <= rows.Height));
+            Assert.True(rows.GetChildAt(0).Top < 0);
+            var layouts = 0;
+            rows.LayoutChange += (s, e) => layouts++;
+            Android.OS.Looper.PumpMainLoop(TimeSpan.FromSeconds(1));
+            Assert.InRange(layouts, 0, 3);
             chat.OnBackPressed();
             Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() == call));
 

@@ -190,7 +190,7 @@ namespace AndroidX.RecyclerView.Widget
             public virtual void OnScrolled(RecyclerView recyclerView, int dx, int dy) { }
         }
 
-        /// <summary>Moves the list to a target position; here it reaches it on the next main-loop turn.</summary>
+        /// <summary>Moves the list to a target position; here it finds the target on the next main-loop turn (after the list's layout, when one is due).</summary>
         [Register("androidx/recyclerview/widget/RecyclerView$SmoothScroller")]
         public abstract class SmoothScroller : Java.Lang.Object
         {
@@ -212,23 +212,36 @@ namespace AndroidX.RecyclerView.Widget
                 IsRunning = true;
                 recyclerView.CurrentState.TargetScrollPosition = TargetPosition;
                 OnStart();
-                recyclerView.SetScrollState(ScrollStateSettling);
-                new Handler(Looper.MainLooper).Post(() =>
-                {
-                    if (!IsRunning)
-                    {
-                        return;
-                    }
-                    recyclerView.JumpTo(TargetPosition);
-                    var target = layoutManager.FindViewByPosition(TargetPosition);
-                    if (target != null)
-                    {
-                        OnTargetFound(target, recyclerView.CurrentState, new Action(0, 0));
-                    }
-                    Stop();
-                    recyclerView.SetScrollState(ScrollStateIdle);
-                });
+                Step(recyclerView, layoutManager, true);
             }
+
+            /// <summary>On the next main-loop turn, a target row laid out is scrolled by the distance OnTargetFound gives (none
+            /// when it shows whole: no move, no layout, the list stays idle); one not laid out is brought in first, then its
+            /// distance applied once the list is laid out.</summary>
+            void Step(RecyclerView recyclerView, LayoutManager layoutManager, bool first) => new Handler(Looper.MainLooper).Post(() =>
+            {
+                if (!IsRunning)
+                {
+                    return;
+                }
+                var target = layoutManager.FindViewByPosition(TargetPosition);
+                if (first && (target == null || recyclerView.IsLayoutRequested))
+                {
+                    if (target == null)
+                    {
+                        recyclerView.JumpTo(TargetPosition);
+                    }
+                    Step(recyclerView, layoutManager, false);
+                    return;
+                }
+                var action = new Action(0, 0);
+                if (target != null && !recyclerView.IsLayoutRequested)
+                {
+                    OnTargetFound(target, recyclerView.CurrentState, action);
+                }
+                Stop();
+                recyclerView.Settle(action.Dx, action.Dy);
+            });
 
             public void Stop()
             {
