@@ -96,6 +96,17 @@ namespace Gandalf.Tests
                 Runs(ProgramIndex.P3);
                 HomeScreen.Swipe(cards, cards.Width / 2f, Cards.Top + Cards.Height / 2f, -0.7f * Cards.Width); // the next card in
                 Runs(ProgramIndex.P4);
+                // a card swipe to a program whose item lies outside the carousel's window brings the item in whole
+                float Left(ProgramIndex index) => Screen.InWindow(HomeScreen.Item(carousel, NameOf(index))).X;
+                bool Whole(ProgramIndex index) => Left(index) >= 0 && Left(index) + HomeScreen.Item(carousel, NameOf(index)).Width <= carousel.Width;
+                HomeScreen.Swipe(carousel, 0.1f * carousel.Width, carousel.Height / 2f, 0.8f * carousel.Width); // P3 out, right of the window
+                Assert.True(RunningApp.PumpUntil(() => carousel.ScrollState == AndroidX.RecyclerView.Widget.RecyclerView.ScrollStateIdle) && !Whole(ProgramIndex.P3));
+                foreach (var (dx, index) in new[] { (0.7f, ProgramIndex.P3), (-0.7f, ProgramIndex.P4) }) // the card before in, then the next
+                {
+                    HomeScreen.Swipe(cards, cards.Width / 2f, Cards.Top + Cards.Height / 2f, dx * Cards.Width);
+                    Runs(index);
+                    Assert.True(RunningApp.PumpUntil(() => Whole(index)), $"{index} lies at {Left(index)} in the {carousel.Width} px carousel");
+                }
 
                 // a pull on the handle that ends above the middle slides the overview back; one below it leaves it open
                 var overview = Home.Views<ProgramOverviewLayout>().Single();

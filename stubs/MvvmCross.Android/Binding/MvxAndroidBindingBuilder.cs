@@ -308,7 +308,7 @@ namespace MvvmCross.Platforms.Android.Binding.Target
         }
     }
 
-    /// <summary>Sets the DataContext of a view that owns a binding context.</summary>
+    /// <summary>Sets the DataContext of a view that owns a binding context: its own DataContext property where it has one (as MvvmCross binds it, so its setter runs), else its context's.</summary>
     public class MvxDataContextTargetBinding : MvxTargetBinding
     {
         public MvxDataContextTargetBinding(IMvxBindingContextOwner owner) : base(owner)
@@ -319,7 +319,10 @@ namespace MvvmCross.Platforms.Android.Binding.Target
 
         public override void SetValue(object value)
         {
-            if (Target is IMvxBindingContextOwner owner && owner.BindingContext != null)
+            var property = Target == null ? null : MvvmCross.Binding.Bindings.SourceSteps.MvxSourcePath.FindProperty(Target.GetType(), MvvmCross.Binding.Resources.MvxBindingNames.DataContext);
+            if (property != null && property.CanWrite)
+                property.SetValue(Target, value);
+            else if (Target is IMvxBindingContextOwner owner && owner.BindingContext != null)
                 owner.BindingContext.DataContext = value;
         }
     }
