@@ -237,14 +237,15 @@ namespace Gandalf.Tests
                 var delay = Views.Find<Droid.Shared.ViewControls.SettingsItemControl>(page.View).Single(r => Views.Texts(r).Contains("ACCSettingsDelayTitle"));
                 var slider = Views.Find<Droid.Shared.ViewControls.SliderControl.SeekBarControl>(delay).Single();
                 int Delay() => Accessories.StoredDevices().Single(d => d.Name == "AccDemoLivingRoomTV").SettingsCache.SoundDelay.Value;
+                float At(float part) => 500 * (part * slider.Width - slider.PaddingLeft) / (slider.Width - slider.PaddingLeft - slider.PaddingRight); // the delay under a finger at that part of the slider
                 var before = Delay();
                 HomeScreen.Swipe(slider, 0.88f * slider.Width, slider.Height / 2f, 0, 96); // a straight scroll begun on the slider is the list's
                 Android.OS.Looper.PumpMainLoop(System.TimeSpan.FromSeconds(1));
                 Assert.Equal(before, Delay());
                 HomeScreen.Touch(slider, 0.8f * slider.Width, slider.Height / 2f); // a tap sets the value under the finger
-                Assert.True(RunningApp.PumpUntil(() => Math.Abs(Delay() - 500 * (0.8f * slider.Width - slider.PaddingLeft) / (slider.Width - slider.PaddingLeft - slider.PaddingRight)) <= 10), $"the tap set {Delay()}");
+                Assert.True(RunningApp.PumpUntil(() => Math.Abs(Delay() - At(0.8f)) <= 10), $"the tap set {Delay()}");
                 HomeScreen.Swipe(slider, 0.25f * slider.Width, slider.Height / 2f, 0.35f * slider.Width, 48); // the finger drifts down past the touch slop
-                var ended = 500 * (0.6f * slider.Width - slider.PaddingLeft) / (slider.Width - slider.PaddingLeft - slider.PaddingRight);
+                var ended = At(0.6f);
                 Assert.True(RunningApp.PumpUntil(() => Math.Abs(Delay() - ended) <= 10), $"the delay is not {ended}");
 
                 Screen.Tap(page.View, page.ViewModel.RightNavigationBarAction);

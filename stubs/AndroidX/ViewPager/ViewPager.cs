@@ -373,7 +373,6 @@ namespace AndroidX.ViewPager.Widget
             }
         }
 
-        /// <summary>Each page side by side at its position, one page width apart (the pager scrolls by <see cref="ScrollX"/>).</summary>
         /// <summary>Takes the size offered, makes the pages it needs and gives each page all of it, as Android's pager does.</summary>
         protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
@@ -384,6 +383,7 @@ namespace AndroidX.ViewPager.Widget
                 GetChildAt(i).Measure(MeasureSpec.MakeMeasureSpec(width, MeasureSpecMode.Exactly), MeasureSpec.MakeMeasureSpec(height, MeasureSpecMode.Exactly));
         }
 
+        /// <summary>Each page side by side at its position, one page width apart (the pager scrolls by <see cref="ScrollX"/>).</summary>
         protected override void OnLayout(bool changed, int l, int t, int r, int b)
         {
             var width = r - l - PaddingLeft - PaddingRight;
