@@ -38,7 +38,8 @@ namespace Gandalf
         {
             // Copies the edited values back onto the same original instance, so holders of that
             // reference see the saved state.
-            JsonConvert.PopulateObject(JsonConvert.SerializeObject(Model), OriginalModel);
+            JsonConvert.PopulateObject(JsonConvert.SerializeObject(Model), OriginalModel,
+                new JsonSerializerSettings { ObjectCreationHandling = ObjectCreationHandling.Replace });
         }
 
         public void Rollback()
