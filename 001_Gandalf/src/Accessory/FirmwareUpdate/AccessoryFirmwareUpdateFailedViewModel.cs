@@ -42,7 +42,8 @@ namespace Gandalf.Accessory.FirmwareUpdate
         private bool SpecialErrorCaseOnIos()
         {
             var caseHi = Parameter.AccessoryType == AccessoryType.HI;
-            var caseVersion = Parameter.AdvertisementPackage.AccessoryFirmwareVersion <= new Version(1, 0, 1, 80);
+            var caseVersion = Parameter.AdvertisementPackage != null
+                && Parameter.AdvertisementPackage.AccessoryFirmwareVersion <= new Version(1, 0, 1, 80);
             var caseOs = H.Mobile.Platform.IsIOS;
             var caseTime = Parameter.FirmwareUpdateElapsedTime > TimeSpan.FromMinutes(5);
 
