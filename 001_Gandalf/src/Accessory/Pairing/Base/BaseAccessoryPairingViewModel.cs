@@ -99,6 +99,7 @@ namespace Gandalf.Accessory.Pairing.Base
 
         protected virtual void StartTimer(TimeSpan time)
         {
+            StopTimer();
             Logger.Trace($"{GetType()} started the timer");
             _timer = new Timer(time);
             // Removing the handler before adding it keeps exactly one subscription on this timer.
