@@ -39,6 +39,8 @@ namespace Gandalf.Accessory.Pairing.ViewModels
 
         private readonly TimeSpan _magicPairingCheckInterval = TimeSpan.FromSeconds(7);
 
+        private bool _monitoringStopped;
+
         public AccessoryPairingMagicPairingViewModel(IMvxNavigationService navigationService,
                                                      IAccessoryPairingManager accessoryPairingManager,
                                                      IHearingModel hearingModel,
@@ -115,6 +117,10 @@ namespace Gandalf.Accessory.Pairing.ViewModels
         private async Task StartDelayedMonitoring()
         {
             await Task.Delay(TimeSpan.FromSeconds(2));
+            if (_monitoringStopped)
+            {
+                return;
+            }
             StartTimer(_magicPairingCheckInterval);
         }
 
@@ -173,6 +179,7 @@ namespace Gandalf.Accessory.Pairing.ViewModels
             base.WillUnload();
             // The timer is stopped after base unload, so no further expiry drives retries or
             // failure events once the screen is gone.
+            _monitoringStopped = true;
             StopTimer();
         }
 
