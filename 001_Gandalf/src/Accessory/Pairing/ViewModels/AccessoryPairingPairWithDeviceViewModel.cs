@@ -165,6 +165,10 @@ namespace Gandalf.Accessory.Pairing.ViewModels
 			{
 				Logger.Info("Bonding failed. Bonding State: {0}", result.ToString());
 				IsProgressing = false;
+				if (_isUnloading)
+				{
+					return;
+				}
 				_accessoryPairingManager.FlowNavigationEvents.RaisePairingMobilePhoneWithAccessoryFailed();
 
 				_tracker.GetEvent<IAccessoryPhonePairingEvent>().AccessoryPhonePairingResult(Parameter.ActualAccessoryType, Tracking.Gandalf.Enums.AccessoryPairingState.Failed);
@@ -205,10 +209,14 @@ namespace Gandalf.Accessory.Pairing.ViewModels
 
 		private void FlowNavigationEvents_PairingFailedDialog_Retry(object sender, EventArgs e)
 		{
-            // Neither task is awaited, so the disconnect is not known to be finished when the new
-            // bond begins.
-            _accessoryPairingManager.FoundDevice.Disconnect().FireAndForgetSafeAsync();
-            BondDevice().FireAndForgetSafeAsync();
+            // The disconnect is awaited before the new bond begins.
+            RetryBondAsync().FireAndForgetSafeAsync();
+		}
+
+		private async Task RetryBondAsync()
+		{
+			await _accessoryPairingManager.FoundDevice.Disconnect();
+			await BondDevice();
 		}
 
 		private async Task<bool> ReadSettingsToGetDeviceNameAsync()
