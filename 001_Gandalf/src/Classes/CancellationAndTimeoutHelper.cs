@@ -28,6 +28,7 @@ namespace Gandalf.Classes
                 {
                     // Polls every 200 ms and finishes once IsCloudAvailable is false, which makes
                     // it win WhenAny as a network loss.
+                    var pollCts = new CancellationTokenSource();
                     networkTask = Task.Run(async () =>
                     {
                         var cm = await Singleton.Get<ICloudManager>();
@@ -35,11 +36,15 @@ namespace Gandalf.Classes
                         {
                             await Task.Delay(200);
                         }
-                        while (cm.IsCloudAvailable);
-                        logger.Warn($"Bailing out, no network");
+                        while (cm.IsCloudAvailable && !pollCts.IsCancellationRequested);
+                        if (!pollCts.IsCancellationRequested)
+                        {
+                            logger.Warn($"Bailing out, no network");
+                        }
 
                     });
                     result = await Task.WhenAny(task, Task.Delay(timeout), networkTask);
+                    pollCts.Cancel();
                 }
                 else
                 {
