@@ -60,9 +60,10 @@ namespace Gandalf.Classes
                         }
                         else
                         {
-                            // If registration fails, completionHandler is never invoked, so
-                            // callers waiting on it get no answer.
+                            // If registration fails, completionHandler gets Unknown, as other
+                            // errors here do.
                             Logger.Error("Error in Registering Phone Account. App will not be able to start LA calls.");
+                            completionHandler?.Invoke(PermissionStatus.Unknown);
                         }
                     }
                     else
