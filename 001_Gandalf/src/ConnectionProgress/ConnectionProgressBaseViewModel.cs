@@ -128,7 +128,7 @@ namespace Gandalf.ConnectionProgress
 
         /// <summary>
         /// expected means the configuration includes this side; missing is true when discovery
-        /// found this side, or when HiFailed holds.
+        /// did not find this side, or when HiFailed holds.
         /// </summary>
         ConnectionStatus ConnectionStatusForProgress(bool expected, bool missing)
         {
@@ -201,8 +201,8 @@ namespace Gandalf.ConnectionProgress
         {
             // Left is expected for DoubleDevice or SingleLeft; right is set the same way on the
             // next line from the right-side values.
-            SetStatusForDeviceModel(_connectionManager.HearingSystemDescriptor.HearingSystemConfiguration == HearingSystemConfiguration.DoubleDevice || _connectionManager.HearingSystemDescriptor.HearingSystemConfiguration == HearingSystemConfiguration.SingleLeft, _connectionManager.HearingSystemDescriptor.DiscoveredHearingSystemStatus == DiscoveredHearingSystemStatus.LeftDeviceFound || _connectionManager.HearingSystemDescriptor.DiscoveredHearingSystemStatus == DiscoveredHearingSystemStatus.BothDevicesFound || HiFailed(), ConnectionSide.Left);
-            SetStatusForDeviceModel(_connectionManager.HearingSystemDescriptor.HearingSystemConfiguration == HearingSystemConfiguration.DoubleDevice || _connectionManager.HearingSystemDescriptor.HearingSystemConfiguration == HearingSystemConfiguration.SingleRight, _connectionManager.HearingSystemDescriptor.DiscoveredHearingSystemStatus == DiscoveredHearingSystemStatus.RightDeviceFound || _connectionManager.HearingSystemDescriptor.DiscoveredHearingSystemStatus == DiscoveredHearingSystemStatus.BothDevicesFound || HiFailed(), ConnectionSide.Right);
+            SetStatusForDeviceModel(_connectionManager.HearingSystemDescriptor.HearingSystemConfiguration == HearingSystemConfiguration.DoubleDevice || _connectionManager.HearingSystemDescriptor.HearingSystemConfiguration == HearingSystemConfiguration.SingleLeft, !(_connectionManager.HearingSystemDescriptor.DiscoveredHearingSystemStatus == DiscoveredHearingSystemStatus.LeftDeviceFound || _connectionManager.HearingSystemDescriptor.DiscoveredHearingSystemStatus == DiscoveredHearingSystemStatus.BothDevicesFound) || HiFailed(), ConnectionSide.Left);
+            SetStatusForDeviceModel(_connectionManager.HearingSystemDescriptor.HearingSystemConfiguration == HearingSystemConfiguration.DoubleDevice || _connectionManager.HearingSystemDescriptor.HearingSystemConfiguration == HearingSystemConfiguration.SingleRight, !(_connectionManager.HearingSystemDescriptor.DiscoveredHearingSystemStatus == DiscoveredHearingSystemStatus.RightDeviceFound || _connectionManager.HearingSystemDescriptor.DiscoveredHearingSystemStatus == DiscoveredHearingSystemStatus.BothDevicesFound) || HiFailed(), ConnectionSide.Right);
         }
 
         bool HiFailed()
