@@ -148,7 +148,11 @@ namespace Gandalf.ConnectionProgress
         public bool HideErrors
         {
             get { return hideErrors; }
-            set => SetProperty(ref hideErrors, value);
+            set
+            {
+                if (SetProperty(ref hideErrors, value))
+                    RaisePropertyChanged(() => ErrorVisible);
+            }
         }
 
         /// <summary>
