@@ -89,6 +89,7 @@ namespace Gandalf.Consent
                     // The launch page reads this context, so it has to be set before the
                     // navigation below.
                     mgr.ConsentContextInstance = new ConsentContext(consentInfo);
+                    consentCloudHasResponseSignal.Reset();
 
                     await _navigationService.Navigate<ConsentLaunchViewModel, ConsentPageViewModelInitArguments>(new ConsentPageViewModelInitArguments { State = state });
                     // The wait runs on a pool thread so the UI thread stays free for the consent
