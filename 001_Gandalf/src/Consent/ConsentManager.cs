@@ -298,7 +298,15 @@ namespace Gandalf.Consent
             {
                 // used to make sure we are only launching the UI once after ~24h
                 SetLastConsentRequest(DateTime.UtcNow);
-                result = await _handler.HandleConsentNeededAsync(this, state);
+                try
+                {
+                    result = await _handler.HandleConsentNeededAsync(this, state);
+                }
+                catch
+                {
+                    RaiseWillExit();
+                    throw;
+                }
 
                 if (ConsentContextInstance == null)
                 {
