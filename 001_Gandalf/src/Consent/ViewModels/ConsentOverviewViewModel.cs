@@ -396,6 +396,7 @@ namespace Gandalf.Consent.ViewModels
 
         private void CreateCountryGroup()
         {
+            _countryGroup = null;
             // The country entry appears only outside demo mode and only while no cloud country is
             // set.
             if (!DemoModeHelper.IsInDemoMode && string.IsNullOrEmpty(_deviceLocaleManager.CountryCodeCloud))
