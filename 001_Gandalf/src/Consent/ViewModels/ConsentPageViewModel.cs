@@ -75,7 +75,7 @@ namespace Gandalf.Consent.ViewModels
             {
                 // The fallback is a private manager. Flows stored elsewhere are not visible
                 // through it.
-                StateDataManager = new NavigationStateManager<Guid, TState>() as TManager;
+                StateDataManager = Activator.CreateInstance<TManager>();
             }
         }
 
