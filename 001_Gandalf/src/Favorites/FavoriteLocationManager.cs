@@ -323,12 +323,13 @@ namespace Gandalf.Favorites
             }
 
             // In the auto-apply branch, _activeRegion is left unset while the app is in the
-            // background with disconnect-on-background enabled. The region is then retried from
+            // background with disconnect-on-background enabled and no instrument is connected. The region is then retried from
             // OnHiPropertyChanged once an instrument's State changes and an instrument is
             // connected.
             if (_persistenceManager.GetFavoritesAutoUpdate(_hearingModel.DemoMode))
             {
-                if (_notificationCreationManager.IsAppInBackground && _persistenceManager.DisconnectWhenGoingToBackground())
+                if (_notificationCreationManager.IsAppInBackground && _persistenceManager.DisconnectWhenGoingToBackground()
+                    && !_hearingModel.CurrentHearingSystem.AnyConnectedHearingInstruments())
                 {
                     // Discovery is resumed so the aids can reconnect; applying now would have no
                     // connected device to reach.
