@@ -216,7 +216,8 @@ namespace Gandalf.Favorites
             favorite.IsSelected = false;
             favorite.Id = _favoritesDataAccess.SaveFavorite(favorite.ModelToDb(_hearingModel.DemoMode));
 
-            Favorites.Add(favorite);
+            if (!Favorites.Any(f => f.Id == favorite.Id))
+                Favorites.Add(favorite);
 
             return favorite;
         }
@@ -473,14 +474,15 @@ namespace Gandalf.Favorites
                             {
                                 favorite.ProgramIndex = index.Value;
                                 UpdateFavorite(favorite);
+                                program = hearingInstrument.GetProgramForIndex((ProgramIndex)favorite.ProgramIndex);
                             }
                         }
 
                         // Delete the favorite if it has values that are different from the program
                         if (deleteNotNeeded)
                         {
-                            // The checks use the program found at the old index, even when
-                            // ProgramIndex was just changed.
+                            // The checks use the program found at the favorite's current index,
+                            // including when ProgramIndex was just changed.
                             if (!IsFavoriteConsistentWithProgramsSoundEnhancementFeatures(favorite, program) ||
                                 !IsFavoriteConsistentWithProgramsTinnitusManagerFeatures(favorite, program))
                             {
@@ -493,9 +495,8 @@ namespace Gandalf.Favorites
         }
 
         /// <summary>
-        /// Scans Program1 to Program4 and returns the first index that either equals the favorite's
-        /// own index or holds an available program with the same environment. It returns null only
-        /// when neither happens in that range.
+        /// Scans Program1 to Program4 and returns the first index that holds an available program
+        /// with the same environment. It returns null only when none does in that range.
         /// </summary>
         private ushort? SearchForMovedProgramIndex(IHearingInstrument hearingInstrument, Favorite favorite)
         {
@@ -503,7 +504,8 @@ namespace Gandalf.Favorites
             for (var i = ProgramIndex.Program1; i <= ProgramIndex.Program4; i++)
             {
                 var program = hearingInstrument.GetProgramForIndex(i);
-                if ((ushort) i == favorite.ProgramIndex)
+                if ((ushort) i == favorite.ProgramIndex && program.IsAvailable &&
+                    program.UnifiedEnvironmentId == favorite.ProgramEnvironmentId)
                 {
                     return (ushort) i;
                 }
