@@ -35,6 +35,7 @@ namespace Gandalf
             // repeatedly, so events are not handled twice.
             _favoriteManager.Favorites.CollectionChanged -= Favorites_CollectionChanged;
             _favoriteManager.Favorites.CollectionChanged += Favorites_CollectionChanged;
+            Favorites_CollectionChanged(this, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
         }
 
         public override void ViewDisappeared()
