@@ -204,7 +204,7 @@ namespace Gandalf.FitPic
 
         public void DeleteFitInfo(HearingInstrumentSide side, FitType fitType)
         {
-            _fileSystemAdapter.Delete(GetFitInfoFilename(side, fitType));
+            _fileSystemAdapter.Delete(GetFitInfoPath(side, fitType));
 
             FlowNavigationEvents.RaiseDidUpdateFitInfo();
         }
