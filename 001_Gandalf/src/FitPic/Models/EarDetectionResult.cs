@@ -13,10 +13,10 @@ namespace Gandalf.FitPic.Models
 
         public bool EarDetected => NormalizedBoundingBox.HasValue && ConfidenceScore.HasValue;
 
-        public EarDetectionResult(RectangleF? normalizedBoundingBox, double? confidencePercentage)
+        public EarDetectionResult(RectangleF? normalizedBoundingBox, double? confidenceScore)
         {
             NormalizedBoundingBox = normalizedBoundingBox;
-            ConfidenceScore = confidencePercentage;
+            ConfidenceScore = confidenceScore;
         }
     }
 }
