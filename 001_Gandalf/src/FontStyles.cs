@@ -1007,7 +1007,7 @@ namespace Gandalf
                                                Name = FontName,
                                                HorizontalAlignment = Alignment.Left,
                                                Weight = "Light",
-                                               Tracking = 1000,
+                                               Tracking = -20,
                                                Size = 17,
                                                TextColor = theme.Element,
                                                LineSpace = 24,
