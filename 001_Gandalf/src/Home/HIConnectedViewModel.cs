@@ -319,9 +319,9 @@ namespace Gandalf.Home
                         GainInfoChanged(instrument);
                         break;
                     case "OngoingProgramChange":
-                        // ProgramChangedCompleted is called only when the flag reads true. A
-                        // change of the flag to false is ignored.
-                        if (instrument.OngoingProgramChange)
+                        // ProgramChangedCompleted is called only when the flag reads false. A
+                        // change of the flag to true is ignored.
+                        if (!instrument.OngoingProgramChange)
                         {
                             ProgramChangedCompleted(instrument);
                         }
