@@ -57,6 +57,7 @@ namespace Gandalf.Home.SmartAdjust
         {
             programs.Clear();
             mixInStateiPhone.Clear();
+            mixInStateSas.Clear();
             mixInStateiPhoneCall.Clear();
             mixInStateBTB.Clear();
             mixInStateBTBCall.Clear();
