@@ -56,10 +56,14 @@ namespace Gandalf.Home.SmartAdjust
         /// </summary>
         private static bool CompareUIAndDefinition(IHearingInstrument instrument, float definition, Volume instrumentValue)
         {
+            return CompareUIAndDefinition(instrument.DefaultMicrophoneVolume.CurrentVolume, definition, instrumentValue);
+        }
+
+        private static bool CompareUIAndDefinition(int defaultVolume, float definition, Volume instrumentValue)
+        {
             var factor = definition / 6f;
-            // The default microphone volume is used for streamer volume too, unlike the apply
-            // path, which uses the default device volume.
-            int v = instrument.DefaultMicrophoneVolume.CurrentVolume;
+            // The caller passes the default volume matching the output, as the apply path does.
+            int v = defaultVolume;
             if (factor < 0)
             {
                 v = (int)(1f + v * (12f + definition) / 12f);
@@ -91,7 +95,7 @@ namespace Gandalf.Home.SmartAdjust
 
                 if (!float.IsNaN(definition.StreamerVolume))
                 {
-                    if (!CompareUIAndDefinition(instrument, definition.StreamerVolume, instrument.DeviceVolume))
+                    if (!CompareUIAndDefinition(instrument.DefaultDeviceVolume.CurrentVolume, definition.StreamerVolume, instrument.DeviceVolume))
                     {
                         return false;
                     }
