@@ -229,6 +229,16 @@ public class TopCarouselViewModel : HIConnectedViewModel, IProgramItemViewModelO
         }
     }
 
+    private IEnumerable<ProgramInformation> DisplayedPrograms()
+    {
+        var available = ProgramManager.AvailableProgramDefinitions.AsEnumerable();
+        if (!ShowOnlyOneProgram() && ProgramManager.AvailableProgramDefinitions.Count > 1 && ProgramManager.IsMixIn)
+        {
+            available = MixInMap(available);
+        }
+        return available;
+    }
+
     private IEnumerable<ProgramInformation> MixInMap(IEnumerable<ProgramInformation> available)
     {
         // In mix-in mode only the programs selected on either side plus those with index (or
@@ -278,9 +288,9 @@ public class TopCarouselViewModel : HIConnectedViewModel, IProgramItemViewModelO
         var selectedProgramL = ProgramManager.AvailableProgramInformationLeft;
         var selectedProgramR = ProgramManager.AvailableProgramInformationRight;
 
-        // Items map to definitions by position; iteration stops once items run out, so extra
-        // definitions get no item.
-        foreach (var programInfo in ProgramManager.AvailableProgramDefinitions)
+        // Items map to the displayed definitions by position; iteration stops once items run out,
+        // so extra definitions get no item.
+        foreach (var programInfo in DisplayedPrograms())
         {
             if (idx > items.Count - 1)
             {
@@ -364,10 +374,10 @@ public class TopCarouselViewModel : HIConnectedViewModel, IProgramItemViewModelO
             _tracer.Log("ProgramChange", s + " start");
             _tracer.Log("ProgramChangeHearingInstrument1", s + " start");
             _tracer.Log("ProgramChangeHearingInstrument2", s + " start");
-            // The item's position is used as the definition index, which assumes Items and
-            // AvailableProgramDefinitions share the same order.
+            // The item's position is used as the index into the displayed definitions, which
+            // share the order of Items.
             var index = Items.IndexOf(program);
-            var programInformation = ProgramManager.AvailableProgramDefinitions[index];
+            var programInformation = DisplayedPrograms().ElementAt(index);
 
             ProgramManager.TopCollectionViewItemClickCommand.Execute(programInformation);
             Tracker.ProgramEvent().ChangedProgram((int)programInformation.Index, programInformation.EnvironmentId,
