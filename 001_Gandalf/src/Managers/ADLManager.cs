@@ -302,11 +302,12 @@ namespace Gandalf.Managers
     private void CloudAvailabilityChangedHandler(CyveZo.App.Cloud.ICloudManager cm)
     {
       Logger.Trace("Cloud availability changed, checking if we can send ADL data…");
-      // Only disables further handling; this handler does not start a send itself.
+      // Disables further handling and then checks whether a send is due.
       if (cm.Consent.CloudAvailability.CanLogData)
       {
         Logger.Trace("Cloud now available, will attempt to send ADL data…");
         _cloudAvailabilityMonitor.HandleChanges = false;
+        SendADLDataIfNeeded();
       }
     }
 
