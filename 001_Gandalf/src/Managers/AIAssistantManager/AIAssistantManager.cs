@@ -86,7 +86,7 @@ namespace Gandalf.Managers.AIAssistantManager
 
         /// <summary>
         /// Returns true when the command can leave the queue (done, running, run now or ignored);
-        /// false only for Later, which keeps it queued for the next state change.
+        /// false for Later or a run now that did not succeed, which keeps it queued for the next state change.
         /// </summary>
         public bool Execute()
         {
@@ -119,7 +119,7 @@ namespace Gandalf.Managers.AIAssistantManager
 
                 case CanExecuteResult.Now:
                     ExecuteCommand();
-                    break;
+                    return IsExecuted;
             }
 
             return (CanExecuteResult.Later != result);
