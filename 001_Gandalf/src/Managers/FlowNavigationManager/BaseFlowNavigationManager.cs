@@ -31,6 +31,7 @@ namespace Gandalf.Managers.FlowNavigationManager
         private readonly IMvxNavigationService _navigationService;
         private readonly IGNPresenter _presenter;
         private FlowNavigationResult<TViewModelParameter> _modalFlowNavigationResult;
+        private bool _skipWillUnloadOnNextNavigation;
         
 
         private const bool BACK_BUTTON_IS_ENABLED_DEFAULT_VALUE = false;
@@ -95,14 +96,20 @@ namespace Gandalf.Managers.FlowNavigationManager
         {
             // The first pop drops the current screen, the second takes the previous one, which
             // NavigateAsync pushes again; needs at least two entries or Pop throws.
+            InvokeWillUnloadOnCurrentViewModel();
             NavigationHistory.Pop();
-            _ = NavigateAsync(NavigationHistory.Pop().FlowNavigationParameters, false);
+            var previous = NavigationHistory.Pop();
+            _skipWillUnloadOnNextNavigation = true;
+            _ = NavigateAsync(previous.FlowNavigationParameters, false);
         }
 
         public bool HasFlowStopped { get; set; } = false;
 
         public async Task NavigateAsync(FlowNavigationParameters<TViewModelParameter> flowNavigationParameters, bool isModal = false)
         {
+            var skipWillUnload = _skipWillUnloadOnNextNavigation;
+            _skipWillUnloadOnNextNavigation = false;
+
             if (HasFlowStopped)
             {
                 Logger.Trace($"Flow stopped - cancelling navigation request - {flowNavigationParameters.ViewModelType}.");
@@ -124,7 +131,8 @@ namespace Gandalf.Managers.FlowNavigationManager
             else
             {
                 // The outgoing screen is told first, while it is still on top of the stack.
-                InvokeWillUnloadOnCurrentViewModel();
+                if (!skipWillUnload)
+                    InvokeWillUnloadOnCurrentViewModel();
                 NavigationHistory.Push(new FlowNavigationResult<TViewModelParameter>(flowNavigationParameters));
             }
 
