@@ -80,8 +80,8 @@ namespace Gandalf.Managers.HearingSystemManager
                 await _delayedAction.CancelAsync();
             }
 
-            // Reset so the next evaluation of the new system always counts as a change and raises
-            // an event.
+            // Reset so the next evaluation of the new system counts as a change and raises
+            // an event, unless it is still disconnected.
             ConnectedState = HearingSystemConnectedState.Disconnected;
 
             if (newHearingSystem != null)
@@ -110,7 +110,7 @@ namespace Gandalf.Managers.HearingSystemManager
         }
 
         /// <summary>
-        /// Full or no connection is reported at once; a partial connection, or no change at all,
+        /// Full or no connection is reported at once; a change to partial connection
         /// arms a timer that reports Connected after Timeout anyway, e.g. after 20 seconds by
         /// default, if only one aid comes up.
         /// </summary>
@@ -132,6 +132,10 @@ namespace Gandalf.Managers.HearingSystemManager
                         await OnHearingSystemConnected(hearingSystem);
                         return;
                 }
+            }
+            else
+            {
+                return;
             }
 
             _delayedAction.ExecuteDelayed(Timeout, async () => await OnHearingSystemConnected(hearingSystem));
