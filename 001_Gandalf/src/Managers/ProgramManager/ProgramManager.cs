@@ -1749,7 +1749,7 @@ public class ProgramManager : IProgramManager
                         var previous = favorites[e.NewStartingIndex + 1];
                         ProgramInformation prev = AvailableProgramDefinitions.FirstOrDefault(x => (x.Favorite?.Id) == previous.Id);
                         var index = AvailableProgramDefinitions.IndexOf(prev);
-                        AvailableProgramDefinitions.Insert(index - 1, newItem);
+                        AvailableProgramDefinitions.Insert(index >= 0 ? index : AvailableProgramDefinitions.Count, newItem);
                     }
 
                     if (favorite.IsSelected)
