@@ -113,7 +113,7 @@ namespace Gandalf.Managers.ProgramManager
             /// </summary>
             public void ResetStateMachine()
             {
-                ProgramChangeState = ProgramStateWaitingOnOther.Instance;
+                ProgramChangeState = Instance;
 
                 // When disconnecting, we pass through arbitrary number of program changes.
                 _passThrough[HearingInstrumentSide.LEFT] = true;
