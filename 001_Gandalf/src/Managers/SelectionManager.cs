@@ -17,6 +17,7 @@ namespace Gandalf.Managers
     {
         private bool isUpdatingSelections = false;
         private readonly HashSet<ISelectableItemPageElement> selectedItems = new HashSet<ISelectableItemPageElement>();
+        private readonly HashSet<ISelectableItemPageElement> trackedItems = new HashSet<ISelectableItemPageElement>();
         private IPageElementOwner owner;
 
         public SelectionManager(IPageElementOwner owner, bool autoTrack = false, bool allowMultipleSelection = false)
@@ -63,9 +64,18 @@ namespace Gandalf.Managers
                         }
                     }
                     break;
-                // Reset is ignored, so elements that were tracked before a reset keep their
-                // handler and stay in the selection.
+                // On reset, elements no longer in the owner's list are untracked and any new ones
+                // are tracked.
                 case NotifyCollectionChangedAction.Reset:
+                    var current = owner.Elements.OfType<ISelectableItemPageElement>().ToList();
+                    foreach (var stale in trackedItems.Except(current).ToList())
+                    {
+                        UnTrack(stale);
+                    }
+                    foreach (var added in current.Except(trackedItems).ToList())
+                    {
+                        Track(added);
+                    }
                     break;
                 default:
                     // Replace and Move throw here, so an owner list driven by autoTrack must only
@@ -96,6 +106,7 @@ namespace Gandalf.Managers
             if (choice != null)
             {
                 choice.SelectedChanged += Choice_SelectedChanged;
+                trackedItems.Add(choice);
                 if (choice.IsSelected)
                 {
                     // An element that is already selected when tracked joins the selection without
@@ -110,6 +121,7 @@ namespace Gandalf.Managers
             if (choice != null)
             {
                 choice.SelectedChanged -= Choice_SelectedChanged;
+                trackedItems.Remove(choice);
                 // Removal only happens if the element is still selected; an element deselected
                 // while untracked is not in the set anyway.
                 if (choice.IsSelected)
@@ -141,13 +153,17 @@ namespace Gandalf.Managers
                 if (choice.IsSelected)
                 {
                     // With single selection, or when the new choice clears others, every previous
-                    // item is deselected; their child elements are not removed here because the
+                    // item is deselected; their child elements are removed here because the
                     // re-entrant handler returns early.
                     if (!AllowMultiSelect || choice.ClearsSelectionOnSelect)
                     {
-                        foreach (var element in selectedItems)
+                        foreach (var element in selectedItems.ToArray())
                         {
                             element.IsSelected = false;
+                            foreach (var childElement in element.ChildElements)
+                            {
+                                owner.Elements.Remove(childElement);
+                            }
                         }
                         selectedItems.Clear();
                     }
