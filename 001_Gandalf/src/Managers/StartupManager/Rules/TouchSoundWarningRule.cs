@@ -75,9 +75,9 @@ public class TouchSoundWarningRule : IRuleAsync, IExecuteOnce
 
     private void Ok()
     {
-        // SetResult throws if it is called twice on the same source, so a second press of the same
-        // dialog's button would fail.
-        _taskCompletionSource.SetResult(true);
+        // TrySetResult ignores calls after the first on the same source, so a second press of the same
+        // dialog's button has no effect.
+        _taskCompletionSource.TrySetResult(true);
     }
 
     private void ShowTouchSoundsWarningDialog()
