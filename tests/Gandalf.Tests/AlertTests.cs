@@ -103,6 +103,7 @@ namespace Gandalf.Tests
             {
                 system.SetConfiguration(HearingSystemConfiguration.Make2);
                 right.SetState(HearingInstrumentState.Disconnected);
+                right.SetBatteryChargerState(HIBatteryChargingState.Charging);
 
                 var carousel = Screen.Fragment<Gandalf.Droid.Areas.Home.HomeFragment>().View.Views<Gandalf.Droid.Areas.Home.TopCarousel.TopCarouselLayout>().Single();
                 Screen.Tap(carousel.Views<Gandalf.Droid.Shared.ViewControls.PresetItemControl>().Single(i => ((Gandalf.Home.Program.ProgramItemViewModel)i.DataContext).EnvironmentId == 15));
@@ -113,6 +114,7 @@ namespace Gandalf.Tests
             finally
             {
                 system.SetConfiguration(HearingSystemConfiguration.Binaural);
+                right.SetBatteryChargerState(HIBatteryChargingState.NotCharging);
                 right.SetState(HearingInstrumentState.Connected);
                 system.SelectedProgramIndex(ProgramIndex.P1, false);
             }

@@ -118,7 +118,7 @@ public class UltraFocusDialogRule : IRuleAsync
         // Each flag is true only if exactly one instrument matches; with two Ok instruments the
         // result is false.
         var rhiConnected = hearingSystem.Instruments.Count(x => (x.State == HearingInstrumentState.Ok)) == 1;
-        var rhiCharging = hearingSystem.Instruments.Count(x => (x.State == HearingInstrumentState.Ok)) == 1;
+        var rhiCharging = hearingSystem.Instruments.Count(x => (x.BatteryChargingState == HIBatteryChargingState.Charging)) == 1;
         var lhiCharging = hearingSystem.Instruments.Count(x => x.BatteryChargingState == HIBatteryChargingState.Charging) == 1;
         
         return rhiConnected && (rhiCharging || lhiCharging);
