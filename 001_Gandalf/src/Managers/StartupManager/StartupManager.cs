@@ -122,10 +122,11 @@ namespace Gandalf.Managers.StartupManager
 
             IsRunning = true;
 
+            var cancellationTokenSource = new CancellationTokenSource();
+            _cancellationTokenSource = cancellationTokenSource;
             try
             {
-                _cancellationTokenSource = new CancellationTokenSource();
-                var cancellationToken = _cancellationTokenSource.Token;
+                var cancellationToken = cancellationTokenSource.Token;
 
                 // Each rule passes these gates in order: cancellation, demo mode, entry flow,
                 // execute-once, cooldown, then IsMatchAsync.
@@ -195,7 +196,7 @@ namespace Gandalf.Managers.StartupManager
             finally
             {
                 // if we stop the rules due to cancellation, the task should already be running elsewhere
-                if (!_cancellationTokenSource.IsCancellationRequested)
+                if (!cancellationTokenSource.IsCancellationRequested)
                 {
                     IsRunning = false;
                 }
