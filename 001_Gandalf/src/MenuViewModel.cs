@@ -143,7 +143,7 @@ namespace Gandalf
         }
 
         private bool CanClickItem(MenuSimpleItemViewModel item)
-            => !item.UserDisabled;
+            => !(item?.UserDisabled ?? false);
 
 
         /// <summary>
@@ -211,9 +211,17 @@ namespace Gandalf
                     await _navigationService.Navigate<FittingRatingParentViewModel.Source>(item.DestinationViewModelType,
                                                                                            new FittingRatingParentViewModel.Source { Caller = "Menu" });
                 }
-                else if (item.DestinationViewModelType != null)
+                else if (item.DestinationViewModelType != null
+                         && item.DestinationViewModelType != typeof(BondedDeviceDialogViewModel))
                 {
-                    await _navigationService.Navigate(item.DestinationViewModelType);
+                    if (item.ParameterValues != null)
+                    {
+                        await _navigationService.Navigate<object>(item.DestinationViewModelType, item.ParameterValues);
+                    }
+                    else
+                    {
+                        await _navigationService.Navigate(item.DestinationViewModelType);
+                    }
                 }
             }
         }
