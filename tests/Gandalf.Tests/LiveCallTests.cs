@@ -222,12 +222,18 @@ namespace Gandalf.Tests
             Send(pro, DataChannel.ActionInfoMessage, new ActionInfoMessage("fsw", "SaveSucceeded").ToJson());
             Assert.True(RunningApp.PumpUntil(() => !ui.InstallInProgress && ui.InstallResult));
 
-            // Taken back: the instruments connect again, the user is asked to restart them and taps OK; the take-back is answered.
-            Assert.Equal(CommandStatusCode.OK, Command(pro, CommandType.TakeBackBLEConnection));
-            Assert.True(RunningApp.PumpUntil(() => Shown<DialogViewModel>(call)?.TitleViewModel.Text.UITestID == "RFUInstallationResumeLabelRestartHA"));
-            Assert.True(live.GetPairedHearingInstruments().All(hi => hi.IsDeviceConnected));
-            ShownButtons.Tap(Shown<DialogViewModel>(call).Buttons.Single());
-            Assert.True(RunningApp.PumpUntil(() => Shown<DialogViewModel>(call) == null));
+            // Taken back: the instruments connect again, the user is asked to restart them and taps OK; the take-back is answered
+            // only once they have restarted.
+            Assert.Equal(CommandStatusCode.OK, Command(pro, CommandType.TakeBackBLEConnection, () =>
+            {
+                Assert.True(RunningApp.PumpUntil(() => Shown<DialogViewModel>(call)?.TitleViewModel.Text.UITestID == "RFUInstallationResumeLabelRestartHA"));
+                Assert.True(live.GetPairedHearingInstruments().All(hi => hi.IsDeviceConnected));
+                ShownButtons.Tap(Shown<DialogViewModel>(call).Buttons.Single());
+                Assert.True(RunningApp.PumpUntil(() => Shown<DialogViewModel>(call) == null));
+                Assert.Empty(Received(pro, DataChannel.CommandRs).Skip(1));
+                instruments.ForEach(hi => hi.SetState(HearingInstrumentState.Disconnected));
+                instruments.ForEach(hi => hi.SetState(HearingInstrumentState.Connected));
+            }));
             HangUp(call);
             Assert.True(live.HearingSystemFullyConnected());
             pro.Leave();
@@ -274,11 +280,12 @@ namespace Gandalf.Tests
         private static List<string> Received(Participant pro, DataChannel channel) =>
             pro.Signals.Where(s => s.Type == channel.ToString() && s.From.ConnectionId != pro.Connection.ConnectionId).Select(s => MessageCentral.Base64ToString(s.Data)).ToList();
 
-        /// <summary>The professional's command, answered by the app.</summary>
-        private static CommandStatusCode Command(Participant pro, CommandType type)
+        /// <summary>The professional's command, answered by the app; what happens meanwhile runs before the answer is read.</summary>
+        private static CommandStatusCode Command(Participant pro, CommandType type, Action meanwhile = null)
         {
             var rq = new CommandRq("fsw", type);
             Send(pro, DataChannel.CommandRq, rq.ToJson());
+            meanwhile?.Invoke();
             CommandRs rs = null;
             Assert.True(RunningApp.PumpUntil(() => (rs = Received(pro, DataChannel.CommandRs).Select(j => BaseSignalDeserializer.DeserializeSignal<CommandRs>(DataChannel.CommandRs, j)).FirstOrDefault(r => r.RqId == rq.RqId)) != null));
             return rs.StatusCode;

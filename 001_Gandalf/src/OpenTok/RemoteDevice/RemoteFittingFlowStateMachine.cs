@@ -343,7 +343,20 @@ namespace Gandalf.OpenTok.RemoteDevice
 
 					await IfInStreamerProgramSwitchToManualProgramAsync();
 
-					await ShareInstruments();
+					if (!_isFinalizingFittingSession)
+						await ShareInstruments();
+
+					// The session may have been finalized while the steps above were running.
+					if (_isFinalizingFittingSession)
+					{
+						EndSharingOfInstruments();
+						if (_didSuspendConnectionManager)
+							await ResumeConnectionManager();
+						ReportStateMachineIsFinalizing(newState);
+						FinalizeTransition(newState, false);
+						statusCode?.Invoke(CommandStatusCode.Failed);
+						return false;
+					}
 
 					FinalizeTransition(newState, true);
 					statusCode?.Invoke(CommandStatusCode.OK);
@@ -513,7 +526,8 @@ namespace Gandalf.OpenTok.RemoteDevice
 						_pendingTakeBackBLEConnectionCommandRq = commandRq;
 						// This runs in case the aids already look rebooted. The call does nothing
 						// unless the state is EndedSharingBleAwaitingUserToRebootHI.
-						UserDidRebootHIAsync();
+						if (!_expectingFalseRebootDueToResumeConnectionManager && AllHearingInstrumentsFinishedRebooting())
+							UserDidRebootHIAsync();
 					}
 					else
 					{
@@ -585,6 +599,7 @@ namespace Gandalf.OpenTok.RemoteDevice
 		{
 			// The count of found devices is refreshed before each message is handed on, but only
 			// while sharing is active.
+			if (_remoteFittingActionInfoManager == null) return;
 			if (_xbleManager != null) _remoteFittingActionInfoManager.FoundDevicesCount = _xbleManager.FoundDevices.Count();
 
 			_remoteFittingActionInfoManager.MessageReceived(message);
@@ -668,13 +683,15 @@ namespace Gandalf.OpenTok.RemoteDevice
 			logger.Trace("ShareInstruments - started");
 			var connectedInstruments = this._hearingModel.LiveHearingSystem.GetConnectedHearingInstruments();
 			await SuspendConnectionManager();
+			if (_isFinalizingFittingSession)
+				return;
 
 			// The instruments are captured before the connection manager is suspended, because
 			// suspending disables the connections. Write-without-response is used only when the
 			// handshake explicitly says true. A missing or false value forces reliable writes.
 			_xbleManager = new RemoteDeviceBLEManager(_bleManager, Mvx.IoCProvider.IoCConstruct<XBLEMainThreadInvoker>(), connectedInstruments)
 			{
-				ForceWriteReliable = !(_handShakeInfo.CanHandleWriteWithoutResponse == true)
+				ForceWriteReliable = !(_handShakeInfo?.CanHandleWriteWithoutResponse == true)
 			};
 			_provider = _xbleManager.CreateIdentityProvider();
 			await _containerPeripheral.StartAsync(_xbleManager, new global::CyveZo.XPlatform.RemoteCommunication.GNR.RemoteCommunicationGnrPeripheral(_provider));
