@@ -157,7 +157,7 @@ namespace Gandalf.PairingFlow
         private void ListenForAutoStartPairingFlow()
         {
             _connectionManager.DiscoverStateChanged -= ConnectionManager_DiscoverStateChanged;
-            _connectionManager.TrustedBondRequired -= ConnectionManager_TrustedBondRequired;
+            _connectionManager.TrustedBondRequired += ConnectionManager_TrustedBondRequired;
         }
 
         private void Attach()
