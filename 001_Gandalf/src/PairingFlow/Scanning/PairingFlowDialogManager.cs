@@ -41,7 +41,15 @@ namespace Gandalf.PairingFlow.Scanning
 
                 // A fresh source for each dialog, so a cancel only touches the dialog now open.
                 _taskCompletionSource = new TaskCompletionSource<PairingFlowDialogs.Answer>();
-                var answer = await _dialog.ShowRandomPairingDialog(scanPair, _taskCompletionSource);
+                PairingFlowDialogs.Answer answer;
+                try
+                {
+                    answer = await _dialog.ShowRandomPairingDialog(scanPair, _taskCompletionSource);
+                }
+                catch (OperationCanceledException) when (_taskCompletionSource.Task.IsCanceled)
+                {
+                    return null;
+                }
                 if (_taskCompletionSource.Task.IsCanceled)
                 {
                     return null; // Flow is stopped/canceled/redirected elsewhere, so we return null instead of wait for answer that never comes
