@@ -29,6 +29,8 @@ namespace Gandalf.PairingFlow.ViewModels
 
         private PairingFlowViewModelParameters.PairingFlowMfiSide _mfiSide;
 
+        private bool _isUnloaded;
+
         public LabelViewModel HearingInstrumentName
         {
             get => _hearingInstrumentName;
@@ -150,6 +152,10 @@ namespace Gandalf.PairingFlow.ViewModels
 
             StopTimer();
             await _mFiInfo.UpdateAsync();
+            if (_isUnloaded)
+            {
+                return;
+            }
             UpdateUi();
             StartTimer(TimeSpan.FromSeconds(1));
         }
@@ -157,6 +163,7 @@ namespace Gandalf.PairingFlow.ViewModels
         public override void WillUnload()
         {
             base.WillUnload();
+            _isUnloaded = true;
             StopTimer();
         }
     }
