@@ -318,7 +318,7 @@ namespace Gandalf
             DetachEventHandlers();
             
             _hearingModel.CurrentHearingSystemChanged += CurrentHearingSystemChanged;
-            AttachToHearingSystem(_hearingSystem);
+            AttachToHearingSystem(_hearingModel.CurrentHearingSystem);
             
 
             _fittingRatingRepository.FittingRatingSubmitted += RemoveFittingRatingMenu;
@@ -989,8 +989,8 @@ namespace Gandalf
             {
                 // live assistance
                 UpdateLiveAssistanceCheckListMenuItem();
-                // The item is created by the call above only after its awaits finish. On the first
-                // build it can still be null here.
+                // The call above creates the item before its first await, so it is set here; the
+                // badge follows once the permission checks finish.
                 groupViewModel.Items.Add(_liveAssistanceChecklistMenuItem);
             }
 
@@ -1015,6 +1015,15 @@ namespace Gandalf
         /// </summary>
         private async void UpdateLiveAssistanceCheckListMenuItem()
         {
+            if (_liveAssistanceChecklistMenuItem == null)
+            {
+                _liveAssistanceChecklistMenuItem = new MenuItemViewModel(typeof(LiveAssistanceChecklistViewModel))
+                {
+                    Text = new StringsIds("LiveAssistanceFeatureNameHeader"),
+                    ImageSource = "icon_live_support"
+                };
+            }
+
             PermissionStatus camResult = await _crossPlatformPermissions.CheckPermissionStatusAsync(GandalfPermissionEnums.Camera);
             PermissionStatus micResult = await _crossPlatformPermissions.CheckPermissionStatusAsync(GandalfPermissionEnums.Microphone);
 
