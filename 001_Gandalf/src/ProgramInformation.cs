@@ -86,12 +86,20 @@ namespace Gandalf
         }
 
         /// <summary>
-        /// Uses reference hashing, so equal instances usually hash differently and hash-based
-        /// collections will not find them by value.
+        /// Hashes by favourite Id when a favourite is set, otherwise by Index and EnvironmentId,
+        /// matching Equals.
         /// </summary>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            if (Favorite != null)
+            {
+                return ((object)Favorite.Id)?.GetHashCode() ?? 0;
+            }
+
+            unchecked
+            {
+                return (Index.GetHashCode() * 397) ^ EnvironmentId.GetHashCode();
+            }
         }
     }
 }
