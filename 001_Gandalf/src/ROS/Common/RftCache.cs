@@ -17,6 +17,7 @@ namespace Gandalf.ROS.Common
     {
         private const string LocalDataFileName = "RftItemCache.json";
         private const string RollbackDataFileName = "RftRollbackData.json";
+        private readonly string _rollbackFileName;
 
         public RftCache()
             : this(LocalDataFileName)
@@ -26,6 +27,9 @@ namespace Gandalf.ROS.Common
         protected RftCache(string filename)
             : base(filename)
         {
+            _rollbackFileName = filename == LocalDataFileName
+                ? RollbackDataFileName
+                : filename.Replace(".json", string.Empty) + RollbackDataFileName;
             // Items are loaded before the rollback map so both stores are ready once construction
             // ends; a subclass override of Load runs here, before the subclass's own constructor
             // body.
@@ -35,7 +39,7 @@ namespace Gandalf.ROS.Common
             // contents.
             if (RollBackInfo == null)
             {
-                RollBackInfo = LoadRollBackInfo(RollbackDataFileName);
+                RollBackInfo = LoadRollBackInfo(_rollbackFileName);
             }
         }
 
@@ -136,7 +140,7 @@ namespace Gandalf.ROS.Common
         public override void Save()
         {
             base.Save();
-            FileSystemAdapter.WriteText(RollbackDataFileName, JsonConvert.SerializeObject(RollBackInfo));
+            FileSystemAdapter.WriteText(_rollbackFileName, JsonConvert.SerializeObject(RollBackInfo));
         }
 
         private Dictionary<string, RftRollBackInfo> LoadRollBackInfo(string filename)
