@@ -97,7 +97,7 @@ namespace Gandalf.ROS.Common
             }
             int showDemoModeDialogSetting = this.persistenceMgr.GetUserSettingAsInt(ShowDemoModeDialogSetting);
             var ci = CyveZo.App.Cloud.CloudAvailabilityInfo.Get(this.persistenceMgr.GetUserSettingAsBool("testSettings.cloud.isRfuAvailable", true), this.persistenceMgr.GetUserSettingAsBool("testSettings.cloud.isRosAvailable", true));
-            if ((showDemoModeDialogSetting != DoNotShowDemoModeCheckbox) && ci.IsRosAvailable != false)
+            if ((showDemoModeDialogSetting != DoNotShowDemoModeCheckbox) && ci.IsRosAvailable == false)
             {
                 DialogViewModel.ShowDialog(new StringsIds("ROSNewRsrDialogTitleRosNotEnabled"), new StringsIds("ROSNewRsrDialogLabelRosNotEnabled"), float.NaN,
                     DialogPlacement.NotSet, null, false, null, true, null, GNOrientation.Horizontal, UITestIDs.DialogBoxDemoMode);
