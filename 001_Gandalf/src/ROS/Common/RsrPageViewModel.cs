@@ -186,7 +186,7 @@ namespace Gandalf.ROS.Common
             // A stored 1000 means the user chose not to see the demo dialog again. Any other
             // value, including unset, shows one of the dialogs. The first dialog is shown once and
             // then marks itself as suppressed.
-            if ((showDemoModeDialogSetting != DoNotShowDemoModeCheckbox) && ci.IsRosAvailable != false)
+            if ((showDemoModeDialogSetting != DoNotShowDemoModeCheckbox) && ci.IsRosAvailable == false)
             {
                 DialogViewModel.ShowDialog(new StringsIds("ROSNewRsrDialogTitleRosNotEnabled"), new StringsIds("ROSNewRsrDialogLabelRosNotEnabled"), float.NaN,
                     DialogPlacement.NotSet, null, false, null, true, null, GNOrientation.Horizontal, UITestIDs.DialogBoxDemoMode);
