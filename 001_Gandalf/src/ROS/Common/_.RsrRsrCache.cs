@@ -68,9 +68,9 @@ namespace Gandalf.ROS.Common
 
         public RsrViewModel FindLinkedRsr(string rsrId)
         {
-            // Unlike GetByRsrId, this compares case-insensitively and does not skip items whose
-            // RsrData is null.
-            return Items.FirstOrDefault(x => string.Equals(x.RsrData.Id, rsrId, System.StringComparison.OrdinalIgnoreCase));
+            // Unlike GetByRsrId, this compares case-insensitively; items whose RsrData is null
+            // are skipped as well.
+            return Items.FirstOrDefault(x => x.RsrData != null && string.Equals(x.RsrData.Id, rsrId, System.StringComparison.OrdinalIgnoreCase));
         }
     }
 
