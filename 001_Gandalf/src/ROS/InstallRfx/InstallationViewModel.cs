@@ -295,7 +295,7 @@ namespace Gandalf.ROS.InstallRfx
                         // Example: two connected instruments, both faulted and both still paired,
                         // gives true. If only one faulted, or the counts differ, it gives false
                         // and no cancel button is shown.
-                        rebootFail = innerResult == null && resultTask.Exception.InnerExceptions.Count == connectedHIs.Length;
+                        rebootFail = innerResult == null && applyRftTasks.Count(t => t.IsFaulted) == connectedHIs.Length;
                     }
 
                     ShowException(new StringsIds("RemoteOptimizationRFXInstallationLabelTitleInstallUpdateWentWrong"),
