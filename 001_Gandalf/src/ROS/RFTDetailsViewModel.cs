@@ -316,7 +316,7 @@ namespace Gandalf.ROS
                 {
                     DetailsInfo = await cloudManager.RFT.GetRFTDataAsync(this.RftId);
                 }
-                catch (Exception e)
+                catch (Exception e) when (e is not (NoNetworkException or WebException or TaskCanceledException))
                 {
                     logger.Error(e, "Failed to GetRFTDataAsync with exception");
 
