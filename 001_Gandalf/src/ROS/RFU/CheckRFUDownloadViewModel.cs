@@ -150,14 +150,14 @@ public class CheckRFUDownloadViewModel : MvxViewModel
                     switch (updateDataModel.HearingInstrument.EarSide)
                     {
                         case CyveZo.XPlatform.Common.EarSide.Left:
-                            // The other-side model is passed only: a left match sends the right
-                            // model, a right match sends the left one, so one of the two arguments
-                            // is always null. A null left or right model from GetHIsForRFU throws
+                            // Only the matched side's model is passed: a left match sends the left
+                            // model, a right match sends the right one, so one of the two arguments
+                            // is always null. A null matchingHi throws
                             // here.
                             RemoteFirmwareUpdateDataModel leftFirmwareUpdateDataModel = await CloudAgent.DownloadRFUAsync(
                                 updateDataModel.RFUID,
-                                matchingHi.EarSide == Earside.Left ? rightModel.ToHIDataModel() :
-                                    null, matchingHi.EarSide == Earside.Right ? leftModel.ToHIDataModel() : null);
+                                matchingHi.EarSide == Earside.Right ? rightModel.ToHIDataModel() :
+                                    null, matchingHi.EarSide == Earside.Left ? leftModel.ToHIDataModel() : null);
 
                             RemoteFirmwareUpdatePackage leftPackage = new RemoteFirmwareUpdatePackage();
                             leftPackage.DeSerializeData(leftFirmwareUpdateDataModel.PackageData);
@@ -179,8 +179,8 @@ public class CheckRFUDownloadViewModel : MvxViewModel
                         case CyveZo.XPlatform.Common.EarSide.Right:
                             RemoteFirmwareUpdateDataModel rightFirmwareUpdateDataModel = await CloudAgent.DownloadRFUAsync(
                                 updateDataModel.RFUID,
-                                matchingHi.EarSide == Earside.Left ? rightModel.ToHIDataModel() :
-                                    null, matchingHi.EarSide == Earside.Right ? leftModel.ToHIDataModel() : null);
+                                matchingHi.EarSide == Earside.Right ? rightModel.ToHIDataModel() :
+                                    null, matchingHi.EarSide == Earside.Left ? leftModel.ToHIDataModel() : null);
                             RemoteFirmwareUpdatePackage rightPackage = new RemoteFirmwareUpdatePackage();
                             rightPackage.DeSerializeData(rightFirmwareUpdateDataModel.PackageData);
 
