@@ -24,6 +24,7 @@ public class RfuPreflightViewModel : AbstractRfuPageViewModel
         retryButton = CreateStartButton(Retry, null, Alignment.Center, new StringsIds("RemoteOptimizationRFXInstallationRetryButtonText"));
 
         ErrorReadyCheck = new ReadyCheckListViewModel(Footer, new Action(ProceedeToNextView), PageElements);
+        ErrorReadyCheck.OkStateChanged += ReadyCheck_OkStateChanged;
 
         Footer.AddButton(cancelButton);
     }
