@@ -616,6 +616,10 @@ protected ReadyCheckListViewModel ReadyCheck
                         Model.Evaluate(this, "Fail", true);
                     }
                 }
+                else
+                {
+                    Model.Evaluate(this, "Fail", true);
+                }
             }
             else
             {
