@@ -207,10 +207,10 @@ namespace Gandalf.ROS.RFU.States
         {
             logger.Trace("WriteCloudStatusToCloudAsync entered");
 
-            // An aborted install, or an error other than a low hearing instrument battery when no
+            // An aborted install, or a low hearing instrument battery error when no
             // critical error occurred, sends nothing to the cloud. The entry stays in the cache
             // with InstallationStarted cleared so the update can be offered again.
-            if (CloudStatus == RfuInstallationStatus.Aborted || (FirmwareUpdateError != null && FirmwareUpdateError.IdleStatus != FirmwareUpdateManagerFirmwareUpdateIdleStatus.HearingInstrumentBatteryLow && !CriticalErrorHasOccurred))
+            if (CloudStatus == RfuInstallationStatus.Aborted || (FirmwareUpdateError != null && FirmwareUpdateError.IdleStatus == FirmwareUpdateManagerFirmwareUpdateIdleStatus.HearingInstrumentBatteryLow && !CriticalErrorHasOccurred))
             {
                 logger.Trace("Installation was aborted, but did not fail");
 
