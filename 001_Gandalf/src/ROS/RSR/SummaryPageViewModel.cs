@@ -229,7 +229,7 @@ namespace Gandalf.ROS.RSR
                 IsBusy = false;
                 IsUsingNetwork = false;
                 // A failed request not yet cached is stored for a later retry; a cached request is
-                // removed whatever the outcome, even when this retry failed again.
+                // removed only once it has been sent, and stays cached when the retry fails again.
                 var index = ROSCacheHelper.RsrRequestCache.Items.IndexOf(this.StateData);
                 if (this.StateData.FlowState == RsrFlowState.Failed &&
                     index < 0)
@@ -245,7 +245,7 @@ namespace Gandalf.ROS.RSR
                     ROSCacheHelper.RsrRequestCache.Items.Add(this.StateData);
                     ROSCacheHelper.RsrRequestCache.Save();
                 }
-                else if (index >= 0)
+                else if (index >= 0 && this.StateData.FlowState != RsrFlowState.Failed)
                 {
                     ROSCacheHelper.RsrRequestCache.Items.RemoveAt(index);
                     ROSCacheHelper.RsrRequestCache.Save();
