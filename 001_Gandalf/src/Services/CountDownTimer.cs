@@ -23,8 +23,8 @@ namespace Gandalf.Services
         /// </summary>
         public void Start()
         {
-            // Start resets the countdown, but it launches a new loop without stopping any loop
-            // already running.
+            // Start resets the countdown and launches a new loop; any loop already running
+            // exits at its next wake-up.
             completed = false;
             elapseCount = duration;
             StartCounter();
@@ -48,9 +48,15 @@ namespace Gandalf.Services
         {
             // Each loop pass waits one interval and then ticks. Because of this the first callback
             // comes one interval after Start, never at time zero.
-            while (!completed)
+            var run = ++generation;
+            while (!completed && run == generation)
             {
                 await Task.Delay(interval);
+
+                if (run != generation)
+                {
+                    break;
+                }
 
                 OnTimerElapsed();
             }
@@ -97,5 +103,8 @@ namespace Gandalf.Services
 
         // Used to indicate that the timer has completed its duration
         private bool completed;
+
+        // Identifies the most recently started loop
+        private int generation;
     }
 }
