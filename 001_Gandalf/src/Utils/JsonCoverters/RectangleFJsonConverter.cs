@@ -32,6 +32,9 @@ namespace Gandalf.Utils.JsonCoverters
 
         public override object ReadJson(JsonReader reader, Type objectType, object existingValue, JsonSerializer serializer)
         {
+            if (reader.TokenType == JsonToken.Null)
+                return null;
+
             // A missing field makes the float cast throw.
             JObject temp = JObject.Load(reader);
 
