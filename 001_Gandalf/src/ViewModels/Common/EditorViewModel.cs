@@ -88,7 +88,7 @@ namespace Gandalf.ViewModels.Common
         {
             // Every occurrence of the placeholder text is stripped from the stored text, which
             // also removes it where the user typed the same words.
-            get => !string.IsNullOrEmpty(PlaceholderText?.Text) ? _text.Text.Replace(PlaceholderText.Text, string.Empty) : _text.Text;
+            get => !string.IsNullOrEmpty(PlaceholderText?.Text) ? _text?.Text?.Replace(PlaceholderText.Text, string.Empty) : _text?.Text;
             // Keeps the existing UI test id when replacing the text.
             set => Text = new StringsIds(_text?.UITestID, value);
         }
