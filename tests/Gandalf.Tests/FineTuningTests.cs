@@ -44,6 +44,7 @@ namespace Gandalf.Tests
 
                 var reset = fineTuning.View<FooterControl>("footer").ButtonViews[0];
                 Assert.True(reset.Enabled);
+                Assert.Equal(SharedThemeManager.DarkTheme.SliderTrack, reset.DisabledColor); // its own colours, not the footer's
                 Screen.Tap(reset);
                 Assert.True(RunningApp.PumpUntil(() => system.Instruments.All(hi => hi.IsSelectedProgramAtFittedValues())));
                 Assert.True(fineTuning.Window.DecorView.Shows("FineTuneToastReset"));

@@ -68,12 +68,14 @@ namespace Gandalf.ViewModels.Common
         }
 
         /// <summary>
-        /// The CollectionChanged handler still assigns ColorStyle on Add, so this overload does not
-        /// keep a button's own style.
+        /// The CollectionChanged handler is detached during the Add, so this overload keeps a
+        /// button's own style.
         /// </summary>
         public FooterViewModel AddButtonNoColorStyle(ToolbarButtonViewModel toolbarButton)
         {
+            ButtonList.CollectionChanged -= UpdateToolBarButtons;
             ButtonList.Add(toolbarButton);
+            ButtonList.CollectionChanged += UpdateToolBarButtons;
             return this;
         }
 
