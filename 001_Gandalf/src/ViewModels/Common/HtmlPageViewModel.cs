@@ -105,7 +105,7 @@ namespace Gandalf.ViewModels.Common
                 url = url.Replace("file:///", "");
             }
             
-            if (_urlMapper.TryGetValue(url, out var newURL))
+            if (_urlMapper != null && _urlMapper.TryGetValue(url, out var newURL))
             {
                 url = newURL;
             }
