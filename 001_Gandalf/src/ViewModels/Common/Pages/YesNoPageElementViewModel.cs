@@ -71,11 +71,12 @@ namespace Gandalf.ViewModels.Common.Pages
         }
 
         /// <summary>
-        /// This constructor does not set BlocksNavigation, so the element does not block until an
-        /// answer is set and then cleared.
+        /// This constructor starts out blocking, so the element blocks until an
+        /// answer is set.
         /// </summary>
         public YesNoPageElementViewModel(StringsIds text)
         {
+            this.BlocksNavigation = true;
             Text = new LabelViewModel()
             {
                 FontStyle = SharedThemeManager.LightTheme.FontStyles.BodyLeft,
