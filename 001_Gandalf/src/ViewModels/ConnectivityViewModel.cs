@@ -552,6 +552,7 @@ namespace Gandalf.ViewModels
             {
                 blueToothElementsVisible = value;
                 RaisePropertyChanged(nameof(BlueToothElementsVisible));
+                RaisePropertyChanged(() => NormalUIActive);
             }
         }
 
@@ -1956,7 +1957,7 @@ namespace Gandalf.ViewModels
                             body = Resources.Strings.WatchSystemBatteryLowNotificationBodyRight;
                         }
                     }
-                    else if (LeftBatteryLevel == BatteryLevel.Empty && RightBatteryLevel > BatteryLevel.Transition1)
+                    else if (LeftBatteryLevel == BatteryLevel.Empty && RightBatteryLevel != BatteryLevel.Empty)
                     {
                         body = Resources.Strings.WatchSystemBatteryLowNotificationBodyLeft;
                         rechargeable = this.HiLeft.BatteryChargingSupported;
