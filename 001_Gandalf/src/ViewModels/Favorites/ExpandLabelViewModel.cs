@@ -25,6 +25,7 @@ namespace Gandalf.ViewModels.Favorites
 				{
 					FontStyle style = FontStyle;
 					style.Size = _expandTextSize;
+					FontStyle = style;
 				}
 			}
 		}
@@ -51,6 +52,7 @@ namespace Gandalf.ViewModels.Favorites
 				{
 					FontStyle style = FontStyle;
 					style.Size = _shrinkTextSize;
+					FontStyle = style;
 				}
 			}
 		}
