@@ -114,8 +114,8 @@ namespace Gandalf.ViewModels.Favorites
 						Favorite occupyingFavorite = null;
 						var favoriteManager = Mvx.IoCProvider.GetSingleton<IFavoriteManager>();
 
-						// Reads CurrentRegion, which must already be set by SetCurrentRegion.
-						if (favoriteManager.Favorites.Any())
+						// Reads CurrentRegion, so the check is skipped until SetCurrentRegion has set it.
+						if (favoriteManager.Favorites.Any() && CurrentRegion != null)
 						{
 							var favoriteLocation = new Location.LocationCoordinate
 							{
