@@ -90,17 +90,29 @@ namespace Gandalf.ViewModels.Favorites
             if (baseProgram.GetFeatureDescriptorForFeatureWithName(feature.FeatureName) != null)
             {
                 string defaultValue = baseProgram.GetDefaultFeatureValueNameForFeatureWithName(feature.FeatureName);
-                SEFeatureValueDAO selectedValueDao = feature.Values.FirstOrDefault(e => e.ValueKeys.Contains(selectedValue));
-                SEFeatureValueDAO defaultValueDao = feature.Values.FirstOrDefault(e => e.ValueKeys.Contains(defaultValue));
-                // Only the raw strings are checked; a value that matches no entry leaves the DAO
-                // null, so IndexOf yields -1 and reading DisplayNameKey throws.
-                if (selectedValue != null && defaultValue != null)
+                List<SEFeatureValueDAO> values = feature.Values.ToList();
+
+                // Iterates over a copy because entries are removed from the same list inside the
+                // loop.
+                foreach (SEFeatureValueDAO value in values.ToArray())
                 {
-                    // Steps are indices into the feature's value list taken before pruning, so
-                    // removing values below can leave these indices pointing past or at a
-                    // different entry.
-                    indicator.SelectedStep = feature.Values.IndexOf(selectedValueDao);
-                    indicator.DefaultStep = feature.Values.IndexOf(defaultValueDao);
+                    // Only the first key of each value is checked against the program's
+                    // descriptors; values the program does not offer are dropped, e.g. four values
+                    // with one unsupported gives three steps.
+                    if (baseProgram.GetFeatureDescriptorForFeatureWithName(feature.FeatureName).FeatureValueDescriptors.SingleOrDefault(e => e.Name == value.ValueKeys[0]) == null)
+                    {
+                        values.Remove(value);
+                    }
+                }
+
+                SEFeatureValueDAO selectedValueDao = values.FirstOrDefault(e => e.ValueKeys.Contains(selectedValue));
+                SEFeatureValueDAO defaultValueDao = values.FirstOrDefault(e => e.ValueKeys.Contains(defaultValue));
+                // A value that matches no offered entry leaves the DAO null and hides the slider.
+                if (selectedValueDao != null && defaultValueDao != null)
+                {
+                    // Steps are indices into the pruned value list.
+                    indicator.SelectedStep = values.IndexOf(selectedValueDao);
+                    indicator.DefaultStep = values.IndexOf(defaultValueDao);
                     indicator.Visible = true;
                     indicator.ValueTitle.Text = new Classes.StringsIds(selectedValueDao.DisplayNameKey);
                 }
@@ -109,21 +121,9 @@ namespace Gandalf.ViewModels.Favorites
                     indicator.Visible = false;
                 }
 
-                // Iterates over a copy because entries are removed from the same list inside the
-                // loop.
-                foreach (SEFeatureValueDAO value in feature.Values.ToArray())
-                {
-                    // Only the first key of each value is checked against the program's
-                    // descriptors; values the program does not offer are dropped, e.g. four values
-                    // with one unsupported gives three steps.
-                    if (baseProgram.GetFeatureDescriptorForFeatureWithName(feature.FeatureName).FeatureValueDescriptors.SingleOrDefault(e => e.Name == value.ValueKeys[0]) == null)
-                    {
-                        feature.Values.Remove(value);
-                    }
-                }
                 // Step count follows the pruned list, which now differs from the count set at
                 // construction.
-                indicator.Steps = feature.Values.Count;
+                indicator.Steps = values.Count;
             }
             else
             {
