@@ -293,7 +293,7 @@ namespace Gandalf.ViewModels.Favorites
                     string lowDefault = baseProgram.GetDefaultFeatureValueNameForFeatureWithName("Tsg.LowpassCutoffFrequency");
 
                     // FindIndex returns -1 when the stored value is not in the table, and the
-                    // label lookup below then throws ArgumentOutOfRangeException.
+                    // value label below is then left empty.
                     int selectedHigh = availableLeft.FindIndex(e => e.Value == highPassValue);
                     int selectedLow = availableRight.FindIndex(e => e.Value == lowPassValue);
 
@@ -304,12 +304,12 @@ namespace Gandalf.ViewModels.Favorites
                     highFrequency.Steps = availableLeft.Count;
                     highFrequency.SelectedStep = selectedHigh;
                     highFrequency.DefaultStep = defaultHigh;
-                    highFrequencyValueLabel.Text = new Classes.StringsIds(availableLeft[selectedHigh].ValueKey);
+                    highFrequencyValueLabel.Text = selectedHigh >= 0 ? new Classes.StringsIds(availableLeft[selectedHigh].ValueKey) : new Classes.StringsIds();
 
                     lowFrequency.Steps = availableRight.Count;
                     lowFrequency.SelectedStep = selectedLow;
                     lowFrequency.DefaultStep = defaultLow;
-                    lowFrequencyValueLabel.Text = new Classes.StringsIds(availableRight[selectedLow].ValueKey);
+                    lowFrequencyValueLabel.Text = selectedLow >= 0 ? new Classes.StringsIds(availableRight[selectedLow].ValueKey) : new Classes.StringsIds();
 
                     // Titles are attached after values are set so the indicators share the same
                     // label instances whose text was just updated.
