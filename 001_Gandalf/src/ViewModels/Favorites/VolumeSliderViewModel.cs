@@ -86,6 +86,7 @@ public class VolumeSliderViewModel : MvxViewModel
         // The header is reset here because PrepareDeviceSliders may have replaced it with an
         // accessory label on an earlier call.
         VolumeSectionHeaderText.Text = new StringsIds("HomeSliderLabelSurroundingsVolume");
+        Hidden = false;
         PrepareSliders(hiLeft.DefaultMicrophoneVolume, hiRight.DefaultMicrophoneVolume, favorite.MicrophoneVolumeLeft, favorite.MicrophoneVolumeRight);
     }
 
