@@ -62,6 +62,14 @@ namespace Gandalf.ViewModels.Finder
 			_appStateManager.AppStateChanged -= AppStateManagerOnAppStateChanged;
 		}
 
+		public override void ViewAppeared()
+		{
+			base.ViewAppeared();
+
+			_appStateManager.AppStateChanged -= AppStateManagerOnAppStateChanged;
+			_appStateManager.AppStateChanged += AppStateManagerOnAppStateChanged;
+		}
+
 		public override void ViewDisappeared()
 		{
 			_appStateManager.AppStateChanged -= AppStateManagerOnAppStateChanged;
