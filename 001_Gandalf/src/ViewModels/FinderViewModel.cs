@@ -313,16 +313,19 @@ namespace Gandalf.ViewModels
     #region Private Methods
 
     /// <summary>
-    /// Assumes newHearingSystem and both of its sides are non-null. It swaps HiLeft and HiRight and
-    /// then raises every property so bindings re-read them.
+    /// A null newHearingSystem clears HiLeft and HiRight; otherwise both of its sides are assumed
+    /// non-null. It swaps HiLeft and HiRight and then raises every property so bindings re-read them.
     /// </summary>
     private void AttachToHearingSystem(IHearingSystem newHearingSystem)
     {
       _hearingSystem = newHearingSystem;
-      HiLeft = _hearingSystem.Left;
-      HiRight = _hearingSystem.Right;
-      HiLeft.PropertyChanged += HiPropertyChanged;
-      HiRight.PropertyChanged += HiPropertyChanged;
+      HiLeft = _hearingSystem?.Left;
+      HiRight = _hearingSystem?.Right;
+      if (_hearingSystem is not null)
+      {
+        HiLeft.PropertyChanged += HiPropertyChanged;
+        HiRight.PropertyChanged += HiPropertyChanged;
+      }
       this.RaiseAllPropertiesChanged();
     }
 
