@@ -37,6 +37,11 @@ namespace Gandalf.Tests
                 window.DispatchTouchEvent(MotionEvent.Obtain(0, 100, MotionEventActions.Up, x, y, 0));
                 Assert.All(system.Instruments, hi => Assert.Equal(ViewModels.FineTuningViewModel.MaxGain, hi.GainInfo.Bass));
 
+                // Four of its twelve steps down from the top is 2.
+                var pad = bass.GetChildAt(0).Height / 2f;
+                HomeScreen.Touch(bass, 0, pad + 4.5f / 13 * (bass.Height - 2 * pad));
+                Assert.All(system.Instruments, hi => Assert.Equal(2, hi.GainInfo.Bass));
+
                 // The first sound enhancer slider is noise; its far end reduces noise most.
                 var noise = ((LabelAndSliderControl)fineTuning.View<ViewGroup>("slider_container").GetChildAt(0)).Slider;
                 HomeScreen.Touch(noise, noise.Width - 1, 0);

@@ -1,3 +1,4 @@
+using System;
 using CyveZo.App.Model;
 
 namespace Gandalf.ViewModels.FineTuning
@@ -15,9 +16,9 @@ namespace Gandalf.ViewModels.FineTuning
 
 		public static int ToInt(this GainInfo info, float value)
 		{
-			// This is the inverse of ToFloat, but the cast truncates. With a range of 0..10, 0.75
+			// This is the inverse of ToFloat, rounding to the nearest integer. With a range of 0..10, 0.75
 			// gives 2.5, which becomes 2 and not 3.
-			return (int)((1 - value) * (1.0f * (int)info.MaxValue - info.MinValue)) + info.MinValue;
+			return (int)Math.Round((1 - value) * (1.0f * (int)info.MaxValue - info.MinValue)) + info.MinValue;
 		}
 
 		public static float GetBassViewValue(this GainInfo info)
