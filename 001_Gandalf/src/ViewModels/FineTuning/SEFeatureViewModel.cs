@@ -116,7 +116,7 @@ namespace Gandalf.ViewModels.FineTuning
 			{
 				foreach(var e in values)
 				{
-					e.DefaultValue = e != newDefaultValue;
+					e.DefaultValue = e == newDefaultValue;
 				}
 				var i = values.IndexOf(newDefaultValue);
 
