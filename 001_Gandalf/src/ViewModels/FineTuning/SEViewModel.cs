@@ -176,6 +176,14 @@ namespace Gandalf.ViewModels.FineTuning
 
                 // DefaultValue is set before SelectedValue because updating the default also
                 // re-applies the current value. SelectedValue then handles a changed selection.
+                // Steps removed for an earlier program are rebuilt from the feature list first.
+                var featureDao = SEFeaturesDAO.Features.FirstOrDefault(e => featureViewModel.FeatureName == e.FeatureName);
+                if (featureDao != null && featureViewModel.Values.Count != featureDao.Values.Count())
+                {
+                    featureViewModel.Values = CreateValues(featureDao);
+                    featureViewModel.RaisePropertyChanged(nameof(featureViewModel.Values));
+                }
+
                 featureViewModel.DefaultValue = defaultValue;
                 featureViewModel.SelectedValue = selected;
 
@@ -195,6 +203,20 @@ namespace Gandalf.ViewModels.FineTuning
             }
         }
         
+        private ObservableCollection<SEFeatureValueViewModel> CreateValues(SEFeatureDAO features)
+        {
+            ObservableCollection<SEFeatureValueViewModel> converted = new ObservableCollection<SEFeatureValueViewModel>();
+            foreach (SEFeatureValueDAO feature in features.Values)
+            {
+                converted.Add(new SEFeatureValueViewModel()
+                {
+                    DisplayValue = new StringsIds(feature.DisplayNameKey),
+                    FeatureValues = feature.ValueKeys.ToArray()
+                });
+            }
+            return converted;
+        }
+
         private bool IsHIsConnected()
         {
             if (IsBiCrosFitting)
