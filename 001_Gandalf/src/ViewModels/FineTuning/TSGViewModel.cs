@@ -293,7 +293,7 @@ namespace Gandalf.ViewModels.FineTuning
                 SelectedFeatureValueLabel.Text = new StringsIds();
             }
 
-            // The volume flag can also be added later without this check, if the device is at
+            // The volume flag can also be added later under the same check, if the device is at
             // least Dooku and tinnitus features are available.
             if (isDooku && !HearingInstrumentCheckerData.TSGVolumeDisabled && Enabled)
             {
@@ -353,7 +353,7 @@ namespace Gandalf.ViewModels.FineTuning
             Noise.SetDefaultLeftValue(leftDefault);
             Noise.SetDefaultRightValue(rightDefault);
 
-            if (instrument.Info.IsAtLeastDooku && tinnitusFeatures)
+            if (instrument.Info.IsAtLeastDooku && tinnitusFeatures && !HearingInstrumentCheckerData.TSGVolumeDisabled && Enabled)
             {
                 visibleControl |= TSGControlVisible.VolumeControl;
             }
