@@ -527,7 +527,7 @@ namespace Gandalf.ViewModels.Help
             // The test mode setting shows this page even when tele audiology is off or the app is
             // in demo mode. Otherwise the brand flag and registration must both allow it, and demo
             // mode must be off.
-            if ((CommonCheckerJSON.CommonBrandData.TeleAudiologyEnabled && CM.Register.IsTeleAudiologyEnabled && !Gandalf.Classes.DemoModeHelper.IsInDemoMode)
+            if ((CommonCheckerJSON.CommonBrandData.TeleAudiologyEnabled && CM != null && CM.Register.IsTeleAudiologyEnabled && !Gandalf.Classes.DemoModeHelper.IsInDemoMode)
                 || _persistenceManager.GetUserSettingAsBool("testSettings.la.testModeVisible"))
             {
                 helpItems.Add(new HelpItemViewModel
