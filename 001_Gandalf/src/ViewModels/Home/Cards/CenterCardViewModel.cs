@@ -139,7 +139,7 @@ public class CenterCardViewModel : MvxViewModel
 
     private void SetupColors(ProgramInformation pi)
     {
-        // A disconnected side is shown with the Connected colours, not the Muted ones.
+        // A disconnected side is shown with the Disabled colours, not the Muted ones.
         if (_programManager.IsConnected(ProgramSide))
         {
             if (ShowMutedCard(pi))
@@ -153,7 +153,7 @@ public class CenterCardViewModel : MvxViewModel
         }
         else
         {
-            Connected();
+            Disabled();
         }
     }
 
