@@ -96,9 +96,12 @@ namespace Gandalf.ViewModels
         {
             base.ViewAppearing();
             // Handlers are also attached in the constructor; since DetachEventHandlers runs on
-            // every ViewDisappeared, this reattaches them. If the view appears before it has ever
-            // disappeared, each handler is subscribed twice and fires twice per event.
+            // every ViewDisappeared, this reattaches them. Detaching first keeps exactly one
+            // subscription per handler when the view appears before it has ever disappeared; the
+            // badge then catches up with changes made while the view was hidden.
+            DetachEventHandlers();
             AttachEventHandlers();
+            UpdateMyBrandNameBadge();
             Connectivity.AnalyzeConnectivity();
             Connectivity.EvaluateHomeDisableState();
             Connectivity.AttachEventHandlers();
