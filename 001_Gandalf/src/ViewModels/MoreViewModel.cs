@@ -502,6 +502,8 @@ namespace Gandalf.ViewModels
         /// <summary>Refresh all Menuitems and raise property change.</summary>
         public void RefreshMenu()
         {
+            CreateGroupApp();
+            CreateGroupSetup();
             _menu = GetGroups();
             RaisePropertyChanged(nameof(Menu));
         }
