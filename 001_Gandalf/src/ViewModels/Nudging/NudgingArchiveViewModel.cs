@@ -134,6 +134,7 @@ namespace Gandalf.ViewModels.Nudging
             // moves the instrument subscriptions to the new system.
             _hearingModel.CurrentHearingSystemChanged += OnCurrentHearingSystemChanged;
             AttachToHearingSystem(_hearingModel.CurrentHearingSystem);
+            SetSatisfy(_hearingModel.CurrentHearingSystem);
 
             Title = new StringsIds("MyMenuNudgingTipsText");
             HeaderControl = HeaderViewModelFactory.CreateHeader(Title, ColorStyles.Light)
@@ -147,8 +148,8 @@ namespace Gandalf.ViewModels.Nudging
             OnItemClickedCommand = new MvxCommand<MenuItemNudgeViewModel>(Close);
 
             // Functional tips are loaded before motivational ones, and that order carries through
-            // to the groups and items. SatisfyActivated has not been set from the hearing system
-            // yet, so it is still false here and no tip is hidden for Satisfy on this first load.
+            // to the groups and items. SatisfyActivated has already been set from the hearing
+            // system above, so Satisfy tips are filtered on this first load as well.
             SetupNudgeArchive(_nudgingManager.NudgeFunctionalInfo);
             SetupNudgeArchive(_nudgingManager.NudgeMotivationallInfo);
 
@@ -158,10 +159,22 @@ namespace Gandalf.ViewModels.Nudging
         }
 
         /// <summary>
-        /// Handlers are removed only in the finalizer. The hearing model, cloud consent and the
-        /// static demo-mode event keep references to this instance, so the finalizer cannot run
-        /// while those subscriptions remain.
+        /// Handlers are removed when the view is destroyed for good, and again in the finalizer.
+        /// The hearing model, cloud consent and the static demo-mode event keep references to this
+        /// instance, so the finalizer cannot run while those subscriptions remain.
         /// </summary>
+        public override void ViewDestroy(bool viewFinishing = true)
+        {
+            if (viewFinishing)
+            {
+                _cloudManager.Consent.CloudAvailabilityChanged -= CloudAvailabilityChanged;
+                DemoModeHelper.IsInDemoModeChanged -= IsInDemoModeChanged;
+                _hearingModel.CurrentHearingSystemChanged -= OnCurrentHearingSystemChanged;
+                DetachFromHearingSystem(_hearingSystem);
+                _nudgingManager.NudgeResetCompleted -= NudgesResetCompleted;
+            }
+            base.ViewDestroy(viewFinishing);
+        }
         ~NudgingArchiveViewModel()
         {
             _cloudManager.Consent.CloudAvailabilityChanged -= CloudAvailabilityChanged;
