@@ -233,14 +233,14 @@ namespace Gandalf.ViewModels.OnBoarding
             var page = OnBoardingItems.IndexOf(onBoardingItemViewModel);
             if (page < 0) return;
 
-            // With 5 items, landing on page 4 shows "got it"; leaving page 4 for page 3 brings
-            // Next back. Jumps from the last page straight to an earlier one keep "got it".
+            // With 5 items, landing on page 4 shows "got it"; leaving page 4 for any earlier page
+            // brings Next back.
             if (page == OnBoardingItems.Count - 1)
             {
                 // Update the toolbar button
                 FooterViewModel.ReplaceButton(nxtButton, gotItButton);
             }
-            else if (currentPage == OnBoardingItems.Count - 1 && page == OnBoardingItems.Count - 2)
+            else if (currentPage == OnBoardingItems.Count - 1 && page < OnBoardingItems.Count - 1)
             {
                 // Reset the toolbar button back
                 FooterViewModel.ReplaceButton(gotItButton, nxtButton);
@@ -258,7 +258,7 @@ namespace Gandalf.ViewModels.OnBoarding
                 // Update the toolbar button
                 FooterViewModel.ReplaceButton(nxtButton, gotItButton);
             }
-            else if (currentPage == OnBoardingItems.Count - 1 && page == OnBoardingItems.Count - 2)
+            else if (currentPage == OnBoardingItems.Count - 1 && page < OnBoardingItems.Count - 1)
             {
                 // Reset the toolbar button back
                 FooterViewModel.ReplaceButton(gotItButton, nxtButton);
