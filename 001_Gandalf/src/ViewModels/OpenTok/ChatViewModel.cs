@@ -52,7 +52,11 @@ namespace Gandalf.ViewModels.OpenTok
 
         public String ChatMessage
         {
-            set => SetProperty(ref _chatMessage, value);
+            set
+            {
+                SetProperty(ref _chatMessage, value);
+                SendMessageCommand?.RaiseCanExecuteChanged();
+            }
             get => _chatMessage;
         }
 
