@@ -293,6 +293,19 @@ namespace Gandalf.ViewModels.OpenTok
 			_permissionRule.IsShowingLiveAssistanceChecklist = false;
 		}
 
+		public override void ViewDestroy(bool viewFinishing = true)
+		{
+			if (viewFinishing)
+			{
+				Connectivity.ConnectivityChanged -= Connectivity_ConnectivityTypeChanged;
+				Battery.BatteryInfoChanged -= Battery_BatteryChanged;
+				ChargingManager.UpdateChargingStatusChanged -= UpdateChargingStatus;
+				_model.CurrentHearingSystemChanged -= OnCurrentHearingSystemChanged;
+				DetachFromHearingSystem(_hearingSystem);
+			}
+			base.ViewDestroy(viewFinishing);
+		}
+
 		/// <summary>
 		/// The top label text is chosen from IsMonaural only when the row is first created. A later
 		/// change of hearing system does not update it.
@@ -493,8 +506,8 @@ namespace Gandalf.ViewModels.OpenTok
 		}
 
 		/// <summary>
-		/// Event handlers are removed only when the finalizer runs. The connectivity and battery
-		/// subscriptions are not removed here.
+		/// The charging and hearing-system handlers are removed when the finalizer runs. The
+		/// connectivity and battery subscriptions are not removed here.
 		/// </summary>
 		~LiveAssistanceChecklistViewModel()
 		{
