@@ -359,11 +359,21 @@ namespace Gandalf.ViewModels.OpenTok
                     return;
                 }
 
-                // Permissions are checked only after StartVideoCall completes; ContinueWith runs
-                // the check even if StartVideoCall faulted, but not if the token was already
-                // cancelled.
+                // Permissions are checked only after StartVideoCall completes; if StartVideoCall
+                // faulted the session is torn down instead, and nothing runs if the token was
+                // already cancelled.
                 Task.Run(StartVideoCall, _startCallCancellationToken)
-                    .ContinueWith(previousTask => CheckPermissionsMandatoryForVoip(), _startCallCancellationToken);
+                    .ContinueWith(previousTask =>
+                    {
+                        if (previousTask.IsFaulted)
+                        {
+                            logger.Error(previousTask.Exception, "StartVideoCall failed => TearDownProxyConnectionAsync");
+                            TearDownProxyConnectionAsync(errorHappened: true).FireAndForgetSafeAsync();
+                            return Task.CompletedTask;
+                        }
+
+                        return CheckPermissionsMandatoryForVoip();
+                    }, _startCallCancellationToken);
 
             }
             catch (TaskCanceledException)
