@@ -256,6 +256,8 @@ namespace Gandalf.ViewModels
 
             // Side badges and enabled state are reset on the old items first, so items that are no
             // longer active do not keep an L/R badge from the last pass.
+            leftSelectedProgram.Selected = false;
+            rightSelectedProgram.Selected = false;
             leftSelectedProgram.SideVisible = false;
             rightSelectedProgram.SideVisible = false;
             leftSelectedProgram.ReflectEnabledState();
@@ -363,7 +365,7 @@ namespace Gandalf.ViewModels
         /// </summary>
         private bool CanSelectProgramItem(ProgramItemViewModel selectedProgram)
         {
-            return IsInEditMode || selectedProgram.CanSelectProgram();
+            return IsInEditMode || (selectedProgram?.CanSelectProgram() ?? false);
         }
 
         /// <summary>
@@ -490,7 +492,7 @@ namespace Gandalf.ViewModels
 
                     leftSelectedProgram.Selected = !isInEditMode;
                     rightSelectedProgram.Selected = !isInEditMode;
-                    ColorStyle = value ? ColorStyles.Dark : ColorStyles.Light;
+                    ColorStyle = value ? ColorStyles.Light : ColorStyles.Dark;
                     ReflectState();
                 }
             }
@@ -660,6 +662,11 @@ namespace Gandalf.ViewModels
         public void ReflectSection(Func<ProgramInformation, bool> query, bool isInEditMode)
         {
             Programs.Clear();
+
+            if (_programManager.AvailableProgramDefinitions == null)
+            {
+                return;
+            }
 
             foreach (var programDefinition in _programManager.AvailableProgramDefinitions.Where(query))
             {
