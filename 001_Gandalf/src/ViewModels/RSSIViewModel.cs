@@ -234,16 +234,11 @@ namespace Gandalf.ViewModels
             CheckDemoMode();
             // When the model switches hearing systems, the old instruments are unsubscribed before
             // the new ones are subscribed, so no handler is counted twice.
-            _HearingModel.CurrentHearingSystemChanged += (oldHearingSystem, newHearingSystem) =>
-            {
-                DetachFromHearingSystem(oldHearingSystem);
-                AttachToHearingSystem(newHearingSystem);
-
-                return;
-            };
+            _HearingModel.CurrentHearingSystemChanged += HearingModelCurrentHearingSystemChanged;
             // This sets HiLeft and HiRight, so the state checks below need it to run first; a null
             // current hearing system fails here.
             AttachToHearingSystem(_HearingModel.CurrentHearingSystem);
+            _HearingModel.PropertyChanged += HearingModelPropertyChanged;
             if (_HearingModel.DemoMode == false)
             {
                 // Any state ordered below Paired starts that side's bar in the failure color; in
@@ -284,8 +279,13 @@ namespace Gandalf.ViewModels
         public override void ViewDestroy(bool viewFinishing = true)
         {
             base.ViewDestroy(viewFinishing);
-            // Only the instrument handlers are removed here; the demo timer and the model
-            // subscription stay until Dispose.
+            // The instrument and model handlers are removed here; the demo timer stays until
+            // Dispose.
+            if (_HearingModel != null)
+            {
+                _HearingModel.CurrentHearingSystemChanged -= HearingModelCurrentHearingSystemChanged;
+                _HearingModel.PropertyChanged -= HearingModelPropertyChanged;
+            }
             DetachFromHearingSystem(_HearingSystem);
         }
         #endregion
@@ -324,6 +324,12 @@ namespace Gandalf.ViewModels
 
             oldHearingSystem.Left.RSSIUpdated -= LeftRSSI_Updated;
             oldHearingSystem.Right.RSSIUpdated -= RightRSSI_Updated;
+        }
+
+        private void HearingModelCurrentHearingSystemChanged(IHearingSystem oldHearingSystem, IHearingSystem newHearingSystem)
+        {
+            DetachFromHearingSystem(oldHearingSystem);
+            AttachToHearingSystem(newHearingSystem);
         }
 
         private void HearingModelPropertyChanged(object sender, PropertyChangedEventArgs e)
@@ -518,6 +524,11 @@ namespace Gandalf.ViewModels
             {
                 // The hearing system is detached before the references are cleared, because
                 // detaching needs _HearingSystem.
+                if (_HearingModel != null)
+                {
+                    _HearingModel.CurrentHearingSystemChanged -= HearingModelCurrentHearingSystemChanged;
+                    _HearingModel.PropertyChanged -= HearingModelPropertyChanged;
+                }
                 DetachFromHearingSystem(_HearingSystem);
                 DemoRSSITimerStop();
 
