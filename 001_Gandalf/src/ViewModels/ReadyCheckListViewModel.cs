@@ -814,9 +814,9 @@ namespace Gandalf.ViewModels
 
             var buttons = new System.Collections.Generic.List<DialogButtonViewModel>();
 
-            // Cancel is offered only on the call where the counter reaches exactly three. The
+            // Cancel is offered from the call where the counter reaches three onwards. The
             // counter is kept for the life of this view model and is never reset.
-            if (this.reconnectDialogCount == ReconnectCancelAvailableCount)
+            if (this.reconnectDialogCount >= ReconnectCancelAvailableCount)
             {
                 buttons.Add(
                     DialogViewModelInitArguments.CreateDefaultButton(
