@@ -477,10 +477,10 @@ namespace Gandalf.ViewModels
             });
 
             var buttons = new List<DialogButtonViewModel>();
-            // The cancel button is added only when the counter equals 3 exactly, that is on the
-            // third dialog shown; the first two and any after the third offer retry only. The
+            // The cancel button is added once the counter reaches 3, that is from the third
+            // dialog shown onward; the first two offer retry only. The
             // counter is never reset here.
-            if (reconnectDialogCount == ReconnectCancelAvailableCount)
+            if (reconnectDialogCount >= ReconnectCancelAvailableCount)
             {
                 buttons.Add(DialogViewModelInitArguments.CreateDefaultButton(new StringsIds("CompatibilityButtonCancel"), cancelCommand, true));
             }
