@@ -59,7 +59,7 @@ namespace Gandalf.ViewModels.Terms
 
         /// <summary>
         /// The checkbox starts hidden and the primary button starts enabled, so the first tap only
-        /// reveals the checkbox.
+        /// scrolls the text to the bottom.
         /// </summary>
         protected virtual CheckboxViewModel CreateAcceptTermsCheck()
         {
@@ -137,8 +137,8 @@ namespace Gandalf.ViewModels.Terms
         }
 
         /// <summary>
-        /// The first tap, before the box is ticked, reveals the checkbox and disables the button; a
-        /// tap after ticking accepts.
+        /// The first tap, before the box is ticked, scrolls the text to the bottom and disables the
+        /// button; a tap after ticking accepts.
         /// </summary>
         private void PrimaryActionClick()
         {
@@ -149,7 +149,7 @@ namespace Gandalf.ViewModels.Terms
             }
             else
             {
-                ShowCheckbox();
+                ScrollToBottom();
             }
         }
 
