@@ -235,12 +235,25 @@ namespace Gandalf.ViewModels
             hearingModel = Mvx.IoCProvider.GetSingleton<IHearingModel>();
             // Detach comes before attach so the old system's events stop reaching this view model
             // before the fields are pointed at the new system.
-            hearingModel.CurrentHearingSystemChanged += (oldHearingSystem, newHearingSystem) =>
-            {
-                DetachFromHearingSystem(oldHearingSystem);
-                AttachToHearingSystem(newHearingSystem);
-            };
+            hearingModel.CurrentHearingSystemChanged += HearingModelOnCurrentHearingSystemChanged;
             AttachToHearingSystem(hearingModel.CurrentHearingSystem);
+        }
+
+        private void HearingModelOnCurrentHearingSystemChanged(IHearingSystem oldHearingSystem, IHearingSystem newHearingSystem)
+        {
+            DetachFromHearingSystem(oldHearingSystem);
+            AttachToHearingSystem(newHearingSystem);
+        }
+
+        public override void ViewDestroy(bool viewFinishing = true)
+        {
+            if (viewFinishing)
+            {
+                hearingModel.CurrentHearingSystemChanged -= HearingModelOnCurrentHearingSystemChanged;
+                DetachFromHearingSystem(hearingSystem);
+            }
+
+            base.ViewDestroy(viewFinishing);
         }
 
         /// <summary>
