@@ -241,9 +241,12 @@ Log.GE(this, "GainInfo cannot be modified");
 
                 IHearingInstrument connectedHi = hearingSystem.GetConnectedHearingInstrument();
                 if (connectedHi != null && connectedHi.GainInfo.GainHandlesSupported) {
-                    // The index was checked only when it was set; if the handle list later becomes
-                    // shorter, this lookup can go out of range.
-                    return connectedHi.GainInfo.GainHandles[selectedGainHandleIndex];
+                    // The index was checked only when it was set, so it is checked again against
+                    // the current handle list.
+                    var gainHandles = connectedHi.GainInfo.GainHandles;
+                    if (gainHandles != null && selectedGainHandleIndex < gainHandles.Count) {
+                        return gainHandles[selectedGainHandleIndex];
+                    }
                 }
 
                 return GainHandle.Default();
@@ -381,8 +384,11 @@ Log.GE(this, "GainInfo cannot be modified");
         {
             foreach (var connectedHi in hearingSystem.GetConnectedHearingInstruments()) {
                 var ginfo = connectedHi.GainInfo;
-                // Assumes every connected instrument has a handle at the selected index; that
-                // index was checked only against the list of the displayed instrument.
+                // An instrument without a handle at the selected index is skipped; that index was
+                // checked only against the list of the displayed instrument.
+                if (ginfo.GainHandles == null || selectedGainHandleIndex >= ginfo.GainHandles.Count) {
+                    continue;
+                }
                 var gainHandle = ginfo.GainHandles[selectedGainHandleIndex];
 
                 // The cast to sbyte keeps only the low byte in the default unchecked context, so a
@@ -400,6 +406,9 @@ Log.GE(this, "GainInfo cannot be modified");
         {
             foreach (var connectedHi in hearingSystem.GetConnectedHearingInstruments()) {
                 var ginfo = connectedHi.GainInfo;
+                if (ginfo.GainHandles == null || selectedGainHandleIndex >= ginfo.GainHandles.Count) {
+                    continue;
+                }
                 var gainHandle = ginfo.GainHandles[selectedGainHandleIndex];
 
                 gainHandle.LoudOffset = (sbyte)Convert.ToInt32(value);
