@@ -358,13 +358,7 @@ namespace Gandalf.ViewModels
             // repoints those fields, and only after that do the RSSI handlers go onto the new
             // instruments. If StopSubscriptions ran after AttachToHearingSystem, it would
             // unsubscribe from the new instruments and leave the old ones still subscribed.
-            _hearingModel.CurrentHearingSystemChanged += (oldHearingSystem, newHearingSystem) =>
-            {
-                StopSubscriptions();
-                DetachFromHearingSystem(oldHearingSystem);
-                AttachToHearingSystem(newHearingSystem);
-                StartSubscriptions();
-            };
+            _hearingModel.CurrentHearingSystemChanged += OnCurrentHearingSystemChanged;
             // This must run before SetRieInitialState, which reads hearingSystem. Until attach
             // runs, that field is still unassigned.
             AttachToHearingSystem(_hearingModel.CurrentHearingSystem);
@@ -388,6 +382,25 @@ namespace Gandalf.ViewModels
         {
             StopSubscriptions();
             DetachFromHearingSystem(hearingSystem);
+        }
+
+        private void OnCurrentHearingSystemChanged(IHearingSystem oldHearingSystem, IHearingSystem newHearingSystem)
+        {
+            StopSubscriptions();
+            DetachFromHearingSystem(oldHearingSystem);
+            AttachToHearingSystem(newHearingSystem);
+            StartSubscriptions();
+        }
+
+        public override void ViewDestroy(bool viewFinishing = true)
+        {
+            if (viewFinishing)
+            {
+                _hearingModel.CurrentHearingSystemChanged -= OnCurrentHearingSystemChanged;
+                StopSubscriptions();
+                DetachFromHearingSystem(hearingSystem);
+            }
+            base.ViewDestroy(viewFinishing);
         }
 
         private void SetRieInitialState()
@@ -610,7 +623,7 @@ namespace Gandalf.ViewModels
 
             // "N/A" is shown whenever RSSI is unavailable, which includes all of demo mode.
             // Otherwise the last value stored by OnRSSIUpdate is shown.
-            return !rssiAvailable
+            return !rssiAvailable || rssiInformation == null
                 ? "N/A"
                 : rssiInformation.CurrentValuedB.ToString();
         }
