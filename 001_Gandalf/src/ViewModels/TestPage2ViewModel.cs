@@ -476,11 +476,7 @@ namespace Gandalf.ViewModels
             hearingModel = MvxIoC.IoCProvider.GetSingleton<IHearingModel>();
             // The handler detaches from the old system before attaching to the new one, so
             // instrument events from a replaced system no longer reach this view model.
-            hearingModel.CurrentHearingSystemChanged += (oldHearingSystem, newHearingSystem) =>
-            {
-                DetachFromHearingSystem(oldHearingSystem);
-                AttachToHearingSystem(newHearingSystem);
-            };
+            hearingModel.CurrentHearingSystemChanged += OnCurrentHearingSystemChanged;
             // Attaching sets hiLeft and hiRight, which the E2E check on the next step reads, so
             // this call has to come first.
             AttachToHearingSystem(hearingModel.CurrentHearingSystem);
@@ -508,6 +504,23 @@ namespace Gandalf.ViewModels
         ~TestPage2ViewModel()
         {
             DetachFromHearingSystem(hearingSystem);
+        }
+
+        public override void ViewDestroy(bool viewFinishing = true)
+        {
+            if (viewFinishing)
+            {
+                hearingModel.CurrentHearingSystemChanged -= OnCurrentHearingSystemChanged;
+                DetachFromHearingSystem(hearingSystem);
+            }
+
+            base.ViewDestroy(viewFinishing);
+        }
+
+        private void OnCurrentHearingSystemChanged(IHearingSystem oldHearingSystem, IHearingSystem newHearingSystem)
+        {
+            DetachFromHearingSystem(oldHearingSystem);
+            AttachToHearingSystem(newHearingSystem);
         }
 
         private void AttachToHearingSystem(IHearingSystem newHearingSystem)
