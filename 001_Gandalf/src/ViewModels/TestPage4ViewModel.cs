@@ -103,10 +103,14 @@ namespace Gandalf.ViewModels
             get => customBrandColor;
             set
             {
-                // The raw input goes into _customColors before validation, so a later save by
-                // either colour field also writes this value.
+                // The raw input goes into _customColors for validation and is put back to the
+                // last accepted value when invalid, so a later save never writes it.
                 _customColors.Brand = value;
                 bool isValid = UpdateBrandColor(value);
+                if (!isValid)
+                {
+                    _customColors.Brand = customBrandColor;
+                }
 
 				// Inputs longer than six characters change neither the backing field nor the error
 				// text, so the field keeps its last accepted value.
@@ -141,6 +145,10 @@ namespace Gandalf.ViewModels
             {
                 _customColors.BrandAlternate = value;
                 bool isValid = UpdateBrandColor(value);
+                if (!isValid)
+                {
+                    _customColors.BrandAlternate = customBrandAlternateColor;
+                }
 
                 if (value.Length <= 6 && !isValid)
                 {
@@ -189,11 +197,7 @@ namespace Gandalf.ViewModels
 			cloudManager = Mvx.IoCProvider.GetSingleton<ICloudManager>();
 			hearingModel = Mvx.IoCProvider.GetSingleton<IHearingModel>();
 			persistenceManager = Mvx.IoCProvider.GetSingleton<IPersistenceManager>();
-			hearingModel.CurrentHearingSystemChanged += (oldHearingSystem, newHearingSystem) =>
-			{
-				DetachFromHearingSystem(oldHearingSystem);
-				AttachToHearingSystem(newHearingSystem);
-			};
+			hearingModel.CurrentHearingSystemChanged += OnCurrentHearingSystemChanged;
 
 			AttachToHearingSystem(hearingModel.CurrentHearingSystem);
 
@@ -236,6 +240,22 @@ namespace Gandalf.ViewModels
             customBrandColor = _customColors.Brand;
             customBrandAlternateColor = _customColors.BrandAlternate;
         }
+
+		private void OnCurrentHearingSystemChanged(IHearingSystem oldHearingSystem, IHearingSystem newHearingSystem)
+		{
+			DetachFromHearingSystem(oldHearingSystem);
+			AttachToHearingSystem(newHearingSystem);
+		}
+
+		public override void ViewDestroy(bool viewFinishing = true)
+		{
+			if (viewFinishing)
+			{
+				hearingModel.CurrentHearingSystemChanged -= OnCurrentHearingSystemChanged;
+				DetachFromHearingSystem(hearingSystem);
+			}
+			base.ViewDestroy(viewFinishing);
+		}
 
 		[ExcludeFromCodeCoverage]
 		~TestPage4ViewModel()
