@@ -217,7 +217,7 @@ namespace Gandalf.ViewModels
             // The first attach happens after the handler is registered, so a later system change
             // is caught from the start.
             AttachToHearingSystem(hearingModel.CurrentHearingSystem);
-            // The lists are built once here, after attaching, because the item values are read
+            // The lists are first built here, after attaching, because the item values are read
             // from the current instruments.
             ReCreateHISettingLists();
 		}
@@ -249,6 +249,7 @@ namespace Gandalf.ViewModels
                 e.PropertyName == PropertyUtility.GetPropertyName(() => hi.IsBTBPaired))
             {
                 RaiseAllPropertiesChanged();
+                ReCreateHISettingLists();
             }
         }
 
@@ -336,7 +337,7 @@ namespace Gandalf.ViewModels
 			
 			// While RSSI is unavailable the stored info is not read, so a missing or outdated
 			// reading from an earlier connection shows as "N/A".
-			if (!isRSSIAvailable)
+			if (!isRSSIAvailable || rssiInfo == null)
 			{
 				return "N/A";
 			}
