@@ -655,13 +655,7 @@ namespace Gandalf.ViewModels
 			// AttachToHearingSystem replaces them, or the old instruments keep calling
 			// OnRSSIUpdate. StartSubscriptions runs last so the handler is added to the new
 			// instruments.
-			hearingModel.CurrentHearingSystemChanged += (oldHearingSystem, newHearingSystem) =>
-			{
-				StopSubscriptions();
-				DetachFromHearingSystem(oldHearingSystem);
-				AttachToHearingSystem(newHearingSystem);
-				StartSubscriptions();
-			};
+			hearingModel.CurrentHearingSystemChanged += OnCurrentHearingSystemChanged;
 
 			AttachToHearingSystem(hearingModel.CurrentHearingSystem);
         }
@@ -673,6 +667,26 @@ namespace Gandalf.ViewModels
 		{
 			StopSubscriptions();
 			DetachFromHearingSystem(hearingSystem);
+		}
+
+		private void OnCurrentHearingSystemChanged(IHearingSystem oldHearingSystem, IHearingSystem newHearingSystem)
+		{
+			StopSubscriptions();
+			DetachFromHearingSystem(oldHearingSystem);
+			AttachToHearingSystem(newHearingSystem);
+			StartSubscriptions();
+		}
+
+		public override void ViewDestroy(bool viewFinishing = true)
+		{
+			if (viewFinishing)
+			{
+				hearingModel.PropertyChanged -= HearingModelPropertyChanged;
+				hearingModel.CurrentHearingSystemChanged -= OnCurrentHearingSystemChanged;
+				StopSubscriptions();
+				DetachFromHearingSystem(hearingSystem);
+			}
+			base.ViewDestroy(viewFinishing);
 		}
 
 		private void HearingModelPropertyChanged(object sender, PropertyChangedEventArgs e)
