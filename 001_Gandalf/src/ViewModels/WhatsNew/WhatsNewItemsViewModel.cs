@@ -175,7 +175,7 @@ namespace Gandalf.ViewModels.WhatsNew
             FooterViewModel = ViewModels.Common.Factories.FooterViewModelFactory.CreateFooter(ColorStyles.Dark);
             FooterViewModel.ButtonList.Add(prevButton);
             FooterViewModel.AddPaginator(NumberOfSubSections, 0);
-            FooterViewModel.ButtonList.Add(nxtButton);
+            FooterViewModel.ButtonList.Add(NumberOfSubSections == 1 ? gotItButton : nxtButton);
 
             EvaluateExecuteChanged();
 
@@ -196,7 +196,7 @@ namespace Gandalf.ViewModels.WhatsNew
             {
                 FooterViewModel.ReplaceButton(nxtButton, gotItButton);
             }
-            else if (currentPage == WhatsNewItems.Count - 1 && index == WhatsNewItems.Count - 2)
+            else if (currentPage == WhatsNewItems.Count - 1)
             {
                 //Only replace when coming from last page
                 FooterViewModel.ReplaceButton(gotItButton, nxtButton);
@@ -213,7 +213,7 @@ namespace Gandalf.ViewModels.WhatsNew
             {
                 FooterViewModel.ReplaceButton(nxtButton, gotItButton);
             }
-            else if (currentPage == WhatsNewItems.Count - 1 && page == WhatsNewItems.Count - 2)
+            else if (currentPage == WhatsNewItems.Count - 1)
             {
                 //Only replace when coming from last page
                 FooterViewModel.ReplaceButton(gotItButton, nxtButton);
