@@ -312,8 +312,7 @@ public class ModelMapper
 	/// <summary>
 	/// Builds a dictionary keyed by consecutive positions "0", "1" and so on, one entry per
 	/// non-favourite program definition that matches a program on the instrument with the best
-	/// available state. PositionOfProgram counts favourites as well, so the two positions can
-	/// differ.
+	/// available state. PositionOfProgram uses the same numbering.
 	/// </summary>
 	private Dictionary<string, object> GetPrograms()
 	{
@@ -982,10 +981,8 @@ public class ModelMapper
 				{
 					continue;
 				}
-				// The index is a position in AvailableProgramDefinitions, and that list includes
-				// favourites. GetPrograms numbers its positions without favourites, so the two
-				// numberings line up only while no favourite comes before the program.
-				ProgramInformation programInformation = programManager.AvailableProgramDefinitions[index];
+				// The index is a position as numbered by GetPrograms, which leaves out favourites.
+				ProgramInformation programInformation = ProgramDefinitionsByPosition()[index];
 				int selection = message.GetInt(ModelKey.ProgramSmartAdjustmentSelection);
 				int selectedSmartAdjustment = -1;
 				SmartAdjustmentsForProgramIndex(programInformation.Index, ref selectedSmartAdjustment);
@@ -1048,15 +1045,15 @@ public class ModelMapper
 	}
 
 	/// <summary>
-	/// Counts every definition, favourites included. Returns -1 when the program is null or not
-	/// found.
+	/// Counts positions as GetPrograms numbers them, favourites excluded. Returns -1 when the
+	/// program is null or not found.
 	/// </summary>
 	private int PositionOfProgram(IProgram program)
 	{
 		if (program != null)
 		{
 			int position = 0;
-			foreach (ProgramInformation availableProgramDefinition in programManager.AvailableProgramDefinitions)
+			foreach (ProgramInformation availableProgramDefinition in ProgramDefinitionsByPosition())
 			{
 				if (availableProgramDefinition.Index == (int)program.Index)
 				{
@@ -1066,6 +1063,26 @@ public class ModelMapper
 			}
 		}
 		return -1;
+	}
+
+	private List<ProgramInformation> ProgramDefinitionsByPosition()
+	{
+		List<ProgramInformation> definitions = new List<ProgramInformation>();
+		foreach (ProgramInformation definition in programManager.AvailableProgramDefinitions)
+		{
+			if (definition.Favorite != null)
+			{
+				continue;
+			}
+			foreach (IProgram program in hearingSystem.GetHearingInstrumentWithBestAvailableState().AllPrograms)
+			{
+				if (definition.Index == (int)program.Index)
+				{
+					definitions.Add(definition);
+				}
+			}
+		}
+		return definitions;
 	}
 
 	private int PositionOfFavorite(Favorite favorite)
