@@ -296,13 +296,13 @@ namespace Gandalf.Wearables
         }
 
         /// <summary>
-        /// Requires a non-empty program list and programIndex &lt; Count - 1. With 4 programs, only
-        /// indices 0 to 2 pass, so the last index is never attached.
+        /// Requires a non-empty program list and programIndex &lt; Count. With 4 programs,
+        /// indices 0 to 3 pass.
         /// </summary>
         private bool CheckHIAndProgramIndex(IHearingInstrument hearingInstrument, int programIndex)
         {
             var check = false;
-            if (hearingInstrument != null && hearingInstrument.AllPrograms != null && hearingInstrument.AllPrograms.Count > 0 && programIndex < hearingInstrument.AllPrograms.Count - 1)
+            if (hearingInstrument != null && hearingInstrument.AllPrograms != null && hearingInstrument.AllPrograms.Count > 0 && programIndex < hearingInstrument.AllPrograms.Count)
             {
                 check = true;
             }
