@@ -151,7 +151,7 @@ namespace Gandalf.Droid.Areas.Base
 
             // This runs after OnCreateView has applied the constraint set and replaces the video
             // view's layout parameters with fixed pixel sizes. For a 1080 x 2400 display, the
-            // height is min(480, 1080) = 480 and the width is 480 * 2.5 = 1200.
+            // height is min(480, 1080 / 2.5) = 432 and the width is 432 * 2.5 = 1080.
             MeasureVideoViewDimensions();
         }
 
@@ -396,7 +396,7 @@ namespace Gandalf.Droid.Areas.Base
                 set.Bind(_navigationBarTitle._title).To(vm => vm.NavigationBarTitleLabel);
             }
             
-            if (_navigationBarTitle._demoLabel != null)
+            if (_navigationBarTitle?._demoLabel != null)
             {
                 set.Bind(_navigationBarTitle._demoLabel).To(vm => vm.DemoModeViewModel);
             }
@@ -624,12 +624,12 @@ namespace Gandalf.Droid.Areas.Base
         {
             var layoutParams = _videoView.LayoutParameters;
 
-            // The cap is 20% of the display height, limited further by the display width. The
-            // width is then 2.5 times that height.
+            // The cap is 20% of the display height, limited further so that the width fits the
+            // display width. The width is then 2.5 times that height.
             int maxHeight = (int)(GetScreenHeight() * 0.2);
             int maxWidth = GetScreenWidth();
 
-            layoutParams.Height = Math.Min(maxHeight, maxWidth);
+            layoutParams.Height = Math.Min(maxHeight, (int)(maxWidth / 2.5));
             layoutParams.Width = (int)(layoutParams.Height * 2.5);
 
             _videoView.LayoutParameters = layoutParams;
