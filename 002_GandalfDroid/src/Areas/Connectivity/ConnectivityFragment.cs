@@ -87,7 +87,7 @@ namespace Gandalf.Droid.Areas.Connectivity
             // The refresh runs only after the view has been redrawn from the current state. If
             // AnalyzeConnectivity raises ConnectivityUpdated, the handler attached in OnStart
             // redraws the view again with the new result.
-            ViewModel.AnalyzeConnectivity();
+            ViewModel?.AnalyzeConnectivity();
         }
 
         private void SetupView(View view)
@@ -449,8 +449,9 @@ namespace Gandalf.Droid.Areas.Connectivity
         }
 
         /// <summary>
-        /// Opens the system Bluetooth settings activity directly by its component name. The NewTask
-        /// flag starts it in its own task.
+        /// Opens the system Bluetooth settings activity directly by its component name, or the
+        /// generic Bluetooth settings action when a device has no such activity. The NewTask flag
+        /// starts it in its own task.
         /// </summary>
         private void OpenBluetoothSettings()
         {
@@ -459,7 +460,16 @@ namespace Gandalf.Droid.Areas.Connectivity
             ComponentName cName = new ComponentName("com.android.settings", "com.android.settings.bluetooth.BluetoothSettings");
             intent.SetComponent(cName);
             intent.SetFlags(ActivityFlags.NewTask);
-            StartActivity(intent);
+            try
+            {
+                StartActivity(intent);
+            }
+            catch (ActivityNotFoundException)
+            {
+                Intent fallback = new Intent(Android.Provider.Settings.ActionBluetoothSettings);
+                fallback.SetFlags(ActivityFlags.NewTask);
+                StartActivity(fallback);
+            }
         }
 
         /// <summary>
