@@ -159,8 +159,8 @@ namespace Gandalf.Droid.Areas.Connectivity
             // With a 500 px width and 5 dots, each dot is 100*0.9 = 90 px wide. The gap is
             // 90*0.1*5/4 = 11 px, so the gaps between dots take up the space trimmed from each
             // slot.
-            var dotWidth = (int)(((right - left) / ItemCount) * (1 - DotPaddingRatio));
-            var dotPadding = (int)((dotWidth * DotPaddingRatio * ItemCount) / (ItemCount - 1)); //Add padding between dots
+            var dotWidth = ItemCount > 0 ? (int)(((right - left) / ItemCount) * (1 - DotPaddingRatio)) : 0;
+            var dotPadding = ItemCount > 1 ? (int)((dotWidth * DotPaddingRatio * ItemCount) / (ItemCount - 1)) : 0; //Add padding between dots
 
             for (var i = 0; i < ItemCount; ++i)
             {
