@@ -24,6 +24,7 @@ namespace Gandalf.Droid.Areas.FitPic.ComparisonReference.Base
         readonly Context _context;
         readonly IEnumerable<ItemModel> _items;
         readonly Size _imageViewSize;
+        readonly Dictionary<View, System.Action> _detachHandlers = new Dictionary<View, System.Action>();
 
         public override int Count => _items.Count();
 
@@ -42,11 +43,13 @@ namespace Gandalf.Droid.Areas.FitPic.ComparisonReference.Base
             var imageView = new ImageView(_context);
             // The handler sets the bitmap when the item reports loaded, so images that finish
             // after the page exists still appear.
-            item.PropertyChanged += (sender, _) =>
+            System.ComponentModel.PropertyChangedEventHandler handler = (sender, _) =>
             {
                 if ((sender as ItemModel).HasBeenLoaded)
                     SetImageBitmap(imageView, item);
             };
+            item.PropertyChanged += handler;
+            _detachHandlers[imageView] = () => item.PropertyChanged -= handler;
 
             // Covers items that were loaded before the page was created, since no later change
             // would fire.
@@ -74,8 +77,15 @@ namespace Gandalf.Droid.Areas.FitPic.ComparisonReference.Base
             imageView.SetImageBitmap(bitmap);
         }
 
-        public override void DestroyItem(ViewGroup container, int position, Java.Lang.Object obj) =>
+        public override void DestroyItem(ViewGroup container, int position, Java.Lang.Object obj)
+        {
+            if (obj is View view && _detachHandlers.TryGetValue(view, out var detach))
+            {
+                detach();
+                _detachHandlers.Remove(view);
+            }
             (container.JavaCast<AndroidX.ViewPager.Widget.ViewPager>())?.RemoveView(obj as View);
+        }
 
         /// <summary>
         /// The object returned by InstantiateItem is the view itself, so identity is the match.
