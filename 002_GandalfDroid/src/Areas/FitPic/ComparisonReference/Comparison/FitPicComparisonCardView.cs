@@ -117,7 +117,7 @@ namespace Gandalf.Droid.Areas.FitPic.ComparisonReference.Comparison
         private void SetImage (ItemModel itemModel)
         {
             // Does nothing before layout. If the item loads while the height is still zero, the
-            // image is not retried here.
+            // image is set again from OnSizeChanged once the card has been laid out.
             if (Height > 0)
             {
                 // The crop uses the width passed to the constructor, not the measured width.
@@ -129,6 +129,17 @@ namespace Gandalf.Droid.Areas.FitPic.ComparisonReference.Comparison
                 _imageView.Post(() => {
                     _imageView.SetImageBitmap(bitmap);
                 });
+            }
+        }
+
+        protected override void OnSizeChanged (int w, int h, int oldw, int oldh)
+        {
+            base.OnSizeChanged(w, h, oldw, oldh);
+            if (h > 0 && oldh <= 0)
+            {
+                var itemToSetImageFrom = _items?.FirstOrDefault(x => x.IsReference == (FitType == FitType.Reference));
+                if (itemToSetImageFrom?.HasBeenLoaded == true)
+                    SetImage(itemToSetImageFrom);
             }
         }
     }
