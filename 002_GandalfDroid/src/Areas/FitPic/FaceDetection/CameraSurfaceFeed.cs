@@ -70,9 +70,10 @@ namespace Gandalf.Droid.Areas.FitPic.FaceDetection
                 }
                 else
                 {
-                    // Thrown on the main executor inside the listener, not to the caller of
-                    // AttachAndStart.
-                    throw new Exception("Camera not found");
+                    // Reported through the logger on the main executor inside the listener, not to
+                    // the caller of AttachAndStart.
+                    Logger.Error(new Java.Lang.Exception("Camera not found"), "Camera not found");
+                    return;
                 }
 
 
