@@ -13,7 +13,7 @@ using Java.Lang;
 namespace Gandalf.Droid.Areas.Home.AudioStreamOverAir
 {
 	/// <summary>
-	/// A single 2 dp level bar that keeps scaling between its first and second heights forever.
+	/// A single 2 dp level bar that keeps scaling between its first and second heights until stopped.
 	/// </summary>
 	internal class GreenBar
 	{
@@ -69,9 +69,14 @@ namespace Gandalf.Droid.Areas.Home.AudioStreamOverAir
 				.WithEndAction(new Runnable(() =>
 				{
 					// The end action starts the opposite direction, so the loop never stops by
-					// itself and keeps going as long as the view is alive.
+					// itself and keeps going until Stop cancels it.
 					Animate(!reverse);
 				}));
+		}
+
+		public void Stop()
+		{
+			View.Animate().Cancel();
 		}
 	}
 
@@ -101,6 +106,19 @@ namespace Gandalf.Droid.Areas.Home.AudioStreamOverAir
 		void AnimateSubviews()
 		{
 			_bars.ForEach(x => x.Animate(false));
+		}
+
+		protected override void OnAttachedToWindow()
+		{
+			base.OnAttachedToWindow();
+			_bars.ForEach(x => x.Stop());
+			AnimateSubviews();
+		}
+
+		protected override void OnDetachedFromWindow()
+		{
+			_bars.ForEach(x => x.Stop());
+			base.OnDetachedFromWindow();
 		}
 
 		void CreateSubviews(Context context)
