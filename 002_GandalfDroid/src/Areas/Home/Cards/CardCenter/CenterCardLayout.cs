@@ -100,19 +100,18 @@ public class CenterCardLayout : ViewGroup, MvvmCross.Binding.BindingContext.IMvx
                 var centerCardWidth = CenterCards.Count() > 0 ? Width / CenterCards.Count() : 0;
                 if (CenterCards.Count() > 1)
                 {
-                    // Cards are placed from x = 0 but use the parent's t and b. This lines up only
-                    // when t is 0.
-                    _centerCard1.Layout(0, t, centerCardWidth, b);
-                    _centerCard2.Layout(_centerCard1.Right, t, _centerCard1.Right + centerCardWidth, b);
+                    // Cards are placed in this view's own coordinates, from x = 0 and y = 0.
+                    _centerCard1.Layout(0, 0, centerCardWidth, b - t);
+                    _centerCard2.Layout(_centerCard1.Right, 0, _centerCard1.Right + centerCardWidth, b - t);
                     _centerCard2.Visibility = Android.Views.ViewStates.Visible;
 
                     // The divider is centered on the midpoint. With 2 px it spans Width/2 - 1 to
                     // Width/2 + 1.
-                    _divider.Layout(Width / 2 - _divider.MeasuredWidth / 2, t, Width / 2 + _divider.MeasuredWidth / 2, b);
+                    _divider.Layout(Width / 2 - _divider.MeasuredWidth / 2, 0, Width / 2 + _divider.MeasuredWidth / 2, b - t);
                 }
                 else
                 {
-                    _centerCard1.Layout(0, t, centerCardWidth, b);
+                    _centerCard1.Layout(0, 0, centerCardWidth, b - t);
                     _centerCard2.Visibility = Android.Views.ViewStates.Invisible;
 
                     // A zero-size layout hides the divider without a visibility change here.
@@ -121,7 +120,7 @@ public class CenterCardLayout : ViewGroup, MvvmCross.Binding.BindingContext.IMvx
             }
             else
             {
-                _centerCard1.Layout(0, t, Width, b);
+                _centerCard1.Layout(0, 0, Width, b - t);
                 _centerCard2.Visibility = Android.Views.ViewStates.Invisible;
 
                 _divider.Layout(0, 0, 0, 0);
