@@ -174,9 +174,9 @@ namespace Gandalf.Droid.Areas.Home.Cards
             // The button strip is pinned to the bottom; with zero height its top and bottom are
             // both Height.
             _smartButtonsContainer.Layout(0, Java.Lang.Math.Abs(Height - _smartButtonsContainer.MeasuredHeight), Width, Height);
-            // The center area ends where the buttons start. It begins at t, the card's top in its
-            // parent, not at 0.
-            _cardCenterContainer.Layout(0, t, Width, _smartButtonsContainer.Top);
+            // The center area ends where the buttons start. It begins at 0, the card's own top,
+            // since child coordinates are local.
+            _cardCenterContainer.Layout(0, 0, Width, _smartButtonsContainer.Top);
         }
     }
 }
