@@ -130,6 +130,25 @@ namespace Gandalf.Tests
             }
         }
 
+        /// <summary>A swipe begun in the margin beside the card shown brings the next card in, as one begun on the card does.</summary>
+        [Fact]
+        public void ASwipeBegunBesideTheCardSwitchesBothInstruments()
+        {
+            Android.OS.Looper.PrepareMainLooper();
+            try
+            {
+                HomeScreen.PressInstrumentsButton(ProgramIndex.P3);
+                HomeEnabled();
+                var cards = Home.Views<CardsContainer>().Single();
+                HomeScreen.Swipe(cards, cards.Width - 1, Cards.Top + Cards.Height / 2f, -0.7f * Cards.Width); // right of the card, leftwards
+                Runs(ProgramIndex.P4);
+            }
+            finally
+            {
+                HomeScreen.PressInstrumentsButton(found);
+            }
+        }
+
         /// <summary>Outside demo mode, once the instruments have gone through every program and back, a swipe on the cards still switches both.</summary>
         [Fact]
         public void OutsideDemoModeACardSwipeSwitchesBothInstrumentsAfterEveryProgram()

@@ -116,6 +116,7 @@ namespace Gandalf.Droid.Areas.Home.Cards
                         break;
                     }
             }
+            this.CardsViewPager.DispatchTouchEvent(e);
             return true;
         }
 
