@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Android.Graphics.Drawables;
 using Android.Util;
 using Android.Views;
 using Android.Widget;
@@ -210,6 +211,7 @@ namespace Gandalf.Tests
                 Screen.Tap(buttons[0]); // bass boost
                 Assert.True(RunningApp.PumpUntil(() => system.Instruments.All(hi => hi.GainInfo.Bass == 4)));
                 Assert.True(buttons[0].Selected);
+                Assert.IsType<BitmapDrawable>(((StateListDrawable)buttons[0].Background).CurrentDrawable); // drawn in its selected colour
                 Screen.Tap(buttons[0]); // undone
                 Assert.True(RunningApp.PumpUntil(() => system.Instruments.All(hi => hi.GainInfo.Bass == 0)));
             }

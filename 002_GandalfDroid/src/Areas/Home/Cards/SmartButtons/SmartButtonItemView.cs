@@ -25,7 +25,7 @@ namespace Gandalf.Droid.Areas.Home.Cards.SmartButtons
 {
     /// <summary>
     /// Selectable program button whose background is a state list built once from the first
-    /// non-empty layout; checked states draw SelectedColor under a drop-shadow path.
+    /// non-empty layout; selected states draw SelectedColor under a drop-shadow path.
     /// </summary>
     public class SmartButtonItemView : TextView, IMvxBindingContextOwner
     {
@@ -42,6 +42,7 @@ namespace Gandalf.Droid.Areas.Home.Cards.SmartButtons
 		private readonly RectF _rightRect = new RectF();
 		private readonly RectF _leftRect = new RectF();
 		private bool  _hasDrawn;
+        private bool _isBound;
         private BitmapDrawable _selectedPressedBitmap;
         private BitmapDrawable _selectedBitmap;
         private ColorDrawable _pressedBitmap;
@@ -95,8 +96,8 @@ namespace Gandalf.Droid.Areas.Home.Cards.SmartButtons
         }
 
         /// <summary>
-        /// Inflated instances bind again here: immediately if a DataContext is already set,
-        /// otherwise once one arrives.
+        /// Inflated instances call Bind again here: immediately if a DataContext is already set,
+        /// otherwise once one arrives; Bind creates the bindings only once.
         /// </summary>
         protected override void OnFinishInflate()
         {
@@ -111,6 +112,11 @@ namespace Gandalf.Droid.Areas.Home.Cards.SmartButtons
 
         private void Bind()
         {
+            if(_isBound)
+            {
+                return;
+            }
+            _isBound = true;
             SetupDropShadow();
 			this.SetTextStyle(SharedThemeManager.DarkTheme.FontStyles.SmartButtonActiveCenter);
             var set = this.CreateBindingSet<SmartButtonItemView, SmartButtonViewModel>();
@@ -168,19 +174,19 @@ namespace Gandalf.Droid.Areas.Home.Cards.SmartButtons
             }
             _hasDrawn = true;
 
-            // Pressed while checked uses the selected colour at half alpha, e.g. an opaque colour
+            // Pressed while selected uses the selected colour at half alpha, e.g. an opaque colour
             // becomes alpha 0.5.
             _selectedPressedBitmap = new BitmapDrawable(Context.Resources, GetDrawShadow(Width, Height, this.SelectedColor.WithAlpha(0.5f).ToDroidColor()));
             _selectedBitmap = new BitmapDrawable(Context.Resources, GetDrawShadow(Width, Height, SelectedColor.ToDroidColor()));
             _pressedBitmap = new ColorDrawable(this.SelectedColor.WithAlpha(0.5f).ToDroidColor());
             _defaultBitmap = new ColorDrawable(Android.Graphics.Color.Transparent);
             
-            // StateListDrawable picks the first matching entry, so the checked-but-disabled entry
-            // must come before the other checked entries, and the empty catch-all must stay last.
+            // StateListDrawable picks the first matching entry, so the selected-but-disabled entry
+            // must come before the other selected entries, and the empty catch-all must stay last.
             _stateList = new StateListDrawable();
-            _stateList.AddState(new[] { Android.Resource.Attribute.StateChecked, -Android.Resource.Attribute.StateEnabled }, _defaultBitmap);
-            _stateList.AddState(new[] { Android.Resource.Attribute.StateChecked, Android.Resource.Attribute.StatePressed }, _selectedPressedBitmap);
-            _stateList.AddState(new[] { Android.Resource.Attribute.StateChecked }, _selectedBitmap);
+            _stateList.AddState(new[] { Android.Resource.Attribute.StateSelected, -Android.Resource.Attribute.StateEnabled }, _defaultBitmap);
+            _stateList.AddState(new[] { Android.Resource.Attribute.StateSelected, Android.Resource.Attribute.StatePressed }, _selectedPressedBitmap);
+            _stateList.AddState(new[] { Android.Resource.Attribute.StateSelected }, _selectedBitmap);
             _stateList.AddState(new[] { Android.Resource.Attribute.StatePressed }, _pressedBitmap);
             _stateList.AddState(new int[] { }, _defaultBitmap);
 
@@ -210,20 +216,19 @@ namespace Gandalf.Droid.Areas.Home.Cards.SmartButtons
         {
             _topRect.Left = -_left;
             _topRect.Top = -_defaultHeight;
-            // Right and Bottom are parent coordinates, not width and height, so the rectangles
-            // reach further for buttons placed further right.
-            _topRect.Right = Right + _rightOffset;
+            // Right and bottom edges are measured from the bitmap's width and height.
+            _topRect.Right = width + _rightOffset;
             _topRect.Bottom = 0;
 
-            _rightRect.Left = Right;
+            _rightRect.Left = width;
             _rightRect.Top = -_defaultHeight;
-            _rightRect.Right = Right + _left;
-            _rightRect.Bottom = Bottom + _rightOffset;
+            _rightRect.Right = width + _left;
+            _rightRect.Bottom = height + _rightOffset;
 
             _leftRect.Left = -_left;
             _leftRect.Top = -_defaultHeight;
             _leftRect.Right = 0;
-            _leftRect.Bottom = Bottom + _rightOffset;
+            _leftRect.Bottom = height + _rightOffset;
 
             // The outer edges of the row get no side shade: Left omits the left rectangle, Right
             // omits the right one.
@@ -330,7 +335,7 @@ namespace Gandalf.Droid.Areas.Home.Cards.SmartButtons
         {
 			if(disposing)
             {
-                BindingContext.ClearAllBindings();
+                BindingContext?.ClearAllBindings();
 
                 SafeDispose(_stateList);
                 DisposeDrawable(_pressedBitmap);
