@@ -268,8 +268,8 @@ namespace Gandalf.Droid.Areas.Home.Favorite
         }
         
         /// <summary>
-        /// Re-enabling the view fetches the map and region again on a worker thread. The region is
-        /// awaited before the switch is initialised and the view redrawn.
+        /// Re-enabling the view fetches the map again and the region on a worker thread. The region
+        /// is awaited before the switch is initialised and the view redrawn.
         /// </summary>
         public override bool Enabled
         {
@@ -279,7 +279,7 @@ namespace Gandalf.Droid.Areas.Home.Favorite
                 base.Enabled = value;
                 if (value)
                 {
-                    Task.Run(RefreshMapFragments);
+                    RefreshMapFragments().ContinueWith(t => logger.Error(t.Exception, "Problems refreshing map."), TaskContinuationOptions.OnlyOnFaulted);
                 }
             }
         }
@@ -366,7 +366,7 @@ namespace Gandalf.Droid.Areas.Home.Favorite
         /// <summary>
         /// A saved place (SetAnnotation) shows a pin and removes the pulsing location circles.
         /// Without one, the pin is removed and circles are drawn only when the map is not dimmed
-        /// and a location exists. A new marker is added on every call with an annotation.
+        /// and a location exists. Each call with an annotation replaces the previous pin.
         /// </summary>
         private void UpdateMarkerAndMyLocationVisibility()
         {
@@ -388,6 +388,7 @@ namespace Gandalf.Droid.Areas.Home.Favorite
                 _markerOptions = new MarkerOptions();
                 _markerOptions.SetPosition(new LatLng(SetAnnotation.Latitude, SetAnnotation.Longitude));
                 _markerOptions.SetIcon(GetGnMarker());
+                _marker?.Remove();
                 _marker = _map.AddMarker(_markerOptions);
             }
         }
@@ -453,13 +454,13 @@ namespace Gandalf.Droid.Areas.Home.Favorite
         
         /// <summary>
         /// The caller guarantees at least one result. The first address line is used only when
-        /// MaxAddressLineIndex is above 0. The output looks like "line, postcode locality", and
+        /// MaxAddressLineIndex is 0 or above. The output looks like "line, postcode locality", and
         /// each part is skipped when blank.
         /// </summary>
         private string GetAddressFromLocation(System.Collections.Generic.IList<Address> result)
         {
             var address = result[0];
-            var location = address.MaxAddressLineIndex > 0 ? address.GetAddressLine(0) + ", " : string.Empty;
+            var location = address.MaxAddressLineIndex >= 0 ? address.GetAddressLine(0) + ", " : string.Empty;
             if (!string.IsNullOrWhiteSpace(address.PostalCode))
             {
                 location += $"{address.PostalCode} ";
@@ -501,6 +502,11 @@ namespace Gandalf.Droid.Areas.Home.Favorite
             _outerCircle= _map.AddGroundOverlay(GetOuterCircleOptions());
             _centralCircle= _map.AddGroundOverlay(GetCentralCircleOptions());
             _innerCircle = _map.AddGroundOverlay(GetInnerCircleOptions());
+            
+            var latLng = new LatLng(CurrentLocation.Latitude, CurrentLocation.Longitude);
+            _outerCircle.Position = latLng;
+            _centralCircle.Position = latLng;
+            _innerCircle.Position = latLng;
             
             AnimateOuterCircle();
             AnimateInnerCircle();
