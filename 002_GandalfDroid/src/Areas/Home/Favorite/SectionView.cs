@@ -123,6 +123,17 @@ namespace Gandalf.Droid.Areas.Home.Favorite
                 return;
             }
 
+            if (_sectionContent.ChildCount > 0)
+            {
+                View oldContentView = _sectionContent.GetChildAt(0);
+                if (oldContentView is IMvxBindingContextOwner oldBindableContent && oldBindableContent.BindingContext != null)
+                {
+                    oldBindableContent.BindingContext.DataContext = null;
+                }
+
+                _sectionContent.RemoveView(oldContentView);
+            }
+
             // Type is matched exactly, so subclasses of these view models get no content view.
             var contentType = _sectionContentViewModel.GetType();
 
