@@ -20,6 +20,7 @@ namespace Gandalf.Droid.Areas.Home
         public LabelControl ChargingTitle;
         public LabelControl ChargingDescription;
         public RealtimeBlurView BlurView;
+        private Android.Views.Animations.Animation _fade;
 
         #region Constructor
 
@@ -141,20 +142,27 @@ namespace Gandalf.Droid.Areas.Home
             if ((Visibility == ViewStates.Visible && value != HomeDisableStateEnum.Charging && value != HomeDisableStateEnum.ReplacemetBatterie)
                 || (Visibility != ViewStates.Visible && value == HomeDisableStateEnum.Charging))
             {
+                ClearAnimation();
+                _fade = null;
                 Visibility = value != HomeDisableStateEnum.Charging ? ViewStates.Visible : ViewStates.Gone;
             }
             else
             {
-                // Clears any fade that is still running so that its end handler does not override
-                // the new state.
+                // Clears any fade that is still running; only the latest fade's end handler sets
+                // the visibility, so an older one does not override the new state.
                 ClearAnimation();
                 var fromAlpha = value == HomeDisableStateEnum.Charging ? 1f : 0f;
                 var toAlpha = value == HomeDisableStateEnum.Charging ? 0f : 1f;
 
                 var alphaAnimation = new Android.Views.Animations.AlphaAnimation(fromAlpha, toAlpha) { Duration = 1000 }; // 1 second
+                _fade = alphaAnimation;
                 // The final visibility is set once the fade ends, so a fade out leaves the view
                 // Gone rather than at zero alpha.
-                alphaAnimation.AnimationEnd += (sender, args) => Visibility = value != HomeDisableStateEnum.Charging ? ViewStates.Visible : ViewStates.Gone;
+                alphaAnimation.AnimationEnd += (sender, args) =>
+                {
+                    if (_fade == alphaAnimation)
+                        Visibility = value != HomeDisableStateEnum.Charging ? ViewStates.Visible : ViewStates.Gone;
+                };
 
                 // The view must be Visible for the fade to be drawn, including when it fades out.
                 Visibility = ViewStates.Visible;
