@@ -345,10 +345,9 @@ namespace Gandalf.Droid.Areas.Home
                 sliderPairTop = (_streamers.Visibility == ViewStates.Gone) ? _volumes.Top : _streamers.Top;
             }
 
-            // The bottom is computed as the top offset plus the slider top, not as the slider top
-            // alone. It therefore reaches further than the sliders, and the cards are given
-            // exactly the height that was measured in OnMeasure.
-            _cardsContainer?.Layout(0, topCarouselHeight, MeasuredWidth, topCarouselHeight + sliderPairTop);
+            // The bottom is the slider top, so the cards end above the sliders and are given
+            // the height that was measured in OnMeasure.
+            _cardsContainer?.Layout(0, topCarouselHeight, MeasuredWidth, sliderPairTop);
             _homeDisableStateView?.Layout(0, Top, MeasuredWidth, Bottom);
 
             if (_notificationView.Visibility != ViewStates.Gone)
@@ -624,7 +623,7 @@ namespace Gandalf.Droid.Areas.Home
             }
             else
             {
-                if (((foundViews == null) || foundViews[0] == null))
+                if (((foundViews == null) || foundViews.Count == 0 || foundViews[0] == null))
                 {
                     if (NudgeMessage.ShowFromArchive)
                     {
