@@ -304,11 +304,10 @@ namespace Gandalf.Droid.Areas.Home.Sliders
 					{
 						var handler = new Android.OS.Handler(Looper.MainLooper);
 						// The container has not been laid out yet, so no height can be computed.
-						// After one second the command runs again with the inverse of IsSplit, and
-						// it is the view model's handling of that call that decides the outcome.
+						// After one second the current IsSplit state is applied again to the view.
 						handler.PostDelayed(() =>
 						{
-							this.CollapseSplitCommandInView?.Execute(!this.IsSplit);
+							this.IsSplit = this.isSplit;
 						}, 1000);
 					}
 				}
