@@ -70,7 +70,7 @@ namespace Gandalf.Droid.Areas.More.Consent
         }
 
         /// <summary>
-        /// When true, the setter below finds no button and shows no spinner.
+        /// When true, the setter below shows the spinner on the last header button.
         /// </summary>
         public bool ShowSpinnerOnLastButton { get; set; }
 
@@ -88,7 +88,7 @@ namespace Gandalf.Droid.Areas.More.Consent
                     // Otherwise the spinner goes on the first left-aligned header button; with no
                     // such button nothing happens.
                     var button = ShowSpinnerOnLastButton ?
-                        null :
+                        _header.ButtonViews.LastOrDefault() :
                         _header.ButtonViews.FirstOrDefault(x => x.HorizontalAlignment == Alignment.Left);
 
                     if (button == null) return;
