@@ -504,12 +504,12 @@ namespace Gandalf.Droid.Areas.Permissions
         {
 
             var layoutParams = _videoView.LayoutParameters;
-            // Height is 20% of the screen height, capped by the screen width. Width is then 2.5
-            // times that height. For a 1080×2000 screen: min(400, 1080) = 400 px high, 1000 px
-            // wide.
+            // Height is 20% of the screen height, capped so the width fits the screen width. Width
+            // is then 2.5 times that height. For a 1080×2000 screen: min(400, 432) = 400 px high,
+            // 1000 px wide.
             int maxHeight = (int)(GetScreenHeight() * 0.2);
             int maxWidth = GetScreenWidth();
-            layoutParams.Height = Math.Min(maxHeight, maxWidth);
+            layoutParams.Height = Math.Min(maxHeight, (int)(maxWidth / 2.5));
 
             // The cast truncates toward zero. A height of 401 gives 1002.5, which becomes 1002.
             layoutParams.Width = (int)(layoutParams.Height * 2.5);
