@@ -65,8 +65,8 @@ namespace Gandalf.Droid.Areas.Personal.Finder
             if (requestCode == 1)
             {
                 // All grants must be Granted; an empty result, as when the request is cancelled,
-                // still gives true from All.
-                finderView.LocationPermissionsGranted = grantResults.All(a => a == Permission.Granted);
+                // counts as not granted.
+                finderView.LocationPermissionsGranted = grantResults.Length > 0 && grantResults.All(a => a == Permission.Granted);
             }
         }
     }
