@@ -121,9 +121,10 @@ namespace Gandalf.Droid.Areas.Personal.Finder
 
             // Markers must be added on the UI thread. The mapping entry is added in the same
             // callback so it always has a real Marker.
+            var markerOptions = _markerOptions;
             MainThread.BeginInvokeOnMainThread(() =>
             {
-                var marker = _googleMap.AddMarker(_markerOptions);
+                var marker = _googleMap.AddMarker(markerOptions);
                 _markerMappingList.Add(new FinderMarkerMapperModel()
                 {
                     Marker = marker,
@@ -237,10 +238,15 @@ namespace Gandalf.Droid.Areas.Personal.Finder
             if (currentSelected?.HiModel == null || currentSelected.HiModel.IsSelected == true)
                 return;
 
+            var previousSelected = _markerMappingList.FirstOrDefault(x => x.HiModel != null && x.HiModel.IsSelected == true);
+            if (previousSelected != null)
+                previousSelected.HiModel.IsSelected = false;
+
             currentSelected.HiModel.IsSelected = true;
 
             MainThread.BeginInvokeOnMainThread(() =>
             {
+                previousSelected?.Marker.SetIcon(GetHiMarker(previousSelected.HiModel));
                 e.Marker.SetIcon(GetHiMarker(currentSelected.HiModel));
 
                 // PressedMarkerData is set before ReadableNewTimeString is read, on the assumption
@@ -289,10 +295,13 @@ namespace Gandalf.Droid.Areas.Personal.Finder
                 {
                     _annotations.CollectionChanged -= OnColletionChanged;
                 }
+                ClearHearingAidAnnotations();
                 _annotations = value;
                 if (_annotations != null)
                 {
                     _annotations.CollectionChanged += OnColletionChanged;
+                    _annotations.ForEach(AddHearingAidAnnotation);
+                    SetMarkerStaticSize();
                 }
             }
         }
