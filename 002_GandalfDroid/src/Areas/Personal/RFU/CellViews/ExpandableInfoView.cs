@@ -26,6 +26,7 @@ namespace Gandalf.Droid.Areas.Personal.RFU.CellViews
     {
         private LabelControl _label;
         private PelnoDor _iconColor;
+        private string _iconName;
         private RotateDrawable _rotateDrawable;
         private bool _isExpanded;
         private ObjectAnimator _rotateAnimation;
@@ -78,7 +79,7 @@ namespace Gandalf.Droid.Areas.Personal.RFU.CellViews
             set.Bind<LabelControl>(_label).To(vm => vm.ToggleItemLabel);
             set.Bind().For("Click").To(vm => vm.ExpandCollapsCommand);
 
-            // IconName has a plain setter, so the drawable is rebuilt only when the colour binding
+            // The drawable is rebuilt whenever either the icon name or the colour binding
             // changes.
             set.Bind().For(t => t.IconName).To(vm => vm.CurrentIcon.IconName);
             set.Bind().For(t => t.IconColor).To(vm => vm.CurrentIcon.CurrentColor);
@@ -114,7 +115,11 @@ namespace Gandalf.Droid.Areas.Personal.RFU.CellViews
             _rotateAnimation.Start();
         }
 
-        public string IconName { get; set; }
+        public string IconName
+        {
+            get => _iconName;
+            set => this.SetProperty(ref _iconName, value, (obj) => UpdateDrawable());
+        }
 
         public bool IsExpanded
         {
