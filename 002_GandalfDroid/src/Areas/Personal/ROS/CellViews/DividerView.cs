@@ -80,15 +80,15 @@ namespace Gandalf.Droid.Areas.Personal.ROS.CellViews
         protected override void OnMeasure(int widthMeasureSpec, int heightMeasureSpec)
         {
             base.OnMeasure(widthMeasureSpec, heightMeasureSpec);
-            // A view-model height of exactly 90 halves the pixel height. The halving happens on
-            // every measure pass, so repeated passes keep halving it until it reaches 0 or a
-            // rebind resets it.
+            // A view-model height of exactly 90 halves the pixel height. The halving applies to
+            // the measured height only, so repeated measure passes give the same result.
+            var height = CustomHeight;
             if(ViewModel != null && Math.Abs(ViewModel.Height - 90f) < Single.Epsilon && CustomHeight > 0)
             {
-                CustomHeight /= 2;
+                height /= 2;
             }
             // Only the height is overridden. The width stays whatever the parent offered.
-            SetMeasuredDimension(MeasuredWidth, CustomHeight);
+            SetMeasuredDimension(MeasuredWidth, height);
         }
 
         protected override void OnLayout(bool changed,
