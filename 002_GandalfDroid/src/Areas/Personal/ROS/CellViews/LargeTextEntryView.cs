@@ -45,7 +45,7 @@ namespace Gandalf.Droid.Areas.Personal.ROS.CellViews
             _textInput.Background = _borderDrawable;
             // The multi-line flag keeps Enter as a newline, and text capitalises at sentence
             // starts.
-            _textInput.InputType = global::Android.Text.InputTypes.TextFlagCapSentences | global::Android.Text.InputTypes.TextFlagMultiLine;
+            _textInput.InputType = global::Android.Text.InputTypes.ClassText | global::Android.Text.InputTypes.TextFlagCapSentences | global::Android.Text.InputTypes.TextFlagMultiLine;
             _textInput.SetHintTextColor(SharedThemeManager.LightTheme.BackgroundDialog2.ToDroidColor());
             // With horizontal scrolling off, long lines wrap, so the 50-line cap sets the point
             // where vertical scrolling begins.
