@@ -114,7 +114,7 @@ namespace Gandalf.Droid.Areas.Personal.ROS.CellViews
 
             // Init the binding context and layout
             BindView();
-            this.SetWillNotDraw(true);
+            this.SetWillNotDraw(false);
         }
 
         private void BindView()
@@ -164,6 +164,10 @@ namespace Gandalf.Droid.Areas.Personal.ROS.CellViews
             {
                 GetChildAt(i).Measure(MeasureSpec.MakeMeasureSpec(widthSize, MeasureSpecMode.AtMost), MeasureSpec.MakeMeasureSpec(heightSize, MeasureSpecMode.Unspecified));
             }
+
+            DefineText.Measure(MeasureSpec.MakeMeasureSpec(widthSize - (_leftRightMargin + DefineIcon.MeasuredWidth + _leftRightMargin), MeasureSpecMode.Exactly), MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
+            HearingCareText.Measure(MeasureSpec.MakeMeasureSpec(widthSize - (_leftRightMargin + HearingCareIcon.MeasuredWidth + _leftRightMargin), MeasureSpecMode.Exactly), MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
+            InstallText.Measure(MeasureSpec.MakeMeasureSpec(widthSize - (_leftRightMargin + InstallIcon.MeasuredWidth + _leftRightMargin), MeasureSpecMode.Exactly), MeasureSpec.MakeMeasureSpec(0, MeasureSpecMode.Unspecified));
 
             var height = Math.Max(DefineIcon.MeasuredHeight, DefineText.MeasuredHeight);
             height += Math.Max(HearingCareIcon.MeasuredHeight, HearingCareText.MeasuredHeight);
