@@ -193,7 +193,7 @@ namespace Gandalf.Droid.Areas.Personal.ROS
         private void BindButtonList()
         {
             // The ObrirexCenter footer button is mirrored into the header, at most once.
-            var buttonViewModel = _buttonList.FirstOrDefault(x => x.ButtonType == ToolbarButtonType.ObrirexCenter);
+            var buttonViewModel = _buttonList?.FirstOrDefault(x => x.ButtonType == ToolbarButtonType.ObrirexCenter);
             if (buttonViewModel != null)
             {
                 var headerViewModel = _header.DataContext as HeaderViewModel;
