@@ -152,10 +152,10 @@ namespace Gandalf.Droid.Areas.Terms
             contentMainConstraintSet.Connect(topGradientId, (int)ConstraintSet.End, (int)ConstraintSet.ParentId, (int)ConstraintSet.End);
 
             var checkboxId = _acceptTermsCheck.Id;
-            // The checkbox is aligned to the primary button's horizontal edges, with the start
+            // The checkbox is aligned to the container's horizontal edges, with the start
             // inset so its label lines up with the button.
-            contentMainConstraintSet.Connect(checkboxId, (int)ConstraintSet.Start, _primaryButton.Id, (int)ConstraintSet.Start, checkboxTextmargin);
-            contentMainConstraintSet.Connect(checkboxId, (int)ConstraintSet.End, _primaryButton.Id, (int)ConstraintSet.End);
+            contentMainConstraintSet.Connect(checkboxId, (int)ConstraintSet.Start, (int)ConstraintSet.ParentId, (int)ConstraintSet.Start, checkboxTextmargin);
+            contentMainConstraintSet.Connect(checkboxId, (int)ConstraintSet.End, (int)ConstraintSet.ParentId, (int)ConstraintSet.End);
             contentMainConstraintSet.Connect(checkboxId, (int)ConstraintSet.Bottom, (int)ConstraintSet.ParentId, (int)ConstraintSet.Bottom, bottomMargin);
 
             var bottomGradientId = _bottomGradient.Id;
