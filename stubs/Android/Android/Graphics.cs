@@ -78,6 +78,7 @@ namespace Android.Graphics
         public void Set(int left, int top, int right, int bottom) { Left = left; Top = top; Right = right; Bottom = bottom; }
         public int Width() => Right - Left;
         public int Height() => Bottom - Top;
+        public bool IsEmpty => Left >= Right || Top >= Bottom;
         public int CenterX() => (Left + Right) / 2;
         public int CenterY() => (Top + Bottom) / 2;
         public float ExactCenterX() => (Left + Right) * 0.5f;

@@ -50,8 +50,13 @@ public class BlurredImageSrcBinding : ImageSrcBinding
             
         // Rare fallback - for VectorDrawables, LayerDrawables, etc.
         var bounds = src.Bounds;
-        // The drawable is drawn at its current bounds, so empty bounds give a zero-size bitmap,
-        // which CreateBitmap rejects.
+        if (bounds.IsEmpty)
+        {
+            src.SetBounds(0, 0, Math.Max(1, src.IntrinsicWidth), Math.Max(1, src.IntrinsicHeight));
+            bounds = src.Bounds;
+        }
+        // The drawable is drawn at its current bounds; empty bounds fall back to its intrinsic
+        // size, since CreateBitmap rejects a zero-size bitmap.
         var bmp = Android.Graphics.Bitmap.CreateBitmap(bounds.Width(), bounds.Height(), Android.Graphics.Bitmap.Config.Argb8888);
         var canvas = new Android.Graphics.Canvas(bmp);
         src.Draw(canvas);
