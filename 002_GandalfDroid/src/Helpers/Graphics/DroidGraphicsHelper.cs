@@ -38,6 +38,10 @@ public class DroidGraphicsHelper : CoreGraphicsHelper
         var top = (int)(croppingBox.Y * image.Height);
         var width = (int)(croppingBox.Width * image.Width);
         var height = (int)(croppingBox.Height * image.Height);
+        width = Math.Min(left + width, image.Width) - Math.Max(left, 0);
+        height = Math.Min(top + height, image.Height) - Math.Max(top, 0);
+        left = Math.Max(left, 0);
+        top = Math.Max(top, 0);
 
         var newImage = Bitmap.CreateBitmap(image, left, top, width, height);
         return BitmapToByteArray(newImage);
