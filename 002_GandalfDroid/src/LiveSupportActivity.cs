@@ -212,10 +212,10 @@ namespace Gandalf.Droid
         private async void SetInstallInProgress(bool isInProgress)
         {
             // When an install finishes, the panel waits two seconds before sliding away so the
-            // result icon and text stay readable. Because the method is async void, a quick
-            // false-then-true change can let this delayed run finish last and hide the panel
-            // again.
+            // result icon and text stay readable. If a new install has started meanwhile, the
+            // delayed run stops without hiding the panel.
             if (!isInProgress) await Task.Delay(2000);
+            if (isInProgress != _isInstallInProgress) return;
 
             using (var constraintSet = new ConstraintSet())
             {
@@ -472,6 +472,7 @@ namespace Gandalf.Droid
         private void StopChatButtonAnimations()
         {
             _chatButtonPulseAnimationRing.Visibility = ViewStates.Gone;
+            _pulseAnimation?.Cancel();
             _chatButtonPulseAnimationRing.ClearAnimation();
         }
         

@@ -221,6 +221,14 @@ namespace Gandalf.Tests
             Assert.True(RunningApp.PumpUntil(() => View<ProgressBar>(call, "LiveSupport_InstallingProgressBar").Visibility == ViewStates.Visible));
             Send(pro, DataChannel.ActionInfoMessage, new ActionInfoMessage("fsw", "SaveSucceeded").ToJson());
             Assert.True(RunningApp.PumpUntil(() => !ui.InstallInProgress && ui.InstallResult));
+            // A second save started at once keeps the progress panel on screen past the first one's delayed hide.
+            Send(pro, DataChannel.ActionInfoMessage, new ActionInfoMessage("fsw", "SaveStarted").ToJson());
+            Assert.True(RunningApp.PumpUntil(() => ui.InstallInProgress));
+            Android.OS.Looper.PumpMainLoop(TimeSpan.FromSeconds(3));
+            var panel = View<Android.Views.View>(call, "LiveSupport_InstallingProgressBarContainer");
+            Screen.InWindow(panel, panel.Width / 2f, panel.Height / 2f);
+            Send(pro, DataChannel.ActionInfoMessage, new ActionInfoMessage("fsw", "SaveSucceeded").ToJson());
+            Assert.True(RunningApp.PumpUntil(() => !ui.InstallInProgress && ui.InstallResult));
 
             // Taken back: the instruments connect again, the user is asked to restart them and taps OK; the take-back is answered
             // only once they have restarted.
