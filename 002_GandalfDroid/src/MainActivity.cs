@@ -368,7 +368,7 @@ namespace Gandalf.Droid
 		private void DeleteCachedFragment()
 		{
 			// This is needed in order to fix "Binding log: Received message for unknown recipient" when android disposes fragments.
-			this.SupportFragmentManager.Fragments.FirstOrDefault(x => x != null && x.GetType() == typeof(Gandalf.Droid.Areas.Home.HomeFragment)).View.Dispose();
+			this.SupportFragmentManager.Fragments.FirstOrDefault(x => x != null && x.GetType() == typeof(Gandalf.Droid.Areas.Home.HomeFragment))?.View?.Dispose();
 		}
 
 		private bool ContainsCachedViewPagerFragments()
@@ -384,7 +384,9 @@ namespace Gandalf.Droid
 
 			// Set data context again, since props might have changed during the flow. Like a HI paired.
 			var fragmentInfo = _viewpagerFragments.FirstOrDefault(x => x.FragmentType == fragmentType);
-			GetViewPagerFragment(fragmentInfo.FragmentType).DataContext = fragmentInfo.ViewModel;
+			var fragment = GetViewPagerFragment(fragmentInfo.FragmentType);
+			if (fragment != null)
+				fragment.DataContext = fragmentInfo.ViewModel;
 		}
 
 		private MvvmCross.Views.IMvxView GetViewPagerFragment(System.Type fragmentType)
