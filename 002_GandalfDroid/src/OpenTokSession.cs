@@ -38,25 +38,26 @@ namespace Gandalf.Droid
         public Com.Opentok.Android.Session Session { get; private set; }
 
         /// <summary>
-        /// The returned task completes only through OnConnected or SessionError, whichever fires
-        /// first. Session is created and connected on the main thread, so it stays null until that
+        /// The returned task completes through OnConnected or SessionError, whichever fires
+        /// first, or with a failure if creating or connecting the session throws. Session is created and connected on the main thread, so it stays null until that
         /// action has run.
         /// </summary>
         public Task<ConnectionResponse> Connect(string userToken)
         {
-            try
+            _mainThreadDispatcher.RequestMainThreadAction(() =>
             {
-                _mainThreadDispatcher.RequestMainThreadAction(() =>
+                try
                 {
                     Session = new Com.Opentok.Android.Session(Android.App.Application.Context, _apiKey, _sessionID);
                     SubscribeToEvents(Session, true);
                     Session.Connect(userToken);
-                }, true);
-            }
-            catch (Exception e)
-            {
-                logger.Debug("OpenTokSession Connect " + e.Message);
-            }
+                }
+                catch (Exception e)
+                {
+                    logger.Debug("OpenTokSession Connect " + e.Message);
+                    _connectionCompletionSource.TrySetResult(new ConnectionResponse(false, SessionConnectionIssue.NotKnown));
+                }
+            }, true);
             return _connectionCompletionSource.Task;
         }
 
