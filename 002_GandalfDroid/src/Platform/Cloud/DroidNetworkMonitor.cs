@@ -66,7 +66,12 @@ public class DroidNetworkMonitor : INetworkMonitor
         // Get information about the current network
         var networkCapabilities = _connectivityManager?.GetNetworkCapabilities(network);
 
-        // Has no null guard, so with no active network this throws instead of returning "Unknown".
+        // With no active network there are no capabilities, so the type is "Unknown".
+        if (networkCapabilities is null)
+        {
+            return "Unknown";
+        }
+
         var isWifi = networkCapabilities.HasTransport(TransportType.Wifi);
         var isCellular = networkCapabilities.HasTransport(TransportType.Cellular);
         var isVpn = networkCapabilities.HasTransport(TransportType.Vpn);
