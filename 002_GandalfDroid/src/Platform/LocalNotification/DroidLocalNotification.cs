@@ -11,8 +11,8 @@ using Java.Lang;
 namespace Gandalf.Droid.Platform.LocalNotification
 {
     /// <summary>
-    /// Posts local notifications on the "defaultGNChannel" channel; every one uses the same
-    /// notification id, so a new one replaces the one before.
+    /// Posts local notifications on the "defaultGNChannel" channel; each uses its identifier's value
+    /// as the notification id, so a new one replaces the one before with the same identifier.
     /// </summary>
     public class DroidLocalNotification : ILocalNotification
     {
@@ -76,7 +76,7 @@ namespace Gandalf.Droid.Platform.LocalNotification
 
             // Request code 0 with OneShot: the PendingIntent can be used only once, and
             // notifications of the same activity type share it.
-            resultPendingIntent = PendingIntent.GetActivity(_context, 0, resultIntent, PendingIntentFlags.OneShot | PendingIntentFlags.Immutable);
+            resultPendingIntent = PendingIntent.GetActivity(_context, 0, resultIntent, PendingIntentFlags.OneShot | PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Immutable);
 
             builder.SetContentIntent(resultPendingIntent);
 
@@ -84,9 +84,8 @@ namespace Gandalf.Droid.Platform.LocalNotification
             // The channel is created just before posting, so posting works even if no other code
             // created it earlier.
             NotificationChannelHelper.CreateGnChannel(notificationManager, _context);
-            // The drawable resource id serves as the notification id; the identifier parameter is
-            // not used here.
-            notificationManager.Notify(Resource.Drawable.notification_14_dp, builder.Build());
+            // The identifier's numeric value serves as the notification id.
+            notificationManager.Notify((int)identifier, builder.Build());
         }
 
         public event LocalNotificationTapped OnLiveAssistanceChatMessageLocalNotificationTapped;
