@@ -99,7 +99,7 @@ namespace Gandalf.Droid.Platform.Notifications
                 (_context,
                 0,
                 new Intent(ACTION_ACTIVATE),
-                0);
+                PendingIntentFlags.Immutable);
 
             NotificationCompat.BigTextStyle notificationTextStyle = new NotificationCompat.BigTextStyle()
                 .BigText(text);
