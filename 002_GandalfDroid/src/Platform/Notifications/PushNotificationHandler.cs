@@ -259,7 +259,7 @@ namespace Gandalf.Droid.Platform.Notifications
                     {
                         intent.AddFlags(ActivityFlags.ClearTop);
 
-                        var contentIntent = PendingIntent.GetActivity(Application.Context, 0, intent, PendingIntentFlags.OneShot | PendingIntentFlags.Immutable);
+                        var contentIntent = PendingIntent.GetActivity(Application.Context, 0, intent, PendingIntentFlags.OneShot | PendingIntentFlags.UpdateCurrent | PendingIntentFlags.Immutable);
                         builder.SetContentIntent(contentIntent);
 
                         break;
