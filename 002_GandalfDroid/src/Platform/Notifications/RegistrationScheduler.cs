@@ -29,10 +29,10 @@ namespace Gandalf.Droid.Platform.Notifications
         }
 
         /// <summary>
-        /// async void: when this method returns at the first await, the job counts as done even
-        /// though registration may still be running.
+        /// The work is waited for here, so the job counts as done only once registration has
+        /// finished.
         /// </summary>
-        protected override async void OnHandleWork(Intent intent)
+        protected override void OnHandleWork(Intent intent)
         {
             try
             {
@@ -43,14 +43,14 @@ namespace Gandalf.Droid.Platform.Notifications
                     return;
                 }
 
-                var token = await Mvx.IoCProvider.Resolve<IPushNotificationReceiver>().GetToken();
+                var token = Mvx.IoCProvider.Resolve<IPushNotificationReceiver>().GetToken().GetAwaiter().GetResult();
 
                 // A blank token skips both storing and registering, so the fallback GUID in
                 // SendRegistrationToAppServerAsync is never reached from here.
                 if (!string.IsNullOrWhiteSpace(token))
                 {
                     StoreRegistrationToken(token);
-                    await SendRegistrationToAppServerAsync(token);
+                    SendRegistrationToAppServerAsync(token).GetAwaiter().GetResult();
                 }
             }
             catch (Exception e)
