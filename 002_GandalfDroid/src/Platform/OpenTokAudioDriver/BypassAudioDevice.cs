@@ -80,7 +80,7 @@ public class BypassAudioDevice : BaseAudioDevice
 			if (btList is { Count: > 0 } && proxy.GetConnectionState(btList.First()!) == ProfileState.Connected)
 			{
 				Intent intent = new(BluetoothHeadset.ActionConnectionStateChanged);
-				intent.PutExtra(BluetoothProfile.ExtraState, (int)Android.Bluetooth.State.On);
+				intent.PutExtra(BluetoothProfile.ExtraState, (int)ProfileState.Connected);
 				Instance._bluetoothBroadcastReceiver.OnReceive(Instance._context, intent);
 			}
 		}
@@ -183,11 +183,11 @@ public class BypassAudioDevice : BaseAudioDevice
 				case "android.bluetooth.headset.profile.action.CONNECTION_STATE_CHANGED":
 					switch (intent.GetIntExtra(BluetoothProfile.ExtraState, -1))
 					{
-						case (int)Android.Bluetooth.State.Off:
+						case (int)ProfileState.Disconnected:
 							StopBluetoothSco();
 							_audioManager!.BluetoothScoOn = false;
 							break;
-						case (int)Android.Bluetooth.State.On:
+						case (int)ProfileState.Connected:
 							var handler = new Handler(Looper.MainLooper!);
 							// SCO is started 2 seconds after the headset profile connects rather
 							// than at once.
@@ -332,8 +332,8 @@ public class BypassAudioDevice : BaseAudioDevice
 	private static OutputType _audioOutputType = OutputType.SpeakerPhone;
 
 	/// <summary>
-	/// One token source is shared by both threads; stopping either side cancels it, so both loops
-	/// exit until Reset creates a new one.
+	/// One token source is shared by both threads; cancelling it makes both loops exit until Reset
+	/// creates a new one.
 	/// </summary>
 	private static CancellationTokenSource _cancellationTokenSource = new();
 
@@ -355,8 +355,7 @@ public class BypassAudioDevice : BaseAudioDevice
 			IoCProvider.Resolve<ICrashReporter>().Report(ex);
 		}
 
-		// The loop exits on the shutdown flag from DestroyCapturer or on the shared token, which
-		// StopCapturer and StopRenderer both cancel.
+		// The loop exits on the shutdown flag from DestroyCapturer or on the shared token.
 		while (!Instance._shutdownCaptureThread && !_cancellationTokenSource.IsCancellationRequested)
 		{
 			_captureLock.Lock();
@@ -934,8 +933,6 @@ public class BypassAudioDevice : BaseAudioDevice
 	public override bool StopCapturer()
 	{
 		Logger.Debug("StopCapturer");
-		// Cancelling the shared token ends the render thread as well as the capture thread.
-		_cancellationTokenSource.Cancel();
 
 		if (_audioRecord == null)
 		{
@@ -976,9 +973,6 @@ public class BypassAudioDevice : BaseAudioDevice
 	public override bool StopRenderer()
 	{
 		Logger.Debug("StopRenderer");
-
-		// Cancelling the shared token ends the capture thread as well as the render thread.
-		_cancellationTokenSource.Cancel();
 
 		if (_audioTrack == null)
 		{
@@ -1163,8 +1157,8 @@ public class BypassAudioDevice : BaseAudioDevice
 
 		UnregisterBtReceiver();
 
-		var intent = new Intent(BluetoothHeadset.ActionAudioStateChanged);
-		intent.PutExtra(BluetoothProfile.ExtraState, (int)Android.Bluetooth.State.Off);
+		var intent = new Intent(BluetoothHeadset.ActionConnectionStateChanged);
+		intent.PutExtra(BluetoothProfile.ExtraState, (int)ProfileState.Disconnected);
 		// A synthetic Off event is passed to the receiver so routing goes through the same
 		// teardown as a real disconnect.
 		_bluetoothBroadcastReceiver!.OnReceive(_context!, intent);
