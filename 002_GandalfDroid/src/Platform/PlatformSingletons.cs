@@ -24,7 +24,7 @@ namespace Gandalf.Droid.Platform
 
         #region Fields
 
-        static bool _initialized;
+        static volatile bool _initialized;
 
         #endregion Fields
 
@@ -50,9 +50,6 @@ namespace Gandalf.Droid.Platform
                 if (_initialized)
                     return;
 
-                // Set before creation, so if creation throws, later calls return with the managers
-                // still null.
-                _initialized = true;
 
                 // Blocks on the factory task with Result; an exception there arrives wrapped in an
                 // AggregateException.
@@ -69,6 +66,9 @@ namespace Gandalf.Droid.Platform
 
                 Singleton.Set<IPersistenceManager>(new PlatformPersistenceManagerFactory());
                 LoggingManager = new LoggingManager();
+
+                // Set after creation, so if creation throws, a later call tries again.
+                _initialized = true;
             }
         }
 
