@@ -33,8 +33,8 @@ namespace Gandalf.Droid.Platform.VoIP
 		readonly IAppStateManager _appStateManager;
 
 		/// <summary>
-		/// Only CAPABILITY_SELF_MANAGED is applied when building the account;
-		/// CAPABILITY_CALL_PROVIDER is not used here.
+		/// CAPABILITY_SELF_MANAGED is applied when building the account on Android 8 and above;
+		/// CAPABILITY_CALL_PROVIDER is applied below Android 8.
 		/// </summary>
 		const int CAPABILITY_SELF_MANAGED = 2048;
 		const int CAPABILITY_CALL_PROVIDER = 2;
@@ -49,8 +49,8 @@ namespace Gandalf.Droid.Platform.VoIP
 			_telecomManager = Application.Context.GetSystemService(Context.TelecomService) as TelecomManager;
 
 			_appStateManager = appStateManager ?? throw new ArgumentNullException(nameof(appStateManager));
-			// Subscribes once per instance; the handler unsubscribes itself the first time the app
-			// regains focus.
+			// Subscribes here; the handler unsubscribes itself the first time the app regains focus,
+			// and EnableCallingAccountOnAndroidNougat subscribes it again.
 			_appStateManager.AppStateChanged += _appStateManager_AppStateChanged;
 		}
 
@@ -96,12 +96,14 @@ namespace Gandalf.Droid.Platform.VoIP
 				// Kept until the next focus gain, when it is invoked with the account's state at
 				// that moment.
 				_enablePhoneAccountCallback = callback;
+				_appStateManager.AppStateChanged -= _appStateManager_AppStateChanged;
+				_appStateManager.AppStateChanged += _appStateManager_AppStateChanged;
 
 				var intent = new Intent();
 				// Targets an activity inside the system Telecom package by name, so its
 				// availability depends on the device's build.
 				intent.SetComponent(new ComponentName("com.android.server.telecom", "com.android.server.telecom.settings.EnableAccountPreferenceActivity"));
-				intent.SetFlags(ActivityFlags.ClearTop);
+				intent.SetFlags(ActivityFlags.ClearTop | ActivityFlags.NewTask);
 
 				Application.Context.StartActivity(intent);
 			}
@@ -131,7 +133,7 @@ namespace Gandalf.Droid.Platform.VoIP
 				{
 					logger.Info("Registering new account.");
 
-					var phoneAccount = new PhoneAccount.Builder(accountHandle, ACCOUNT_HANDLE_ID).SetCapabilities(CAPABILITY_SELF_MANAGED).Build();
+					var phoneAccount = new PhoneAccount.Builder(accountHandle, ACCOUNT_HANDLE_ID).SetCapabilities(H.Mobile.Platform.IsAndroid_8_OrAbove ? CAPABILITY_SELF_MANAGED : CAPABILITY_CALL_PROVIDER).Build();
 
 					// Register the account
 					telecomManager.RegisterPhoneAccount(phoneAccount);
@@ -162,8 +164,8 @@ namespace Gandalf.Droid.Platform.VoIP
 		}
 
 		/// <summary>
-		/// Runs on return from the settings screen; after the first focus gain further changes are
-		/// ignored because the handler is detached.
+		/// Runs on return from the settings screen; after a focus gain further changes are
+		/// ignored until the next enable request attaches the handler again.
 		/// </summary>
 		void _appStateManager_AppStateChanged(object sender, AppStateChangedEventArgs appState)
 		{
