@@ -60,6 +60,8 @@ namespace Gandalf.Droid.Shared.Adapters
             return result;
         }
 
+        public override int ViewTypeCount => Math.Max(1, TemplateIdByType?.Count ?? 0);
+
         protected override View GetBindableView(
             View convertView,
             object dataContext,
