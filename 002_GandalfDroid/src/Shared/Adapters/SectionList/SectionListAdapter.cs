@@ -34,7 +34,8 @@ namespace Gandalf.Droid.Shared.Adapters.SectionList
             var holder = base.OnCreateViewHolder(parent, viewType);
 
             // Header should not respond to clicks
-            if(SectionTemplateSelector.IsHeader(viewType)
+            if(SectionTemplateSelector != null
+                && SectionTemplateSelector.IsHeader(viewType)
                 && holder is MvxRecyclerViewHolder viewHolder)
             {
                 viewHolder.Click -= OnItemViewClick;
