@@ -160,6 +160,11 @@ namespace Gandalf.Droid.Shared.Dialogs
                     _buttonLayoutParams.Weight = 1;
                     _buttonLayoutParams.Width = 0;
                 }
+                else
+                {
+                    _buttonLayoutParams.Weight = 0;
+                    _buttonLayoutParams.Width = ViewGroup.LayoutParams.MatchParent;
+                }
 
                 _buttonsContainer.AddView(button, _buttonLayoutParams);
             }
