@@ -13,11 +13,11 @@ namespace Gandalf.Droid.Shared.GNBindableLayouts.ExpandCollapse
 {
     public class ExpandCollapseContainer : ExtendedMvxLinearLayout
     {
-        public ExpandCollapseContainer(Context context, IAttributeSet attrs) : base(context, attrs)
-        {
+        public ExpandCollapseContainer(Context context, IAttributeSet attrs)
             // The adapter gets a binding context with no data context; each item view binds to its
             // own section instead.
-            Adapter = new ExpandCollapseAdapter(context, new MvxAndroidBindingContext(Context, new MvxSimpleLayoutInflaterHolder(new MvxLayoutInflater(Context)), null));
+            : base(context, attrs, new ExpandCollapseAdapter(context, new MvxAndroidBindingContext(context, new MvxSimpleLayoutInflaterHolder(new MvxLayoutInflater(context)), null)))
+        {
         }
 
         protected override void OnLayout(bool changed, int l, int t, int r, int b)
