@@ -46,7 +46,7 @@ namespace Gandalf.Droid.Shared.GNBindableLayouts
         {
             if (disposing)
             {
-                BindingContext.ClearAllBindings();
+                BindingContext?.ClearAllBindings();
             }
 
             base.Dispose(disposing);
@@ -61,7 +61,11 @@ namespace Gandalf.Droid.Shared.GNBindableLayouts
             // The null-conditional makes the getter return null when no binding context was
             // created.
             get => BindingContext?.DataContext;
-            set => BindingContext.DataContext = value;
+            set
+            {
+                if (BindingContext != null)
+                    BindingContext.DataContext = value;
+            }
         }
     }
 
