@@ -93,6 +93,7 @@ namespace Gandalf.Droid.Shared.GNBindableLayouts
                     var child = GetChildAt(i);
 
                     MeasureSpecMode mode;
+                    int childHeight = measuredHeight;
 
                     // -1 is MATCH_PARENT, so the child is given the available height exactly.
                     if (child.LayoutParameters.Height == -1)
@@ -108,10 +109,10 @@ namespace Gandalf.Droid.Shared.GNBindableLayouts
                     {
                         // A fixed pixel height is applied exactly.
                         mode = MeasureSpecMode.Exactly;
-                        measuredHeight = child.LayoutParameters.Height;
+                        childHeight = child.LayoutParameters.Height;
                     }
 
-                    child.Measure(MeasureSpec.MakeMeasureSpec(width, MeasureSpecMode.Exactly), MeasureSpec.MakeMeasureSpec(measuredHeight, mode));
+                    child.Measure(MeasureSpec.MakeMeasureSpec(width, MeasureSpecMode.Exactly), MeasureSpec.MakeMeasureSpec(childHeight, mode));
                     height = child.MeasuredHeight;
                 }
             }
