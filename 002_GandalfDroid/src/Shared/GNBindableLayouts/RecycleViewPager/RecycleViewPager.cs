@@ -144,7 +144,7 @@ namespace Gandalf.Droid.Shared.GNBindableLayouts.RecycleViewPager
                     var centerXChild = GetCenterXChild((MvxRecyclerView)this);
                     if (null != centerXChild)
                     {
-                        if (mTouchSpan > centerXChild.Width * mTriggerOffset * mTriggerOffset)
+                        if (mTouchSpan > centerXChild.Width * mTriggerOffset)
                         {
                             if (flingPosition != 0)
                             {
