@@ -58,10 +58,10 @@ namespace Gandalf.Droid.Shared.Graphics
             int verticalClippingOffset = (int) TypedValue.ApplyDimension(ComplexUnitType.Dip, 22, Context.Resources.DisplayMetrics);
 
             // Despite its name this rectangle runs along the top edge, above the view.
-            Rect rightShadow = new Rect(-horizontalClippingOffset, -clippingOffset, Right + verticalClippingOffset, 0);
-            // Despite its name this rectangle runs along the right edge, beyond Right.
-            Rect topShadow = new Rect(Right, -clippingOffset, Right + horizontalClippingOffset, Bottom + verticalClippingOffset);
-            Rect leftShadow = new Rect(-horizontalClippingOffset, -clippingOffset, 0, Bottom + verticalClippingOffset);
+            Rect rightShadow = new Rect(-horizontalClippingOffset, -clippingOffset, Width + verticalClippingOffset, 0);
+            // Despite its name this rectangle runs along the right edge, beyond Width.
+            Rect topShadow = new Rect(Width, -clippingOffset, Width + horizontalClippingOffset, Height + verticalClippingOffset);
+            Rect leftShadow = new Rect(-horizontalClippingOffset, -clippingOffset, 0, Height + verticalClippingOffset);
 
             Path rectangle = new Path();
 
