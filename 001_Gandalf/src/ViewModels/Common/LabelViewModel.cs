@@ -17,7 +17,7 @@ namespace Gandalf.ViewModels.Common
 
         public string InnerText
         {
-            get { return _text.Text; }
+            get { return _text?.Text; }
             set { Text = new StringsIds(_text?.UITestID, value); }
         }
 
