@@ -17,8 +17,8 @@ namespace Gandalf.ViewModels.Common
 
         public string InnerText
         {
-            get { return _text.Text; }
-            // A null current value is allowed here; the getter, however, needs Text to be set.
+            get { return _text?.Text; }
+            // A null current value is allowed here.
             set { Text = new StringsIds(_text?.UITestID, value); }
         }
     }
