@@ -75,15 +75,27 @@ namespace Gandalf.ViewModels
 
             // On a hearing system swap, handlers move from the old left and right instruments to
             // the new ones, so events from a replaced system no longer refresh this page.
-            _hearingModel.CurrentHearingSystemChanged += (oldHearingSystem, newHearingSystem) =>
-            {
-                DetachFromHearingSystem(oldHearingSystem);
-                AttachToHearingSystem(newHearingSystem);
-            };
+            _hearingModel.CurrentHearingSystemChanged += OnCurrentHearingSystemChanged;
 
             // Attaching here dereferences the current system and its Left and Right, so all three
             // must be non-null when the view model is built.
             AttachToHearingSystem(_hearingModel.CurrentHearingSystem);
+        }
+
+        private void OnCurrentHearingSystemChanged(IHearingSystem oldHearingSystem, IHearingSystem newHearingSystem)
+        {
+            DetachFromHearingSystem(oldHearingSystem);
+            AttachToHearingSystem(newHearingSystem);
+        }
+
+        public override void ViewDestroy(bool viewFinishing = true)
+        {
+            if (viewFinishing)
+            {
+                _hearingModel.CurrentHearingSystemChanged -= OnCurrentHearingSystemChanged;
+                DetachFromHearingSystem(_hearingSystem);
+            }
+            base.ViewDestroy(viewFinishing);
         }
 
         [ExcludeFromCodeCoverage]
