@@ -94,9 +94,9 @@ namespace Gandalf.Droid.Areas.Home.Favorite
             // whichever request code was used.
             Microsoft.Maui.ApplicationModel.Platform.OnRequestPermissionsResult(requestCode, permissions, grantResults);
 
-            // Returns unless every requested permission was granted. An empty result array counts
-            // as granted.
-            if (requestCode != 1 || grantResults.Any(a => a != Permission.Granted))
+            // Returns unless every requested permission was granted. An empty result array, as when
+            // the request is cancelled, counts as not granted.
+            if (requestCode != 1 || grantResults.Length == 0 || grantResults.Any(a => a != Permission.Granted))
                 return;
             
             if (_locationSection != null) {
