@@ -275,16 +275,12 @@ namespace Gandalf.Droid.Areas.Home.Sliders
                     else
                     {
                         // While the container has no measured height, isSplit is already true but
-                        // nothing is animated; after one second the command is asked for the
-                        // opposite state, which runs the collapse branch and records the measured
-                        // height for the next split.
+                        // nothing is animated; after one second the current state is applied again.
                         var del = new Handler(Looper.MainLooper);
                         del.PostDelayed(() =>
                         {
-                            CollapseSplitCommandInView?.Execute(!isSplit);
+                            IsSplit = isSplit;
                         }, 1000);
-
-                        // This is necesary because when splitting up at first time the height of the layout is not updated until we split and unsplit!
                     }
 
                 }
