@@ -46,6 +46,7 @@ namespace Gandalf.Consent
                 {
                     var consent = await mgr.GetLatestConsentAsync();
                     mgr.ConsentContextInstance = new ConsentContext(consent);
+                    consentCloudHasResponseSignal.Reset();
 
                     var initArguments = new ConsentPageViewModelInitArguments() { State = state };
                     await _navigationService.Navigate<ConsentLaunchViewModel, ConsentPageViewModelInitArguments>(initArguments);
