@@ -59,7 +59,7 @@ namespace Gandalf.ROS.Common
             catch (Exception)
             {
                 // A base NavigationStateManager has not been registered, use an instance managed by Gandalf.
-                StateDataManager = new NavigationStateManager<Guid, TState>() as TManager;
+                StateDataManager = Activator.CreateInstance<TManager>();
             }
         }
 
