@@ -85,11 +85,11 @@ namespace Gandalf.PairingFlow.ViewModels
 
         #region Timers
         /// <summary>
-        /// Only one timer is kept; calling this without StopTimer overwrites _timer and leaves the
-        /// earlier timer subscribed and running.
+        /// Only one timer is kept; an earlier timer is stopped and unsubscribed first.
         /// </summary>
         protected void StartTimer(TimeSpan time)
         {
+            StopTimer();
             Logger.Trace($"{GetType()} started the timer");
 
             _timer = new Timer(time);
