@@ -1490,7 +1490,7 @@ namespace Gandalf.ViewModels.Home.AudioStreamOverAir
             var okButton = DialogViewModelInitArguments.CreateDefaultButton(new StringsIds("ConsentPopupButtonOK"), new MvxCommand(() =>
             {
                 _persistenceManager.SetUserSetting("settings.auracast.introduction.shown", true);
-                _auracastIntroDialogCompletionSource.SetResult(true);
+                _auracastIntroDialogCompletionSource.TrySetResult(true);
             }));
 
             var searchButton = DialogViewModelInitArguments.CreateBoldButton(new StringsIds("CompatibilityButtonSearch"), new MvxCommand(() =>
@@ -1498,7 +1498,7 @@ namespace Gandalf.ViewModels.Home.AudioStreamOverAir
                 _persistenceManager.SetUserSetting("settings.auracast.introduction.shown", true);
                 // The scan is started without waiting; its result is not observed here.
                 StartAuracastScan();
-                _auracastIntroDialogCompletionSource.SetResult(true);
+                _auracastIntroDialogCompletionSource.TrySetResult(true);
             }));
 
             DialogViewModel.ShowDialog(new StringsIds("ACCSettingsAuracastToggle"),
