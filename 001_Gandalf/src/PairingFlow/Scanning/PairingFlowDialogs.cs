@@ -92,8 +92,8 @@ namespace Gandalf.PairingFlow.Scanning
 
             // The confirm button is always filled from buttonTextExtraDarkColor; buttonTextYes is
             // set only when an aid is missing.
-            var buttonYes = DialogViewModelInitArguments.CreateDefaultButton(buttonTextExtraDarkColor, new MvxCommand(() => { taskCompletionSource.SetResult(Answer.Yes); }), true);
-            var buttonNo = DialogViewModelInitArguments.CreateDefaultButton(buttonTextNo, new MvxCommand(() => { taskCompletionSource.SetResult(Answer.No); }), true);
+            var buttonYes = DialogViewModelInitArguments.CreateDefaultButton(buttonTextExtraDarkColor, new MvxCommand(() => { taskCompletionSource.TrySetResult(Answer.Yes); }), true);
+            var buttonNo = DialogViewModelInitArguments.CreateDefaultButton(buttonTextNo, new MvxCommand(() => { taskCompletionSource.TrySetResult(Answer.No); }), true);
             // Shown as No first, then Yes.
             var buttons = new List<DialogButtonViewModel> { buttonNo, buttonYes };
 
@@ -120,8 +120,8 @@ namespace Gandalf.PairingFlow.Scanning
             }
 
             var bodyText = new StringsIds(bodyTextKey, bodyTextField);
-            var buttonYes = DialogViewModelInitArguments.CreateDefaultButton(new StringsIds("DroidPairButtonYes"), new MvxCommand(() => { taskCompletionSource.SetResult(Answer.Yes); }), true);
-            var buttonNo = DialogViewModelInitArguments.CreateDefaultButton(new StringsIds("DroidPairButtonNo"), new MvxCommand(() => { taskCompletionSource.SetResult(Answer.No); }), true);
+            var buttonYes = DialogViewModelInitArguments.CreateDefaultButton(new StringsIds("DroidPairButtonYes"), new MvxCommand(() => { taskCompletionSource.TrySetResult(Answer.Yes); }), true);
+            var buttonNo = DialogViewModelInitArguments.CreateDefaultButton(new StringsIds("DroidPairButtonNo"), new MvxCommand(() => { taskCompletionSource.TrySetResult(Answer.No); }), true);
 
             DialogViewModel.ShowDialog(titleText, bodyText, new[] { buttonNo, buttonYes }, "DialogBoxPairWithHis");
         }
