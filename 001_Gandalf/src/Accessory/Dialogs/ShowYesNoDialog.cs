@@ -25,14 +25,14 @@ namespace Gandalf.Accessory.Dialogs
         {
             var buttonViewModel1 = DialogViewModelInitArguments.CreateDefaultButton(new StringsIds("DroidPairButtonYes"), new MvxCommand(() =>
             {
-                // SetResult throws if it is called a second time. This relies on the dialog
-                // closing after the first tap.
-                taskCompletionSource.SetResult(Answer.Yes);
+                // TrySetResult ignores a second call, so a second tap before the dialog closes
+                // has no effect.
+                taskCompletionSource.TrySetResult(Answer.Yes);
             }));
 
             var buttonViewModel2 = DialogViewModelInitArguments.CreateDefaultButton(new StringsIds("DroidPairButtonNo"), new MvxCommand(() =>
             {
-                taskCompletionSource.SetResult(Answer.No);
+                taskCompletionSource.TrySetResult(Answer.No);
             }));
 
             // The order of this list sets the order the buttons are shown in, with No first and
