@@ -81,9 +81,9 @@ namespace Gandalf.ReceiverInEar
                 _closeDialogCommand = new MvxCommand(() =>
                 {
                     _dialogIsVisible = false;
-                    // SetResult throws if this completion source was already completed, so the
-                    // close command must run at most once per dialog.
-                    taskCompletionSource.SetResult(true);
+                    // TrySetResult ignores a source that was already completed, so the close
+                    // command may run more than once per dialog.
+                    taskCompletionSource.TrySetResult(true);
                 });
 
                 var closeDialogButton = DialogViewModelInitArguments.CreateDefaultButton(new StringsIds("ConnectivityButtonOK"), _closeDialogCommand, true);
