@@ -95,6 +95,10 @@ namespace Gandalf.Tests
                 Runs(ProgramIndex.P4);
                 HomeScreen.Touch(cards, 1, Cards.Top + Cards.Height / 2f); // left of it
                 Runs(ProgramIndex.P3);
+                HomeScreen.Swipe(cards, cards.Width - 1, Cards.Top + Cards.Height / 2f, -0.7f * Cards.Width); // begun right of the card, the next card in
+                Runs(ProgramIndex.P4);
+                HomeScreen.Touch(cards, 1, Cards.Top + Cards.Height / 2f);
+                Runs(ProgramIndex.P3);
                 HomeScreen.Swipe(cards, cards.Width / 2f, Cards.Top + Cards.Height / 2f, -0.7f * Cards.Width); // the next card in
                 Runs(ProgramIndex.P4);
                 // a card swipe to a program whose item lies outside the carousel's window brings the item in whole
@@ -127,25 +131,6 @@ namespace Gandalf.Tests
             finally
             {
                 HomeScreen.CloseOverview();
-                HomeScreen.PressInstrumentsButton(found);
-            }
-        }
-
-        /// <summary>A swipe begun in the margin beside the card shown brings the next card in, as one begun on the card does.</summary>
-        [Fact]
-        public void ASwipeBegunBesideTheCardSwitchesBothInstruments()
-        {
-            Android.OS.Looper.PrepareMainLooper();
-            try
-            {
-                HomeScreen.PressInstrumentsButton(ProgramIndex.P3);
-                HomeEnabled();
-                var cards = Home.Views<CardsContainer>().Single();
-                HomeScreen.Swipe(cards, cards.Width - 1, Cards.Top + Cards.Height / 2f, -0.7f * Cards.Width); // right of the card, leftwards
-                Runs(ProgramIndex.P4);
-            }
-            finally
-            {
                 HomeScreen.PressInstrumentsButton(found);
             }
         }
