@@ -22,7 +22,12 @@ namespace Gandalf.Tests
     {
         public static MainActivity Main => ActivityThread.Activities.OfType<MainActivity>().Last(a => !a.IsDestroyed);
 
-        public static T Fragment<T>() => Main.SupportFragmentManager.Fragments.OfType<T>().Single();
+        /// <summary>The main screen's fragment of the given type, once its pager has made it.</summary>
+        public static T Fragment<T>()
+        {
+            Assert.True(RunningApp.PumpUntil(() => Main.SupportFragmentManager.Fragments.OfType<T>().Any()), $"no {typeof(T).Name}");
+            return Main.SupportFragmentManager.Fragments.OfType<T>().Single();
+        }
 
         public static T Find<T>(View view) where T : View => All<T>(view).FirstOrDefault();
 
