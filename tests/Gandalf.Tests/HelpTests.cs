@@ -30,8 +30,7 @@ namespace Gandalf.Tests
             Assert.True(RunningApp.PumpUntil(() => menu.ChildCount > 0 && !menu.IsLayoutRequested) && Views.Above(menu.GetChildAt(menu.ChildCount - 1), main.BottomMenu), "Personal's last row lies under the tab bar");
             Screen.Tap(Enumerable.Range(0, menu.ChildCount).Select(menu.GetChildAt)
                 .Single(row => (menu.GetChildViewHolder(row) as MvxRecyclerViewHolder)?.DataContext is MenuItemViewModel item && item.DestinationViewModelType == typeof(HelpViewModel)));
-            Assert.True(RunningApp.PumpUntil(() => main.SupportFragmentManager.Fragments.OfType<LearningFragment>().Any()));
-            var help = main.SupportFragmentManager.Fragments.OfType<LearningFragment>().Single();
+            var help = Screen.Fragment<LearningFragment>();
 
             var chapters = help.View.FindViewById<MvxListView>(Resource.Id.listView1);
             var programs = Enumerable.Range(0, chapters.Adapter.Count)
