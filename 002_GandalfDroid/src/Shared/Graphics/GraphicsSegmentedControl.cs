@@ -336,6 +336,7 @@ namespace Gandalf.Droid.Shared.Graphics
                 circleTxtLeft = value;
                 // A null or empty badge text hides the badge.
                 circleLeft = !string.IsNullOrEmpty(circleTxtLeft);
+                Invalidate();
             }
         }
 
@@ -346,6 +347,7 @@ namespace Gandalf.Droid.Shared.Graphics
             {
                 circleTxtRight = value;
                 circleRight = !string.IsNullOrEmpty(circleTxtRight);
+                Invalidate();
             }
         }
 
