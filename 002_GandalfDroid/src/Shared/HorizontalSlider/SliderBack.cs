@@ -321,6 +321,8 @@ namespace Gandalf.Droid.Shared.HorizontalSlider
 
                     if (i == defaultStep)
                     {
+                        pLineSelDef.Color = pLineSel.Color;
+                        pLineDef.Color = pLine.Color;
                         canvas.DrawLine(dx, canvasH - SliderWidth, dx, canvasH + SliderWidth, value > dx ? pLineSelDef : pLineDef);
                     }
                 }
