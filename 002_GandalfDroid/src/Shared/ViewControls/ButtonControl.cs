@@ -214,11 +214,12 @@ public class ButtonControl : ViewGroupBase<ButtonControl, ButtonViewModel>
             width2 = width;
 
         var mode = MeasureSpec.GetMode(heightMeasureSpec);
-        // With AtMost the layout height is used as is; wrap-content is negative and is replaced
-        // just below.
+        // With AtMost the layout height is used as is, except match-parent, which keeps the spec
+        // size; wrap-content is negative and is replaced just below.
         if (mode == MeasureSpecMode.AtMost)
         {
-            height = LayoutParameters.Height;
+            if (LayoutParameters.Height != MatchParent)
+                height = LayoutParameters.Height;
         }
         else if (mode == MeasureSpecMode.Unspecified)
         {
