@@ -147,6 +147,11 @@ namespace Gandalf.Droid.Shared.ViewControls
                 {
                     LongClick -= ShowTestPages;
                 }
+                else
+                {
+                    LongClick -= ShowTestPages;
+                    LongClick += ShowTestPages;
+                }
             }
         }
     }
