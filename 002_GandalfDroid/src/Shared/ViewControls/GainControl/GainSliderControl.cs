@@ -129,12 +129,17 @@ namespace Gandalf.Droid.Shared.ViewControls.GainControl
 			{
 				if(Math.Abs(value - targetValue) > float.Epsilon)
 				{
+					targetValue = value;
 					// The first assignment jumps straight to the value, because there is no
 					// earlier position to animate from. Every later one animates over 200 ms.
 					if(animatingValue)
 					{
-						// Targets the "value" property through the exported getter and setter. It
-						// does not update targetValue.
+						// Targets the "value" property through the exported getter and setter.
+						// targetValue is updated above.
+						if(current != null)
+						{
+							current.Cancel();
+						}
 						current = ObjectAnimator.OfFloat(this, "value", value);
 						current.SetDuration(200);
 						current.Start();
@@ -176,6 +181,10 @@ namespace Gandalf.Droid.Shared.ViewControls.GainControl
 
 					targetValue = newTargetValue;
 
+					if(current != null)
+					{
+						current.Cancel();
+					}
 					current = ObjectAnimator.OfFloat(this, "value", newTargetValue);
 					// The duration scales with the distance. Jumping the full range takes 200 ms,
 					// and a move of 0.25 takes 50 ms.
