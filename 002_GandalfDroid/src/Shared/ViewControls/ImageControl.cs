@@ -156,7 +156,7 @@ namespace Gandalf.Droid.Shared.ViewControls
         {
             this.isIndeterminate = value;
             // The drawable is read again on every set, because a new ImageSrc can replace it.
-            // Setting false does not stop an animation that is already running.
+            // Setting false stops an animation that is already running.
             this.loadingAnimation = this.Drawable as AnimationDrawable;
             if (value)
             {
@@ -164,6 +164,10 @@ namespace Gandalf.Droid.Shared.ViewControls
                 {
                     this.loadingAnimation.Start();
                 }
+            }
+            else if (this.loadingAnimation != null)
+            {
+                this.loadingAnimation.Stop();
             }
         }
 
