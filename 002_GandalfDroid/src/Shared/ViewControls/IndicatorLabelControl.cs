@@ -38,11 +38,11 @@ namespace Gandalf.Droid.Shared.ViewControls
                 return this.indicatorStateField;
             }
 
-            // The value is assigned to the inner image's DataContext, not to the field, so the
-            // inner control stays the same object.
+            // The value is assigned to the field, so the getter returns the assigned image
+            // control.
             set
             {
-                this.indicatorStateField.DataContext = value;
+                this.indicatorStateField = value;
             }
         }
 
