@@ -136,9 +136,9 @@ namespace Gandalf.Droid.Shared.ViewControls.MapControl
             // height.
             _graphicsSegmentedControl.Measure(MeasureSpec.MakeMeasureSpec(width - _leftRightMargin * 2, MeasureSpecMode.AtMost), MeasureSpec.MakeMeasureSpec(_segmentedControlHeight, MeasureSpecMode.AtMost));
             _mapFragmentContainer.Measure(MeasureSpec.MakeMeasureSpec(width, MeasureSpecMode.Exactly), MeasureSpec.MakeMeasureSpec(height, MeasureSpecMode.Exactly));
-            // The fragment view is measured and laid out directly too, so it fills the control
-            // even while the fragment is still attaching.
-            _mapFragment.View.Measure(MeasureSpec.MakeMeasureSpec(width, MeasureSpecMode.Exactly), MeasureSpec.MakeMeasureSpec(height, MeasureSpecMode.Exactly));
+            // The fragment view is measured and laid out directly too, once it exists, so it fills
+            // the control.
+            _mapFragment.View?.Measure(MeasureSpec.MakeMeasureSpec(width, MeasureSpecMode.Exactly), MeasureSpec.MakeMeasureSpec(height, MeasureSpecMode.Exactly));
             // Measured at width minus three side margins, which matches the 1.5-margin inset on
             // each side used in OnLayout.
             _locationAddressContainer.Measure(MeasureSpec.MakeMeasureSpec(width - (_addressContainerMarginLeftRight * 3), MeasureSpecMode.Exactly), MeasureSpec.MakeMeasureSpec(height, MeasureSpecMode.AtMost));
@@ -148,7 +148,7 @@ namespace Gandalf.Droid.Shared.ViewControls.MapControl
         {
             _graphicsSegmentedControl.Layout(_leftRightMargin, _topMargin, this.Width - _leftRightMargin, _graphicsSegmentedControl.MeasuredHeight + _topMargin);
             _mapFragmentContainer.Layout(0, 0, this.Width, this.Height);
-            _mapFragment.View.Layout(0, 0, this.Width, this.Height);
+            _mapFragment.View?.Layout(0, 0, this.Width, this.Height);
             // Laid out starting at Height so the card sits just off screen; ShowAddress and
             // HideAddress move it with SetY only.
             _locationAddressContainer.Layout((int)(_addressContainerMarginLeftRight * 1.5f), this.Height, this.Width - (int)(_addressContainerMarginLeftRight * 1.5f), this.Height + _locationAddressContainer.MeasuredHeight);
@@ -336,9 +336,9 @@ namespace Gandalf.Droid.Shared.ViewControls.MapControl
 
                 var address = addressResults[0];
 
-                // The first address line is used only when MaxAddressLineIndex is above 0, so a
-                // result with a single line at index 0 skips it.
-                addressString = address.MaxAddressLineIndex > 0 ? address.GetAddressLine(0) + ", " : string.Empty;
+                // The first address line is used whenever MaxAddressLineIndex is 0 or above, so a
+                // result with a single line at index 0 includes it.
+                addressString = address.MaxAddressLineIndex >= 0 ? address.GetAddressLine(0) + ", " : string.Empty;
 
                 if (!string.IsNullOrWhiteSpace(address.PostalCode))
                 {
