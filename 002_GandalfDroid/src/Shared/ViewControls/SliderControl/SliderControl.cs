@@ -250,6 +250,7 @@ namespace Gandalf.Droid.Shared.ViewControls.SliderControl
             }
             set
             {
+                targetValue = value;
                 // Changes below float.Epsilon are ignored, which avoids restarting an animation
                 // when the binding echoes back the current value.
                 if (Math.Abs(value - this.value) > float.Epsilon)
