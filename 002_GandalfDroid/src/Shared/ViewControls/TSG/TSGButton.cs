@@ -218,12 +218,12 @@ namespace Gandalf.Droid.Shared.ViewControls.TSG
                 float r = 4 * density;
 
 
-                // The first matching state wins, so checked beats enabled and the empty set is the
+                // The first matching state wins, so selected beats enabled and the empty set is the
                 // disabled fallback.
                 SetTextColor(new Android.Content.Res.ColorStateList(
                         new int[][]
                         {
-                            new int[] { Android.Resource.Attribute.StateChecked },
+                            new int[] { Android.Resource.Attribute.StateSelected },
                             new int[] { Android.Resource.Attribute.StateEnabled },
                             new int[] { }
                         },
@@ -302,13 +302,13 @@ namespace Gandalf.Droid.Shared.ViewControls.TSG
                 stroke.Paint.SetStyle(Paint.Style.FillAndStroke);
                 stroke.Paint.StrokeWidth = strokeWidth;
 
-                // States are matched in the order added: checked+enabled gets the ripple, checked
+                // States are matched in the order added: selected+enabled gets the ripple, selected
                 // alone a disabled-colour fill, enabled+pressed a translucent highlight, enabled
                 // an outline, and anything else a disabled outline.
                 StateListDrawable bg = new StateListDrawable();
-                bg.AddState(new[] {Android.Resource.Attribute.StateChecked, Android.Resource.Attribute.StateEnabled},
+                bg.AddState(new[] {Android.Resource.Attribute.StateSelected, Android.Resource.Attribute.StateEnabled},
                     ripple);
-                bg.AddState(new[] {Android.Resource.Attribute.StateChecked}, stroke);
+                bg.AddState(new[] {Android.Resource.Attribute.StateSelected}, stroke);
 
 
                 bg.AddState(new[] {Android.Resource.Attribute.StateEnabled, Android.Resource.Attribute.StatePressed},
