@@ -300,6 +300,7 @@ namespace CyveZo.App.BLE.Droid
 			{
 				return _mtuSize;
 			}
+			_mtuSizeHandler.Reset();
 			_owner.AddToQueue(this, () =>
 			{
 				// This flag lets OnMTUResponse tell a reply to this request apart from an MTU
