@@ -626,7 +626,7 @@ internal class BLEDroidManager : BluetoothGattCallback, IBLEManager
         {
             using (Handler handler = new Handler(Looper.MainLooper))
             {
-                handler.Post(bleDroidCharacteristics.ReadFailed);
+                handler.Post(() => bleDroidCharacteristics?.ReadFailed());
                 return;
             }
         }
@@ -649,7 +649,10 @@ internal class BLEDroidManager : BluetoothGattCallback, IBLEManager
                     else if (_retryCount > 0)
                     {
                         _retryCount--;
-                        gatt.ReadCharacteristic(characteristic);
+                        if (gatt.ReadCharacteristic(characteristic))
+                        {
+                            return;
+                        }
                     }
                     else
                     {
@@ -677,7 +680,7 @@ internal class BLEDroidManager : BluetoothGattCallback, IBLEManager
         {
             using (Handler handler = new Handler(Looper.MainLooper))
             {
-                handler.Post(bleDroidCharacteristics.WriteFailed);
+                handler.Post(() => bleDroidCharacteristics?.WriteFailed());
                 return;
             }
         }
@@ -694,7 +697,10 @@ internal class BLEDroidManager : BluetoothGattCallback, IBLEManager
                         if (_retryCount > 0)
                         {
                             _retryCount--;
-                            gatt.WriteCharacteristic(characteristic);
+                            if (gatt.WriteCharacteristic(characteristic))
+                            {
+                                return;
+                            }
                         }
                         else
                         {
