@@ -24,7 +24,7 @@ namespace CyveZo.App.Tracking.Gandalf.Events
             var attributes = new Dictionary<string, string>
             {
                 { "Type", type },
-                { "AooState", receivedWhen },
+                { "AppState", receivedWhen },
             };
 
             EventTracker.Event(GandalfEventType.PackageReceived, attributes);
