@@ -198,7 +198,7 @@ namespace CyveZo.App.BLE.XPlatform.RemoteCommunication
                     }
                     else
                     {
-                        await _characteristic.Write(value, !writeWithoutResponse);
+                        await _characteristic.Write(value, !writeWithoutResponse || forceWriteReliable);
                     }
                 }
                 catch (BLEDeviceDisconnectedException ex)
