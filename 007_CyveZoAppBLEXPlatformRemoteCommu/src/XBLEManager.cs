@@ -71,7 +71,7 @@ namespace CyveZo.App.BLE.XPlatform.RemoteCommunication
             _invoker.Invoke(() =>
                 {
                     // A new scan cancels the pending timeout of a previous one. That timeout then
-                    // stops the platform scan and raises Idle.
+                    // leaves the platform scan and state to the new scan.
                     _scanCancel?.Cancel();
                     _scanCancel = new CancellationTokenSource();
                     // Found devices are per scan, but wrappers persist in _wrappedDevices across
@@ -97,19 +97,25 @@ namespace CyveZo.App.BLE.XPlatform.RemoteCommunication
         {
             await _invoker.Invoke(async () =>
             {
+                var cts = _scanCancel;
                 try
                 {
                     // Cancellation or a zero-length delay both fall through to the stop sequence.
                     // The exception is swallowed on purpose so the Idle event is always raised.
-                    await Task.Delay((int)duration.TotalMilliseconds, _scanCancel.Token);
+                    await Task.Delay((int)duration.TotalMilliseconds, cts.Token);
                 }
                 catch { }
+
+                if (_scanCancel != null && _scanCancel != cts)
+                {
+                    cts.Dispose();
+                    return Task.FromResult<object>(null);
+                }
 
                 _manager.StopScanning();
 
                 ScanStateChanged?.Invoke(this, new ScanStateChangedEventArgs(ScanState.Idle));
-                // The _scanCancel read here may belong to a newer scan if one was started after
-                // cancellation.
+                // The _scanCancel read here is this scan's source or null.
                 _scanCancel?.Dispose();
                 _scanCancel = null;
 
