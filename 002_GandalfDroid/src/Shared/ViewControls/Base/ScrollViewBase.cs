@@ -56,7 +56,7 @@ namespace Gandalf.Droid.Shared.ViewControls.Base
 
         private void Bind()
         {
-            var set = this.CreateBindingSet<TControl, TViewModel>();
+            var set = ((TControl)this).CreateBindingSet<TControl, TViewModel>();
             OnPrepareControl(set);
             set.Apply();
         }
