@@ -75,7 +75,7 @@ namespace Gandalf.Droid.Shared.ViewControls.Base
         /// </summary>
         protected void Bind()
         {
-            var set = this.CreateBindingSet<TControl, TViewModel>();
+            var set = ((TControl)this).CreateBindingSet<TControl, TViewModel>();
             OnPrepareControl(set);
             set.Apply();
 
