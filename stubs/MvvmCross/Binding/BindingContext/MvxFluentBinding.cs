@@ -193,11 +193,6 @@ namespace MvvmCross.Binding.BindingContext
             where TTarget : class, IMvxBindingContextOwner =>
             new MvxFluentBindingDescriptionSet<TTarget, TSource>(target);
 
-        /// <summary>For a base class that knows its deriving type only as a type argument: the owner is that TTarget.</summary>
-        public static MvxFluentBindingDescriptionSet<TTarget, TSource> CreateBindingSet<TTarget, TSource>(this IMvxBindingContextOwner owner)
-            where TTarget : class, IMvxBindingContextOwner =>
-            new MvxFluentBindingDescriptionSet<TTarget, TSource>((TTarget)owner);
-
         public static MvxFluentBindingDescription<TTarget> CreateBinding<TTarget>(this TTarget target)
             where TTarget : class, IMvxBindingContextOwner =>
             new MvxFluentBindingDescription<TTarget>(target, target);
