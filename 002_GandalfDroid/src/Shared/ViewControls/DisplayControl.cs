@@ -30,11 +30,9 @@ namespace Gandalf.Droid.Shared.ViewControls
             {
                 return headerDisplayField;
             }
-            // Setting Title does not replace the field; it only sets the header label's
-            // DataContext.
             set
             {
-                headerDisplayField.DataContext = value;
+                headerDisplayField = value;
             }
         }
 
