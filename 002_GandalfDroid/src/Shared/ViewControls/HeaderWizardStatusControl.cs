@@ -52,9 +52,7 @@ namespace Gandalf.Droid.Shared.ViewControls
         public WizardStatusControl Status
         {
             get => _wizardStatusControl;
-            // The setter passes the value to the indicator as its DataContext, while the getter
-            // returns the indicator view itself.
-            set => _wizardStatusControl.DataContext = value;
+            set => _wizardStatusControl = value;
         }
     }
 }
