@@ -278,8 +278,6 @@ namespace CyveZo.App.Model
 				}
 			}
 
-			_bleManager.StopScanning();
-
 			lock (_lock)
 			{
 				if (!ReferenceEquals(_discovery, discovery))
@@ -288,6 +286,7 @@ namespace CyveZo.App.Model
 				}
 
 				_discovery = null;
+				_bleManager.StopScanning();
 			}
 
 			if (found.Count == 0)
