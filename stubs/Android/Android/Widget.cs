@@ -260,7 +260,8 @@ namespace Android.Widget
 
         public string Hint { get; set; }
         public ColorStateList TextColors { get; private set; } = ColorStateList.ValueOf(Color.Black);
-        public int CurrentTextColor => TextColors.DefaultColor;
+        /// <summary>The text colour for the view's current drawable state, as TextView.updateTextColors picks it.</summary>
+        public int CurrentTextColor => TextColors.GetColorForState(DrawableState, 0);
         public void SetTextColor(Color color) => TextColors = ColorStateList.ValueOf(color);
         public void SetTextColor(ColorStateList colors) => TextColors = colors;
         public void SetHintTextColor(Color color) => HintTextColor = color;
