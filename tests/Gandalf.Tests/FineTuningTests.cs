@@ -1,9 +1,12 @@
 using System.Linq;
+using Android.Graphics.Drawables;
 using Android.Views;
 using CyveZo.App.Model;
+using Gandalf.Droid.Extensions;
 using Gandalf.Droid.Shared.ViewControls;
 using Gandalf.Droid.Shared.ViewControls.GainControl;
 using Gandalf.Droid.Shared.ViewControls.SoundEnhancer;
+using Gandalf.Droid.Shared.ViewControls.TSG;
 using MvvmCross;
 using Xunit;
 
@@ -83,6 +86,12 @@ namespace Gandalf.Tests
                 Screen.Tap(variations.GetChildAt(1));
                 Assert.All(system.Instruments, hi => Assert.Equal("Mild", hi.SelectedProgram.GetCurrentFeatureValueNameForFeatureWithName("Tsg.AmplitudeModulationAttenuation")));
                 Assert.True(fineTuning.View<View>("noise").Shows("TsgWhiteNoiseVariationsSlight"));
+                // The tapped button shows its selected fill (the ripple) and contrast text; the one before it its outline and normal text.
+                var (mild, none) = ((TSGButton)variations.GetChildAt(1), (TSGButton)variations.GetChildAt(0));
+                Assert.IsType<RippleDrawable>(((StateListDrawable)mild.Background).CurrentDrawable);
+                Assert.Equal(SharedThemeManager.DarkTheme.ElementContrast.ToDroidIntColor(), mild.CurrentTextColor);
+                Assert.IsNotType<RippleDrawable>(((StateListDrawable)none.Background).CurrentDrawable);
+                Assert.NotEqual(SharedThemeManager.DarkTheme.ElementContrast.ToDroidIntColor(), none.CurrentTextColor);
 
                 Screen.Tap(variations.GetChildAt(0)); // back to none, as fitted
             }
