@@ -45,6 +45,13 @@ namespace Gandalf.Tests
                 HomeScreen.Touch(bass, 0, pad + 4.5f / 13 * (bass.Height - 2 * pad));
                 Assert.All(system.Instruments, hi => Assert.Equal(2, hi.GainInfo.Bass));
 
+                // Tapped at the top again 50 ms later (the thumb still gliding to the 2's step), the thumb stays at the top with the +6 it set.
+                Android.OS.Looper.PumpMainLoop(System.TimeSpan.FromMilliseconds(50));
+                HomeScreen.Touch(bass, 0, System.Math.Max(0, -bass.Top));
+                Assert.All(system.Instruments, hi => Assert.Equal(ViewModels.FineTuningViewModel.MaxGain, hi.GainInfo.Bass));
+                Android.OS.Looper.PumpMainLoop(System.TimeSpan.FromMilliseconds(400)); // both glides are over
+                Assert.True(RunningApp.PumpUntil(() => bass.GetChildAt(0).TranslationY == -(bass.Height - bass.GetChildAt(0).Height) / 2f), $"thumb at {bass.GetChildAt(0).TranslationY}");
+
                 // The first sound enhancer slider is noise; its far end reduces noise most.
                 var noise = ((LabelAndSliderControl)fineTuning.View<ViewGroup>("slider_container").GetChildAt(0)).Slider;
                 HomeScreen.Touch(noise, noise.Width - 1, 0);
