@@ -12,9 +12,9 @@ namespace Gandalf.Droid.Areas.Permissions
         FragmentContentId = Resource.Id.modal_fragment_container,
         AddFragment = false,
         AddToBackStack = true,
-        ExitAnimation = 2130772005,
-        PopEnterAnimation = 2130772005,
-        PopExitAnimation = 2130772005)]
+        ExitAnimation = Resource.Animation.stay,
+        PopEnterAnimation = Resource.Animation.stay,
+        PopExitAnimation = Resource.Animation.stay)]
     public class DroidFinderLocationWhenInUsePermissionRequestFlowFragment : DroidLocationPermissionRequestFlowFragment<DroidFinderLocationWhenInUsePermissionRequestFlowFragment, DroidFinderLocationWhenInUsePermissionRequestFlowViewModel>
     { }
 }

@@ -28,11 +28,11 @@ namespace Gandalf.Droid.Shared.Base
             var anim = base.OnCreateAnimation(transit, enter, nextAnim);
             // These animation ids get a raised Z; the id below resets it to 0. Any other id leaves
             // the Z value from the last transition unchanged.
-            if (nextAnim == 2130772004 || nextAnim == 2130772020)
+            if (nextAnim == Resource.Animation.slide_in_from_right || nextAnim == Resource.Animation.slide_in_from_bottom)
             {
                 ViewCompat.SetTranslationZ(View, 16f);
             }
-            else if (nextAnim == 2130772023)
+            else if (nextAnim == Resource.Animation.slide_out_to_right)
             {
                 ViewCompat.SetTranslationZ(View, 0f);
             }

@@ -144,7 +144,7 @@ namespace Gandalf.Droid.Shared.Base
 		protected override void OnPause()
 		{
 			// The exit animation is set on every pause, not only on finish.
-			OverridePendingTransition(2130771982, 2130771983);
+			OverridePendingTransition(Resource.Animation.activity_anim_open_enter, Resource.Animation.activity_anim_open_exit);
 			ViewModel.IsOnScreen = false;
 			base.OnPause();
 		}

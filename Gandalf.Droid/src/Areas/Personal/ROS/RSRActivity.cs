@@ -64,7 +64,7 @@ namespace Gandalf.Droid.Areas.Personal.ROS
 
         protected override void OnPause()
         {
-            OverridePendingTransition(2130771982, 2130771983);
+            OverridePendingTransition(Resource.Animation.activity_anim_open_enter, Resource.Animation.activity_anim_open_exit);
             base.OnPause();
         }
 

@@ -41,7 +41,7 @@ namespace Gandalf.Droid.Shared.ViewControls.MenuList.Views
 			_label = this.InitAndAdd<LabelControl>();
 			// The id is needed because the label's LeftOf rule refers to the spinner.
 			_spinner = this.InitAndAdd<ImageControl>(2131231394);
-			_spinner.SetImageResource(2130772022);
+			_spinner.SetImageResource(Resource.Animation.progress);
             _spinner.TintImage(SharedThemeManager.DarkTheme.Brand.ToDroidColor());
 
             SetupLayout();
