@@ -60,7 +60,7 @@ namespace Gandalf.Droid.Areas.Personal.ROS.CellViews
             try
             {
                 IntPtr cursorRef = global::Android.Runtime.JNIEnv.GetFieldID(global::Android.Runtime.JNIEnv.FindClass(typeof(TextView)), "mCursorDrawableRes", "I");
-                global::Android.Runtime.JNIEnv.SetField(_textInput.Handle, cursorRef, 2131165538);
+                global::Android.Runtime.JNIEnv.SetField(_textInput.Handle, cursorRef, Resource.Drawable.cursor);
             }
             catch (Exception)
             {

@@ -52,7 +52,7 @@ namespace Gandalf.Droid.Areas.Personal.ROS.CellViews
                 // given cursor drawable. If the field cannot be found or set, the exception is
                 // swallowed and the default cursor remains.
                 var mCursorDrawableResField = Android.Runtime.JNIEnv.GetFieldID(Android.Runtime.JNIEnv.FindClass(typeof(TextView)), "mCursorDrawableRes", "I");
-                Android.Runtime.JNIEnv.SetField(_textInput.Handle, mCursorDrawableResField, 2131165538);
+                Android.Runtime.JNIEnv.SetField(_textInput.Handle, mCursorDrawableResField, Resource.Drawable.cursor);
             }
             catch (Exception)
             {
