@@ -38,7 +38,7 @@ namespace Gandalf.Droid.Shared.Dialogs
         private Android.Graphics.Color _backgroundColor;
 
         protected virtual int ResourceLayoutId => 2131427357;
-        protected virtual int ResourceContainerId => 2131230844;
+        protected virtual int ResourceContainerId => Resource.Id.spinner_popup_container;
 
         /// <summary>
         /// The setter writes straight to _container, so setting this before OnCreateView has run

@@ -29,8 +29,8 @@ namespace Gandalf.Droid.Shared.ViewControls
         {
             // These fixed ids are what the frame's Below and Above rules point at, so header and
             // footer must keep them.
-            this.Header = this.InitAndAdd<HeaderWizardStatusControl>(2131231930);
-            this.Footer = this.InitAndAdd<FooterControl>(2131231929);
+            this.Header = this.InitAndAdd<HeaderWizardStatusControl>(Resource.Id.wizard_header);
+            this.Footer = this.InitAndAdd<FooterControl>(Resource.Id.wizard_footer);
             this.Frame = this.InitAndAdd<FrameLayout>();
             this.Frame.Id = Resource.Id.WizardPageContainer;
 

@@ -75,10 +75,10 @@ namespace Gandalf.Droid.Areas.Main.BottomMenu
             _topBorderHeight = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, 1, Context.Resources.DisplayMetrics);
             _defaultHeight = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, 48, Context.Resources.DisplayMetrics);
             _bottomPadding = Context.GetPxValue(3);
-            HomeTab = this.InitAndAdd<BottomMenuTab>(2131231198);
-            ConnectivityTab = this.InitAndAdd<BottomMenuTab>(2131230934);
-            PersonalTab = this.InitAndAdd<BottomMenuTab>(2131231525);
-            MoreTab = this.InitAndAdd<BottomMenuTab>(2131231409);
+            HomeTab = this.InitAndAdd<BottomMenuTab>(Resource.Id.home_tab);
+            ConnectivityTab = this.InitAndAdd<BottomMenuTab>(Resource.Id.connectivity_tab);
+            PersonalTab = this.InitAndAdd<BottomMenuTab>(Resource.Id.personal_tab);
+            MoreTab = this.InitAndAdd<BottomMenuTab>(Resource.Id.more_tab);
             // The border and demo label are added after the four tabs, so they are drawn above
             // them.
             _topBorder = this.InitAndAdd<View>();

@@ -18,7 +18,7 @@ namespace Gandalf.Droid.Areas.Personal.LiveSupport
     /// Shown inside the live assistance screen's container rather than as a standalone screen; the
     /// second attribute argument is the container view id.
     /// </summary>
-    [MvxFragmentPresentationAttribute(typeof(LiveAssistanceViewModel), 2131231148, true)]
+    [MvxFragmentPresentationAttribute(typeof(LiveAssistanceViewModel), Resource.Id.LiveSupport_FragmentContainer, true)]
     [Android.Runtime.Register("Gandalf.Droid.Areas.Personal.LiveSupport.SessionEndedFragment")]
     public class SessionEndedFragment : BaseSlideInOutFragment<SessionEndedViewModel>
     {

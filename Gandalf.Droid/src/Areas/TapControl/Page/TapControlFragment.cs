@@ -18,7 +18,7 @@ namespace Gandalf.Droid.Areas.TapControl.Page
     /// Each ear gets one section of header, phone-call setting, divider, program setting and
     /// spinner; only sections marked active get constraints.
     /// </summary>
-    [MvxFragmentPresentation(typeof(DefaultRootViewModel), 2131230845, false)]
+    [MvxFragmentPresentation(typeof(DefaultRootViewModel), Resource.Id.default_root_container, false)]
     public class TapControlFragment : BaseStandardFragment<TapControlFragment, TapControlViewModel>
     {
         private readonly TapControlSection _rightSection = new();

@@ -46,7 +46,7 @@ namespace Gandalf.Droid.Areas.Personal.ROS.CellViews
 
             // The icon is added before the text so its Id exists when the text's Below rule refers
             // to it.
-            _icon = this.InitAndAdd<ImageControl>(2131231621);
+            _icon = this.InitAndAdd<ImageControl>(Resource.Id.selectable_icon);
             _text = this.InitAndAdd<LabelControl>();
 
             _border = new GradientDrawable();

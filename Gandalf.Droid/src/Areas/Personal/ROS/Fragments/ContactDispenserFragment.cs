@@ -14,7 +14,7 @@ namespace Gandalf.Droid.Areas.Personal.ROS.Fragments
     /// card.
     /// </summary>
     [Register("ContactDispenserFragment")]
-    [MvxFragmentPresentation(typeof(DroidActivityViewModel), 2131231494, true)]
+    [MvxFragmentPresentation(typeof(DroidActivityViewModel), Resource.Id.WizardPageContainer, true)]
     public class ContactDispenserFragment : RosFragment<ContactDispenserViewModel>
     {
         protected override Dictionary<System.Type, System.Type> GetViewModelToViewMapper()

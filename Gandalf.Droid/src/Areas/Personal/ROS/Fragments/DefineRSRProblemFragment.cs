@@ -15,7 +15,7 @@ namespace Gandalf.Droid.Areas.Personal.ROS.Fragments
     /// Problem description page: a list of selectable choices with messages and dividers.
     /// </summary>
     [Register("DefineRSRProblemFragment")]
-    [MvxFragmentPresentation(typeof(DroidActivityViewModel), 2131231494, true)]
+    [MvxFragmentPresentation(typeof(DroidActivityViewModel), Resource.Id.WizardPageContainer, true)]
     public class DefineRSRProblemFragment : RosFragment<DefineProblemViewModel>
     {
         /// <summary>

@@ -18,7 +18,7 @@ using MvvmCross.Platforms.Android.Presenters.Attributes;
 namespace Gandalf.Droid.Areas.Personal.ROS.Fragments
 {
     [Register("DefineSeverityFragment")]
-    [MvxFragmentPresentation(typeof(DroidActivityViewModel), 2131231494, true)]
+    [MvxFragmentPresentation(typeof(DroidActivityViewModel), Resource.Id.WizardPageContainer, true)]
     public class DefineSeverityFragment : RosFragment<DefineSeverityViewModel>
     {
         /// <summary>

@@ -19,7 +19,7 @@ namespace Gandalf.Droid.Areas.Personal.ROS.Fragments
     /// element view model.
     /// </summary>
     [Register("DefineWhenFragment")]
-    [MvxFragmentPresentation(typeof(DroidActivityViewModel), 2131231494, true)]
+    [MvxFragmentPresentation(typeof(DroidActivityViewModel), Resource.Id.WizardPageContainer, true)]
     public class DefineWhenFragment :  RosFragment<DefineWhenViewModel>
     {
         /// <summary>

@@ -10,7 +10,7 @@ namespace Gandalf.Droid.Areas.Personal.ROS.Fragments
     /// Uses the base RosFragment as is, with no mapper of its own.
     /// </summary>
     [Register("ResultsPageFragment")]
-    [MvxFragmentPresentation(typeof(DroidActivityViewModel), 2131231494, true)]
+    [MvxFragmentPresentation(typeof(DroidActivityViewModel), Resource.Id.WizardPageContainer, true)]
     public class ResultsPageFragment : RosFragment<ResultsPageViewModel>
     {
     }

@@ -15,7 +15,7 @@ using MvvmCross.Platforms.Android.Presenters.Attributes;
 
 namespace Gandalf.Droid.Areas.Personal.ROS.Fragments
 {
-    [MvxFragmentPresentation(typeof(DroidActivityViewModel), 2131231494, true)]
+    [MvxFragmentPresentation(typeof(DroidActivityViewModel), Resource.Id.WizardPageContainer, true)]
     [Register("SummaryFragment")]
     public class SummaryFragment : RosFragment<SummaryPageViewModel>
     {

@@ -40,7 +40,7 @@ namespace Gandalf.Droid.Shared.ViewControls.MenuList.Views
 		{
 			_label = this.InitAndAdd<LabelControl>();
 			// The id is needed because the label's LeftOf rule refers to the spinner.
-			_spinner = this.InitAndAdd<ImageControl>(2131231394);
+			_spinner = this.InitAndAdd<ImageControl>(Resource.Id.menu_item_spinner);
 			_spinner.SetImageResource(Resource.Animation.progress);
             _spinner.TintImage(SharedThemeManager.DarkTheme.Brand.ToDroidColor());
 

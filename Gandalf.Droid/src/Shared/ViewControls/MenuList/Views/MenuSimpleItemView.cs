@@ -44,7 +44,7 @@ namespace Gandalf.Droid.Shared.ViewControls.MenuList.Views
 		{
             _badge = this.InitAndAdd<GNBadge>();
             // The id is needed because the label's RightOf rule refers to the icon.
-            _icon = this.InitAndAdd<ImageControl>(2131231393);
+            _icon = this.InitAndAdd<ImageControl>(Resource.Id.menu_item_icon);
             _iconRight = this.InitAndAdd<ImageControl>();
             _label = this.InitAndAdd<LabelControl>();
             // These children take the row's pressed state, so the pressed colour list applies

@@ -40,7 +40,7 @@ namespace Gandalf.Droid.Shared.ViewControls.MenuList.Views
 		{
 			_label = this.InitAndAdd<LabelControl>();
 			// The id is needed because the label's LeftOf rule refers to the switch.
-			_switch = this.InitAndAdd<Android.Widget.Switch>(2131231395);
+			_switch = this.InitAndAdd<Android.Widget.Switch>(Resource.Id.menu_item_switch);
 
 			SetupLayout();
 		}
