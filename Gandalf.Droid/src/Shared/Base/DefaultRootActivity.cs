@@ -15,7 +15,7 @@ namespace Gandalf.Droid.Shared.Base
         protected override void OnCreate(Android.OS.Bundle bundle)
         {
             base.OnCreate(bundle);
-            SetContentView(2131427358);
+            SetContentView(Resource.Layout.default_root_view);
         }
         
         #region Permissions

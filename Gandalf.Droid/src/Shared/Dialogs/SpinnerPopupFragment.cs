@@ -37,7 +37,7 @@ namespace Gandalf.Droid.Shared.Dialogs
         protected View _horizontalDivider;
         private Android.Graphics.Color _backgroundColor;
 
-        protected virtual int ResourceLayoutId => 2131427357;
+        protected virtual int ResourceLayoutId => Resource.Layout.spinner_popup;
         protected virtual int ResourceContainerId => Resource.Id.spinner_popup_container;
 
         /// <summary>

@@ -86,7 +86,7 @@ namespace Gandalf.Droid.Areas.Accessory.FirmwareUpdate
             {
                 Id = View.GenerateViewId(),
                 LayoutParameters = new ViewGroup.LayoutParams(0, 0),
-                ItemTemplateId = 2131427403
+                ItemTemplateId = Resource.Layout.view_car_ignition_step
             };
 
             // The adapter uses this fragment's binding context so each row binds within it.

@@ -49,12 +49,12 @@ namespace Gandalf.Droid.Shared.ViewControls.MenuList
             // MenuSimpleItemViewModel share one layout.
             var templateSelector = new MenuTemplateSelector(new System.Collections.Generic.Dictionary<System.Type, int>
                                                                 {
-                                                                    { typeof(MenuItemGroupViewModel), 2131427472 },
-                                                                    { typeof(MenuItemSwitchViewModel), 2131427476 },
-                                                                    { typeof(ActivityMenuItemViewModel), 2131427474 },
-                                                                    { typeof(MenuItemViewModel), 2131427475 },
-                                                                    { typeof(MenuSimpleItemViewModel), 2131427475 },
-                                                                }, 2131427472);
+                                                                    { typeof(MenuItemGroupViewModel), Resource.Layout.menu_group_item },
+                                                                    { typeof(MenuItemSwitchViewModel), Resource.Layout.menu_switch_item },
+                                                                    { typeof(ActivityMenuItemViewModel), Resource.Layout.menu_activity_item },
+                                                                    { typeof(MenuItemViewModel), Resource.Layout.menu_simple_item },
+                                                                    { typeof(MenuSimpleItemViewModel), Resource.Layout.menu_simple_item },
+                                                                }, Resource.Layout.menu_group_item);
             ItemTemplateSelector = templateSelector;
 
             Adapter = new MenuListAdapter();
