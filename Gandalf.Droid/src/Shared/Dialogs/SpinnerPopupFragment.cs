@@ -90,7 +90,7 @@ namespace Gandalf.Droid.Shared.Dialogs
         public override Dialog OnCreateDialog(Bundle savedInstanceState)
         {
             _dialog = base.OnCreateDialog(savedInstanceState);
-            _dialog.Window.Attributes.WindowAnimations = 2131820830;
+            _dialog.Window.Attributes.WindowAnimations = Resource.Style.DialogAnimation;
             _dialog.Window.SetBackgroundDrawable(new Android.Graphics.Drawables.ColorDrawable(Android.Graphics.Color.Transparent));
             // Window features must be requested before the dialog's content is shown, so this
             // belongs in OnCreateDialog.
