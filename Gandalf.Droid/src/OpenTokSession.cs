@@ -84,8 +84,7 @@ namespace Gandalf.Droid
         /// </summary>
         public void Publish(IPublisher publisher)
         {
-            var ion = ((OpenTokPublisher)publisher).Publisher;
-            Session.Publish(ion);
+            Session.Publish(((OpenTokPublisher)publisher).Publisher);
         }
 
         public void Subscribe(ISubscriber subscriber)
