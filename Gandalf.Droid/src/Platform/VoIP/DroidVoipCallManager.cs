@@ -408,7 +408,7 @@ namespace Gandalf.Droid.Platform.VoIP
             {
                 try
                 {
-                    var nsm = (TAStateManager)MvvmCross.Mvx.IoCProvider.GetSingleton<TAStateManager>();
+                    var nsm = MvvmCross.Mvx.IoCProvider.GetSingleton<TAStateManager>();
                     var viewModel = nsm[BasicInfoViewModelId].ViewModel;
 
                     if (viewModel is BasicInfoPageViewModel)
