@@ -408,8 +408,8 @@ namespace Gandalf.Droid.Platform.VoIP
             {
                 try
                 {
-                    var nsm = MvvmCross.Mvx.IoCProvider.GetSingleton<TAStateManager>();
-                    var viewModel = nsm[BasicInfoViewModelId].ViewModel;
+                    var stateManager = MvvmCross.Mvx.IoCProvider.GetSingleton<TAStateManager>();
+                    var viewModel = stateManager[BasicInfoViewModelId].ViewModel;
 
                     if (viewModel is BasicInfoPageViewModel)
                     {
