@@ -88,7 +88,7 @@ namespace Gandalf.Droid.Areas.Finetune
         {
             base.OnViewModelSet();
 
-            ((Activity)this).SetContentView(Resource.Layout.FineTuning);
+            SetContentView(Resource.Layout.FineTuning);
             _contentView = FindViewById(Resource.Id.rootView);
 
             _tsgFragment = new TSGFragment();
