@@ -114,12 +114,12 @@ namespace Gandalf.Droid.Areas.TestPage
             // The initial location is passed as a plain path string instead of a content Uri.
             var directionURI = "/sdcard/rfu";
 
-            Intent ari = new (Intent.ActionOpenDocumentTree);
+            Intent folderPickerIntent = new (Intent.ActionOpenDocumentTree);
             // Read permission is requested for the tree the user picks. Only files inside that
             // folder are read later.
-            ari.SetFlags(ActivityFlags.GrantReadUriPermission);
-            ari.PutExtra(DocumentsContract.ExtraInitialUri, directionURI);
-            StartActivityForResult(ari, _readFirmwareId);
+            folderPickerIntent.SetFlags(ActivityFlags.GrantReadUriPermission);
+            folderPickerIntent.PutExtra(DocumentsContract.ExtraInitialUri, directionURI);
+            StartActivityForResult(folderPickerIntent, _readFirmwareId);
         }
 
         public override void OnActivityResult(int requestCode, int resultCode, Intent data)
