@@ -112,13 +112,13 @@ namespace Gandalf.Droid.Areas.TestPage
         private void ReadTestRFUFiles_Clicked(object sender, EventArgs e)
         {
             // The initial location is passed as a plain path string instead of a content Uri.
-            var directionURI = "/sdcard/rfu";
+            var initialFolderPath = "/sdcard/rfu";
 
             Intent folderPickerIntent = new (Intent.ActionOpenDocumentTree);
             // Read permission is requested for the tree the user picks. Only files inside that
             // folder are read later.
             folderPickerIntent.SetFlags(ActivityFlags.GrantReadUriPermission);
-            folderPickerIntent.PutExtra(DocumentsContract.ExtraInitialUri, directionURI);
+            folderPickerIntent.PutExtra(DocumentsContract.ExtraInitialUri, initialFolderPath);
             StartActivityForResult(folderPickerIntent, _readFirmwareId);
         }
 
