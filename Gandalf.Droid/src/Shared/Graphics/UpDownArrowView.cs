@@ -149,12 +149,9 @@ namespace Gandalf.Droid.Shared.Graphics
             var yPosDown = !_up ? viewHeight - _strokeWidth / 2 : _strokeWidth / 2;
 
             _yValue = _destination * yPosDown + (1 - _destination) * yPosUp;
-            var mCenterX = viewWidth;
-            var mcenerY = viewHeight;
-
             //paint the arrow
-            canvas.DrawLine (_strokeWidth / 4, mcenerY / 2, mCenterX / 2 + _strokeWidth / 4, _yValue, _paintSimple);
-            canvas.DrawLine (mCenterX - _strokeWidth / 4, mcenerY / 2, mCenterX / 2 - _strokeWidth / 4, _yValue, _paintSimple);
+            canvas.DrawLine (_strokeWidth / 4, viewHeight / 2, viewWidth / 2 + _strokeWidth / 4, _yValue, _paintSimple);
+            canvas.DrawLine (viewWidth - _strokeWidth / 4, viewHeight / 2, viewWidth / 2 - _strokeWidth / 4, _yValue, _paintSimple);
         }
     }
 }
