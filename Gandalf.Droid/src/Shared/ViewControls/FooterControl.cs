@@ -112,8 +112,8 @@ namespace Gandalf.Droid.Shared.ViewControls
                     return;
                 }
 
-                var enzoneWidth = MeasuredWidth / _buttonViews.Count;
-                var halfEnzoneWidth = enzoneWidth / 2;
+                var zoneWidth = MeasuredWidth / _buttonViews.Count;
+                var halfZoneWidth = zoneWidth / 2;
 
                 // Left and Right ignore the zone and pin to the footer edges; Center and Default use
                 // the zone centre.
@@ -128,7 +128,7 @@ namespace Gandalf.Droid.Shared.ViewControls
                 else if (buttonView.HorizontalAlignment == Alignment.Center
                          || buttonView.HorizontalAlignment == Alignment.Default)
                 {
-                    var center = i * enzoneWidth + halfEnzoneWidth;
+                    var center = i * zoneWidth + halfZoneWidth;
                     // Odd widths lose a pixel to integer division, e.g. width 41 at centre 60
                     // spans 40 to 80.
                     var left = center - buttonView.MeasuredWidth / 2;
