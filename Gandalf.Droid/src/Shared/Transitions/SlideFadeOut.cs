@@ -28,7 +28,7 @@ namespace Gandalf.Droid.Shared.Transitions
         {
         }
 
-        #region Annoomtion animations
+        #region Appear and disappear animations
         public override Animator OnAppear(ViewGroup sceneRoot, View view, TransitionValues startValues, TransitionValues endValues)
         {
             var slideAnimator = base.OnAppear(sceneRoot, view, startValues, endValues);
