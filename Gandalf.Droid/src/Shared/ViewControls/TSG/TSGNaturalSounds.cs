@@ -136,7 +136,7 @@ namespace Gandalf.Droid.Shared.ViewControls.TSG
 
             verticalParams.SetMargins(0, 0, 0, 0);
 
-            TSGButton[] butt = new TSGButton[buttons.Count];
+            TSGButton[] buttonViews = new TSGButton[buttons.Count];
             LinearLayout horizontalLayout = null;
             for (int i = 0; i < buttons.Count; i++)
             {
@@ -151,11 +151,11 @@ namespace Gandalf.Droid.Shared.ViewControls.TSG
                     AddView(horizontalLayout, verticalParams);
                 }
 
-                butt[i] = new TSGButton(Context);
-                horizontalLayout.AddView(butt[i], rowParams);
+                buttonViews[i] = new TSGButton(Context);
+                horizontalLayout.AddView(buttonViews[i], rowParams);
                 // DataContext is set after AddView, so attaching to the window finds no cached
                 // context to restore over it.
-                butt[i].DataContext = buttons[i];
+                buttonViews[i].DataContext = buttons[i];
             }
         }
     }
