@@ -259,8 +259,8 @@ namespace Gandalf.Droid.Areas.Home.Sliders
                         // Unlike the fade-outs, the split-open path holds the isAnimating gate for
                         // 320 ms, just past the 300 ms fade, so setter calls and split taps that
                         // arrive mid-animation are dropped rather than queued.
-                        var del = new Handler(Looper.MainLooper);
-                        del.PostDelayed(() =>
+                        var handler = new Handler(Looper.MainLooper);
+                        handler.PostDelayed(() =>
                         {
                             isAnimating = false;
                         }, 320);
@@ -276,8 +276,8 @@ namespace Gandalf.Droid.Areas.Home.Sliders
                     {
                         // While the container has no measured height, isSplit is already true but
                         // nothing is animated; after one second the current state is applied again.
-                        var del = new Handler(Looper.MainLooper);
-                        del.PostDelayed(() =>
+                        var handler = new Handler(Looper.MainLooper);
+                        handler.PostDelayed(() =>
                         {
                             IsSplit = isSplit;
                         }, 1000);
@@ -294,8 +294,8 @@ namespace Gandalf.Droid.Areas.Home.Sliders
                         HiSideTxtTop.Animate().Alpha(0).SetDuration(Duration);
                         HiSideTxtBottom.Animate().Alpha(0).SetDuration(Duration);
 
-                        var del = new Handler(Looper.MainLooper);
-                        del.PostDelayed(() =>
+                        var handler = new Handler(Looper.MainLooper);
+                        handler.PostDelayed(() =>
                         {
                             isAnimating = false;
                         }, 320);
