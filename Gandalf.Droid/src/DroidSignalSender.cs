@@ -50,15 +50,15 @@ namespace Gandalf.Droid
                 this.DroidSignalSender = droidSignalSender;
             }
 
-            public void OnSignalReceived(Com.Opentok.Android.Session p0, string p1, string p2, Com.Opentok.Android.Connection p3)
+            public void OnSignalReceived(Com.Opentok.Android.Session session, string type, string data, Com.Opentok.Android.Connection connection)
             {
                 // Signals are also dropped while the local connection or the sender's connection
                 // is null. An ObjectDisposedException raised while handling is swallowed.
                 try
                 {
                     // Make sure it doesn't come from me!
-                    if ((Session.Connection != null) && (p3 != null) && (Session.Connection.ConnectionId != p3.ConnectionId))
-                        DroidSignalSender.OnSignal?.Invoke(this, new SignalSenderEventArgs { Tag = p1, Data = p2 });
+                    if ((Session.Connection != null) && (connection != null) && (Session.Connection.ConnectionId != connection.ConnectionId))
+                        DroidSignalSender.OnSignal?.Invoke(this, new SignalSenderEventArgs { Tag = type, Data = data });
                 }
                 catch (ObjectDisposedException)
                 {
