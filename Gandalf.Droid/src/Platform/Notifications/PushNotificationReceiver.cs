@@ -43,12 +43,12 @@ namespace Gandalf.Droid.Platform.Notifications
         private string _currentToken;
 
         // A new token triggers a fresh registration so the server gets the current token.
-        public override void OnNewToken(string p0)
+        public override void OnNewToken(string token)
         {
-            base.OnNewToken(p0);
+            base.OnNewToken(token);
 
-            _currentToken = p0;
-            Logger.Debug("New Firebase Registration Token: {0}", p0);
+            _currentToken = token;
+            Logger.Debug("New Firebase Registration Token: {0}", token);
 
             // register token with RendezVous
             RegistrationScheduler.EnqueueRegistration(Application.ApplicationContext);
