@@ -759,10 +759,10 @@ namespace Gandalf.Droid.Areas.Home
             Bundle data = new Bundle();
             data.PutString("gn-type", "RFT");
             data.PutString("message", "Yo");
-            RosNotificationHelper.HandleNotification(new Tmp(), AndroidRosRemoteNotificationInfo.Parse(data), null, true);
+            RosNotificationHelper.HandleNotification(new AlwaysActiveStateReporter(), AndroidRosRemoteNotificationInfo.Parse(data), null, true);
         }
 
-        public class Tmp : IApplicationStateReporter
+        public class AlwaysActiveStateReporter : IApplicationStateReporter
         {
             public bool IsApplicationActive => true;
         }
