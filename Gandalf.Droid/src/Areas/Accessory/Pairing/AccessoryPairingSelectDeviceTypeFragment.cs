@@ -89,17 +89,17 @@ namespace Gandalf.Droid.Areas.Accessory.Pairing
             // 75 dp below the navigation bar, converted to pixels for the current screen density.
             var navigationBarMarginTopInPixels = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, 75, Resources!.DisplayMetrics!);
 
-            constraintSet.Connect(_titleLabel!.Id, (int)ConstraintSet.Top, _navigationBar!.Id, (int)ConstraintSet.Bottom, navigationBarMarginTopInPixels);
-            constraintSet.Connect(_titleLabel.Id, (int)ConstraintSet.Start, ConstraintSet.ParentId, (int)ConstraintSet.Start);
-            constraintSet.Connect(_titleLabel.Id, (int)ConstraintSet.End, ConstraintSet.ParentId, (int)ConstraintSet.End);
+            constraintSet.Connect(_titleLabel!.Id, ConstraintSet.Top, _navigationBar!.Id, ConstraintSet.Bottom, navigationBarMarginTopInPixels);
+            constraintSet.Connect(_titleLabel.Id, ConstraintSet.Start, ConstraintSet.ParentId, ConstraintSet.Start);
+            constraintSet.Connect(_titleLabel.Id, ConstraintSet.End, ConstraintSet.ParentId, ConstraintSet.End);
 
 
             // Linking the title bottom to the list top, together with the list's link back to the
             // title, forms the vertical chain.
-            constraintSet.Connect(_titleLabel.Id, (int)ConstraintSet.Bottom, _recyclerView!.Id, (int)ConstraintSet.Top);
+            constraintSet.Connect(_titleLabel.Id, ConstraintSet.Bottom, _recyclerView!.Id, ConstraintSet.Top);
             // Places the packed group 20% down the free space instead of centring it.
             constraintSet.SetVerticalBias(_titleLabel.Id, 0.2f);
-            constraintSet.SetVerticalChainStyle(_titleLabel.Id, (int)ConstraintSet.ChainPacked);
+            constraintSet.SetVerticalChainStyle(_titleLabel.Id, ConstraintSet.ChainPacked);
             constraintSet.SetVerticalWeight(_titleLabel.Id, 1f);
         }
 
@@ -112,10 +112,10 @@ namespace Gandalf.Droid.Areas.Accessory.Pairing
             var recyclerChainMarginTopInPixels = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, 30, Resources!.DisplayMetrics!);
 
 
-            constraintSet.Connect(_recyclerView!.Id, (int)ConstraintSet.Top, _titleLabel!.Id, (int)ConstraintSet.Bottom, recyclerChainMarginTopInPixels);
-            constraintSet.Connect(_recyclerView.Id, (int)ConstraintSet.Start, ConstraintSet.ParentId, (int)ConstraintSet.Start);
-            constraintSet.Connect(_recyclerView.Id, (int)ConstraintSet.End, ConstraintSet.ParentId, (int)ConstraintSet.End);
-            constraintSet.Connect(_recyclerView.Id, (int)ConstraintSet.Bottom, ConstraintSet.ParentId, (int)ConstraintSet.Bottom);
+            constraintSet.Connect(_recyclerView!.Id, ConstraintSet.Top, _titleLabel!.Id, ConstraintSet.Bottom, recyclerChainMarginTopInPixels);
+            constraintSet.Connect(_recyclerView.Id, ConstraintSet.Start, ConstraintSet.ParentId, ConstraintSet.Start);
+            constraintSet.Connect(_recyclerView.Id, ConstraintSet.End, ConstraintSet.ParentId, ConstraintSet.End);
+            constraintSet.Connect(_recyclerView.Id, ConstraintSet.Bottom, ConstraintSet.ParentId, ConstraintSet.Bottom);
         }
     }
 }
