@@ -81,10 +81,10 @@ namespace Gandalf.Droid.Areas.Accessory.Pairing.Base
 
             // Together with the list's bottom link to the button top, this chains list and button
             // vertically.
-            constraintSet.Connect(_primaryButton!.Id, (int)ConstraintSet.Top, _recyclerView!.Id, (int)ConstraintSet.Bottom);
-            constraintSet.Connect(_primaryButton.Id, (int)ConstraintSet.Bottom, ConstraintSet.ParentId, (int)ConstraintSet.Bottom, primaryButtonMarginBottomInPixels);
-            constraintSet.Connect(_primaryButton.Id, (int)ConstraintSet.Start, ConstraintSet.ParentId, (int)ConstraintSet.Start);
-            constraintSet.Connect(_primaryButton.Id, (int)ConstraintSet.End, ConstraintSet.ParentId, (int)ConstraintSet.End);
+            constraintSet.Connect(_primaryButton!.Id, ConstraintSet.Top, _recyclerView!.Id, ConstraintSet.Bottom);
+            constraintSet.Connect(_primaryButton.Id, ConstraintSet.Bottom, ConstraintSet.ParentId, ConstraintSet.Bottom, primaryButtonMarginBottomInPixels);
+            constraintSet.Connect(_primaryButton.Id, ConstraintSet.Start, ConstraintSet.ParentId, ConstraintSet.Start);
+            constraintSet.Connect(_primaryButton.Id, ConstraintSet.End, ConstraintSet.ParentId, ConstraintSet.End);
 
             // The button spans 95% of the parent width, centred horizontally.
             constraintSet.ConstrainPercentWidth(_primaryButton.Id, 0.95f);
@@ -99,11 +99,11 @@ namespace Gandalf.Droid.Areas.Accessory.Pairing.Base
         {
             int recyclerMarginTopInPixels = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, 25, Resources!.DisplayMetrics!);
 
-            constraintSet.Connect(_recyclerView!.Id, (int)ConstraintSet.Top, _titleLabel!.Id, (int)ConstraintSet.Bottom, recyclerMarginTopInPixels);
-            constraintSet.Connect(_recyclerView.Id, (int)ConstraintSet.Start, ConstraintSet.ParentId, (int)ConstraintSet.Start);
-            constraintSet.Connect(_recyclerView.Id, (int)ConstraintSet.End, ConstraintSet.ParentId, (int)ConstraintSet.End);
+            constraintSet.Connect(_recyclerView!.Id, ConstraintSet.Top, _titleLabel!.Id, ConstraintSet.Bottom, recyclerMarginTopInPixels);
+            constraintSet.Connect(_recyclerView.Id, ConstraintSet.Start, ConstraintSet.ParentId, ConstraintSet.Start);
+            constraintSet.Connect(_recyclerView.Id, ConstraintSet.End, ConstraintSet.ParentId, ConstraintSet.End);
 
-            constraintSet.Connect(_recyclerView.Id, (int)ConstraintSet.Bottom, _primaryButton!.Id, (int)ConstraintSet.Top);
+            constraintSet.Connect(_recyclerView.Id, ConstraintSet.Bottom, _primaryButton!.Id, ConstraintSet.Top);
         }
     }
 }
