@@ -84,10 +84,10 @@ namespace Gandalf.Droid.Areas.Accessory.Pairing.Base
         /// </summary>
         protected virtual void SetupProgressContainerConstraints(ConstraintSet constraintSet)
         {
-            constraintSet.Connect(_activityIndicator!.Id, (int)ConstraintSet.Top, _primaryButton!.Id, (int)ConstraintSet.Top);
-            constraintSet.Connect(_activityIndicator.Id, (int)ConstraintSet.Bottom, _primaryButton!.Id, (int)ConstraintSet.Bottom);
-            constraintSet.Connect(_activityIndicator.Id, (int)ConstraintSet.Start, ConstraintSet.ParentId, (int)ConstraintSet.Start);
-            constraintSet.Connect(_activityIndicator.Id, (int)ConstraintSet.End, ConstraintSet.ParentId, (int)ConstraintSet.End);
+            constraintSet.Connect(_activityIndicator!.Id, ConstraintSet.Top, _primaryButton!.Id, ConstraintSet.Top);
+            constraintSet.Connect(_activityIndicator.Id, ConstraintSet.Bottom, _primaryButton!.Id, ConstraintSet.Bottom);
+            constraintSet.Connect(_activityIndicator.Id, ConstraintSet.Start, ConstraintSet.ParentId, ConstraintSet.Start);
+            constraintSet.Connect(_activityIndicator.Id, ConstraintSet.End, ConstraintSet.ParentId, ConstraintSet.End);
             constraintSet.ConstrainPercentWidth(_activityIndicator.Id, 0.85f);
         }
 
