@@ -39,10 +39,10 @@ namespace Gandalf.Droid.Areas.Accessory.Settings.Page.ListItems
         {
             // Top and bottom margins plus a fixed 40 dp height give the row a total height of
             // about 100 dp.
-            set.Connect(_label.Id, (int)ConstraintSet.Top, ConstraintSet.ParentId, (int)ConstraintSet.Top, Context.GetPxValue(40));
-            set.Connect(_label.Id, (int)ConstraintSet.Bottom, ConstraintSet.ParentId, (int)ConstraintSet.Bottom, Context.GetPxValue(20));
-            set.Connect(_label.Id, (int)ConstraintSet.Start, ConstraintSet.ParentId, (int)ConstraintSet.Start);
-            set.Connect(_label.Id, (int)ConstraintSet.End, ConstraintSet.ParentId, (int)ConstraintSet.End);
+            set.Connect(_label.Id, ConstraintSet.Top, ConstraintSet.ParentId, ConstraintSet.Top, Context.GetPxValue(40));
+            set.Connect(_label.Id, ConstraintSet.Bottom, ConstraintSet.ParentId, ConstraintSet.Bottom, Context.GetPxValue(20));
+            set.Connect(_label.Id, ConstraintSet.Start, ConstraintSet.ParentId, ConstraintSet.Start);
+            set.Connect(_label.Id, ConstraintSet.End, ConstraintSet.ParentId, ConstraintSet.End);
             set.ConstrainHeight(_label.Id, Context.GetPxValue(40));
         }
 
