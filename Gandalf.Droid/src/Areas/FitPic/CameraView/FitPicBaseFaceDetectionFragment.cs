@@ -348,9 +348,9 @@ namespace Gandalf.Droid.Areas.FitPic.CameraView
 
         protected override void SetupDescriptionConstraints(ConstraintSet constraintSet)
         {
-            constraintSet.Connect(_descriptionLabel.Id, (int) ConstraintSet.Bottom, 0, (int) ConstraintSet.Bottom, Context.GetPxValue(20));
-            constraintSet.Connect(_descriptionLabel.Id, (int) ConstraintSet.Start, 0, (int) ConstraintSet.Start);
-            constraintSet.Connect(_descriptionLabel.Id, (int) ConstraintSet.End, 0, (int) ConstraintSet.End);
+            constraintSet.Connect(_descriptionLabel.Id, ConstraintSet.Bottom, 0, ConstraintSet.Bottom, Context.GetPxValue(20));
+            constraintSet.Connect(_descriptionLabel.Id, ConstraintSet.Start, 0, ConstraintSet.Start);
+            constraintSet.Connect(_descriptionLabel.Id, ConstraintSet.End, 0, ConstraintSet.End);
             constraintSet.ConstrainPercentWidth(_descriptionLabel.Id, 0.95f);
             constraintSet.ConstrainPercentHeight(_descriptionLabel.Id, 0.2f);
             // Raises the description above the preview so the camera surface does not cover it.
@@ -359,27 +359,27 @@ namespace Gandalf.Droid.Areas.FitPic.CameraView
 
         protected virtual void ConstrainPreview(ConstraintSet constraintSet)
         {
-            constraintSet.Connect(_cameraPreviewView.Id, (int) ConstraintSet.Top, _navigationBar.Id, (int) ConstraintSet.Bottom);
-            constraintSet.Connect(_cameraPreviewView.Id, (int) ConstraintSet.Start, 0, (int) ConstraintSet.Start);
-            constraintSet.Connect(_cameraPreviewView.Id, (int) ConstraintSet.End, 0, (int) ConstraintSet.End);
-            constraintSet.Connect(_cameraPreviewView.Id, (int) ConstraintSet.Bottom, 0, (int) ConstraintSet.Bottom);
+            constraintSet.Connect(_cameraPreviewView.Id, ConstraintSet.Top, _navigationBar.Id, ConstraintSet.Bottom);
+            constraintSet.Connect(_cameraPreviewView.Id, ConstraintSet.Start, 0, ConstraintSet.Start);
+            constraintSet.Connect(_cameraPreviewView.Id, ConstraintSet.End, 0, ConstraintSet.End);
+            constraintSet.Connect(_cameraPreviewView.Id, ConstraintSet.Bottom, 0, ConstraintSet.Bottom);
         }
 
         private void ConstrainViewFinder(ConstraintSet constraintSet)
         {
-            constraintSet.Connect(_viewFinder.Id, (int) ConstraintSet.Top, _cameraPreviewView.Id, (int) ConstraintSet.Top);
-            constraintSet.Connect(_viewFinder.Id, (int) ConstraintSet.Start, _cameraPreviewView.Id, (int) ConstraintSet.Start);
-            constraintSet.Connect(_viewFinder.Id, (int) ConstraintSet.End, _cameraPreviewView.Id, (int) ConstraintSet.End);
-            constraintSet.Connect(_viewFinder.Id, (int) ConstraintSet.Bottom, _cameraPreviewView.Id, (int) ConstraintSet.Bottom);
+            constraintSet.Connect(_viewFinder.Id, ConstraintSet.Top, _cameraPreviewView.Id, ConstraintSet.Top);
+            constraintSet.Connect(_viewFinder.Id, ConstraintSet.Start, _cameraPreviewView.Id, ConstraintSet.Start);
+            constraintSet.Connect(_viewFinder.Id, ConstraintSet.End, _cameraPreviewView.Id, ConstraintSet.End);
+            constraintSet.Connect(_viewFinder.Id, ConstraintSet.Bottom, _cameraPreviewView.Id, ConstraintSet.Bottom);
         }
 
         private void ConstrainCenterDot(ConstraintSet constraintSet)
         {
-            constraintSet.Connect(_centerDot.Id, (int) ConstraintSet.Start, 0, (int) ConstraintSet.Start);
-            constraintSet.Connect(_centerDot.Id, (int) ConstraintSet.End, 0, (int) ConstraintSet.End);
+            constraintSet.Connect(_centerDot.Id, ConstraintSet.Start, 0, ConstraintSet.Start);
+            constraintSet.Connect(_centerDot.Id, ConstraintSet.End, 0, ConstraintSet.End);
             // The centre dot sits 30 dp above the description. The hint and both rows of progress
             // circles are aligned to this dot.
-            constraintSet.Connect(_centerDot.Id, (int) ConstraintSet.Bottom, _descriptionLabel.Id, (int) ConstraintSet.Top, Context.GetPxValue(30));
+            constraintSet.Connect(_centerDot.Id, ConstraintSet.Bottom, _descriptionLabel.Id, ConstraintSet.Top, Context.GetPxValue(30));
             
             constraintSet.ConstrainPercentHeight(_centerDot.Id, 0.015f);
             // A ratio of "1" keeps the dot square, with a width equal to its height: 1.5% of the
@@ -392,18 +392,18 @@ namespace Gandalf.Droid.Areas.FitPic.CameraView
             // Skipped when this ear is not detected, because its views are null then.
             if (!ViewModel.LeftEar.ShouldDetect) return;
             
-            constraintSet.Connect(_leftHeadTurningProgress.Id, (int) ConstraintSet.Bottom, _centerDot.Id, (int) ConstraintSet.Bottom);
-            constraintSet.Connect(_leftHeadTurningProgress.Id, (int) ConstraintSet.Top, _centerDot.Id, (int) ConstraintSet.Top);
+            constraintSet.Connect(_leftHeadTurningProgress.Id, ConstraintSet.Bottom, _centerDot.Id, ConstraintSet.Bottom);
+            constraintSet.Connect(_leftHeadTurningProgress.Id, ConstraintSet.Top, _centerDot.Id, ConstraintSet.Top);
             // The circles are chained between the ear image and the centre dot, with the image
             // fixed to 15% of the width at the screen edge.
-            constraintSet.Connect(_leftHeadTurningProgress.Id, (int) ConstraintSet.Start, _leftEarImage.Id, (int) ConstraintSet.End);
-            constraintSet.Connect(_leftHeadTurningProgress.Id, (int) ConstraintSet.End, _centerDot.Id, (int) ConstraintSet.Start);
+            constraintSet.Connect(_leftHeadTurningProgress.Id, ConstraintSet.Start, _leftEarImage.Id, ConstraintSet.End);
+            constraintSet.Connect(_leftHeadTurningProgress.Id, ConstraintSet.End, _centerDot.Id, ConstraintSet.Start);
             constraintSet.ConstrainPercentHeight(_leftHeadTurningProgress.Id, 0.05f);
 
-            constraintSet.Connect(_leftEarImage.Id, (int) ConstraintSet.Bottom, _leftHeadTurningProgress.Id, (int) ConstraintSet.Bottom);
-            constraintSet.Connect(_leftEarImage.Id, (int) ConstraintSet.Top, _leftHeadTurningProgress.Id, (int) ConstraintSet.Top);
-            constraintSet.Connect(_leftEarImage.Id, (int) ConstraintSet.Start, 0, (int) ConstraintSet.Start, Context.GetPxValue(10));
-            constraintSet.Connect(_leftEarImage.Id, (int) ConstraintSet.End, _leftHeadTurningProgress.Id, (int) ConstraintSet.Start);
+            constraintSet.Connect(_leftEarImage.Id, ConstraintSet.Bottom, _leftHeadTurningProgress.Id, ConstraintSet.Bottom);
+            constraintSet.Connect(_leftEarImage.Id, ConstraintSet.Top, _leftHeadTurningProgress.Id, ConstraintSet.Top);
+            constraintSet.Connect(_leftEarImage.Id, ConstraintSet.Start, 0, ConstraintSet.Start, Context.GetPxValue(10));
+            constraintSet.Connect(_leftEarImage.Id, ConstraintSet.End, _leftHeadTurningProgress.Id, ConstraintSet.Start);
             constraintSet.SetDimensionRatio(_leftEarImage.Id, "1");
             constraintSet.ConstrainPercentWidth(_leftEarImage.Id, 0.15f);
         }
@@ -412,32 +412,32 @@ namespace Gandalf.Droid.Areas.FitPic.CameraView
         {
             if (!ViewModel.RightEar.ShouldDetect) return;
             
-            constraintSet.Connect(_rightHeadTurningProgress.Id, (int) ConstraintSet.Bottom, _centerDot.Id, (int) ConstraintSet.Bottom);
-            constraintSet.Connect(_rightHeadTurningProgress.Id, (int) ConstraintSet.Top, _centerDot.Id, (int) ConstraintSet.Top);
-            constraintSet.Connect(_rightHeadTurningProgress.Id, (int) ConstraintSet.Start, _centerDot.Id, (int) ConstraintSet.End);
-            constraintSet.Connect(_rightHeadTurningProgress.Id, (int) ConstraintSet.End, _rightEarImage.Id, (int) ConstraintSet.Start);
+            constraintSet.Connect(_rightHeadTurningProgress.Id, ConstraintSet.Bottom, _centerDot.Id, ConstraintSet.Bottom);
+            constraintSet.Connect(_rightHeadTurningProgress.Id, ConstraintSet.Top, _centerDot.Id, ConstraintSet.Top);
+            constraintSet.Connect(_rightHeadTurningProgress.Id, ConstraintSet.Start, _centerDot.Id, ConstraintSet.End);
+            constraintSet.Connect(_rightHeadTurningProgress.Id, ConstraintSet.End, _rightEarImage.Id, ConstraintSet.Start);
             constraintSet.ConstrainPercentHeight(_rightHeadTurningProgress.Id, 0.05f);
 
-            constraintSet.Connect(_rightEarImage.Id, (int) ConstraintSet.Bottom, _rightHeadTurningProgress.Id, (int) ConstraintSet.Bottom);
-            constraintSet.Connect(_rightEarImage.Id, (int) ConstraintSet.Top, _rightHeadTurningProgress.Id, (int) ConstraintSet.Top);
-            constraintSet.Connect(_rightEarImage.Id, (int) ConstraintSet.Start, _rightHeadTurningProgress.Id, (int) ConstraintSet.End);
-            constraintSet.Connect(_rightEarImage.Id, (int) ConstraintSet.End, 0, (int) ConstraintSet.End, Context.GetPxValue(10));
+            constraintSet.Connect(_rightEarImage.Id, ConstraintSet.Bottom, _rightHeadTurningProgress.Id, ConstraintSet.Bottom);
+            constraintSet.Connect(_rightEarImage.Id, ConstraintSet.Top, _rightHeadTurningProgress.Id, ConstraintSet.Top);
+            constraintSet.Connect(_rightEarImage.Id, ConstraintSet.Start, _rightHeadTurningProgress.Id, ConstraintSet.End);
+            constraintSet.Connect(_rightEarImage.Id, ConstraintSet.End, 0, ConstraintSet.End, Context.GetPxValue(10));
             constraintSet.SetDimensionRatio(_rightEarImage.Id, "1");
             constraintSet.ConstrainPercentWidth(_rightEarImage.Id, 0.15f);
         }
 
         private void ConstrainHint(ConstraintSet constraintSet)
         {
-            constraintSet.Connect(_hintLabel.Id, (int) ConstraintSet.Bottom, _centerDot.Id, (int) ConstraintSet.Top, Context.GetPxValue(30f));
-            constraintSet.Connect(_hintLabel.Id, (int) ConstraintSet.Start, _cameraPreviewView.Id, (int) ConstraintSet.Start);
-            constraintSet.Connect(_hintLabel.Id, (int) ConstraintSet.End, _cameraPreviewView.Id, (int) ConstraintSet.End);
+            constraintSet.Connect(_hintLabel.Id, ConstraintSet.Bottom, _centerDot.Id, ConstraintSet.Top, Context.GetPxValue(30f));
+            constraintSet.Connect(_hintLabel.Id, ConstraintSet.Start, _cameraPreviewView.Id, ConstraintSet.Start);
+            constraintSet.Connect(_hintLabel.Id, ConstraintSet.End, _cameraPreviewView.Id, ConstraintSet.End);
         }
 
         private void ConstrainMuteButton(ConstraintSet constraintSet)
         {
             var margin = Context.GetPxValue(20);
-            constraintSet.Connect(_muteButton.Id, (int) ConstraintSet.Top, _cameraPreviewView.Id, (int) ConstraintSet.Top, margin);
-            constraintSet.Connect(_muteButton.Id, (int) ConstraintSet.End, _cameraPreviewView.Id, (int) ConstraintSet.End, margin);
+            constraintSet.Connect(_muteButton.Id, ConstraintSet.Top, _cameraPreviewView.Id, ConstraintSet.Top, margin);
+            constraintSet.Connect(_muteButton.Id, ConstraintSet.End, _cameraPreviewView.Id, ConstraintSet.End, margin);
         }
     }
 }
