@@ -97,11 +97,11 @@ namespace Gandalf.Droid.Areas.FitPic.CameraView
                 var nextId = isLast ? 0 : _circles[i+1].Id;
                 var nextSide = isLast ? ConstraintSet.End : ConstraintSet.Start;
                 
-                set.Connect(view.Id, (int) ConstraintSet.Bottom, 0, (int) ConstraintSet.Bottom);
-                set.Connect(view.Id, (int) ConstraintSet.Top, 0, (int) ConstraintSet.Top);
+                set.Connect(view.Id, ConstraintSet.Bottom, 0, ConstraintSet.Bottom);
+                set.Connect(view.Id, ConstraintSet.Top, 0, ConstraintSet.Top);
                 
-                set.Connect(view.Id, (int) ConstraintSet.Start, previousId, previousSide);
-                set.Connect(view.Id, (int) ConstraintSet.End, nextId, nextSide);
+                set.Connect(view.Id, ConstraintSet.Start, previousId, previousSide);
+                set.Connect(view.Id, ConstraintSet.End, nextId, nextSide);
 
                 // Keeps each percentage below 1 so the largest circle gets a value just under full
                 // height.
