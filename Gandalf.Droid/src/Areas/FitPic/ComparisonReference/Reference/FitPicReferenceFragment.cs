@@ -121,11 +121,11 @@ namespace Gandalf.Droid.Areas.FitPic.ComparisonReference.Reference
             var marginEndRightButtonViewPager = Context.GetPxValue(8);
             var marginBottomRightButtonViewPager = Context.GetPxValue(20);
 
-            constraintSet.Connect(_viewPager.Id, (int)ConstraintSet.Top, _navigationBar.Id, (int)ConstraintSet.Bottom, marginTopNavbarViewPager);
+            constraintSet.Connect(_viewPager.Id, ConstraintSet.Top, _navigationBar.Id, ConstraintSet.Bottom, marginTopNavbarViewPager);
             // The start edge also uses the right-button margin, which keeps the pager symmetric.
-            constraintSet.Connect(_viewPager.Id, (int)ConstraintSet.Start, ConstraintSet.ParentId, (int)ConstraintSet.Start, marginEndRightButtonViewPager);
-            constraintSet.Connect(_viewPager.Id, (int)ConstraintSet.End, ConstraintSet.ParentId, (int)ConstraintSet.End, marginEndRightButtonViewPager);
-            constraintSet.Connect(_viewPager.Id, (int)ConstraintSet.Bottom, _rightButton.Id, (int)ConstraintSet.Top, marginBottomRightButtonViewPager);
+            constraintSet.Connect(_viewPager.Id, ConstraintSet.Start, ConstraintSet.ParentId, ConstraintSet.Start, marginEndRightButtonViewPager);
+            constraintSet.Connect(_viewPager.Id, ConstraintSet.End, ConstraintSet.ParentId, ConstraintSet.End, marginEndRightButtonViewPager);
+            constraintSet.Connect(_viewPager.Id, ConstraintSet.Bottom, _rightButton.Id, ConstraintSet.Top, marginBottomRightButtonViewPager);
         }
     }
 }
