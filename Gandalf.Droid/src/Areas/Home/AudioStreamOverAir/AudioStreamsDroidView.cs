@@ -154,47 +154,47 @@ namespace Gandalf.Droid.Areas.Home.AudioStreamOverAir
 
 		public void SetupConstraints(ConstraintSet set)
 		{
-			set.Connect(_background.Id, (int)ConstraintSet.Top, _headerBar.Id, (int)ConstraintSet.Top);
-			set.Connect(_background.Id, (int)ConstraintSet.Bottom, 0, (int)ConstraintSet.Bottom);
-			set.Connect(_background.Id, (int)ConstraintSet.Left, 0, (int)ConstraintSet.Left);
-			set.Connect(_background.Id, (int)ConstraintSet.Right, 0, (int)ConstraintSet.Right);
+			set.Connect(_background.Id, ConstraintSet.Top, _headerBar.Id, ConstraintSet.Top);
+			set.Connect(_background.Id, ConstraintSet.Bottom, 0, ConstraintSet.Bottom);
+			set.Connect(_background.Id, ConstraintSet.Left, 0, ConstraintSet.Left);
+			set.Connect(_background.Id, ConstraintSet.Right, 0, ConstraintSet.Right);
 
-			set.Connect(_mainBar.Id, (int)ConstraintSet.Bottom, 0, (int)ConstraintSet.Bottom);
-			set.Connect(_mainBar.Id, (int)ConstraintSet.Left, 0, (int)ConstraintSet.Left);
-			set.Connect(_mainBar.Id, (int)ConstraintSet.Right, 0, (int)ConstraintSet.Right);
+			set.Connect(_mainBar.Id, ConstraintSet.Bottom, 0, ConstraintSet.Bottom);
+			set.Connect(_mainBar.Id, ConstraintSet.Left, 0, ConstraintSet.Left);
+			set.Connect(_mainBar.Id, ConstraintSet.Right, 0, ConstraintSet.Right);
 
-			set.Connect(_headerBar.Id, (int)ConstraintSet.Bottom, _mainBar.Id, (int)ConstraintSet.Top,
+			set.Connect(_headerBar.Id, ConstraintSet.Bottom, _mainBar.Id, ConstraintSet.Top,
 				Context.GetPxValue(0f));
-			set.Connect(_headerBar.Id, (int)ConstraintSet.Left, 0, (int)ConstraintSet.Left);
-			set.Connect(_headerBar.Id, (int)ConstraintSet.Right, 0, (int)ConstraintSet.Right);
+			set.Connect(_headerBar.Id, ConstraintSet.Left, 0, ConstraintSet.Left);
+			set.Connect(_headerBar.Id, ConstraintSet.Right, 0, ConstraintSet.Right);
 			set.ConstrainHeight(_headerBar.Id, Context.GetPxValue(37f));
 
-			set.Connect(_headerLeftLabel.Id, (int)ConstraintSet.Top, _headerBar.Id, (int)ConstraintSet.Top,
+			set.Connect(_headerLeftLabel.Id, ConstraintSet.Top, _headerBar.Id, ConstraintSet.Top,
 				Context.GetPxValue(9f));
-			set.Connect(_headerLeftLabel.Id, (int)ConstraintSet.Bottom, _headerBar.Id, (int)ConstraintSet.Bottom,
+			set.Connect(_headerLeftLabel.Id, ConstraintSet.Bottom, _headerBar.Id, ConstraintSet.Bottom,
 				Context.GetPxValue(9f));
-			set.Connect(_headerLeftLabel.Id, (int)ConstraintSet.Left, _headerBar.Id, (int)ConstraintSet.Left,
+			set.Connect(_headerLeftLabel.Id, ConstraintSet.Left, _headerBar.Id, ConstraintSet.Left,
 				Context.GetPxValue(20f));
-			set.Connect(_headerLeftLabel.Id, (int)ConstraintSet.Right, _searchActivityIndicator.Id, (int)ConstraintSet.Left);
+			set.Connect(_headerLeftLabel.Id, ConstraintSet.Right, _searchActivityIndicator.Id, ConstraintSet.Left);
 
-			set.Connect(_searchActivityIndicator.Id, (int)ConstraintSet.Top, _headerBar.Id, (int)ConstraintSet.Top);
-			set.Connect(_searchActivityIndicator.Id, (int)ConstraintSet.Bottom, _headerBar.Id, (int)ConstraintSet.Bottom);
-			set.Connect(_searchActivityIndicator.Id, (int)ConstraintSet.Left, _headerLeftLabel.Id, (int)ConstraintSet.Right,
+			set.Connect(_searchActivityIndicator.Id, ConstraintSet.Top, _headerBar.Id, ConstraintSet.Top);
+			set.Connect(_searchActivityIndicator.Id, ConstraintSet.Bottom, _headerBar.Id, ConstraintSet.Bottom);
+			set.Connect(_searchActivityIndicator.Id, ConstraintSet.Left, _headerLeftLabel.Id, ConstraintSet.Right,
 				Context.GetPxValue(7f));
-			set.Connect(_searchActivityIndicator.Id, (int)ConstraintSet.Right, _headerRightLabel.Id, (int)ConstraintSet.Left);
+			set.Connect(_searchActivityIndicator.Id, ConstraintSet.Right, _headerRightLabel.Id, ConstraintSet.Left);
 
-			set.Connect(_headerRightLabel.Id, (int)ConstraintSet.Top, _headerBar.Id, (int)ConstraintSet.Top,
+			set.Connect(_headerRightLabel.Id, ConstraintSet.Top, _headerBar.Id, ConstraintSet.Top,
 				Context.GetPxValue(9f));
-			set.Connect(_headerRightLabel.Id, (int)ConstraintSet.Bottom, _headerBar.Id, (int)ConstraintSet.Bottom,
+			set.Connect(_headerRightLabel.Id, ConstraintSet.Bottom, _headerBar.Id, ConstraintSet.Bottom,
 				Context.GetPxValue(9f));
-			set.Connect(_headerRightLabel.Id, (int)ConstraintSet.Left, _searchActivityIndicator.Id, (int)ConstraintSet.Right);
-			set.Connect(_headerRightLabel.Id, (int)ConstraintSet.Right, _headerBar.Id, (int)ConstraintSet.Right,
+			set.Connect(_headerRightLabel.Id, ConstraintSet.Left, _searchActivityIndicator.Id, ConstraintSet.Right);
+			set.Connect(_headerRightLabel.Id, ConstraintSet.Right, _headerBar.Id, ConstraintSet.Right,
 				Context.GetPxValue(20f));
 
-			set.Connect(_streamerList.Id, (int)ConstraintSet.Top, _headerBar.Id, (int)ConstraintSet.Bottom, Context.GetPxValue(0f));
-			set.Connect(_streamerList.Id, (int)ConstraintSet.Bottom, _mainBar.Id, (int)ConstraintSet.Top, Context.GetPxValue(0f));
-			set.Connect(_streamerList.Id, (int)ConstraintSet.Left, 0, (int)ConstraintSet.Left);
-			set.Connect(_streamerList.Id, (int)ConstraintSet.Right, 0, (int)ConstraintSet.Right);
+			set.Connect(_streamerList.Id, ConstraintSet.Top, _headerBar.Id, ConstraintSet.Bottom, Context.GetPxValue(0f));
+			set.Connect(_streamerList.Id, ConstraintSet.Bottom, _mainBar.Id, ConstraintSet.Top, Context.GetPxValue(0f));
+			set.Connect(_streamerList.Id, ConstraintSet.Left, 0, ConstraintSet.Left);
+			set.Connect(_streamerList.Id, ConstraintSet.Right, 0, ConstraintSet.Right);
 			// Starts collapsed: the list gets its visible height from the header bar's bottom
 			// margin set in SetupHeaderBarConstraints, not from its own height.
 			set.ConstrainHeight(_streamerList.Id, Context.GetPxValue(0f));
@@ -244,9 +244,9 @@ namespace Gandalf.Droid.Areas.Home.AudioStreamOverAir
 
 			// Old edges must be cleared first, because the header bar switches between a Top and a
 			// Bottom anchor and a stale edge would keep constraining it.
-			_currentConstraintSet.Clear(_mainBar.Id, (int)ConstraintSet.Bottom);
-			_currentConstraintSet.Clear(_headerBar.Id, (int)ConstraintSet.Top);
-			_currentConstraintSet.Clear(_headerBar.Id, (int)ConstraintSet.Bottom);
+			_currentConstraintSet.Clear(_mainBar.Id, ConstraintSet.Bottom);
+			_currentConstraintSet.Clear(_headerBar.Id, ConstraintSet.Top);
+			_currentConstraintSet.Clear(_headerBar.Id, ConstraintSet.Bottom);
 
 			SetupMainBarConstraints(_currentConstraintSet);
 			SetupHeaderBarConstraints(_currentConstraintSet);
@@ -266,7 +266,7 @@ namespace Gandalf.Droid.Areas.Home.AudioStreamOverAir
 			// When the main bar is shown it sits above the bottom menu; otherwise its bottom edge
 			// reaches the parent's bottom.
 			var bottomPadding = ViewModel.ShowMainBar ? _bottomMenuSpace.Height : 0;
-			set.Connect(_mainBar.Id, (int)ConstraintSet.Bottom, 0, (int)ConstraintSet.Bottom, bottomPadding);
+			set.Connect(_mainBar.Id, ConstraintSet.Bottom, 0, ConstraintSet.Bottom, bottomPadding);
 		}
 
 		void SetupHeaderBarConstraints(ConstraintSet set)
@@ -275,7 +275,7 @@ namespace Gandalf.Droid.Areas.Home.AudioStreamOverAir
 			// main bar and the list collapses.
 			if (!ViewModel.ShowHeaderBar)
 			{
-				set.Connect(_headerBar.Id, (int)ConstraintSet.Top, _mainBar.Id, (int)ConstraintSet.Top);
+				set.Connect(_headerBar.Id, ConstraintSet.Top, _mainBar.Id, ConstraintSet.Top);
 				return;
 			}
 
@@ -283,12 +283,12 @@ namespace Gandalf.Droid.Areas.Home.AudioStreamOverAir
 			// header and the main bar.
 			if (!ViewModel.StreamerListOpen)
 			{
-				set.Connect(_headerBar.Id, (int)ConstraintSet.Bottom, _mainBar.Id, (int)ConstraintSet.Top,
+				set.Connect(_headerBar.Id, ConstraintSet.Bottom, _mainBar.Id, ConstraintSet.Top,
 					Context.GetPxValue(1f));
 				return;
 			}
 
-			set.Connect(_headerBar.Id, (int)ConstraintSet.Bottom, _mainBar.Id, (int)ConstraintSet.Top,
+			set.Connect(_headerBar.Id, ConstraintSet.Bottom, _mainBar.Id, ConstraintSet.Top,
 				GetStreamerListHeightInPixels());
 		}
 
