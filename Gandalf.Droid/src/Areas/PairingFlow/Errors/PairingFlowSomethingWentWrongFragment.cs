@@ -16,12 +16,12 @@ namespace Gandalf.Droid.Areas.PairingFlow.Errors
         {
             // 25 dp in pixels, e.g. about 66 px at a density of 2.625.
             int marginTop = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, 25, Resources.DisplayMetrics);
-            constraintSet.Connect(_imageView.Id, (int)ConstraintSet.Top, _navigationBar.Id, (int)ConstraintSet.Bottom, marginTop);
-            constraintSet.Connect(_imageView.Id, (int)ConstraintSet.Start, 0, (int)ConstraintSet.Start);
-            constraintSet.Connect(_imageView.Id, (int)ConstraintSet.End, 0, (int)ConstraintSet.End);
+            constraintSet.Connect(_imageView.Id, ConstraintSet.Top, _navigationBar.Id, ConstraintSet.Bottom, marginTop);
+            constraintSet.Connect(_imageView.Id, ConstraintSet.Start, 0, ConstraintSet.Start);
+            constraintSet.Connect(_imageView.Id, ConstraintSet.End, 0, ConstraintSet.End);
             // With top and bottom both constrained, the image is centred between the navigation
             // bar and the guideline unless the height below fills the gap.
-            constraintSet.Connect(_imageView.Id, (int)ConstraintSet.Bottom, _topGuideline.Id, (int)ConstraintSet.Bottom);
+            constraintSet.Connect(_imageView.Id, ConstraintSet.Bottom, _topGuideline.Id, ConstraintSet.Bottom);
             // The image height is 15% of the parent height, not of the gap above.
             constraintSet.ConstrainPercentHeight(_imageView.Id, 0.15f);
         }
