@@ -95,10 +95,10 @@ namespace Gandalf.Droid.Areas.TapControl.Page
 
         private void ScrollViewConstraints(ConstraintSet constraintSet)
         {
-            constraintSet.Connect(_scrollView.Id, (int)ConstraintSet.Top, _navigationBar.Id, (int)ConstraintSet.Bottom);
-            constraintSet.Connect(_scrollView.Id, (int)ConstraintSet.Bottom, ConstraintSet.ParentId, (int)ConstraintSet.Bottom);
-            constraintSet.Connect(_scrollView.Id, (int)ConstraintSet.Start, ConstraintSet.ParentId, (int)ConstraintSet.Start);
-            constraintSet.Connect(_scrollView.Id, (int)ConstraintSet.End, ConstraintSet.ParentId, (int)ConstraintSet.End,
+            constraintSet.Connect(_scrollView.Id, ConstraintSet.Top, _navigationBar.Id, ConstraintSet.Bottom);
+            constraintSet.Connect(_scrollView.Id, ConstraintSet.Bottom, ConstraintSet.ParentId, ConstraintSet.Bottom);
+            constraintSet.Connect(_scrollView.Id, ConstraintSet.Start, ConstraintSet.ParentId, ConstraintSet.Start);
+            constraintSet.Connect(_scrollView.Id, ConstraintSet.End, ConstraintSet.ParentId, ConstraintSet.End,
                 Context.GetPxValue(21.5f));
 
         }
@@ -109,7 +109,7 @@ namespace Gandalf.Droid.Areas.TapControl.Page
         private void ContentConstraints(ConstraintSet constraintSet)
         {
             var topAnchor = _contentView.Id;
-            var topAnchorSide = (int)ConstraintSet.Top;
+            var topAnchorSide = ConstraintSet.Top;
             var topMargin = Context.GetPxValue(16);
 
             if (ViewModel.RightSection.Active)
@@ -117,7 +117,7 @@ namespace Gandalf.Droid.Areas.TapControl.Page
                 ConstrainSection(ViewModel.RightSection, _rightSection, constraintSet, topAnchor, topAnchorSide, topMargin);
 
                 topAnchor = _rightSection.ChangeProgram.Id;
-                topAnchorSide = (int)ConstraintSet.Bottom;
+                topAnchorSide = ConstraintSet.Bottom;
                 topMargin = Context.GetPxValue(37.5f);
             }
 
@@ -129,37 +129,37 @@ namespace Gandalf.Droid.Areas.TapControl.Page
 
         private void ConstrainSection(TapControlSectionModel sectionModel, TapControlSection section, ConstraintSet constraintSet, int topAnchor, int topAnchorSide, int topMargin)
         {
-            constraintSet.Connect(section.Header.Id, (int)ConstraintSet.Top,
+            constraintSet.Connect(section.Header.Id, ConstraintSet.Top,
                 topAnchor, topAnchorSide, topMargin);
 
-            constraintSet.Connect(section.Header.Id, (int)ConstraintSet.Start,
-                ConstraintSet.ParentId, (int)ConstraintSet.Start, Context.GetPxValue(11));
+            constraintSet.Connect(section.Header.Id, ConstraintSet.Start,
+                ConstraintSet.ParentId, ConstraintSet.Start, Context.GetPxValue(11));
 
-            constraintSet.Connect(section.Header.Id, (int)ConstraintSet.End,
-                ConstraintSet.ParentId, (int)ConstraintSet.End, Context.GetPxValue(29));
+            constraintSet.Connect(section.Header.Id, ConstraintSet.End,
+                ConstraintSet.ParentId, ConstraintSet.End, Context.GetPxValue(29));
             constraintSet.ConstrainHeight(section.Header.Id, Context.GetPxValue(28f));
 
-            constraintSet.Connect(section.PhoneCalls.Id, (int)ConstraintSet.Top,
-                section.Header.Id, (int)ConstraintSet.Bottom, Context.GetPxValue(0f));
-            constraintSet.Connect(section.PhoneCalls.Id, (int)ConstraintSet.Start,
-                ConstraintSet.ParentId, (int)ConstraintSet.Start);
-            constraintSet.Connect(section.PhoneCalls.Id, (int)ConstraintSet.End,
-                ConstraintSet.ParentId, (int)ConstraintSet.End);
+            constraintSet.Connect(section.PhoneCalls.Id, ConstraintSet.Top,
+                section.Header.Id, ConstraintSet.Bottom, Context.GetPxValue(0f));
+            constraintSet.Connect(section.PhoneCalls.Id, ConstraintSet.Start,
+                ConstraintSet.ParentId, ConstraintSet.Start);
+            constraintSet.Connect(section.PhoneCalls.Id, ConstraintSet.End,
+                ConstraintSet.ParentId, ConstraintSet.End);
 
-            constraintSet.Connect(section.Divider.Id, (int)ConstraintSet.Top,
-                section.PhoneCalls.Id, (int)ConstraintSet.Bottom, Context.GetPxValue(0f));
-            constraintSet.Connect(section.Divider.Id, (int)ConstraintSet.Start,
-                section.PhoneCalls.Id, (int)ConstraintSet.Start, Context.GetPxValue(11f));
-            constraintSet.Connect(section.Divider.Id, (int)ConstraintSet.End,
-                section.PhoneCalls.Id, (int)ConstraintSet.End, Context.GetPxValue(29f));
+            constraintSet.Connect(section.Divider.Id, ConstraintSet.Top,
+                section.PhoneCalls.Id, ConstraintSet.Bottom, Context.GetPxValue(0f));
+            constraintSet.Connect(section.Divider.Id, ConstraintSet.Start,
+                section.PhoneCalls.Id, ConstraintSet.Start, Context.GetPxValue(11f));
+            constraintSet.Connect(section.Divider.Id, ConstraintSet.End,
+                section.PhoneCalls.Id, ConstraintSet.End, Context.GetPxValue(29f));
             constraintSet.ConstrainHeight(section.Divider.Id, Context.GetPxValue(1f));
 
-            constraintSet.Connect(section.ChangeProgram.Id, (int)ConstraintSet.Top,
-                section.Divider.Id, (int)ConstraintSet.Bottom, Context.GetPxValue(0f));
-            constraintSet.Connect(section.ChangeProgram.Id, (int)ConstraintSet.Start,
-                ConstraintSet.ParentId, (int)ConstraintSet.Start);
-            constraintSet.Connect(section.ChangeProgram.Id, (int)ConstraintSet.End,
-                ConstraintSet.ParentId, (int)ConstraintSet.End);
+            constraintSet.Connect(section.ChangeProgram.Id, ConstraintSet.Top,
+                section.Divider.Id, ConstraintSet.Bottom, Context.GetPxValue(0f));
+            constraintSet.Connect(section.ChangeProgram.Id, ConstraintSet.Start,
+                ConstraintSet.ParentId, ConstraintSet.Start);
+            constraintSet.Connect(section.ChangeProgram.Id, ConstraintSet.End,
+                ConstraintSet.ParentId, ConstraintSet.End);
 
             // The spinner's bottom anchors to the last visible item: the program item if enabled,
             // else the phone-call item.
@@ -168,14 +168,14 @@ namespace Gandalf.Droid.Areas.TapControl.Page
             // otherwise it is flush with its anchor.
             int spinnerMargin = sectionModel.BothEnabled ? 100 : 0;
 
-            constraintSet.Connect(section.Spinner.Id, (int)ConstraintSet.Top,
-                section.Header.Id, (int)ConstraintSet.Bottom, Context.GetPxValue(50f));
-            constraintSet.Connect(section.Spinner.Id, (int)ConstraintSet.Bottom,
-                anchorOfSpinner, (int)ConstraintSet.Bottom, Context.GetPxValue(spinnerMargin));
-            constraintSet.Connect(section.Spinner.Id, (int)ConstraintSet.Start,
-                ConstraintSet.ParentId, (int)ConstraintSet.Start);
-            constraintSet.Connect(section.Spinner.Id, (int)ConstraintSet.End,
-                ConstraintSet.ParentId, (int)ConstraintSet.End);
+            constraintSet.Connect(section.Spinner.Id, ConstraintSet.Top,
+                section.Header.Id, ConstraintSet.Bottom, Context.GetPxValue(50f));
+            constraintSet.Connect(section.Spinner.Id, ConstraintSet.Bottom,
+                anchorOfSpinner, ConstraintSet.Bottom, Context.GetPxValue(spinnerMargin));
+            constraintSet.Connect(section.Spinner.Id, ConstraintSet.Start,
+                ConstraintSet.ParentId, ConstraintSet.Start);
+            constraintSet.Connect(section.Spinner.Id, ConstraintSet.End,
+                ConstraintSet.ParentId, ConstraintSet.End);
         }
 
         protected override void Bind(MvxFluentBindingDescriptionSet<TapControlFragment, TapControlViewModel> set)
