@@ -138,38 +138,38 @@ namespace Gandalf.Droid.Areas.Terms
             var checkboxTextmargin = Context.GetPxValue(10);
             var bottomMargin = Context.GetPxValue(5);
 
-            constraintSet.Connect(_mainContainer.Id, (int)ConstraintSet.Start, (int)ConstraintSet.ParentId, (int)ConstraintSet.Start, checkboxMargin);
-            constraintSet.Connect(_mainContainer.Id, (int)ConstraintSet.Top, _navigationBar.Id, (int)ConstraintSet.Bottom);
-            constraintSet.Connect(_mainContainer.Id, (int)ConstraintSet.End, (int)ConstraintSet.ParentId, (int)ConstraintSet.End, margin);
-            constraintSet.Connect(_mainContainer.Id, (int)ConstraintSet.Bottom, _primaryButton.Id, (int)ConstraintSet.Top);
+            constraintSet.Connect(_mainContainer.Id, ConstraintSet.Start, ConstraintSet.ParentId, ConstraintSet.Start, checkboxMargin);
+            constraintSet.Connect(_mainContainer.Id, ConstraintSet.Top, _navigationBar.Id, ConstraintSet.Bottom);
+            constraintSet.Connect(_mainContainer.Id, ConstraintSet.End, ConstraintSet.ParentId, ConstraintSet.End, margin);
+            constraintSet.Connect(_mainContainer.Id, ConstraintSet.Bottom, _primaryButton.Id, ConstraintSet.Top);
 
             ConstraintSet contentMainConstraintSet = new ConstraintSet();
             contentMainConstraintSet.Clone(_mainContainer);
             
             var topGradientId = _topGradient.Id;
-            contentMainConstraintSet.Connect(topGradientId, (int)ConstraintSet.Start, (int)ConstraintSet.ParentId, (int)ConstraintSet.Start);
-            contentMainConstraintSet.Connect(topGradientId, (int)ConstraintSet.Top, (int)ConstraintSet.ParentId, (int)ConstraintSet.Top);
-            contentMainConstraintSet.Connect(topGradientId, (int)ConstraintSet.End, (int)ConstraintSet.ParentId, (int)ConstraintSet.End);
+            contentMainConstraintSet.Connect(topGradientId, ConstraintSet.Start, ConstraintSet.ParentId, ConstraintSet.Start);
+            contentMainConstraintSet.Connect(topGradientId, ConstraintSet.Top, ConstraintSet.ParentId, ConstraintSet.Top);
+            contentMainConstraintSet.Connect(topGradientId, ConstraintSet.End, ConstraintSet.ParentId, ConstraintSet.End);
 
             var checkboxId = _acceptTermsCheck.Id;
             // The checkbox is aligned to the container's horizontal edges, with the start
             // inset so its label lines up with the button.
-            contentMainConstraintSet.Connect(checkboxId, (int)ConstraintSet.Start, (int)ConstraintSet.ParentId, (int)ConstraintSet.Start, checkboxTextmargin);
-            contentMainConstraintSet.Connect(checkboxId, (int)ConstraintSet.End, (int)ConstraintSet.ParentId, (int)ConstraintSet.End);
-            contentMainConstraintSet.Connect(checkboxId, (int)ConstraintSet.Bottom, (int)ConstraintSet.ParentId, (int)ConstraintSet.Bottom, bottomMargin);
+            contentMainConstraintSet.Connect(checkboxId, ConstraintSet.Start, ConstraintSet.ParentId, ConstraintSet.Start, checkboxTextmargin);
+            contentMainConstraintSet.Connect(checkboxId, ConstraintSet.End, ConstraintSet.ParentId, ConstraintSet.End);
+            contentMainConstraintSet.Connect(checkboxId, ConstraintSet.Bottom, ConstraintSet.ParentId, ConstraintSet.Bottom, bottomMargin);
 
             var bottomGradientId = _bottomGradient.Id;
-            contentMainConstraintSet.Connect(bottomGradientId, (int)ConstraintSet.Start, (int)ConstraintSet.ParentId, (int)ConstraintSet.Start);
-            contentMainConstraintSet.Connect(bottomGradientId, (int)ConstraintSet.End, (int)ConstraintSet.ParentId, (int)ConstraintSet.End);
+            contentMainConstraintSet.Connect(bottomGradientId, ConstraintSet.Start, ConstraintSet.ParentId, ConstraintSet.Start);
+            contentMainConstraintSet.Connect(bottomGradientId, ConstraintSet.End, ConstraintSet.ParentId, ConstraintSet.End);
             // The bottom fade sits directly above the checkbox, and the text ends at the fade's
             // bottom, so the fade overlaps the last 40 dp of text.
-            contentMainConstraintSet.Connect(bottomGradientId, (int)ConstraintSet.Bottom, checkboxId, (int)ConstraintSet.Top);
+            contentMainConstraintSet.Connect(bottomGradientId, ConstraintSet.Bottom, checkboxId, ConstraintSet.Top);
 
             var tearsHtmlTextId = _termsHtmlText.Id;
-            contentMainConstraintSet.Connect(tearsHtmlTextId, (int)ConstraintSet.Start, (int)ConstraintSet.ParentId, (int)ConstraintSet.Start);
-            contentMainConstraintSet.Connect(tearsHtmlTextId, (int)ConstraintSet.Top, (int)ConstraintSet.ParentId, (int)ConstraintSet.Top);
-            contentMainConstraintSet.Connect(tearsHtmlTextId, (int)ConstraintSet.End, (int)ConstraintSet.ParentId, (int)ConstraintSet.End);
-            contentMainConstraintSet.Connect(tearsHtmlTextId, (int)ConstraintSet.Bottom, bottomGradientId, (int)ConstraintSet.Bottom);
+            contentMainConstraintSet.Connect(tearsHtmlTextId, ConstraintSet.Start, ConstraintSet.ParentId, ConstraintSet.Start);
+            contentMainConstraintSet.Connect(tearsHtmlTextId, ConstraintSet.Top, ConstraintSet.ParentId, ConstraintSet.Top);
+            contentMainConstraintSet.Connect(tearsHtmlTextId, ConstraintSet.End, ConstraintSet.ParentId, ConstraintSet.End);
+            contentMainConstraintSet.Connect(tearsHtmlTextId, ConstraintSet.Bottom, bottomGradientId, ConstraintSet.Bottom);
 
             // Applied only to the inner container; the outer constraint set passed in does not
             // cover these children.
