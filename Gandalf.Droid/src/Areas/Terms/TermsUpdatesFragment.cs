@@ -53,10 +53,10 @@ namespace Gandalf.Droid.Areas.Terms
         {
             // 10 dp inset on both sides; the vertical edges have no margin.
             var margin = Context.GetPxValue(10f);
-            constraintSet.Connect(_htmlText.Id, (int)ConstraintSet.Start, (int)ConstraintSet.ParentId, (int)ConstraintSet.Start, margin);
-            constraintSet.Connect(_htmlText.Id, (int)ConstraintSet.Top, _navigationBar.Id, (int)ConstraintSet.Bottom);
-            constraintSet.Connect(_htmlText.Id, (int)ConstraintSet.End, (int)ConstraintSet.ParentId, (int)ConstraintSet.End, margin);
-            constraintSet.Connect(_htmlText.Id, (int)ConstraintSet.Bottom, _primaryButton.Id, (int)ConstraintSet.Top);
+            constraintSet.Connect(_htmlText.Id, ConstraintSet.Start, ConstraintSet.ParentId, ConstraintSet.Start, margin);
+            constraintSet.Connect(_htmlText.Id, ConstraintSet.Top, _navigationBar.Id, ConstraintSet.Bottom);
+            constraintSet.Connect(_htmlText.Id, ConstraintSet.End, ConstraintSet.ParentId, ConstraintSet.End, margin);
+            constraintSet.Connect(_htmlText.Id, ConstraintSet.Bottom, _primaryButton.Id, ConstraintSet.Top);
         }
     }
 }
