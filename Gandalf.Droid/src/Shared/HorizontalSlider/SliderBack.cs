@@ -229,7 +229,7 @@ namespace Gandalf.Droid.Shared.HorizontalSlider
 
         private void UpdateBackground(Object sender, ValueAnimator.AnimatorUpdateEventArgs e)
         {
-            value = (float)(float)e.Animation.AnimatedValue;
+            value = (float)e.Animation.AnimatedValue;
             Invalidate();
         }
 
