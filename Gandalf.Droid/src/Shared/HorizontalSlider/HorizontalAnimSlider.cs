@@ -523,10 +523,10 @@ namespace Gandalf.Droid.Shared.HorizontalSlider
             }
             if (x < (sliderback.Left))
             {
-                x = (int)(sliderback.Left);
+                x = sliderback.Left;
             }
 
-            int cx = (this.sliderback.Right) - (int)x;
+            int cx = (this.sliderback.Right) - x;
             int totalwidth = (this.sliderback.Right) - (this.sliderback.Left);
 
             float val = Math.Abs(1 - ((float)cx / (float)totalwidth));
