@@ -50,7 +50,7 @@ namespace Gandalf.Droid.Shared.ViewControls
         private void Initialize()
         {
             _defaultHeight = Context.GetPxValue(55);
-            _borderHeight = (int) Context.GetPxValue(1);
+            _borderHeight = Context.GetPxValue(1);
 
             _title = new LabelControl(Context);
             _title.SetIncludeFontPadding(false);
