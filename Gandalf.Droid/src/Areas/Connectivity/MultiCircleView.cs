@@ -188,12 +188,12 @@ namespace Gandalf.Droid.Areas.Connectivity
             var fadeOut = ObjectAnimator.OfPropertyValuesHolder(iv, PropertyValuesHolder.OfFloat("alpha", 1f, 0.2f));
             fadeOut.SetDuration(1000);
             fadeOut.SetInterpolator(new AccelerateInterpolator());
-            fadeOut.RepeatCount = (int)ObjectAnimator.Infinite;
+            fadeOut.RepeatCount = ObjectAnimator.Infinite;
 
             var fadeIn = ObjectAnimator.OfPropertyValuesHolder(iv, PropertyValuesHolder.OfFloat("alpha", 0.2f, 1f));
             fadeIn.SetDuration(1000);
             fadeIn.SetInterpolator(new DecelerateInterpolator());
-            fadeIn.RepeatCount = (int)ObjectAnimator.Infinite;
+            fadeIn.RepeatCount = ObjectAnimator.Infinite;
 
             var anim = new AnimatorSet();
             anim.PlaySequentially(fadeOut, fadeIn);
