@@ -85,7 +85,7 @@ namespace Gandalf.Droid.Areas.Home.Sliders
         private void Initialize(Context context, IAttributeSet attrs, int defStyle)
         {
             var rootView = (ViewGroup)LayoutInflater.From(context).Inflate(Resource.Layout.merge_streamer_sliders_two, null);
-            AddView(rootView, new LayoutParams(ViewGroup.LayoutParams.MatchParent, (int)ViewGroup.LayoutParams.WrapContent));
+            AddView(rootView, new LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent));
 
             SliderContainer = rootView.FindViewById<FrameLayout>(Resource.Id.merge_streamer_sliders_two__frame);
 
