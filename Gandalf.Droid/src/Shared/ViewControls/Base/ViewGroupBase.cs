@@ -126,7 +126,7 @@ namespace Gandalf.Droid.Shared.ViewControls.Base
             if (measureSpecMode == MeasureSpecMode.Exactly)
                 return measureSize;
             else if (measureSpecMode == MeasureSpecMode.AtMost)
-                return (int)Math.Min(desiredSize, measureSize);
+                return Math.Min(desiredSize, measureSize);
             else
                 return desiredSize;
         }
