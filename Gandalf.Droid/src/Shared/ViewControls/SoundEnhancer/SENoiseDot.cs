@@ -269,7 +269,7 @@ namespace Gandalf.Droid.Shared.ViewControls.SoundEnhancer
 					{
 						// The echo rings start at evenly spaced points across the first 60% of the
 						// phase. With Echo 3, they start at 0, 0.2 and 0.4.
-						var s = (float)0.6f / model.Echo;
+						var s = 0.6f / model.Echo;
 
 						for (var i = 0; i < model.Echo; i++)
 						{
