@@ -106,7 +106,7 @@ namespace Gandalf.Droid.Platform.Notifications
         }
 
         private Android.Content.Res.Resources Resources => global::Android.App.Application.Context.Resources;
-        private Android.Content.Context Context => global::Android.App.Application.Context as Android.Content.Context;
+        private Android.Content.Context Context => global::Android.App.Application.Context;
 
         private Notification.Builder CreateOnGoingCallNotification()
         {
