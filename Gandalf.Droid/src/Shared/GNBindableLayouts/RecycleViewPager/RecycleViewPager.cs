@@ -141,7 +141,7 @@ namespace Gandalf.Droid.Shared.GNBindableLayouts.RecycleViewPager
                 // Simply bounce back to position.
                 if ((needAdjust && mPositionOnTouchDown == _targetPosition) || !needAdjust)
                 {
-                    var centerXChild = GetCenterXChild((MvxRecyclerView)this);
+                    var centerXChild = GetCenterXChild(this);
                     if (null != centerXChild)
                     {
                         if (mTouchSpan > centerXChild.Width * mTriggerOffset)
