@@ -41,7 +41,7 @@ namespace Gandalf.Droid.Shared.Adapters
         {
             // ElementAt throws for a position outside the sequence; the cached fragment keeps the
             // view model bound on first creation.
-            var fragmentInfo = Fragments.ElementAt(position) as FragmentInfo;
+            var fragmentInfo = Fragments.ElementAt(position);
             if (fragmentInfo.CachedFragment == null)
             {
                 fragmentInfo.CachedFragment = Fragment.Instantiate(Context, FragmentJavaName(fragmentInfo.FragmentType));
@@ -80,7 +80,7 @@ namespace Gandalf.Droid.Shared.Adapters
 
         public override Java.Lang.ICharSequence GetPageTitleFormatted(int position)
         {
-            return new Java.Lang.String((Fragments.ElementAt(position) as FragmentInfo).Title);
+            return new Java.Lang.String(Fragments.ElementAt(position).Title);
         }
 
         /// <summary>
