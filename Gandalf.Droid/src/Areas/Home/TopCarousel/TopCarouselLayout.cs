@@ -337,7 +337,7 @@ namespace Gandalf.Droid.Areas.Home.TopCarousel
                 BindingContext.DataContext = value;
                 if (ViewModel != null)
                 {
-                    ViewModel.MovedChanged = (ICommand)SelectionMovedCommand;
+                    ViewModel.MovedChanged = SelectionMovedCommand;
                     ViewModel.SelectionChanged = SelectionChangedCommand;
                 }
             }
