@@ -30,7 +30,7 @@ namespace Gandalf.Droid.Areas.Accessory.FirmwareUpdate.Base
         }
         public override void OnBackPressed()
         {
-            ((BaseFlowNavigationManager<IAccessoryDevice>)ViewModel.AccessoryFirmwareUpdateManager.FlowNavigationManager).BackButtonTapped();
+            ViewModel.AccessoryFirmwareUpdateManager.FlowNavigationManager.BackButtonTapped();
         }
     }
 }
