@@ -169,8 +169,8 @@ namespace Gandalf.Droid.Shared.ViewControls.GainControl
                     bgDrawable.Padding = child.Left + child.Width / 2;
                     // Expects slider child index 1 to be the track; the 30dp offset, half of 60dp,
                     // is added on both ends.
-                    bgDrawable.PaddingTop = ((ViewGroup)child).GetChildAt(1).Top + (60 * this.Resources.DisplayMetrics.Density / 2); ;
-                    bgDrawable.PaddingBottom = Height - ((ViewGroup)child).GetChildAt(1).Bottom + (60 * this.Resources.DisplayMetrics.Density / 2);
+                    bgDrawable.PaddingTop = child.GetChildAt(1).Top + (60 * this.Resources.DisplayMetrics.Density / 2); ;
+                    bgDrawable.PaddingBottom = Height - child.GetChildAt(1).Bottom + (60 * this.Resources.DisplayMetrics.Density / 2);
                 }
             }
         }
