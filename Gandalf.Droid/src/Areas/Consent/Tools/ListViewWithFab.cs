@@ -24,7 +24,7 @@ namespace Gandalf.Droid.Areas.Consent.Tools
 
         public ListViewWithFab(Context context) : base(context)
         {
-            this.AddFrameLayoutParams(-1, -1);
+            this.AddFrameLayoutParams(Android.Views.ViewGroup.LayoutParams.MatchParent, Android.Views.ViewGroup.LayoutParams.MatchParent);
 
             ListView = (MvxListView)RosListHelper.GenerateListView(context, (IMvxAndroidBindingContext)BindingContext, null, null);
             this.AddView(ListView);
@@ -45,10 +45,10 @@ namespace Gandalf.Droid.Areas.Consent.Tools
 
         void SetupLayouts()
         {
-            ListView.AddFrameLayoutParams(-1, -1);
+            ListView.AddFrameLayoutParams(Android.Views.ViewGroup.LayoutParams.MatchParent, Android.Views.ViewGroup.LayoutParams.MatchParent);
 
             int marginPx = base.Context.GetPxValue(16);
-            Fab.AddFrameLayoutParams(-2, -2).AppendGravity(Android.Views.GravityFlags.End | Android.Views.GravityFlags.Bottom).AppendMargins(marginPx, marginPx, marginPx, marginPx);
+            Fab.AddFrameLayoutParams(Android.Views.ViewGroup.LayoutParams.WrapContent, Android.Views.ViewGroup.LayoutParams.WrapContent).AppendGravity(Android.Views.GravityFlags.End | Android.Views.GravityFlags.Bottom).AppendMargins(marginPx, marginPx, marginPx, marginPx);
         }
 
         protected override void OnPrepareControl(MvvmCross.Binding.BindingContext.MvxFluentBindingDescriptionSet<ListViewWithFab, PageViewModelBase> set)
