@@ -186,9 +186,9 @@ namespace Gandalf.Droid.Areas.Finetune
 
                 // Each view is inserted at index 0, so the last one added sits at the bottom:
                 // speechFocus ends up lowest and pnr on top.
-                animationLayout.AddView(pnr, 0, new FrameLayout.LayoutParams(-1, -1));
-                animationLayout.AddView(wind, 0, new FrameLayout.LayoutParams(-1, -1));
-                animationLayout.AddView(speechFocus, 0, new FrameLayout.LayoutParams(-1, -1));
+                animationLayout.AddView(pnr, 0, new FrameLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent));
+                animationLayout.AddView(wind, 0, new FrameLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent));
+                animationLayout.AddView(speechFocus, 0, new FrameLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent));
                 gainControl.SliderChanging += HandlerSliderChanging;
                 gainControl.SliderChangeBegin += HandlerSliderChangeBegin;
                 gainControl.SliderChangeEnd += HandlerSliderChangeEnd;
