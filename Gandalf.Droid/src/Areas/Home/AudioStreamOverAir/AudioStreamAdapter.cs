@@ -30,7 +30,7 @@ namespace Gandalf.Droid.Areas.Home.AudioStreamOverAir
 				view.Id = View.GenerateViewId();
 				// Rows are full width with a fixed 57 dp height; the list height calculation in
 				// AudioStreamsDroidView multiplies the row count by the same 57.
-				view.LayoutParameters = new ViewGroup.LayoutParams(-1, Context.GetPxValue(57f));
+				view.LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, Context.GetPxValue(57f));
 			}
 
 			BindBindableView(dataContext, view);
