@@ -112,7 +112,7 @@ namespace Gandalf.Droid.Areas.Home.AudioStreamOverAir
 			result.Add(_streamerList = new MvxListView(context, null, adapter)
 			{
 				Id = View.GenerateViewId(),
-				LayoutParameters = new ViewGroup.LayoutParams(0, -2),
+				LayoutParameters = new ViewGroup.LayoutParams(0, ViewGroup.LayoutParams.WrapContent),
 				Divider = CreateDividerDrawable()
 			});
 
@@ -126,7 +126,7 @@ namespace Gandalf.Droid.Areas.Home.AudioStreamOverAir
 			result.Add(_headerLeftLabel = new LabelControl(context)
 			{
 				Id = View.GenerateViewId(),
-				LayoutParameters = new ViewGroup.LayoutParams(0, -2),
+				LayoutParameters = new ViewGroup.LayoutParams(0, ViewGroup.LayoutParams.WrapContent),
 				Ellipsize = TextUtils.TruncateAt.End
 			});
 			_headerLeftLabel.SetSingleLine(true);
@@ -135,18 +135,18 @@ namespace Gandalf.Droid.Areas.Home.AudioStreamOverAir
 			{
 				Id = View.GenerateViewId(),
 				Ellipsize = TextUtils.TruncateAt.End,
-				LayoutParameters = new ViewGroup.LayoutParams(0, -2)
+				LayoutParameters = new ViewGroup.LayoutParams(0, ViewGroup.LayoutParams.WrapContent)
 			});
 			_headerRightLabel.SetSingleLine(true);
 
 			_mainBar = StreamerPlayBarDroidControl.CreateDefault(context);
-			_mainBar.LayoutParameters = new ViewGroup.LayoutParams(0, -2);
+			_mainBar.LayoutParameters = new ViewGroup.LayoutParams(0, ViewGroup.LayoutParams.WrapContent);
 			result.Add(_mainBar);
 
 			result.Add(_searchActivityIndicator = new GNActivityIndicator(context)
 			{
 				Id = View.GenerateViewId(),
-				LayoutParameters = new ViewGroup.LayoutParams(-2, -2)
+				LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent)
 			});
 
 			return result;
