@@ -48,8 +48,8 @@ namespace Gandalf.Droid.Areas.Home.Cards
 		{
 			Orientation = Orientation.Vertical;
 
-			_icon = new ImageView(Context) { LayoutParameters = new ViewGroup.LayoutParams(-2, -2) };
-			_animation = new TSGAnimatedSoundIcon(Context) { LayoutParameters = new ViewGroup.LayoutParams(-1, -2) };
+			_icon = new ImageView(Context) { LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent) };
+			_animation = new TSGAnimatedSoundIcon(Context) { LayoutParameters = new ViewGroup.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent) };
 
 			AddView(_icon);
 			AddView(_animation);
