@@ -36,7 +36,7 @@ namespace Gandalf.Droid.Areas.PairingFlow.Errors
 
             // -1 is MATCH_PARENT width and 0 height, with horizontal orientation, as a horizontal
             // guideline needs.
-            var guidelineParams = new ConstraintLayout.LayoutParams(-1, 0)
+            var guidelineParams = new ConstraintLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, 0)
             {
                 Orientation = ConstraintLayout.LayoutParams.Horizontal
             };
