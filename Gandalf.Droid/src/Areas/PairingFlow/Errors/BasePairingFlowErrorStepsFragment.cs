@@ -30,7 +30,7 @@ namespace Gandalf.Droid.Areas.PairingFlow.Errors
                 Id = View.GenerateViewId()
             };
 
-            var guidelineParams = new ConstraintLayout.LayoutParams(-1, 0)
+            var guidelineParams = new ConstraintLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, 0)
             {
                 Orientation = ConstraintLayout.LayoutParams.Horizontal
             };
