@@ -75,7 +75,7 @@ namespace Gandalf.Droid.Areas.PairingFlow
             _downloadProgressText = new LabelControl(context)
             {
                 Id = View.GenerateViewId(),
-                LayoutParameters = new RelativeLayout.LayoutParams(-2, -2)
+                LayoutParameters = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent)
             };
 
             var labelLayoutParams = (RelativeLayout.LayoutParams)_downloadProgressText.LayoutParameters;
