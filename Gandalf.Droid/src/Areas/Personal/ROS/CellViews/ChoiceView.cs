@@ -75,8 +75,8 @@ namespace Gandalf.Droid.Areas.Personal.ROS.CellViews
                 // it again.
                 _iconMargin += (int) (_iconMargin * 3 * ViewModel.IndentationLevel);
             }
-            ((ViewGroup.MarginLayoutParams)_icon.AddLinearLayoutParams(-2, -2).AppendGravity(GravityFlags.CenterVertical)).SetMargins(_iconMargin, 0, 0, 0);
-            ((ViewGroup.MarginLayoutParams)_text.AddLinearLayoutParams(-2, -2).AppendGravity(GravityFlags.CenterVertical)).SetMargins(_iconToTextMargin, Context.GetPxValue(4f), Context.GetPxValue(4f), Context.GetPxValue(4f));
+            ((ViewGroup.MarginLayoutParams)_icon.AddLinearLayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent).AppendGravity(GravityFlags.CenterVertical)).SetMargins(_iconMargin, 0, 0, 0);
+            ((ViewGroup.MarginLayoutParams)_text.AddLinearLayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent).AppendGravity(GravityFlags.CenterVertical)).SetMargins(_iconToTextMargin, Context.GetPxValue(4f), Context.GetPxValue(4f), Context.GetPxValue(4f));
         }
 
         private void ToggleSelectedState(object sender, System.EventArgs e)
