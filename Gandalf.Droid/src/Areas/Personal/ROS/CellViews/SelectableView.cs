@@ -62,7 +62,7 @@ namespace Gandalf.Droid.Areas.Personal.ROS.CellViews
 
         private void SetupLayouts()
         {
-            _icon.AddRelativeLayoutParams(-1, -2)
+            _icon.AddRelativeLayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent)
                 .AppendRule(LayoutRules.AlignParentTop);
             _icon.SetPadding(0, _topBottomPadding, 0, 0);
 
@@ -71,13 +71,13 @@ namespace Gandalf.Droid.Areas.Personal.ROS.CellViews
             // and below.
             if (ViewModel?.ImageViewModel != null)
             {
-                _text.AddRelativeLayoutParams(-1, -1)
+                _text.AddRelativeLayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent)
                     .AppendRule(LayoutRules.Below, _icon.Id);
                 _text.SetPadding(0, 0, 0, _topBottomPadding);
             }
             else
             {
-                _text.AddRelativeLayoutParams(-1, -1)
+                _text.AddRelativeLayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent)
                     .AppendRule(LayoutRules.CenterVertical);
                 _text.SetPadding(0, Context.GetPxValue(2), 0, Context.GetPxValue(2));
             }
