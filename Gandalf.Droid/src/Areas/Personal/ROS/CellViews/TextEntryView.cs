@@ -34,7 +34,7 @@ namespace Gandalf.Droid.Areas.Personal.ROS.CellViews
             // Margins are converted to pixels and applied as padding around the field.
             LeftRightMargin = Context.GetPxValue(20);
             TopBottomMargin = Context.GetPxValue(10);
-            this.AddFrameLayoutParams(-1, -2);
+            this.AddFrameLayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
             this.SetPadding(LeftRightMargin, TopBottomMargin, LeftRightMargin, TopBottomMargin);
             Initialize();
         }
@@ -43,7 +43,7 @@ namespace Gandalf.Droid.Areas.Personal.ROS.CellViews
         {
             _textInput = this.InitAndAdd<EditText>();
             _textInput.SetSingleLine();
-            _textInput.AddFrameLayoutParams(-1, -2)
+            _textInput.AddFrameLayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent)
                 .AppendGravity(GravityFlags.CenterVertical);
 
             try
