@@ -126,7 +126,7 @@ public class YesNoView : GNRelativeLayout<YesNoPageElementViewModel>
 
          // The question text is vertically centred and keeps 4 px between itself and the yes
          // label.
-         _questionText.AddRelativeLayoutParams(-1)
+         _questionText.AddRelativeLayoutParams(RelativeLayout.LayoutParams.MatchParent)
              .AppendRule(LayoutRules.CenterVertical)
              .AppendRule(LayoutRules.LeftOf, _yesText.Id)
              .AppendMargins(_labelMargin, _labelMargin, Context.GetPxValue(4), _labelMargin);
