@@ -51,7 +51,7 @@ namespace Gandalf.Droid.Areas.Personal.ROS.Layouts
             // The "all programs" choice always sits on its own full-width line above the grid.
             SelectableView view = new SelectableView(Context);
             AddView(view);
-            view.AddLinearLayoutParams(-1, -2).AppendMargins(LeftMargin, ElementMargin, LeftMargin, 0);
+            view.AddLinearLayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent).AppendMargins(LeftMargin, ElementMargin, LeftMargin, 0);
             view.DataContext = ViewModel.AllPrograms;
 
 
@@ -68,20 +68,20 @@ namespace Gandalf.Droid.Areas.Personal.ROS.Layouts
                 if (currentColumn == 0)
                 {
                     currentRow = new LinearLayout(Context);
-                    currentRow.AddLinearLayoutParams(-1, -2).AppendMargins(0, ElementMargin, 0, 0);
+                    currentRow.AddLinearLayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent).AppendMargins(0, ElementMargin, 0, 0);
                     AddView(currentRow);
-                    itemView.AddLinearLayoutParams(0, -1, 1).AppendGravity(GravityFlags.CenterVertical).AppendMargins(LeftMargin, 0, ElementMargin, 0);
+                    itemView.AddLinearLayoutParams(0, ViewGroup.LayoutParams.MatchParent, 1).AppendGravity(GravityFlags.CenterVertical).AppendMargins(LeftMargin, 0, ElementMargin, 0);
                 }
                 else if (currentColumn == 1)
                 {
-                    itemView.AddLinearLayoutParams(0, -1, 1).AppendGravity(GravityFlags.CenterVertical).AppendMargins(0, 0, ElementMargin, 0);
+                    itemView.AddLinearLayoutParams(0, ViewGroup.LayoutParams.MatchParent, 1).AppendGravity(GravityFlags.CenterVertical).AppendMargins(0, 0, ElementMargin, 0);
                 }
                 else
                 {
                     // Column -1 marks a full row, so the increment at the bottom starts the next
                     // item in a new row.
                     currentColumn = -1;
-                    itemView.AddLinearLayoutParams(0, -1, 1).AppendGravity(GravityFlags.CenterVertical).AppendMargins(0, 0, LeftMargin, 0);
+                    itemView.AddLinearLayoutParams(0, ViewGroup.LayoutParams.MatchParent, 1).AppendGravity(GravityFlags.CenterVertical).AppendMargins(0, 0, LeftMargin, 0);
                 }
 
                 currentRow.AddView(itemView);
@@ -112,11 +112,11 @@ namespace Gandalf.Droid.Areas.Personal.ROS.Layouts
                 {
                     // With only one space, it takes the inner margin and not the outer right
                     // margin that a third cell would have.
-                    view.AddLinearLayoutParams(0, -1, 1).AppendGravity(GravityFlags.CenterVertical).AppendMargins(0, 0, ElementMargin, 0);
+                    view.AddLinearLayoutParams(0, ViewGroup.LayoutParams.MatchParent, 1).AppendGravity(GravityFlags.CenterVertical).AppendMargins(0, 0, ElementMargin, 0);
                 }
                 else if (i == 1)
                 {
-                    view.AddLinearLayoutParams(0, -1, 1).AppendGravity(GravityFlags.CenterVertical).AppendMargins(0, 0, LeftMargin, 0);
+                    view.AddLinearLayoutParams(0, ViewGroup.LayoutParams.MatchParent, 1).AppendGravity(GravityFlags.CenterVertical).AppendMargins(0, 0, LeftMargin, 0);
                 }
 
                 linearLayout.AddView(view);
