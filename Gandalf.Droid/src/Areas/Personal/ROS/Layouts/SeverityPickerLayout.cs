@@ -45,7 +45,7 @@ namespace Gandalf.Droid.Areas.Personal.ROS.Layouts
             _height = (int)Android.Util.TypedValue.ApplyDimension(Android.Util.ComplexUnitType.Dip, 64f, Context.Resources.DisplayMetrics);
 
             // -1 and -2 are MATCH_PARENT width and WRAP_CONTENT height.
-            this.AddLinearLayoutParams(-1, -2);
+            this.AddLinearLayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.WrapContent);
             SetPadding(0, _elementMargin, 0, 0);
             SetMinimumHeight(_height);
 
@@ -66,9 +66,9 @@ namespace Gandalf.Droid.Areas.Personal.ROS.Layouts
         {
             // Width 0 with weight 1 splits the row evenly; the outer margins are wider than the
             // gaps between choices.
-            _firstChoice.AddLinearLayoutParams(0, -1, 1).AppendGravity(GravityFlags.CenterVertical).AppendMargins(_leftMargin, 0 ,_elementMargin,0);
-            _secondChoice.AddLinearLayoutParams(0, -1, 1).AppendGravity(GravityFlags.CenterVertical).AppendMargins(0, 0, _elementMargin, 0);
-            _thirdChoice.AddLinearLayoutParams(0, -1, 1).AppendGravity(GravityFlags.CenterVertical).AppendMargins(0, 0, _leftMargin, 0);
+            _firstChoice.AddLinearLayoutParams(0, ViewGroup.LayoutParams.MatchParent, 1).AppendGravity(GravityFlags.CenterVertical).AppendMargins(_leftMargin, 0 ,_elementMargin,0);
+            _secondChoice.AddLinearLayoutParams(0, ViewGroup.LayoutParams.MatchParent, 1).AppendGravity(GravityFlags.CenterVertical).AppendMargins(0, 0, _elementMargin, 0);
+            _thirdChoice.AddLinearLayoutParams(0, ViewGroup.LayoutParams.MatchParent, 1).AppendGravity(GravityFlags.CenterVertical).AppendMargins(0, 0, _leftMargin, 0);
         }
 
         protected virtual void BindView()
