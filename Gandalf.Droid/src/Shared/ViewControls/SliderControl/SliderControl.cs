@@ -97,7 +97,7 @@ namespace Gandalf.Droid.Shared.ViewControls.SliderControl
             // allowed to draw outside the bounds.
             this.SetClipChildren(false);
             this.SetClipToPadding(false);
-            var thumbLayoutParams = new LayoutParams(-2, -2);
+            var thumbLayoutParams = new LayoutParams(ViewGroup.LayoutParams.WrapContent, ViewGroup.LayoutParams.WrapContent);
             thumbLayoutParams.Gravity = GravityFlags.Left | GravityFlags.CenterVertical;
             thumb = new InteractiveThumb(
                 Context);
