@@ -9,12 +9,12 @@ namespace Gandalf.Droid.Areas.Main
     [Register("gandalf.droid.areas.main.WelcomeSplashSmart3D")]
     public class WelcomeSplashSmart3D : WelcomeSplash
     {
-        private ImageView _im1;
-        private ImageView _im2;
-        private ImageView _im3;
-        private ImageView _im4;
-        private ImageView _im5;
-        private ImageView _im6;
+        private ImageView _soundBar1;
+        private ImageView _soundBar2;
+        private ImageView _soundBar3;
+        private ImageView _soundBar4;
+        private ImageView _soundBar5;
+        private ImageView _soundBar6;
         public WelcomeSplashSmart3D(Context context) : base(context)
         {
         }
@@ -36,12 +36,12 @@ namespace Gandalf.Droid.Areas.Main
 
         private void InitSoundBar()
         {
-            _im1 = FindViewById<ImageView>(Resource.Id.splash_screen_sound_bar_1);
-            _im2 = FindViewById<ImageView>(Resource.Id.splash_screen_sound_bar_2);
-            _im3 = FindViewById<ImageView>(Resource.Id.splash_screen_sound_bar_3);
-            _im4 = FindViewById<ImageView>(Resource.Id.splash_screen_sound_bar_4);
-            _im5 = FindViewById<ImageView>(Resource.Id.splash_screen_sound_bar_5);
-            _im6 = FindViewById<ImageView>(Resource.Id.splash_screen_sound_bar_6);
+            _soundBar1 = FindViewById<ImageView>(Resource.Id.splash_screen_sound_bar_1);
+            _soundBar2 = FindViewById<ImageView>(Resource.Id.splash_screen_sound_bar_2);
+            _soundBar3 = FindViewById<ImageView>(Resource.Id.splash_screen_sound_bar_3);
+            _soundBar4 = FindViewById<ImageView>(Resource.Id.splash_screen_sound_bar_4);
+            _soundBar5 = FindViewById<ImageView>(Resource.Id.splash_screen_sound_bar_5);
+            _soundBar6 = FindViewById<ImageView>(Resource.Id.splash_screen_sound_bar_6);
         }
 
         public override void StartAnimation()
@@ -51,12 +51,12 @@ namespace Gandalf.Droid.Areas.Main
 
             //sound bar animation
             AnimateAlphaUp(_im, 700, 150);
-            AnimateAlphaUp(_im1, 600, 150);
-            AnimateAlphaUp(_im2, 500, 150);
-            AnimateAlphaUp(_im3, 400, 150);
-            AnimateAlphaUp(_im4, 300, 150);
-            AnimateAlphaUp(_im5, 200, 150);
-            AnimateAlphaUp(_im6, 100, 150);
+            AnimateAlphaUp(_soundBar1, 600, 150);
+            AnimateAlphaUp(_soundBar2, 500, 150);
+            AnimateAlphaUp(_soundBar3, 400, 150);
+            AnimateAlphaUp(_soundBar4, 300, 150);
+            AnimateAlphaUp(_soundBar5, 200, 150);
+            AnimateAlphaUp(_soundBar6, 100, 150);
         }
     }
 }
