@@ -56,8 +56,7 @@ namespace Gandalf.Droid.Shared.Adapters
             var item = GetRawItem(position);
             // The view type is the index of the type among the keys, or -1 when absent; it relies
             // on the dictionary enumerating keys in a stable order.
-            var result = TemplateIdByType.Keys.ToList().IndexOf(item.GetType());
-            return result;
+            return TemplateIdByType.Keys.ToList().IndexOf(item.GetType());
         }
 
         public override int ViewTypeCount => Math.Max(1, TemplateIdByType?.Count ?? 0);
@@ -72,8 +71,7 @@ namespace Gandalf.Droid.Shared.Adapters
             // The template id passed in is ignored and replaced by the one mapped to the item's
             // exact type; an unmapped type throws KeyNotFoundException.
             templateId = TemplateIdByType[dataContext.GetType()];
-            var bindableView = base.GetBindableView(convertView, dataContext, parent, templateId);
-            return bindableView;
+            return base.GetBindableView(convertView, dataContext, parent, templateId);
         }
     }
 }
