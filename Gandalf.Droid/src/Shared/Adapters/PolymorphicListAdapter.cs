@@ -65,8 +65,7 @@ namespace Gandalf.Droid.Shared.Adapters
             var item = GetRawItem(position);
             // Index of the exact runtime type in the key order; subclasses of a mapped type give
             // -1.
-            var result = TemplateIdByType.Keys.ToList().IndexOf(item.GetType());
-            return result;
+            return TemplateIdByType.Keys.ToList().IndexOf(item.GetType());
         }
 
         protected override View GetBindableView(
@@ -79,8 +78,7 @@ namespace Gandalf.Droid.Shared.Adapters
             // Overrides the incoming template id with the one mapped to the item's exact type;
             // missing types throw.
             templateId = TemplateIdByType[dataContext.GetType()];
-            var bindableView = base.GetBindableView(convertView, dataContext, parent, templateId);
-            return bindableView;
+            return base.GetBindableView(convertView, dataContext, parent, templateId);
         }
 
         #endregion Methods
