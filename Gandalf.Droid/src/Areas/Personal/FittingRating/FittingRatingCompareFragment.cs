@@ -43,9 +43,7 @@ namespace Gandalf.Droid.Areas.Personal.FittingRating
 
             // Plain inflation is used here; all bindings are made in OnViewCreated against the
             // finished view.
-            var view = inflater.Inflate(Resource.Layout.FittingRatingCompareLayout, container, false);
-
-            return view;
+            return inflater.Inflate(Resource.Layout.FittingRatingCompareLayout, container, false);
         }
 
         public override void OnViewCreated(View view, Bundle savedInstanceState)
