@@ -17,8 +17,7 @@ namespace Gandalf.Droid.Shared.Base
         {
             // The base view is discarded; the call is kept only for the base class's own setup.
             base.OnCreateView(inflater, container, savedInstanceState);
-            var resultView = RosListHelper.GenerateListView(Context, (IMvxAndroidBindingContext)BindingContext, this.ViewModel, GetViewModelToViewMapper());            
-            return resultView;
+            return RosListHelper.GenerateListView(Context, (IMvxAndroidBindingContext)BindingContext, this.ViewModel, GetViewModelToViewMapper());
         }
 
         /// <summary>
