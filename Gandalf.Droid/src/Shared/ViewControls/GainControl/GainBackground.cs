@@ -181,18 +181,18 @@ namespace Gandalf.Droid.Shared.ViewControls.GainControl
                 if (i == 0)
                 {
                     // Starts off the left edge so the fill reaches past the control.
-                    clipPath.MoveTo(-w * xd, paddingTop + (1 - C(values[i])) * h);
-                    clipPath.LineTo(x, paddingTop + (1 - C(values[i])) * h);
+                    clipPath.MoveTo(-w * xd, paddingTop + (1 - Invert(values[i])) * h);
+                    clipPath.LineTo(x, paddingTop + (1 - Invert(values[i])) * h);
                 }
                 else
                 {
-                    clipPath.CubicTo(x - xs * w + ctrl, paddingTop + (1 - C(values[i - 1])) * h, x - ctrl, paddingTop + (1 - C(values[i])) * h, x, paddingTop + (1 - C(values[i])) * h);
+                    clipPath.CubicTo(x - xs * w + ctrl, paddingTop + (1 - Invert(values[i - 1])) * h, x - ctrl, paddingTop + (1 - Invert(values[i])) * h, x, paddingTop + (1 - Invert(values[i])) * h);
                 }
             }
 
             //for the outer line stroke, we want it to only stroke on the lower half (where padding doesnt exist)..
             //effectively removing the stroke of the topmost line (if any)
-            clipPath.LineTo(w * 1.1f, paddingTop + (1 - C((values[values.Length - 1]))) * h);
+            clipPath.LineTo(w * 1.1f, paddingTop + (1 - Invert((values[values.Length - 1]))) * h);
 
             strokePath.AddPath(clipPath);
 
@@ -216,7 +216,7 @@ namespace Gandalf.Droid.Shared.ViewControls.GainControl
         /// Values are inverted, so y = paddingTop + v*h: a value of 0 is drawn at the top and 1 at
         /// the bottom.
         /// </summary>
-        private float C(float v)
+        private float Invert(float v)
         {
             return 1 - v;
         }
