@@ -11,19 +11,19 @@ namespace Gandalf.Droid.Utils
 {
     public static class TintHelper
     {
-        public static void TintImage(ImageView Imv, bool Selected)
+        public static void TintImage(ImageView imageView, bool Selected)
         {
-            if (Imv == null)
+            if (imageView == null)
                 return;
 
-            Imv.Selected = Selected;
+            imageView.Selected = Selected;
 
             ColorStateList colorStateList = ColorStateListFactory.CreateSelectedList(SharedThemeManager.LightTheme.Brand, SharedThemeManager.LightTheme.Background3);
             // The tint shows the brand color when the image is selected and Background3 otherwise.
-            var drawable = DrawableCompat.Wrap(Imv.Drawable);
+            var drawable = DrawableCompat.Wrap(imageView.Drawable);
             DrawableCompat.SetTintList(drawable, colorStateList);
 
-            Imv.SetImageDrawable(drawable);
+            imageView.SetImageDrawable(drawable);
         }
 
         /// <summary>
