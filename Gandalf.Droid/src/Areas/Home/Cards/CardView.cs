@@ -143,7 +143,7 @@ namespace Gandalf.Droid.Areas.Home.Cards
 
         #endregion
 
-        #region DataContext aare
+        #region DataContext
 
         public IMvxBindingContext BindingContext { get; set; }
 
