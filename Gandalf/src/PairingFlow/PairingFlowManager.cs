@@ -428,7 +428,7 @@ namespace Gandalf.PairingFlow
 
         private void ConnectionManager_DiscoverStateChanged(ConnectionManagerDiscoverState discoverState, ConnectionManagerDiscoverIdleStatus discoverIdleStatus)
         {
-            // Workaround for USE-9025, [iOS] Gandalf will not go back to connect screen when removing the pairing on another phone(Scenario3)
+            // Workaround: [iOS] Gandalf will not go back to connect screen when removing the pairing on another phone(Scenario3)
             // The ANCS service will reconnect if fitting is done while bonded. The pairing-flow will restart
             if (discoverIdleStatus == ConnectionManagerDiscoverIdleStatus.FittingDone && _connectionManager.HearingSystemDescriptor.IsComplete)
             {

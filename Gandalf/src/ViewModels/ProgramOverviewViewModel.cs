@@ -246,7 +246,7 @@ namespace Gandalf.ViewModels
 
             // While in this state, a program hearing state change is likely in process
             //   potentially concerning multiple hearing instruments. Let's await
-            //   the smoke to clear before we update the UI. (0002435: this probably
+            //   the smoke to clear before we update the UI. (This probably
             //   will fire for each change of state, and this is in fact preferable;
             //   the stream activity is not predictable.)
             if (!CurrentHearingSystem.AnyConnectedHearingInstruments())

@@ -339,7 +339,7 @@ namespace Gandalf.ROS.RFU
             RfuFlow flow = StateDataManager.StartNew(Guid.NewGuid());
             flow.DataDictionary = dataDictionary;
 
-            // Fetch release notes and save them in the flow object (EPIC-3659). This is so,
+            // Fetch release notes and save them in the flow object. This is so,
             // that when the app restarts, the release notes can be restored from the flow 
             // object and does not need to be fetched again.
             var releaseNotesDictionary = new Dictionary<string, RFUReleaseNotesDataModel>();
