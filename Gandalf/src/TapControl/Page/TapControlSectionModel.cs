@@ -69,13 +69,13 @@ namespace Gandalf.TapControl.Page
         /// </summary>
         public void SetupEnabledState(IHearingInstrument hearingInstrument)
         {
-            var geckoA6CrossOver = hearingInstrument.State != HearingInstrumentState.NotConnected;
+            var notInNotConnectedState = hearingInstrument.State != HearingInstrumentState.NotConnected;
 
             AnswerPhoneEnabled = hearingInstrument.AnswerCallsTapFeatureAvailable ||
                                  DemoModeHelper.IsInDemoMode;
             ChangeProgramEnabled = false;
 
-            Active = geckoA6CrossOver && (AnswerPhoneEnabled || ChangeProgramEnabled);                 
+            Active = notInNotConnectedState && (AnswerPhoneEnabled || ChangeProgramEnabled);                 
         }
     }
 }
