@@ -16,16 +16,12 @@ namespace Gandalf.Consent.Proxy
         internal ConsentInfo RetrieveAndInitializeConsentInfo()
         {
             string data = CreateAndInitializeConsentInfoData();
-            var res = DefaultSerializer.Deserialize<ConsentInfo>(data);
-
-            return res;
+            return DefaultSerializer.Deserialize<ConsentInfo>(data);
         }
 
         string CreateAndInitializeConsentInfoData()
         {
-            string consentData = Resources.Consent.consentinfo;
-
-            return consentData;
+            return Resources.Consent.consentinfo;
         }
     }
 }
