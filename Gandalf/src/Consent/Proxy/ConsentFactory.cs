@@ -18,9 +18,7 @@ namespace Gandalf.Consent.Proxy
 
         internal static ConsentInfo GetConsentInfo()
         {
-            var cInfo = _consentData.RetrieveAndInitializeConsentInfo();
-
-            return cInfo;
+            return _consentData.RetrieveAndInitializeConsentInfo();
         }
     }
 }
