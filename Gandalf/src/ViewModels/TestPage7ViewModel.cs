@@ -429,8 +429,7 @@ namespace Gandalf.ViewModels
         private string GetCachedHiInfoValue(HearingInstrumentSide side, HiInfoPropertyJsonName hiInfoPropertyJsonName)
         {
             IHearingInstrument hi = _hearingModel.CurrentHearingSystem.Instruments.Where(x => x.Side == side).FirstOrDefault();
-            string value = GetHiInfoValue(hi, hiInfoPropertyJsonName);
-            return value;
+            return GetHiInfoValue(hi, hiInfoPropertyJsonName);
         }
 
         /// <summary>
