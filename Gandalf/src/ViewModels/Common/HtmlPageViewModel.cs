@@ -122,8 +122,7 @@ namespace Gandalf.ViewModels.Common
 
         protected virtual string GenerateHtmlContent(string html64)
         {
-            var htmlString = html64.DecodeFrom64();
-            return htmlString;
+            return html64.DecodeFrom64();
         }
 
         protected virtual WizardStatusViewModel CreateHeader(StringsIds title)
