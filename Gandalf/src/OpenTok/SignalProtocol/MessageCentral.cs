@@ -174,8 +174,7 @@ namespace Gandalf.OpenTok.SignalProtocol
 
             try
             {
-                string encodedData =  Convert.ToBase64String(Encoding.UTF8.GetBytes(str));
-                return encodedData;
+                return Convert.ToBase64String(Encoding.UTF8.GetBytes(str));
             }
             catch (Exception ex)
             {
