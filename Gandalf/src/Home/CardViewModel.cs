@@ -487,8 +487,7 @@ namespace Gandalf.Home
 
         private CenterCardViewModel CreateDefaultCenterCardViewModel()
         {
-            var cardCenterViewModel = Mvx.IoCProvider.IoCConstruct<CenterCardViewModel>();
-            return cardCenterViewModel;
+            return Mvx.IoCProvider.IoCConstruct<CenterCardViewModel>();
         }
 
         public IMvxCommand TSGIconClickAction
