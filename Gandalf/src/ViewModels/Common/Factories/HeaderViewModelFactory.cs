@@ -20,9 +20,7 @@ namespace Gandalf.ViewModels.Common.Factories
         {
             // The nested initializer assigns into the existing Title object, so HeaderViewModel
             // must create Title itself. Otherwise this throws.
-            HeaderViewModel headerViewModel = new HeaderViewModel { Title = { Text = title }, ColorStyle = headerColorStyle };
-
-            return headerViewModel;
+            return new HeaderViewModel { Title = { Text = title }, ColorStyle = headerColorStyle };
         }
 
         private static FontStyle GetFontStyle(ColorStyles headerColorStyle)
