@@ -11,9 +11,7 @@ namespace Gandalf.ViewModels.Common.Factories
         /// </summary>
         public static FooterViewModel CreateFooter(ColorStyles footerColorStyle)
         {
-            FooterViewModel footerViewModel = new FooterViewModel { ColorStyle = footerColorStyle, UITestID = UITestIDs.Footer };
-
-            return footerViewModel;
+            return new FooterViewModel { ColorStyle = footerColorStyle, UITestID = UITestIDs.Footer };
         }
     }
 }
