@@ -184,9 +184,7 @@ namespace Gandalf.Consent.ViewModels
         private StringsIds ShowDeclineMessage()
         {
             var origin = StateData.Consent.ConsentInfo.Origin;
-            var message = new StringsIds("ConsentPopupBodyAgreeToDecline");
-
-            return message;
+            return new StringsIds("ConsentPopupBodyAgreeToDecline");
         }
     }
 }
