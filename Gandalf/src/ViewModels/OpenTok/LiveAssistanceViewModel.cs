@@ -551,9 +551,7 @@ namespace Gandalf.ViewModels.OpenTok
             this.RemoveListeners();
             this.SubscribeToListeners();
 
-            ConnectionResponse connectionResponse = await _videoCallManager.InitNewSession(sessionIds);
-
-            return connectionResponse;
+            return await _videoCallManager.InitNewSession(sessionIds);
         }
 
         private void VoipAudioManager_VoipAudioRouteChanged(object sender, VoipAudioRoute e)
