@@ -59,7 +59,7 @@ namespace Gandalf.Accessory.Dialogs
             var titleStringId = new StringsIds("ACCPopupPairACCHeader");
             // The title shows the advertised BLE local name in place of the name token. The cast
             // assumes the device's AdvertisementPackage is a BLEAdvertisementPackage.
-            var bleDeviceName = ((BLEAdvertisementPackage)Parameter.Device.AdvertisementPackage).LocalName;
+            var bleDeviceName = Parameter.Device.AdvertisementPackage.LocalName;
 
             return titleStringId.Text.Replace(nameToken, bleDeviceName);
         }
