@@ -56,7 +56,7 @@ public class AccessorySettingsViewModel(IMvxNavigationService navigationService,
 	{
 		await base.Initialize();
 
-		NavigationBarTitleLabel.Text =  new StringsIds((string)null, Parameter.Device.Name);
+		NavigationBarTitleLabel.Text =  new StringsIds(null, Parameter.Device.Name);
 		PrimaryActionVisible = false;
 		await SetupItems();
 	}
@@ -83,7 +83,7 @@ public class AccessorySettingsViewModel(IMvxNavigationService navigationService,
 
 	private void AccessoryManager_DeviceRenamed(object sender, IAccessoryDevice device)
 	{
-		NavigationBarTitleLabel.Text = new StringsIds((string)null, device.Name);
+		NavigationBarTitleLabel.Text = new StringsIds(null, device.Name);
 		Parameter.SetDeviceUpdated(device);
 	}
 
