@@ -270,7 +270,7 @@ namespace Gandalf.Favorites
                 return;
 
             var program = hearingInstrument.SelectedProgram;
-            favorite.ProgramEnvironmentId = (uint) program.UnifiedEnvironmentId;
+            favorite.ProgramEnvironmentId = program.UnifiedEnvironmentId;
             favorite.ProgramIndex = (uint) program.Index;
 
 
