@@ -239,7 +239,7 @@ namespace Gandalf.Home
                     // Validate the selection only when this program is the one currently selected
                     // on the device and no program switch is in progress. Otherwise the check
                     // would run against settings from another program.
-                    if (!_programManager.IsProgramChangeOngoing && (int)_programManager.GetCurrentSelectedProgramIndex().GetValueOrDefault(ProgramIndex.None) == (int)pi.Index)
+                    if (!_programManager.IsProgramChangeOngoing && (int)_programManager.GetCurrentSelectedProgramIndex().GetValueOrDefault(ProgramIndex.None) == pi.Index)
                     {
                         basicAdjustments.ValidateSelection(hearingSystem, pi.Index);
                     }
@@ -254,7 +254,7 @@ namespace Gandalf.Home
                         
                         button.AdjustmentOwner = basicAdjustments;
                         button.Adjustment = adjustment;
-                        button.NudgeTag = (int)adjustment.NudgeItem;
+                        button.NudgeTag = adjustment.NudgeItem;
                         // Only the headphone-mode label keeps its spaces. Every other title wraps
                         // each word onto its own line.
                         if (sid.UITestID == "headphoneModeLabel")
