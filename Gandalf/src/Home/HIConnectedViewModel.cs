@@ -594,7 +594,7 @@ namespace Gandalf.Home
             // they are of different types.
             if (ProgramManager.AvailableIndexLeft >= 0 &&
                 ProgramManager.AvailableIndexLeft < ProgramManager.AvailableProgramDefinitions.Count &&
-                (int)ProgramManager.AvailableProgramDefinitions[ProgramManager.AvailableIndexLeft].Index !=
+                ProgramManager.AvailableProgramDefinitions[ProgramManager.AvailableIndexLeft].Index !=
                 (int)hearingModel.CurrentHearingSystem.Left.SelectedProgramIndex)
             {
                 logger.Trace("Force setting Left to {0}",
@@ -612,7 +612,7 @@ namespace Gandalf.Home
         {
             if (ProgramManager.AvailableIndexRight >= 0 &&
                 ProgramManager.AvailableIndexRight < ProgramManager.AvailableProgramDefinitions.Count &&
-                (int)ProgramManager.AvailableProgramDefinitions[ProgramManager.AvailableIndexRight].Index !=
+                ProgramManager.AvailableProgramDefinitions[ProgramManager.AvailableIndexRight].Index !=
                 (int)hearingModel.CurrentHearingSystem.Right.SelectedProgramIndex)
             {
                 logger.Trace("Force setting Right to {0}",
