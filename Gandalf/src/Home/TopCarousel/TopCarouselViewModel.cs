@@ -380,7 +380,7 @@ public class TopCarouselViewModel : HIConnectedViewModel, IProgramItemViewModelO
             var programInformation = DisplayedPrograms().ElementAt(index);
 
             ProgramManager.TopCollectionViewItemClickCommand.Execute(programInformation);
-            Tracker.ProgramEvent().ChangedProgram((int)programInformation.Index, programInformation.EnvironmentId,
+            Tracker.ProgramEvent().ChangedProgram(programInformation.Index, programInformation.EnvironmentId,
                 "Carousel", ProgramManager.IsInFavorite);
         });
     }
