@@ -815,7 +815,7 @@ public class ProgramManager : IProgramManager
                 foreach (CyveZo.App.Model.IHearingInstrument hi in hearingSystem.GetConnectedHearingInstruments())
                 {
                     // The card index is used directly as a position in AllPrograms.
-                    IProgram p = hi.AllPrograms[(int)pi.Index];
+                    IProgram p = hi.AllPrograms[pi.Index];
 
                     if (!IsSideSilent(hi, p))
                     {
@@ -826,9 +826,9 @@ public class ProgramManager : IProgramManager
             }
 
             if (programSide == ProgramSide.Left)
-                return IsSideSilent(hiLeft, hiLeft.AllPrograms[(int)pi.Index]);
+                return IsSideSilent(hiLeft, hiLeft.AllPrograms[pi.Index]);
             if (programSide == ProgramSide.Right)
-                return IsSideSilent(hiRight, hiRight.AllPrograms[(int)pi.Index]);
+                return IsSideSilent(hiRight, hiRight.AllPrograms[pi.Index]);
         }
         else
         {
@@ -1626,7 +1626,7 @@ public class ProgramManager : IProgramManager
 
                     ChangeSelectedProgram(programchanged);
 
-                    _tracker.ProgramEvent().ChangedProgram((int)programchanged.Index, programchanged.EnvironmentId, "Card", IsInFavorite, "SmartPhone");
+                    _tracker.ProgramEvent().ChangedProgram(programchanged.Index, programchanged.EnvironmentId, "Card", IsInFavorite, "SmartPhone");
                     Mvx.IoCProvider.Resolve<NudgingManager>().IncrementUseCount(NudgeItem.Cards);
                 }
             }
@@ -1646,7 +1646,7 @@ public class ProgramManager : IProgramManager
             var favorite = AvailableProgramDefinitions.LastOrDefault(prog => prog.Favorite != null && prog.Favorite.Id == e.Favorite.Id);
             if (favorite != null)
             {
-                _tracker.ProgramEvent().ChangedProgram((int)favorite.Index, favorite.EnvironmentId, "GPS", IsInFavorite, "SmartPhone");
+                _tracker.ProgramEvent().ChangedProgram(favorite.Index, favorite.EnvironmentId, "GPS", IsInFavorite, "SmartPhone");
 
                 SelectFavoriteOnRegionChange(favorite);
             }
