@@ -242,7 +242,7 @@ public class ProgramManager : IProgramManager
         try
         {
             var jsonString = Resources.Brand.programicons;
-            list = JsonConvert.DeserializeObject<List<ProgramInformation>>(jsonString) as List<ProgramInformation>;
+            list = JsonConvert.DeserializeObject<List<ProgramInformation>>(jsonString);
         }
         catch (Exception ex)
         {
