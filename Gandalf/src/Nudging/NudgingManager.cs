@@ -784,7 +784,7 @@ namespace Gandalf.Nudging
                     var num = (i % 2 == 0) ? OnlyFuncNudgeLongDelayLast : OnlyFuncNudgeShortDelayLast;
                     startday = (level == NudgingLevel.ExpertLevel) ? num : MixedNudgeDelayLast;
                 }
-                NudgingFunctionalCache.Items[i].StartDay = (int)startday;
+                NudgingFunctionalCache.Items[i].StartDay = startday;
             }
             NudgingFunctionalCache.Save();
         }
