@@ -231,7 +231,7 @@ namespace Gandalf.ROS.Common
         /// </summary>
         public static void UpdateStatusText(ConnectionProgress.ConnectionProgressViewModel status)
         {
-            var progress = ((double)status.Progress) / 100.0;
+            var progress = status.Progress / 100.0;
             status.SetStatusText(new StringsIds(UITestIDs.ConnectionProgress, progress.ToString("0%")));
         }
 
