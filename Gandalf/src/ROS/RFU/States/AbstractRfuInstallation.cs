@@ -941,7 +941,7 @@ protected ReadyCheckListViewModel ReadyCheck
             }
             else
             {
-                SetEstimatedTimeRemainingText(new StringsIds("RFUInstallationTimeRemainingPlural").Format((object) minutes));
+                SetEstimatedTimeRemainingText(new StringsIds("RFUInstallationTimeRemainingPlural").Format(minutes));
             }
         }
 
