@@ -41,9 +41,9 @@ namespace Gandalf.ROS.RFU.States
         {
             if (stateData == null)
                 throw new ArgumentNullException(nameof(stateData));
-            if ((object)viewModel == null)
+            if (viewModel == null)
                 throw new ArgumentNullException(nameof(viewModel));
-            if ((object)model == null)
+            if (model == null)
                 throw new ArgumentNullException(nameof(model));
 
             _navigationService = Mvx.IoCProvider.Resolve<IMvxNavigationService>();
