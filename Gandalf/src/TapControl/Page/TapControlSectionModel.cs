@@ -54,7 +54,7 @@ namespace Gandalf.TapControl.Page
         public void Attach(IHearingInstrument hearingInstrument)
         {
             var propertyName = nameof(IHearingInstrument.State);
-            _subscription = ((INotifyPropertyChanged)hearingInstrument)
+            _subscription = hearingInstrument
                 .SubscribePropertyChanged<HearingInstrumentState>(propertyName, OnStateChanged);
         }
 
