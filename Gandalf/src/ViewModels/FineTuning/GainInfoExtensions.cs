@@ -10,7 +10,7 @@ namespace Gandalf.ViewModels.FineTuning
 			// This maps a value onto 0..1 with the scale reversed. With a range of 0..10, a value
 			// of 2 gives 0.2, which becomes 0.8. If MaxValue equals MinValue, this divides by
 			// zero.
-			float ratio = 1.0f * (value - info.MinValue) / ((int)info.MaxValue - info.MinValue);
+			float ratio = 1.0f * (value - info.MinValue) / (info.MaxValue - info.MinValue);
 			return 1 - ratio;
 		}
 
@@ -18,7 +18,7 @@ namespace Gandalf.ViewModels.FineTuning
 		{
 			// This is the inverse of ToFloat, rounding to the nearest integer. With a range of 0..10, 0.75
 			// gives 2.5, which becomes 2 and not 3.
-			return (int)Math.Round((1 - value) * (1.0f * (int)info.MaxValue - info.MinValue)) + info.MinValue;
+			return (int)Math.Round((1 - value) * (1.0f * info.MaxValue - info.MinValue)) + info.MinValue;
 		}
 
 		public static float GetBassViewValue(this GainInfo info)
