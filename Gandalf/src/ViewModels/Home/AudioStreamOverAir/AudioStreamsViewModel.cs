@@ -1099,8 +1099,8 @@ namespace Gandalf.ViewModels.Home.AudioStreamOverAir
         {
             Logger.Trace("------------------------------------------------");
             Logger.Trace("Scanned and available bonded stream sources:");
-            Logger.Trace("Available stream sources: {0}", scannedAndAvailableStreamingSources.Count > 0 ? scannedAndAvailableStreamingSources.Select(ss => (string)$"{ss.Name} ({ss.ProgramSlot})").Aggregate((ss1, ss2) => (ss1 + ", " + ss2)) : "none");
-            Logger.Trace("Scanned items: {0}", scannedItems.Count > 0 ? scannedItems.Select(si => (string)$"{si.Name} ({si.Uuid})").Aggregate((si1, si2) => (si1 + ", " + si2)) : "none");
+            Logger.Trace("Available stream sources: {0}", scannedAndAvailableStreamingSources.Count > 0 ? scannedAndAvailableStreamingSources.Select(ss => $"{ss.Name} ({ss.ProgramSlot})").Aggregate((ss1, ss2) => (ss1 + ", " + ss2)) : "none");
+            Logger.Trace("Scanned items: {0}", scannedItems.Count > 0 ? scannedItems.Select(si => $"{si.Name} ({si.Uuid})").Aggregate((si1, si2) => (si1 + ", " + si2)) : "none");
             Logger.Trace("------------------------------------------------");
         }
 
