@@ -289,7 +289,7 @@ namespace Gandalf.ViewModels.More
 		if (_configurationManager.Configuration.LogToFile != null)
 		    return (!(bool) _configurationManager.Configuration.LogToFile) ? "Off" : "On";
                 else
-		    return (!(bool) _loggingManager.LogToFile) ? "Off" : "On";
+		    return (!_loggingManager.LogToFile) ? "Off" : "On";
             }
         }
 
@@ -312,7 +312,7 @@ namespace Gandalf.ViewModels.More
                 if (_configurationManager.Configuration.LogToConsole != null)
 		    return (!(bool) _configurationManager.Configuration.LogToConsole) ? "Off" : "On";
                 else
-		    return (!(bool) _loggingManager.LogToConsole) ? "Off" : "On";
+		    return (!_loggingManager.LogToConsole) ? "Off" : "On";
             }
         }
 
