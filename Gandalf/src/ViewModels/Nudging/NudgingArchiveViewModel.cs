@@ -414,15 +414,15 @@ namespace Gandalf.ViewModels.Nudging
         private void AttachToHearingSystem(IHearingSystem newHearingSystem)
         {
             _hearingSystem = newHearingSystem;
-            ((INotifyPropertyChanged)_hearingSystem.Left).PropertyChanged += OnHearingModelPropertyChanged;
-            ((INotifyPropertyChanged)_hearingSystem.Right).PropertyChanged += OnHearingModelPropertyChanged;
+            _hearingSystem.Left.PropertyChanged += OnHearingModelPropertyChanged;
+            _hearingSystem.Right.PropertyChanged += OnHearingModelPropertyChanged;
             _hearingSystem.HearingSystemConfigurationChanged += OnHearingSystemConfigurationChanged;
         }
 
         private void DetachFromHearingSystem(IHearingSystem oldHearingSystem)
         {
-            ((INotifyPropertyChanged)oldHearingSystem.Left).PropertyChanged -= OnHearingModelPropertyChanged;
-            ((INotifyPropertyChanged)oldHearingSystem.Right).PropertyChanged -= OnHearingModelPropertyChanged;
+            oldHearingSystem.Left.PropertyChanged -= OnHearingModelPropertyChanged;
+            oldHearingSystem.Right.PropertyChanged -= OnHearingModelPropertyChanged;
             oldHearingSystem.HearingSystemConfigurationChanged -= OnHearingSystemConfigurationChanged;
         }
 
