@@ -397,7 +397,7 @@ namespace Gandalf.ViewModels
             }
             else
             {
-                _tracker.ProgramEvent().ChangedProgram((int)newSelectedProgram.ProgramInformation.Index, newSelectedProgram.ProgramInformation.EnvironmentId, "Overview", programManager.IsInFavorite, "SmartPhone");
+                _tracker.ProgramEvent().ChangedProgram(newSelectedProgram.ProgramInformation.Index, newSelectedProgram.ProgramInformation.EnvironmentId, "Overview", programManager.IsInFavorite, "SmartPhone");
                 // The UI is refreshed before ChangeSelectedProgram is called. The active mark on
                 // the device then follows later through the SelectedProgramIndex change on the
                 // instruments.
