@@ -408,7 +408,7 @@ namespace Gandalf.ViewModels
         /// </summary>
         private static uint ProgramEnvironmentId(IHearingInstrument hearingInstrument)
         {
-            return (uint)hearingInstrument.GetProgramForIndex(hearingInstrument.SelectedProgramIndex).UnifiedEnvironmentId;
+            return hearingInstrument.GetProgramForIndex(hearingInstrument.SelectedProgramIndex).UnifiedEnvironmentId;
         }
 
 		///<summary>    
