@@ -841,7 +841,7 @@ public class ModelMapper
 				// For example, 127 gives -0.5, 254 gives 0 and 0 gives -1. The tracker receives
 				// both old and new values in UI units, so the old value is read before either side
 				// is written.
-				float sliderValue = (float)volume / 254f - 1f;
+				float sliderValue = volume / 254f - 1f;
 				_watchTracker.MicrophoneVolume(oldUiVolume, VolumeMapper.FromSliderToUi(sliderValue), programManager.GetCurrentSelectedEnvironmentID(), (int)programManager.GetCurrentSelectedProgramIndex().Value, "Volume", programManager.IsInFavorite);
 			}
 			else if (key == ModelKey.MicrophoneAttenuationMuted)
@@ -871,7 +871,7 @@ public class ModelMapper
 					rightDeviceVolume.CurrentVolume = (byte)volume;
 					hearingSystem.Right.DeviceVolume = rightDeviceVolume;
 				}
-				float sliderValue = (float)volume / 254f - 1f;
+				float sliderValue = volume / 254f - 1f;
 				_watchTracker.StreamerVolume(oldUiVolume, VolumeMapper.FromSliderToUi(sliderValue), programManager.GetCurrentSelectedEnvironmentID(), (int)programManager.GetCurrentSelectedProgramIndex().Value, programManager.GetCurrentSelectedProgram().DeviceType.ToString(), programManager.IsInFavorite);
 			}
 			else if (key == ModelKey.StreamerAttenuationMuted)
