@@ -26,10 +26,8 @@ internal static class IProgramExtensions
                 programManager.IsConnected(Managers.ProgramSide.Both) && 
                 !programManager.IsHiInTwoDifferentPrograms())
             {
-                // Casts each selected program to IAdvancedFeatures; a program that does not
-                // implement it throws InvalidCastException when tsgCheck is true.
                 return hearingSystem.Left.MixInState != hearingSystem.Right.MixInState || 
-                       (tsgCheck && ((IAdvancedFeatures)hearingSystem.Left.SelectedProgram).TSGEnabled != ((IAdvancedFeatures)hearingSystem.Right.SelectedProgram).TSGEnabled);
+                       (tsgCheck && hearingSystem.Left.SelectedProgram.TSGEnabled != hearingSystem.Right.SelectedProgram.TSGEnabled);
             }
         }
 
