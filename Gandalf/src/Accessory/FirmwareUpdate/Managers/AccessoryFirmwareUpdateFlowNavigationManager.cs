@@ -102,7 +102,7 @@ namespace Gandalf.Accessory.FirmwareUpdate.Managers
         {
             // Rechecked here because the battery may have dropped while the user read the
             // instructions.
-            if (AccessoryDevice.AdvertisementPackage?.BatteryLevel < 3)
+            if (AccessoryDevice.AdvertisementPackage?.BatteryLevel < LowBatteryLimit)
             {
                 await NavigateAsync(typeof(AccessoryFirmwareUpdateBatteryLowViewModel));
             }
