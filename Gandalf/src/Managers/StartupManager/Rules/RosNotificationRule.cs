@@ -50,16 +50,16 @@ public class RosNotificationRule : IRuleAsync
         foreach (Gandalf.ROS.RosRemoteNotificationType notifType in Enum.GetValues(typeof(Gandalf.ROS.RosRemoteNotificationType)))
         {
             // .Result blocks synchronously on the checker's task.
-            var fprni = _rosNotificationChecker.GetFirstPendingRosRemoteNotificationInfo(notifType, latestCheck).Result;
-            if (fprni == null)
+            var notificationInfo = _rosNotificationChecker.GetFirstPendingRosRemoteNotificationInfo(notifType, latestCheck).Result;
+            if (notificationInfo == null)
             {
-                fprni = _rosNotificationChecker.GetFirstUnhandledRosRemoteNotificationInfo(notifType).Result;
+                notificationInfo = _rosNotificationChecker.GetFirstUnhandledRosRemoteNotificationInfo(notifType).Result;
             }
-            if (fprni != null)
+            if (notificationInfo != null)
             {
-                logger.Trace("Handle pending RosNotification of type {0}", fprni.ToString());
+                logger.Trace("Handle pending RosNotification of type {0}", notificationInfo.ToString());
                 // The reporter passed in always claims the application is active.
-                Gandalf.ROS.RosNotificationHelper.HandleNotification(new Tmp(), fprni, null, true);
+                Gandalf.ROS.RosNotificationHelper.HandleNotification(new Tmp(), notificationInfo, null, true);
             }
         }
 
