@@ -49,7 +49,7 @@ namespace Gandalf.ROS
         private MvxCommand GenerateRollbackCommand()
         {
             RftCache rftCache = ROSCacheHelper.RftCache;
-            PageViewModelAction pvma = PageViewModelAction.Undefined;
+            PageViewModelAction installAction = PageViewModelAction.Undefined;
             RftRollBackInfo? rbi = null;
 
             if (DemoModeHelper.IsInDemoMode)
@@ -86,11 +86,11 @@ namespace Gandalf.ROS
             // A rollback package takes priority over the dispenser package when both are present.
             if (rbi.RollbackPackage != null)
             {
-                pvma = PageViewModelAction.RollBack;
+                installAction = PageViewModelAction.RollBack;
             }
             else if (rbi.DispenserPackage != null)
             {
-                pvma = PageViewModelAction.RollBackDispenser;
+                installAction = PageViewModelAction.RollBackDispenser;
             }
             else
             {
@@ -103,7 +103,7 @@ namespace Gandalf.ROS
                 {
                     RfxId = rbi.RftId,
                     ItemType = HIUpdateItemType.RFT,
-                    InstallAction = pvma
+                    InstallAction = installAction
                 };
                 await _navigationService.Navigate<InstallGuideViewModel, PageViewModelInitArguments>(args);
 
