@@ -338,34 +338,34 @@ namespace Gandalf.ROS.UpdatesAndRequests
 		private void AddRsrItems(ItemFilter filter, List<PageElementViewModel> result)
 		{
 			var requestsResult = new List<PageElementViewModel>();
-			foreach (var rswViewModel in RsrCache.ActiveItems.Where(x => x.IsClosed == filter.IsClosed)
+			foreach (var rsrViewModel in RsrCache.ActiveItems.Where(x => x.IsClosed == filter.IsClosed)
 				         .OrderByDescending(x => x.RsrData.ReceivedDate).ToList())
 			{
 				// Open requests already covered by an update are hidden so they aren't listed
 				// twice.
-				if (rswViewModel.IsClosed || (!RftCache.HasRftForRsr(rswViewModel)))
+				if (rsrViewModel.IsClosed || (!RftCache.HasRftForRsr(rsrViewModel)))
 				{
 					if (IsInDemoMode)
 					{
-						var resultItem = new UpdateAndRequestPageElementViewModel(rswViewModel);
+						var resultItem = new UpdateAndRequestPageElementViewModel(rsrViewModel);
 						requestsResult.Add(resultItem);
 					}
 					else
 					{
 						// Outside demo mode, a request without a Bluetooth address or HI id is
 						// left out.
-						if (!string.IsNullOrEmpty(rswViewModel.RsrData.BTAddress) &&
-						    !string.IsNullOrEmpty(rswViewModel.RsrData.HiId))
+						if (!string.IsNullOrEmpty(rsrViewModel.RsrData.BTAddress) &&
+						    !string.IsNullOrEmpty(rsrViewModel.RsrData.HiId))
 						{
-							var resultItem = new UpdateAndRequestPageElementViewModel(rswViewModel);
+							var resultItem = new UpdateAndRequestPageElementViewModel(rsrViewModel);
 							requestsResult.Add(resultItem);
 						}
 					}
 
 					if (!filter.IsClosed)
 					{
-						logger.Trace("Added open RSR – {0}, {1}", rswViewModel.RsrData.Id,
-							rswViewModel.RsrData.Description);
+						logger.Trace("Added open RSR – {0}, {1}", rsrViewModel.RsrData.Id,
+							rsrViewModel.RsrData.Description);
 					}
 				}
 			}
