@@ -68,7 +68,7 @@ namespace Gandalf.ViewModels
         private readonly IAIAssistantManager _aiAssistant;
         private readonly FenreVioPicManager _fitPicManager;
         private readonly IMvxNavigationService _navigationService;
-        private readonly IConnectionManagerConfiguration _cmc;
+        private readonly IConnectionManagerConfiguration _connectionManagerConfiguration;
         private readonly ITracker _tracker;
         private readonly IConnectionManager _connectionManager;
         private readonly IAccessoryManager _accessoryManager;
@@ -176,7 +176,7 @@ namespace Gandalf.ViewModels
 
             // The connection configuration is resolved from the IoC container, not injected, so it
             // must be registered before this view model is built.
-            _cmc = Mvx.IoCProvider.GetSingleton<IConnectionManagerConfiguration>();
+            _connectionManagerConfiguration = Mvx.IoCProvider.GetSingleton<IConnectionManagerConfiguration>();
             SetTrackingDimension(_isDemoMode);
 
             Header = Gandalf.ViewModels.Common.Factories.HeaderViewModelFactory.CreateHeader(new StringsIds(LocalizedString.People.TabBarMoreTitle), ColorStyles.Light);
@@ -529,7 +529,7 @@ namespace Gandalf.ViewModels
                 }
 
                 if (!Mvx.IoCProvider.GetSingleton<IConnectionManager>().AnyHearingInstrumentsPairedAtOSLevel() 
-                    && _cmc.UseScanForDiscovery)
+                    && _connectionManagerConfiguration.UseScanForDiscovery)
                 {
                     return true;
                 }
@@ -662,7 +662,7 @@ namespace Gandalf.ViewModels
         {
             if (e.PropertyName == nameof(IConnectionManagerConfiguration.DisconnectWhenGoingToBackground))
             {
-                KeepConnection = _cmc.DisconnectWhenGoingToBackground;
+                KeepConnection = _connectionManagerConfiguration.DisconnectWhenGoingToBackground;
             }
         }
 
@@ -883,7 +883,7 @@ namespace Gandalf.ViewModels
         {
             get
             {
-                return _cmc.DisconnectWhenGoingToBackground;
+                return _connectionManagerConfiguration.DisconnectWhenGoingToBackground;
             }
 
             set
@@ -895,7 +895,7 @@ namespace Gandalf.ViewModels
                 {
                     DisconnectInBackgroundSwitch.SwitchViewModel.SelectedValue = value;
                 }
-                _cmc.DisconnectWhenGoingToBackground = value;
+                _connectionManagerConfiguration.DisconnectWhenGoingToBackground = value;
                 RaisePropertyChanged(() => KeepConnection);
             }
         }
@@ -1018,7 +1018,7 @@ namespace Gandalf.ViewModels
         {
             DetachEventHandlers();
             // Wire-up the event handlers
-            _cmc.PropertyChanged += ConnectionManagerPropertyChanged;
+            _connectionManagerConfiguration.PropertyChanged += ConnectionManagerPropertyChanged;
             _hearingModel.PropertyChanged += HearingModelPropertyChanged;
             _pairingProvider.OnPairingChanged += PairingProvider_OnPairingChanged;
             _hearingModel.HearingSystemChanged += UpdateMenu_EventHandler;
@@ -1050,7 +1050,7 @@ namespace Gandalf.ViewModels
 
         private void DetachEventHandlers()
         {
-            _cmc.PropertyChanged -= ConnectionManagerPropertyChanged;
+            _connectionManagerConfiguration.PropertyChanged -= ConnectionManagerPropertyChanged;
             _hearingModel.PropertyChanged -= HearingModelPropertyChanged;
             _pairingProvider.OnPairingChanged -= PairingProvider_OnPairingChanged;
             _hearingModel.HearingSystemChanged -= UpdateMenu_EventHandler;
