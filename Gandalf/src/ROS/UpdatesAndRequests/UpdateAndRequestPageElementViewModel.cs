@@ -645,7 +645,7 @@ namespace Gandalf.ROS.UpdatesAndRequests
 
 		private void SetRftReadAction(bool isHot)
 		{
-			var ccommand = new MvxCommand(async () =>
+			var readCommand = new MvxCommand(async () =>
 			{
 				IsNew = rfxInfo.IsNew = false;
 				ROSCacheHelper.RftCache.Save();
@@ -655,14 +655,14 @@ namespace Gandalf.ROS.UpdatesAndRequests
 			});
 
 			var buttonTitle = new StringsIds("ROSGeneralReadActionButtonTitle");
-			Action = CreateAction(ccommand, buttonTitle, isHot);
+			Action = CreateAction(readCommand, buttonTitle, isHot);
 		}
 
 		private void SetRsrReadAction(bool isHot, string rsrId, string hiId, string btAddress, RSRResponseInfo rsrData)
 		{
 			// Unlike the RFT actions, this navigation is not awaited, so the command returns
 			// before the page opens.
-			var ccommand = new MvxCommand(() =>
+			var readCommand = new MvxCommand(() =>
 			{
 				if (rsrData != null)
 				{
@@ -675,7 +675,7 @@ namespace Gandalf.ROS.UpdatesAndRequests
 			});
 
 			var buttonTitle = new StringsIds("ROSGeneralReadActionButtonTitle");
-			Action = CreateAction(ccommand, buttonTitle, isHot);
+			Action = CreateAction(readCommand, buttonTitle, isHot);
 		}
 
 		private bool AnyErrorInHI()
