@@ -69,7 +69,7 @@ namespace Gandalf.ViewModels.More
                 persistenceManager.SetUserSetting("sound_enhancer_preference", false);
             }
 
-            LabelAndSwitchViewModel cAdjElem = LabelAndSwitchViewModel.CreateLabelAndSwitchViewModel(
+            LabelAndSwitchViewModel crownAdjustmentElem = LabelAndSwitchViewModel.CreateLabelAndSwitchViewModel(
                     new StringsIds("WatchSettingCrownAdjustmentHeader"),
                     SharedThemeManager.LightTheme.Background,
                     crownScrollAdjustment == null ? true : crownScrollAdjustment.Value);
@@ -84,7 +84,7 @@ namespace Gandalf.ViewModels.More
                     SharedThemeManager.LightTheme.Background,
                     soundEnhancer == null ? false : soundEnhancer.Value);
 
-            ((System.ComponentModel.INotifyPropertyChanged)cAdjElem.SwitchViewModel).PropertyChanged += (sender, e) =>
+            ((System.ComponentModel.INotifyPropertyChanged)crownAdjustmentElem.SwitchViewModel).PropertyChanged += (sender, e) =>
             {
                 SwitchViewModel switchVM = sender as SwitchViewModel;
                 // The handler checks the property name against SelectedValue, so other property
@@ -123,7 +123,7 @@ namespace Gandalf.ViewModels.More
                     IndentationLevel = -1.0f,
                     BackgroundColor = SharedThemeManager.LightTheme.Background3
                 },
-                cAdjElem,
+                crownAdjustmentElem,
                 FooterMessageViewModel.CreateFooterMessageWithText(new StringsIds("WatchSettingCrownAdjustmentDescription")),
                 hapticElem,
                 FooterMessageViewModel.CreateFooterMessageWithText(new StringsIds("WatchSettingHapticFeedbackDescription")),
