@@ -703,7 +703,7 @@ namespace Gandalf.ViewModels
             }
         }
 
-        private void SetoState(bool? value, ReadyCheckRadioButtonViewModel model)
+        private void SetState(bool? value, ReadyCheckRadioButtonViewModel model)
         {
             if (model == null)
                 return;
