@@ -62,7 +62,7 @@ namespace Gandalf.Droid.Shared.Adapters
             if (namespaceName.Length > 0)
             {
                 /*
-                 * This is fix for #58472/#56973
+                 * This is a fix for a wrong fragment namespace.
                  * 
                  * When having large tabbed screen (Messages), the view pager after user scrolled one screen forward/backwards
                  * then return to the previous screen, the X.ViewPager wants to use the default reflection to create the required
