@@ -181,7 +181,7 @@ namespace AndroidX.Fragment.App
                         State = StateAttached;
                         OnAttach(Context);
 #pragma warning disable CS0612
-                        OnAttach((Android.App.Activity)Activity);
+                        OnAttach(Activity);
 #pragma warning restore CS0612
                         HostManager.DispatchLifecycle(this, c => c.OnFragmentAttached(HostManager, this, Context));
                         break;
