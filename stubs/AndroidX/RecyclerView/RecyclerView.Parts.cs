@@ -155,7 +155,7 @@ namespace AndroidX.RecyclerView.Widget
             public LayoutParams(Context c, IAttributeSet attrs) : base(c, attrs) { }
             public LayoutParams(ViewGroup.MarginLayoutParams source) : base(source) { }
             public LayoutParams(ViewGroup.LayoutParams source) : base(source) { }
-            public LayoutParams(LayoutParams source) : base((ViewGroup.LayoutParams)source) { }
+            public LayoutParams(LayoutParams source) : base(source) { }
 
             internal ViewHolder Holder { get; set; }
             internal Rect DecorInsets { get; } = new Rect();
