@@ -196,7 +196,7 @@ namespace MvvmCross.Navigation
             // not complete the navigation with the default result first.
             var completion = viewModel.CloseCompletionSource;
             viewModel.CloseCompletionSource = null;
-            var closed = await Close((IMvxViewModel)viewModel, cancellationToken).ConfigureAwait(false);
+            var closed = await Close(viewModel, cancellationToken).ConfigureAwait(false);
             if (closed)
                 completion?.TrySetResult(result);
             else
