@@ -66,7 +66,7 @@ namespace MvvmCross.WeakSubscription
             }
             try
             {
-                _method.Invoke(target, new[] { sender, (object)e });
+                _method.Invoke(target, new[] { sender, e });
             }
             catch (TargetInvocationException ex) when (ex.InnerException != null)
             {
