@@ -54,7 +54,7 @@ namespace Gandalf.Tests
             Assert.True(RunningApp.PumpUntil(() => (card = (Page() as UpdatesAndRequestsViewModel)?.PageElements.OfType<UpdateAndRequestPageElementViewModel>().FirstOrDefault(c => c.Title.Text.Text == "Less wind noise")) != null));
             ShownButtons.Tap(card.Action);
             Assert.True(RunningApp.PumpUntil(() => Page() is Gandalf.ROS.RFTDetailsViewModel details && details.Footer.ButtonList.Any()));
-            Cloud.Await(navigation.Close((UpdatesAndRequestsViewModel)Fragments().OfType<UpdatesAndRequestsFragment>().Single().ViewModel));
+            Cloud.Await(navigation.Close(Fragments().OfType<UpdatesAndRequestsFragment>().Single().ViewModel));
             Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.MainActivity));
             Assert.True(RunningApp.PumpUntil(() => (main.MyBrandNameBadge ?? 0) == before && UpdatesItemBadge(main) == null));
         }
