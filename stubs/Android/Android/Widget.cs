@@ -40,14 +40,14 @@ namespace Android.Widget
                 int gravity = (int)((c.LayoutParameters as LayoutParams)?.Gravity ?? 0), w = c.MeasuredWidth, h = c.MeasuredHeight;
                 int x = (gravity & 0x07) switch
                 {
-                    1 => PaddingLeft + (right - PaddingLeft - w) / 2 + (m?.LeftMargin ?? 0) - (m?.RightMargin ?? 0),
-                    5 => right - w - (m?.RightMargin ?? 0),
+                    (int)GravityFlags.CenterHorizontal => PaddingLeft + (right - PaddingLeft - w) / 2 + (m?.LeftMargin ?? 0) - (m?.RightMargin ?? 0),
+                    (int)GravityFlags.Right => right - w - (m?.RightMargin ?? 0),
                     _ => PaddingLeft + (m?.LeftMargin ?? 0),
                 };
                 int y = (gravity & 0x70) switch
                 {
-                    0x10 => PaddingTop + (bottom - PaddingTop - h) / 2 + (m?.TopMargin ?? 0) - (m?.BottomMargin ?? 0),
-                    0x50 => bottom - h - (m?.BottomMargin ?? 0),
+                    (int)GravityFlags.CenterVertical => PaddingTop + (bottom - PaddingTop - h) / 2 + (m?.TopMargin ?? 0) - (m?.BottomMargin ?? 0),
+                    (int)GravityFlags.Bottom => bottom - h - (m?.BottomMargin ?? 0),
                     _ => PaddingTop + (m?.TopMargin ?? 0),
                 };
                 c.Layout(x, y, x + w, y + h);
@@ -156,7 +156,7 @@ namespace Android.Widget
         {
             bool vertical = Orientation == Orientation.Vertical;
             int x = PaddingLeft, y = PaddingTop;
-            int minorGravity = vertical ? (int)Gravity & 0x07 : ((int)Gravity & 0x70) == 0 ? 0x30 : (int)Gravity & 0x70;
+            int minorGravity = vertical ? (int)Gravity & 0x07 : ((int)Gravity & 0x70) == 0 ? (int)GravityFlags.Top : (int)Gravity & 0x70;
             for (int i = 0; i < ChildCount; i++)
             {
                 var c = GetChildAt(i);
@@ -167,15 +167,15 @@ namespace Android.Widget
                 int lm = m?.LeftMargin ?? 0, tm = m?.TopMargin ?? 0, rm = m?.RightMargin ?? 0, bm = m?.BottomMargin ?? 0;
                 int cl = !vertical ? x + lm : (gravity & 0x07) switch
                 {
-                    1 => PaddingLeft + (r - l - PaddingLeft - PaddingRight - c.MeasuredWidth) / 2 + lm - rm,
-                    5 => r - l - PaddingRight - c.MeasuredWidth - rm,
+                    (int)GravityFlags.CenterHorizontal => PaddingLeft + (r - l - PaddingLeft - PaddingRight - c.MeasuredWidth) / 2 + lm - rm,
+                    (int)GravityFlags.Right => r - l - PaddingRight - c.MeasuredWidth - rm,
                     _ => PaddingLeft + lm,
                 };
                 int ct = vertical ? y + tm : (gravity & 0x70) switch
                 {
-                    0x30 => PaddingTop + tm,
-                    0x10 => PaddingTop + (b - t - PaddingTop - PaddingBottom - c.MeasuredHeight) / 2 + tm - bm,
-                    0x50 => b - t - PaddingBottom - c.MeasuredHeight - bm,
+                    (int)GravityFlags.Top => PaddingTop + tm,
+                    (int)GravityFlags.CenterVertical => PaddingTop + (b - t - PaddingTop - PaddingBottom - c.MeasuredHeight) / 2 + tm - bm,
+                    (int)GravityFlags.Bottom => b - t - PaddingBottom - c.MeasuredHeight - bm,
                     _ => PaddingTop,
                 };
                 c.Layout(cl, ct, cl + c.MeasuredWidth, ct + c.MeasuredHeight);
