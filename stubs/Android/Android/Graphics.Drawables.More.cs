@@ -95,7 +95,7 @@ namespace Android.Graphics.Drawables
         sealed class Layer
         {
             public Drawable Drawable;
-            public int Id = -1;
+            public int Id = View.NoId;
             public int Left, Top, Right, Bottom;
         }
         readonly List<Layer> layers;
