@@ -71,8 +71,8 @@ namespace Gandalf.Tests
         /// window, or (when clickable) another view over it takes the touch. A slider is touched at the given fraction of its width.</summary>
         public static void Tap(View view, float at = 0.5f)
         {
-            var shown = DateTime.UtcNow.AddSeconds(2);
-            while (!Shown(view) && DateTime.UtcNow < shown)
+            var deadline = DateTime.UtcNow.AddSeconds(2);
+            while (!Shown(view) && DateTime.UtcNow < deadline)
                 Android.OS.Looper.PumpMainLoop(TimeSpan.FromMilliseconds(50));
             ScrollTo(view);
             Assert.True(view.Width > 0 && view.Height > 0, $"{Name(view)} has no size ({view.Width}x{view.Height})");
