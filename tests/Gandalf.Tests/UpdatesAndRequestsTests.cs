@@ -62,8 +62,8 @@ namespace Gandalf.Tests
             {
                 if (page is InstallGuideViewModel guide) // its billboard: header, instructions and picture, each with a size
                 {
-                    var b = guide.BillboardViewModel;
-                    Assert.True(RunningApp.PumpUntil(() => new object[] { b.HeaderLabel, b.InstructionLabel1, b.Image, b.InstructionLabel2 }.All(m => Views.Find<Android.Views.View>(Fragment().View)
+                    var billboard = guide.BillboardViewModel;
+                    Assert.True(RunningApp.PumpUntil(() => new object[] { billboard.HeaderLabel, billboard.InstructionLabel1, billboard.Image, billboard.InstructionLabel2 }.All(m => Views.Find<Android.Views.View>(Fragment().View)
                         .Any(v => ((v as LabelControl)?.DataContext ?? (v as ImageControl)?.DataContext) == m && v.Width > 0 && v.Height > 0 && Screen.InWindow(v, 0).Window != null))), "the install guide shows no billboard");
                 }
                 if (page is InstallationViewModel) // the percentage under the bar reads with a text's height, and the phone above it with a size, while the install runs (a few ms here)
