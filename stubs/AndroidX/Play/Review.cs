@@ -59,8 +59,7 @@ namespace Com.Google.Android.Play.Core.Tasks
             exception = error;
             foreach (var listener in listeners)
             {
-                var l = listener;
-                new Handler(Looper.MainLooper).Post(() => l.OnComplete(this));
+                new Handler(Looper.MainLooper).Post(() => listener.OnComplete(this));
             }
             listeners.Clear();
         }
