@@ -59,7 +59,7 @@ public class RosNotificationRule : IRuleAsync
             {
                 logger.Trace("Handle pending RosNotification of type {0}", notificationInfo.ToString());
                 // The reporter passed in always claims the application is active.
-                Gandalf.ROS.RosNotificationHelper.HandleNotification(new Tmp(), notificationInfo, null, true);
+                Gandalf.ROS.RosNotificationHelper.HandleNotification(new AlwaysActiveStateReporter(), notificationInfo, null, true);
             }
         }
 
@@ -120,7 +120,7 @@ public class RosNotificationRule : IRuleAsync
     
     private static readonly ILogger logger = LogProvider.LogManager.GetLogger<RosNotificationRule>();
 
-    public class Tmp : Gandalf.ROS.IApplicationStateReporter
+    public class AlwaysActiveStateReporter : Gandalf.ROS.IApplicationStateReporter
     {
         public bool IsApplicationActive { get { return true; } }
     }
