@@ -164,7 +164,7 @@ namespace CyveZo.App.BLE.XPlatform.RemoteCommunication
 
                 // isNew is true only on the first sighting within the current scan. Later
                 // sightings only refresh the advertisement and RSSI.
-                if (!_discoveredDevices.Contains((IBleDevice)wrapper))
+                if (!_discoveredDevices.Contains(wrapper))
                 {
                     _discoveredDevices.Add(wrapper);
                     isNew = true;
