@@ -24,7 +24,7 @@ namespace CyveZo.App.Model
 		{
 			Index = index;
 			_name = name;
-			UnifiedEnvironmentId = (uint)unifiedEnvironmentId;
+			UnifiedEnvironmentId = unifiedEnvironmentId;
 			EnvironmentId = environmentId;
 			_category = category;
 			InputMode = inputMode;
