@@ -56,7 +56,7 @@ namespace CyveZo.App.Tracking
             if (implementation == null)
                 throw new InvalidOperationException("No tracking event implements " + eventInterface.FullName);
 
-            return (ITrackingEvent)Activator.CreateInstance(implementation, (IEventTracker)this);
+            return (ITrackingEvent)Activator.CreateInstance(implementation, this);
         }
 
         private static IEnumerable<Type> GetTypes(Assembly assembly)
