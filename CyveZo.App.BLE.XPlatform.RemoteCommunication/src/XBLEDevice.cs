@@ -188,8 +188,7 @@ namespace CyveZo.App.BLE.XPlatform.RemoteCommunication
         {
             get
             {
-                var strength = GetSignalStrength(_lastAverageRSSI);
-                return strength;
+                return GetSignalStrength(_lastAverageRSSI);
             }
         }
 
