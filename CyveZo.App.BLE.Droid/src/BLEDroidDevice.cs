@@ -59,7 +59,7 @@ namespace CyveZo.App.BLE.Droid
 		/// <summary>
 		/// This lock is static, so bonding is serialized across every device and not just this one.
 		/// </summary>
-		private static AsyncLock al = new AsyncLock();
+		private static AsyncLock _bondingLock = new AsyncLock();
 		private readonly AsyncLock _openChannelLock = new AsyncLock();
 
 		internal readonly bt.BluetoothDevice device;
@@ -474,7 +474,7 @@ namespace CyveZo.App.BLE.Droid
 
 			_owner.AddToQueue(this, async () =>
 			{
-				using (await al.LockAsync())
+				using (await _bondingLock.LockAsync())
 				{
 					logger.Trace("Starting bonding {0}", UUID);
 
