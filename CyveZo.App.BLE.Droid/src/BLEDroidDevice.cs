@@ -541,18 +541,18 @@ namespace CyveZo.App.BLE.Droid
 		{
 			get
 			{
-				var devbs = device.BondState;
+				var bondState = device.BondState;
 
-				if (devbs == bt.Bond.None)
+				if (bondState == bt.Bond.None)
 				{
 					return BLEBondState.None;
 				}
 
-				else if (devbs == bt.Bond.Bonded)
+				else if (bondState == bt.Bond.Bonded)
 				{
 					return BLEBondState.Bonded;
 				}
-				else if (devbs == bt.Bond.Bonding)
+				else if (bondState == bt.Bond.Bonding)
 				{
 					return BLEBondState.Bonding;
 				}
