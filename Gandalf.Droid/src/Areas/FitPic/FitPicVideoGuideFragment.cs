@@ -34,10 +34,10 @@ namespace Gandalf.Droid.Areas.FitPic
             SetupVideoConstraints(ConstraintSet constraintSet)
         {
             // Id 0 is the parent, so all four edges are pinned to the container.
-            constraintSet.Connect(_videoView.Id, ConstraintSet.Top, 0, ConstraintSet.Top);
-            constraintSet.Connect(_videoView.Id, ConstraintSet.Start, 0, ConstraintSet.Start);
-            constraintSet.Connect(_videoView.Id, ConstraintSet.End, 0, ConstraintSet.End);
-            constraintSet.Connect(_videoView.Id, ConstraintSet.Bottom, 0, ConstraintSet.Bottom);
+            constraintSet.Connect(_videoView.Id, ConstraintSet.Top, ConstraintSet.ParentId, ConstraintSet.Top);
+            constraintSet.Connect(_videoView.Id, ConstraintSet.Start, ConstraintSet.ParentId, ConstraintSet.Start);
+            constraintSet.Connect(_videoView.Id, ConstraintSet.End, ConstraintSet.ParentId, ConstraintSet.End);
+            constraintSet.Connect(_videoView.Id, ConstraintSet.Bottom, ConstraintSet.ParentId, ConstraintSet.Bottom);
         }
 
         private void VideoView_OnMediaPlayerReady(object sender, EventArgs e)

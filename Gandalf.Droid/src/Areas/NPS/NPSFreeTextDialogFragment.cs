@@ -56,8 +56,8 @@ namespace Gandalf.Droid.Areas.NPS
         /// </summary>
         protected override void SetupCustomConstraints(ConstraintSet constraintSet)
         {
-            constraintSet.Connect(_customContainer.Id, ConstraintSet.Start, 0, ConstraintSet.Start);
-            constraintSet.Connect(_customContainer.Id, ConstraintSet.End, 0, ConstraintSet.End);
+            constraintSet.Connect(_customContainer.Id, ConstraintSet.Start, ConstraintSet.ParentId, ConstraintSet.Start);
+            constraintSet.Connect(_customContainer.Id, ConstraintSet.End, ConstraintSet.ParentId, ConstraintSet.End);
             constraintSet.Connect(_customContainer.Id, ConstraintSet.Top, _messageLabel.Id, ConstraintSet.Bottom);
             constraintSet.Connect(_customContainer.Id, ConstraintSet.Bottom, _horizontalDivider.Id, ConstraintSet.Top);
             // The editor's own constraints are applied only after the container is placed.
@@ -71,12 +71,12 @@ namespace Gandalf.Droid.Areas.NPS
             int topMargin = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, ViewModel.EditorMarginTopBottom, Resources.DisplayMetrics);
             int sideMargin = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, ViewModel.EditorMarginSide, Resources.DisplayMetrics);
             int editorHeight = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, ViewModel.EditorHeight, Resources.DisplayMetrics);
-            constraintSet.Connect(_editor.Id, ConstraintSet.Top, 0, ConstraintSet.Top, topMargin);
-            constraintSet.Connect(_editor.Id, ConstraintSet.Start, 0, ConstraintSet.Start, sideMargin);
-            constraintSet.Connect(_editor.Id, ConstraintSet.End, 0, ConstraintSet.End, sideMargin);
+            constraintSet.Connect(_editor.Id, ConstraintSet.Top, ConstraintSet.ParentId, ConstraintSet.Top, topMargin);
+            constraintSet.Connect(_editor.Id, ConstraintSet.Start, ConstraintSet.ParentId, ConstraintSet.Start, sideMargin);
+            constraintSet.Connect(_editor.Id, ConstraintSet.End, ConstraintSet.ParentId, ConstraintSet.End, sideMargin);
             // The top margin is reused at the bottom, so spacing above and below the editor is the
             // same.
-            constraintSet.Connect(_editor.Id, ConstraintSet.Bottom, 0, ConstraintSet.Bottom, topMargin);
+            constraintSet.Connect(_editor.Id, ConstraintSet.Bottom, ConstraintSet.ParentId, ConstraintSet.Bottom, topMargin);
             // A fixed height, so the top and bottom constraints only centre the editor in the
             // container.
             constraintSet.ConstrainHeight(_editor.Id, editorHeight);

@@ -94,8 +94,8 @@ namespace Gandalf.Droid.Areas.NPS
 
         protected override void SetupCustomConstraints(ConstraintSet constraintSet)
         {
-            constraintSet.Connect(_customContainer.Id, ConstraintSet.Start, 0, ConstraintSet.Start);
-            constraintSet.Connect(_customContainer.Id, ConstraintSet.End, 0, ConstraintSet.End);
+            constraintSet.Connect(_customContainer.Id, ConstraintSet.Start, ConstraintSet.ParentId, ConstraintSet.Start);
+            constraintSet.Connect(_customContainer.Id, ConstraintSet.End, ConstraintSet.ParentId, ConstraintSet.End);
             constraintSet.Connect(_customContainer.Id, ConstraintSet.Top, _messageLabel.Id, ConstraintSet.Bottom);
             constraintSet.Connect(_customContainer.Id, ConstraintSet.Bottom, _horizontalDivider.Id, ConstraintSet.Top);
             ApplyCustomConstraintsToCustomControl();
@@ -111,15 +111,15 @@ namespace Gandalf.Droid.Areas.NPS
             // For example, 1 dp becomes about 3 px at a density of 2.625, as the cast truncates
             // 2.625 to 2.
             var individualDividerThickness = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, ViewModel.DividerThickness, Resources.DisplayMetrics);
-            constraintSet.Connect(_npsListTopDivider.Id, ConstraintSet.Top, 0, ConstraintSet.Top, topMargin);
-            constraintSet.Connect(_npsListTopDivider.Id, ConstraintSet.Start, 0, ConstraintSet.Start);
-            constraintSet.Connect(_npsListTopDivider.Id, ConstraintSet.End, 0, ConstraintSet.End);
+            constraintSet.Connect(_npsListTopDivider.Id, ConstraintSet.Top, ConstraintSet.ParentId, ConstraintSet.Top, topMargin);
+            constraintSet.Connect(_npsListTopDivider.Id, ConstraintSet.Start, ConstraintSet.ParentId, ConstraintSet.Start);
+            constraintSet.Connect(_npsListTopDivider.Id, ConstraintSet.End, ConstraintSet.ParentId, ConstraintSet.End);
             constraintSet.ConstrainHeight(_npsListTopDivider.Id, individualDividerThickness);
 
             constraintSet.Connect(_npsList.Id, ConstraintSet.Top, _npsListTopDivider.Id, ConstraintSet.Bottom);
-            constraintSet.Connect(_npsList.Id, ConstraintSet.Start, 0, ConstraintSet.Start);
-            constraintSet.Connect(_npsList.Id, ConstraintSet.End, 0, ConstraintSet.End);
-            constraintSet.Connect(_npsList.Id, ConstraintSet.Bottom, 0, ConstraintSet.Bottom);
+            constraintSet.Connect(_npsList.Id, ConstraintSet.Start, ConstraintSet.ParentId, ConstraintSet.Start);
+            constraintSet.Connect(_npsList.Id, ConstraintSet.End, ConstraintSet.ParentId, ConstraintSet.End);
+            constraintSet.Connect(_npsList.Id, ConstraintSet.Bottom, ConstraintSet.ParentId, ConstraintSet.Bottom);
         }
 
     }

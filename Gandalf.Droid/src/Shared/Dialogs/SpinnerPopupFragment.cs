@@ -228,10 +228,10 @@ namespace Gandalf.Droid.Shared.Dialogs
         {
             var topMargin = (int)Android.Util.TypedValue.ApplyDimension(Android.Util.ComplexUnitType.Dip, (float)ViewModel.SpinnerTopMargin, Resources.DisplayMetrics);
             // A target id of 0 means the parent container.
-            constraintSet.Connect(_spinner.Id, ConstraintSet.Top, 0, ConstraintSet.Top, topMargin);
+            constraintSet.Connect(_spinner.Id, ConstraintSet.Top, ConstraintSet.ParentId, ConstraintSet.Top, topMargin);
 
-            constraintSet.Connect(_spinner.Id, ConstraintSet.Start, 0, ConstraintSet.Start);
-            constraintSet.Connect(_spinner.Id, ConstraintSet.End, 0, ConstraintSet.End);
+            constraintSet.Connect(_spinner.Id, ConstraintSet.Start, ConstraintSet.ParentId, ConstraintSet.Start);
+            constraintSet.Connect(_spinner.Id, ConstraintSet.End, ConstraintSet.ParentId, ConstraintSet.End);
         }
 
         protected virtual void SetupMessageConstraints(ConstraintSet constraintSet)
@@ -244,16 +244,16 @@ namespace Gandalf.Droid.Shared.Dialogs
             constraintSet.Connect(_messageLabel.Id, ConstraintSet.Bottom, ViewModel.ButtonVisible ? _horizontalDivider.Id : 0, ConstraintSet.Bottom, bottomMargin);
 
             var sideMargin = (int)Android.Util.TypedValue.ApplyDimension(Android.Util.ComplexUnitType.Dip, (float)ViewModel.MessageSideMargin, Resources.DisplayMetrics);
-            constraintSet.Connect(_messageLabel.Id, ConstraintSet.Start, 0, ConstraintSet.Start, sideMargin);
-            constraintSet.Connect(_messageLabel.Id, ConstraintSet.End, 0, ConstraintSet.End, sideMargin);
+            constraintSet.Connect(_messageLabel.Id, ConstraintSet.Start, ConstraintSet.ParentId, ConstraintSet.Start, sideMargin);
+            constraintSet.Connect(_messageLabel.Id, ConstraintSet.End, ConstraintSet.ParentId, ConstraintSet.End, sideMargin);
         }
 
         protected virtual void SetupButtonConstraints(ConstraintSet constraintSet)
         {
             var buttonHeight = (int)Android.Util.TypedValue.ApplyDimension(Android.Util.ComplexUnitType.Dip, ViewModel.ButtonsHeight, Resources.DisplayMetrics);
-            constraintSet.Connect(_button.Id, ConstraintSet.Bottom, 0, ConstraintSet.Bottom);
-            constraintSet.Connect(_button.Id, ConstraintSet.Start, 0, ConstraintSet.Start);
-            constraintSet.Connect(_button.Id, ConstraintSet.End, 0, ConstraintSet.End);
+            constraintSet.Connect(_button.Id, ConstraintSet.Bottom, ConstraintSet.ParentId, ConstraintSet.Bottom);
+            constraintSet.Connect(_button.Id, ConstraintSet.Start, ConstraintSet.ParentId, ConstraintSet.Start);
+            constraintSet.Connect(_button.Id, ConstraintSet.End, ConstraintSet.ParentId, ConstraintSet.End);
             constraintSet.ConstrainHeight(_button.Id, buttonHeight);
         }
 
@@ -264,8 +264,8 @@ namespace Gandalf.Droid.Shared.Dialogs
         protected virtual void SetupHorizontalDividerConstraints(ConstraintSet constraintSet)
         {
             var dividerHeight = (int)Android.Util.TypedValue.ApplyDimension(Android.Util.ComplexUnitType.Dip, ViewModel.DividerThickness, Resources.DisplayMetrics);
-            constraintSet.Connect(_horizontalDivider.Id, ConstraintSet.Start, 0, ConstraintSet.Start);
-            constraintSet.Connect(_horizontalDivider.Id, ConstraintSet.End, 0, ConstraintSet.End);
+            constraintSet.Connect(_horizontalDivider.Id, ConstraintSet.Start, ConstraintSet.ParentId, ConstraintSet.Start);
+            constraintSet.Connect(_horizontalDivider.Id, ConstraintSet.End, ConstraintSet.ParentId, ConstraintSet.End);
             constraintSet.Connect(_horizontalDivider.Id, ConstraintSet.Bottom, _button.Id, ConstraintSet.Top);
             constraintSet.ConstrainHeight(_horizontalDivider.Id, dividerHeight);
         }

@@ -348,9 +348,9 @@ namespace Gandalf.Droid.Areas.FitPic.CameraView
 
         protected override void SetupDescriptionConstraints(ConstraintSet constraintSet)
         {
-            constraintSet.Connect(_descriptionLabel.Id, ConstraintSet.Bottom, 0, ConstraintSet.Bottom, Context.GetPxValue(20));
-            constraintSet.Connect(_descriptionLabel.Id, ConstraintSet.Start, 0, ConstraintSet.Start);
-            constraintSet.Connect(_descriptionLabel.Id, ConstraintSet.End, 0, ConstraintSet.End);
+            constraintSet.Connect(_descriptionLabel.Id, ConstraintSet.Bottom, ConstraintSet.ParentId, ConstraintSet.Bottom, Context.GetPxValue(20));
+            constraintSet.Connect(_descriptionLabel.Id, ConstraintSet.Start, ConstraintSet.ParentId, ConstraintSet.Start);
+            constraintSet.Connect(_descriptionLabel.Id, ConstraintSet.End, ConstraintSet.ParentId, ConstraintSet.End);
             constraintSet.ConstrainPercentWidth(_descriptionLabel.Id, 0.95f);
             constraintSet.ConstrainPercentHeight(_descriptionLabel.Id, 0.2f);
             // Raises the description above the preview so the camera surface does not cover it.
@@ -360,9 +360,9 @@ namespace Gandalf.Droid.Areas.FitPic.CameraView
         protected virtual void ConstrainPreview(ConstraintSet constraintSet)
         {
             constraintSet.Connect(_cameraPreviewView.Id, ConstraintSet.Top, _navigationBar.Id, ConstraintSet.Bottom);
-            constraintSet.Connect(_cameraPreviewView.Id, ConstraintSet.Start, 0, ConstraintSet.Start);
-            constraintSet.Connect(_cameraPreviewView.Id, ConstraintSet.End, 0, ConstraintSet.End);
-            constraintSet.Connect(_cameraPreviewView.Id, ConstraintSet.Bottom, 0, ConstraintSet.Bottom);
+            constraintSet.Connect(_cameraPreviewView.Id, ConstraintSet.Start, ConstraintSet.ParentId, ConstraintSet.Start);
+            constraintSet.Connect(_cameraPreviewView.Id, ConstraintSet.End, ConstraintSet.ParentId, ConstraintSet.End);
+            constraintSet.Connect(_cameraPreviewView.Id, ConstraintSet.Bottom, ConstraintSet.ParentId, ConstraintSet.Bottom);
         }
 
         private void ConstrainViewFinder(ConstraintSet constraintSet)
@@ -375,8 +375,8 @@ namespace Gandalf.Droid.Areas.FitPic.CameraView
 
         private void ConstrainCenterDot(ConstraintSet constraintSet)
         {
-            constraintSet.Connect(_centerDot.Id, ConstraintSet.Start, 0, ConstraintSet.Start);
-            constraintSet.Connect(_centerDot.Id, ConstraintSet.End, 0, ConstraintSet.End);
+            constraintSet.Connect(_centerDot.Id, ConstraintSet.Start, ConstraintSet.ParentId, ConstraintSet.Start);
+            constraintSet.Connect(_centerDot.Id, ConstraintSet.End, ConstraintSet.ParentId, ConstraintSet.End);
             // The centre dot sits 30 dp above the description. The hint and both rows of progress
             // circles are aligned to this dot.
             constraintSet.Connect(_centerDot.Id, ConstraintSet.Bottom, _descriptionLabel.Id, ConstraintSet.Top, Context.GetPxValue(30));
@@ -402,7 +402,7 @@ namespace Gandalf.Droid.Areas.FitPic.CameraView
 
             constraintSet.Connect(_leftEarImage.Id, ConstraintSet.Bottom, _leftHeadTurningProgress.Id, ConstraintSet.Bottom);
             constraintSet.Connect(_leftEarImage.Id, ConstraintSet.Top, _leftHeadTurningProgress.Id, ConstraintSet.Top);
-            constraintSet.Connect(_leftEarImage.Id, ConstraintSet.Start, 0, ConstraintSet.Start, Context.GetPxValue(10));
+            constraintSet.Connect(_leftEarImage.Id, ConstraintSet.Start, ConstraintSet.ParentId, ConstraintSet.Start, Context.GetPxValue(10));
             constraintSet.Connect(_leftEarImage.Id, ConstraintSet.End, _leftHeadTurningProgress.Id, ConstraintSet.Start);
             constraintSet.SetDimensionRatio(_leftEarImage.Id, "1");
             constraintSet.ConstrainPercentWidth(_leftEarImage.Id, 0.15f);
@@ -421,7 +421,7 @@ namespace Gandalf.Droid.Areas.FitPic.CameraView
             constraintSet.Connect(_rightEarImage.Id, ConstraintSet.Bottom, _rightHeadTurningProgress.Id, ConstraintSet.Bottom);
             constraintSet.Connect(_rightEarImage.Id, ConstraintSet.Top, _rightHeadTurningProgress.Id, ConstraintSet.Top);
             constraintSet.Connect(_rightEarImage.Id, ConstraintSet.Start, _rightHeadTurningProgress.Id, ConstraintSet.End);
-            constraintSet.Connect(_rightEarImage.Id, ConstraintSet.End, 0, ConstraintSet.End, Context.GetPxValue(10));
+            constraintSet.Connect(_rightEarImage.Id, ConstraintSet.End, ConstraintSet.ParentId, ConstraintSet.End, Context.GetPxValue(10));
             constraintSet.SetDimensionRatio(_rightEarImage.Id, "1");
             constraintSet.ConstrainPercentWidth(_rightEarImage.Id, 0.15f);
         }

@@ -97,8 +97,8 @@ namespace Gandalf.Droid.Areas.FitPic.CameraView
                 var nextId = isLast ? 0 : _circles[i+1].Id;
                 var nextSide = isLast ? ConstraintSet.End : ConstraintSet.Start;
                 
-                set.Connect(view.Id, ConstraintSet.Bottom, 0, ConstraintSet.Bottom);
-                set.Connect(view.Id, ConstraintSet.Top, 0, ConstraintSet.Top);
+                set.Connect(view.Id, ConstraintSet.Bottom, ConstraintSet.ParentId, ConstraintSet.Bottom);
+                set.Connect(view.Id, ConstraintSet.Top, ConstraintSet.ParentId, ConstraintSet.Top);
                 
                 set.Connect(view.Id, ConstraintSet.Start, previousId, previousSide);
                 set.Connect(view.Id, ConstraintSet.End, nextId, nextSide);

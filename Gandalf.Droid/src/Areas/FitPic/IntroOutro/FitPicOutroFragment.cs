@@ -20,8 +20,8 @@ namespace Gandalf.Droid.Areas.FitPic.IntroOutro
             // Image takes 30 percent of the parent height and 50 percent of its width, centred by
             // the 0.5 bias between start and end.
             constraintSet.ConstrainPercentHeight(_imageView.Id, 0.3F);
-            constraintSet.Connect(_imageView.Id, ConstraintSet.Start, 0, ConstraintSet.Start);
-            constraintSet.Connect(_imageView.Id, ConstraintSet.End, 0, ConstraintSet.End);
+            constraintSet.Connect(_imageView.Id, ConstraintSet.Start, ConstraintSet.ParentId, ConstraintSet.Start);
+            constraintSet.Connect(_imageView.Id, ConstraintSet.End, ConstraintSet.ParentId, ConstraintSet.End);
             constraintSet.SetHorizontalBias(_imageView.Id, 0.5f);
             constraintSet.ConstrainPercentWidth(_imageView.Id, .5f);
         }

@@ -155,18 +155,18 @@ namespace Gandalf.Droid.Areas.Home.AudioStreamOverAir
 		public void SetupConstraints(ConstraintSet set)
 		{
 			set.Connect(_background.Id, ConstraintSet.Top, _headerBar.Id, ConstraintSet.Top);
-			set.Connect(_background.Id, ConstraintSet.Bottom, 0, ConstraintSet.Bottom);
-			set.Connect(_background.Id, ConstraintSet.Left, 0, ConstraintSet.Left);
-			set.Connect(_background.Id, ConstraintSet.Right, 0, ConstraintSet.Right);
+			set.Connect(_background.Id, ConstraintSet.Bottom, ConstraintSet.ParentId, ConstraintSet.Bottom);
+			set.Connect(_background.Id, ConstraintSet.Left, ConstraintSet.ParentId, ConstraintSet.Left);
+			set.Connect(_background.Id, ConstraintSet.Right, ConstraintSet.ParentId, ConstraintSet.Right);
 
-			set.Connect(_mainBar.Id, ConstraintSet.Bottom, 0, ConstraintSet.Bottom);
-			set.Connect(_mainBar.Id, ConstraintSet.Left, 0, ConstraintSet.Left);
-			set.Connect(_mainBar.Id, ConstraintSet.Right, 0, ConstraintSet.Right);
+			set.Connect(_mainBar.Id, ConstraintSet.Bottom, ConstraintSet.ParentId, ConstraintSet.Bottom);
+			set.Connect(_mainBar.Id, ConstraintSet.Left, ConstraintSet.ParentId, ConstraintSet.Left);
+			set.Connect(_mainBar.Id, ConstraintSet.Right, ConstraintSet.ParentId, ConstraintSet.Right);
 
 			set.Connect(_headerBar.Id, ConstraintSet.Bottom, _mainBar.Id, ConstraintSet.Top,
 				Context.GetPxValue(0f));
-			set.Connect(_headerBar.Id, ConstraintSet.Left, 0, ConstraintSet.Left);
-			set.Connect(_headerBar.Id, ConstraintSet.Right, 0, ConstraintSet.Right);
+			set.Connect(_headerBar.Id, ConstraintSet.Left, ConstraintSet.ParentId, ConstraintSet.Left);
+			set.Connect(_headerBar.Id, ConstraintSet.Right, ConstraintSet.ParentId, ConstraintSet.Right);
 			set.ConstrainHeight(_headerBar.Id, Context.GetPxValue(37f));
 
 			set.Connect(_headerLeftLabel.Id, ConstraintSet.Top, _headerBar.Id, ConstraintSet.Top,
@@ -193,8 +193,8 @@ namespace Gandalf.Droid.Areas.Home.AudioStreamOverAir
 
 			set.Connect(_streamerList.Id, ConstraintSet.Top, _headerBar.Id, ConstraintSet.Bottom, Context.GetPxValue(0f));
 			set.Connect(_streamerList.Id, ConstraintSet.Bottom, _mainBar.Id, ConstraintSet.Top, Context.GetPxValue(0f));
-			set.Connect(_streamerList.Id, ConstraintSet.Left, 0, ConstraintSet.Left);
-			set.Connect(_streamerList.Id, ConstraintSet.Right, 0, ConstraintSet.Right);
+			set.Connect(_streamerList.Id, ConstraintSet.Left, ConstraintSet.ParentId, ConstraintSet.Left);
+			set.Connect(_streamerList.Id, ConstraintSet.Right, ConstraintSet.ParentId, ConstraintSet.Right);
 			// Starts collapsed: the list gets its visible height from the header bar's bottom
 			// margin set in SetupHeaderBarConstraints, not from its own height.
 			set.ConstrainHeight(_streamerList.Id, Context.GetPxValue(0f));
@@ -266,7 +266,7 @@ namespace Gandalf.Droid.Areas.Home.AudioStreamOverAir
 			// When the main bar is shown it sits above the bottom menu; otherwise its bottom edge
 			// reaches the parent's bottom.
 			var bottomPadding = ViewModel.ShowMainBar ? _bottomMenuSpace.Height : 0;
-			set.Connect(_mainBar.Id, ConstraintSet.Bottom, 0, ConstraintSet.Bottom, bottomPadding);
+			set.Connect(_mainBar.Id, ConstraintSet.Bottom, ConstraintSet.ParentId, ConstraintSet.Bottom, bottomPadding);
 		}
 
 		void SetupHeaderBarConstraints(ConstraintSet set)

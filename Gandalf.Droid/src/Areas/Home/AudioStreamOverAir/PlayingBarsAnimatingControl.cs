@@ -146,35 +146,35 @@ namespace Gandalf.Droid.Areas.Home.AudioStreamOverAir
 
 			// The bars form a horizontal chain across the full width, each one vertically centred.
 			// Adding or removing a bar means updating this chain too.
-			set.Connect(bar0.Id, ConstraintSet.Top, 0, ConstraintSet.Top);
-			set.Connect(bar0.Id, ConstraintSet.Bottom, 0, ConstraintSet.Bottom);
-			set.Connect(bar0.Id, ConstraintSet.Left, 0, ConstraintSet.Left);
+			set.Connect(bar0.Id, ConstraintSet.Top, ConstraintSet.ParentId, ConstraintSet.Top);
+			set.Connect(bar0.Id, ConstraintSet.Bottom, ConstraintSet.ParentId, ConstraintSet.Bottom);
+			set.Connect(bar0.Id, ConstraintSet.Left, ConstraintSet.ParentId, ConstraintSet.Left);
 			set.Connect(bar0.Id, ConstraintSet.Right, bar1.Id, ConstraintSet.Left);
 
-			set.Connect(bar1.Id, ConstraintSet.Top, 0, ConstraintSet.Top);
-			set.Connect(bar1.Id, ConstraintSet.Bottom, 0, ConstraintSet.Bottom);
+			set.Connect(bar1.Id, ConstraintSet.Top, ConstraintSet.ParentId, ConstraintSet.Top);
+			set.Connect(bar1.Id, ConstraintSet.Bottom, ConstraintSet.ParentId, ConstraintSet.Bottom);
 			set.Connect(bar1.Id, ConstraintSet.Left, bar0.Id, ConstraintSet.Right);
 			set.Connect(bar1.Id, ConstraintSet.Right, bar2.Id, ConstraintSet.Left);
 
-			set.Connect(bar2.Id, ConstraintSet.Top, 0, ConstraintSet.Top);
-			set.Connect(bar2.Id, ConstraintSet.Bottom, 0, ConstraintSet.Bottom);
+			set.Connect(bar2.Id, ConstraintSet.Top, ConstraintSet.ParentId, ConstraintSet.Top);
+			set.Connect(bar2.Id, ConstraintSet.Bottom, ConstraintSet.ParentId, ConstraintSet.Bottom);
 			set.Connect(bar2.Id, ConstraintSet.Left, bar1.Id, ConstraintSet.Right);
 			set.Connect(bar2.Id, ConstraintSet.Right, bar3.Id, ConstraintSet.Left);
 
-			set.Connect(bar3.Id, ConstraintSet.Top, 0, ConstraintSet.Top);
-			set.Connect(bar3.Id, ConstraintSet.Bottom, 0, ConstraintSet.Bottom);
+			set.Connect(bar3.Id, ConstraintSet.Top, ConstraintSet.ParentId, ConstraintSet.Top);
+			set.Connect(bar3.Id, ConstraintSet.Bottom, ConstraintSet.ParentId, ConstraintSet.Bottom);
 			set.Connect(bar3.Id, ConstraintSet.Left, bar2.Id, ConstraintSet.Right);
 			set.Connect(bar3.Id, ConstraintSet.Right, bar4.Id, ConstraintSet.Left);
 
-			set.Connect(bar4.Id, ConstraintSet.Top, 0, ConstraintSet.Top);
-			set.Connect(bar4.Id, ConstraintSet.Bottom, 0, ConstraintSet.Bottom);
+			set.Connect(bar4.Id, ConstraintSet.Top, ConstraintSet.ParentId, ConstraintSet.Top);
+			set.Connect(bar4.Id, ConstraintSet.Bottom, ConstraintSet.ParentId, ConstraintSet.Bottom);
 			set.Connect(bar4.Id, ConstraintSet.Left, bar3.Id, ConstraintSet.Right);
 			set.Connect(bar4.Id, ConstraintSet.Right, bar5.Id, ConstraintSet.Left);
 
-			set.Connect(bar5.Id, ConstraintSet.Top, 0, ConstraintSet.Top);
-			set.Connect(bar5.Id, ConstraintSet.Bottom, 0, ConstraintSet.Bottom);
+			set.Connect(bar5.Id, ConstraintSet.Top, ConstraintSet.ParentId, ConstraintSet.Top);
+			set.Connect(bar5.Id, ConstraintSet.Bottom, ConstraintSet.ParentId, ConstraintSet.Bottom);
 			set.Connect(bar5.Id, ConstraintSet.Left, bar4.Id, ConstraintSet.Right);
-			set.Connect(bar5.Id, ConstraintSet.Right, 0, ConstraintSet.Right);
+			set.Connect(bar5.Id, ConstraintSet.Right, ConstraintSet.ParentId, ConstraintSet.Right);
 		}
 	}
 }

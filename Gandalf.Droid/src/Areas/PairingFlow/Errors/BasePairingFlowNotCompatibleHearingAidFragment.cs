@@ -18,9 +18,9 @@ namespace Gandalf.Droid.Areas.PairingFlow.Errors
             // density of 2.625 (cast truncates).
             int marginTop = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, 40, Resources.DisplayMetrics);
             // The button is pinned to the parent's bottom with that margin.
-            constraintSet.Connect(_primaryButton.Id, ConstraintSet.Bottom, 0, ConstraintSet.Bottom, marginTop);
-            constraintSet.Connect(_primaryButton.Id, ConstraintSet.Start, 0, ConstraintSet.Start);
-            constraintSet.Connect(_primaryButton.Id, ConstraintSet.End, 0, ConstraintSet.End);
+            constraintSet.Connect(_primaryButton.Id, ConstraintSet.Bottom, ConstraintSet.ParentId, ConstraintSet.Bottom, marginTop);
+            constraintSet.Connect(_primaryButton.Id, ConstraintSet.Start, ConstraintSet.ParentId, ConstraintSet.Start);
+            constraintSet.Connect(_primaryButton.Id, ConstraintSet.End, ConstraintSet.ParentId, ConstraintSet.End);
             // Start and end both go to the parent, so a 0.95 width with bias 0.5 leaves 2.5% of
             // the width on each side.
             constraintSet.ConstrainPercentWidth(_primaryButton.Id, 0.95f);

@@ -17,8 +17,8 @@ namespace Gandalf.Droid.Areas.PairingFlow.Errors
             // 25 dp in pixels, e.g. about 66 px at a density of 2.625.
             int marginTop = (int)TypedValue.ApplyDimension(ComplexUnitType.Dip, 25, Resources.DisplayMetrics);
             constraintSet.Connect(_imageView.Id, ConstraintSet.Top, _navigationBar.Id, ConstraintSet.Bottom, marginTop);
-            constraintSet.Connect(_imageView.Id, ConstraintSet.Start, 0, ConstraintSet.Start);
-            constraintSet.Connect(_imageView.Id, ConstraintSet.End, 0, ConstraintSet.End);
+            constraintSet.Connect(_imageView.Id, ConstraintSet.Start, ConstraintSet.ParentId, ConstraintSet.Start);
+            constraintSet.Connect(_imageView.Id, ConstraintSet.End, ConstraintSet.ParentId, ConstraintSet.End);
             // With top and bottom both constrained, the image is centred between the navigation
             // bar and the guideline unless the height below fills the gap.
             constraintSet.Connect(_imageView.Id, ConstraintSet.Bottom, _topGuideline.Id, ConstraintSet.Bottom);
