@@ -248,7 +248,7 @@ namespace Gandalf.Tests
             addresses.ForEach(BluetoothLeScanner.TakeOffAir);
         }
 
-        private static (CloudBackend, string) Registered()
+        internal static (CloudBackend, string) Registered()
         {
             var cloud = CloudBackend.Connect(new Uri("https://localhost/"));
             var persistence = Mvx.IoCProvider.Resolve<Persistence.IPersistenceManager>();
@@ -258,7 +258,7 @@ namespace Gandalf.Tests
         }
 
         /// <summary>The call is answered on the call screen; it connects and shows the user's own picture.</summary>
-        private static Activity Answer(CloudBackend cloud, LiveSessionRecord record)
+        internal static Activity Answer(CloudBackend cloud, LiveSessionRecord record)
         {
             TapOnCallScreen(Droid.Resource.Id.answerButton);
             Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.LiveSupportActivity && cloud.GetLiveSession(record.SessionId).PatientStatus == "AcceptedAudioVideo"));
@@ -268,7 +268,7 @@ namespace Gandalf.Tests
         }
 
         /// <summary>The user hangs up and confirms: the session-ended page, then the main screen.</summary>
-        private static void HangUp(Activity call)
+        internal static void HangUp(Activity call)
         {
             Screen.Tap(View<ImageButton>(call, "LiveSupport_CallEndBtnSupport"));
             Assert.True(RunningApp.PumpUntil(() => Shown<DialogViewModel>(call) != null));

@@ -96,6 +96,31 @@ namespace Gandalf.Tests
             Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.MainActivity));
         }
 
+        /// <summary>
+        /// New settings announced while the user is on a call are badged once the call is over: one
+        /// push adds one to the badge. Opening the updates list clears it again.
+        /// </summary>
+        [Fact]
+        public void NewSettingsAnnouncedDuringACallAreBadgedOnce()
+        {
+            using var paired = new PairedDemoInstruments();
+            ConsentTests.GiveConsent();
+            var (cloud, phone) = LiveCallTests.Registered();
+            var before = Main().MyBrandNameBadge ?? 0;
+            var call = LiveCallTests.Answer(cloud, cloud.StartLiveSession(phone, "Dr. Ada"));
+            Push("RFT");
+            LiveCallTests.HangUp(call);
+            Android.OS.Looper.PumpMainLoop(System.TimeSpan.FromSeconds(2));
+            Assert.Equal(before + 1, Main().MyBrandNameBadge);
+
+            Screen.TapPersonalMenuItem("MyCyvezoAssistMenuTitleSettingsAndRequests");
+            Assert.True(RunningApp.PumpUntil(() => UpdatesItemBadge(Main()) == null));
+            Leave();
+            Assert.True(RunningApp.PumpUntil(() => (Main().MyBrandNameBadge ?? 0) == before));
+        }
+
+        private static MainViewModel Main() => (MainViewModel)((IMvxView)ActivityThread.Activities.Last(a => a is Gandalf.Droid.MainActivity)).ViewModel;
+
         private static void PublishUpdate(PairedDemoInstruments paired, string description, string status)
         {
             var id = System.Guid.NewGuid().ToString();

@@ -60,7 +60,6 @@ namespace Gandalf.ROS
             switch (info.NotificationType)
             {
                 case RosRemoteNotificationType.RFT:
-                    IncrementRftNotificationCount();
                     // While a call is bound no dialog or navigation is started; the push is only
                     // counted offline and moved to the badge when the app is next activated.
                     if (VoipManager.IsBound)
@@ -69,6 +68,7 @@ namespace Gandalf.ROS
                     }
                     else if (appReporter.IsApplicationActive)
                     {
+                        IncrementRftNotificationCount();
                         Tracker.RSREvent().RFTPackageReceived("ForeGround", "Fitting");
                         ShowNewRftDialog();
                     }
