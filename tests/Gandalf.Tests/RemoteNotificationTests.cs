@@ -97,11 +97,11 @@ namespace Gandalf.Tests
         }
 
         /// <summary>
-        /// New settings announced while the user is on a call are badged once the call is over: one
-        /// push adds one to the badge. Opening the updates list clears it again.
+        /// New settings and an answered request announced while the user is on a call are badged once
+        /// the call is over: each push adds one to the badge. Opening the updates list clears it again.
         /// </summary>
         [Fact]
-        public void NewSettingsAnnouncedDuringACallAreBadgedOnce()
+        public void PushesDuringACallAreBadgedOnceEach()
         {
             using var paired = new PairedDemoInstruments();
             ConsentTests.GiveConsent();
@@ -109,9 +109,10 @@ namespace Gandalf.Tests
             var before = Main().MyBrandNameBadge ?? 0;
             var call = LiveCallTests.Answer(cloud, cloud.StartLiveSession(phone, "Dr. Ada"));
             Push("RFT");
+            Push("CloseRSR", "1");
             LiveCallTests.HangUp(call);
             Android.OS.Looper.PumpMainLoop(System.TimeSpan.FromSeconds(2));
-            Assert.Equal(before + 1, Main().MyBrandNameBadge);
+            Assert.Equal(before + 2, Main().MyBrandNameBadge);
 
             Screen.TapPersonalMenuItem("MyCyvezoAssistMenuTitleSettingsAndRequests");
             Assert.True(RunningApp.PumpUntil(() => UpdatesItemBadge(Main()) == null));

@@ -117,13 +117,13 @@ namespace Gandalf.ROS
                 case RosRemoteNotificationType.CloseRSR:
                     // Support-request replies share the fitting badge and offline counter, so they
                     // add to the same totals as new fittings.
-                    IncrementRftNotificationCount();
                     if (VoipManager.IsBound)
                     {
                         IncrementRftOfflineCount();
                     }
                     else if (appReporter.IsApplicationActive)
                     {
+                        IncrementRftNotificationCount();
                         Tracker.RFUEvent().RFUPackageReceived("ForeGround", "RFTreply");
                         ShowNewRsrDialog(info);
                     }
