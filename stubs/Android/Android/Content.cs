@@ -261,7 +261,7 @@ namespace Android.Content
         public Intent(Intent other)
         {
             Action = other.Action; Data = other.Data; Component = other.Component; Flags = other.Flags; Type = other.Type;
-            if (other.Extras != null) Extras = new Bundle(other.Extras);
+            if (other.extras != null) extras = new Bundle(other.extras);
             categories.UnionWith(other.categories);
         }
         public Intent(IntPtr javaReference, JniHandleOwnership transfer) : base(javaReference, transfer) { }
@@ -271,7 +271,9 @@ namespace Android.Content
         public string Type { get; set; }
         public ComponentName Component { get; set; }
         public ActivityFlags Flags { get; set; }
-        public Bundle Extras { get; private set; }
+        Bundle extras;
+        /// <summary>A copy of the extras, as Android returns it: changing it leaves the intent's own extras as they are (RemoveExtra changes them).</summary>
+        public Bundle Extras => extras == null ? null : new Bundle(extras);
         public ICollection<string> Categories => categories;
         public string Package { get; set; }
         public ClipData ClipData { get; set; }
@@ -291,7 +293,7 @@ namespace Android.Content
         public bool HasCategory(string category) => categories.Contains(category);
         public ComponentName ResolveActivity(Android.Content.PM.PackageManager pm) => Component ?? (Action != null ? new ComponentName((string)null, Action) : null);
 
-        Bundle Put() => Extras ??= new Bundle();
+        Bundle Put() => extras ??= new Bundle();
         public Intent PutExtra(string name, string value) { Put().PutString(name, value); return this; }
         public Intent PutExtra(string name, int value) { Put().PutInt(name, value); return this; }
         public Intent PutExtra(string name, long value) { Put().PutLong(name, value); return this; }
@@ -313,7 +315,7 @@ namespace Android.Content
         public Bundle GetBundleExtra(string name) => Extras?.GetBundle(name);
         public Java.Lang.Object GetParcelableExtra(string name) => Extras?.GetParcelable(name);
         public IList<string> GetStringArrayListExtra(string name) => Extras?.GetStringArrayList(name);
-        public void RemoveExtra(string name) => Extras?.Remove(name);
+        public void RemoveExtra(string name) => extras?.Remove(name);
 
         public static Intent CreateChooser(Intent target, string title) => new Intent(ActionChooser).PutExtra(ExtraIntent, target).PutExtra(ExtraTitle, title);
     }
