@@ -52,9 +52,9 @@ namespace Gandalf.Droid.Platform.Notifications
 
         private void TryClearIntentExtras(Intent intent)
         {
-            intent?.Extras?.Remove(AndroidRosRemoteNotificationInfo.MessageDataType);
-            intent?.Extras?.Remove(AndroidRosRemoteNotificationInfo.messageKeyType);
-            intent?.Extras?.Remove(AndroidRosRemoteNotificationInfo.RsrIdKey);
+            intent?.RemoveExtra(AndroidRosRemoteNotificationInfo.MessageDataType);
+            intent?.RemoveExtra(AndroidRosRemoteNotificationInfo.messageKeyType);
+            intent?.RemoveExtra(AndroidRosRemoteNotificationInfo.RsrIdKey);
         }
 
         #region Static members and private values
