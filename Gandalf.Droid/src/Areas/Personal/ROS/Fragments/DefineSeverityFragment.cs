@@ -22,16 +22,16 @@ namespace Gandalf.Droid.Areas.Personal.ROS.Fragments
     public class DefineSeverityFragment : RosFragment<DefineSeverityViewModel>
     {
         /// <summary>
-        /// async void: base.OnCreate runs only after the load finishes, so Android lifecycle calls
-        /// may run before it.
+        /// async void: base.OnCreate runs first, before the load, so it is called before OnCreate
+        /// returns as Android requires; the load finishes after that.
         /// </summary>
         public override async void OnCreate(Bundle savedInstanceState)
         {
+            base.OnCreate(savedInstanceState);
             if (ViewModel != null)
             {
                 await ViewModel.LoadDataAsync();
             }
-            base.OnCreate(savedInstanceState);
         }
 
         /// <summary>
