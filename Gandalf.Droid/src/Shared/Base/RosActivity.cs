@@ -43,10 +43,9 @@ namespace Gandalf.Droid.Shared.Base
 			Window.DecorView.SetBackgroundColor(SharedThemeManager.LightTheme.Background.ToDroidColor());
 
 
-			// Reads ViewModel.Title.Text before the null checks below, so a null Title throws
-			// here.
+			// A null Title gives a header without text; the checks below pick the model shown.
 			HeaderViewModel headerViewModel =
-				HeaderViewModelFactory.CreateHeader(ViewModel.Title.Text, ColorStyles.Light);
+				HeaderViewModelFactory.CreateHeader(ViewModel.Title?.Text, ColorStyles.Light);
 
             // Priority order: wizard status, then header, then a plain title. The first two keep
             // their own model but take the title and colours from the factory header.
