@@ -203,8 +203,8 @@ namespace Gandalf
         }
 
         public bool HasLocationChanged {
-            // Reports the result of EqualsPosition between the edited and the original model.
-            get { return Model.EqualsPosition(OriginalModel); }
+            // Reports the result of PositionDiffersFrom between the edited and the original model.
+            get { return Model.PositionDiffersFrom(OriginalModel); }
         }
 
         public bool HasLocationEnabledChanged {

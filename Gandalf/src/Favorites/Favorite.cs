@@ -85,9 +85,9 @@ public class Favorite
     public bool HasPosition => Math.Abs(Latitude) > Double.Epsilon || Math.Abs(Longitude) > Double.Epsilon;
 
     /// <summary>
-    /// Returns true when the positions differ by more than Epsilon, not when they match.
+    /// Returns true when the positions differ by more than Epsilon.
     /// </summary>
-    public bool EqualsPosition(Favorite other) => Math.Abs(Latitude - other.Latitude) > Double.Epsilon || Math.Abs(Longitude - other.Longitude) > Double.Epsilon;
+    public bool PositionDiffersFrom(Favorite other) => Math.Abs(Latitude - other.Latitude) > Double.Epsilon || Math.Abs(Longitude - other.Longitude) > Double.Epsilon;
 
     /// <summary>
     /// Ignores Id, name, program, device volumes and location; two favourites with the same
