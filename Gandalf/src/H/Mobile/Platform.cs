@@ -32,7 +32,7 @@ namespace H.Mobile
         /// passes.
         /// </summary>
         public static bool IsAndroid_7_0_OrBelow => IsAndroid && VersionNumber <= Version.Parse("7.0");
-        public static bool IsAndroid_7_1_OrBelow => IsAndroid && VersionNumber <= Version.Parse("7.1");
+        public static bool IsAndroid_7_1_OrBelow => IsAndroid && VersionNumber < Version.Parse("7.2");
         public static bool IsAndroid_9_0_OrBelow => IsAndroid && VersionNumber <= Version.Parse("9.0");
         public static bool IsAndroid_11_0_OrBelow => IsAndroid && VersionNumber <= Version.Parse("11.0");
         /// <summary>
