@@ -105,6 +105,29 @@ namespace Gandalf.Tests
             }
         }
 
+        /// <summary>While a demo streamer plays, the instruments turn to a broadcast that no bar lists: the main bar stays as it is.</summary>
+        [Fact]
+        public void TheMainBarStaysWhenTheInstrumentsTurnToABroadcastThatIsNotListed()
+        {
+            Android.OS.Looper.PrepareMainLooper();
+            var bar = (AudioStreamsViewModel)Streams.DataContext;
+            var accessory = bar.StreamerList.First();
+            try
+            {
+                Tap(accessory);
+                Assert.True(RunningApp.PumpUntil(() => bar.MainStreamer == accessory && accessory.IsPlaying));
+                foreach (HearingInstrument hi in System.Instruments) hi.SetExternalStream(AuracastManager.AuracastSlotIndex, HIMixInState.StreamerMixIn);
+                Android.OS.Looper.PumpMainLoop(TimeSpan.FromSeconds(1));
+                Assert.Same(accessory, bar.MainStreamer);
+            }
+            finally
+            {
+                foreach (HearingInstrument hi in System.Instruments) hi.SetExternalStream(-1, HIMixInState.None);
+                if (bar.MainStreamer?.IsPlaying == true) Tap(bar.MainStreamer);
+                HomeScreen.BackToMain();
+            }
+        }
+
         /// <summary>The user closes the app's screens and opens it again from the launcher: a main screen built for the hearing system in use.</summary>
         private static void Reopen()
         {

@@ -1405,6 +1405,13 @@ namespace Gandalf.ViewModels.Home.AudioStreamOverAir
                 return;
             }
 
+            // An Auracast slot may have no listed bar; GetActiveAuracastStreaming builds the main
+            // bar for the active broadcast instead.
+            if (streamerBarViewModel == null)
+            {
+                return;
+            }
+
             _triesToGetExistingStreamer = 0;
             Logger.Trace($"Set new streamer slot  ║ {$"{currentStreamSourceSlotIndex,14}",-27} ║");
             // The instruments are already on this slot, so the current stream is not stopped;
