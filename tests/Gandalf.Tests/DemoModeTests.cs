@@ -1,9 +1,11 @@
 using System.Linq;
 using Android.Widget;
 using CyveZo.App.Model;
+using Gandalf.Classes;
 using Gandalf.Droid.Areas.Home;
 using Gandalf.Droid.Areas.Home.Cards;
 using Gandalf.Droid.Areas.More;
+using Gandalf.ReceiverInEar;
 using Gandalf.Terms;
 using Gandalf.ViewModels;
 using MvvmCross;
@@ -50,6 +52,7 @@ namespace Gandalf.Tests
                 RunningApp.AnswerStartNotices();
                 Assert.IsType<Gandalf.Droid.MainActivity>(ShownScreen.Top);
                 Assert.True(hearingModel.CurrentHearingSystem.HearingSystemFullyConnected());
+                Assert.Equal(RieErrorState.Ok, Mvx.IoCProvider.Resolve<IReceiverInEarManager>().CurrentRieStatus.ErrorState); // the demo receivers are in order
 
                 // Home's cards show their pictures: each at a place, the shown card's on the screen.
                 var cards = Screen.Fragment<HomeFragment>().View.Views<CardsViewPager>().Single();

@@ -82,11 +82,13 @@ namespace Gandalf.ReceiverInEar
         private void OnCurrentHearingSystemChanged(IHearingSystem oldHearingSystem, IHearingSystem newHearingSystem)
         {
             DetachFromHearingSystem(oldHearingSystem);
+            // As in the constructor, each side starts from the new system's configuration before
+            // the attach refreshes the sides whose receiver data can be read.
+            InitRieStatus(newHearingSystem);
             AttachToHearingSystem(newHearingSystem);
 
-            // Statuses are only reset in demo mode or when neither side supports the receiver
-            // check; otherwise the previous per-side states are kept and refreshed by the attach
-            // above.
+            // Statuses are reset again in demo mode or when neither side supports the receiver
+            // check.
             if (DemoModeHelper.IsInDemoMode || !IsReceiverInEarSupportedByAnySide())
             {
                 InitRieStatus(newHearingSystem);
