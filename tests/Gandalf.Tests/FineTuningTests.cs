@@ -99,6 +99,9 @@ namespace Gandalf.Tests
                 Assert.Equal(SharedThemeManager.DarkTheme.ElementContrast.ToDroidIntColor(), mild.CurrentTextColor);
                 Assert.IsNotType<RippleDrawable>(((StateListDrawable)none.Background).CurrentDrawable);
                 Assert.NotEqual(SharedThemeManager.DarkTheme.ElementContrast.ToDroidIntColor(), none.CurrentTextColor);
+                // Tapped again, it stays selected and the caption above the value stays the white noise one.
+                Screen.Tap(variations.GetChildAt(1));
+                Assert.True(fineTuning.View<View>("noise").Shows("TsgNatucyveZosWhiteNoiseTabTitle"));
 
                 Screen.Tap(variations.GetChildAt(0)); // back to none, as fitted
             }

@@ -187,7 +187,7 @@ namespace Gandalf.ViewModels.FineTuning
                     {
                         owner.AmplitudeLabel.NormalColor = PelnoDor.WhiteColor;
                         owner.SoundsLabel.NormalColor = SharedThemeManager.DarkTheme.FontStyles.BodyLeft.TextColor;
-                        owner.SelectedFeatureLabel.Text = new StringsIds("TsgFrequencyModulationPitchLabel");
+                        owner.SelectedFeatureLabel.Text = new StringsIds("TsgNatucyveZosWhiteNoiseTabTitle");
 
                         if (OnOffMode)
                         {
