@@ -291,14 +291,26 @@ Log.GE(this, "GainInfo cannot be modified");
             OnGainHandleLoudSliderChangedCommand = new MvxCommand<float>(OnGainHandleLoudSliderChanged);
 
             hearingModel = Mvx.IoCProvider.GetSingleton<IHearingModel>();
-            // Detaching before attaching keeps one subscription per side; without it, an old
-            // instrument would go on refreshing this view model after a swap.
-            hearingModel.CurrentHearingSystemChanged += (oldHearingSystem, newHearingSystem) =>
-            {
-                DetachFromHearingSystem(oldHearingSystem);
-                AttachToHearingSystem(newHearingSystem);
-            };
+            hearingModel.CurrentHearingSystemChanged += OnCurrentHearingSystemChanged;
             AttachToHearingSystem(hearingModel.CurrentHearingSystem);
+        }
+
+        // Detaching before attaching keeps one subscription per side; without it, an old
+        // instrument would go on refreshing this view model after a swap.
+        private void OnCurrentHearingSystemChanged(IHearingSystem oldHearingSystem, IHearingSystem newHearingSystem)
+        {
+            DetachFromHearingSystem(oldHearingSystem);
+            AttachToHearingSystem(newHearingSystem);
+        }
+
+        public override void ViewDestroy(bool viewFinishing = true)
+        {
+            if (viewFinishing)
+            {
+                hearingModel.CurrentHearingSystemChanged -= OnCurrentHearingSystemChanged;
+                DetachFromHearingSystem(hearingSystem);
+            }
+            base.ViewDestroy(viewFinishing);
         }
 
         /// <summary>
