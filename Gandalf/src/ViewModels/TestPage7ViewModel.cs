@@ -436,8 +436,8 @@ namespace Gandalf.ViewModels
         /// Patches the stored JSON text in place instead of round-tripping the object. The old
         /// entry is built from the current cached value in compact "Name":"value" form; if the
         /// stored text differs, for example because of spacing, escaping or a non-string value,
-        /// Replace changes nothing and true is still returned. A new value containing a quote can
-        /// break the JSON, and the deserialize check then rejects the write.
+        /// a changed value cannot be written and false is returned. A new value containing a quote
+        /// can break the JSON, and the deserialize check then rejects the write.
         /// </summary>
         private bool TrySetCachedHiInfoValue(HearingInstrumentSide side, HiInfoPropertyJsonName hiInfoPropertyJsonName, string newValue)
         {
@@ -446,7 +446,7 @@ namespace Gandalf.ViewModels
             string newEntry = $"\"{hiInfoPropertyJsonName}\":\"{newValue}\"";
             string hiSerialized = _persistenceManager.GetUserSettingAsString(HearingInstrumentSettingName(hi.UUID));
             string hiUpdated = hiSerialized.Replace(oldEntry, newEntry);
-            if (!CanDeserialize(hiUpdated))
+            if ((oldEntry != newEntry && !hiSerialized.Contains(oldEntry)) || !CanDeserialize(hiUpdated))
             {
                 return false;
             }
