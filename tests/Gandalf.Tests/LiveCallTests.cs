@@ -248,6 +248,35 @@ namespace Gandalf.Tests
             addresses.ForEach(BluetoothLeScanner.TakeOffAir);
         }
 
+        /// <summary>
+        /// The user hangs up while the professional holds the instruments' Bluetooth: the page that follows tells of an
+        /// error, not of a session that ended well; its Close button leads back to the main screen.
+        /// </summary>
+        [Fact]
+        public void HangingUpWhileTheProfessionalHoldsTheBluetoothShowsTheErrorPage()
+        {
+            using var paired = new PairedDemoInstruments();
+            var (cloud, phone) = Registered();
+            var record = cloud.StartLiveSession(phone, "Dr. Ada");
+            var call = Answer(cloud, record);
+            var pro = Participant.Join(record.ApiKey, record.SessionId, "Dr. Ada");
+            Assert.True(RunningApp.PumpUntil(() => View<FrameLayout>(call, "LiveSupport_RemoteVideo").ChildCount == 1));
+            Send(pro, DataChannel.HandShakeInfo, new HandShakeInfo("fsw", "1.0", null, null, false, false, null, true, true).ToJson());
+            Assert.True(RunningApp.PumpUntil(() => Received(pro, DataChannel.HandShakeInfo).Any()));
+            Assert.Equal(CommandStatusCode.OK, Command(pro, CommandType.HandoverBLE));
+
+            Screen.Tap(View<ImageButton>(call, "LiveSupport_CallEndBtnSupport"));
+            Assert.True(RunningApp.PumpUntil(() => Shown<DialogViewModel>(call) != null));
+            ShownButtons.Tap(Shown<DialogViewModel>(call).Buttons.Single(b => b.Label.Text.UITestID == "LiveAssistanceMessageHangUp"));
+            Assert.True(RunningApp.PumpUntil(() => Shown<GeneralErrorViewModel>(call) != null));
+            var title = Views.Texts(View<Android.Views.View>(call, "tv_error_message_title"));
+            Assert.Contains("LiveAssistanceErrorGeneralHeader", title);
+            Assert.DoesNotContain("LiveAssistanceSuccessTitle", title);
+            ShownButtons.Tap(Shown<GeneralErrorViewModel>(call).FooterViewModel.ButtonList.Single());
+            Assert.True(RunningApp.PumpUntil(() => ActivityThread.Activities.Last() is Gandalf.Droid.MainActivity));
+            pro.Leave();
+        }
+
         internal static (CloudBackend, string) Registered()
         {
             var cloud = CloudBackend.Connect(new Uri("https://localhost/"));

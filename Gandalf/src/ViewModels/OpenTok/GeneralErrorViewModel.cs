@@ -69,13 +69,13 @@ namespace Gandalf.ViewModels.OpenTok
 
             Image = new IconViewModel
             {
-                IconName = "con_middle_person_check",
-                NormalColor = SharedThemeManager.LightTheme.Success
+                IconName = "con_middle_fail",
+                NormalColor = SharedThemeManager.LightTheme.Alert
             };
 
             Title = new LabelViewModel()
             {
-                Text = new StringsIds("LiveAssistanceSuccessTitle"),
+                Text = new StringsIds("LiveAssistanceErrorGeneralHeader"),
                 FontStyle = SharedThemeManager.LightTheme.FontStyles.Title
             };
 
