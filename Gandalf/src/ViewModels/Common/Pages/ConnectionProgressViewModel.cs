@@ -121,5 +121,19 @@ namespace Gandalf.ViewModels.Common.Pages
                 return;
             UpdateDisplay(hi);
         }
+
+        protected override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+
+            // Unhooks the instruments only on explicit dispose, not from the finaliser.
+            if (disposing && hearingSystem != null)
+            {
+                foreach (var hi in hearingSystem.Instruments)
+                {
+                    hi.PropertyChanged -= HI_PropertyChanged;
+                }
+            }
+        }
     }
 }
