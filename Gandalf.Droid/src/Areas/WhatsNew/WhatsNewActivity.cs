@@ -26,9 +26,9 @@ namespace Gandalf.Droid.Areas.WhatsNew
             var footerControl = FindViewById<FooterControl>(Resource.Id.WhatsNewFooterControl);
             var backgroundControl = FindViewById<GNBackground>(Resource.Id.WhatsNewViewBackgroundControl);
 
-            // ItemsSource is read before the binding set is applied, so the limit uses whatever it
-            // holds at this point.
-            viewPagerWhatsNew.OffscreenPageLimit = viewPagerWhatsNew.ItemsSource.Count();
+            // The pager's ItemsSource is only set when the binding set is applied, so the limit is
+            // taken from the view model's items that it will be bound to.
+            viewPagerWhatsNew.OffscreenPageLimit = ViewModel.WhatsNewItems.WhatsNewItems.Count;
             // Setting the limit to the page count keeps every page alive, so the fade and scale
             // transform never meets a page that is not built.
             viewPagerWhatsNew.SetPageTransformer(false, new FadeScaleTransformer(this));
