@@ -74,14 +74,14 @@ namespace Android.App
         public static PendingIntent GetActivity(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(Kind.Activity, context, requestCode, intent, flags);
         public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(Kind.Broadcast, context, requestCode, intent, flags);
         public static PendingIntent GetService(Context context, int requestCode, Intent intent, PendingIntentFlags flags) => new PendingIntent(Kind.Service, context, requestCode, intent, flags);
-        /// <summary>What tapping the notification (or action) does: start the activity, deliver the broadcast, start the service.</summary>
+        /// <summary>What tapping the notification (or action) does: start the activity, deliver the broadcast, start the service, each time with a fresh copy of the intent, as Android delivers it.</summary>
         public void Send()
         {
             switch (kind)
             {
-                case Kind.Activity: context.StartActivity(Intent); break;
-                case Kind.Broadcast: ActivityThread.SendToReceiverClass(context, Intent); break;
-                case Kind.Service: context.StartService(Intent); break;
+                case Kind.Activity: context.StartActivity(new Intent(Intent)); break;
+                case Kind.Broadcast: ActivityThread.SendToReceiverClass(context, new Intent(Intent)); break;
+                case Kind.Service: context.StartService(new Intent(Intent)); break;
             }
         }
         public void Cancel() { }
