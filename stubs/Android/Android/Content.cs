@@ -307,14 +307,14 @@ namespace Android.Content
         public Intent PutStringArrayListExtra(string name, IList<string> value) { Put().PutStringArrayList(name, value); return this; }
         public Intent PutParcelableArrayListExtra(string name, IList<IParcelable> value) { Put().PutStringArrayList(name, null); return this; }
 
-        public bool HasExtra(string name) => Extras?.ContainsKey(name) == true;
-        public string GetStringExtra(string name) => Extras?.GetString(name);
-        public int GetIntExtra(string name, int defaultValue) => Extras == null ? defaultValue : Extras.GetInt(name, defaultValue);
-        public long GetLongExtra(string name, long defaultValue) => Extras == null ? defaultValue : Extras.GetLong(name, defaultValue);
-        public bool GetBooleanExtra(string name, bool defaultValue) => Extras == null ? defaultValue : Extras.GetBoolean(name, defaultValue);
-        public Bundle GetBundleExtra(string name) => Extras?.GetBundle(name);
-        public Java.Lang.Object GetParcelableExtra(string name) => Extras?.GetParcelable(name);
-        public IList<string> GetStringArrayListExtra(string name) => Extras?.GetStringArrayList(name);
+        public bool HasExtra(string name) => extras?.ContainsKey(name) == true;
+        public string GetStringExtra(string name) => extras?.GetString(name);
+        public int GetIntExtra(string name, int defaultValue) => extras == null ? defaultValue : extras.GetInt(name, defaultValue);
+        public long GetLongExtra(string name, long defaultValue) => extras == null ? defaultValue : extras.GetLong(name, defaultValue);
+        public bool GetBooleanExtra(string name, bool defaultValue) => extras == null ? defaultValue : extras.GetBoolean(name, defaultValue);
+        public Bundle GetBundleExtra(string name) => extras?.GetBundle(name);
+        public Java.Lang.Object GetParcelableExtra(string name) => extras?.GetParcelable(name);
+        public IList<string> GetStringArrayListExtra(string name) => extras?.GetStringArrayList(name);
         public void RemoveExtra(string name) => extras?.Remove(name);
 
         public static Intent CreateChooser(Intent target, string title) => new Intent(ActionChooser).PutExtra(ExtraIntent, target).PutExtra(ExtraTitle, title);
